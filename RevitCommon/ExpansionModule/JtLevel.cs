@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtLevel
+    {
+        /// <summary>The document's levels, lowest first.</summary>
+        public static List<Element> GetLevels(Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).Cast<Element>().ToList();
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml.Serialization;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using StorageEntity = Autodesk.Revit.DB.ExtensibleStorage.Entity;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
+{
+    /// <summary>
+    /// Keeps lists of records in the model: the records of one type are XML-serialized into the
+    /// "Data" field of that type's extensible-storage schema on the project information element.
+    /// </summary>
+    public static class StoreDateInfoRepair
+    {
+        private const string Field = "Data";
+
+        /// <summary>Adds the records of type T stored in the model to the list.</summary>
+        public static void RevitDateGet<T>(Document document, List<T> list)
+        {
+            var entity = document.ProjectInformation?.GetEntity(SchemaOf<T>());
+            if (entity == null || !entity.IsValid()) return;
+            var xml = entity.Get<string>(Field);
+            if (string.IsNullOrEmpty(xml)) return;
+            using (var reader = new StringReader(xml))
+                list.AddRange((List<T>)new XmlSerializer(typeof(List<T>)).Deserialize(reader));
+        }
+
+        /// <summary>Replaces the records of type T stored in the model with the list.</summary>
+        public static void RevitDateSet<T>(Document document, List<T> list)
+        {
+            var entity = new StorageEntity(SchemaOf<T>());
+            using (var writer = new StringWriter())
+            {
+                new XmlSerializer(typeof(List<T>)).Serialize(writer, list);
+                entity.Set(Field, writer.ToString());
+            }
+            if (document.IsModifiable)
+            {
+                document.ProjectInformation.SetEntity(entity);
+                return;
+            }
+            using (var transaction = new Transaction(document, "保存数据"))
+            {
+                transaction.Start();
+                document.ProjectInformation.SetEntity(entity);
+                transaction.Commit();
+            }
+        }
+
+        /// <summary>The schema of a record type; its GUID is derived from the type's name, so it is the same in every session.</summary>
+        private static Schema SchemaOf<T>()
+        {
+            var name = typeof(T).FullName;
+            Guid guid;
+            using (var md5 = MD5.Create()) guid = new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(name)));
+            var schema = Schema.Lookup(guid);
+            if (schema != null) return schema;
+            var builder = new SchemaBuilder(guid);
+            builder.SetSchemaName(typeof(T).Name);
+            builder.SetReadAccessLevel(AccessLevel.Public);
+            builder.SetWriteAccessLevel(AccessLevel.Public);
+            builder.AddSimpleField(Field, typeof(string));
+            return builder.Finish();
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Plumbing;
+using ObnoRex.RevitCommon.ExpansionModule;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
+{
+    public static class WaterPipe
+    {
+        /// <summary>
+        /// The pipes the view shows that stand in the room: a pipe counts when a point of its
+        /// plan line lies in the room, or within offset (feet) of its boundary.
+        /// </summary>
+        public static List<Element> GetRoomPipes(Room room, Document document, View view, double offset)
+        {
+            var boundary = room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Select(s => s.GetCurve()).ToList();
+            return new FilteredElementCollector(document, view.Id).OfClass(typeof(Pipe)).Where(p =>
+            {
+                var c = p.GetCurve();
+                return new[] { c.GetEndPoint(0), c.GetEvaluate(), c.GetEndPoint(1) }.Select(x => x.UniteZ(0)).Any(x =>
+                    room.IsPointInRoom(x.UniteZ(room.Level.Elevation + 1 / 304.8)) || boundary.Any(b => b.UniteCurveZ0().Distance(x) <= offset));
+            }).ToList();
+        }
+
+        private static Curve UniteCurveZ0(this Curve curve) =>
+            curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -curve.GetEndPoint(0).Z)));
+    }
+}

@@ -1,0 +1,15 @@
+namespace ObnoRex.RevitCommon.LogHelper
+{
+    /// <summary>The product a log belongs to; its name heads the log's folder.</summary>
+    public class SoftWareType
+    {
+        private SoftWareType(string name) { Name = name; }
+
+        public string Name { get; }
+
+        public static SoftWareType RevitArchitecture { get; } = new SoftWareType("RevitArchitecture");
+        public static SoftWareType Revit { get; } = new SoftWareType("Revit");
+
+        public override string ToString() => Name;
+    }
+}

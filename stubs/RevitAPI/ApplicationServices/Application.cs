@@ -1,0 +1,17 @@
+// Stand-in for the Revit API (Autodesk.Revit.ApplicationServices): Application, plain, for running the add-in outside Revit.
+using System;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    /// <summary>The Revit session: opens model files (the stand-in's JSON form).</summary>
+    public class Application
+    {
+        public string VersionNumber => "2018";
+        public string VersionName => "Autodesk Revit 2018";
+        public string Username => Environment.UserName;
+        public string Language => "Chinese_Simplified";
+
+        public Document OpenDocumentFile(string modelPath) => Document.Open(this, modelPath);
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): Category, plain, for running the add-in outside Revit.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A category; its id is the value of its BuiltInCategory, as in Revit.</summary>
+    public class Category
+    {
+        private static readonly Dictionary<BuiltInCategory, Category> all = new Dictionary<BuiltInCategory, Category>();
+
+        private Category(BuiltInCategory c) { BuiltInCategory = c; Id = new ElementId(c); }
+
+        internal BuiltInCategory BuiltInCategory { get; }
+        public ElementId Id { get; }
+        /// <summary>The category's API name without its OST_ prefix.</summary>
+        public string Name => BuiltInCategory.ToString().Replace("OST_", "");
+        public Color LineColor { get; set; } = new Color(0, 0, 0);
+
+        internal static Category Of(BuiltInCategory c)
+        {
+            if (c == BuiltInCategory.INVALID) return null;
+            lock (all)
+            {
+                if (!all.TryGetValue(c, out var cat)) all[c] = cat = new Category(c);
+                return cat;
+            }
+        }
+
+        public static Category GetCategory(Document document, BuiltInCategory categoryId) => Of(categoryId);
+        public static Category GetCategory(Document document, ElementId categoryId) => Of((BuiltInCategory)categoryId.IntegerValue);
+    }
+}

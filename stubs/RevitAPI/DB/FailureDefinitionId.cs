@@ -1,0 +1,8 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): FailureDefinitionId, plain, for running the add-in outside Revit.
+namespace Autodesk.Revit.DB
+{
+    public class FailureDefinitionId
+    {
+        internal FailureDefinitionId() { }
+    }
+}

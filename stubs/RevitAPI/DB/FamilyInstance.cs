@@ -1,0 +1,132 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): FamilyInstance, plain, for running the add-in outside Revit.
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Plumbing;
+using Newtonsoft.Json.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>
+    /// A placed family type: a point, a rotation about Z, flips, an optional host, and the
+    /// connectors of its family moved by that placement.
+    /// </summary>
+    public class FamilyInstance : Element, IConnectorOwner
+    {
+        private readonly List<Connector> connectors = new List<Connector>();
+        private bool facingFlipped, handFlipped;
+
+        protected internal FamilyInstance() { }
+
+        public FamilySymbol Symbol
+        {
+            get => Document.GetElement(TypeId) as FamilySymbol;
+            set => ChangeTypeId(value.Id);
+        }
+
+        public Element Host => Document.GetElement(HostId);
+        internal ElementId HostId { get; set; } = ElementId.InvalidElementId;
+
+        public MEPModel MEPModel => connectors.Count == 0 ? null : new MEPModel(new ConnectorManager(this, connectors));
+
+        private double Rotation => (Location as LocationPoint)?.Rotation ?? 0;
+        internal XYZ Point => (Location as LocationPoint)?.Point ?? XYZ.Zero;
+
+        public bool FacingFlipped => facingFlipped;
+        public bool HandFlipped => handFlipped;
+        public bool flipFacing() { Touch(); facingFlipped = !facingFlipped; return true; }
+        public bool flipHand() { Touch(); handFlipped = !handFlipped; return true; }
+        public bool CanFlipFacing => true;
+        public bool CanFlipHand => true;
+
+        public XYZ HandOrientation => Transform.CreateRotation(XYZ.BasisZ, Rotation).OfVector(handFlipped ? XYZ.BasisX.Negate() : XYZ.BasisX);
+        public XYZ FacingOrientation => Transform.CreateRotation(XYZ.BasisZ, Rotation).OfVector(facingFlipped ? XYZ.BasisY.Negate() : XYZ.BasisY);
+
+        /// <summary>From family coordinates to the model: rotation about Z, flips, then the point.</summary>
+        public Transform GetTransform()
+        {
+            var t = Transform.Identity;
+            t.Origin = Point;
+            t.BasisX = HandOrientation;
+            t.BasisY = FacingOrientation;
+            t.BasisZ = XYZ.BasisZ;
+            return t;
+        }
+
+        /// <summary>The room this instance stands in.</summary>
+        public Room Room => RoomAt(Point);
+        /// <summary>For a door: the room on the side it faces away from, and the room it faces.</summary>
+        public Room FromRoom => RoomAt(Point - FacingOrientation);
+        public Room ToRoom => RoomAt(Point + FacingOrientation);
+
+        private Room RoomAt(XYZ p) => Document.Elements.OfType<Room>().FirstOrDefault(r => r.IsPointInRoom(p));
+
+        Connector IConnectorOwner.GetConnector(int index) => connectors.FirstOrDefault(c => c.Id == index);
+
+        /// <summary>Copies the connectors of the type's family onto this instance.</summary>
+        internal void MakeConnectors(JArray definitions)
+        {
+            connectors.Clear();
+            for (int i = 0; i < definitions.Count; i++)
+            {
+                var d = (JObject)definitions[i];
+                connectors.Add(new Connector(this, i)
+                {
+                    LocalOrigin = ModelJson.Point(d["origin"]) ?? XYZ.Zero,
+                    LocalDirection = ModelJson.Point(d["direction"]) ?? XYZ.BasisZ,
+                    LocalRadius = (double?)d["radius"] ?? 20 / 304.8 / 2,
+                    LocalSystemType = ModelJson.Enum(d["systemType"], PipeSystemType.UndefinedSystemType),
+                    Direction = ModelJson.Enum(d["flow"], FlowDirectionType.Bidirectional)
+                });
+                connectors[i].ReadLinks(d["links"]);
+            }
+        }
+
+        protected internal override BoundingBoxXYZ GetBox()
+        {
+            var s = (Symbol?.LookupParameter("尺寸")?.AsDouble() ?? 0.5) / 2;
+            return new BoundingBoxXYZ { Min = Point - new XYZ(s, s, 0), Max = Point + new XYZ(s, s, 2 * s) };
+        }
+
+        protected internal override void AddBuiltInParameters(List<Parameter> list)
+        {
+            base.AddBuiltInParameters(list);
+            list.Add(new Parameter(this, BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM, "族与类型", StorageType.ElementId, () => TypeId, v => TypeId = (ElementId)v));
+            list.Add(new Parameter(this, BuiltInParameter.SYMBOL_ID_PARAM, "族类型", StorageType.ElementId, () => TypeId));
+            list.Add(new Parameter(this, BuiltInParameter.INSTANCE_ELEVATION_PARAM, "标高中的高程", StorageType.Double, () => Point.Z - ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0),
+                v => ((LocationPoint)Location).Point = new XYZ(Point.X, Point.Y, (double)v + ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0))) { IsLength = true });
+            list.Add(new Parameter(this, BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM, "偏移", StorageType.Double, () => Point.Z - ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0),
+                v => ((LocationPoint)Location).Point = new XYZ(Point.X, Point.Y, (double)v + ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0))) { IsLength = true });
+        }
+
+        protected internal override void Read(JObject o)
+        {
+            base.Read(o);
+            HostId = ModelJson.Id(o["host"]);
+            facingFlipped = (bool?)o["facingFlipped"] ?? false;
+            handFlipped = (bool?)o["handFlipped"] ?? false;
+            var defs = o["connectors"] as JArray ?? (Document.GetElement(TypeId) as FamilySymbol)?.ConnectorDefinitions ?? new JArray();
+            MakeConnectors(defs);
+        }
+
+        protected internal override void Write(JObject o)
+        {
+            base.Write(o);
+            if (HostId != ElementId.InvalidElementId) o["host"] = HostId.IntegerValue;
+            if (facingFlipped) o["facingFlipped"] = true;
+            if (handFlipped) o["handFlipped"] = true;
+            if (connectors.Count > 0)
+                o["connectors"] = new JArray(connectors.Select(c => new JObject
+                {
+                    ["origin"] = ModelJson.Write(c.LocalOrigin), ["direction"] = ModelJson.Write(c.LocalDirection), ["radius"] = c.LocalRadius,
+                    ["systemType"] = c.LocalSystemType.ToString(), ["flow"] = c.Direction.ToString(), ["links"] = c.WriteLinks()
+                }));
+        }
+
+        internal override IEnumerable<Element> OnDeleting()
+        {
+            foreach (var c in connectors) foreach (Connector other in c.AllRefs) c.DisconnectFrom(other);
+            return Document.Elements.OfType<FamilyInstance>().Where(i => i.HostId == Id).ToList();
+        }
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): FamilySymbol, plain, for running the add-in outside Revit.
+using Newtonsoft.Json.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A family type; it also holds the family's connectors, which its instances copy.</summary>
+    public class FamilySymbol : ElementType
+    {
+        private bool active;
+
+        protected internal FamilySymbol() { }
+
+        internal ElementId FamilyId { get; set; } = ElementId.InvalidElementId;
+        /// <summary>The family's connectors, as in the family file.</summary>
+        internal JArray ConnectorDefinitions { get; set; } = new JArray();
+
+        public Family Family => Document.GetElement(FamilyId) as Family;
+        public override string FamilyName => Family?.Name ?? "";
+        public bool IsActive => active;
+        public void Activate() { Touch(); active = true; }
+
+        protected internal override void Read(JObject o)
+        {
+            base.Read(o);
+            FamilyId = ModelJson.Id(o["family"]);
+            ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
+            active = (bool?)o["active"] ?? false;
+        }
+
+        protected internal override void Write(JObject o)
+        {
+            base.Write(o);
+            o["family"] = FamilyId.IntegerValue;
+            if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
+            if (active) o["active"] = true;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Plumbing): PipeType, plain, for running the add-in outside Revit.
+namespace Autodesk.Revit.DB.Plumbing
+{
+    public class PipeType : MEPCurveType
+    {
+        protected internal PipeType() { CategoryValue = BuiltInCategory.OST_PipeCurves; }
+    }
+}

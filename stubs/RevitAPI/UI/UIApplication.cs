@@ -1,0 +1,20 @@
+// Stand-in for the Revit API (Autodesk.Revit.UI): UIApplication, plain, for running the add-in outside Revit.
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    /// <summary>The session with its user interface; the host opens one model and makes it active.</summary>
+    public class UIApplication
+    {
+        public UIApplication(ApplicationServices.Application application) { Application = application; }
+
+        public ApplicationServices.Application Application { get; }
+        public UIDocument ActiveUIDocument { get; private set; }
+
+        public UIDocument OpenAndActivateDocument(string fileName)
+        {
+            ActiveUIDocument = new UIDocument(Application.OpenDocumentFile(fileName));
+            return ActiveUIDocument;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Spire.Doc (third-party): kinds of break a paragraph can hold.
+namespace Spire.Doc.Documents
+{
+    public enum BreakType
+    {
+        LineBreak,
+        PageBreak,
+        ColumnBreak,
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Example;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+// The host's dialogs and the desktop are shared by all tests: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    /// <summary>Runs the add-in the way the example host does, from the example's output folder.</summary>
+    public static class AddIn
+    {
+        private static Host host;
+
+        public static string Folder
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!Directory.Exists(Path.Combine(dir.FullName, "example"))) dir = dir.Parent;
+                return Path.Combine(dir.FullName, "example", "bin", "Debug", "net48");
+            }
+        }
+
+        /// <summary>The host, started once with the add-in's application.</summary>
+        public static Host Host => host ?? (host = new Host(Path.Combine(Folder, "ObnoRex.ResidentialWaterMonomer.addin")));
+
+        public static string Model(string name) => Path.Combine(Folder, "models", name);
+
+        /// <summary>A copy of a model with a change made to its JSON, in a temporary file.</summary>
+        public static string ModelWith(string name, Action<JObject> change)
+        {
+            var o = JObject.Parse(File.ReadAllText(Model(name)));
+            change(o);
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "-" + name);
+            File.WriteAllText(path, o.ToString());
+            return path;
+        }
+
+        public static JObject Element(JObject model, int id) => ((JArray)model["elements"]).Cast<JObject>().First(e => (int)e["id"] == id);
+
+        /// <summary>A report the add-in wrote to the desktop (the name the code joins with a backslash).</summary>
+        public static string Desktop(string fileName)
+        {
+            var desktop = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+            Directory.CreateDirectory(desktop);
+            var plain = Path.Combine(desktop, fileName);
+            return File.Exists(plain) || !File.Exists(desktop + "\\" + fileName) ? plain : desktop + "\\" + fileName;
+        }
+
+        /// <summary>The text of a .docx, its table cells separated by '|'.</summary>
+        public static string DocxText(string path)
+        {
+            using (var zip = ZipFile.OpenRead(path))
+            using (var reader = new StreamReader(zip.GetEntry("word/document.xml").Open()))
+            {
+                var xml = reader.ReadToEnd().Replace("</w:tc>", "|");
+                return Regex.Replace(xml, "<[^>]+>", "");
+            }
+        }
+    }
+}

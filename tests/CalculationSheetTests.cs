@@ -1,0 +1,43 @@
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class CalculationSheetTests
+    {
+        private const string Report = "建筑给水设计书.docx";
+
+        [Fact]
+        public void WaterSupplySheetListsEachFloorsEquivalentsFromTheShaftRisers()
+        {
+            var path = AddIn.Desktop(Report);
+            File.Delete(path);
+            var r = AddIn.Host.Run(AddIn.Model("water-supply.json"), "WaterSupplyCalculationCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "提示: 计算书已生成到桌面" }, r.Dialogs);
+            var text = AddIn.DocxText(path);
+            // Floor, own equivalent, equivalent times the levels up to it (B1 counts), probability, flow.
+            Assert.Contains("住宅1#-;- -1F|5.5|11|0.32|0.63|70|", text);
+            Assert.Contains("住宅1#-;- -2F|4|12|", text);
+            Assert.Contains("住宅1#-;- -3F|3|12|", text);
+            Assert.DoesNotContain("-B1|", text);
+        }
+
+        [Fact]
+        public void WaterSupplySheetWithoutPartitionsOnlyWarns()
+        {
+            var path = AddIn.Desktop(Report);
+            File.Delete(path);
+            var model = AddIn.ModelWith("water-supply.json", m => AddIn.Element(m, 49504).Remove("storage"));
+            var r = AddIn.Host.Run(model, "WaterSupplyCalculationCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "a: 没有设置分区信息，请检查\r\n", "a: 没有设置分区信息，请检查\r\n" }.Select(s => s.Replace("\r\n", System.Environment.NewLine)), r.Dialogs);
+            Assert.False(File.Exists(path));
+        }
+    }
+}
