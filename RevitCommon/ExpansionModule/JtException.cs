@@ -18,5 +18,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         {
             TaskDialog.Show(title ?? "错误", exception.ExceptionMessage());
         }
+
+        /// <summary>The exception's message as ExceptionMessage gives it, headed by a note (none when null).</summary>
+        public static string ExceptionMessage(this Exception exception, string note) =>
+            (string.IsNullOrEmpty(note) ? "" : note + Environment.NewLine) + exception.ExceptionMessage();
     }
 }

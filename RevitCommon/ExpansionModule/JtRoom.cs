@@ -10,5 +10,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The placed rooms (those with an area) that the plan shows.</summary>
         public static List<Room> GetRooms(Document document, ViewPlan viewPlan) =>
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
+
+        /// <summary>The document's placed rooms (those with an area).</summary>
+        public static List<Room> GetRooms(Document document) =>
+            new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
     }
 }

@@ -11,5 +11,8 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType Revit { get; } = new SoftWareType("Revit");
 
         public override string ToString() => Name;
+
+        public static SoftWareType Primary { get; } = new SoftWareType("Primary");
+        public static SoftWareType ApartmentDesignToolKit { get; } = new SoftWareType("ApartmentDesignToolKit");
     }
 }

@@ -32,7 +32,6 @@ namespace ObnoRex.ResidentialWaterMonomer.HandMembers.cmd
             // The "截止阀" family is loaded into the document on every run, before the view check, so
             // it also happens when the command exits early.
             JtFamily.Load(Doc, "截止阀", BPath.ProgramPath + "\\FamilyLib\\2018\\",out errorMessage);
-            PlaceComponentsForm form;
             Autodesk.Revit.ApplicationServices.Application app = UIApp.Application;
             try
             {
@@ -63,15 +62,7 @@ namespace ObnoRex.ResidentialWaterMonomer.HandMembers.cmd
 
                 // Reassigns errorMessage and userMessage, so the load message from the line above
                 // is discarded.
-                form = new PlaceComponentsForm(commandData, externalEventLayout, layoutCmd, accessories, out errorMessage, out userMessage);
-                layoutCmd.form = form;
-                ParentWPFOwner.SetWinOwner(form); //设置父窗口
-                form.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual; //窗口位置人工设置
-                form.Left = 225;
-                form.Top = 150;
-                // Shown modeless, so DoWork returns at once; later work runs through the external
-                // event, and messages raised then are not shown by this method.
-                form.Show();
+                ShowPlaceComponentsForm(commandData, externalEventLayout, layoutCmd, accessories, out errorMessage, out userMessage);
                 
             }
             catch(Exception ex) {
@@ -87,6 +78,21 @@ namespace ObnoRex.ResidentialWaterMonomer.HandMembers.cmd
                 JtTaskDialog.Show(TaskDialog,userMessage.ToString());
             }
             return Result.Succeeded;
+        }
+
+        /// <summary>Shows the window (a method of its own, so DoWork runs where WPF cannot).</summary>
+        private static void ShowPlaceComponentsForm(ExternalCommandData commandData, ExternalEventUtil externalEventLayout, PlaceComponentsMethod layoutCmd, List<string> accessories, out StringBuilder errorMessage, out StringBuilder userMessage)
+        {
+            PlaceComponentsForm form;
+            form = new PlaceComponentsForm(commandData, externalEventLayout, layoutCmd, accessories, out errorMessage, out userMessage);
+            layoutCmd.form = form;
+            ParentWPFOwner.SetWinOwner(form); //设置父窗口
+            form.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual; //窗口位置人工设置
+            form.Left = 225;
+            form.Top = 150;
+            // Shown modeless, so DoWork returns at once; later work runs through the external
+            // event, and messages raised then are not shown by this method.
+            form.Show();
         }
     }
 }

@@ -33,7 +33,7 @@ namespace ObnoRex.ResidentialWaterMonomer.HandMembers.common
         /// <summary>
         /// 窗口
         /// </summary>
-        public PlaceComponentsForm form = null;
+        public dynamic form = null;
 
         public UIDocument uidoc;
 
@@ -224,8 +224,14 @@ namespace ObnoRex.ResidentialWaterMonomer.HandMembers.common
                 {
                     JtString.AddLine(errorMessage, JtException.ExceptionMessage(ex));
                 }
-                form.Visibility = Visibility.Visible;
+                ShowWindowAgain();
             }
+        }
+
+        /// <summary>Shows the window hidden while the user worked in Revit (a method of its own, so the placement runs where WPF cannot).</summary>
+        private void ShowWindowAgain()
+        {
+            form.Visibility = Visibility.Visible;
         }
         /// <summary>
         /// 执行修改方法

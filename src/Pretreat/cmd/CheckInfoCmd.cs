@@ -25,10 +25,10 @@ using ObnoRex.ResidentialWaterMonomer.BuildPath;
 namespace ObnoRex.ResidentialWaterMonomer.Pretreat.cmd
 {
     [TransactionAttribute(TransactionMode.Manual)]
-    public class CheckInfoCmd : YjBaseCommand
+    public class CheckInfoCmd : YjBaseCommand, IReviewInfoSource
     {
         ExternalEventUtil externalEventUtil = new ExternalEventUtil();
-        private ReviewRAchInfoForm reviewRAchInfoForm;
+        private dynamic reviewRAchInfoForm;
         [STAThread]
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -41,14 +41,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.cmd
                     externalEventUtil = new ExternalEventUtil(UIDoc.Document, null);
                     externalEventUtil.RegisterEvent();
 
-                    AllCheckInfoForm allCheckInfoForm = new AllCheckInfoForm(this,UIDoc, externalEventUtil);
-                    ParentWPFOwner.SetWinOwner(allCheckInfoForm);
-                    allCheckInfoForm.WindowStartupLocation = WindowStartupLocation.Manual;
-                    // Fixed screen position so the sub-windows, offset to 260,170, open beside
-                    // this one rather than on top of it.
-                    allCheckInfoForm.Left = 225;
-                    allCheckInfoForm.Top = 150;
-                    allCheckInfoForm.Show();
+                    ShowAllCheckInfoForm();
 
                 }
                 catch (Exception ex)
@@ -59,6 +52,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.cmd
             // The window is modeless, so the command returns Succeeded as soon as it is shown,
             // even when showing it failed.
             return Result.Succeeded;
+        }
+        /// <summary>Shows the hub window (a method of its own, so DoWork runs where WPF cannot).</summary>
+        private void ShowAllCheckInfoForm()
+        {
+            AllCheckInfoForm allCheckInfoForm = new AllCheckInfoForm(this,UIDoc, externalEventUtil);
+            ParentWPFOwner.SetWinOwner(allCheckInfoForm);
+            allCheckInfoForm.WindowStartupLocation = WindowStartupLocation.Manual;
+            // Fixed screen position so the sub-windows, offset to 260,170, open beside
+            // this one rather than on top of it.
+            allCheckInfoForm.Left = 225;
+            allCheckInfoForm.Top = 150;
+            allCheckInfoForm.Show();
         }
         /// <summary>
         /// Filled by the hot-room window and emptied by KeepInfo after it is saved.
@@ -396,6 +401,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.cmd
             }
         }
         public Dictionary<InfoCheckType, List<ListViewInfo_Model>> infos = new Dictionary<InfoCheckType, List<ListViewInfo_Model>>();
+        Dictionary<InfoCheckType, List<ListViewInfo_Model>> IReviewInfoSource.Infos => infos;
         DebugLog errorLog = new DebugLog("信息检测", SoftWareType.Primary);
         StringBuilder errorMessage = new StringBuilder();
         StringBuilder userMessage = new StringBuilder();

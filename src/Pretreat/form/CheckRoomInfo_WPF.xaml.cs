@@ -48,12 +48,12 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
             // SelectedItem is null when the double-click lands on no row.
             if (item == null)
                 return;
-            var room = UIDoc.Document.GetElement(item.elementId) as Room;
+            var room = UIDoc.Document.GetElement(item.ElementId) as Room;
             var viewPlan = room.GetViewPlan(UIDoc.Document, null, "建筑建模");
             // The plan is activated first so ShowElements brings the room into view in that plan.
             UIDoc.ActiveView = viewPlan;
-            UIDoc.Selection.SetElementIds(new List<ElementId>() { item.elementId });
-            UIDoc.ShowElements(new List<ElementId>() { item.elementId });
+            UIDoc.Selection.SetElementIds(new List<ElementId>() { item.ElementId });
+            UIDoc.ShowElements(new List<ElementId>() { item.ElementId });
         }
     }
 }

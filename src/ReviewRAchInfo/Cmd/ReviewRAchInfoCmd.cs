@@ -24,7 +24,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ReviewRAchInfo.Cmd
     /// transaction.
     /// </summary>
     [Transaction(TransactionMode.Manual)]
-    public class ReviewRAchInfoCmd : YjBaseCommand
+    public class ReviewRAchInfoCmd : YjBaseCommand, IReviewInfoSource
     {
         //定义错误日志
         private DebugLog errorLog = new DebugLog("信息检测", SoftWareType.ApartmentDesignToolKit);
@@ -38,10 +38,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ReviewRAchInfo.Cmd
         /// is replaced on every run of DoWork.
         /// </summary>
         public Dictionary<InfoCheckType, List<ListViewInfo_Model>> infos = new Dictionary<InfoCheckType, List<ListViewInfo_Model>>();
+        Dictionary<InfoCheckType, List<ListViewInfo_Model>> IReviewInfoSource.Infos => infos;
 
         private ExternalEventUtil externalEventPro;
         
-        private ReviewRAchInfoForm reviewRAchInfoForm;
+        private dynamic reviewRAchInfoForm;
 
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {        
@@ -62,7 +63,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ReviewRAchInfo.Cmd
                 infos = InfoCheckResidential.InfoCheck(commandData, infocheckType, BPath.ProgramPath + "\\ProgressUtil\\app\\MsgApp.exe");
 
                 //只有在有检测项结果生成阅读窗口，否则不打开窗口
-                if (infos.First().Value.Count > 0)
+                if (infos.Any(x => x.Value.Count > 0))
                 {
                     ShowResult();
                 }               
@@ -103,6 +104,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ReviewRAchInfo.Cmd
         {
             externalEventPro = new ExternalEventUtil(Doc, null);
             externalEventPro.RegisterEvent();
+            reviewRAchInfoForm = new ReviewRAchInfoForm(this, externalEventPro);
             reviewRAchInfoForm.Show();
         }
 
@@ -113,6 +115,10 @@ namespace ObnoRex.ResidentialWaterMonomer.ReviewRAchInfo.Cmd
             if (errorMessage.Length > 0)
             {
                 errorLog.Error(errorMessage.ToString());
+            }
+            if (userMessage.Length > 0)
+            {
+                JtTaskDialog.Show(TaskDialog, userMessage.ToString());
             }
         }
 

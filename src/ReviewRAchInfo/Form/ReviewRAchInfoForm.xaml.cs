@@ -23,14 +23,14 @@ namespace ObnoRex.ResidentialWaterMonomer.ReviewRAchInfo.Form
         /// directly, because a modeless window's handlers run outside a valid Revit API context.
         /// </summary>
         private ExternalEventUtil externalEventPro;
-        public ReviewRAchInfoForm(CheckInfoCmd reviewRAchInfoCmd, ExternalEventUtil externalEventUtil)
+        public ReviewRAchInfoForm(IReviewInfoSource reviewRAchInfoCmd, ExternalEventUtil externalEventUtil)
         {
             this.reviewRAchInfo = reviewRAchInfoCmd;
             this.externalEventPro = externalEventUtil;
             InitializeComponent();
         }
 
-        private CheckInfoCmd reviewRAchInfo;
+        private IReviewInfoSource reviewRAchInfo;
         /// <summary>
         /// Only categories with at least one problem get an entry, so the combo box never offers an
         /// empty list. Setting SelectedIndex to 0 raises SelectionChanged, which fills the grid
@@ -39,7 +39,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ReviewRAchInfo.Form
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             List<string> typelist = new List<string>();           
-            foreach (var item in reviewRAchInfo.infos)
+            foreach (var item in reviewRAchInfo.Infos)
             {
                 if(item.Value.Count > 0)
                 {
@@ -112,7 +112,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ReviewRAchInfo.Form
         private void erroType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             string type = erroType.SelectedItem as string;
-            foreach (var item in reviewRAchInfo.infos)
+            foreach (var item in reviewRAchInfo.Infos)
             {                
                 if (item.Key.GetRemark().Equals(type))
                 {                   

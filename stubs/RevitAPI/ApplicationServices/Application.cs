@@ -13,5 +13,13 @@ namespace Autodesk.Revit.ApplicationServices
         public string Language => "Chinese_Simplified";
 
         public Document OpenDocumentFile(string modelPath) => Document.Open(this, modelPath);
+
+        /// <summary>Raised after each transaction that changed a document is committed.</summary>
+        public event System.EventHandler<DB.Events.DocumentChangedEventArgs> DocumentChanged;
+
+        internal void OnDocumentChanged(DB.Events.DocumentChangedEventArgs e) => DocumentChanged?.Invoke(this, e);
+
+        /// <summary>The family library folders by name; none are set up outside Revit.</summary>
+        public System.Collections.Generic.IDictionary<string, string> GetLibraryPaths() => new System.Collections.Generic.Dictionary<string, string>();
     }
 }

@@ -34,5 +34,8 @@ namespace Autodesk.Revit.DB
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
         }
+
+        /// <summary>The type's preview picture; the placeholder family files hold none.</summary>
+        public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => null;
     }
 }

@@ -23,5 +23,30 @@ namespace Autodesk.Revit.UI
         public void ShowElements(ElementId elementId) => ShowElements(new List<ElementId> { elementId });
         public void ShowElements(Element element) => ShowElements(element.Id);
         public void RefreshActiveView() { }
+
+        /// <summary>
+        /// Lets the user place instances of the type: one at each point the host queued, on the
+        /// active view's level, each in its own transaction (whose commit raises DocumentChanged),
+        /// until no point is left, which is the user pressing Esc.
+        /// </summary>
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol)
+        {
+            var level = ActiveView?.GenLevel;
+            while (Selection.Picks.Count > 0 && Selection.Picks.Peek() is XYZ)
+            {
+                var point = (XYZ)Selection.Picks.Dequeue();
+                FamilyInstance instance;
+                using (var t = new Transaction(Document, "放置 " + familySymbol.Name))
+                {
+                    t.Start();
+                    instance = level == null
+                        ? Document.Create.NewFamilyInstance(point, familySymbol, DB.Structure.StructuralType.NonStructural)
+                        : Document.Create.NewFamilyInstance(new XYZ(point.X, point.Y, level.Elevation), familySymbol, level, DB.Structure.StructuralType.NonStructural);
+                    t.Commit();
+                }
+                Document.Application.OnDocumentChanged(new DB.Events.DocumentChangedEventArgs(Document, new List<ElementId> { instance.Id }, new List<ElementId>(), new List<ElementId>()));
+            }
+            throw new Exceptions.OperationCanceledException("The user aborted the placement.");
+        }
     }
 }

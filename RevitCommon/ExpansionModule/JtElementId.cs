@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtElementId
+    {
+        /// <summary>
+        /// Selects the elements and zooms to them in the plan of the first one's level whose name
+        /// holds viewName (made the active view when there is one).
+        /// </summary>
+        public static void ShowElements(this ICollection<ElementId> elementIds, UIDocument uiDocument, string viewName)
+        {
+            var ids = elementIds.Where(id => uiDocument.Document.GetElement(id) != null).ToList();
+            if (ids.Count == 0) return;
+            var plan = uiDocument.Document.GetElement(ids[0]).GetViewPlan(uiDocument.Document, null, viewName);
+            if (plan != null) uiDocument.ActiveView = plan;
+            uiDocument.Selection.SetElementIds(ids);
+            uiDocument.ShowElements(ids);
+        }
+
+        /// <summary>One element shown as ShowElements does.</summary>
+        public static void ShowElement(this ElementId elementId, UIDocument uiDocument, string viewName) =>
+            ShowElements(new List<ElementId> { elementId }, uiDocument, viewName);
+    }
+}
