@@ -178,7 +178,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
             {
                 Level level_1 = Doc.GetElement(elementId) as Level;  //楼层
                 double elevation = level_1.Elevation;  //判读楼层
-                if (elevation <= d || elevation >= g)
+                if (elevation <= d && elevation >= g)
                 {
                     levelSpace.Add(elementId.IntegerValue);
                 }
