@@ -142,6 +142,26 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void LevelTreeForPartitionsLeavesOutGroundAndBasementLevelsAndSortsTheRest()
+        {
+            var model = AddIn.ModelWith(Checks, m =>
+            {
+                var els = (Newtonsoft.Json.Linq.JArray)m["elements"];
+                els.Add(new Newtonsoft.Json.Linq.JObject { ["id"] = 900, ["class"] = "Level", ["name"] = "B1", ["elevation"] = -3000 / 304.8 });
+                els.Add(new Newtonsoft.Json.Linq.JObject { ["id"] = 901, ["class"] = "Level", ["name"] = "室外地坪", ["elevation"] = 0 });
+                AddIn.Element(m, 101)["elevation"] = 4500 / 304.8;
+                AddIn.Element(m, 102)["elevation"] = 0.0;
+            });
+            var (cmd, uidoc) = Start(model, "CheckInfoCmd");
+            var roots = ((IEnumerable)Call(cmd, "GetLevelPropertyNodeItems", uidoc.Document)).Cast<object>().ToList();
+            var root = Assert.Single(roots);
+            Assert.Equal("全楼", Get(root, "Name"));
+            var children = ((IEnumerable)Get(root, "Children")).Cast<object>().ToList();
+            Assert.Equal(new[] { "2F", "1F", "屋面" }, children.Select(c => (string)Get(c, "Name")));
+            Assert.Equal(new[] { true, false, false }, children.Select(c => (bool)Get(c, "IsSelected")));
+        }
+
+        [Fact]
         public void KeepInfoStoresThePartitionsTheWindowHandsOnAndEmptiesTheList()
         {
             var (cmd, uidoc) = Start(AddIn.Model(Checks), "CheckInfoCmd");
