@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
@@ -6,5 +8,103 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     {
         /// <summary>The curve's midpoint.</summary>
         public static XYZ GetEvaluate(this Curve curve) => curve.Evaluate(0.5, true);
+
+        /// <summary>The curve as a line: itself when it is one, else the chord between its ends.</summary>
+        public static Line GetLine(this Curve curve) => curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
+
+        /// <summary>Whether two curves have the same ends (either way round), within the tolerance.</summary>
+        public static bool IsEqual(this Curve curve, Curve other, double tolerance = 0.001)
+        {
+            if (curve == null || other == null) return false;
+            XYZ a0 = curve.GetEndPoint(0), a1 = curve.GetEndPoint(1), b0 = other.GetEndPoint(0), b1 = other.GetEndPoint(1);
+            bool ends = (a0.IsEqual(b0, tolerance) && a1.IsEqual(b1, tolerance)) || (a0.IsEqual(b1, tolerance) && a1.IsEqual(b0, tolerance));
+            return ends && curve.GetEvaluate().IsEqual(other.GetEvaluate(), tolerance);
+        }
+
+        /// <summary>The curve moved by distance (feet) along the direction.</summary>
+        public static Curve MoveCurve(this Curve curve, XYZ direction, double distance) =>
+            curve.CreateTransformed(Transform.CreateTranslation(direction.Normalize() * distance));
+
+        /// <summary>
+        /// Orders the curves in place into one chain, end to start, reversing curves as needed;
+        /// the chain starts at the curve touching startPoint when one is given. Returns whether every
+        /// curve joined the chain.
+        /// </summary>
+        public static bool LineGroupSorting<T>(this List<T> curves, XYZ startPoint = null, double tolerance = 0.001) where T : Curve
+        {
+            if (curves.Count == 0) return true;
+            var rest = curves.ToList();
+            T first = startPoint == null ? rest[0] : rest.FirstOrDefault(c => c.GetEndPoint(0).IsEqual(startPoint, tolerance) || c.GetEndPoint(1).IsEqual(startPoint, tolerance)) ?? rest[0];
+            if (startPoint != null && first.GetEndPoint(1).IsEqual(startPoint, tolerance)) first = (T)first.CreateReversed();
+            rest.Remove(rest.First(c => c.IsEqual(first, tolerance)));
+            var chain = new List<T> { first };
+            while (rest.Count > 0)
+            {
+                XYZ end = chain.Last().GetEndPoint(1);
+                T next = rest.FirstOrDefault(c => c.GetEndPoint(0).IsEqual(end, tolerance) || c.GetEndPoint(1).IsEqual(end, tolerance));
+                if (next == null) break;
+                rest.Remove(next);
+                chain.Add(next.GetEndPoint(0).IsEqual(end, tolerance) ? next : (T)next.CreateReversed());
+            }
+            bool all = rest.Count == 0;
+            chain.AddRange(rest);
+            curves.Clear();
+            curves.AddRange(chain);
+            return all;
+        }
+
+        /// <summary>Splits the lines into groups that touch each other (end within gap feet of an end), transitively.</summary>
+        public static List<List<Line>> CombinationGrouping(List<Line> lines, double gap)
+        {
+            var groups = new List<List<Line>>();
+            var rest = lines.ToList();
+            while (rest.Count > 0)
+            {
+                var group = new List<Line> { rest[0] };
+                rest.RemoveAt(0);
+                for (int i = 0; i < group.Count; i++)
+                {
+                    var touching = rest.Where(l => Touch(group[i], l, gap)).ToList();
+                    foreach (var t in touching) { rest.Remove(t); group.Add(t); }
+                }
+                groups.Add(group);
+            }
+            return groups;
+        }
+
+        /// <summary>Splits the lines into groups joined end to end.</summary>
+        public static List<List<Line>> CombinationLine(this List<Line> lines) => CombinationGrouping(lines, 0.001);
+
+        private static bool Touch(Line a, Line b, double gap)
+        {
+            for (int i = 0; i < 2; i++)
+                for (int j = 0; j < 2; j++)
+                    if (a.GetEndPoint(i).DistanceTo(b.GetEndPoint(j)) <= gap) return true;
+            return false;
+        }
+
+        /// <summary>
+        /// Joins, in place, collinear lines whose facing ends are at most gap (feet) apart into one
+        /// line spanning both, until no pair joins.
+        /// </summary>
+        public static void Merge(ref List<Line> lines, double gap)
+        {
+            bool merged = true;
+            while (merged)
+            {
+                merged = false;
+                for (int i = 0; i < lines.Count && !merged; i++)
+                    for (int j = i + 1; j < lines.Count && !merged; j++)
+                    {
+                        Line a = lines[i], b = lines[j];
+                        if (!a.IsCollinear(b) || !Touch(a, b, gap) && a.GetOverlappingLine(b) == null) continue;
+                        XYZ o = a.GetEndPoint(0), d = a.Direction;
+                        var ts = new[] { 0, a.Length, (b.GetEndPoint(0) - o).DotProduct(d), (b.GetEndPoint(1) - o).DotProduct(d) };
+                        lines[i] = Line.CreateBound(o + d * ts.Min(), o + d * ts.Max());
+                        lines.RemoveAt(j);
+                        merged = true;
+                    }
+            }
+        }
     }
 }

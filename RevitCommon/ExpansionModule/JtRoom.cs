@@ -10,5 +10,21 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The placed rooms (those with an area) that the plan shows.</summary>
         public static List<Room> GetRooms(Document document, ViewPlan viewPlan) =>
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
+
+        /// <summary>The room's name (without its number).</summary>
+        public static string GetName(Room room) => room.Name;
+
+        /// <summary>The walls bounding the room, in boundary order (a wall once per segment).</summary>
+        public static List<Wall> GetBoundsIsWall(Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l)
+                .Select(s => document.GetElement(s.ElementId)).OfType<Wall>().ToList();
+
+        /// <summary>The doors that open from or into the room.</summary>
+        public static List<FamilyInstance> GetDoors(this Room room, Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_Doors).Cast<FamilyInstance>()
+                .Where(d => d.FromRoom?.Id == room.Id || d.ToRoom?.Id == room.Id).ToList();
+
+        /// <summary>Whether the room is a living room (客厅 / 起居室).</summary>
+        public static bool IsLivingRoom(this Room room) => room.Name.Contains("客厅") || room.Name.Contains("起居");
     }
 }

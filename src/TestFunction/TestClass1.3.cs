@@ -54,7 +54,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // Candidates are moved to the curve's height first, so the
                             // nearest-line search and the overlap test compare lines in one plane.
                             WaterLine.SetCurvesZ(selectLine, FireHydrantCurve.GetEvaluate().Z);
-                            Line tempLine = WaterLine.GetNearLineByLine(FireHydrantCurve.GetLine(), selectLine, out distance);//获取最近的线
+                            Line tempLine = WaterLine.GetNearLineByLine(FireHydrantCurve.GetLine(), selectLine, ref distance);//获取最近的线
                             tempLine = tempLine.UniteZ(FireHydrantCurve.GetEvaluate().Z);
                             // Each candidate within 350 mm of the curve shifts the nearest line
                             // toward it. Later candidates work from the same nearest line and can

@@ -71,7 +71,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // the measured angle, then connected.
                     if (iotxyz.IsEqual(item.GetLine().Direction, 0.001))
                     {
-                        PipeWellRiserBranchCmd.PipeConToInstance(mregenrr, hh, inst);
+                        inst.PipeConToInstance(mregenrr, hh);
                     }
                     else
                     {
@@ -80,7 +80,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         Line outoline = Line.CreateBound(outortixz, outortixz1);
                         double mgdifi = item.GetLine().Direction.GetAngle(outoline.Direction, true);
                         ElementTransformUtils.RotateElement(Doc, inst.Id, Line.CreateBound(mregenrr, new XYZ(mregenrr.X, mregenrr.Y, mregenrr.Z + 1)), mgdifi.AngleToRadian());
-                        PipeWellRiserBranchCmd.PipeConToInstance(mregenrr, hh, inst);
+                        inst.PipeConToInstance(mregenrr, hh);
                         TaskDialog.Show("a", mgdifi.ToString() + ";");
                     }
                     lineIds.Add(hh);

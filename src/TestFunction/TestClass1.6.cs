@@ -30,8 +30,6 @@ using ObnoRex.ResidentialWaterMonomer.Resource.App.Properties;
 using ObnoRex.ResidentialWaterMonomer.Util;
 using Document = Autodesk.Revit.DB.Document;
 using Enum = System.Enum;
-using Geometry = ObnoRex.ResidentialWaterMonomer.ExpandFunc.Geometry;
-using Resources = ObnoRex.ResidentialWaterMonomer.Resource.App.Properties.Resources;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.ExpandFunc.AddRise;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction

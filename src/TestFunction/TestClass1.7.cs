@@ -13,6 +13,7 @@ using System.Windows.Controls;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
+    using Common = ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
     public partial class TestClass1 : YjBaseCommand
     {
         /// <summary>

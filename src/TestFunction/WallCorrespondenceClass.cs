@@ -1003,7 +1003,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     double width = wa.WallType.GetParameters("厚度").FirstOrDefault().AsDouble() / 2;
 
 
-                                    var vers = item.Direction.GetVertical();
+                                    var vers = lineWallAndDoor.Direction.GetVertical();
                                     foreach (var ver in vers)
                                     {
                                         //开始插补门窗的线

@@ -32,7 +32,6 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction {
 
         //##======================================================外部事件调用
         public ExternalEventHandlerBase external = null;
-        private MakeUpOfSewageRiserForm form = null;
 
         /// <summary>
         /// Merges collinear line segments that share an endpoint, in place, until no joinable pair

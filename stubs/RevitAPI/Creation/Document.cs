@@ -1,5 +1,7 @@
 // Stand-in for the Revit API (Autodesk.Revit.Creation): Document, whose creation calls add elements to the in-memory model.
+using System.Linq;
 using Autodesk.Revit.DB;
+using Newtonsoft.Json.Linq;
 using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.Creation
@@ -33,6 +35,44 @@ namespace Autodesk.Revit.Creation
             instance.MakeConnectors(symbol.ConnectorDefinitions);
             document.AddElement(instance);
             instance.LevelId = levelId;
+            return instance;
+        }
+
+        /// <summary>Draws a curve in the view (a detail curve owned by that view).</summary>
+        public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
+        {
+            var curve = new DetailCurve();
+            curve.Location = new LocationCurve(curve, geometryCurve);
+            curve.OwnerViewId = view.Id;
+            return document.AddElement(curve);
+        }
+
+        /// <summary>Joins two pipe ends with an elbow (a pipe-fitting type named 弯头).</summary>
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) =>
+            Fitting("弯头", connector1, connector2);
+
+        /// <summary>Joins three pipe ends with a tee (a pipe-fitting type named 三通); the third is the branch.</summary>
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) =>
+            Fitting("三通", connector1, connector2, connector3);
+
+        private FamilyInstance Fitting(string kind, params Connector[] ends)
+        {
+            var symbol = document.Elements.OfType<FamilySymbol>().FirstOrDefault(f => f.CategoryValue == BuiltInCategory.OST_PipeFitting && (f.Name.Contains(kind) || f.FamilyName.Contains(kind)))
+                ?? throw new Exceptions.InvalidOperationException("No " + kind + " fitting type is loaded.");
+            XYZ at = ends[0].Origin;
+            var instance = new FamilyInstance();
+            instance.Location = new LocationPoint(instance, at, 0);
+            instance.TypeId = symbol.Id;
+            instance.CategoryValue = BuiltInCategory.OST_PipeFitting;
+            instance.Name = symbol.Name;
+            var defs = new JArray();
+            foreach (var c in ends)
+                defs.Add(new JObject { ["origin"] = ModelJson.Write(c.Origin - at), ["direction"] = ModelJson.Write(c.CoordinateSystem.BasisZ.Negate()), ["radius"] = c.Radius });
+            instance.MakeConnectors(defs);
+            document.AddElement(instance);
+            instance.LevelId = ends[0].Owner.LevelId;
+            var own = instance.MEPModel.ConnectorManager;
+            for (int i = 0; i < ends.Length; i++) own.Lookup(i).ConnectTo(ends[i]);
             return instance;
         }
     }

@@ -29,7 +29,11 @@ namespace Autodesk.Revit.DB
         internal PipeSystemType LocalSystemType { get; set; } = PipeSystemType.UndefinedSystemType;
         public FlowDirectionType Direction { get; internal set; } = FlowDirectionType.Bidirectional;
 
-        public XYZ Origin => Owner is MEPCurve c ? c.ConnectorOrigin(Id) : ((FamilyInstance)Owner).GetTransform().OfPoint(LocalOrigin);
+        public XYZ Origin
+        {
+            get => Owner is MEPCurve c ? c.ConnectorOrigin(Id) : ((FamilyInstance)Owner).GetTransform().OfPoint(LocalOrigin);
+            set { if (Owner is MEPCurve c) c.SetConnectorOrigin(Id, value); else throw new Exceptions.InvalidOperationException("Only a curve's connector can be moved."); }
+        }
 
         /// <summary>BasisZ points out of the element, along the flow leaving it.</summary>
         public Transform CoordinateSystem

@@ -92,5 +92,12 @@ namespace Autodesk.Revit.DB
             foreach (var c in ends) foreach (Connector other in c.AllRefs) c.DisconnectFrom(other);
             return base.OnDeleting();
         }
+
+        /// <summary>Moves one end of the curve (the end the connector stands at).</summary>
+        internal void SetConnectorOrigin(int index, XYZ point)
+        {
+            XYZ a = index == 0 ? point : Curve.GetEndPoint(0), b = index == 1 ? point : Curve.GetEndPoint(1);
+            ((LocationCurve)Location).Curve = Line.CreateBound(a, b);
+        }
     }
 }

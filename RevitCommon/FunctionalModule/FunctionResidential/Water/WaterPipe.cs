@@ -1,3 +1,4 @@
+using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -26,5 +27,43 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         private static Curve UniteCurveZ0(this Curve curve) =>
             curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -curve.GetEndPoint(0).Z)));
+
+        /// <summary>The curve's type (pipe type).</summary>
+        public static MEPCurveType GetMEPCurveType(this MEPCurve curve, Document document) => document.GetElement(curve.GetTypeId()) as MEPCurveType;
+
+        /// <summary>The curve's system type (parameter 系统类型).</summary>
+        public static MEPSystemType GetMepSystemType(this MEPCurve curve, Document document) =>
+            document.GetElement(curve.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId()) as MEPSystemType;
+
+        /// <summary>Sets the curve's diameter (feet).</summary>
+        public static void UpdateMepCurveDiameter(this MEPCurve curve, double diameter) =>
+            curve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(diameter);
+
+        /// <summary>
+        /// Joins two pipes with an elbow at their nearest ends; a failure is written to
+        /// catchMessage and gives null.
+        /// </summary>
+        public static FamilyInstance CreateElbowInstance(Document document, MEPCurve first, MEPCurve second, out StringBuilder catchMessage, out StringBuilder userMessage)
+        {
+            catchMessage = new StringBuilder();
+            userMessage = new StringBuilder();
+            try
+            {
+                Connector a = null, b = null;
+                double best = double.MaxValue;
+                foreach (Connector c1 in first.ConnectorManager.Connectors)
+                    foreach (Connector c2 in second.ConnectorManager.Connectors)
+                    {
+                        double d = c1.Origin.DistanceTo(c2.Origin);
+                        if (d < best) { best = d; a = c1; b = c2; }
+                    }
+                return document.Create.NewElbowFitting(a, b);
+            }
+            catch (System.Exception e)
+            {
+                catchMessage.AppendLine(e.ExceptionMessage());
+                return null;
+            }
+        }
     }
 }

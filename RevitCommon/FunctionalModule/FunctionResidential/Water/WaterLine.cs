@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.ExpansionModule;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
+{
+    public static class WaterLine
+    {
+        /// <summary>The lines as a list of curves.</summary>
+        public static List<Curve> GetCurvesByLines(this List<Line> lines) => lines.Cast<Curve>().ToList();
+
+        /// <summary>The curves as lines (an arc becomes its chord).</summary>
+        public static List<Line> GetLinesByCurves(this List<Curve> curves) => curves.Select(c => c.GetLine()).ToList();
+
+        /// <summary>Moves every curve of the list, in place, to the height z.</summary>
+        public static void SetCurvesZ<T>(this List<T> curves, double z) where T : Curve
+        {
+            for (int i = 0; i < curves.Count; i++)
+            {
+                var c = curves[i];
+                curves[i] = (T)c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - c.GetEndPoint(0).Z)));
+            }
+        }
+
+        /// <summary>Replaces, in the list, the end of the first line nearer the point with the point's projection on it.</summary>
+        public static void SetLinesByFirst(Line startLine, List<Line> lines, XYZ point) => SetEnd(startLine, lines, point);
+
+        /// <summary>Replaces, in the list, the end of the last line nearer the point with the point's projection on it.</summary>
+        public static void SetLinesByLast(Line endLine, List<Line> lines, XYZ point) => SetEnd(endLine, lines, point);
+
+        private static void SetEnd(Line line, List<Line> lines, XYZ point)
+        {
+            int i = lines.IndexOf(line);
+            if (i < 0) return;
+            XYZ p = point.UniteZ(line.GetEndPoint(0).Z).GetProject(line);
+            lines[i] = line.GetEndPoint(0).DistanceTo(point) < line.GetEndPoint(1).DistanceTo(point)
+                ? Line.CreateBound(p, line.GetEndPoint(1)) : Line.CreateBound(line.GetEndPoint(0), p);
+        }
+
+        /// <summary>
+        /// The line of the list nearest to the given one (parallel lines first, distance measured in
+        /// plan from the given line's midpoint); distance receives that distance.
+        /// </summary>
+        public static Line GetNearLineByLine(Line line, List<Line> lines, ref double distance)
+        {
+            XYZ mid = line.GetEvaluate().UniteZ(0);
+            var candidates = lines.Where(l => l.IsParallel(line)).ToList();
+            if (candidates.Count == 0) candidates = lines;
+            Line near = null;
+            double best = double.MaxValue;
+            foreach (var l in candidates)
+            {
+                double d = l.UniteZ(0).Distance(mid);
+                if (d < best) { best = d; near = l; }
+            }
+            if (near != null) distance = best;
+            return near;
+        }
+    }
+}

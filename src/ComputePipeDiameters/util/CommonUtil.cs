@@ -1,0 +1,22 @@
+using Autodesk.Revit.DB;
+using ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.entity;
+using ObnoRex.ResidentialWaterMonomer.TestFunction;
+using System.Collections.Generic;
+
+namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util
+{
+    /// <summary>
+    /// Helpers shared by the pipe-size and calculation-sheet commands.
+    /// </summary>
+    public static class CommonUtil
+    {
+        /// <summary>
+        /// Collects the network reachable from the connector into parentPipes (no pipe list to
+        /// stop at).
+        /// </summary>
+        public static List<ParentPipe> MainGetConnectorPipe(Connector connector, List<ParentPipe> parentPipes)
+        {
+            return TestClass1.MainGetConnectorPipe(connector, parentPipes, null);
+        }
+    }
+}
