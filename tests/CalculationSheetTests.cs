@@ -39,5 +39,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "a: 没有设置分区信息，请检查\r\n", "a: 没有设置分区信息，请检查\r\n" }.Select(s => s.Replace("\r\n", System.Environment.NewLine)), r.Dialogs);
             Assert.False(File.Exists(path));
         }
+
+        [Fact]
+        public void DrainageSheetListsTheLowestRiserUnderEachVentCap()
+        {
+            var path = AddIn.Desktop("排水计算书.docx");
+            File.Delete(path);
+            var r = AddIn.Host.Run(AddIn.Model("p2-drainage.json"), "DrainageCalculationCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "温馨提示: 排水计算书已生成到桌面!" }, r.Dialogs);
+            var text = AddIn.DocxText(path);
+            // Caps in X order; under each the lowest vertical pipe: flow, equivalent, diameter in mm, pipe type.
+            Assert.Contains("管道名称|管道流量L/s|管道类型|当量数|公称直径|管材|WS|2.56|立管|12|100|PVC-U|WS|1.2|立管|4.5|75|PVC-U|", text);
+            Assert.DoesNotContain("|1.8|", text);
+            Assert.DoesNotContain("|0.5|", text);
+        }
     }
 }

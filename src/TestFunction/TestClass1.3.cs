@@ -351,7 +351,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         /// <summary>
         /// 根据框选  获取里面的模型线
         /// </summary>
-        public static List<Element> GetRoomElems(Element room, Document Doc, View view, double upOffset, double bottomOffset)
+        public static List<Element> GetRoomElems(Element room, Document Doc, View view, double upOffset = 0, double bottomOffset = 0)
         {
             //1获取房间在立面视图的包围盒
             var rBox = room.get_BoundingBox(view);
