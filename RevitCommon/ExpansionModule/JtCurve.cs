@@ -106,5 +106,23 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                     }
             }
         }
+
+        /// <summary>The curve moved to the height z (by its start point).</summary>
+        public static Curve UniteCurveZ(this Curve curve, double z = 0) =>
+            curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - curve.GetEndPoint(0).Z)));
+
+        /// <summary>
+        /// The points where two curves meet (for lines taken as unbounded when isUnbound is true).
+        /// </summary>
+        public static List<XYZ> GetInsterPoint(this Curve curve, Curve other, bool isUnbound)
+        {
+            Curve a = curve, b = other;
+            if (isUnbound && a is Line la) a = Line.CreateUnbound(la.GetEndPoint(0), la.Direction);
+            if (isUnbound && b is Line lb) b = Line.CreateUnbound(lb.GetEndPoint(0), lb.Direction);
+            var points = new List<XYZ>();
+            if (a.Intersect(b, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null)
+                foreach (IntersectionResult r in results) points.Add(r.XYZPoint);
+            return points;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
@@ -27,5 +28,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (pipeConnector != null && instanceConnector != null) pipeConnector.ConnectTo(instanceConnector);
         }
 
+        /// <summary>The outline of the instance's bounding box in plan (four lines at its base).</summary>
+        public static List<Line> GetBoxLines(this FamilyInstance instance, Document document)
+        {
+            var box = instance.get_BoundingBox(null);
+            double z = box.Min.Z;
+            XYZ a = new XYZ(box.Min.X, box.Min.Y, z), b = new XYZ(box.Max.X, box.Min.Y, z), c = new XYZ(box.Max.X, box.Max.Y, z), d = new XYZ(box.Min.X, box.Max.Y, z);
+            return new List<Line> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) };
+        }
     }
 }

@@ -26,5 +26,15 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the room is a living room (客厅 / 起居室).</summary>
         public static bool IsLivingRoom(this Room room) => room.Name.Contains("客厅") || room.Name.Contains("起居");
+
+        /// <summary>The curves of the room's outer boundary.</summary>
+        public static List<Curve> GetCurve(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).FirstOrDefault()?.Select(s => s.GetCurve()).ToList() ?? new List<Curve>();
+
+        /// <summary>Whether the room is a toilet room (卫生间 / 卫 / 厕所).</summary>
+        public static bool IsBathroom(this Room room) => room.Name.Contains("卫") || room.Name.Contains("厕");
+
+        /// <summary>Whether the room is a wash room (盥洗室 / 洗漱间 / 洗手间前室).</summary>
+        public static bool IsWashRoom(this Room room) => room.Name.Contains("盥洗") || room.Name.Contains("洗漱") || room.Name.Contains("洗手");
     }
 }

@@ -12,5 +12,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Degrees to radians.</summary>
         public static double AngleToRadian(this double angle) => angle * Math.PI / 180;
+
+        /// <summary>Feet to millimetres.</summary>
+        public static double FootToMm(this double foot) => foot * 304.8;
     }
 }

@@ -39,7 +39,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// Whether the point lies inside the closed outline, in plan (Z ignored). A point on an edge
         /// counts as inside when onEdgeIsIn is true.
         /// </summary>
-        public static bool IsInPolygon(this XYZ point, List<Curve> polygon, bool onEdgeIsIn = true)
+        public static bool IsInPolygon<T>(this XYZ point, List<T> polygon, bool onEdgeIsIn = true) where T : Curve
         {
             XYZ p = point.UniteZ(0);
             foreach (var c in polygon)
@@ -88,6 +88,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         {
             double angle = fullCircle ? direction.AngleOnPlaneTo(other, XYZ.BasisZ) : direction.AngleTo(other);
             return angle * 180 / Math.PI;
+        }
+
+        /// <summary>
+        /// Whether two directions are the same within the tolerance; with ignoreSense true a vector
+        /// and its opposite also count as the same.
+        /// </summary>
+        public static bool IsVectorsEqual(this XYZ vector, XYZ other, bool ignoreSense, double tolerance)
+        {
+            XYZ a = vector.Normalize(), b = other.Normalize();
+            return a.IsAlmostEqualTo(b, tolerance) || ignoreSense && a.IsAlmostEqualTo(b.Negate(), tolerance);
         }
     }
 }

@@ -170,19 +170,25 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             // field, it also lists entries from earlier runs.
             if (els != null && els.Count > 0)
             {
-                RevitCommon.ExternalEventHelper.BimTempData tempData = null;
-                RevitCommon.ExternalEventHelper.ExternalEventUtil exRaise = new RevitCommon.ExternalEventHelper.ExternalEventUtil();
-                exRaise = new RevitCommon.ExternalEventHelper.ExternalEventUtil(UIDoc.Document, tempData);
-                exRaise.RegisterEvent();
-                FormUtil.form.ShowElement showElement = new FormUtil.form.ShowElement(UIDoc, els);
-                RevitCommon.ParentWindowHandle.ParentWPFOwner.SetWinOwner(showElement);
-                showElement.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
-                // Left and Top are set after CenterScreen. Setting them directly may override the
-                // centring.
-                showElement.Left = 250;
-                showElement.Top = 170;
-                showElement.Show();
+                ShowElements();
             }
+        }
+
+        /// <summary>Lists the rooms that lacked a fixture or connector in the modeless element window.</summary>
+        private void ShowElements()
+        {
+            RevitCommon.ExternalEventHelper.BimTempData tempData = null;
+            RevitCommon.ExternalEventHelper.ExternalEventUtil exRaise = new RevitCommon.ExternalEventHelper.ExternalEventUtil();
+            exRaise = new RevitCommon.ExternalEventHelper.ExternalEventUtil(UIDoc.Document, tempData);
+            exRaise.RegisterEvent();
+            FormUtil.form.ShowElement showElement = new FormUtil.form.ShowElement(UIDoc, els);
+            RevitCommon.ParentWindowHandle.ParentWPFOwner.SetWinOwner(showElement);
+            showElement.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            // Left and Top are set after CenterScreen. Setting them directly may override the
+            // centring.
+            showElement.Left = 250;
+            showElement.Top = 170;
+            showElement.Show();
         }
         #endregion
 
@@ -435,7 +441,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 t_point = tpipe_To_Line.GetEvaluate();
                                 // Builds the riser's occupied outline in plan. When there is also
                                 // a vent riser, that outline covers both riser centres.
-                                afterProjectCurve_T = SewageVentRiserCmd.PipelineRange(innerRadius, closestWMB.UniteZ(0), t_point.UniteZ(0));
+                                afterProjectCurve_T = TestClass1.PipelineRange(innerRadius, closestWMB.UniteZ(0), t_point.UniteZ(0));
 
 
 
@@ -458,7 +464,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 Line wpipe_To_Line = wpipe.GetCurve() as Line;
                                 closestWMB = wpipe_To_Line.GetEvaluate();
 
-                                afterProjectCurve_T = SewageVentRiserCmd.PipelineRange(innerRadius, closestWMB.UniteZ(0), null);
+                                afterProjectCurve_T = TestClass1.PipelineRange(innerRadius, closestWMB.UniteZ(0), null);
                                 // With a sewage riser alone, the first curve from PipelineRange is
                                 // taken as its circle, and any intersection with the cleanout
                                 // circle counts as a clash.
@@ -684,11 +690,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         public void JudgeFlueGas(List<FamilyInstance> flueGas, Arc circle)
         {
             List<Line> lines = new List<Line>();
-            // lines is reassigned on every pass, so only the last flue in the list is tested.
             foreach (FamilyInstance fi in flueGas)
             {
                 FamilyInstance i = fi;
-                lines = i.GetBoxLines(Doc);
+                lines.AddRange(i.GetBoxLines(Doc));
 
             }
             List<Curve> curves1 = new List<Curve>();

@@ -1,3 +1,4 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
@@ -11,5 +12,20 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             if (!symbol.IsActive) symbol.Activate();
             return document.Create.NewFamilyInstance(point, symbol, level, StructuralType.NonStructural);
         }
+
+        /// <summary>
+        /// Places the family type at the point on the level and sets its offset from the level
+        /// (偏移, feet); an offset of -1 keeps the height of the point.
+        /// </summary>
+        public static FamilyInstance CreateInstance(Document document, XYZ point, FamilySymbol symbol, Level level, double offset)
+        {
+            var instance = CreateInstance(document, point, symbol, level);
+            if (offset != -1) instance.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(offset);
+            return instance;
+        }
+
+        /// <summary>The instance's connector with that id, or null.</summary>
+        public static Connector GetInstanceConnector(FamilyInstance instance, int id) =>
+            instance.MEPModel?.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault(c => c.Id == id);
     }
 }

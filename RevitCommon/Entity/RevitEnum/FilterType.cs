@@ -1,0 +1,8 @@
+namespace ObnoRex.RevitCommon.Entity.RevitEnum
+{
+    /// <summary>What a pick may select.</summary>
+    public enum FilterType
+    {
+        Room,
+    }
+}

@@ -1,0 +1,13 @@
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Interop;
+
+namespace ObnoRex.RevitCommon.ParentWindowHandle
+{
+    public static class ParentWPFOwner
+    {
+        /// <summary>Makes the host application's main window the owner of the window.</summary>
+        public static void SetWinOwner(Window window) =>
+            new WindowInteropHelper(window).Owner = Process.GetCurrentProcess().MainWindowHandle;
+    }
+}
