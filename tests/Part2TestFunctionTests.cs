@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.UI;
+using Example;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -20,6 +21,40 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("OST_PipeAccessory", (string)cleanout["category"]);
             // Toilet drain at (1200, 300); the only wall running its way, 1200 mm off, is x = 2400.
             Assert.Equal(new double[] { 1550, 300, 0 }, Mm(cleanout));
+        }
+
+        private static double[][] Lines(RunResult r, string name) => r.Added
+            .Where(e => (string)e["class"] == "DetailCurve" && (string)e["name"] == name)
+            .Select(e => ((JArray)e["curve"]["line"]).SelectMany(p => ((JArray)p).Take(2).Select(v => System.Math.Round((double)v * 304.8 / 10) * 10)).ToArray())
+            .ToArray();
+
+        [Fact]
+        public void RoomOutlinesOfTheThirteenRoomsAreDrawn()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p2-rooms13.json"), "TestClass1");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "a: 弹id" }, r.Dialogs);
+            var outline = Lines(r, "aa");
+            // Thirteen separate 3000 mm rooms, 4000 mm apart: four closed edges each, on the room faces.
+            Assert.Equal(52, outline.Length);
+            Assert.Contains(new double[] { 100, 100, 3100, 100 }, outline);
+            Assert.Contains(new double[] { 48100, 3100, 48100, 100 }, outline);
+        }
+
+        [Fact]
+        public void TheLivingRoomOutlineIsDrawn200mmInside()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p2-rooms9.json"), "WallCorrespondenceClass");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var outline = Lines(r, "aa");
+            Assert.Equal(36, outline.Length);
+            // 客厅 (100..3100 mm) moves 200 mm in; the other rooms keep their faces.
+            Assert.Contains(new double[] { 300, 300, 2900, 300 }, outline);
+            Assert.Contains(new double[] { 2900, 300, 2900, 2900 }, outline);
+            Assert.DoesNotContain(outline, l => l[0] == 100 || l[2] == 100);
+            Assert.Contains(new double[] { 4100, 100, 7100, 100 }, outline);
         }
     }
 }

@@ -134,7 +134,6 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     pipesCreat.Add(newPipe);
                     pipeList.Add(newPipe);
                 }
-                pipeList.AddRange(pipesCreat);
                 // Geometry is regenerated after creation so the fitting calls below see the final
                 // offsets and end points.
                 Doc.Regenerate();

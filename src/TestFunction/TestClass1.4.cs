@@ -494,6 +494,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 }
 
                 closedCurves = ClosedArea2(rightWalls);
+                closedCurves.SetCurvesZ(zValue);
                 // This list is filled but never used in the result.
                 List<Line> lines = new List<Line>();
                  foreach (WallCorrespondenceEntity wallCorrespondenceEntity in wallCorrespondenceEntities)

@@ -638,8 +638,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 //这里是合并相同的线
                 try
                 {
-                    // Draws the intermediate lines in green as detail curves in Doc. This needs an
-                    // open transaction on Doc.
+                    // Draws the intermediate lines in green as detail curves in Doc.
                     ElectricCreateClass.CreateDetailCurve(Doc, jt, "可以连", new Autodesk.Revit.DB.Color(0, 255, 0), false, true);
                     // Lines are grouped, and each group is merged using a 700 mm tolerance.
                     // isClosed keeps only the last group's result from LineGroupSorting, so

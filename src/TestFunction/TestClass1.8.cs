@@ -555,7 +555,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             List<ParentPipe> con_parentPipes = new List<ParentPipe>(); // Connector父管道连接的所有Connector
             //保存已经被收集的父管段的ID
             List<ElementId> saveParentElementID = new List<ElementId>();
-            if (parentPipes.Count > 0 && parentPipes != null)
+            if (parentPipes != null && parentPipes.Count > 0)
             {
                 foreach (var item in parentPipes)
                 {
@@ -658,7 +658,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 }
             }
 
-            if (connectorSets != null || connectorSets.Count > 0)
+            if (connectorSets != null && connectorSets.Count > 0)
             {
                 foreach (var connectorSet in connectorSets)
                 {
@@ -704,12 +704,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             userMessage = new StringBuilder();
             List<SpecificationInfo> specifications = new List<SpecificationInfo>();
             List<SystemWall> systemWalls = new List<SystemWall>();
-            Element baseroom = UIDoc.Selection.PickObjects(ObjectType.Element, "选择要创建立管得管井") as Element;
+            Element baseroom = Doc.GetElement(UIDoc.Selection.PickObject(ObjectType.Element, "选择要创建立管得管井"));
 
             Room room = baseroom as Room;
             foreach (DFTubePartitionInfo levelHelp in levelHelps)
             {
-                Wall wall = UIDoc.Selection.PickObjects(ObjectType.Element, "选择要创建立管得管井") as Wall;
+                Wall wall = Doc.GetElement(UIDoc.Selection.PickObject(ObjectType.Element, "选择要创建立管得管井")) as Wall;
                 // Section names map to pressure-zone systems: 市政 maps to J1, and the 2nd to 4th
                 // zones map to J2 to J4. Sections with any other name get no wall.
                 if (levelHelp.SectionName.Contains("市政"))

@@ -270,7 +270,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 {
                                     start = vers.First();
                                 }
-                                else if (ccc1.IsInPolygon(WaterCurves1) && !ccc.IsInPolygon(WaterCurves))
+                                else if (ccc1.IsInPolygon(WaterCurves1) && !ccc1.IsInPolygon(WaterCurves))
                                 {
                                     start = vers.Last();
                                 }
@@ -523,7 +523,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                 else if (i + 2 == roomCurveList.Count)
                 {
-                    LLLL1 = roomCurveList[2];
+                    LLLL1 = roomCurveList[0];
                 }
                 else
                 {
@@ -543,7 +543,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                 firLine.IntersectCurve(secLine, out XYZ jjj, true, true);
 
-                jjj.UniteZ(firfirstPnt.Z);
+                jjj = jjj.UniteZ(firfirstPnt.Z);
 
 
                 if (jjj != null)
@@ -639,7 +639,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                 else
                                 {
-                                    removeLine.Add(firLine);
+                                    removeLine.Add(secLine);
                                 }
                             }
                             else
@@ -651,7 +651,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                 else
                                 {
-                                    removeLine.Add(firLine);
+                                    removeLine.Add(secLine);
                                 }
                             }
 
@@ -1909,7 +1909,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         Element element = Doc.GetElement(segment.ElementId);
                         Curve curve = segment.GetCurve();
 
-                        if (dic.ContainsKey(element))
+                        if (ElementLines.ContainsKey(element))
                         {
                             continue;
                         }

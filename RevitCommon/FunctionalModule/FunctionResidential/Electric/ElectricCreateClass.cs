@@ -6,14 +6,13 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
     public static class ElectricCreateClass
     {
         /// <summary>
-        /// Draws the curves as detail curves of the active view, named after the line style
-        /// (styleName, drawn in color). With useTransaction the drawing runs in its own transaction,
-        /// else inside the caller's. With inActiveView false nothing is drawn.
+        /// Draws the curves as detail curves of the active view, named after their line style
+        /// (styleName, in color), regenerating the document afterwards when regenerate is true. With
+        /// useTransaction the drawing runs in its own transaction, else inside the caller's.
         /// </summary>
-        public static List<DetailCurve> CreateDetailCurve(Document document, IEnumerable<Curve> curves, string styleName, Color color, bool useTransaction = true, bool inActiveView = true)
+        public static List<DetailCurve> CreateDetailCurve(Document document, IEnumerable<Curve> curves, string styleName, Color color, bool regenerate = false, bool useTransaction = true)
         {
             var created = new List<DetailCurve>();
-            if (!inActiveView) return created;
             Transaction t = useTransaction ? new Transaction(document, "创建详图线") : null;
             t?.Start();
             foreach (var c in curves)
@@ -22,6 +21,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
                 dc.Name = styleName;
                 created.Add(dc);
             }
+            if (regenerate) document.Regenerate();
             t?.Commit();
             return created;
         }
