@@ -14,10 +14,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The room's name (without its number).</summary>
         public static string GetName(Room room) => room.Name;
 
-        /// <summary>The walls bounding the room, in boundary order (a wall once per segment).</summary>
-        public static List<Wall> GetBoundsIsWall(Room room, Document document) =>
-            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l)
-                .Select(s => document.GetElement(s.ElementId)).OfType<Wall>().ToList();
+        /// <summary>The walls bounding the room, per boundary loop in boundary order (a wall once per segment).</summary>
+        public static List<List<Wall>> GetBoundsIsWall(Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions())
+                .Select(l => l.Select(s => document.GetElement(s.ElementId)).OfType<Wall>().ToList()).ToList();
 
         /// <summary>The doors that open from or into the room.</summary>
         public static List<FamilyInstance> GetDoors(this Room room, Document document) =>
@@ -27,9 +27,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether the room is a living room (客厅 / 起居室).</summary>
         public static bool IsLivingRoom(this Room room) => room.Name.Contains("客厅") || room.Name.Contains("起居");
 
-        /// <summary>The curves of the room's outer boundary.</summary>
-        public static List<Curve> GetCurve(this Room room) =>
-            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).FirstOrDefault()?.Select(s => s.GetCurve()).ToList() ?? new List<Curve>();
+        /// <summary>The curves of the room's boundary, per loop (the outer loop first).</summary>
+        public static List<List<Curve>> GetCurve(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.GetCurve()).ToList()).ToList();
 
         /// <summary>Whether the room is a toilet room (卫生间 / 卫 / 厕所).</summary>
         public static bool IsBathroom(this Room room) => room.Name.Contains("卫") || room.Name.Contains("厕");

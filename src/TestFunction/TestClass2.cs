@@ -28,6 +28,7 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.TubeWellPipes;
 using ObnoRex.RevitCommon.Tool;
+using RevitProjectInfo = ObnoRex.RevitCommon.Entity.RevitProjectInfo;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
@@ -440,11 +441,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         }
 
 
-        public static List<List<PointRelatedInformation>> ReturnToRiserPointEntity(Document Doc, List<RevitProjectInfo.DFWaterRoomPartitionInfo> selectWaterRoomPartitionInfos, List<RouteGenerationInfo> waterRoomPolygons, out StringBuilder errorMessage, out StringBuilder userMessage)
+        public static List<List<TestClass1.PointRelatedInformation>> ReturnToRiserPointEntity(Document Doc, List<RevitProjectInfo.DFWaterRoomPartitionInfo> selectWaterRoomPartitionInfos, List<RouteGenerationInfo> waterRoomPolygons, out StringBuilder errorMessage, out StringBuilder userMessage)
         {
             errorMessage = new StringBuilder();
             userMessage = new StringBuilder();
-            List<List<PointRelatedInformation>> allResult = new List<List<PointRelatedInformation>>();
+            List<List<TestClass1.PointRelatedInformation>> allResult = new List<List<TestClass1.PointRelatedInformation>>();
 
             if (selectWaterRoomPartitionInfos == null || selectWaterRoomPartitionInfos.Count == 0)
             {
@@ -495,7 +496,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                     foreach (RouteGenerationInfo item in waterRoomPolygons)//用水区域分割多边形
                     {
-                        List<PointRelatedInformation> singleWaterResult = new List<PointRelatedInformation>();
+                        List<TestClass1.PointRelatedInformation> singleWaterResult = new List<TestClass1.PointRelatedInformation>();
                         Dictionary<Room, List<Curve>> roomDic = new Dictionary<Room, List<Curve>>();
                         roomDic.Add(item.waterRoom, item.resultCurve);
                         #region 管井
@@ -552,7 +553,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                         foreach (KeyValuePair<int, XYZ> keyValue in XYZParpa)
                         {
-                            PointRelatedInformation result = new PointRelatedInformation();
+                            TestClass1.PointRelatedInformation result = new TestClass1.PointRelatedInformation();
                             if (keyValue.Key < subscript)
                             {
                                 result.pipePoint = keyValue.Value;

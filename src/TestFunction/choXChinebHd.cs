@@ -145,6 +145,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction {
             public string systemType { get; set; }
             public double pipeDistance { get; set; }
             public ElementId tubeWellId { get; set; }
+            public XYZ fireHydrantPoint { get; set; }
         }
 
         /// <summary>
