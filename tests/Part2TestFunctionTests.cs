@@ -56,5 +56,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.DoesNotContain(outline, l => l[0] == 100 || l[2] == 100);
             Assert.Contains(new double[] { 4100, 100, 7100, 100 }, outline);
         }
+
+        [Fact]
+        public void AFlueOnTheToiletSpotSendsTheCleanoutBesideTheWashbasin()
+        {
+            var model = AddIn.ModelWith("p2-cleanout.json", m => ((JArray)m["elements"]).Add(JObject.Parse(
+                "{\"id\":332,\"class\":\"FamilyInstance\",\"name\":\"烟气道\",\"category\":\"OST_GenericModel\",\"type\":331,\"level\":103,\"point\":[5.0853,0.9843,0]}")));
+            var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });
+
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            // Basin drain at (1200, 1700): 200 mm along the line to the wall x = 2400, on the side away from the riser.
+            Assert.Equal(new double[] { 1400, 1700, 0 }, Mm(cleanout));
+        }
     }
 }
