@@ -68,5 +68,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // Basin drain at (1200, 1700): 200 mm along the line to the wall x = 2400, on the side away from the riser.
             Assert.Equal(new double[] { 1400, 1700, 0 }, Mm(cleanout));
         }
+
+        [Fact]
+        public void APickedLoopIsOffset110mmAndDrawn()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p2-loop.json"), "TestClass2", new[] { "201", "202", "203", "204" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // The 2000 x 1000 mm counter-clockwise outline, offset 110 mm against the normal -Z.
+            Assert.Equal(new[]
+            {
+                new double[] { 110, 110, 1890, 110 }, new double[] { 1890, 110, 1890, 890 },
+                new double[] { 1890, 890, 110, 890 }, new double[] { 110, 890, 110, 110 },
+            }, Lines(r, "配电箱扩线"));
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -123,6 +124,50 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (a.Intersect(b, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null)
                 foreach (IntersectionResult r in results) points.Add(r.XYZPoint);
             return points;
+        }
+
+        /// <summary>
+        /// Splits the curves (lines), in place, wherever another one crosses or ends on them (within
+        /// tolerance); with removeRepeats, pieces that repeat another are dropped.
+        /// </summary>
+        public static void SplitCurves<T>(ref List<T> curves, double tolerance, bool removeRepeats) where T : Curve
+        {
+            var lines = curves.Select(c => c.GetLine()).ToList();
+            var result = new List<T>();
+            foreach (var line in lines)
+            {
+                var cuts = new List<double> { 0, line.Length };
+                foreach (var other in lines)
+                {
+                    if (other == line || other.IsParallel(line)) continue;
+                    XYZ p = line.GetInterPoint(other, false);
+                    if (p != null) cuts.Add((p - line.GetEndPoint(0)).DotProduct(line.Direction));
+                }
+                cuts = cuts.OrderBy(t => t).ToList();
+                for (int i = 0; i < cuts.Count - 1; i++)
+                {
+                    if (cuts[i + 1] - cuts[i] <= System.Math.Max(tolerance, 0.001)) continue;
+                    var piece = Line.CreateBound(line.GetEndPoint(0) + line.Direction * cuts[i], line.GetEndPoint(0) + line.Direction * cuts[i + 1]);
+                    if (removeRepeats && result.Any(r => r.IsEqual(piece))) continue;
+                    result.Add((T)(Curve)piece);
+                }
+            }
+            curves = result;
+        }
+
+        /// <summary>The curves moved by distance (feet) along the direction.</summary>
+        public static List<T> MoveCurves<T>(List<T> curves, XYZ direction, double distance) where T : Curve =>
+            curves.Select(c => (T)c.MoveCurve(direction, distance)).ToList();
+
+        /// <summary>Joins, in place and in each group, collinear lines that meet or overlap (within tolerance).</summary>
+        public static void MergeGroups<T>(ref List<List<T>> groups, double tolerance, StringBuilder message) where T : Curve
+        {
+            for (int i = 0; i < groups.Count; i++)
+            {
+                var lines = groups[i].Select(c => c.GetLine()).ToList();
+                Merge(ref lines, tolerance);
+                groups[i] = lines.Cast<T>().ToList();
+            }
         }
     }
 }

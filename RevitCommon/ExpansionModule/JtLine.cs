@@ -94,5 +94,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the list holds a line equal to this one (same ends, either way round).</summary>
         public static bool IsContains(this List<Line> lines, Line line) => lines.Any(l => l.IsEqual(line));
+
+        /// <summary>A new line with the same ends.</summary>
+        public static Line Copy(this Line line) => Line.CreateBound(line.GetEndPoint(0), line.GetEndPoint(1));
+
+        /// <summary>Whether the line runs along X (either way).</summary>
+        public static bool IsXOrNegateX(this Line line) => line.Direction.IsAlmostEqualTo(XYZ.BasisX, 1e-6) || line.Direction.IsAlmostEqualTo(XYZ.BasisX.Negate(), 1e-6);
     }
 }

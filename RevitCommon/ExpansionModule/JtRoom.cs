@@ -36,5 +36,27 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the room is a wash room (盥洗室 / 洗漱间 / 洗手间前室).</summary>
         public static bool IsWashRoom(this Room room) => room.Name.Contains("盥洗") || room.Name.Contains("洗漱") || room.Name.Contains("洗手");
+
+        /// <summary>
+        /// The outer outline of a set of rooms: the boundary curves that have one of the rooms on one
+        /// side only (tested 0.1 ft either side of their middle).
+        /// </summary>
+        public static List<Curve> GetMaxBounds(List<Room> rooms, Document document, ViewPlan viewPlan)
+        {
+            var all = rooms.SelectMany(r => r.GetCurve().MergeCollection()).ToList();
+            return all.Where(c =>
+            {
+                var line = c.GetLine();
+                XYZ mid = line.GetEvaluate(), side = line.Direction.GetVertical()[0] * 0.1;
+                bool a = rooms.Any(r => r.IsPointInRoom((mid + side).UniteZ(r.Level.Elevation + 0.01)));
+                bool b = rooms.Any(r => r.IsPointInRoom((mid - side).UniteZ(r.Level.Elevation + 0.01)));
+                return a != b;
+            }).ToList();
+        }
+
+        /// <summary>The rooms on any level that stand over or under the point (contain it in plan).</summary>
+        public static List<Room> GetVerticalRooms(Document document, XYZ point) =>
+            new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>()
+                .Where(r => r.Level != null && r.IsPointInRoom(point.UniteZ(r.Level.Elevation + 0.01))).ToList();
     }
 }

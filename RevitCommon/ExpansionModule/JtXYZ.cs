@@ -99,5 +99,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             XYZ a = vector.Normalize(), b = other.Normalize();
             return a.IsAlmostEqualTo(b, tolerance) || ignoreSense && a.IsAlmostEqualTo(b.Negate(), tolerance);
         }
+
+        /// <summary>The point's plan coordinates.</summary>
+        public static UV GetUV(XYZ point) => new UV(point.X, point.Y);
     }
 }

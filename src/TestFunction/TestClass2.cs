@@ -29,6 +29,7 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.TubeWellPipes;
 using ObnoRex.RevitCommon.Tool;
 using RevitProjectInfo = ObnoRex.RevitCommon.Entity.RevitProjectInfo;
+using RevitEnum = ObnoRex.RevitCommon.Entity.RevitEnum;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
@@ -469,7 +470,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     #region 给水消火栓的坐标
                     List<RevitProjectInfo.AutoPlaceFireHydrantEntity> modelInfoEntities = new List<RevitProjectInfo.AutoPlaceFireHydrantEntity>();
 
-                    ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.StoreDateInfoRepair.RevitDateGet<RevitProjectInfo.AutoPlaceFireHydrantEntity>(Doc, modelInfoEntities);
+                    StoreDateInfoRepair.RevitDateGet<RevitProjectInfo.AutoPlaceFireHydrantEntity>(Doc, modelInfoEntities);
 
 
                     List<XYZ> firehydrantPoints = new List<XYZ>();

@@ -4,5 +4,6 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
     public enum FilterType
     {
         Room,
+        Curve,
     }
 }

@@ -6,5 +6,10 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
     /// </summary>
     public class DFWaterRoomPartitionInfo
     {
+        /// <summary>How the partition is supplied (a name containing 废水 marks the waste-water riser).</summary>
+        public string supplyMode { get; set; }
+
+        /// <summary>The id of the pipe-shaft room.</summary>
+        public int waterRoomId { get; set; }
     }
 }

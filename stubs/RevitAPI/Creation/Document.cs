@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Newtonsoft.Json.Linq;
 using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.DB.Architecture;
 
 namespace Autodesk.Revit.Creation
 {
@@ -74,6 +75,40 @@ namespace Autodesk.Revit.Creation
             var own = instance.MEPModel.ConnectorManager;
             for (int i = 0; i < ends.Length; i++) own.Lookup(i).ConnectTo(ends[i]);
             return instance;
+        }
+
+        /// <summary>Draws room separation lines (on the sketch plane) that bound rooms placed later.</summary>
+        public ModelCurveArray NewRoomBoundaryLines(SketchPlane sketchPlane, CurveArray curves, View view)
+        {
+            var result = new ModelCurveArray();
+            double z = sketchPlane.GetPlane().Origin.Z;
+            foreach (Curve c in curves)
+            {
+                var line = new ModelCurve();
+                line.Location = new LocationCurve(line, c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - c.GetEndPoint(0).Z))));
+                line.CategoryValue = BuiltInCategory.OST_RoomSeparationLines;
+                document.AddElement(line);
+                line.LevelId = view.GenLevel?.Id ?? ElementId.InvalidElementId;
+                result.Append(line);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Places a room at the point on the level, bounded by the smallest loop of the level's room
+        /// separation lines and wall lines around it (no boundary when nothing encloses the point).
+        /// </summary>
+        public Room NewRoom(Level level, UV point)
+        {
+            var room = new Room();
+            var edges = document.Elements.Where(e => e.LevelId == level.Id && (e is Wall || e.CategoryValue == BuiltInCategory.OST_RoomSeparationLines))
+                .Where(e => e.Location is LocationCurve).Select(e => (((LocationCurve)e.Location).Curve, e.Id)).ToList();
+            var loop = RoomLoops.Enclosing(edges, new XYZ(point.U, point.V, 0), level.Elevation);
+            if (loop != null) room.Loops.Add(loop);
+            room.Name = "房间";
+            document.AddElement(room);
+            room.LevelId = level.Id;
+            return room;
         }
     }
 }

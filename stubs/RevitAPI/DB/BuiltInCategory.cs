@@ -36,5 +36,6 @@ namespace Autodesk.Revit.DB
         OST_ProjectInformation = -2000128,
         OST_TextNotes = -2000129,
         OST_StairsRuns = -2002001,
+        OST_RoomSeparationLines = -2002002,
     }
 }

@@ -2,9 +2,8 @@
 namespace Autodesk.Revit.DB
 {
     /// <summary>A curve drawn in one view (its owner view).</summary>
-    public class DetailCurve : Element
+    public class DetailCurve : CurveElement
     {
         protected internal DetailCurve() { CategoryValue = BuiltInCategory.OST_Lines; }
-        public Curve GeometryCurve => ((LocationCurve)Location).Curve;
     }
 }

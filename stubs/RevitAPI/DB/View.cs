@@ -72,5 +72,8 @@ namespace Autodesk.Revit.DB
             if (!Origin.IsZeroLength()) o["origin"] = ModelJson.Write(Origin);
             if (hidden.Count > 0) o["hidden"] = new JArray(hidden.OrderBy(i => i));
         }
+
+        /// <summary>The plane lines are sketched in: horizontal at the view's level.</summary>
+        public SketchPlane SketchPlane => new SketchPlane { Plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, GenLevel?.Elevation ?? 0)) };
     }
 }

@@ -11,7 +11,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
         /// Cleans a set of plan lines in place: overlapping collinear lines become one, then every
         /// line is split where another line crosses or ends on it, so that lines meet only at ends.
         /// </summary>
-        public static void HandleCurves(this List<Curve> curves)
+        public static void HandleCurves<T>(this List<T> curves) where T : Curve
         {
             var lines = curves.Select(c => c.GetLine()).ToList();
             JtCurve.Merge(ref lines, 0);
@@ -31,7 +31,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
                         split.Add(Line.CreateBound(line.GetEndPoint(0) + line.Direction * cuts[i], line.GetEndPoint(0) + line.Direction * cuts[i + 1]));
             }
             curves.Clear();
-            curves.AddRange(split);
+            curves.AddRange(split.Cast<T>());
         }
     }
 }

@@ -23,5 +23,33 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             }
             return result;
         }
+
+        /// <summary>
+        /// Offsets a closed loop of curves by offset (feet): outward when outward is true, else
+        /// inward. The loop is put in order first; result receives the new curves.
+        /// </summary>
+        public static void CreateViaOffset<T>(List<T> curves, double offset, bool outward, ref List<T> result) where T : Curve
+        {
+            var loop = curves.Cast<Curve>().ToList();
+            loop.LineGroupSorting(null, 0.001);
+            double area = 0;
+            foreach (var c in loop) { XYZ a = c.GetEndPoint(0), b = c.GetEndPoint(1); area += a.X * b.Y - b.X * a.Y; }
+            XYZ normal = (area > 0) == outward ? XYZ.BasisZ : XYZ.BasisZ.Negate();
+            result = CurveLoop.CreateViaOffset(CurveLoop.Create(loop), offset, normal).Cast<T>().ToList();
+        }
+
+        /// <summary>The curves with their ends rounded to the given number of decimals (feet); curves that vanish are dropped.</summary>
+        public static List<Curve> LinePrecision(List<Curve> curves, int digits)
+        {
+            var result = new List<Curve>();
+            foreach (var c in curves)
+            {
+                XYZ a = c.GetEndPoint(0), b = c.GetEndPoint(1);
+                a = new XYZ(System.Math.Round(a.X, digits), System.Math.Round(a.Y, digits), System.Math.Round(a.Z, digits));
+                b = new XYZ(System.Math.Round(b.X, digits), System.Math.Round(b.Y, digits), System.Math.Round(b.Z, digits));
+                if (a.DistanceTo(b) > 0.001) result.Add(Line.CreateBound(a, b));
+            }
+            return result;
+        }
     }
 }

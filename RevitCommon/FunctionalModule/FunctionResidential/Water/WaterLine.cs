@@ -57,5 +57,33 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             if (near != null) distance = best;
             return near;
         }
+
+        /// <summary>Makes the route run from start to end: joining stretches are added at either end where needed.</summary>
+        public static void SetLinesFirstAndlast(ref List<Line> lines, XYZ start, XYZ end)
+        {
+            if (lines.Count == 0) return;
+            XYZ first = lines[0].GetEndPoint(0), last = lines[lines.Count - 1].GetEndPoint(1);
+            if (start.DistanceTo(first) > 0.001) lines.Insert(0, Line.CreateBound(start, first));
+            if (end.DistanceTo(last) > 0.001) lines.Add(Line.CreateBound(last, end));
+        }
+
+        /// <summary>
+        /// The curves tidied: ends rounded to the given number of decimals (feet), collinear
+        /// stretches that meet joined into one.
+        /// </summary>
+        public static List<Curve> GetNormalCurves(this List<Curve> curves, int digits)
+        {
+            var lines = curves.Select(c => Round(c.GetLine(), digits)).Where(l => l != null).ToList();
+            JtCurve.Merge(ref lines, 0.001);
+            return lines.Cast<Curve>().ToList();
+        }
+
+        private static Line Round(Line line, int digits)
+        {
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            a = new XYZ(System.Math.Round(a.X, digits), System.Math.Round(a.Y, digits), System.Math.Round(a.Z, digits));
+            b = new XYZ(System.Math.Round(b.X, digits), System.Math.Round(b.Y, digits), System.Math.Round(b.Z, digits));
+            return a.DistanceTo(b) > 0.001 ? Line.CreateBound(a, b) : null;
+        }
     }
 }

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtBoundingBoxXYZ
+    {
+        /// <summary>The box's outline in plan at the height z: four lines, counter-clockwise.</summary>
+        public static List<Line> GetBoxBounds(this BoundingBoxXYZ box, double z)
+        {
+            XYZ a = new XYZ(box.Min.X, box.Min.Y, z), b = new XYZ(box.Max.X, box.Min.Y, z), c = new XYZ(box.Max.X, box.Max.Y, z), d = new XYZ(box.Min.X, box.Max.Y, z);
+            return new List<Line> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) };
+        }
+
+        /// <summary>The box's centre.</summary>
+        public static XYZ GetCenterPoint(this BoundingBoxXYZ box) => (box.Min + box.Max) / 2;
+    }
+}
