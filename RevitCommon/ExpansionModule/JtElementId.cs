@@ -24,5 +24,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>One element shown as ShowElements does.</summary>
         public static void ShowElement(this ElementId elementId, UIDocument uiDocument, string viewName) =>
             ShowElements(new List<ElementId> { elementId }, uiDocument, viewName);
+        /// <summary>The lists joined into one, in order.</summary>
+        public static List<T> MergeCollection<T>(this List<List<T>> lists) => lists.SelectMany(l => l).ToList();
     }
 }
+

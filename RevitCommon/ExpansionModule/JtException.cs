@@ -24,3 +24,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             (string.IsNullOrEmpty(note) ? "" : note + Environment.NewLine) + exception.ExceptionMessage();
     }
 }
+

@@ -49,3 +49,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         private static string Local(string path) => Path.DirectorySeparatorChar == '\\' ? path : path.Replace('\\', Path.DirectorySeparatorChar);
     }
 }
+

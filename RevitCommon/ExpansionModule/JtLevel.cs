@@ -15,3 +15,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().Where(l => l.Elevation > level.Elevation + 1e-6).OrderBy(l => l.Elevation).FirstOrDefault();
     }
 }
+

@@ -14,5 +14,54 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The document's placed rooms (those with an area).</summary>
         public static List<Room> GetRooms(Document document) =>
             new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
+
+        /// <summary>The room's name (without its number).</summary>
+        public static string GetName(Room room) => room.Name;
+
+        /// <summary>The walls bounding the room, per boundary loop in boundary order (a wall once per segment).</summary>
+        public static List<List<Wall>> GetBoundsIsWall(Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions())
+                .Select(l => l.Select(s => document.GetElement(s.ElementId)).OfType<Wall>().ToList()).ToList();
+
+        /// <summary>The doors that open from or into the room.</summary>
+        public static List<FamilyInstance> GetDoors(this Room room, Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_Doors).Cast<FamilyInstance>()
+                .Where(d => d.FromRoom?.Id == room.Id || d.ToRoom?.Id == room.Id).ToList();
+
+        /// <summary>Whether the room is a living room (客厅 / 起居室).</summary>
+        public static bool IsLivingRoom(this Room room) => room.Name.Contains("客厅") || room.Name.Contains("起居");
+
+        /// <summary>The curves of the room's boundary, per loop (the outer loop first).</summary>
+        public static List<List<Curve>> GetCurve(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.GetCurve()).ToList()).ToList();
+
+        /// <summary>Whether the room is a toilet room (卫生间 / 卫 / 厕所).</summary>
+        public static bool IsBathroom(this Room room) => room.Name.Contains("卫") || room.Name.Contains("厕");
+
+        /// <summary>Whether the room is a wash room (盥洗室 / 洗漱间 / 洗手间前室).</summary>
+        public static bool IsWashRoom(this Room room) => room.Name.Contains("盥洗") || room.Name.Contains("洗漱") || room.Name.Contains("洗手");
+
+        /// <summary>
+        /// The outer outline of a set of rooms: the boundary curves that have one of the rooms on one
+        /// side only (tested 0.1 ft either side of their middle).
+        /// </summary>
+        public static List<Curve> GetMaxBounds(List<Room> rooms, Document document, ViewPlan viewPlan)
+        {
+            var all = rooms.SelectMany(r => r.GetCurve().MergeCollection()).ToList();
+            return all.Where(c =>
+            {
+                var line = c.GetLine();
+                XYZ mid = line.GetEvaluate(), side = line.Direction.GetVertical()[0] * 0.1;
+                bool a = rooms.Any(r => r.IsPointInRoom((mid + side).UniteZ(r.Level.Elevation + 0.01)));
+                bool b = rooms.Any(r => r.IsPointInRoom((mid - side).UniteZ(r.Level.Elevation + 0.01)));
+                return a != b;
+            }).ToList();
+        }
+
+        /// <summary>The rooms on any level that stand over or under the point (contain it in plan).</summary>
+        public static List<Room> GetVerticalRooms(Document document, XYZ point) =>
+            new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>()
+                .Where(r => r.Level != null && r.IsPointInRoom(point.UniteZ(r.Level.Elevation + 0.01))).ToList();
     }
 }
+

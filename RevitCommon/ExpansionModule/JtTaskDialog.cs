@@ -12,3 +12,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
     }
 }
+

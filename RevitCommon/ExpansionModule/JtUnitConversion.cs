@@ -1,8 +1,18 @@
+using System;
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
     public static class JtUnitConversion
     {
         /// <summary>Feet (Revit's internal length) to millimetres.</summary>
-        public static double FootToMm(double foot) => foot * 304.8;
+        public static double FootToMm(this double foot) => foot * 304.8;
+        /// <summary>Millimetres to feet (Revit's internal length unit).</summary>
+        public static double MmToFoot(this double mm) => mm / 304.8;
+
+        /// <summary>Millimetres to feet (Revit's internal length unit).</summary>
+        public static double MmToFoot(this int mm) => mm / 304.8;
+
+        /// <summary>Degrees to radians.</summary>
+        public static double AngleToRadian(this double angle) => angle * Math.PI / 180;
     }
 }
+

@@ -39,3 +39,4 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
         public abstract string GetName();
     }
 }
+

@@ -2,23 +2,20 @@ using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExternalEventHelper
 {
-    /// <summary>The external event handler the windows use, optionally tied to the document they work on.</summary>
+    /// <summary>The external event handler the windows use, optionally tied to the document they work on and its data.</summary>
     public class ExternalEventUtil : ExternalEventHandlerBase
     {
-        private readonly string name;
+        public ExternalEventUtil() : this(null) { }
 
-        public ExternalEventUtil() : this(null, null) { }
-
-        public ExternalEventUtil(Document document) : this(document, null) { }
-
-        public ExternalEventUtil(Document document, string name)
+        public ExternalEventUtil(Document document, BimTempData tempData = null)
         {
             Document = document;
-            this.name = name;
+            TempData = tempData;
         }
 
         public Document Document { get; }
+        public BimTempData TempData { get; }
 
-        public override string GetName() => name ?? "ExternalEventUtil";
+        public override string GetName() => "ExternalEventUtil";
     }
 }

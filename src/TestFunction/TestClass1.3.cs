@@ -54,7 +54,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // Candidates are moved to the curve's height first, so the
                             // nearest-line search and the overlap test compare lines in one plane.
                             WaterLine.SetCurvesZ(selectLine, FireHydrantCurve.GetEvaluate().Z);
-                            Line tempLine = WaterLine.GetNearLineByLine(FireHydrantCurve.GetLine(), selectLine, out distance);//获取最近的线
+                            Line tempLine = WaterLine.GetNearLineByLine(FireHydrantCurve.GetLine(), selectLine, ref distance);//获取最近的线
                             tempLine = tempLine.UniteZ(FireHydrantCurve.GetEvaluate().Z);
                             // Each candidate within 350 mm of the curve shifts the nearest line
                             // toward it. Later candidates work from the same nearest line and can
@@ -134,7 +134,6 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     pipesCreat.Add(newPipe);
                     pipeList.Add(newPipe);
                 }
-                pipeList.AddRange(pipesCreat);
                 // Geometry is regenerated after creation so the fitting calls below see the final
                 // offsets and end points.
                 Doc.Regenerate();
@@ -351,7 +350,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         /// <summary>
         /// 根据框选  获取里面的模型线
         /// </summary>
-        public static List<Element> GetRoomElems(Element room, Document Doc, View view, double upOffset, double bottomOffset)
+        public static List<Element> GetRoomElems(Element room, Document Doc, View view, double upOffset = 0, double bottomOffset = 0)
         {
             //1获取房间在立面视图的包围盒
             var rBox = room.get_BoundingBox(view);

@@ -30,8 +30,6 @@ using ObnoRex.ResidentialWaterMonomer.Resource.App.Properties;
 using ObnoRex.ResidentialWaterMonomer.Util;
 using Document = Autodesk.Revit.DB.Document;
 using Enum = System.Enum;
-using Geometry = ObnoRex.ResidentialWaterMonomer.ExpandFunc.Geometry;
-using Resources = ObnoRex.ResidentialWaterMonomer.Resource.App.Properties.Resources;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.ExpandFunc.AddRise;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
@@ -640,8 +638,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 //这里是合并相同的线
                 try
                 {
-                    // Draws the intermediate lines in green as detail curves in Doc. This needs an
-                    // open transaction on Doc.
+                    // Draws the intermediate lines in green as detail curves in Doc.
                     ElectricCreateClass.CreateDetailCurve(Doc, jt, "可以连", new Autodesk.Revit.DB.Color(0, 255, 0), false, true);
                     // Lines are grouped, and each group is merged using a 700 mm tolerance.
                     // isClosed keeps only the last group's result from LineGroupSorting, so

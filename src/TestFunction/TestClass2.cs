@@ -28,6 +28,8 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.TubeWellPipes;
 using ObnoRex.RevitCommon.Tool;
+using RevitProjectInfo = ObnoRex.RevitCommon.Entity.RevitProjectInfo;
+using RevitEnum = ObnoRex.RevitCommon.Entity.RevitEnum;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
@@ -440,11 +442,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         }
 
 
-        public static List<List<PointRelatedInformation>> ReturnToRiserPointEntity(Document Doc, List<RevitProjectInfo.DFWaterRoomPartitionInfo> selectWaterRoomPartitionInfos, List<RouteGenerationInfo> waterRoomPolygons, out StringBuilder errorMessage, out StringBuilder userMessage)
+        public static List<List<TestClass1.PointRelatedInformation>> ReturnToRiserPointEntity(Document Doc, List<RevitProjectInfo.DFWaterRoomPartitionInfo> selectWaterRoomPartitionInfos, List<RouteGenerationInfo> waterRoomPolygons, out StringBuilder errorMessage, out StringBuilder userMessage)
         {
             errorMessage = new StringBuilder();
             userMessage = new StringBuilder();
-            List<List<PointRelatedInformation>> allResult = new List<List<PointRelatedInformation>>();
+            List<List<TestClass1.PointRelatedInformation>> allResult = new List<List<TestClass1.PointRelatedInformation>>();
 
             if (selectWaterRoomPartitionInfos == null || selectWaterRoomPartitionInfos.Count == 0)
             {
@@ -468,7 +470,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     #region 给水消火栓的坐标
                     List<RevitProjectInfo.AutoPlaceFireHydrantEntity> modelInfoEntities = new List<RevitProjectInfo.AutoPlaceFireHydrantEntity>();
 
-                    ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.StoreDateInfoRepair.RevitDateGet<RevitProjectInfo.AutoPlaceFireHydrantEntity>(Doc, modelInfoEntities);
+                    StoreDateInfoRepair.RevitDateGet<RevitProjectInfo.AutoPlaceFireHydrantEntity>(Doc, modelInfoEntities);
 
 
                     List<XYZ> firehydrantPoints = new List<XYZ>();
@@ -495,7 +497,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                     foreach (RouteGenerationInfo item in waterRoomPolygons)//用水区域分割多边形
                     {
-                        List<PointRelatedInformation> singleWaterResult = new List<PointRelatedInformation>();
+                        List<TestClass1.PointRelatedInformation> singleWaterResult = new List<TestClass1.PointRelatedInformation>();
                         Dictionary<Room, List<Curve>> roomDic = new Dictionary<Room, List<Curve>>();
                         roomDic.Add(item.waterRoom, item.resultCurve);
                         #region 管井
@@ -552,7 +554,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                         foreach (KeyValuePair<int, XYZ> keyValue in XYZParpa)
                         {
-                            PointRelatedInformation result = new PointRelatedInformation();
+                            TestClass1.PointRelatedInformation result = new TestClass1.PointRelatedInformation();
                             if (keyValue.Key < subscript)
                             {
                                 result.pipePoint = keyValue.Value;

@@ -27,3 +27,4 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         public double systemHeight { get; set; }
     }
 }
+

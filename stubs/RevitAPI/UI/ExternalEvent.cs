@@ -27,3 +27,4 @@ namespace Autodesk.Revit.UI
         public void Dispose() { }
     }
 }
+

@@ -8,3 +8,4 @@ namespace Autodesk.Revit.UI
         string GetName();
     }
 }
+

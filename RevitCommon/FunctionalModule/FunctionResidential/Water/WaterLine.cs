@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.ExpansionModule;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
+{
+    public static class WaterLine
+    {
+        /// <summary>The lines as a list of curves.</summary>
+        public static List<Curve> GetCurvesByLines(this List<Line> lines) => lines.Cast<Curve>().ToList();
+
+        /// <summary>The curves as lines (an arc becomes its chord).</summary>
+        public static List<Line> GetLinesByCurves(this List<Curve> curves) => curves.Select(c => c.GetLine()).ToList();
+
+        /// <summary>Moves every curve of the list, in place, to the height z.</summary>
+        public static void SetCurvesZ<T>(this List<T> curves, double z) where T : Curve
+        {
+            for (int i = 0; i < curves.Count; i++)
+            {
+                var c = curves[i];
+                curves[i] = (T)c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - c.GetEndPoint(0).Z)));
+            }
+        }
+
+        /// <summary>Replaces, in the list, the end of the first line nearer the point with the point's projection on it.</summary>
+        public static void SetLinesByFirst(Line startLine, List<Line> lines, XYZ point) => SetEnd(startLine, lines, point);
+
+        /// <summary>Replaces, in the list, the end of the last line nearer the point with the point's projection on it.</summary>
+        public static void SetLinesByLast(Line endLine, List<Line> lines, XYZ point) => SetEnd(endLine, lines, point);
+
+        private static void SetEnd(Line line, List<Line> lines, XYZ point)
+        {
+            int i = lines.IndexOf(line);
+            if (i < 0) return;
+            XYZ p = point.UniteZ(line.GetEndPoint(0).Z).GetProject(line);
+            lines[i] = line.GetEndPoint(0).DistanceTo(point) < line.GetEndPoint(1).DistanceTo(point)
+                ? Line.CreateBound(p, line.GetEndPoint(1)) : Line.CreateBound(line.GetEndPoint(0), p);
+        }
+
+        /// <summary>
+        /// The line of the list nearest to the given one (parallel lines first, distance measured in
+        /// plan from the given line's midpoint); distance receives that distance.
+        /// </summary>
+        public static Line GetNearLineByLine(Line line, List<Line> lines, ref double distance)
+        {
+            XYZ mid = line.GetEvaluate().UniteZ(0);
+            var candidates = lines.Where(l => l.IsParallel(line)).ToList();
+            if (candidates.Count == 0) candidates = lines;
+            Line near = null;
+            double best = double.MaxValue;
+            foreach (var l in candidates)
+            {
+                double d = l.UniteZ(0).Distance(mid);
+                if (d < best) { best = d; near = l; }
+            }
+            if (near != null) distance = best;
+            return near;
+        }
+
+        /// <summary>Makes the route run from start to end: joining stretches are added at either end where needed.</summary>
+        public static void SetLinesFirstAndlast(ref List<Line> lines, XYZ start, XYZ end)
+        {
+            if (lines.Count == 0) return;
+            XYZ first = lines[0].GetEndPoint(0), last = lines[lines.Count - 1].GetEndPoint(1);
+            if (start.DistanceTo(first) > 0.001) lines.Insert(0, Line.CreateBound(start, first));
+            if (end.DistanceTo(last) > 0.001) lines.Add(Line.CreateBound(last, end));
+        }
+
+        /// <summary>
+        /// The curves tidied: ends rounded to the given number of decimals (feet), collinear
+        /// stretches that meet joined into one.
+        /// </summary>
+        public static List<Curve> GetNormalCurves(this List<Curve> curves, int digits)
+        {
+            var lines = curves.Select(c => Round(c.GetLine(), digits)).Where(l => l != null).ToList();
+            JtCurve.Merge(ref lines, 0.001);
+            return lines.Cast<Curve>().ToList();
+        }
+
+        private static Line Round(Line line, int digits)
+        {
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            a = new XYZ(System.Math.Round(a.X, digits), System.Math.Round(a.Y, digits), System.Math.Round(a.Z, digits));
+            b = new XYZ(System.Math.Round(b.X, digits), System.Math.Round(b.Y, digits), System.Math.Round(b.Z, digits));
+            return a.DistanceTo(b) > 0.001 ? Line.CreateBound(a, b) : null;
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System.Linq;
+using Autodesk.Revit.UI;
+using Example;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part2TestFunctionTests
+    {
+        private static double[] Mm(JObject element) => ((JArray)element["point"]).Select(v => System.Math.Round((double)v * 304.8)).ToArray();
+
+        [Fact]
+        public void CleanoutGoes350mmFromTheToiletDrainTowardAFarWall()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p2-cleanout.json"), "CreateCleanoutL", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal("立式清扫口", (string)cleanout["name"]);
+            Assert.Equal("OST_PipeAccessory", (string)cleanout["category"]);
+            // Toilet drain at (1200, 300); the only wall running its way, 1200 mm off, is x = 2400.
+            Assert.Equal(new double[] { 1550, 300, 0 }, Mm(cleanout));
+        }
+
+        private static double[][] Lines(RunResult r, string name) => r.Added
+            .Where(e => (string)e["class"] == "DetailCurve" && (string)e["name"] == name)
+            .Select(e => ((JArray)e["curve"]["line"]).SelectMany(p => ((JArray)p).Take(2).Select(v => System.Math.Round((double)v * 304.8 / 10) * 10)).ToArray())
+            .ToArray();
+
+        [Fact]
+        public void RoomOutlinesOfTheThirteenRoomsAreDrawn()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p2-rooms13.json"), "TestClass1");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "a: 弹id" }, r.Dialogs);
+            var outline = Lines(r, "aa");
+            // Thirteen separate 3000 mm rooms, 4000 mm apart: four closed edges each, on the room faces.
+            Assert.Equal(52, outline.Length);
+            Assert.Contains(new double[] { 100, 100, 3100, 100 }, outline);
+            Assert.Contains(new double[] { 48100, 3100, 48100, 100 }, outline);
+        }
+
+        [Fact]
+        public void TheLivingRoomOutlineIsDrawn200mmInside()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p2-rooms9.json"), "WallCorrespondenceClass");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var outline = Lines(r, "aa");
+            Assert.Equal(36, outline.Length);
+            // 客厅 (100..3100 mm) moves 200 mm in; the other rooms keep their faces.
+            Assert.Contains(new double[] { 300, 300, 2900, 300 }, outline);
+            Assert.Contains(new double[] { 2900, 300, 2900, 2900 }, outline);
+            Assert.DoesNotContain(outline, l => l[0] == 100 || l[2] == 100);
+            Assert.Contains(new double[] { 4100, 100, 7100, 100 }, outline);
+        }
+
+        [Fact]
+        public void AFlueOnTheToiletSpotSendsTheCleanoutBesideTheWashbasin()
+        {
+            var model = AddIn.ModelWith("p2-cleanout.json", m => ((JArray)m["elements"]).Add(JObject.Parse(
+                "{\"id\":332,\"class\":\"FamilyInstance\",\"name\":\"烟气道\",\"category\":\"OST_GenericModel\",\"type\":331,\"level\":103,\"point\":[5.0853,0.9843,0]}")));
+            var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });
+
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            // Basin drain at (1200, 1700): 200 mm along the line to the wall x = 2400, on the side away from the riser.
+            Assert.Equal(new double[] { 1400, 1700, 0 }, Mm(cleanout));
+        }
+
+        [Fact]
+        public void APickedLoopIsOffset110mmAndDrawn()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p2-loop.json"), "TestClass2", new[] { "201", "202", "203", "204" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // The 2000 x 1000 mm counter-clockwise outline, offset 110 mm against the normal -Z.
+            Assert.Equal(new[]
+            {
+                new double[] { 110, 110, 1890, 110 }, new double[] { 1890, 110, 1890, 890 },
+                new double[] { 1890, 890, 110, 890 }, new double[] { 110, 890, 110, 110 },
+            }, Lines(r, "配电箱扩线"));
+        }
+    }
+}
