@@ -27,5 +27,15 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The element's parameter of that name, or null.</summary>
         public static Parameter GetParameter(this Element element, string name) => element.LookupParameter(name);
-    }
+    
+
+        /// <summary>The element's location point (a curve's midpoint; a room or area without one, the middle of its box).</summary>
+        public static XYZ GetPoint(this Element element)
+        {
+            if (element.Location is LocationPoint lp) return lp.Point;
+            if (element.Location is LocationCurve lc) return lc.Curve.Evaluate(0.5, true);
+            var box = element.get_BoundingBox(null);
+            return box == null ? null : (box.Min + box.Max) / 2;
+        }
+}
 }

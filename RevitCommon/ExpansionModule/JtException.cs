@@ -18,5 +18,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         {
             TaskDialog.Show(title ?? "错误", exception.ExceptionMessage());
         }
-    }
+    
+
+        /// <summary>The exception's message, headed by a note on what was being done when given.</summary>
+        public static string ExceptionMessage(this Exception exception, string note) =>
+            (string.IsNullOrEmpty(note) ? "" : note + Environment.NewLine) + exception.ExceptionMessage();
+}
 }

@@ -11,5 +11,7 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType Revit { get; } = new SoftWareType("Revit");
 
         public override string ToString() => Name;
+
+        public static SoftWareType REVIT { get; } = new SoftWareType("REVIT");
     }
 }

@@ -13,6 +13,7 @@ using ObnoRex.ResidentialWaterMonomer.CreatePipes;
 using ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd;
 using ObnoRex.RevitCommon.Command;
 using ObnoRex.RevitCommon.Entity;
+using ObnoRex.RevitCommon.Entity.RevitEnum;
 using ObnoRex.RevitCommon.ExpansionModule;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
 using ObnoRex.RevitCommon.Utils;
@@ -24,13 +25,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
     /// resize instead of relying on an automatic transaction.
     /// </summary>
     [Transaction(TransactionMode.Manual)]
-    class DiameterCalculationToWMCmd : YjBaseCommand
+    public class DiameterCalculationToWMCmd : YjBaseCommand
     {
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
 		{
-            Reference reference = UIDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, JtFilter.GetSelectFilter(RevitEnum.FilterType.revit系统管类构件), "请选择开始房间");
-            // The pick filter allows system pipe elements, so the cast to Room can yield null, and
-            // DiameterCalculation then dereferences it.
+            Reference reference = UIDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, JtFilter.GetSelectFilter(FilterType.Room), "请选择开始房间");
             Room room = Doc.GetElement(reference.ElementId) as Room;
 
             // All per-pipe transactions are merged by Assimilate into a single undo step; if

@@ -1,0 +1,20 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): BoundingBoxIntersectsFilter, plain, for running the add-in outside Revit.
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Passes the elements whose bounding box meets the outline.</summary>
+    public class BoundingBoxIntersectsFilter : ElementQuickFilter
+    {
+        private readonly Outline outline;
+        private readonly double tolerance;
+
+        public BoundingBoxIntersectsFilter(Outline outline) : this(outline, 0) { }
+        public BoundingBoxIntersectsFilter(Outline outline, double tolerance) : this(outline, tolerance, false) { }
+        public BoundingBoxIntersectsFilter(Outline outline, double tolerance, bool inverted) { this.outline = outline; this.tolerance = tolerance; Inverted = inverted; }
+
+        internal override bool Test(Element e)
+        {
+            var box = e.GetBox();
+            return box != null && outline.Intersects(new Outline(box.Min, box.Max), tolerance);
+        }
+    }
+}
