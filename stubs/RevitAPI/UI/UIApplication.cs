@@ -6,7 +6,7 @@ namespace Autodesk.Revit.UI
     /// <summary>The session with its user interface; the host opens one model and makes it active.</summary>
     public class UIApplication
     {
-        public UIApplication(ApplicationServices.Application application) { Application = application; }
+        public UIApplication(ApplicationServices.Application application) { Application = application; Current = this; }
 
         public ApplicationServices.Application Application { get; }
         public UIDocument ActiveUIDocument { get; private set; }
@@ -16,5 +16,8 @@ namespace Autodesk.Revit.UI
             ActiveUIDocument = new UIDocument(Application.OpenDocumentFile(fileName));
             return ActiveUIDocument;
         }
+
+        /// <summary>The session last started (the one an external event runs on).</summary>
+        internal static UIApplication Current { get; private set; }
     }
 }

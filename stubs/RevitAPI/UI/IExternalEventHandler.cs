@@ -1,0 +1,9 @@
+// Stand-in for the Revit API (Autodesk.Revit.UI): IExternalEventHandler, plain, for running the add-in outside Revit.
+namespace Autodesk.Revit.UI
+{
+    public interface IExternalEventHandler
+    {
+        void Execute(UIApplication app);
+        string GetName();
+    }
+}
