@@ -13,5 +13,7 @@ namespace ObnoRex.RevitCommon.LogHelper
         public override string ToString() => Name;
 
         public static SoftWareType REVIT { get; } = new SoftWareType("REVIT");
+
+        public static SoftWareType RevitSoftware { get; } = new SoftWareType("RevitSoftware");
     }
 }

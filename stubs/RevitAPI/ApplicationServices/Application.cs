@@ -13,5 +13,12 @@ namespace Autodesk.Revit.ApplicationServices
         public string Language => "Chinese_Simplified";
 
         public Document OpenDocumentFile(string modelPath) => Document.Open(this, modelPath);
+
+        /// <summary>The shared parameter file of the session (none at first).</summary>
+        public string SharedParametersFilename { get; set; } = "";
+
+        /// <summary>The shared parameter file, or null when none is set or it does not exist.</summary>
+        public DefinitionFile OpenSharedParameterFile() =>
+            string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : new DefinitionFile(SharedParametersFilename);
     }
 }

@@ -213,5 +213,10 @@ namespace Autodesk.Revit.DB
         public bool Close(bool saveModified) { if (saveModified && IsModified) Save(); return true; }
 
         public void Dispose() { }
+
+        private BindingMap parameterBindings;
+
+        /// <summary>The project's parameter bindings.</summary>
+        public BindingMap ParameterBindings => parameterBindings ?? (parameterBindings = new BindingMap(this));
     }
 }

@@ -1,0 +1,40 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): BindingMap, plain, for running the add-in outside Revit.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>
+    /// The project's parameter bindings. Inserting one gives every element of its categories (the
+    /// instances, or the types for a type binding) the parameter, empty, unless it has one of that name.
+    /// </summary>
+    public class BindingMap
+    {
+        private readonly Document document;
+        private readonly Dictionary<string, Binding> bindings = new Dictionary<string, Binding>();
+
+        internal BindingMap(Document document) { this.document = document; }
+
+        public int Size => bindings.Count;
+
+        public bool Contains(Definition key) => bindings.ContainsKey(key.Name);
+
+        public bool Insert(Definition key, Binding item) => Insert(key, item, BuiltInParameterGroup.INVALID);
+
+        public bool Insert(Definition key, Binding item, BuiltInParameterGroup parameterGroup)
+        {
+            if (!document.IsModifiable) throw new Exceptions.ModificationOutsideTransactionException("The document is not in a transaction.");
+            if (bindings.ContainsKey(key.Name) || !(item is ElementBinding binding)) return false;
+            bindings[key.Name] = item;
+            var categories = binding.Categories.Cast<Category>().ToList();
+            var storage = (key as ExternalDefinition)?.StorageType ?? StorageType.Double;
+            foreach (var e in document.Elements.ToList())
+            {
+                if (!categories.Contains(e.Category) || (e is ElementType) != (item is TypeBinding) || e.LookupParameter(key.Name) != null) continue;
+                e.Touch();
+                e.AddParameter(key.Name, storage, null);
+            }
+            return true;
+        }
+    }
+}
