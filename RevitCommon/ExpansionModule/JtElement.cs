@@ -37,5 +37,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var box = element.get_BoundingBox(null);
             return box == null ? null : (box.Min + box.Max) / 2;
         }
+
+        /// <summary>The element's height above its level ("偏移"), feet; 0 when it has none.</summary>
+        public static double GetElementOffset(this Element element) =>
+            (element.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM) ?? element.LookupParameter("偏移"))?.AsDouble() ?? 0;
+
+        /// <summary>Whether the element is still in the document.</summary>
+        public static bool IsValid(this Element element, Document document) => element != null && document.GetElement(element.Id) != null;
 }
 }

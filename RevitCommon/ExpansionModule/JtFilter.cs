@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Collections.Generic;
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -25,5 +27,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             public bool AllowElement(Element elem) => allow(elem);
             public bool AllowReference(Reference reference, XYZ position) => false;
         }
-    }
+    
+
+        /// <summary>The elements (not types) of the categories that the view shows.</summary>
+        public static List<Element> GetFilter(Document document, BuiltInCategory[] categories, ElementId viewId) =>
+            new FilteredElementCollector(document, viewId).WhereElementIsNotElementType()
+                .Where(e => e.Category != null && categories.Any(c => (int)c == e.Category.Id.IntegerValue)).ToList();
+}
 }

@@ -29,5 +29,49 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static bool IsBalcony(this Room room) => room.Name.Contains("阳台");
 
         public static bool IsBathroom(this Room room) => room.Name.Contains("卫");
+
+        /// <summary>The room's name (without its number).</summary>
+        public static string GetName(this Room room) => room.Name;
+
+        public static bool IsWashRoom(this Room room) => room.Name.Contains("盥洗") || room.Name.Contains("洗手") || room.Name.Contains("洗衣");
+
+        /// <summary>The walls that bound the room with the part of the boundary each one gives, one dictionary a boundary loop (the outer loop first).</summary>
+        public static List<Dictionary<Wall, Curve>> GetWallAndCurve(this Room room, Document document)
+        {
+            var result = new List<Dictionary<Wall, Curve>>();
+            foreach (var loop in room.GetBoundarySegments(new SpatialElementBoundaryOptions()))
+            {
+                var walls = new Dictionary<Wall, Curve>();
+                foreach (var segment in loop)
+                    if (document.GetElement(segment.ElementId) is Wall wall && !walls.ContainsKey(wall)) walls.Add(wall, segment.GetCurve());
+                result.Add(walls);
+            }
+            return result;
+        }
+
+        /// <summary>The ids of the elements that bound the room (its walls, separation lines ...).</summary>
+        public static List<ElementId> GetAllEles(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Select(s => s.ElementId)
+                .Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
+
+        /// <summary>The ids of the family instances that stand in the room (their point inside it in plan, on its level).</summary>
+        public static List<ElementId> GetAllElements(this Room room, Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(f => f.LevelId == room.LevelId && f.Location is LocationPoint lp && room.IsPointInRoomZ(lp.Point)).Select(f => f.Id).ToList();
+
+        /// <summary>The rooms of the list (ids) that share one of the bounding elements (ids) with the room.</summary>
+        public static List<ElementId> GetNearRoom(this Room room, Document document, List<ElementId> roomIds, List<ElementId> boundIds) =>
+            roomIds.Where(id => id != room.Id).Select(id => document.GetElement(id) as Room).Where(r => r != null && r.GetAllEles().Any(boundIds.Contains))
+                .Select(r => r.Id).ToList();
+
+        /// <summary>The doors and windows in the room's bounding walls that open into it or out of it.</summary>
+        public static List<FamilyInstance> GetDoorWindows(this Room room, Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(f => (f.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Doors || f.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+                            && new[] { f.FromRoom, f.ToRoom }.Any(r => r != null && r.Id == room.Id)).ToList();
+
+        /// <summary>The doors of the room (those that open into it or out of it).</summary>
+        public static List<FamilyInstance> GetDoors(this Room room, Document document) =>
+            room.GetDoorWindows(document).Where(f => f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors).ToList();
 }
 }

@@ -10,5 +10,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static double MmToFoot(this int mm) => mm / MmPerFoot;
 
         public static double FootToMm(this double foot) => foot * MmPerFoot;
-    }
+    
+
+        public static double AngleToRadian(this double angle) => angle * System.Math.PI / 180;
+
+        public static double GetMm2Foot(this int mm) => mm / MmPerFoot;
+}
 }

@@ -51,6 +51,42 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
             }
         }
 
+        /// <summary>Fills the record with the values of its type stored on the element (left as it is when none are).</summary>
+        public static void RevitDateGet<T>(Document document, ElementId elementId, T record)
+        {
+            var entity = document.GetElement(elementId)?.GetEntity(SchemaOf<T>());
+            if (entity == null || !entity.IsValid()) return;
+            var xml = entity.Get<string>(Field);
+            if (string.IsNullOrEmpty(xml)) return;
+            T stored;
+            using (var reader = new StringReader(xml)) stored = (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            foreach (var property in typeof(T).GetProperties())
+                if (property.CanRead && property.CanWrite) property.SetValue(record, property.GetValue(stored));
+        }
+
+        /// <summary>Stores the record (XML-serialized) on the element, in place of one of its type stored before.</summary>
+        public static void RevitDateSet<T>(Document document, ElementId elementId, T record)
+        {
+            var element = document.GetElement(elementId);
+            var entity = new StorageEntity(SchemaOf<T>());
+            using (var writer = new StringWriter())
+            {
+                new XmlSerializer(typeof(T)).Serialize(writer, record);
+                entity.Set(Field, writer.ToString());
+            }
+            if (document.IsModifiable)
+            {
+                element.SetEntity(entity);
+                return;
+            }
+            using (var transaction = new Transaction(document, "保存数据"))
+            {
+                transaction.Start();
+                element.SetEntity(entity);
+                transaction.Commit();
+            }
+        }
+
         /// <summary>The schema of a record type; its GUID is derived from the type's name, so it is the same in every session.</summary>
         private static Schema SchemaOf<T>()
         {

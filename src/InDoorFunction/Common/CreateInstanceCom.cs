@@ -5,6 +5,7 @@ using ObnoRex.RevitCommon.Entity.RevitProjectInfo;
 using ObnoRex.RevitCommon.ExpansionModule;
 using ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils;
 using ObnoRex.RevitCommon.FunctionalModule;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using System;
 using System.Collections.Generic;
@@ -389,7 +390,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
 
                             // The link between the new fitting and its fixture is stored only
                             // after a successful commit.
-                            FunctionCommon.StoreDateInfoRepair.RevitDateSet(Doc, newFamilyInstance.Id, cloudAngle);
+                            StoreDateInfoRepair.RevitDateSet(Doc, newFamilyInstance.Id, cloudAngle);
                         }
                     }
                 }
@@ -535,7 +536,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                 return boolCorrect;
             }
 
-            List<FamilyInstance> doorWindowWallList = FunctionResidential.Water.WaterWall.GetDoorWindowsDoorByWall(wall, doorWindowList);
+            List<FamilyInstance> doorWindowWallList = WaterWall.GetDoorWindowsDoorByWall(wall, doorWindowList);
 
             if (doorWindowWallList != null)
             {
