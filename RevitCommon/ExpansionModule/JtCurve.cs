@@ -51,5 +51,37 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 (message = message ?? new StringBuilder()).AddLine(e.ExceptionMessage());
             }
         }
+
+        /// <summary>
+        /// Orders the curves into a chain, each starting where the one before ends (reversed where
+        /// needed), beginning with the curve that starts at start (else the first); in place.
+        /// </summary>
+        public static List<T> LineGroupSorting<T>(this List<T> curves, XYZ start = null, double tolerance = 0.001) where T : Curve
+        {
+            if (curves == null || curves.Count == 0) return curves;
+            var rest = curves.ToList();
+            var first = start == null ? rest[0] : rest.FirstOrDefault(c => c.GetEndPoint(0).DistanceTo(start) <= tolerance || c.GetEndPoint(1).DistanceTo(start) <= tolerance) ?? rest[0];
+            rest.Remove(first);
+            if (start != null && first.GetEndPoint(1).DistanceTo(start) <= tolerance) first = (T)first.CreateReversed();
+            var sorted = new List<T> { first };
+            while (rest.Count > 0)
+            {
+                var end = sorted.Last().GetEndPoint(1);
+                var next = rest.OrderBy(c => Math.Min(c.GetEndPoint(0).DistanceTo(end), c.GetEndPoint(1).DistanceTo(end))).First();
+                rest.Remove(next);
+                sorted.Add(next.GetEndPoint(0).DistanceTo(end) <= next.GetEndPoint(1).DistanceTo(end) ? next : (T)next.CreateReversed());
+            }
+            curves.Clear();
+            curves.AddRange(sorted);
+            return curves;
+        }
+
+        /// <summary>Whether a curve of the one list meets a curve of the other.</summary>
+        public static bool IsCrocess(List<Curve> curves, List<Curve> others) =>
+            curves.Any(c => others.Any(o => c.Intersect(o) == SetComparisonResult.Overlap));
+
+        /// <summary>The curve with both ends at the height z.</summary>
+        public static Curve UniteZ(this Curve curve, double z) =>
+            curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - curve.GetEndPoint(0).Z)));
 }
 }

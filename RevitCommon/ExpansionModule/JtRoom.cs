@@ -73,5 +73,32 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The doors of the room (those that open into it or out of it).</summary>
         public static List<FamilyInstance> GetDoors(this Room room, Document document) =>
             room.GetDoorWindows(document).Where(f => f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors).ToList();
+
+        /// <summary>The room's boundary, one list of curves a loop (the outer loop first).</summary>
+        public static List<List<Curve>> GetCurve(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.GetCurve()).ToList()).ToList();
+
+        /// <summary>The walls that bound the room, one list a boundary loop.</summary>
+        public static List<List<Wall>> GetBoundsIsWall(this Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions())
+                .Select(l => l.Select(s => document.GetElement(s.ElementId) as Wall).Where(w => w != null).GroupBy(w => w.Id.IntegerValue).Select(g => g.First()).ToList()).ToList();
+
+        public static bool IsStaircase(this Room room) => room.Name.Contains("楼梯");
+
+        public static bool IsStoreRoom(this Room room) => room.Name.Contains("储藏") || room.Name.Contains("库房") || room.Name.Contains("储物");
+
+        public static bool IsTubeWell(this Room room) => room.Name.Contains("管井") || room.Name.Contains("水井");
+
+        public static bool IsElevator(this Room room) => room.Name.Contains("电梯") && !room.Name.Contains("前室") && !room.Name.Contains("厅");
+
+        public static bool IsElectricRooms(this Room room) => room.Name.Contains("电井") || room.Name.Contains("强电") || room.Name.Contains("弱电") || room.Name.Contains("配电");
+
+        public static bool IsAisle(this Room room) => room.Name.Contains("过道") || room.Name.Contains("走道");
+
+        public static bool IsCorridor(this Room room) => room.Name.Contains("走廊");
+
+        public static bool IsFrontRoom(this Room room) => room.Name.Contains("前室");
+
+        public static bool IsLobby(this Room room) => room.Name.Contains("大堂") || room.Name.Contains("门厅") || room.Name.Contains("大厅");
 }
 }

@@ -15,5 +15,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static double AngleToRadian(this double angle) => angle * System.Math.PI / 180;
 
         public static double GetMm2Foot(this int mm) => mm / MmPerFoot;
+
+        public static double ToFoot(this double mm) => mm / MmPerFoot;
 }
 }

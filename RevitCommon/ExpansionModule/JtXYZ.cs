@@ -101,5 +101,33 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             wall = nearest.Key;
             curve = nearest.Value;
         }
+
+        /// <summary>The point written as text by XYZ.ToString ("(x, y, z)"), or null.</summary>
+        public static XYZ CovertXYZ(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text)) return null;
+            var parts = text.Trim().TrimStart('(').TrimEnd(')').Split(',');
+            if (parts.Length != 3) return null;
+            var n = parts.Select(p => double.Parse(p.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            return new XYZ(n[0], n[1], n[2]);
+        }
+
+        /// <summary>The two horizontal directions square to the vector (turned a quarter left, then right).</summary>
+        public static List<XYZ> GetVertical(this XYZ vector)
+        {
+            var left = new XYZ(-vector.Y, vector.X, 0).Normalize();
+            return new List<XYZ> { left, left.Negate() };
+        }
+
+        /// <summary>Whether the two vectors point the same way (or, with orOpposite, the opposite way too), within the tolerance.</summary>
+        public static bool IsVectorsEqual(this XYZ vector, XYZ other, bool orOpposite = true, double tolerance = 1e-6)
+        {
+            var a = vector.Normalize();
+            var b = other.Normalize();
+            return a.IsAlmostEqualTo(b, tolerance) || (orOpposite && a.IsAlmostEqualTo(b.Negate(), tolerance));
+        }
+
+        /// <summary>Whether the two vectors are square to each other.</summary>
+        public static bool IsVertical(this XYZ vector, XYZ other) => Math.Abs(vector.Normalize().DotProduct(other.Normalize())) < 1e-6;
 }
 }

@@ -638,14 +638,14 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                     ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, catchMessageFun);
                                 }
                                 FamilySymbol familySymbol1 = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeAccessory, "地漏");
-                                using (Transaction trans = new Transaction(this.Doc, string.Format("激活族")))
+                                using (Transaction trans = new Transaction(Doc, string.Format("激活族")))
                                 {
                                     trans.Start();
                                     if (!familySymbol1.IsActive)
                                         familySymbol1.Activate();
                                     trans.Commit();
                                 }
-                                using (Transaction trans = new Transaction(this.Doc, string.Format("创建地漏")))
+                                using (Transaction trans = new Transaction(Doc, string.Format("创建地漏")))
                                 {
                                     trans.Start();
                                     // The drain is placed at Z 0 relative to the lowest level,
@@ -929,15 +929,15 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
             userMessage = new StringBuilder();
             FamilySymbol familySymbol = null;
             StringBuilder catchMessageLoadFun;
-            JtFamily.Load(this.Doc, "集水坑", BPath.ProgramPath + "\\FamilyLib\\2018\\CreatePitFamily\\集水坑.rfa", out catchMessageLoadFun);
+            JtFamily.Load(Doc, "集水坑", BPath.ProgramPath + "\\FamilyLib\\2018\\CreatePitFamily\\集水坑.rfa", out catchMessageLoadFun);
 
             if (catchMessageLoadFun.Length > 0)
             {
                 ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, catchMessageLoadFun);
             }
-            familySymbol = WaterFamilySymbol.GetSymbolByCategory(this.Doc, BuiltInCategory.OST_SpecialityEquipment, "集水坑");
+            familySymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_SpecialityEquipment, "集水坑");
             StringBuilder catchMessageLoadReservedHole;
-            using (Transaction trans = new Transaction(this.Doc, string.Format("激活族")))
+            using (Transaction trans = new Transaction(Doc, string.Format("激活族")))
             {
                 trans.Start();
                 if (!familySymbol.IsActive)
@@ -945,13 +945,13 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                 trans.Commit();
             }
 
-            JtFamily.Load(this.Doc, "预留洞", BPath.ProgramPath + "\\FamilyLib\\2018\\CreatePitFamily\\预留洞.rfa", out catchMessageLoadReservedHole);
+            JtFamily.Load(Doc, "预留洞", BPath.ProgramPath + "\\FamilyLib\\2018\\CreatePitFamily\\预留洞.rfa", out catchMessageLoadReservedHole);
             if (catchMessageLoadReservedHole.Length > 0)
             {
                 ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, catchMessageLoadReservedHole);
             }
-            reservedHoleSymbol = WaterFamilySymbol.GetSymbolByCategory(this.Doc, BuiltInCategory.OST_GenericModel, "预留洞");
-            using (Transaction trans = new Transaction(this.Doc, string.Format("激活族")))
+            reservedHoleSymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_GenericModel, "预留洞");
+            using (Transaction trans = new Transaction(Doc, string.Format("激活族")))
             {
                 trans.Start();
                 if (!reservedHoleSymbol.IsActive)
@@ -1005,7 +1005,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
             //判断是否为地下室，如果是地下室则按算法进行放置，如果不是地下坑则按照其余方法进行放置
             Level blevel = ObnoRex.RevitCommon.ExpansionModule.JtLevel.GetTopLevel(level, Doc);
 
-            List<Room> rooms = ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetRooms(this.Doc, this.view as ViewPlan);
+            List<Room> rooms = ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetRooms(Doc, this.view as ViewPlan);
 
             List<FamilyInstance> test = new List<FamilyInstance>();
 
@@ -1041,7 +1041,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                 {
                     foreach (var room in curositiesRooms)
                     {
-                        List<FamilyInstance> doors = ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetDoors(room, this.Doc);
+                        List<FamilyInstance> doors = ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetDoors(room, Doc);
                         List<Curve> curves = ObnoRex.RevitCommon.ExpansionModule.JtElementId.MergeCollection(ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetCurve(room));
 
                         SplitRectangle.HandleCurves(curves);
@@ -1310,7 +1310,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                                 ElementTransformUtils.MoveElement(Doc, instance.Id, distance3 * direction1);
                                                 // Regenerate runs between the two moves so that the
                                                 // second move sees the updated position.
-                                                this.Doc.Regenerate();
+                                                Doc.Regenerate();
                                                 ElementTransformUtils.MoveElement(Doc, instance.Id, distance4 * direction2);
 
                                                 trans.Commit();
@@ -1382,7 +1382,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                             {
                                 var linesdegree = GetDegreeLines(cc);
                                 var view2 = ObnoRex.RevitCommon.ExpansionModule.JtElement.GetViewPlan(blevel, Doc, null, "给排水建模", null);
-                                List<Room> rooms1 = ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetRooms(this.Doc, view2 as ViewPlan);
+                                List<Room> rooms1 = ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetRooms(Doc, view2 as ViewPlan);
 
                                 Dictionary<Room, List<Curve>> roomandcurves = new Dictionary<Room, List<Curve>>();
                                 foreach (var item1 in rooms1)
@@ -1731,7 +1731,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
             userMessage = new StringBuilder();
             FamilyInstance floorInstance = null;
             //创建集水坑
-            using (Transaction trans = new Transaction(this.Doc, string.Format("放置集水坑")))
+            using (Transaction trans = new Transaction(Doc, string.Format("放置集水坑")))
             {
                 trans.Start();
                 // The three size values are in feet and are set in the same transaction that

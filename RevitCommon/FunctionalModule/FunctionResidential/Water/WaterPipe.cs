@@ -26,5 +26,30 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         private static Curve UniteCurveZ0(this Curve curve) =>
             curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -curve.GetEndPoint(0).Z)));
-    }
+    
+
+        /// <summary>The piping system type whose name holds the name, or null.</summary>
+        public static PipingSystemType GetMepSystemTypeByName(Document document, string name) =>
+            new FilteredElementCollector(document).OfClass(typeof(PipingSystemType)).Cast<PipingSystemType>().FirstOrDefault(t => t.Name.Contains(name));
+
+        /// <summary>The pipe's type.</summary>
+        public static MEPCurveType GetMEPCurveType(MEPCurve pipe, Document document) => document.GetElement(pipe.GetTypeId()) as MEPCurveType;
+
+        /// <summary>The pipe's system type.</summary>
+        public static MEPSystemType GetMepSystemType(MEPCurve pipe, Document document) =>
+            document.GetElement(pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId()) as MEPSystemType;
+
+        /// <summary>Sets the pipe's diameter (feet).</summary>
+        public static void UpdateMepCurveDiameter(MEPCurve pipe, double diameter) =>
+            pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(diameter);
+
+        /// <summary>Moves the pipe's end that lies at (or nearest) the point from to the point to.</summary>
+        public static void MovePipeCon(MEPCurve pipe, XYZ from, XYZ to)
+        {
+            var location = (LocationCurve)pipe.Location;
+            var curve = location.Curve;
+            location.Curve = curve.GetEndPoint(0).DistanceTo(from) <= curve.GetEndPoint(1).DistanceTo(from)
+                ? Line.CreateBound(to, curve.GetEndPoint(1)) : Line.CreateBound(curve.GetEndPoint(0), to);
+        }
+}
 }

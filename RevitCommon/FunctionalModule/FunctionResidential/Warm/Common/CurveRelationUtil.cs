@@ -1,0 +1,22 @@
+using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.ExpansionModule;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
+{
+    public static class CurveRelationUtil
+    {
+        /// <summary>
+        /// For two parallel lines: the unit direction, square to them in plan, that leads from the
+        /// first to the second, with the distance between them. Null (distance 0) when they lie
+        /// on one line.
+        /// </summary>
+        public static XYZ GetDirectionByParallelDoubleLine(Line line, Line other, ref double distance)
+        {
+            var start = line.GetEndPoint(0);
+            var foot = other.GetEndPoint(0).UniteZ(start.Z).GetProject(line.UniteZ(start.Z));
+            var across = other.GetEndPoint(0).UniteZ(start.Z) - foot;
+            distance = across.GetLength();
+            return distance < 1e-9 ? null : across.Normalize();
+        }
+    }
+}
