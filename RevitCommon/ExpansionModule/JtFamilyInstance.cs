@@ -43,5 +43,20 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (connectors == null) return null;
             return connectors.FirstOrDefault(c => c.Id == index) ?? (index >= 1 && index <= connectors.Count ? connectors[index - 1] : null);
         }
+
+        /// <summary>
+        /// The four sides in plan of the rectangle the instance's own size parameters give (the
+        /// first named parameter along its hand direction, the last along its facing), centred on
+        /// its point.
+        /// </summary>
+        public static List<Line> GetBoxLines(this FamilyInstance instance, Document document, string[] sizeParameters)
+        {
+            double Size(string name) => (instance.LookupParameter(name) ?? instance.Symbol?.LookupParameter(name))?.AsDouble() ?? 0;
+            var centre = ((LocationPoint)instance.Location).Point;
+            var hand = instance.HandOrientation * (Size(sizeParameters.First()) / 2);
+            var facing = instance.FacingOrientation * (Size(sizeParameters.Last()) / 2);
+            var p = new[] { centre - hand - facing, centre + hand - facing, centre + hand + facing, centre - hand + facing };
+            return Enumerable.Range(0, 4).Select(i => Line.CreateBound(p[i], p[(i + 1) % 4])).ToList();
+        }
 }
 }

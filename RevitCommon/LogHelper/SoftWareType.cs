@@ -15,5 +15,7 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType REVIT { get; } = new SoftWareType("REVIT");
 
         public static SoftWareType RevitSoftware { get; } = new SoftWareType("RevitSoftware");
+
+        public static SoftWareType Elec { get; } = new SoftWareType("Elec");
     }
 }

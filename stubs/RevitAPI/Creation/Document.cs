@@ -1,4 +1,5 @@
 // Stand-in for the Revit API (Autodesk.Revit.Creation): Document, whose creation calls add elements to the in-memory model.
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
@@ -20,6 +21,37 @@ namespace Autodesk.Revit.Creation
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType) =>
             Place(location, symbol, host.LevelId, host.Id);
+
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => NewFitting("弯头", connector1, connector2);
+
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => NewFitting("三通", connector1, connector2, connector3);
+
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) =>
+            NewFitting("四通", connector1, connector2, connector3, connector4);
+
+        /// <summary>
+        /// A fitting joining the connectors, placed where the first one is. Its type stands for the
+        /// pipe's routing preferences: the pipe-fitting type whose family has as many connectors and
+        /// whose name holds the kind (弯头, 三通, 四通), else any with as many connectors. Its
+        /// connectors are joined to the given ones in order; it fails, as Revit does, when the
+        /// model has no such type.
+        /// </summary>
+        private FamilyInstance NewFitting(string kind, params Connector[] ends)
+        {
+            var symbols = new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
+                .Where(s => (s.Family?.CategoryValue ?? s.CategoryValue) == BuiltInCategory.OST_PipeFitting && s.ConnectorDefinitions.Count == ends.Length).ToList();
+            var symbol = symbols.FirstOrDefault(s => s.FamilyName.Contains(kind)) ?? symbols.FirstOrDefault()
+                ?? throw new Exceptions.InvalidOperationException("failed to insert " + kind + ": no pipe fitting type with " + ends.Length + " connectors.");
+            if (!symbol.IsActive) symbol.Activate();
+            var fitting = Place(ends[0].Origin, symbol, ends[0].Owner.LevelId, ElementId.InvalidElementId);
+            var own = fitting.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
+            for (var i = 0; i < ends.Length; i++)
+            {
+                foreach (Connector other in ends[i].AllRefs) ends[i].DisconnectFrom(other);
+                own[i].ConnectTo(ends[i]);
+            }
+            return fitting;
+        }
 
         private FamilyInstance Place(XYZ location, FamilySymbol symbol, ElementId levelId, ElementId hostId)
         {

@@ -31,5 +31,21 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             if (nearest != null) distance = line.UniteZ(0).GetDistance(nearest.UniteZ(0));
             return nearest;
         }
-    }
+    
+
+        /// <summary>Puts every line of the list at the height z, in place.</summary>
+        public static List<Line> SetCurvesZ(this List<Line> lines, double z)
+        {
+            for (var i = 0; i < lines.Count; i++) lines[i] = lines[i].UniteZ(z);
+            return lines;
+        }
+
+        /// <summary>The line of the list nearest to the point in plan, with its place in the list.</summary>
+        public static Line GetNearLine(XYZ point, List<Line> lines, ref int index)
+        {
+            var line = GetNearLine(point, lines);
+            index = line == null ? -1 : lines.IndexOf(line);
+            return line;
+        }
+}
 }

@@ -1,3 +1,5 @@
+using System.Text;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -50,6 +52,62 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             var curve = location.Curve;
             location.Curve = curve.GetEndPoint(0).DistanceTo(from) <= curve.GetEndPoint(1).DistanceTo(from)
                 ? Line.CreateBound(to, curve.GetEndPoint(1)) : Line.CreateBound(curve.GetEndPoint(0), to);
+        }
+
+        /// <summary>
+        /// Joins two pipes with an elbow at the ends nearest each other (when those ends do not
+        /// meet, both are first brought to the corner their lines make). Null, with the reason in
+        /// the messages, when it cannot be made.
+        /// </summary>
+        public static FamilyInstance CreateElbowInstance(Document document, MEPCurve pipe1, MEPCurve pipe2, out StringBuilder catchMessage, out StringBuilder userMessage)
+        {
+            catchMessage = new StringBuilder();
+            userMessage = new StringBuilder();
+            try
+            {
+                var pair = (from a in pipe1.ConnectorManager.Connectors.Cast<Connector>()
+                            from b in pipe2.ConnectorManager.Connectors.Cast<Connector>()
+                            orderby a.Origin.DistanceTo(b.Origin)
+                            select new { a, b }).First();
+                if (!pair.a.Origin.IsAlmostEqualTo(pair.b.Origin, 1e-6))
+                {
+                    var corner = pipe1.GetCurve().GetLine().GetIntersectionPoint(pipe2.GetCurve().GetLine(), 0, true);
+                    if (corner == null)
+                    {
+                        userMessage.AddLine("管道" + pipe1.Id + "与" + pipe2.Id + "平行,无法生成弯头");
+                        return null;
+                    }
+                    MovePipeCon(pipe1, pair.a.Origin, corner);
+                    MovePipeCon(pipe2, pair.b.Origin, corner);
+                }
+                return document.Create.NewElbowFitting(pair.a, pair.b);
+            }
+            catch (Exception e)
+            {
+                catchMessage.AddLine(e.ExceptionMessage("生成弯头失败"));
+                userMessage.AddLine("管道" + pipe1.Id + "与" + pipe2.Id + "生成弯头失败");
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Splits the pipe at the point (on it): the pipe keeps its start and ends at the point; a
+        /// new pipe of its type, system, size and level runs from the point to its old end and takes
+        /// over what that end was joined to. The new pipe.
+        /// </summary>
+        public static Pipe BreakPipe(Document document, Pipe pipe, XYZ point)
+        {
+            var curve = pipe.GetCurve();
+            var end = pipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(curve.GetEndPoint(1))).First();
+            var joined = end.AllRefs.Cast<Connector>().ToList();
+            foreach (var other in joined) end.DisconnectFrom(other);
+            var systemTypeId = pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId();
+            var newPipe = Pipe.Create(document, systemTypeId, pipe.GetTypeId(), pipe.LevelId, point, curve.GetEndPoint(1));
+            newPipe.Diameter = pipe.Diameter;
+            ((LocationCurve)pipe.Location).Curve = Line.CreateBound(curve.GetEndPoint(0), point);
+            var newEnd = newPipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(curve.GetEndPoint(1))).First();
+            foreach (var other in joined) newEnd.ConnectTo(other);
+            return newPipe;
         }
 }
 }

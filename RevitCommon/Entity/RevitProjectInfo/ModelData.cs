@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
+{
+    /// <summary>A named value kept in an element's extensible storage, or a group of them (SubModelDatas).</summary>
+    public class ModelData
+    {
+        public string ParameterName { get; set; }
+        public string DateToStore { get; set; }
+        public SimpleType SimpleType { get; set; }
+        public List<ModelData> SubModelDatas { get; set; } = new List<ModelData>();
+    }
+}
