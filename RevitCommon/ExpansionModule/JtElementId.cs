@@ -12,5 +12,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The lists joined into one.</summary>
         public static List<T> MergeCollection<T>(this List<List<T>> lists) => lists.SelectMany(l => l).ToList();
+
+        /// <summary>A copy of a list that is already one collection.</summary>
+        public static List<T> MergeCollection<T>(this List<T> list) => list.ToList();
 }
 }

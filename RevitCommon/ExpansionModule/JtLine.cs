@@ -98,5 +98,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         private static XYZ FarEnd(Line line, XYZ point) =>
             line.GetEndPoint(0).DistanceTo(point) >= line.GetEndPoint(1).DistanceTo(point) ? line.GetEndPoint(0) : line.GetEndPoint(1);
+
+        /// <summary>The points where a line of the one list meets a line of the other.</summary>
+        public static List<XYZ> GetIntersection(this List<Line> lines, List<Line> others) => lines.SelectMany(l => l.GetIntersection(others)).ToList();
 }
 }

@@ -53,6 +53,9 @@ namespace Autodesk.Revit.Creation
             return fitting;
         }
 
+        public Autodesk.Revit.DB.Plumbing.FlexPipe NewFlexPipe(System.Collections.Generic.IList<XYZ> points, Autodesk.Revit.DB.Plumbing.FlexPipeType flexPipeType) =>
+            Autodesk.Revit.DB.Plumbing.FlexPipe.Create(document, points, flexPipeType);
+
         private FamilyInstance Place(XYZ location, FamilySymbol symbol, ElementId levelId, ElementId hostId)
         {
             if (!symbol.IsActive) throw new Exceptions.ArgumentException("The symbol is not active.");

@@ -35,5 +35,7 @@ namespace Autodesk.Revit.DB
         OST_Windows = -2000127,
         OST_ProjectInformation = -2000128,
         OST_TextNotes = -2000129,
+        OST_FlexPipeCurves = -2011001,
+        OST_StairsRuns = -2011002,
     }
 }

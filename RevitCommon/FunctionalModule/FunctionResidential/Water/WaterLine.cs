@@ -47,5 +47,19 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             index = line == null ? -1 : lines.IndexOf(line);
             return line;
         }
+
+        /// <summary>Makes the first line of the chain start at the point (the line given is that first line).</summary>
+        public static void SetLinesByFirst(Line first, List<Line> lines, XYZ point)
+        {
+            var i = lines.IndexOf(first);
+            lines[i < 0 ? 0 : i] = Line.CreateBound(point, first.GetEndPoint(1));
+        }
+
+        /// <summary>Makes the last line of the chain end at the point (the line given is that last line).</summary>
+        public static void SetLinesByLast(Line last, List<Line> lines, XYZ point)
+        {
+            var i = lines.LastIndexOf(last);
+            lines[i < 0 ? lines.Count - 1 : i] = Line.CreateBound(last.GetEndPoint(0), point);
+        }
 }
 }

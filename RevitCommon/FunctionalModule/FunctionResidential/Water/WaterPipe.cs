@@ -109,5 +109,15 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             foreach (var other in joined) newEnd.ConnectTo(other);
             return newPipe;
         }
+
+        /// <summary>
+        /// The first curve type of the kind ("软管" flexible pipe types, else pipe types) whose name
+        /// holds the name (any, when the name is empty), or null.
+        /// </summary>
+        public static MEPCurveType GetMEPCurveTypeByName(Document document, string kind, string name = "")
+        {
+            var type = kind.Contains("软管") ? typeof(FlexPipeType) : typeof(PipeType);
+            return new FilteredElementCollector(document).OfClass(type).Cast<MEPCurveType>().FirstOrDefault(t => string.IsNullOrEmpty(name) || t.Name.Contains(name));
+        }
 }
 }

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtWall
+    {
+        /// <summary>
+        /// The outer walls the plan shows: straight walls of its level with a room on one side of
+        /// them and none on the other. Each with its outer face, as a line at the level's height.
+        /// </summary>
+        public static Dictionary<ElementId, Curve> GetOutWallIdAndCurves(Document document, View view)
+        {
+            var result = new Dictionary<ElementId, Curve>();
+            var level = view.GenLevel;
+            var rooms = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.LevelId == level.Id && r.Area > 0).ToList();
+            foreach (var wall in new FilteredElementCollector(document, view.Id).OfClass(typeof(Wall)).Cast<Wall>())
+            {
+                if (!(wall.GetCurve() is Line line)) continue;
+                var middle = line.Evaluate(0.5, true).UniteZ(level.Elevation + 1 / 304.8);
+                var side = line.Direction.UniteZ(0).Normalize().CrossProduct(XYZ.BasisZ);
+                var reach = wall.Width / 2 + 100 / 304.8;
+                bool RoomAt(XYZ p) => rooms.Any(r => r.IsPointInRoom(p));
+                bool left = RoomAt(middle - side * reach), right = RoomAt(middle + side * reach);
+                if (left == right) continue;
+                var outward = right ? side.Negate() : side;
+                var offset = outward * (wall.Width / 2);
+                result[wall.Id] = Line.CreateBound((line.GetEndPoint(0) + offset).UniteZ(level.Elevation), (line.GetEndPoint(1) + offset).UniteZ(level.Elevation));
+            }
+            return result;
+        }
+
+        /// <summary>The outer faces of the plan's outer walls (see GetOutWallIdAndCurves), each with its wall's id.</summary>
+        public static Dictionary<Curve, ElementId> GetCurvesAndOutWallId(Document document, ViewPlan view) =>
+            GetOutWallIdAndCurves(document, view).ToDictionary(p => p.Value, p => p.Key);
+    }
+}
