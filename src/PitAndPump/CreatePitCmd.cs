@@ -818,6 +818,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                     // Assimilate merges every inner transaction into one undo step named by the
                     // group.
                     group.Assimilate();
+                    log.Error(catchMessage.ToString());
+                    JtTaskDialog.Show(TaskDialog, userMessage.ToString());
 
                 }
             }

@@ -17,7 +17,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// Creates a family and its types from a placeholder family file:
-        /// {"family", "category", "connectors": [...], "types": [{"name", "parameters"}]}.
+        /// {"family", "category", "connectors": [...], "instanceParameters": {...}, "types": [{"name", "parameters"}]}.
         /// </summary>
         internal static Family Load(Document doc, string name, JObject o)
         {
@@ -31,7 +31,8 @@ namespace Autodesk.Revit.DB
                 var def = new JObject
                 {
                     ["name"] = t["name"], ["category"] = family.CategoryValue.ToString(), ["family"] = family.Id.IntegerValue,
-                    ["parameters"] = t["parameters"], ["connectors"] = t["connectors"] ?? o["connectors"]
+                    ["parameters"] = t["parameters"], ["connectors"] = t["connectors"] ?? o["connectors"],
+                    ["instanceParameters"] = t["instanceParameters"] ?? o["instanceParameters"]
                 };
                 symbol.Read(def);
                 doc.AddElement(symbol);

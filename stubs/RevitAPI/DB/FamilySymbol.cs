@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
             FamilyId = ModelJson.Id(o["family"]);
             ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
             active = (bool?)o["active"] ?? false;
+            InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone() ?? new JObject();
         }
 
         protected internal override void Write(JObject o)
@@ -33,6 +34,10 @@ namespace Autodesk.Revit.DB
             o["family"] = FamilyId.IntegerValue;
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
+            if (InstanceParameters.Count > 0) o["instanceParameters"] = InstanceParameters.DeepClone();
         }
+
+        /// <summary>The instance parameters of the family, with the values a new instance starts with.</summary>
+        internal JObject InstanceParameters { get; set; } = new JObject();
     }
 }
