@@ -100,5 +100,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static bool IsFrontRoom(this Room room) => room.Name.Contains("前室");
 
         public static bool IsLobby(this Room room) => room.Name.Contains("大堂") || room.Name.Contains("门厅") || room.Name.Contains("大厅");
+
+        public static bool IsBedroom(this Room room) => room.Name.Contains("卧");
+
+        public static bool IsCloakRoom(this Room room) => room.Name.Contains("衣帽");
 }
 }

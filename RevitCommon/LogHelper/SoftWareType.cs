@@ -17,5 +17,7 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType RevitSoftware { get; } = new SoftWareType("RevitSoftware");
 
         public static SoftWareType Elec { get; } = new SoftWareType("Elec");
+
+        public static SoftWareType ECW_RESIDENTIAL { get; } = new SoftWareType("ECW_RESIDENTIAL");
     }
 }

@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using ObnoRex.RevitCommon.ExpansionModule;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.RevitCommon.LogHelper;
 
 namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util
@@ -16,24 +17,15 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util
     /// </summary>
     public static partial class CommonUtil
     {
-        /// <summary>The nominal diameters (mm) a supply pipe is sized to, and the flow speed (m/s) each may carry (GB 50015, 3.7.13).</summary>
-        private static readonly (int dn, double speed)[] SupplySizes =
-            { (15, 1.0), (20, 1.0), (25, 1.2), (32, 1.2), (40, 1.2), (50, 1.5), (65, 1.5), (80, 1.8), (100, 1.8), (150, 1.8) };
-
         /// <summary>
-        /// Sizes a supply pipe from the fixture load (supply equivalents) it carries: the design
-        /// flow of a dwelling pipe is q = 0.2·U·Ng with U = (1 + αc·(Ng−1)^0.49)/√Ng (GB 50015,
-        /// 3.7.4–3.7.5, αc = 0.01512 for an average outflow probability of 2.5 %); the pipe takes the
-        /// smallest diameter that carries q within its speed, written to "新管径" (mm) where the pipe
-        /// has it and set as its diameter. A load of 0 leaves the pipe as it is.
+        /// Sizes a supply pipe from the fixture load (supply equivalents) it carries
+        /// (WaterPipe.GetSupplyDiameter): the diameter is written to "新管径" (mm) where the pipe has
+        /// it and set as its diameter. A load of 0 leaves the pipe as it is.
         /// </summary>
         public static void SetPipeDiameterPar1(Element element, Element parent, double equivalent, List<ParentPipe> parentPipes)
         {
             if (!(element is Pipe pipe) || equivalent <= 0) return;
-            var u = Math.Min(1.0, (1 + 0.01512 * Math.Pow(Math.Max(equivalent - 1, 0), 0.49)) / Math.Sqrt(equivalent));
-            var flow = 0.2 * u * equivalent / 1000; // m³/s
-            var size = SupplySizes.FirstOrDefault(s => flow <= s.speed * Math.PI / 4 * Math.Pow(s.dn / 1000.0, 2));
-            var dn = size.dn == 0 ? SupplySizes.Last().dn : size.dn;
+            var dn = WaterPipe.GetSupplyDiameter(equivalent);
             pipe.LookupParameter("新管径")?.Set((double)dn);
             pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(dn.MmToFoot());
         }

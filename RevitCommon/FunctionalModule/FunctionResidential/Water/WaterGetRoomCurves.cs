@@ -41,5 +41,25 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             var corners = sides.Select((l, i) => l.GetIntersectionPoint(sides[(i + 1) % sides.Count], 0, true) ?? l.GetEndPoint(1)).ToList();
             return sides.Select((l, i) => (Curve)Line.CreateBound(corners[(i + sides.Count - 1) % sides.Count], corners[i])).ToList();
         }
-    }
+    
+
+        /// <summary>
+        /// The outline of a dwelling: the boundary pieces of its rooms that no other room of the
+        /// list shares (a wall between two of its rooms is inside). The floor is that of the rooms.
+        /// </summary>
+        public static List<Curve> GetRoomLineList(List<Autodesk.Revit.DB.Architecture.Room> rooms, Document document, int floor, out System.Text.StringBuilder message, out System.Text.StringBuilder errorMessage)
+        {
+            message = new System.Text.StringBuilder();
+            errorMessage = new System.Text.StringBuilder();
+            if (rooms == null || rooms.Count == 0)
+            {
+                errorMessage.AddLine("第" + floor + "层的户型没有房间");
+                return new List<Curve>();
+            }
+            var pieces = rooms.SelectMany(r => r.GetCurve().MergeCollection().Select(c => new { room = r, curve = c })).ToList();
+            return pieces.Where(p => !pieces.Any(o => o.room.Id != p.room.Id && o.curve.GetLine().IsCollinear(p.curve.GetLine(), 300 / 304.8)
+                                                   && o.curve.GetLine().GetParallelLinesPoint(p.curve.GetLine(), 0) != null))
+                         .Select(p => p.curve).ToList();
+        }
+}
 }

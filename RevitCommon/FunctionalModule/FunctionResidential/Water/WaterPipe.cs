@@ -119,5 +119,24 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             var type = kind.Contains("软管") ? typeof(FlexPipeType) : typeof(PipeType);
             return new FilteredElementCollector(document).OfClass(type).Cast<MEPCurveType>().FirstOrDefault(t => string.IsNullOrEmpty(name) || t.Name.Contains(name));
         }
+
+        /// <summary>The nominal diameters (mm) a supply pipe is sized to, and the flow speed (m/s) each may carry (GB 50015, 3.7.13).</summary>
+        private static readonly (int dn, double speed)[] SupplySizes =
+            { (15, 1.0), (20, 1.0), (25, 1.2), (32, 1.2), (40, 1.2), (50, 1.5), (65, 1.5), (80, 1.8), (100, 1.8), (150, 1.8) };
+
+        /// <summary>
+        /// The nominal diameter (mm) of a dwelling's supply pipe that carries the fixture load
+        /// (supply equivalents): the design flow is q = 0.2·U·Ng with U = (1 + αc·(Ng−1)^0.49)/√Ng
+        /// (GB 50015, 3.7.4–3.7.5, αc = 0.01512 for an average outflow probability of 2.5 %), and
+        /// the pipe is the smallest that carries q within its speed. 0 for no load.
+        /// </summary>
+        public static int GetSupplyDiameter(double equivalent)
+        {
+            if (equivalent <= 0) return 0;
+            var u = Math.Min(1.0, (1 + 0.01512 * Math.Pow(Math.Max(equivalent - 1, 0), 0.49)) / Math.Sqrt(equivalent));
+            var flow = 0.2 * u * equivalent / 1000; // m³/s
+            var size = SupplySizes.FirstOrDefault(s => flow <= s.speed * Math.PI / 4 * Math.Pow(s.dn / 1000.0, 2));
+            return size.dn == 0 ? SupplySizes.Last().dn : size.dn;
+        }
 }
 }
