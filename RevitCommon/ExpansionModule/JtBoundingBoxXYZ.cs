@@ -16,3 +16,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static XYZ GetCenterPoint(this BoundingBoxXYZ box) => (box.Min + box.Max) / 2;
     }
 }
+

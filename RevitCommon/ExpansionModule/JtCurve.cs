@@ -2,6 +2,7 @@ using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using System;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -169,5 +170,43 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 groups[i] = lines.Cast<T>().ToList();
             }
         }
+
+        /// <summary>The lines as curves.</summary>
+
+        /// <summary>
+        /// Joins the straight curves of the list that lie on one line and touch or overlap into
+        /// one line each, in place; the first curve's run comes first.
+        /// </summary>
+        public static void HandleCurves(this List<Curve> curves, ref StringBuilder message)
+        {
+            try
+            {
+                for (var i = 0; i < curves.Count; i++)
+                    for (var j = i + 1; j < curves.Count; j++)
+                    {
+                        if (!(curves[i] is Line a) || !(curves[j] is Line b) || !a.IsCollinear(b, 1e-4)) continue;
+                        var start = a.GetEndPoint(0);
+                        var direction = a.Direction.Normalize();
+                        var ts = new[] { a.GetEndPoint(0), a.GetEndPoint(1), b.GetEndPoint(0), b.GetEndPoint(1) }.Select(p => (p - start).DotProduct(direction)).ToList();
+                        if (Math.Max(ts[2], ts[3]) < Math.Min(ts[0], ts[1]) - 1e-4 || Math.Min(ts[2], ts[3]) > Math.Max(ts[0], ts[1]) + 1e-4) continue;
+                        curves[i] = Line.CreateBound(start + direction * ts.Min(), start + direction * ts.Max());
+                        curves.RemoveAt(j);
+                        j = i;
+                    }
+            }
+            catch (Exception e)
+            {
+                (message = message ?? new StringBuilder()).AddLine(e.ExceptionMessage());
+            }
+        }
+
+        /// <summary>Whether a curve of the one list meets a curve of the other.</summary>
+        public static bool IsCrocess(List<Curve> curves, List<Curve> others) =>
+            curves.Any(c => others.Any(o => c.Intersect(o) == SetComparisonResult.Overlap));
+
+        /// <summary>The curve with both ends at the height z.</summary>
+        public static Curve UniteZ(this Curve curve, double z) =>
+            curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - curve.GetEndPoint(0).Z)));
     }
 }
+

@@ -26,6 +26,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             ShowElements(new List<ElementId> { elementId }, uiDocument, viewName);
         /// <summary>The lists joined into one, in order.</summary>
         public static List<T> MergeCollection<T>(this List<List<T>> lists) => lists.SelectMany(l => l).ToList();
+        /// <summary>Whether the two ids name the same element.</summary>
+        public static bool IsEquals(this ElementId id, ElementId other) => other != null && id.IntegerValue == other.IntegerValue;
+
+        /// <summary>A copy of a list that is already one collection.</summary>
+        public static List<T> MergeCollection<T>(this List<T> list) => list.ToList();
     }
 }
+
 

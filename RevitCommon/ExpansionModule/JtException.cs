@@ -25,3 +25,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     }
 }
 
+

@@ -2,6 +2,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI.Selection;
 using ObnoRex.RevitCommon.Entity.RevitEnum;
+using System.Linq;
+using System.Collections.Generic;
+using System;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -19,5 +22,20 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
             public bool AllowReference(Reference reference, XYZ position) => false;
         }
+
+        private class SelectFilter : ISelectionFilter
+        {
+            private readonly Func<Element, bool> allow;
+            public SelectFilter(Func<Element, bool> allow) { this.allow = allow; }
+            public bool AllowElement(Element elem) => allow(elem);
+            public bool AllowReference(Reference reference, XYZ position) => false;
+        }
+    
+
+        /// <summary>The elements (not types) of the categories that the view shows.</summary>
+        public static List<Element> GetFilter(Document document, BuiltInCategory[] categories, ElementId viewId) =>
+            new FilteredElementCollector(document, viewId).WhereElementIsNotElementType()
+                .Where(e => e.Category != null && categories.Any(c => (int)c == e.Category.Id.IntegerValue)).ToList();
     }
 }
+

@@ -16,3 +16,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     }
 }
 
+

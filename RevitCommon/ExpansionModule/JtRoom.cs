@@ -12,14 +12,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
 
         /// <summary>The document's placed rooms (those with an area).</summary>
-        public static List<Room> GetRooms(Document document) =>
+        public static List<Room> GetRooms(this Document document) =>
             new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
 
         /// <summary>The room's name (without its number).</summary>
-        public static string GetName(Room room) => room.Name;
+        public static string GetName(this Room room) => room.Name;
 
         /// <summary>The walls bounding the room, per boundary loop in boundary order (a wall once per segment).</summary>
-        public static List<List<Wall>> GetBoundsIsWall(Room room, Document document) =>
+        public static List<List<Wall>> GetBoundsIsWall(this Room room, Document document) =>
             room.GetBoundarySegments(new SpatialElementBoundaryOptions())
                 .Select(l => l.Select(s => document.GetElement(s.ElementId)).OfType<Wall>().ToList()).ToList();
 
@@ -62,6 +62,72 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Room> GetVerticalRooms(Document document, XYZ point) =>
             new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>()
                 .Where(r => r.Level != null && r.IsPointInRoom(point.UniteZ(r.Level.Elevation + 0.01))).ToList();
+
+        /// <summary>Whether the point lies in the room in plan, whatever its height.</summary>
+        public static bool IsPointInRoomZ(this Room room, XYZ point) =>
+            room.IsPointInRoom(new XYZ(point.X, point.Y, (room.Level?.Elevation ?? 0) + 1 / 304.8));
+
+        public static bool IsKitchen(this Room room) => room.Name.Contains("厨");
+
+        public static bool IsBalcony(this Room room) => room.Name.Contains("阳台");
+
+        /// <summary>The walls that bound the room with the part of the boundary each one gives, one dictionary a boundary loop (the outer loop first).</summary>
+        public static List<Dictionary<Wall, Curve>> GetWallAndCurve(this Room room, Document document)
+        {
+            var result = new List<Dictionary<Wall, Curve>>();
+            foreach (var loop in room.GetBoundarySegments(new SpatialElementBoundaryOptions()))
+            {
+                var walls = new Dictionary<Wall, Curve>();
+                foreach (var segment in loop)
+                    if (document.GetElement(segment.ElementId) is Wall wall && !walls.ContainsKey(wall)) walls.Add(wall, segment.GetCurve());
+                result.Add(walls);
+            }
+            return result;
+        }
+
+        /// <summary>The ids of the elements that bound the room (its walls, separation lines ...).</summary>
+        public static List<ElementId> GetAllEles(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Select(s => s.ElementId)
+                .Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
+
+        /// <summary>The ids of the family instances that stand in the room (their point inside it in plan, on its level).</summary>
+        public static List<ElementId> GetAllElements(this Room room, Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(f => f.LevelId == room.LevelId && f.Location is LocationPoint lp && room.IsPointInRoomZ(lp.Point)).Select(f => f.Id).ToList();
+
+        /// <summary>The rooms of the list (ids) that share one of the bounding elements (ids) with the room.</summary>
+        public static List<ElementId> GetNearRoom(this Room room, Document document, List<ElementId> roomIds, List<ElementId> boundIds) =>
+            roomIds.Where(id => id != room.Id).Select(id => document.GetElement(id) as Room).Where(r => r != null && r.GetAllEles().Any(boundIds.Contains))
+                .Select(r => r.Id).ToList();
+
+        /// <summary>The doors and windows in the room's bounding walls that open into it or out of it.</summary>
+        public static List<FamilyInstance> GetDoorWindows(this Room room, Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(f => (f.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Doors || f.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+                            && new[] { f.FromRoom, f.ToRoom }.Any(r => r != null && r.Id == room.Id)).ToList();
+
+        public static bool IsStaircase(this Room room) => room.Name.Contains("楼梯");
+
+        public static bool IsStoreRoom(this Room room) => room.Name.Contains("储藏") || room.Name.Contains("库房") || room.Name.Contains("储物");
+
+        public static bool IsTubeWell(this Room room) => room.Name.Contains("管井") || room.Name.Contains("水井");
+
+        public static bool IsElevator(this Room room) => room.Name.Contains("电梯") && !room.Name.Contains("前室") && !room.Name.Contains("厅");
+
+        public static bool IsElectricRooms(this Room room) => room.Name.Contains("电井") || room.Name.Contains("强电") || room.Name.Contains("弱电") || room.Name.Contains("配电");
+
+        public static bool IsAisle(this Room room) => room.Name.Contains("过道") || room.Name.Contains("走道");
+
+        public static bool IsCorridor(this Room room) => room.Name.Contains("走廊");
+
+        public static bool IsFrontRoom(this Room room) => room.Name.Contains("前室");
+
+        public static bool IsLobby(this Room room) => room.Name.Contains("大堂") || room.Name.Contains("门厅") || room.Name.Contains("大厅");
+
+        public static bool IsBedroom(this Room room) => room.Name.Contains("卧");
+
+        public static bool IsCloakRoom(this Room room) => room.Name.Contains("衣帽");
     }
 }
+
 

@@ -13,3 +13,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     }
 }
 
+

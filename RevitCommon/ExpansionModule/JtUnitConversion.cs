@@ -13,6 +13,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Degrees to radians.</summary>
         public static double AngleToRadian(this double angle) => angle * Math.PI / 180;
+        private const double MmPerFoot = 304.8;
+
+        public static double GetMm2Foot(this int mm) => mm / MmPerFoot;
+
     }
 }
+
 

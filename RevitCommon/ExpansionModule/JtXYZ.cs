@@ -102,5 +102,68 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The point's plan coordinates.</summary>
         public static UV GetUV(XYZ point) => new UV(point.X, point.Y);
+
+        /// <summary>The foot of the point on the line, the line taken without ends.</summary>
+        public static XYZ GetProject(this XYZ point, Line line)
+        {
+            var origin = line.IsBound ? line.GetEndPoint(0) : line.Origin;
+            var direction = line.Direction.Normalize();
+            return origin + direction * (point - origin).DotProduct(direction);
+        }
+
+        /// <summary>The vertical (or given) axis through the point, as a line one foot long.</summary>
+        public static Line GetAxisRotation(this XYZ point, XYZ axis) => Line.CreateBound(point, point + axis.Normalize());
+
+        /// <summary>The vector turned by the angle (radians) about +Z: counterclockwise, or clockwise when asked.</summary>
+        public static XYZ GetRoteOration(this XYZ vector, double angle, bool clockwise = false) =>
+            Transform.CreateRotation(XYZ.BasisZ, clockwise ? -angle : angle).OfVector(vector);
+
+        /// <summary>
+        /// Whether the point lies inside the closed outline in plan (heights ignored); a point on
+        /// the outline counts as inside unless onEdge is false.
+        /// </summary>
+        public static bool IsInPolygon(this XYZ point, List<Curve> curves, bool onEdge = true)
+        {
+            var flat = point.UniteZ(0);
+            if (curves.Any(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z))).Distance(flat) <= 0.1 / 304.8)) return onEdge;
+            var inside = false;
+            foreach (var curve in curves)
+            {
+                var points = curve.Tessellate();
+                for (var i = 0; i + 1 < points.Count; i++)
+                {
+                    XYZ a = points[i], b = points[i + 1];
+                    if ((a.Y > flat.Y) != (b.Y > flat.Y) && flat.X < (b.X - a.X) * (flat.Y - a.Y) / (b.Y - a.Y) + a.X) inside = !inside;
+                }
+            }
+            return inside;
+        }
+
+        /// <summary>The point of the list nearest to the point.</summary>
+        public static XYZ GetNearPointByPoint(this XYZ point, List<XYZ> points) => points.OrderBy(p => p.DistanceTo(point)).FirstOrDefault();
+
+        /// <summary>
+        /// The wall whose curve lies nearest to the point, among the walls and boundary curves of
+        /// a room (one dictionary a boundary loop); its curve is handed back too.
+        /// </summary>
+        public static void GetWallByPoint(this XYZ point, List<Dictionary<Wall, Curve>> wallsCurves, ref Wall wall, ref Curve curve)
+        {
+            var flat = point.UniteZ(0);
+            var nearest = wallsCurves.SelectMany(d => d).OrderBy(p => p.Value.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -p.Value.GetEndPoint(0).Z))).Distance(flat)).FirstOrDefault();
+            if (nearest.Key == null) return;
+            wall = nearest.Key;
+            curve = nearest.Value;
+        }
+
+        /// <summary>The point written as text by XYZ.ToString ("(x, y, z)"), or null.</summary>
+        public static XYZ CovertXYZ(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text)) return null;
+            var parts = text.Trim().TrimStart('(').TrimEnd(')').Split(',');
+            if (parts.Length != 3) return null;
+            var n = parts.Select(p => double.Parse(p.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            return new XYZ(n[0], n[1], n[2]);
+        }
     }
 }
+

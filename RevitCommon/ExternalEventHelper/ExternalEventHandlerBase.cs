@@ -40,3 +40,4 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
     }
 }
 
+

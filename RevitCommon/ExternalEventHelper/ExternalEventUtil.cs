@@ -17,5 +17,6 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
         public BimTempData TempData { get; }
 
         public override string GetName() => "ExternalEventUtil";
+
     }
 }

@@ -14,5 +14,14 @@ namespace ObnoRex.RevitCommon.LogHelper
 
         public static SoftWareType Primary { get; } = new SoftWareType("Primary");
         public static SoftWareType ApartmentDesignToolKit { get; } = new SoftWareType("ApartmentDesignToolKit");
+
+        public static SoftWareType REVIT { get; } = new SoftWareType("REVIT");
+
+        public static SoftWareType RevitSoftware { get; } = new SoftWareType("RevitSoftware");
+
+        public static SoftWareType Elec { get; } = new SoftWareType("Elec");
+
+        public static SoftWareType ECW_RESIDENTIAL { get; } = new SoftWareType("ECW_RESIDENTIAL");
     }
 }
+

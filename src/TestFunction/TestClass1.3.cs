@@ -61,7 +61,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // replace the result of earlier ones.
                             for(int j = 0; j < selectLine.Count; j++)
                             {
-                                XYZ direction = CurveRelationUtil.GetDirectionByParallelDoubleLine(selectLine[j], FireHydrantCurve.GetLine(), out distance);//最近点到位置点
+                                XYZ direction = CurveRelationUtil.GetDirectionByParallelDoubleLine(selectLine[j], FireHydrantCurve.GetLine(), ref distance);//最近点到位置点
                                 if (distance < JtUnitConversion.MmToFoot(350))
                                 {
                                     Line offsetLine = tempLine.Move(direction, distance);

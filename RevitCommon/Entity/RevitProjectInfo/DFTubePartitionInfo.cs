@@ -9,3 +9,4 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         public string SectionName { get; set; }
     }
 }
+

@@ -18,3 +18,4 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         public string installRoomName { get; set; }
     }
 }
+

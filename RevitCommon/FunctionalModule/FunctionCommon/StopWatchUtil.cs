@@ -14,5 +14,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
             watch.Stop();
             Debug.WriteLine("耗时: " + watch.Elapsed.TotalSeconds + " s");
         }
+
+        public static double ShowTime() => watch.Elapsed.TotalSeconds;
     }
 }

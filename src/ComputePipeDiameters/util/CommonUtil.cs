@@ -8,7 +8,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util
     /// <summary>
     /// Helpers shared by the pipe-size and calculation-sheet commands.
     /// </summary>
-    public static class CommonUtil
+    public static partial class CommonUtil
     {
         /// <summary>
         /// Collects the network reachable from the connector into parentPipes (no pipe list to

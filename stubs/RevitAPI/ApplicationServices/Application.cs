@@ -21,5 +21,13 @@ namespace Autodesk.Revit.ApplicationServices
 
         /// <summary>The family library folders by name; none are set up outside Revit.</summary>
         public System.Collections.Generic.IDictionary<string, string> GetLibraryPaths() => new System.Collections.Generic.Dictionary<string, string>();
+
+        /// <summary>The shared parameter file of the session (none at first).</summary>
+        public string SharedParametersFilename { get; set; } = "";
+
+        /// <summary>The shared parameter file, or null when none is set or it does not exist.</summary>
+        public DefinitionFile OpenSharedParameterFile() =>
+            string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : new DefinitionFile(SharedParametersFilename);
     }
 }
+

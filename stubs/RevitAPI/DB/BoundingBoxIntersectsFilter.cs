@@ -12,5 +12,9 @@ namespace Autodesk.Revit.DB
             var box = e.get_BoundingBox(null);
             return box != null && new Outline(box.Min, box.Max).Intersects(outline, 0);
         }
+        private readonly double tolerance;
+        public BoundingBoxIntersectsFilter(Outline outline, double tolerance) : this(outline, tolerance, false) { }
+        public BoundingBoxIntersectsFilter(Outline outline, double tolerance, bool inverted) { this.outline = outline; this.tolerance = tolerance; Inverted = inverted; }
     }
 }
+

@@ -26,5 +26,11 @@ namespace Autodesk.Revit.DB
 
         public static void RotateElement(Document document, ElementId elementId, Line axis, double angle) =>
             document.GetElement(elementId).Location.Rotate(axis, angle);
+
+        public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation)
+        {
+            foreach (var id in elementsToMove) MoveElement(document, id, translation);
+        }
     }
 }
+

@@ -49,5 +49,7 @@ namespace Autodesk.Revit.DB
             o["head"] = ModelJson.Write(head);
             if (hasLeader) o["leader"] = true;
         }
+        private ElementId tagged = ElementId.InvalidElementId;
     }
 }
+

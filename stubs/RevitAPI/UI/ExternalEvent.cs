@@ -28,3 +28,4 @@ namespace Autodesk.Revit.UI
     }
 }
 
+

@@ -9,3 +9,4 @@ namespace Autodesk.Revit.UI
     }
 }
 
+

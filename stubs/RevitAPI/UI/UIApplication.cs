@@ -21,3 +21,4 @@ namespace Autodesk.Revit.UI
         internal static UIApplication Current { get; private set; }
     }
 }
+

@@ -1,6 +1,7 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using ObnoRex.RevitCommon.ExpansionModule;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 {
@@ -27,5 +28,19 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// <summary>The instance's connector with that id, or null.</summary>
         public static Connector GetInstanceConnector(FamilyInstance instance, int id) =>
             instance.MEPModel?.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault(c => c.Id == id);
+
+        /// <summary>As CreateInstance, hosted by the element (a wall, a pipe).</summary>
+        public static FamilyInstance CreateFamilyInstance(Document document, XYZ point, FamilySymbol symbol, Element host, Level level, double offset = -1)
+        {
+            var instance = document.Create.NewFamilyInstance(point, symbol, host, level, StructuralType.NonStructural);
+            SetOffset(instance, offset);
+            return instance;
+        }
+
+        private static void SetOffset(FamilyInstance instance, double offset)
+        {
+            if (offset != -1) instance.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM)?.Set(offset);
+        }
     }
 }
+

@@ -11,3 +11,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
                 .FirstOrDefault(s => s.Name == name || s.FamilyName == name);
     }
 }
+

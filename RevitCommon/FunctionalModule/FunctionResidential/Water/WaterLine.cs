@@ -85,5 +85,32 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             b = new XYZ(System.Math.Round(b.X, digits), System.Math.Round(b.Y, digits), System.Math.Round(b.Z, digits));
             return a.DistanceTo(b) > 0.001 ? Line.CreateBound(a, b) : null;
         }
+        /// <summary>Puts every curve of the list at the height z, in place.</summary>
+        public static List<Curve> SetCurvesZ(this List<Curve> curves, double z)
+        {
+            for (var i = 0; i < curves.Count; i++) curves[i] = curves[i].UniteZ(z);
+            return curves;
+        }
+
+        /// <summary>The line of the list nearest to the point in plan.</summary>
+        public static Line GetNearLine(XYZ point, List<Line> lines) =>
+            lines.OrderBy(l => l.UniteZ(0).Distance(point.UniteZ(0))).FirstOrDefault();
+    
+
+        /// <summary>Puts every line of the list at the height z, in place.</summary>
+        public static List<Line> SetCurvesZ(this List<Line> lines, double z)
+        {
+            for (var i = 0; i < lines.Count; i++) lines[i] = lines[i].UniteZ(z);
+            return lines;
+        }
+
+        /// <summary>The line of the list nearest to the point in plan, with its place in the list.</summary>
+        public static Line GetNearLine(XYZ point, List<Line> lines, ref int index)
+        {
+            var line = GetNearLine(point, lines);
+            index = line == null ? -1 : lines.IndexOf(line);
+            return line;
+        }
     }
 }
+

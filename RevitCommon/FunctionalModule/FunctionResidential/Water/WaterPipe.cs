@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Plumbing;
 using ObnoRex.RevitCommon.ExpansionModule;
+using System;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 {
@@ -65,5 +66,69 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
                 return null;
             }
         }
+    
+
+        /// <summary>The piping system type whose name holds the name, or null.</summary>
+        public static PipingSystemType GetMepSystemTypeByName(Document document, string name) =>
+            new FilteredElementCollector(document).OfClass(typeof(PipingSystemType)).Cast<PipingSystemType>().FirstOrDefault(t => t.Name.Contains(name));
+
+        /// <summary>Moves the pipe's end that lies at (or nearest) the point from to the point to.</summary>
+        public static void MovePipeCon(MEPCurve pipe, XYZ from, XYZ to)
+        {
+            var location = (LocationCurve)pipe.Location;
+            var curve = location.Curve;
+            location.Curve = curve.GetEndPoint(0).DistanceTo(from) <= curve.GetEndPoint(1).DistanceTo(from)
+                ? Line.CreateBound(to, curve.GetEndPoint(1)) : Line.CreateBound(curve.GetEndPoint(0), to);
+        }
+
+        /// <summary>
+        /// Splits the pipe at the point (on it): the pipe keeps its start and ends at the point; a
+        /// new pipe of its type, system, size and level runs from the point to its old end and takes
+        /// over what that end was joined to. The new pipe.
+        /// </summary>
+        public static Pipe BreakPipe(Document document, Pipe pipe, XYZ point)
+        {
+            var curve = pipe.GetCurve();
+            var end = pipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(curve.GetEndPoint(1))).First();
+            var joined = end.AllRefs.Cast<Connector>().ToList();
+            foreach (var other in joined) end.DisconnectFrom(other);
+            var systemTypeId = pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId();
+            var newPipe = Pipe.Create(document, systemTypeId, pipe.GetTypeId(), pipe.LevelId, point, curve.GetEndPoint(1));
+            newPipe.Diameter = pipe.Diameter;
+            ((LocationCurve)pipe.Location).Curve = Line.CreateBound(curve.GetEndPoint(0), point);
+            var newEnd = newPipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(curve.GetEndPoint(1))).First();
+            foreach (var other in joined) newEnd.ConnectTo(other);
+            return newPipe;
+        }
+
+        /// <summary>
+        /// The first curve type of the kind ("软管" flexible pipe types, else pipe types) whose name
+        /// holds the name (any, when the name is empty), or null.
+        /// </summary>
+        public static MEPCurveType GetMEPCurveTypeByName(Document document, string kind, string name = "")
+        {
+            var type = kind.Contains("软管") ? typeof(FlexPipeType) : typeof(PipeType);
+            return new FilteredElementCollector(document).OfClass(type).Cast<MEPCurveType>().FirstOrDefault(t => string.IsNullOrEmpty(name) || t.Name.Contains(name));
+        }
+
+        /// <summary>The nominal diameters (mm) a supply pipe is sized to, and the flow speed (m/s) each may carry (GB 50015, 3.7.13).</summary>
+        private static readonly (int dn, double speed)[] SupplySizes =
+            { (15, 1.0), (20, 1.0), (25, 1.2), (32, 1.2), (40, 1.2), (50, 1.5), (65, 1.5), (80, 1.8), (100, 1.8), (150, 1.8) };
+
+        /// <summary>
+        /// The nominal diameter (mm) of a dwelling's supply pipe that carries the fixture load
+        /// (supply equivalents): the design flow is q = 0.2·U·Ng with U = (1 + αc·(Ng−1)^0.49)/√Ng
+        /// (GB 50015, 3.7.4–3.7.5, αc = 0.01512 for an average outflow probability of 2.5 %), and
+        /// the pipe is the smallest that carries q within its speed. 0 for no load.
+        /// </summary>
+        public static int GetSupplyDiameter(double equivalent)
+        {
+            if (equivalent <= 0) return 0;
+            var u = Math.Min(1.0, (1 + 0.01512 * Math.Pow(Math.Max(equivalent - 1, 0), 0.49)) / Math.Sqrt(equivalent));
+            var flow = 0.2 * u * equivalent / 1000; // m³/s
+            var size = SupplySizes.FirstOrDefault(s => flow <= s.speed * Math.PI / 4 * Math.Pow(s.dn / 1000.0, 2));
+            return size.dn == 0 ? SupplySizes.Last().dn : size.dn;
+        }
     }
 }
+

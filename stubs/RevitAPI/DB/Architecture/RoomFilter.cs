@@ -7,3 +7,4 @@ namespace Autodesk.Revit.DB.Architecture
         internal override bool Test(Element e) => e is Room;
     }
 }
+

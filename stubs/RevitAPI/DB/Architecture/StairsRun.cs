@@ -1,5 +1,7 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB.Architecture): StairsRun, plain, for running the add-in outside Revit.
 using Newtonsoft.Json.Linq;
+// Stand-in for the Revit API (Autodesk.Revit.DB.Architecture): StairsRun, plain, for running the add-in outside Revit.
+using System.Linq;
 
 namespace Autodesk.Revit.DB.Architecture
 {
@@ -26,5 +28,20 @@ namespace Autodesk.Revit.DB.Architecture
             base.Write(o);
             if (StairsId != ElementId.InvalidElementId) o["stairs"] = StairsId.IntegerValue;
         }
+
+        public double ActualRunWidth => LookupParameter("宽度")?.AsDouble() ?? 0;
+
+        protected internal override BoundingBoxXYZ GetBox()
+        {
+            if (!(Location is LocationCurve lc)) return null;
+            var half = ActualRunWidth / 2;
+            var points = lc.Curve.Tessellate();
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X) - half, points.Min(p => p.Y) - half, points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X) + half, points.Max(p => p.Y) + half, points.Max(p => p.Z)),
+            };
+        }
     }
 }
+

@@ -15,3 +15,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         public bool[,] Blocked { get; set; }
     }
 }
+

@@ -4,5 +4,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
     {
         /// <summary>Millimetres to feet (Revit's internal length unit).</summary>
         public static double ToFoot(this double mm) => mm / 304.8;
+
+        public static double ToMm(double foot) => foot * 304.8;
     }
 }
