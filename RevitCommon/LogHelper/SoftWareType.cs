@@ -11,5 +11,8 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType Revit { get; } = new SoftWareType("Revit");
 
         public override string ToString() => Name;
+
+        public static SoftWareType Arch { get; } = new SoftWareType("Arch");
+        public static SoftWareType Creat { get; } = new SoftWareType("Creat");
     }
 }

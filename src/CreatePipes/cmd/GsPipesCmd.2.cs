@@ -26,7 +26,6 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GetWaterRoomRectangle.
 
 namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 {
-    [Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
     public partial class GsPipesCmd : YjBaseCommand
     {
        

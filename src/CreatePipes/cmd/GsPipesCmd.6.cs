@@ -34,7 +34,6 @@ using ObnoRex.ResidentialArchMonomer.TestFunction;
 
 namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 {
-    [Transaction(TransactionMode.Manual)]
 
     public partial class GsPipesCmd : YjBaseCommand
     {

@@ -21,7 +21,6 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
     /// <summary>
     ///     管井接管
     /// </summary>
-    [TransactionAttribute(TransactionMode.Manual)]
     public partial class TubeWellBranchCmd : YjBaseCommand
     {
         /// <summary>

@@ -1,5 +1,8 @@
 // Stand-in for the Revit API (Autodesk.Revit.Creation): Document, whose creation calls add elements to the in-memory model.
+using System;
+using System.Linq;
 using Autodesk.Revit.DB;
+using Newtonsoft.Json.Linq;
 using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.Creation
@@ -34,6 +37,54 @@ namespace Autodesk.Revit.Creation
             document.AddElement(instance);
             instance.LevelId = levelId;
             return instance;
+        }
+
+        /// <summary>
+        /// An elbow joining two pipe ends: an instance of the document's first pipe-fitting type (one whose
+        /// name holds "弯头" first), placed where the two pipes' lines meet, with one connector toward each pipe.
+        /// The pipe ends are moved to that point and connected to the elbow.
+        /// </summary>
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) =>
+            NewFitting("弯头", connector1, connector2);
+
+        private FamilyInstance NewFitting(string name, params Connector[] ends)
+        {
+            var symbols = document.Elements.OfType<FamilySymbol>().Where(s => s.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting).ToList();
+            var symbol = symbols.FirstOrDefault(s => (s.Name + s.FamilyName).Contains(name)) ?? symbols.FirstOrDefault()
+                ?? throw new Exceptions.InvalidOperationException("No pipe fitting type is loaded.");
+            var curves = ends.Select(c => (MEPCurve)c.Owner).ToList();
+            var a = ((LocationCurve)curves[0].Location).Curve;
+            var b = ((LocationCurve)curves[1].Location).Curve;
+            var point = Meet(a, b) ?? ends[0].Origin;
+            var definitions = new JArray();
+            foreach (var end in ends)
+            {
+                var curve = ((LocationCurve)end.Owner.Location).Curve;
+                var far = curve.GetEndPoint(1 - end.Id);
+                ((LocationCurve)end.Owner.Location).Curve = end.Id == 0 ? Line.CreateBound(point, far) : Line.CreateBound(far, point);
+                definitions.Add(new JObject
+                {
+                    ["origin"] = new JArray(0.0, 0.0, 0.0),
+                    ["direction"] = new JArray((far - point).Normalize().X, (far - point).Normalize().Y, (far - point).Normalize().Z),
+                    ["radius"] = end.Radius,
+                });
+            }
+            if (!symbol.IsActive) symbol.Activate();
+            var fitting = Place(point, symbol, ends[0].Owner.LevelId, ElementId.InvalidElementId);
+            fitting.MakeConnectors(definitions);
+            for (int i = 0; i < ends.Length; i++) fitting.MEPModel.ConnectorManager.Lookup(i).ConnectTo(ends[i]);
+            return fitting;
+        }
+
+        /// <summary>Where the unbounded lines of two curves meet (their closest point), or null when parallel.</summary>
+        private static XYZ Meet(Curve a, Curve b)
+        {
+            XYZ p = a.GetEndPoint(0), d = (a.GetEndPoint(1) - p).Normalize(), q = b.GetEndPoint(0), e = (b.GetEndPoint(1) - q).Normalize();
+            var w = p - q;
+            double bb = d.DotProduct(e), dd = d.DotProduct(w), ee = e.DotProduct(w), den = 1 - bb * bb;
+            if (Math.Abs(den) < 1e-9) return null;
+            var s = (bb * ee - dd) / den;
+            return p + d * s;
         }
     }
 }

@@ -24,6 +24,18 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             }).ToList();
         }
 
+        /// <summary>The piping system type of that name, or null.</summary>
+        public static MEPSystemType GetMepSystemTypeByName(Document document, string name) =>
+            new FilteredElementCollector(document).OfClass(typeof(PipingSystemType)).Cast<MEPSystemType>().FirstOrDefault(t => t.Name == name);
+
+        /// <summary>The pipe or duct type of that family ("管道类型" for pipe types) and name, or null.</summary>
+        public static MEPCurveType GetMEPCurveTypeByName(Document document, string familyName, string name) =>
+            new FilteredElementCollector(document).OfClass(typeof(MEPCurveType)).Cast<MEPCurveType>().FirstOrDefault(t => t.FamilyName == familyName && t.Name == name);
+
+        /// <summary>Sets the diameter (feet) of a pipe.</summary>
+        public static void UpdateMepCurveDiameter(MEPCurve mepCurve, double diameter) =>
+            mepCurve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(diameter);
+
         private static Curve UniteCurveZ0(this Curve curve) =>
             curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -curve.GetEndPoint(0).Z)));
     }

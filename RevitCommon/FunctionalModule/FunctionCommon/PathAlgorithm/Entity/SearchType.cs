@@ -1,0 +1,12 @@
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity
+{
+    /// <summary>
+    /// How SafePath searches. Normal weighs each bend so the route keeps few elbows; Fast does not and lets
+    /// the heuristic lead, so it expands fewer cells.
+    /// </summary>
+    public enum SearchType
+    {
+        Normal,
+        Fast,
+    }
+}

@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
+{
+    /// <summary>
+    /// Finds pipe routes in plan: GetMapData lays a grid over the area bounded by the given curves (the room
+    /// outlines), GetPath runs an A* search on it and returns the route as straight runs.
+    /// </summary>
+    public static class SafePath
+    {
+        /// <summary>Side of a grid cell, in mm.</summary>
+        public const double CellSizeMm = 50;
+
+        /// <summary>
+        /// The grid over the area the curves enclose (a point is inside when a ray from it crosses the curves
+        /// an odd number of times). A cell is free when its centre is inside and at least half of
+        /// clearWidth (mm) from every curve. With a seed point only the free cells joined to the seed's cell
+        /// stay free.
+        /// </summary>
+        public static MapDataInfo GetMapData(Document document, ViewPlan viewPlan, List<Curve> curves, double clearWidth, XYZ seed = null)
+        {
+            var step = CellSizeMm / 304.8;
+            var points = curves.SelectMany(c => c.Tessellate()).ToList();
+            double minX = points.Min(p => p.X), minY = points.Min(p => p.Y), maxX = points.Max(p => p.X), maxY = points.Max(p => p.Y);
+            var z = viewPlan?.GenLevel?.Elevation ?? points[0].Z;
+            var map = new MapDataInfo
+            {
+                Origin = new XYZ(minX, minY, z),
+                Step = step,
+                Z = z,
+                Column = Math.Max(1, (int)Math.Ceiling((maxX - minX) / step)),
+                Row = Math.Max(1, (int)Math.Ceiling((maxY - minY) / step)),
+            };
+            map.PointGroups = new bool[map.Column, map.Row];
+            var segments = curves.SelectMany(c =>
+            {
+                var t = c.Tessellate();
+                return Enumerable.Range(0, t.Count - 1).Select(i => (a: t[i], b: t[i + 1]));
+            }).ToList();
+            var half = clearWidth / 2 / 304.8;
+            for (int i = 0; i < map.Column; i++)
+                for (int j = 0; j < map.Row; j++)
+                {
+                    var p = map.GetPoint(i, j);
+                    map.PointGroups[i, j] = IsInside(p, segments) && segments.All(s => DistanceToSegment(p, s.a, s.b) >= half);
+                }
+            if (seed != null) KeepRegionOf(map, seed);
+            return map;
+        }
+
+        /// <summary>
+        /// The route from start to end through the free cells of the map (A*, four directions). Start and end
+        /// are moved to the nearest free cell; where that moves them, a first or last run joins the given
+        /// point. Runs lie at the height of start. Null when no route exists.
+        /// </summary>
+        public static List<AstirsLine> GetPath(Document document, XYZ start, XYZ end, MapDataInfo mapData, double clearWidth, SearchType searchType = SearchType.Normal)
+        {
+            if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return null;
+            var cells = AStar(mapData, sc, sr, ec, er, searchType == SearchType.Normal ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            if (cells == null) return null;
+            var mid = new List<XYZ> { mapData.GetPoint(cells[0].c, cells[0].r) };
+            for (int k = 1; k < cells.Count - 1; k++)
+            {
+                var (c0, r0) = cells[k - 1];
+                var (c1, r1) = cells[k];
+                var (c2, r2) = cells[k + 1];
+                if (c1 - c0 != c2 - c1 || r1 - r0 != r2 - r1) mid.Add(mapData.GetPoint(c1, r1));
+            }
+            if (cells.Count > 1) mid.Add(mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r));
+            // The first and last runs are shifted (by less than a cell) onto the line of the given point, so
+            // that the joining runs keep the route square.
+            if (mid.Count > 1)
+            {
+                AlignRun(mid, 0, 1, start, mapData.Step);
+                AlignRun(mid, mid.Count - 1, mid.Count - 2, end, mapData.Step);
+            }
+            var corners = new List<XYZ> { start };
+            corners.AddRange(mid);
+            corners.Add(end);
+            corners = corners.Select(p => new XYZ(p.X, p.Y, start.Z)).ToList();
+            var lines = new List<AstirsLine>();
+            var tolerance = 1 / 304.8;
+            // Corners on a straight line (a joining run that goes on, or steps back, along the next run) are dropped.
+            var kept = new List<XYZ>();
+            foreach (var p in corners)
+            {
+                if (kept.Count > 0 && kept[kept.Count - 1].DistanceTo(p) < tolerance) continue;
+                if (kept.Count > 1)
+                {
+                    var d1 = (kept[kept.Count - 1] - kept[kept.Count - 2]).Normalize();
+                    var d2 = (p - kept[kept.Count - 1]).Normalize();
+                    if (Math.Abs(Math.Abs(d1.DotProduct(d2)) - 1) < 1e-9) kept.RemoveAt(kept.Count - 1);
+                }
+                kept.Add(p);
+            }
+            for (int k = 1; k < kept.Count; k++) lines.Add(new AstirsLine(kept[k - 1], kept[k]));
+            return lines;
+        }
+
+        private static void AlignRun(List<XYZ> mid, int i, int j, XYZ point, double step)
+        {
+            if (Math.Abs(mid[i].Y - mid[j].Y) < 1e-9 && Math.Abs(point.Y - mid[i].Y) <= step)
+            {
+                mid[i] = new XYZ(mid[i].X, point.Y, mid[i].Z);
+                mid[j] = new XYZ(mid[j].X, point.Y, mid[j].Z);
+            }
+            else if (Math.Abs(mid[i].X - mid[j].X) < 1e-9 && Math.Abs(point.X - mid[i].X) <= step)
+            {
+                mid[i] = new XYZ(point.X, mid[i].Y, mid[i].Z);
+                mid[j] = new XYZ(point.X, mid[j].Y, mid[j].Z);
+            }
+        }
+
+        private static List<(int c, int r)> AStar(MapDataInfo map, int sc, int sr, int ec, int er, double turnCost, double heuristicWeight)
+        {
+            int[] dc = { 1, -1, 0, 0 }, dr = { 0, 0, 1, -1 };
+            // A state is a cell and the direction the route entered it by (4 = start), so bends can be charged.
+            int Key(int c, int r, int d) => ((c * map.Row) + r) * 5 + d;
+            var g = new Dictionary<int, double>();
+            var parent = new Dictionary<int, int>();
+            var open = new SortedSet<(double f, int n, int key)>();
+            int counter = 0;
+            var startKey = Key(sc, sr, 4);
+            g[startKey] = 0;
+            open.Add((Heuristic(sc, sr, ec, er) * heuristicWeight, counter++, startKey));
+            var closed = new HashSet<int>();
+            while (open.Count > 0)
+            {
+                var current = open.Min;
+                open.Remove(current);
+                var key = current.key;
+                if (!closed.Add(key)) continue;
+                int d = key % 5, cell = key / 5, c = cell / map.Row, r = cell % map.Row;
+                if (c == ec && r == er)
+                {
+                    var cells = new List<(int, int)>();
+                    for (var k = key; ; k = parent[k])
+                    {
+                        cells.Add(((k / 5) / map.Row, (k / 5) % map.Row));
+                        if (!parent.ContainsKey(k)) break;
+                    }
+                    cells.Reverse();
+                    return cells;
+                }
+                for (int n = 0; n < 4; n++)
+                {
+                    int nc = c + dc[n], nr = r + dr[n];
+                    if (!map.IsFree(nc, nr)) continue;
+                    var nk = Key(nc, nr, n);
+                    if (closed.Contains(nk)) continue;
+                    var cost = g[key] + 1 + (d != 4 && d != n ? turnCost : 0);
+                    if (g.TryGetValue(nk, out var old) && old <= cost) continue;
+                    g[nk] = cost;
+                    parent[nk] = key;
+                    open.Add((cost + Heuristic(nc, nr, ec, er) * heuristicWeight, counter++, nk));
+                }
+            }
+            return null;
+        }
+
+        private static double Heuristic(int c, int r, int ec, int er) => Math.Abs(c - ec) + Math.Abs(r - er);
+
+        private static bool NearestFree(MapDataInfo map, XYZ point, out int column, out int row)
+        {
+            map.GetCell(point, out column, out row);
+            if (map.IsFree(column, row)) return true;
+            var best = double.MaxValue;
+            int bc = -1, br = -1;
+            for (int i = 0; i < map.Column; i++)
+                for (int j = 0; j < map.Row; j++)
+                {
+                    if (!map.PointGroups[i, j]) continue;
+                    var p = map.GetPoint(i, j);
+                    var dist = Math.Pow(p.X - point.X, 2) + Math.Pow(p.Y - point.Y, 2);
+                    if (dist < best) { best = dist; bc = i; br = j; }
+                }
+            column = bc;
+            row = br;
+            return bc >= 0;
+        }
+
+        private static void KeepRegionOf(MapDataInfo map, XYZ seed)
+        {
+            if (!NearestFree(map, seed, out var c0, out var r0)) return;
+            var keep = new bool[map.Column, map.Row];
+            var queue = new Queue<(int, int)>();
+            queue.Enqueue((c0, r0));
+            keep[c0, r0] = true;
+            while (queue.Count > 0)
+            {
+                var (c, r) = queue.Dequeue();
+                foreach (var (nc, nr) in new[] { (c + 1, r), (c - 1, r), (c, r + 1), (c, r - 1) })
+                    if (map.IsFree(nc, nr) && !keep[nc, nr]) { keep[nc, nr] = true; queue.Enqueue((nc, nr)); }
+            }
+            map.PointGroups = keep;
+        }
+
+        private static bool IsInside(XYZ p, List<(XYZ a, XYZ b)> segments)
+        {
+            var inside = false;
+            foreach (var (a, b) in segments)
+                if ((a.Y > p.Y) != (b.Y > p.Y) && p.X < a.X + (p.Y - a.Y) * (b.X - a.X) / (b.Y - a.Y))
+                    inside = !inside;
+            return inside;
+        }
+
+        private static double DistanceToSegment(XYZ p, XYZ a, XYZ b)
+        {
+            double dx = b.X - a.X, dy = b.Y - a.Y, len2 = dx * dx + dy * dy;
+            var t = len2 == 0 ? 0 : Math.Max(0, Math.Min(1, ((p.X - a.X) * dx + (p.Y - a.Y) * dy) / len2));
+            double x = a.X + t * dx - p.X, y = a.Y + t * dy - p.Y;
+            return Math.Sqrt(x * x + y * y);
+        }
+    }
+}

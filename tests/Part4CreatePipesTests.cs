@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part4CreatePipesTests
+    {
+
+        private static int[][] PipeLines(Example.RunResult r) =>
+            r.Added.Where(o => (string)o["class"] == "Pipe")
+                .Select(o => o["curve"]["line"].SelectMany(p => p.Select(v => (int)System.Math.Round((double)v * 304.8))).ToArray()).ToArray();
+
+        [Fact]
+        public void TubeWellToIndoorRoutesOneColdBranchFromTheShaftRiserToEachEntryDoor()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p4-tubewell-to-indoor.json"), "TubeWellToIndoor");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            // Riser at (400,400), out through the shaft door at x=750, along the corridor at y=1700, into door A
+            // (x=2000) at 300 mm and door B (x=6000) one branch spacing higher.
+            Assert.Equal(new[]
+            {
+                new[] { 400, 400, 300, 400, 900, 300 }, new[] { 400, 900, 300, 750, 900, 300 }, new[] { 750, 900, 300, 750, 1700, 300 },
+                new[] { 750, 1700, 300, 2000, 1700, 300 }, new[] { 2000, 1700, 300, 2000, 3100, 300 },
+                new[] { 400, 400, 400, 400, 900, 400 }, new[] { 400, 900, 400, 750, 900, 400 }, new[] { 750, 900, 400, 750, 1700, 400 },
+                new[] { 750, 1700, 400, 6000, 1700, 400 }, new[] { 6000, 1700, 400, 6000, 3100, 400 },
+            }, PipeLines(r));
+            var pipes = r.Added.Where(o => (string)o["class"] == "Pipe").ToList();
+            Assert.All(pipes, p => Assert.Equal(20, (int)System.Math.Round((double)p["diameter"] * 304.8)));
+            Assert.All(pipes, p => Assert.Equal("PP-R", r.Document.GetElement(new ElementId((int)p["type"])).Name));
+            Assert.All(pipes, p => Assert.Equal("家用冷水", r.Document.GetElement(new ElementId((int)p["system"])).Name));
+            // An elbow at each of the four bends of each branch, joined to both pipes.
+            var elbows = r.Added.Where(o => (string)o["category"] == "OST_PipeFitting").ToList();
+            Assert.Equal(8, elbows.Count);
+            Assert.All(elbows, e => Assert.All(e["connectors"], c => Assert.Single(c["links"])));
+        }
+
+        [Fact]
+        public void TubeWellToIndoorWithoutARiserInTheShaftCreatesNothing()
+        {
+            var model = AddIn.ModelWith("p4-tubewell-to-indoor.json", m => ((JArray)m["elements"]).Cast<JObject>().First(e => (string)e["class"] == "Pipe").Remove());
+            var r = AddIn.Host.Run(model, "TubeWellToIndoor");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Added);
+        }
+
+        private static List<Curve> Loop(params double[] xy)
+        {
+            var points = Enumerable.Range(0, xy.Length / 2).Select(k => new XYZ(xy[2 * k] / 304.8, xy[2 * k + 1] / 304.8, 0)).ToList();
+            return points.Select((p, k) => (Curve)Line.CreateBound(p, points[(k + 1) % points.Count])).ToList();
+        }
+
+        [Fact]
+        public void SafePathGoesRoundTheCornerOfAnLShapedRoomKeepingClearOfTheWalls()
+        {
+            // An L: a 2000 x 1000 strip along X with a 1000 x 2000 arm up at its right end.
+            var map = SafePath.GetMapData(null, null, Loop(0, 0, 2000, 0, 2000, 3000, 1000, 3000, 1000, 1000, 0, 1000), 200);
+            var path = SafePath.GetPath(null, new XYZ(200 / 304.8, 500 / 304.8, 0), new XYZ(1500 / 304.8, 2800 / 304.8, 0), map, 200);
+
+            var corners = new[] { path[0].Start }.Concat(path.Select(l => l.End)).Select(p => new[] { (int)System.Math.Round(p.X * 304.8), (int)System.Math.Round(p.Y * 304.8) }).ToArray();
+            Assert.Equal(new[] { new[] { 200, 500 }, new[] { 1500, 500 }, new[] { 1500, 2800 } }, corners);
+            // Start and end out of reach of the grid (the wall clearance): no route.
+            var split = SafePath.GetMapData(null, null, Loop(0, 0, 1000, 0, 1000, 1000, 0, 1000).Concat(Loop(3000, 0, 4000, 0, 4000, 1000, 3000, 1000)).ToList(), 200);
+            Assert.Null(SafePath.GetPath(null, new XYZ(500 / 304.8, 500 / 304.8, 0), new XYZ(3500 / 304.8, 500 / 304.8, 0), split, 200));
+        }
+    }
+}
