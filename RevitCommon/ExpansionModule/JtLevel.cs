@@ -9,5 +9,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The document's levels, lowest first.</summary>
         public static List<Element> GetLevels(Document document) =>
             new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).Cast<Element>().ToList();
+
+        /// <summary>The next level above this one, or null for the top level.</summary>
+        public static Level GetTopLevel(Level level, Document document) =>
+            GetLevels(document).Cast<Level>().FirstOrDefault(l => l.Elevation > level.Elevation + 1e-9);
     }
 }

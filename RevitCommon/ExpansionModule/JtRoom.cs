@@ -10,5 +10,24 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The placed rooms (those with an area) that the plan shows.</summary>
         public static List<Room> GetRooms(Document document, ViewPlan viewPlan) =>
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
+
+        /// <summary>The rooms on every level whose plan holds the point (the rooms stacked above and below it).</summary>
+        public static List<Room> GetVerticalRooms(Document document, XYZ point) =>
+            new FilteredElementCollector(document).OfClass(typeof(Room)).Cast<Room>()
+                .Where(r => r.Level != null && r.IsPointInRoom(new XYZ(point.X, point.Y, r.Level.Elevation + 1 / 304.8)))
+                .OrderBy(r => r.Level.Elevation).ToList();
+
+        /// <summary>The room's boundary loops.</summary>
+        public static List<List<Curve>> GetCurve(Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.GetCurve()).ToList()).ToList();
+
+        /// <summary>The doors that open into the room (on its level, with the room on one side).</summary>
+        public static List<FamilyInstance> GetDoors(Room room, Document document) =>
+            new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Doors).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(d => d.LevelId == room.LevelId && (d.FromRoom?.Id == room.Id || d.ToRoom?.Id == room.Id)).ToList();
+
+        /// <summary>The corners of each boundary loop: where each segment meets the next.</summary>
+        public static List<List<XYZ>> GetBoundaryIntersection(Room room, Document document) =>
+            GetCurve(room).Select(loop => loop.Select(c => c.GetEndPoint(1)).ToList()).ToList();
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System;
 using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
@@ -6,5 +8,49 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     {
         /// <summary>The point with its Z replaced.</summary>
         public static XYZ UniteZ(this XYZ point, double z = 0) => new XYZ(point.X, point.Y, z);
+
+        /// <summary>Whether the two points are within tolerance (feet) of each other.</summary>
+        public static bool IsEqual(this XYZ point, XYZ other, double tolerance = 1e-6) => point.DistanceTo(other) <= tolerance;
+
+        /// <summary>The foot of the perpendicular from the point to the line (taken as unbounded).</summary>
+        public static XYZ GetProject(this XYZ point, Line line)
+        {
+            var origin = line.GetEndPoint(0);
+            var direction = (line.GetEndPoint(1) - origin).Normalize();
+            return origin + direction * (point - origin).DotProduct(direction);
+        }
+
+        /// <summary>
+        /// Whether the point lies on the line: on the segment between its ends, or with unbound anywhere on its
+        /// unbounded line.
+        /// </summary>
+        public static bool IsInLine(this XYZ point, Line line, bool unbound)
+        {
+            if (point.DistanceTo(point.GetProject(line)) > 1e-6) return false;
+            if (unbound) return true;
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            return Math.Abs(point.DistanceTo(a) + point.DistanceTo(b) - a.DistanceTo(b)) <= 1e-6;
+        }
+
+        /// <summary>
+        /// Whether the point lies inside the closed outline of the curves, in plan (a ray from it crosses the
+        /// outline an odd number of times); a point on the outline counts as inside when onEdge is true.
+        /// </summary>
+        public static bool IsInPolygon<T>(this XYZ point, List<T> curves, bool onEdge) where T : Curve
+        {
+            var inside = false;
+            foreach (var curve in curves)
+            {
+                var t = curve.Tessellate();
+                for (int i = 0; i + 1 < t.Count; i++)
+                {
+                    XYZ a = t[i], b = t[i + 1];
+                    var flat = Line.CreateBound(a.UniteZ(point.Z), b.UniteZ(point.Z));
+                    if (point.IsInLine(flat, false)) return onEdge;
+                    if ((a.Y > point.Y) != (b.Y > point.Y) && point.X < a.X + (point.Y - a.Y) * (b.X - a.X) / (b.Y - a.Y)) inside = !inside;
+                }
+            }
+            return inside;
+        }
     }
 }

@@ -48,7 +48,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 		/// <summary>
 		///     获取的房间放置管井信息
 		/// </summary>
-		public PretreatmentForm form = null;
+		public object form = null; // the PretreatmentForm window (typed object: the field is never set, and a WPF-typed field keeps the command from loading where WPF is absent)
 		public List<DFWaterRoomPartitionInfo> selectWaterRoomPartitionInfos = new List<DFWaterRoomPartitionInfo>();
 
 		private readonly StringBuilder errorMessage = new StringBuilder();
@@ -636,7 +636,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 			try
 			{
 				string exePath12 = BPath.ProgramPath + "\\ProgressUtil\\app\\YJMsgApp.exe";
-				System.Drawing.Point po = new System.Drawing.Point(System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width / 2, System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height / 2);
+				System.Drawing.Point po = ProcessObject.ScreenCentre(); // the centre of the primary screen's working area
 				ProcessObject.OpenProcess(po, 200, 100, exePath12);
 				timer1 = new System.Timers.Timer(1 * 1000);
 				//到达时间的时候执行事件；
@@ -677,7 +677,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 					}
 
 					//找出用户设定的分区信息
-					FunctionCommon.StoreDateInfoRepair.RevitDateGet(YjBaseCommand.Doc, selectWaterRoomPartitionInfos);
+					StoreDateInfoRepair.RevitDateGet(YjBaseCommand.Doc, selectWaterRoomPartitionInfos);
 					// Without stored partition data there are no zones to build risers for, so
 					// only a message is added.
 					if (selectWaterRoomPartitionInfos == null || selectWaterRoomPartitionInfos.Count == 0)
@@ -740,7 +740,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 			List<AutoPlaceFireHydrantEntity> xyzAndSystemSList = new List<AutoPlaceFireHydrantEntity>();
 			// Hydrant locations stored by the hydrant placement feature are used later to keep
 			// risers away from the hydrant pipe.
-			FunctionCommon.StoreDateInfoRepair.RevitDateGet(YjBaseCommand.Doc, xyzAndSystemSList);
+			StoreDateInfoRepair.RevitDateGet(YjBaseCommand.Doc, xyzAndSystemSList);
 			foreach (var item in xyzAndSystemSList)
 			{
 				foreach (var xyzandsystem in item.XyzAndSystem)
@@ -757,7 +757,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 			View currentView = YjBaseCommand.Doc.ActiveView;
 			foreach (var item in waterRooms)
 			{
-				List<Element> elements = TubeWellBranchCmd.PipeInsideTheRoomBoundary(item, YjBaseCommand.Doc, currentView);
+				List<Element> elements = utils.PipeInsideTheRoomBoundaryUtil.PipeInsideTheRoomBoundary(item, YjBaseCommand.Doc, currentView);
 				if (elements != null && elements.Count > 0)
 				{
 					foreach (var item1 in elements)
@@ -819,7 +819,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 				if (resultList != null && resultList.Count > 0)
 				{
 					//更新房间的几何信息
-					FunctionCommon.StoreDateInfoRepair.RevitDateSet(YjBaseCommand.Doc, resultList);
+					StoreDateInfoRepair.RevitDateSet(YjBaseCommand.Doc, resultList);
 					//过滤位置信息，只要水相关的房间
 					resultList = GetWaterRoomPolygons.GetWaterRoomPolygonsByMajor(resultList, "水");
 
@@ -1054,7 +1054,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
 									//门所在的空间
 									View roomViewPlan = JtElement.GetViewPlan(room, YjBaseCommand.Doc, null, "给排水建模平面", null);
-									List<Element> roomElements = TubeWellBranchCmd.PipeInsideTheRoomBoundary(room, YjBaseCommand.Doc, roomViewPlan);
+									List<Element> roomElements = utils.PipeInsideTheRoomBoundaryUtil.PipeInsideTheRoomBoundary(room, YjBaseCommand.Doc, roomViewPlan);
 									bool ispd = false;
 
 									if (roomElements != null && roomElements.Count > 0)

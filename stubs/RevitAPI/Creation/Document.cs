@@ -34,6 +34,7 @@ namespace Autodesk.Revit.Creation
             instance.Name = symbol.Name;
             instance.HostId = hostId;
             instance.MakeConnectors(symbol.ConnectorDefinitions);
+            symbol.AddInstanceParameters(instance);
             document.AddElement(instance);
             instance.LevelId = levelId;
             return instance;
@@ -46,6 +47,10 @@ namespace Autodesk.Revit.Creation
         /// </summary>
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) =>
             NewFitting("弯头", connector1, connector2);
+
+        /// <summary>A tee joining three pipe ends (the first two the run, the third the branch), placed like an elbow, at the run's meeting point.</summary>
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) =>
+            NewFitting("三通", connector1, connector2, connector3);
 
         private FamilyInstance NewFitting(string name, params Connector[] ends)
         {

@@ -7,6 +7,6 @@ namespace Autodesk.Revit.DB
         internal BoundarySegment(Curve curve, ElementId elementId) { this.curve = curve; ElementId = elementId; }
         /// <summary>The element (usually a wall) the segment runs along.</summary>
         public ElementId ElementId { get; }
-        public Curve GetCurve() => curve;
+        public Curve GetCurve() => curve.Clone(); // a copy, as Revit hands out, so callers cannot change the room
     }
 }

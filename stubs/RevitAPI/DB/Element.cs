@@ -196,5 +196,12 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
 
         public override string ToString() => GetType().Name + " " + Id + (string.IsNullOrEmpty(name) ? "" : " \"" + name + "\"");
+
+        /// <summary>Adds the stored parameters of a JSON object's "parameters" (a family's instance parameters on a new instance).</summary>
+        internal void ReadInstanceParameters(JObject o)
+        {
+            foreach (var p in ((JObject)o["parameters"]).Properties())
+                stored.Add(ReadParameter(p.Name, p.Value));
+        }
     }
 }

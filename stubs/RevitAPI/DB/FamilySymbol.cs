@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
             FamilyId = ModelJson.Id(o["family"]);
             ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
             active = (bool?)o["active"] ?? false;
+            InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone();
         }
 
         protected internal override void Write(JObject o)
@@ -33,6 +34,18 @@ namespace Autodesk.Revit.DB
             o["family"] = FamilyId.IntegerValue;
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
+            if (InstanceParameters != null) o["instanceParameters"] = InstanceParameters.DeepClone();
+        }
+
+        /// <summary>The instance parameters the family gives each placed instance (name to default value), as in the family file.</summary>
+        internal JObject InstanceParameters { get; set; }
+
+        /// <summary>Gives a newly placed instance the family's instance parameters.</summary>
+        internal void AddInstanceParameters(FamilyInstance instance)
+        {
+            if (InstanceParameters == null) return;
+            var o = new JObject { ["parameters"] = InstanceParameters.DeepClone() };
+            instance.ReadInstanceParameters(o);
         }
     }
 }

@@ -23,5 +23,11 @@ namespace Autodesk.Revit.DB
             if (Abbreviation != "") o["abbreviation"] = Abbreviation;
             o["color"] = new JArray(LineColor.Red, LineColor.Green, LineColor.Blue);
         }
+
+        protected internal override void AddBuiltInParameters(System.Collections.Generic.List<Parameter> list)
+        {
+            base.AddBuiltInParameters(list);
+            list.Add(new Parameter(this, BuiltInParameter.RBS_DUCT_PIPE_SYSTEM_ABBREVIATION_PARAM, "缩写", StorageType.String, () => Abbreviation, v => Abbreviation = (string)v));
+        }
     }
 }

@@ -38,5 +38,29 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         private static Curve UniteCurveZ0(this Curve curve) =>
             curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -curve.GetEndPoint(0).Z)));
+        /// <summary>
+        /// An elbow between the two pipes at the ends where they come nearest; a failure is written to
+        /// errorMessage.
+        /// </summary>
+        public static FamilyInstance CreateElbowInstance(Document document, MEPCurve pipe1, MEPCurve pipe2, out System.Text.StringBuilder errorMessage, out System.Text.StringBuilder userMessage)
+        {
+            errorMessage = new System.Text.StringBuilder();
+            userMessage = new System.Text.StringBuilder();
+            Connector best1 = null, best2 = null;
+            var best = double.MaxValue;
+            foreach (Connector c1 in pipe1.ConnectorManager.Connectors)
+                foreach (Connector c2 in pipe2.ConnectorManager.Connectors)
+                    if (c1.Origin.DistanceTo(c2.Origin) < best) { best = c1.Origin.DistanceTo(c2.Origin); best1 = c1; best2 = c2; }
+            try
+            {
+                return document.Create.NewElbowFitting(best1, best2);
+            }
+            catch (System.Exception e)
+            {
+                errorMessage.AppendLine(pipe1.Id + "," + pipe2.Id + ":创建弯头失败 " + e.Message);
+                return null;
+            }
+        }
+
     }
 }

@@ -1,0 +1,9 @@
+namespace ObnoRex.RevitCommon.Entity.RevitEnum
+{
+    /// <summary>The kind of value a ModelData holds: a plain string, or a map of named sub-values.</summary>
+    public enum SimpleType
+    {
+        String,
+        Map,
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
+{
+    /// <summary>
+    /// One pressure zone of the shaft risers as the pre-treatment window sets it: its start and end levels
+    /// (id, name, elevation in m), the levels it serves, its height, the pressure and the project it belongs to.
+    /// </summary>
+    public class DFTubePartitionInfo
+    {
+        public string SectionName { get; set; }
+        public int SLevelId { get; set; }
+        public string SLevelName { get; set; }
+        public double SElevation { get; set; }
+        public int ELevelId { get; set; }
+        public string ELevelName { get; set; }
+        public double EElevation { get; set; }
+        public List<int> LevelIds { get; set; } = new List<int>();
+        public double SumMeter { get; set; }
+        public int LayerNumber { get; set; }
+        public string ProName { get; set; }
+        public double Pressure { get; set; }
+        public double TotalHight { get; set; }
+        public double RegionHight { get; set; }
+    }
+}

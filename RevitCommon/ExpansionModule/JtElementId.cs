@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtElementId
+    {
+        /// <summary>The items of the lists, one list after the other.</summary>
+        public static List<T> MergeCollection<T>(List<List<T>> lists) => lists.SelectMany(l => l).ToList();
+    }
+}
