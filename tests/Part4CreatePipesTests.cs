@@ -72,5 +72,46 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var split = SafePath.GetMapData(null, null, Loop(0, 0, 1000, 0, 1000, 1000, 0, 1000).Concat(Loop(3000, 0, 4000, 0, 4000, 1000, 3000, 1000)).ToList(), 200);
             Assert.Null(SafePath.GetPath(null, new XYZ(500 / 304.8, 500 / 304.8, 0), new XYZ(3500 / 304.8, 500 / 304.8, 0), split, 200));
         }
+
+        [Fact]
+        public void PipeWellRiserBranchBuildsAZoneRiserEachWithAnAirValveAndAVentedWasteRiserWithAFloorDrainPerStorey()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p4-pipewell-riser.json"), "PipeWellRiserBranchCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.DoesNotContain(r.Dialogs, d => d.StartsWith("a:"));
+            string SystemOf(JObject p) => r.Document.GetElement(new ElementId((int)p["system"])).Name;
+            int Mm(JToken v) => (int)System.Math.Round((double)v * 304.8);
+            var pipes = r.Added.Where(o => (string)o["class"] == "Pipe").ToList();
+            // Risers (vertical pipes) by system, bottom and top in mm: the mains zone (1F-2F) stops 500 below 3F,
+            // the pumped zone (3F) 500 below the roof, the waste riser 2200 above the roof.
+            var risers = pipes.Where(p => Mm(p["curve"]["line"][0][0]) == Mm(p["curve"]["line"][1][0]) && Mm(p["curve"]["line"][0][1]) == Mm(p["curve"]["line"][1][1]))
+                .GroupBy(SystemOf).ToDictionary(g => g.Key, g => new[] { g.Min(p => Mm(p["curve"]["line"][0][2])), g.Max(p => Mm(p["curve"]["line"][1][2])) });
+            Assert.Equal(new[] { -500, 5500 }, risers["J1区给水"]);
+            Assert.Equal(new[] { -500, 8500 }, risers["J2区给水"]);
+            Assert.Equal(new[] { -500, 11200 }, risers["FS废水"]);
+            var accessories = r.Added.Where(o => (string)o["class"] == "FamilyInstance" && (string)o["category"] == "OST_PipeAccessory").ToList();
+            var families = r.Added.Where(o => (string)o["class"] == "Family").ToDictionary(o => (int)o["id"], o => (string)o["name"]);
+            var symbols = r.Added.Where(o => (string)o["class"] == "FamilySymbol").ToDictionary(o => (int)o["id"], o => families[(int)o["family"]]);
+            string FamilyOf(JObject o) => symbols[(int)o["type"]];
+            Assert.Equal(new[] { 5500, 8500 }, accessories.Where(o => FamilyOf(o) == "排气阀").Select(o => Mm(o["point"][2])).OrderBy(z => z));
+            Assert.Equal(new[] { 11200 }, accessories.Where(o => FamilyOf(o) == "通气帽").Select(o => Mm(o["point"][2])));
+            Assert.Equal(new[] { 0, 3000, 6000 }, accessories.Where(o => FamilyOf(o) == "地漏").Select(o => Mm(o["point"][2])).OrderBy(z => z));
+            // Each drain's branch joins the waste riser through a tee.
+            var fittings = r.Added.Where(o => (string)o["category"] == "OST_PipeFitting").Select(o => ((FamilySymbol)r.Document.GetElement(new ElementId((int)o["type"]))).FamilyName).ToList();
+            Assert.Equal(3, fittings.Count(f => f == "三通"));
+            Assert.Equal(3, fittings.Count(f => f == "弯头"));
+        }
+
+        [Fact]
+        public void PipeWellRiserBranchWithoutStoredPartitionsOnlyReportsIt()
+        {
+            var model = AddIn.ModelWith("p4-pipewell-riser.json", m => AddIn.Element(m, 49504).Remove("storage"));
+            var r = AddIn.Host.Run(model, "PipeWellRiserBranchCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.StartsWith("a: 没有获得分区信息，请检查"));
+            Assert.DoesNotContain(r.Added, o => (string)o["class"] == "Pipe");
+        }
     }
 }
