@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Collections.Generic;
+using System;
 using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
@@ -9,5 +12,45 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The curve as a straight line between its ends.</summary>
         public static Line GetLine(this Curve curve) => curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
+
+        /// <summary>The curve as a line.</summary>
+        public static Line ToLine(this Curve curve) => curve.GetLine();
+
+        /// <summary>Joins, in place, the straight curves that lie on one line and touch or overlap (within tolerance, feet) into one.</summary>
+        public static void Merge(ref List<Curve> curves, double tolerance)
+        {
+            var result = curves.ToList();
+            for (bool merged = true; merged; )
+            {
+                merged = false;
+                for (int i = 0; i < result.Count && !merged; i++)
+                    for (int j = i + 1; j < result.Count && !merged; j++)
+                    {
+                        Line a = result[i].GetLine(), b = result[j].GetLine();
+                        if (!a.IsCollinear(b, tolerance)) continue;
+                        var o = a.GetEndPoint(0);
+                        var d = a.Direction;
+                        var ts = new[] { 0, a.Length, (b.GetEndPoint(0) - o).DotProduct(d), (b.GetEndPoint(1) - o).DotProduct(d) };
+                        if (Math.Max(ts[2], ts[3]) < -tolerance || Math.Min(ts[2], ts[3]) > a.Length + tolerance) continue;
+                        result[i] = Line.CreateBound(o + d * ts.Min(), o + d * ts.Max());
+                        result.RemoveAt(j);
+                        merged = true;
+                    }
+            }
+            curves = result;
+        }
+
+        /// <summary>Moves the curves, in place, to height z.</summary>
+        public static void SetCurvesZ<T>(this List<T> curves, double z) where T : Curve
+        {
+            for (int i = 0; i < curves.Count; i++)
+            {
+                var c = curves[i];
+                curves[i] = (T)c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - c.GetEndPoint(0).Z)));
+            }
+        }
+
+        /// <summary>Copies of the curves.</summary>
+        public static List<Curve> CopyCurves(this List<Curve> curves) => curves.Select(c => c.Clone()).ToList();
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
@@ -14,6 +16,23 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var width = instance.Symbol?.LookupParameter("宽度")?.AsDouble() ?? 900 / 304.8;
             var hand = instance.HandOrientation;
             return Line.CreateBound(point - hand * (width / 2), point + hand * (width / 2));
+        }
+
+        /// <summary>The door's opening line in plan (see GetWinDoorLine).</summary>
+        public static Line GetDoorLine(this FamilyInstance door) => GetWinDoorLine(door);
+
+        /// <summary>The instance's connector by number (1 for the first).</summary>
+        public static Connector GetInstanceConnector(this FamilyInstance instance, int number) =>
+            instance.MEPModel?.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Id).ElementAtOrDefault(number - 1);
+
+        /// <summary>A manifold's connector by number (1 for the first).</summary>
+        public static Connector GetManifoldConnector(this FamilyInstance instance, int number) => instance.GetInstanceConnector(number);
+
+        /// <summary>The doors and windows of the list that the wall hosts, or null when there are none.</summary>
+        public static List<FamilyInstance> GetDoorWindowsDoorByWall(this Wall wall, List<FamilyInstance> instances)
+        {
+            var hosted = instances.Where(i => i.Host?.Id == wall.Id).ToList();
+            return hosted.Count > 0 ? hosted : null;
         }
     }
 }

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Collections.Generic;
+using System;
 using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
@@ -5,17 +8,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     public static class JtLine
     {
         /// <summary>Whether the two lines run the same or the opposite way.</summary>
-        public static bool IsParallel(Line line1, Line line2) => line1.Direction.CrossProduct(line2.Direction).GetLength() < 1e-6;
+        public static bool IsParallel(this Line line1, Line line2) => line1.Direction.CrossProduct(line2.Direction).GetLength() < 1e-6;
 
         /// <summary>The distance between two parallel lines (from the first line's start to the second's unbounded line).</summary>
-        public static double GetDistance(Line line1, Line line2)
+        public static double GetDistance(this Line line1, Line line2)
         {
             var p = line1.GetEndPoint(0);
             return p.DistanceTo(p.GetProject(line2));
         }
 
         /// <summary>Whether the two lines have the same ends (in either order), within tolerance (feet).</summary>
-        public static bool IsEqual(this Line line1, Line line2, double tolerance)
+        public static bool IsEqual(this Curve line1, Curve line2, double tolerance)
         {
             XYZ a = line1.GetEndPoint(0), b = line1.GetEndPoint(1), c = line2.GetEndPoint(0), d = line2.GetEndPoint(1);
             return (a.IsEqual(c, tolerance) && b.IsEqual(d, tolerance)) || (a.IsEqual(d, tolerance) && b.IsEqual(c, tolerance));
@@ -23,5 +26,96 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The line moved to height z.</summary>
         public static Line UniteZ(this Line line, double z) => Line.CreateBound(line.GetEndPoint(0).UniteZ(z), line.GetEndPoint(1).UniteZ(z));
+
+        /// <summary>Whether the two lines lie on one line: parallel, and the second's start within tolerance (feet) of the first's unbounded line.</summary>
+        public static bool IsCollinear(this Line line1, Line line2, double tolerance)
+        {
+            var p = line2.GetEndPoint(0);
+            return line1.IsParallel(line2) && p.DistanceTo(p.GetProject(line1)) <= tolerance;
+        }
+
+        /// <summary>Where the two lines cross in plan (taken as unbounded when unbound is true), or null.</summary>
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool unbound = false)
+        {
+            XYZ p = line1.GetEndPoint(0), d = line1.GetEndPoint(1) - p, q = line2.GetEndPoint(0), e = line2.GetEndPoint(1) - q;
+            var den = d.X * e.Y - d.Y * e.X;
+            if (Math.Abs(den) < 1e-12) return null;
+            double t = ((q.X - p.X) * e.Y - (q.Y - p.Y) * e.X) / den, u = ((q.X - p.X) * d.Y - (q.Y - p.Y) * d.X) / den;
+            if (!unbound && (t < -1e-9 || t > 1 + 1e-9 || u < -1e-9 || u > 1 + 1e-9)) return null;
+            return p + d * t;
+        }
+
+        /// <summary>The part two collinear lines share, or null when they do not overlap.</summary>
+        public static Line GetOverlappingLine(this Line line1, Line line2)
+        {
+            if (!line1.IsCollinear(line2, 1e-6)) return null;
+            var o = line1.GetEndPoint(0);
+            var d = line1.Direction;
+            double a0 = 0, a1 = line1.Length;
+            double b0 = (line2.GetEndPoint(0) - o).DotProduct(d), b1 = (line2.GetEndPoint(1) - o).DotProduct(d);
+            double s = Math.Max(a0, Math.Min(b0, b1)), e = Math.Min(a1, Math.Max(b0, b1));
+            return e - s > 1e-6 ? Line.CreateBound(o + d * s, o + d * e) : null;
+        }
+
+        /// <summary>The vector that carries this line onto the (parallel) other one: perpendicular to it, of length one.</summary>
+        public static XYZ ToLineVector(this Line line, Line other)
+        {
+            var p = line.GetEndPoint(0);
+            return (p.GetProject(other) - p).Normalize();
+        }
+
+        /// <summary>The line moved by distance (feet) along the direction.</summary>
+        public static Line Move(this Line line, XYZ direction, double distance)
+        {
+            var v = direction.Normalize() * distance;
+            return Line.CreateBound(line.GetEndPoint(0) + v, line.GetEndPoint(1) + v);
+        }
+
+        /// <summary>
+        /// The line cut at the points that lie on it, in order from its start; pieces shorter than minLength (mm)
+        /// are dropped.
+        /// </summary>
+        public static List<Line> SplitLine(this Line line, List<XYZ> points, double minLength)
+        {
+            var start = line.GetEndPoint(0);
+            var cuts = points.Where(p => p != null && p.IsInLine(line)).OrderBy(p => p.DistanceTo(start)).ToList();
+            cuts.Insert(0, start);
+            cuts.Add(line.GetEndPoint(1));
+            var result = new List<Line>();
+            for (int i = 1; i < cuts.Count; i++)
+                if (cuts[i].DistanceTo(cuts[i - 1]) >= minLength / 304.8) result.Add(Line.CreateBound(cuts[i - 1], cuts[i]));
+            return result;
+        }
+
+        /// <summary>The vector perpendicular to the line (in plan) that points into the room.</summary>
+        public static XYZ GetVectorByRoom(this Line line, Autodesk.Revit.DB.Architecture.Room room)
+        {
+            var mid = line.Evaluate(0.5, true);
+            var normal = new XYZ(-line.Direction.Y, line.Direction.X, 0).Normalize();
+            var probe = mid + normal * (100 / 304.8);
+            return room.IsPointInRoom(new XYZ(probe.X, probe.Y, room.Level.Elevation + 1 / 304.8)) ? normal : normal.Negate();
+        }
+
+        /// <summary>Makes the line of the path that this line is start at the point (the path's first line).</summary>
+        public static void SetLinesByFirst(this Line line, List<Line> lines, XYZ point)
+        {
+            var i = lines.IndexOf(line);
+            if (i >= 0 && point.DistanceTo(line.GetEndPoint(1)) > 1e-6) lines[i] = Line.CreateBound(point, line.GetEndPoint(1));
+        }
+
+        /// <summary>Makes the line of the path that this line is end at the point (the path's last line).</summary>
+        public static void SetLinesByLast(this Line line, List<Line> lines, XYZ point)
+        {
+            var i = lines.IndexOf(line);
+            if (i >= 0 && point.DistanceTo(line.GetEndPoint(0)) > 1e-6) lines[i] = Line.CreateBound(line.GetEndPoint(0), point);
+        }
+
+        /// <summary>Joins, in place, the lines that lie on one line and touch or overlap into one.</summary>
+        public static void Merge(ref List<Line> lines)
+        {
+            var curves = lines.Cast<Curve>().ToList();
+            JtCurve.Merge(ref curves, 1e-6);
+            lines = curves.Select(c => c.GetLine()).ToList();
+        }
     }
 }

@@ -22,12 +22,36 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.GetCurve()).ToList()).ToList();
 
         /// <summary>The doors that open into the room (on its level, with the room on one side).</summary>
-        public static List<FamilyInstance> GetDoors(Room room, Document document) =>
+        public static List<FamilyInstance> GetDoors(this Room room, Document document) =>
             new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Doors).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .Where(d => d.LevelId == room.LevelId && (d.FromRoom?.Id == room.Id || d.ToRoom?.Id == room.Id)).ToList();
 
         /// <summary>The corners of each boundary loop: where each segment meets the next.</summary>
         public static List<List<XYZ>> GetBoundaryIntersection(Room room, Document document) =>
             GetCurve(room).Select(loop => loop.Select(c => c.GetEndPoint(1)).ToList()).ToList();
+
+        /// <summary>The room's name.</summary>
+        public static string GetName(this Room room) => room.Name;
+
+        /// <summary>
+        /// The ids of the elements the room holds: the family instances and pipes whose point (or curve middle)
+        /// lies in it.
+        /// </summary>
+        public static List<ElementId> GetAllElements(this Room room, Document document) =>
+            new FilteredElementCollector(document).WhereElementIsNotElementType().Where(e => (e is FamilyInstance || e is MEPCurve) && e.Location != null)
+                .Where(e => room.IsPointInRoom(e.GetPoint().UniteZ(room.Level.Elevation + 1 / 304.8))).Select(e => e.Id).ToList();
+
+        /// <summary>The elements that bound the room (mostly walls), each with the boundary segment along it.</summary>
+        public static Dictionary<Element, Curve> GetRoomElementAndCurve(this Room room, Document document)
+        {
+            var result = new Dictionary<Element, Curve>();
+            foreach (var loop in room.GetBoundarySegments(new SpatialElementBoundaryOptions()))
+                foreach (var s in loop)
+                {
+                    var e = document.GetElement(s.ElementId);
+                    if (e != null && !result.ContainsKey(e)) result.Add(e, s.GetCurve());
+                }
+            return result;
+        }
     }
 }

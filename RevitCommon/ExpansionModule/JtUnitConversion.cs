@@ -3,6 +3,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     /// <summary>Length conversions between Revit's internal feet and millimetres.</summary>
     public static class JtUnitConversion
     {
-        public static double MmToFoot(double mm) => mm / 304.8;
+        public static double MmToFoot(this double mm) => mm / 304.8;
+
+        public static double MmToFoot(this int mm) => mm / 304.8;
     }
 }

@@ -24,7 +24,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// Whether the point lies on the line: on the segment between its ends, or with unbound anywhere on its
         /// unbounded line.
         /// </summary>
-        public static bool IsInLine(this XYZ point, Line line, bool unbound)
+        public static bool IsInLine(this XYZ point, Line line, bool unbound = false)
         {
             if (point.DistanceTo(point.GetProject(line)) > 1e-6) return false;
             if (unbound) return true;
@@ -36,7 +36,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// Whether the point lies inside the closed outline of the curves, in plan (a ray from it crosses the
         /// outline an odd number of times); a point on the outline counts as inside when onEdge is true.
         /// </summary>
-        public static bool IsInPolygon<T>(this XYZ point, List<T> curves, bool onEdge) where T : Curve
+        public static bool IsInPolygon<T>(this XYZ point, List<T> curves, bool onEdge = false) where T : Curve
         {
             var inside = false;
             foreach (var curve in curves)
@@ -52,5 +52,36 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
             return inside;
         }
+
+        /// <summary>The vector scaled to length one.</summary>
+        public static XYZ GetNormal(this XYZ vector) => vector.Normalize();
+
+        /// <summary>The point moved by distance (feet) along the direction.</summary>
+        public static XYZ GetExtendPoint(this XYZ point, XYZ direction, double distance) => point + direction.Normalize() * distance;
+
+        /// <summary>Whether two directions are the same (within tolerance); with orOpposite, opposite ones count too.</summary>
+        public static bool IsVectorsEqual(this XYZ vector, XYZ other, bool orOpposite = false, double tolerance = 1e-6)
+        {
+            XYZ a = vector.Normalize(), b = other.Normalize();
+            return a.IsAlmostEqualTo(b, tolerance) || (orOpposite && a.IsAlmostEqualTo(b.Negate(), tolerance));
+        }
+
+        /// <summary>The vector turned about Z by angle degrees: counter-clockwise, or clockwise when clockwise is true.</summary>
+        public static XYZ RoteOration(this XYZ vector, double angle, bool clockwise)
+        {
+            var radians = angle * Math.PI / 180 * (clockwise ? -1 : 1);
+            return new XYZ(vector.X * Math.Cos(radians) - vector.Y * Math.Sin(radians), vector.X * Math.Sin(radians) + vector.Y * Math.Cos(radians), vector.Z);
+        }
+
+        /// <summary>The point of the list nearest to this one.</summary>
+        public static XYZ GetNearPointByPoint(this XYZ point, List<XYZ> points)
+        {
+            XYZ best = null;
+            foreach (var p in points) if (best == null || p.DistanceTo(point) < best.DistanceTo(point)) best = p;
+            return best;
+        }
+
+        /// <summary>Whether the list holds a point within 1e-6 feet of this one.</summary>
+        public static bool IsContains(this XYZ point, List<XYZ> points) => points.Exists(p => p.IsAlmostEqualTo(point, 1e-6));
     }
 }

@@ -7,7 +7,7 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
     public class ModelData
     {
         public string ParameterName { get; set; }
-        public object DateToStore { get; set; }
+        public string DateToStore { get; set; }
         public SimpleType SimpleType { get; set; }
         public List<ModelData> SubModelDatas { get; set; } = new List<ModelData>();
     }

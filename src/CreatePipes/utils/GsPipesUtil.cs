@@ -1210,11 +1210,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
             {
                 //相同线的合并
                 bool flag = false;
-                foreach (RoomLinesAndMembersEntity lineAndMembersClass in roomLinesAndMembersEntitys)
+                foreach (RoomLinesAndMembersEntity groupedClass in roomLinesAndMembersEntitys)
                 {
-                    if (lineAndMembersClass.Walls != null)
+                    if (groupedClass.Walls != null)
                     {
-                        if (lineAndMembersClass.Walls.Contains(outPair.Key.Id))
+                        if (groupedClass.Walls.Contains(outPair.Key.Id))
                         {
                             flag = true;
                             break;

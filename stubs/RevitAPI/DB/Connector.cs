@@ -29,7 +29,17 @@ namespace Autodesk.Revit.DB
         internal PipeSystemType LocalSystemType { get; set; } = PipeSystemType.UndefinedSystemType;
         public FlowDirectionType Direction { get; internal set; } = FlowDirectionType.Bidirectional;
 
-        public XYZ Origin => Owner is MEPCurve c ? c.ConnectorOrigin(Id) : ((FamilyInstance)Owner).GetTransform().OfPoint(LocalOrigin);
+        public XYZ Origin
+        {
+            get => Owner is MEPCurve c ? c.ConnectorOrigin(Id) : ((FamilyInstance)Owner).GetTransform().OfPoint(LocalOrigin);
+            // Setting a pipe end's origin moves that end of the pipe, as in Revit.
+            set
+            {
+                var location = (LocationCurve)((MEPCurve)Owner).Location;
+                var other = location.Curve.GetEndPoint(1 - Id);
+                location.Curve = Id == 0 ? Line.CreateBound(value, other) : Line.CreateBound(other, value);
+            }
+        }
 
         /// <summary>BasisZ points out of the element, along the flow leaving it.</summary>
         public Transform CoordinateSystem

@@ -21,7 +21,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         /// clearWidth (mm) from every curve. With a seed point only the free cells joined to the seed's cell
         /// stay free.
         /// </summary>
-        public static MapDataInfo GetMapData(Document document, ViewPlan viewPlan, List<Curve> curves, double clearWidth, XYZ seed = null)
+        public static MapDataInfo GetMapData(this Document document, ViewPlan viewPlan, List<Curve> curves, double clearWidth, XYZ seed = null)
         {
             var step = CellSizeMm / 304.8;
             var points = curves.SelectMany(c => c.Tessellate()).ToList();
@@ -57,11 +57,17 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         /// are moved to the nearest free cell; where that moves them, a first or last run joins the given
         /// point. Runs lie at the height of start. Null when no route exists.
         /// </summary>
-        public static List<AstirsLine> GetPath(Document document, XYZ start, XYZ end, MapDataInfo mapData, double clearWidth, SearchType searchType = SearchType.Normal)
+        public static List<AstirsLine> GetPath(this Document document, XYZ start, XYZ end, MapDataInfo mapData, double clearWidth, SearchType searchType = SearchType.Normal)
         {
             if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return null;
-            var cells = AStar(mapData, sc, sr, ec, er, searchType == SearchType.Normal ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            var cells = AStar(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
             if (cells == null) return null;
+            return Route(mapData, cells, start, end);
+        }
+
+        /// <summary>The runs of a found route of cells from start to end.</summary>
+        private static List<AstirsLine> Route(MapDataInfo mapData, List<(int c, int r)> cells, XYZ start, XYZ end)
+        {
             var mid = new List<XYZ> { mapData.GetPoint(cells[0].c, cells[0].r) };
             for (int k = 1; k < cells.Count - 1; k++)
             {
@@ -101,6 +107,74 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             return lines;
         }
 
+        /// <summary>
+        /// The route from start to the nearest reachable place within reach (mm) of one of the target curves; end
+        /// is where it arrives (on the target). Null when none is reachable.
+        /// </summary>
+        public static List<AstirsLine> GetPath(this Document document, XYZ start, List<Curve> targets, MapDataInfo mapData, out XYZ end, double clearWidth,
+            double reach = 200, SearchType searchType = SearchType.Normal)
+        {
+            end = null;
+            var segments = Segments(targets);
+            var goals = new HashSet<(int, int)>();
+            for (int i = 0; i < mapData.Column; i++)
+                for (int j = 0; j < mapData.Row; j++)
+                    if (mapData.PointGroups[i, j] && segments.Any(s => DistanceToSegment(mapData.GetPoint(i, j), s.a, s.b) <= reach / 304.8)) goals.Add((i, j));
+            if (goals.Count == 0 || !NearestFree(mapData, start, out var sc, out var sr)) return null;
+            var cells = AStar(mapData, sc, sr, goals, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            if (cells == null) return null;
+            var last = mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r);
+            var onTarget = segments.Select(s => Nearest(last, s.a, s.b)).OrderBy(p => p.DistanceTo(last)).First();
+            end = new XYZ(onTarget.X, onTarget.Y, start.Z);
+            return Route(mapData, cells, start, end);
+        }
+
+        /// <summary>The rectangle (four lines, a closed loop) around each line, width (mm) wide.</summary>
+        public static List<Curve> SetObstacleBounds(List<Line> lines, double width)
+        {
+            var result = new List<Curve>();
+            foreach (var line in lines)
+            {
+                var d = line.Direction;
+                var n = new XYZ(-d.Y, d.X, 0).Normalize() * (width / 2 / 304.8);
+                XYZ a = line.GetEndPoint(0) - n, b = line.GetEndPoint(1) - n, c = line.GetEndPoint(1) + n, e = line.GetEndPoint(0) + n;
+                result.AddRange(new Curve[] { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, e), Line.CreateBound(e, a) });
+            }
+            return result;
+        }
+
+        /// <summary>A copy of the map with the cells the curves pass through made free (free true) or blocked.</summary>
+        public static MapDataInfo SetMapData(MapDataInfo mapData, List<Curve> curves, bool free)
+        {
+            var segments = Segments(curves);
+            var copy = new MapDataInfo { Origin = mapData.Origin, Step = mapData.Step, Z = mapData.Z, Column = mapData.Column, Row = mapData.Row, PointGroups = (bool[,])mapData.PointGroups.Clone() };
+            var near = mapData.Step * 0.75;
+            for (int i = 0; i < copy.Column; i++)
+                for (int j = 0; j < copy.Row; j++)
+                    if (segments.Any(s => DistanceToSegment(copy.GetPoint(i, j), s.a, s.b) <= near)) copy.PointGroups[i, j] = free;
+            return copy;
+        }
+
+        /// <summary>The runs of a route as lines.</summary>
+        public static List<Line> GetNewLines(this List<AstirsLine> path) => path.Select(l => l.Line).ToList();
+
+        /// <summary>The runs of a route searched from its far end, as lines in the forward order.</summary>
+        public static List<Line> GetNewLines2(this List<AstirsLine> path) =>
+            path.AsEnumerable().Reverse().Select(l => Line.CreateBound(l.End, l.Start)).ToList();
+
+        private static List<(XYZ a, XYZ b)> Segments(List<Curve> curves) => curves.SelectMany(c =>
+        {
+            var t = c.Tessellate();
+            return Enumerable.Range(0, t.Count - 1).Select(i => (a: t[i], b: t[i + 1]));
+        }).ToList();
+
+        private static XYZ Nearest(XYZ p, XYZ a, XYZ b)
+        {
+            double dx = b.X - a.X, dy = b.Y - a.Y, len2 = dx * dx + dy * dy;
+            var t = len2 == 0 ? 0 : Math.Max(0, Math.Min(1, ((p.X - a.X) * dx + (p.Y - a.Y) * dy) / len2));
+            return new XYZ(a.X + t * dx, a.Y + t * dy, p.Z);
+        }
+
         private static void AlignRun(List<XYZ> mid, int i, int j, XYZ point, double step)
         {
             if (Math.Abs(mid[i].Y - mid[j].Y) < 1e-9 && Math.Abs(point.Y - mid[i].Y) <= step)
@@ -115,7 +189,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             }
         }
 
-        private static List<(int c, int r)> AStar(MapDataInfo map, int sc, int sr, int ec, int er, double turnCost, double heuristicWeight)
+        private static List<(int c, int r)> AStar(MapDataInfo map, int sc, int sr, HashSet<(int, int)> goals, double turnCost, double heuristicWeight)
         {
             int[] dc = { 1, -1, 0, 0 }, dr = { 0, 0, 1, -1 };
             // A state is a cell and the direction the route entered it by (4 = start), so bends can be charged.
@@ -126,7 +200,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             int counter = 0;
             var startKey = Key(sc, sr, 4);
             g[startKey] = 0;
-            open.Add((Heuristic(sc, sr, ec, er) * heuristicWeight, counter++, startKey));
+            open.Add((Heuristic(sc, sr, goals) * heuristicWeight, counter++, startKey));
             var closed = new HashSet<int>();
             while (open.Count > 0)
             {
@@ -135,7 +209,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 var key = current.key;
                 if (!closed.Add(key)) continue;
                 int d = key % 5, cell = key / 5, c = cell / map.Row, r = cell % map.Row;
-                if (c == ec && r == er)
+                if (goals.Contains((c, r)))
                 {
                     var cells = new List<(int, int)>();
                     for (var k = key; ; k = parent[k])
@@ -156,13 +230,13 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                     if (g.TryGetValue(nk, out var old) && old <= cost) continue;
                     g[nk] = cost;
                     parent[nk] = key;
-                    open.Add((cost + Heuristic(nc, nr, ec, er) * heuristicWeight, counter++, nk));
+                    open.Add((cost + Heuristic(nc, nr, goals) * heuristicWeight, counter++, nk));
                 }
             }
             return null;
         }
 
-        private static double Heuristic(int c, int r, int ec, int er) => Math.Abs(c - ec) + Math.Abs(r - er);
+        private static double Heuristic(int c, int r, HashSet<(int, int)> goals) => goals.Min(g => Math.Abs(c - g.Item1) + Math.Abs(r - g.Item2));
 
         private static bool NearestFree(MapDataInfo map, XYZ point, out int column, out int row)
         {

@@ -62,5 +62,93 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             }
         }
 
+        /// <summary>The piping system type of the pipe.</summary>
+        public static MEPSystemType GetMepSystemType(this MEPCurve pipe, Document document) =>
+            document.GetElement(pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId()) as MEPSystemType;
+
+        /// <summary>The pipe's type.</summary>
+        public static MEPCurveType GetMEPCurveType(this MEPCurve pipe, Document document) => document.GetElement(pipe.GetTypeId()) as MEPCurveType;
+
+        /// <summary>The pipe of the list whose plan line crosses the line (null when none does).</summary>
+        public static Pipe GetInterPipe(this List<Pipe> pipes, Document document, Line line)
+        {
+            var flat = line.UniteZ(0);
+            return pipes.FirstOrDefault(p => p.GetCurve().GetLine().UniteZ(0).GetInterPoint(flat) != null);
+        }
+
+        /// <summary>A pipe of the system and type from start to end (on the level), with the diameter (feet).</summary>
+        public static Pipe CreatePipe(Document document, MEPSystemType systemType, MEPCurveType curveType, Level level, XYZ start, XYZ end, double diameter)
+        {
+            var pipe = Pipe.Create(document, systemType.Id, curveType.Id, level.Id, start, end);
+            UpdateMepCurveDiameter(pipe, diameter);
+            return pipe;
+        }
+
+        /// <summary>A pipe from the connector to the point, connected to it and as wide as it; failures go to cathMessage.</summary>
+        public static Pipe CreateFirstPipeByConnector(Document document, MEPSystemType systemType, MEPCurveType curveType, Level level, Connector connector, XYZ end,
+            ref System.Text.StringBuilder cathMessage, ref System.Text.StringBuilder userMessage)
+        {
+            cathMessage = cathMessage ?? new System.Text.StringBuilder();
+            userMessage = userMessage ?? new System.Text.StringBuilder();
+            try
+            {
+                var pipe = CreatePipe(document, systemType, curveType, level, connector.Origin, end, connector.Radius * 2);
+                pipe.ConnectorManager.Lookup(0).ConnectTo(connector);
+                return pipe;
+            }
+            catch (System.Exception e)
+            {
+                cathMessage.AppendLine(e.Message);
+                return null;
+            }
+        }
+
+        /// <summary>A pipe from start to end joined to the previous pipe by an elbow; failures go to cathMessage.</summary>
+        public static Pipe CreatePipeElbow(Document document, MEPSystemType systemType, MEPCurveType curveType, Level level, XYZ start, XYZ end, Pipe previous, double diameter,
+            ref System.Text.StringBuilder cathMessage, ref System.Text.StringBuilder userMessage)
+        {
+            cathMessage = cathMessage ?? new System.Text.StringBuilder();
+            userMessage = userMessage ?? new System.Text.StringBuilder();
+            try
+            {
+                var pipe = CreatePipe(document, systemType, curveType, level, start, end, diameter);
+                if (previous != null)
+                {
+                    CreateElbowInstance(document, previous, pipe, out var error, out var user);
+                    cathMessage.Append(error);
+                    userMessage.Append(user);
+                }
+                return pipe;
+            }
+            catch (System.Exception e)
+            {
+                cathMessage.AppendLine(e.Message);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// A pipe from start to end whose end (atEnd) or start lies on the main pipe, joined to it by a tee;
+        /// failures go to cathMessage.
+        /// </summary>
+        public static Pipe CreatePipeTee(Document document, MEPSystemType systemType, MEPCurveType curveType, Level level, XYZ start, XYZ end, Pipe main, double diameter,
+            ref System.Text.StringBuilder cathMessage, ref System.Text.StringBuilder userMessage, bool atEnd)
+        {
+            cathMessage = cathMessage ?? new System.Text.StringBuilder();
+            userMessage = userMessage ?? new System.Text.StringBuilder();
+            try
+            {
+                var pipe = CreatePipe(document, systemType, curveType, level, start, end, diameter);
+                MEPCurve mainCurve = main, rest = null;
+                FunctionResidential.Warm.Common.MEPCurveLinkUtils.NewTeeFitting(document, ref mainCurve, pipe, ref rest);
+                return pipe;
+            }
+            catch (System.Exception e)
+            {
+                cathMessage.AppendLine(e.Message);
+                return null;
+            }
+        }
+
     }
 }

@@ -2,11 +2,13 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
 {
     /// <summary>
     /// How SafePath searches. Normal weighs each bend so the route keeps few elbows; Fast does not and lets
-    /// the heuristic lead, so it expands fewer cells.
+    /// the heuristic lead, so it expands fewer cells. Manager and NotManager search like Normal.
     /// </summary>
     public enum SearchType
     {
         Normal,
         Fast,
+        Manager,
+        NotManager,
     }
 }

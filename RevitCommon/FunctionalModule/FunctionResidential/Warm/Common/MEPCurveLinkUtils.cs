@@ -35,5 +35,14 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             var branchEnd = branchCurve.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(end)).First();
             return document.Create.NewTeeFitting(pipe.ConnectorManager.Lookup(1), rest.ConnectorManager.Lookup(0), branchEnd);
         }
+
+        /// <summary>A tee joining the three pipes at the ends where they meet (the first two the run).</summary>
+        public static FamilyInstance NewTeeFittingAuto(MEPCurve run1, MEPCurve run2, MEPCurve branch)
+        {
+            var ends = new[] { run1, run2, branch }.Select(p => p.ConnectorManager.Connectors.Cast<Connector>()).ToList();
+            var meet = ends[0].SelectMany(a => ends[1].Select(b => (a, b))).OrderBy(x => x.a.Origin.DistanceTo(x.b.Origin)).First();
+            var third = ends[2].OrderBy(c => c.Origin.DistanceTo(meet.a.Origin)).First();
+            return run1.Document.Create.NewTeeFitting(meet.a, meet.b, third);
+        }
     }
 }

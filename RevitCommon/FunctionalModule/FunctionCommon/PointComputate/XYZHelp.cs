@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.ExpansionModule;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PointComputate
+{
+    public static class XYZHelp
+    {
+        /// <summary>The point of the list nearest to the given one.</summary>
+        public static XYZ GetNearPointByPoint(XYZ point, List<XYZ> points) => point.GetNearPointByPoint(points);
+
+        /// <summary>The direction a quarter turn to the left (counter-clockwise in plan).</summary>
+        public static XYZ LeftDirection(XYZ direction) => new XYZ(-direction.Y, direction.X, 0).Normalize();
+
+        /// <summary>The direction a quarter turn to the right (clockwise in plan).</summary>
+        public static XYZ RightDirection(XYZ direction) => new XYZ(direction.Y, -direction.X, 0).Normalize();
+    }
+}

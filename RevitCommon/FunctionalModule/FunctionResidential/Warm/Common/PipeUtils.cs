@@ -1,0 +1,11 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
+{
+    public static class PipeUtils
+    {
+        /// <summary>The pipe's first end that is not connected, or null.</summary>
+        public static Connector GetNoConnectedCon(MEPCurve pipe) => pipe.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault(c => !c.IsConnected);
+    }
+}
