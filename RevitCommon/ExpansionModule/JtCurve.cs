@@ -52,5 +52,19 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Copies of the curves.</summary>
         public static List<Curve> CopyCurves(this List<Curve> curves) => curves.Select(c => c.Clone()).ToList();
+
+        /// <summary>The curves ordered into a chain, each starting where the one before ends where they touch.</summary>
+        public static List<Curve> LineGroupSorting(this List<Curve> curves)
+        {
+            var rest = curves.ToList();
+            var chain = new List<Curve>();
+            while (rest.Count > 0)
+            {
+                var next = chain.Count == 0 ? rest[0] : rest.FirstOrDefault(c => c.GetEndPoint(0).IsAlmostEqualTo(chain.Last().GetEndPoint(1), 1e-6)) ?? rest[0];
+                chain.Add(next);
+                rest.Remove(next);
+            }
+            return chain;
+        }
     }
 }

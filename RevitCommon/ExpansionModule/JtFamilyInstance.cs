@@ -34,5 +34,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var hosted = instances.Where(i => i.Host?.Id == wall.Id).ToList();
             return hosted.Count > 0 ? hosted : null;
         }
+
+        /// <summary>The four sides of the instance's bounding box, in plan at its bottom.</summary>
+        public static List<Line> GetBoxLines(this FamilyInstance instance, Document document)
+        {
+            var box = instance.get_BoundingBox(document.ActiveView);
+            var z = box.Min.Z;
+            XYZ a = new XYZ(box.Min.X, box.Min.Y, z), b = new XYZ(box.Max.X, box.Min.Y, z), c = new XYZ(box.Max.X, box.Max.Y, z), d = new XYZ(box.Min.X, box.Max.Y, z);
+            return new List<Line> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) };
+        }
     }
 }

@@ -117,5 +117,35 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             JtCurve.Merge(ref curves, 1e-6);
             lines = curves.Select(c => c.GetLine()).ToList();
         }
+
+        /// <summary>Whether the list holds a line with the same ends.</summary>
+        public static bool IsContains(this List<Line> lines, Line line) => lines.Exists(l => l.IsEqual(line, 1e-6));
+
+        /// <summary>
+        /// The part of this line that lies beside the other (parallel) line: this line cut to the stretch whose
+        /// projection falls on the other; null when they do not face each other.
+        /// </summary>
+        public static Line GetOverlappingLine2(this Line line, Line other)
+        {
+            if (!line.IsParallel(other)) return null;
+            var o = line.GetEndPoint(0);
+            var d = line.Direction;
+            double b0 = (other.GetEndPoint(0) - o).DotProduct(d), b1 = (other.GetEndPoint(1) - o).DotProduct(d);
+            double s = Math.Max(0, Math.Min(b0, b1)), e = Math.Min(line.Length, Math.Max(b0, b1));
+            return e - s > 1e-6 ? Line.CreateBound(o + d * s, o + d * e) : null;
+        }
+
+        /// <summary>The line of the list nearest to this one (by the distance of their middles); distance gets that distance.</summary>
+        public static Line GetNearLineByLine(this Line line, List<Line> lines, ref double distance)
+        {
+            Line best = null;
+            var mid = line.Evaluate(0.5, true);
+            foreach (var l in lines)
+            {
+                var d = l.Distance(mid);
+                if (best == null || d < distance) { best = l; distance = d; }
+            }
+            return best;
+        }
     }
 }

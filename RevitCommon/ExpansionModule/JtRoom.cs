@@ -53,5 +53,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 }
             return result;
         }
+
+        /// <summary>Whether the room is a kitchen (its name holds "厨").</summary>
+        public static bool IsKitchen(this Room room) => room.Name.IsKitchen();
+
+        /// <summary>Whether the room is a laundry or wash room (its name holds "洗衣" or "盥洗").</summary>
+        public static bool IsWashRoom(this Room room) => room.Name.Contains("洗衣") || room.Name.Contains("盥洗");
     }
 }

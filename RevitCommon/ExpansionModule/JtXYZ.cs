@@ -83,5 +83,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the list holds a point within 1e-6 feet of this one.</summary>
         public static bool IsContains(this XYZ point, List<XYZ> points) => points.Exists(p => p.IsAlmostEqualTo(point, 1e-6));
+
+        /// <summary>The two directions perpendicular to this one in plan: a quarter turn left, then right.</summary>
+        public static List<XYZ> GetVertical(this XYZ vector) =>
+            new List<XYZ> { new XYZ(-vector.Y, vector.X, 0).Normalize(), new XYZ(vector.Y, -vector.X, 0).Normalize() };
+
+        /// <summary>Whether the list holds the point (within 1e-6 feet).</summary>
+        public static bool IsContains(this List<XYZ> points, XYZ point) => point.IsContains(points);
     }
 }

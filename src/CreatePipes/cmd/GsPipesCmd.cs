@@ -30,7 +30,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 XYZ entryDoorPoint = eq2.GetPoint();
                 // The floor-plan map is read from a fixed folder and file name, so the command
                 // needs that file to be present there.
-                MapDataInfo mapdata = SafePath.ReadMapDataInfoXMLData(@"D:\OBNOREX\示例住宅单体-建筑\2018\RevitStore\", "baseMapDataInfo.xml");
+                MapDataInfo mapdata = SafePath.ReadMapDataInfoXMLData(Environment.GetEnvironmentVariable("OBNOREX_REVITSTORE") ?? @"D:\OBNOREX\示例住宅单体-建筑\2018\RevitStore\", "baseMapDataInfo.xml"); // OBNOREX_REVITSTORE: the RevitStore folder on this machine
 
                 #region 房间选择
 

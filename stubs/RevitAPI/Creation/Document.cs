@@ -48,9 +48,23 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) =>
             NewFitting("弯头", connector1, connector2);
 
+        /// <summary>A detail line in the view.</summary>
+        public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
+        {
+            var line = new DetailCurve();
+            line.Location = new LocationCurve(line, geometryCurve);
+            line.OwnerViewId = view.Id;
+            document.AddElement(line);
+            return line;
+        }
+
         /// <summary>A tee joining three pipe ends (the first two the run, the third the branch), placed like an elbow, at the run's meeting point.</summary>
         public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) =>
             NewFitting("三通", connector1, connector2, connector3);
+
+        /// <summary>A cross joining four pipe ends (the first two one run, the last two the other), placed like a tee.</summary>
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) =>
+            NewFitting("四通", connector1, connector2, connector3, connector4);
 
         private FamilyInstance NewFitting(string name, params Connector[] ends)
         {

@@ -289,5 +289,29 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             double x = a.X + t * dx - p.X, y = a.Y + t * dy - p.Y;
             return Math.Sqrt(x * x + y * y);
         }
+
+        /// <summary>
+        /// A map saved as XML in the folder: a MapDataInfo element with its origin, step, height and size as
+        /// attributes and one Row element per grid row (column by column, 1 free, 0 blocked).
+        /// </summary>
+        public static MapDataInfo ReadMapDataInfoXMLData(string folder, string fileName)
+        {
+            var root = System.Xml.Linq.XElement.Load(System.IO.Path.Combine(folder, fileName));
+            double A(string n) => double.Parse((string)root.Attribute(n), System.Globalization.CultureInfo.InvariantCulture);
+            var map = new MapDataInfo
+            {
+                Origin = new XYZ(A("OriginX"), A("OriginY"), A("Z")),
+                Step = A("Step"),
+                Z = A("Z"),
+                Column = (int)A("Column"),
+                Row = (int)A("Row"),
+            };
+            map.PointGroups = new bool[map.Column, map.Row];
+            var rows = root.Elements("Row").Select(r => r.Value).ToList();
+            for (int j = 0; j < map.Row && j < rows.Count; j++)
+                for (int i = 0; i < map.Column && i < rows[j].Length; i++)
+                    map.PointGroups[i, j] = rows[j][i] == '1';
+            return map;
+        }
     }
 }

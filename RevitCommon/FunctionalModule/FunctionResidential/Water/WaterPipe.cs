@@ -150,5 +150,16 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             }
         }
 
+        /// <summary>A pipe from start to end set offset (feet) above the level, with the diameter (feet).</summary>
+        public static Pipe CreatePipe(Document document, MEPSystemType systemType, MEPCurveType curveType, Level level, XYZ start, XYZ end, double offset, double diameter) =>
+            CreatePipe(document, systemType, curveType, level, start.UniteZ(level.Elevation + offset), end.UniteZ(level.Elevation + offset), diameter);
+
+        /// <summary>Whether the pipe is one of the list.</summary>
+        public static bool IsIncludePipe(Pipe pipe, List<Pipe> pipes, Document document) => pipe != null && pipes.Exists(p => p.Id.IntegerValue == pipe.Id.IntegerValue);
+
+        /// <summary>Whether the element is still in the document (not deleted or undone).</summary>
+        public static bool IsValid(this Element element, Document document) =>
+            element != null && element.IsValidObject && document.GetElement(element.Id) != null;
+
     }
 }

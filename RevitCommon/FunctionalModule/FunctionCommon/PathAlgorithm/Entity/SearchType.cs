@@ -2,7 +2,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
 {
     /// <summary>
     /// How SafePath searches. Normal weighs each bend so the route keeps few elbows; Fast does not and lets
-    /// the heuristic lead, so it expands fewer cells. Manager and NotManager search like Normal.
+    /// the heuristic lead, so it expands fewer cells. The others search like Normal.
     /// </summary>
     public enum SearchType
     {
@@ -10,5 +10,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         Fast,
         Manager,
         NotManager,
+        BeginPathHaveAvoidpoint,
+        AvoidpointToBeginPath,
     }
 }

@@ -1,3 +1,4 @@
+using ObnoRex.RevitCommon.ExpansionModule;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
@@ -44,5 +45,63 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             var third = ends[2].OrderBy(c => c.Origin.DistanceTo(meet.a.Origin)).First();
             return run1.Document.Create.NewTeeFitting(meet.a, meet.b, third);
         }
+
+        /// <summary>A tee from a branch to the middle of the main (see NewTeeFitting); count is set to the number of fittings made.</summary>
+        public static FamilyInstance NewTeeFittingAuto(MEPCurve mainCurve, MEPCurve branchCurve, ref MEPCurve newCurve, ref int count)
+        {
+            var tee = NewTeeFitting(mainCurve.Document, ref mainCurve, branchCurve, ref newCurve);
+            count = tee == null ? 0 : 1;
+            return tee;
+        }
+
+        /// <summary>An elbow between the two pipes at the ends where they come nearest.</summary>
+        public static FamilyInstance NewElbowFitting(Document document, MEPCurve curve1, MEPCurve curve2, bool trim)
+        {
+            var (a, b) = NearestEnds(curve1, curve2);
+            return document.Create.NewElbowFitting(a, b);
+        }
+
+        /// <summary>
+        /// Joins two pipes at their nearest ends (or at connector1/connector2 when given): pipes on one line become
+        /// one pipe (the first, stretched over both; the second is deleted and the first returned), others get an
+        /// elbow (returned). The remaining flags and the point are taken as the callers pass them (false, null).
+        /// </summary>
+        public static Element ElowOrMerge(MEPCurve curve1, MEPCurve curve2, bool flag1, bool flag2, Connector connector1, Connector connector2, XYZ point, bool flag3, bool flag4)
+        {
+            var ends = NearestEnds(curve1, curve2);
+            Connector a = connector1 ?? ends.Item1, b = connector2 ?? ends.Item2;
+            Line l1 = curve1.GetCurve().GetLine(), l2 = curve2.GetCurve().GetLine();
+            if (l1.IsCollinear(l2, 1e-6))
+            {
+                var farA = l1.GetEndPoint(1 - a.Id);
+                var farB = l2.GetEndPoint(1 - b.Id);
+                var outer = curve2.ConnectorManager.Lookup(1 - b.Id).AllRefs.Cast<Connector>().ToList();
+                ((LocationCurve)curve1.Location).Curve = a.Id == 1 ? Line.CreateBound(farA, farB) : Line.CreateBound(farB, farA);
+                curve1.Document.Delete(curve2.Id);
+                foreach (var other in outer) if (other.Owner.IsValidObject) curve1.ConnectorManager.Lookup(a.Id).ConnectTo(other);
+                return curve1;
+            }
+            return curve1.Document.Create.NewElbowFitting(a, b);
+        }
+
+        /// <summary>
+        /// A cross where two branches (branch1, branch2, on one line across the main) meet the main's middle: the main
+        /// is cut there; mainCurve keeps its first part, newCurve gets the rest.
+        /// </summary>
+        public static FamilyInstance NewCrossFitting(Document document, ref MEPCurve mainCurve, MEPCurve branch1, MEPCurve branch2, ref MEPCurve newCurve)
+        {
+            MEPCurve rest = null;
+            var tee = NewTeeFitting(document, ref mainCurve, branch1, ref rest);
+            var teeEnds = tee.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Select(c => c.AllRefs.Cast<Connector>().First()).ToList();
+            document.Delete(tee.Id);
+            var point = teeEnds[0].Origin;
+            var end2 = branch2.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
+            newCurve = rest;
+            return document.Create.NewCrossFitting(teeEnds[0], teeEnds[1], teeEnds[2], end2);
+        }
+
+        private static (Connector, Connector) NearestEnds(MEPCurve curve1, MEPCurve curve2) =>
+            curve1.ConnectorManager.Connectors.Cast<Connector>().SelectMany(a => curve2.ConnectorManager.Connectors.Cast<Connector>().Select(b => (a, b)))
+                .OrderBy(x => x.a.Origin.DistanceTo(x.b.Origin)).First();
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using ObnoRex.RevitCommon.ExpansionModule;
 
-namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PointComputate
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 {
     public static class XYZHelp
     {

@@ -1,0 +1,13 @@
+using System;
+using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.ExpansionModule;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
+{
+    public static class MepCurveRelationship
+    {
+        /// <summary>Whether the two pipes run at right angles.</summary>
+        public static bool IsVertical(MEPCurve mepCurve1, MEPCurve mepCurve2) =>
+            Math.Abs(mepCurve1.GetCurve().GetLine().Direction.DotProduct(mepCurve2.GetCurve().GetLine().Direction)) < 1e-6;
+    }
+}
