@@ -113,5 +113,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(r.Dialogs, d => d.StartsWith("a: 没有获得分区信息，请检查"));
             Assert.DoesNotContain(r.Added, o => (string)o["class"] == "Pipe");
         }
+
+        [Fact]
+        public void UnitProductionFromTubeWellRisesASupplyAndAReturnHeatingRiserThroughTheOneZoneAndStoresTheZone()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p4-unit-riser.json"), "UnitProductionFromTubeWellCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            // One zone 1F-3F (the roof level is dropped): risers from 1F to 1000 above 3F, 32 mm, 300 apart in the shaft.
+            string[] Risers(Example.RunResult run) => run.Added.Where(o => (string)o["class"] == "Pipe").Select(p =>
+                run.Document.GetElement(new ElementId((int)p["system"])).Name + ":" + string.Join(",", p["curve"]["line"].SelectMany(q => q).Select(v => (int)System.Math.Round((double)v * 304.8)))
+                + ":" + (int)System.Math.Round((double)p["diameter"] * 304.8)).OrderBy(x => x).ToArray();
+            Assert.Equal(new[] { "采暖热供水:450,400,0,450,400,7000:32", "采暖热回水:750,400,0,750,400,7000:32" }, Risers(r));
+            // The zone generated from the levels is stored; a second run reads it back and lays out the same risers.
+            var saved = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + "-p4-unit-riser.json");
+            r.Document.SaveAs(saved);
+            var again = AddIn.Host.Run(saved, "UnitProductionFromTubeWellCmd");
+            Assert.Equal(Risers(r), Risers(again));
+            Assert.DoesNotContain(again.Changed, o => (string)o["class"] == "ProjectInfo");
+        }
     }
 }

@@ -52,5 +52,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 transaction.Commit();
             }
         }
+
+        /// <summary>The values kept on the element under the schema named entityName (see SetStoreDataEnitys); empty when none are.</summary>
+        public static List<ModelData> GetStoreDataEnitys(Element element, string entityName)
+        {
+            Guid guid;
+            using (var md5 = MD5.Create()) guid = new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(entityName)));
+            var schema = Schema.Lookup(guid);
+            var entity = schema == null ? null : element.GetEntity(schema);
+            if (entity == null || !entity.IsValid()) return new List<ModelData>();
+            using (var reader = new StringReader(entity.Get<string>(Field)))
+                return (List<ModelData>)new XmlSerializer(typeof(List<ModelData>)).Deserialize(reader);
+        }
     }
 }

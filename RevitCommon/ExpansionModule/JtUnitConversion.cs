@@ -6,5 +6,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static double MmToFoot(this double mm) => mm / 304.8;
 
         public static double MmToFoot(this int mm) => mm / 304.8;
+
+        public static double FootToM(double foot) => foot * 0.3048;
     }
 }

@@ -1,9 +1,10 @@
 namespace ObnoRex.RevitCommon.Entity.RevitEnum
 {
-    /// <summary>The kind of value a ModelData holds: a plain string, or a map of named sub-values.</summary>
+    /// <summary>The kind of value a ModelData holds: a plain string, or a map (Map, Dictionary) of named sub-values.</summary>
     public enum SimpleType
     {
         String,
         Map,
+        Dictionary,
     }
 }

@@ -9,5 +9,7 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         public string SetDocumentation { get; set; }
         public AccessLevel SetReadAccessLevel { get; set; } = AccessLevel.Public;
         public AccessLevel SetWriteAccessLevel { get; set; } = AccessLevel.Public;
+
+        public string SetVendorId { get; set; }
     }
 }

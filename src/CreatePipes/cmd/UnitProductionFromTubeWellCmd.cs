@@ -345,8 +345,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             foreach (var subModelData in modelData.SubModelDatas)
                             {
                                 // The keys must match the ParameterName values written in
-                                // SetWarmPartitionData. Unknown keys, including "sectionName", are
-                                // ignored here.
+                                // SetWarmPartitionData. Unknown keys are ignored here.
                                 switch (subModelData.ParameterName)
                                 {
                                     case "sLevelId":
@@ -400,6 +399,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                 });
                                             }
                                         }
+                                        break;
+                                    case "sectionName":
+                                        heatingZone.SectionName = subModelData.DateToStore;
                                         break;
                                     case "sumMeter":
                                         heatingZone.SumMeter = Math.Round(double.Parse(subModelData.DateToStore), 2);
