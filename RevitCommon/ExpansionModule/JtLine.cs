@@ -147,5 +147,21 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
             return best;
         }
+
+        /// <summary>The line lengthened by length (feet) at its start (end 0), its end (end 1) or both (end 2).</summary>
+        public static Line Extend(Line line, double length, int end)
+        {
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1), d = line.Direction;
+            if (end == 0 || end == 2) a -= d * length;
+            if (end == 1 || end == 2) b += d * length;
+            return Line.CreateBound(a, b);
+        }
+
+        /// <summary>Where the two lines cross in plan (unbounded when unbound is true), at height z; null when they do not.</summary>
+        public static XYZ GetIntersectionPoint(this Line line1, Line line2, double z, bool unbound = false)
+        {
+            var p = line1.UniteZ(z).GetInterPoint(line2.UniteZ(z), unbound);
+            return p == null ? null : p.UniteZ(z);
+        }
     }
 }

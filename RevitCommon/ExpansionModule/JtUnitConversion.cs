@@ -8,5 +8,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static double MmToFoot(this int mm) => mm / 304.8;
 
         public static double FootToM(double foot) => foot * 0.3048;
+
+        public static double AngleToRadian(this double angle) => angle * System.Math.PI / 180;
     }
 }

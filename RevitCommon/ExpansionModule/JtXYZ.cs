@@ -90,5 +90,19 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the list holds the point (within 1e-6 feet).</summary>
         public static bool IsContains(this List<XYZ> points, XYZ point) => point.IsContains(points);
+
+        /// <summary>
+        /// The angle in plan, in degrees (0 to 360), turning from this vector to the other: counter-clockwise, or
+        /// clockwise when clockwise is true; -1 when either has no length in plan.
+        /// </summary>
+        public static double GetAngle(this XYZ from, XYZ to, bool clockwise = false)
+        {
+            if (from.UniteZ(0).GetLength() < 1e-9 || to.UniteZ(0).GetLength() < 1e-9) return -1;
+            var angle = (Math.Atan2(to.Y, to.X) - Math.Atan2(from.Y, from.X)) * 180 / Math.PI * (clockwise ? -1 : 1);
+            return (angle % 360 + 360) % 360;
+        }
+
+        /// <summary>The axis through the point along the direction (to turn an element about).</summary>
+        public static Line GetAxisRotation(this XYZ point, XYZ direction) => Line.CreateBound(point, point + direction.Normalize());
     }
 }

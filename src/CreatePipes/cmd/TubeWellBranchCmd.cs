@@ -75,7 +75,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     #endregion
 
                     //  获取分区的信息
-                    ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.StoreDateInfoRepair.RevitDateGet(Doc, selectWaterRoomPartitionInfos);
+                    StoreDateInfoRepair.RevitDateGet(Doc, selectWaterRoomPartitionInfos);
 
                     List<DFWaterRoomPartitionInfo> allRoonPartitionlist = new List<DFWaterRoomPartitionInfo>();
 
@@ -189,7 +189,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                     #region  过滤分户信息
 
-                    ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.StoreDateInfoRepair.RevitDateGet(Doc, selectWaterHouseTypeInfos);
+                    StoreDateInfoRepair.RevitDateGet(Doc, selectWaterHouseTypeInfos);
                     #endregion
                     #region
                     foreach (Room r in allRoomslist)
@@ -742,7 +742,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
 
                         List<DFWaterHouseTypeInfo> allhuxingdanyuan2 = new List<DFWaterHouseTypeInfo>();
-                        ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.StoreDateInfoRepair.RevitDateGet(Doc, allhuxingdanyuan2);
+                        StoreDateInfoRepair.RevitDateGet(Doc, allhuxingdanyuan2);
                         if (allhuxingdanyuan2 != null && allhuxingdanyuan2.Count > 0)
                         {
                             #region  当前管井的户型和单元

@@ -33,7 +33,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             new FilteredElementCollector(document).OfClass(typeof(MEPCurveType)).Cast<MEPCurveType>().FirstOrDefault(t => t.FamilyName == familyName && t.Name == name);
 
         /// <summary>Sets the diameter (feet) of a pipe.</summary>
-        public static void UpdateMepCurveDiameter(MEPCurve mepCurve, double diameter) =>
+        public static void UpdateMepCurveDiameter(this MEPCurve mepCurve, double diameter) =>
             mepCurve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(diameter);
 
         private static Curve UniteCurveZ0(this Curve curve) =>
@@ -160,6 +160,14 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// <summary>Whether the element is still in the document (not deleted or undone).</summary>
         public static bool IsValid(this Element element, Document document) =>
             element != null && element.IsValidObject && document.GetElement(element.Id) != null;
+
+        /// <summary>Moves the pipe's end that lies at (or nearest) from to the point to.</summary>
+        public static void MovePipeCon(this MEPCurve pipe, XYZ from, XYZ to)
+        {
+            var curve = pipe.GetCurve();
+            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
+            ((LocationCurve)pipe.Location).Curve = a.DistanceTo(from) <= b.DistanceTo(from) ? Line.CreateBound(to, b) : Line.CreateBound(a, to);
+        }
 
     }
 }
