@@ -66,5 +66,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
             return chain;
         }
+
+        /// <summary>Whether the two curves have the same ends (either way round), within tolerance (feet).</summary>
+        public static bool IsEqual(Curve curve1, Curve curve2, double tolerance) => JtLine.IsEqual(curve1, curve2, tolerance);
     }
 }

@@ -43,5 +43,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             XYZ a = new XYZ(box.Min.X, box.Min.Y, z), b = new XYZ(box.Max.X, box.Min.Y, z), c = new XYZ(box.Max.X, box.Max.Y, z), d = new XYZ(box.Min.X, box.Max.Y, z);
             return new List<Line> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) };
         }
+
+        /// <summary>The opening line of a door or window (see the static GetWinDoorLine).</summary>
+        public static Line GetWinDoorLine(this FamilyInstance instance, bool inPlan = true) => GetWinDoorLine(instance);
     }
 }

@@ -34,14 +34,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return line1.IsParallel(line2) && p.DistanceTo(p.GetProject(line1)) <= tolerance;
         }
 
-        /// <summary>Where the two lines cross in plan (taken as unbounded when unbound is true), or null.</summary>
-        public static XYZ GetInterPoint(this Line line1, Line line2, bool unbound = false)
+        /// <summary>Where the two lines cross in plan (taken as unbounded when unbound is true, or allowed to miss their ends by tolerance feet), or null.</summary>
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool unbound = false, double? tolerance = null)
         {
             XYZ p = line1.GetEndPoint(0), d = line1.GetEndPoint(1) - p, q = line2.GetEndPoint(0), e = line2.GetEndPoint(1) - q;
             var den = d.X * e.Y - d.Y * e.X;
             if (Math.Abs(den) < 1e-12) return null;
             double t = ((q.X - p.X) * e.Y - (q.Y - p.Y) * e.X) / den, u = ((q.X - p.X) * d.Y - (q.Y - p.Y) * d.X) / den;
-            if (!unbound && (t < -1e-9 || t > 1 + 1e-9 || u < -1e-9 || u > 1 + 1e-9)) return null;
+            var tol = (tolerance ?? 0) / System.Math.Max(1e-9, d.GetLength()) + 1e-9;
+            var tol2 = (tolerance ?? 0) / System.Math.Max(1e-9, e.GetLength()) + 1e-9;
+            if (!unbound && (t < -tol || t > 1 + tol || u < -tol2 || u > 1 + tol2)) return null;
             return p + d * t;
         }
 
@@ -149,7 +151,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>The line lengthened by length (feet) at its start (end 0), its end (end 1) or both (end 2).</summary>
-        public static Line Extend(Line line, double length, int end)
+        public static Line Extend(this Line line, double length, int end)
         {
             XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1), d = line.Direction;
             if (end == 0 || end == 2) a -= d * length;
@@ -163,5 +165,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var p = line1.UniteZ(z).GetInterPoint(line2.UniteZ(z), unbound);
             return p == null ? null : p.UniteZ(z);
         }
+
+        /// <summary>Whether the two lines cross in plan.</summary>
+        public static bool IsIntersect(this Line line1, Line line2) => line1.GetInterPoint(line2) != null;
+
+        /// <summary>The part two collinear lines share (see GetOverlappingLine).</summary>
+        public static Line GetOverlappingCurve(this Line line1, Line line2) => line1.GetOverlappingLine(line2);
     }
 }

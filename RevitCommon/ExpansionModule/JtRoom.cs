@@ -12,13 +12,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
 
         /// <summary>The rooms on every level whose plan holds the point (the rooms stacked above and below it).</summary>
-        public static List<Room> GetVerticalRooms(Document document, XYZ point) =>
+        public static List<Room> GetVerticalRooms(this Document document, XYZ point) =>
             new FilteredElementCollector(document).OfClass(typeof(Room)).Cast<Room>()
                 .Where(r => r.Level != null && r.IsPointInRoom(new XYZ(point.X, point.Y, r.Level.Elevation + 1 / 304.8)))
                 .OrderBy(r => r.Level.Elevation).ToList();
 
         /// <summary>The room's boundary loops.</summary>
-        public static List<List<Curve>> GetCurve(Room room) =>
+        public static List<List<Curve>> GetCurve(this Room room) =>
             room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.GetCurve()).ToList()).ToList();
 
         /// <summary>The doors that open into the room (on its level, with the room on one side).</summary>
@@ -59,5 +59,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the room is a laundry or wash room (its name holds "洗衣" or "盥洗").</summary>
         public static bool IsWashRoom(this Room room) => room.Name.Contains("洗衣") || room.Name.Contains("盥洗");
+
+        /// <summary>Whether the room is a bathroom (its name holds "卫").</summary>
+        public static bool IsBathroom(this Room room) => room.Name.IsBathroom();
+
+        /// <summary>Whether the room is a balcony (its name holds "阳台").</summary>
+        public static bool IsBalcony(this Room room) => room.Name.IsBalcony();
+
+        /// <summary>Whether the list holds the room.</summary>
+        public static bool IsContains(this List<Room> rooms, Room room) => room != null && rooms.Exists(r => r.Id.IntegerValue == room.Id.IntegerValue);
     }
 }

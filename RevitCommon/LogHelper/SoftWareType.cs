@@ -15,5 +15,6 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType Arch { get; } = new SoftWareType("Arch");
         public static SoftWareType Creat { get; } = new SoftWareType("Creat");
         public static SoftWareType Warm { get; } = new SoftWareType("Warm");
+        public static SoftWareType Water { get; } = new SoftWareType("Water");
     }
 }

@@ -313,5 +313,20 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                     map.PointGroups[i, j] = rows[j][i] == '1';
             return map;
         }
+
+        /// <summary>
+        /// The route from start to the nearest of the target curves through the rooms of the plan's level (their
+        /// outlines make the map), keeping clear of the pipes it leaves from (startCurves); end is where it arrives.
+        /// </summary>
+        public static List<AstirsLine> GetPath(this Document document, ViewPlan viewPlan, XYZ start, List<Curve> startCurves, List<Curve> targets, out XYZ end,
+            double clearWidth, double reach, SearchType searchType)
+        {
+            var outlines = new FilteredElementCollector(document).OfClass(typeof(Autodesk.Revit.DB.Architecture.Room)).Cast<Autodesk.Revit.DB.Architecture.Room>()
+                .Where(r => r.LevelId == viewPlan.GenLevel.Id)
+                .SelectMany(r => r.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Select(s => s.GetCurve())).ToList();
+            var map = GetMapData(document, viewPlan, outlines, clearWidth);
+            var obstacles = SetObstacleBounds(startCurves.Select(c => Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1))).ToList(), clearWidth);
+            return GetPath(document, start, targets, SetMapData(map, obstacles, false), out end, clearWidth, reach, searchType);
+        }
     }
 }

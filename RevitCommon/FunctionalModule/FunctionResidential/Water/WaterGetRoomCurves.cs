@@ -23,5 +23,15 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             }
             return result;
         }
+
+        /// <summary>The rooms' outline offset outward by offset (feet), as lines at height z.</summary>
+        public static List<Line> GetRoomLines(Document document, List<Room> rooms, double z, double offset, out StringBuilder cmdMessage, out StringBuilder userMessage)
+        {
+            var curves = GetRoomLineList(rooms, document, z, out cmdMessage, out userMessage);
+            if (curves.Count == 0) return new List<Line>();
+            var offsetCurves = curves;
+            Electric.ElectricLine.CreateViaOffset(curves, offset, true, ref offsetCurves);
+            return offsetCurves.Select(c => (Line)c).ToList();
+        }
     }
 }

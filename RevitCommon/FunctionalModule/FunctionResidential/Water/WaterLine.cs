@@ -51,5 +51,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         /// <summary>Moves the curves, in place, to height z.</summary>
         public static void SetCurvesZ<T>(List<T> curves, double z) where T : Curve => curves.SetCurvesZ(z);
+
+        /// <summary>Makes the path's line start at the point (see JtLine.SetLinesByFirst).</summary>
+        public static void SetLinesByFirst(Line line, List<Line> lines, XYZ point) => line.SetLinesByFirst(lines, point);
     }
 }

@@ -169,5 +169,11 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             ((LocationCurve)pipe.Location).Curve = a.DistanceTo(from) <= b.DistanceTo(from) ? Line.CreateBound(to, b) : Line.CreateBound(a, to);
         }
 
+        /// <summary>The pipes the view shows that stand in the room (no allowance beyond its boundary).</summary>
+        public static List<Element> GetRoomPipes(Room room, Document document, View view) => GetRoomPipes(room, document, view, 0);
+
+        /// <summary>Whether the pipe is one of the list (by id).</summary>
+        public static bool IsExit(Pipe pipe, List<Pipe> pipes) => pipe != null && pipes.Exists(p => p.Id.IntegerValue == pipe.Id.IntegerValue);
+
     }
 }

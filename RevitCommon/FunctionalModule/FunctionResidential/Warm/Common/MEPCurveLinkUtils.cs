@@ -66,7 +66,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         /// one pipe (the first, stretched over both; the second is deleted and the first returned), others get an
         /// elbow (returned). The remaining flags and the point are taken as the callers pass them (false, null).
         /// </summary>
-        public static Element ElowOrMerge(MEPCurve curve1, MEPCurve curve2, bool flag1, bool flag2, Connector connector1, Connector connector2, XYZ point, bool flag3, bool flag4)
+        public static Element ElowOrMerge(MEPCurve curve1, MEPCurve curve2, bool flag1 = false, bool flag2 = false, Connector connector1 = null, Connector connector2 = null, XYZ point = null, bool flag3 = false, bool flag4 = false)
         {
             var ends = NearestEnds(curve1, curve2);
             Connector a = connector1 ?? ends.Item1, b = connector2 ?? ends.Item2;
@@ -103,5 +103,16 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         private static (Connector, Connector) NearestEnds(MEPCurve curve1, MEPCurve curve2) =>
             curve1.ConnectorManager.Connectors.Cast<Connector>().SelectMany(a => curve2.ConnectorManager.Connectors.Cast<Connector>().Select(b => (a, b)))
                 .OrderBy(x => x.a.Origin.DistanceTo(x.b.Origin)).First();
+
+        /// <summary>
+        /// A tee where three pipes meet: the run is the two whose ends meet (see the three-pipe NewTeeFittingAuto);
+        /// count is set to the number of fittings made.
+        /// </summary>
+        public static FamilyInstance NewTeeFittingAuto(Document document, ref MEPCurve curve1, ref MEPCurve curve2, ref MEPCurve curve3, ref int count)
+        {
+            var tee = NewTeeFittingAuto(curve1, curve2, curve3);
+            count = tee == null ? 0 : 1;
+            return tee;
+        }
     }
 }

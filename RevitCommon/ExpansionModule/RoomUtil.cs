@@ -1,0 +1,10 @@
+using Autodesk.Revit.DB.Architecture;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class RoomUtil
+    {
+        /// <summary>Whether the room is a WC (a bathroom: its name holds "卫").</summary>
+        public static bool IsWc(Room room) => room.Name.IsBathroom();
+    }
+}
