@@ -295,8 +295,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 }
                             }
                             // A pipe created by the tee is added to the list and the outer loop
-                            // restarts. Because the loop then increments, it resumes at index 1,
-                            // so roomPipes[0] is not revisited.
+                            // restarts from the first pipe.
                             if (newPipe != null)
                             {
                                 // If the new pipe is already listed, the next connector of the
@@ -306,7 +305,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     continue;
                                 }
                                 roomPipes.Add(newPipe.Id);
-                                i = 0;
+                                i = -1;
                             }
                             if (!roomPipes.IsContains(basicPipe.Id)) roomPipes.Add(basicPipe.Id);
                             // Stops checking this pipe's connectors, since its connectors may have

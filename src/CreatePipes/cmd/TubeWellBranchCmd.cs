@@ -456,11 +456,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         {
 
                             // Boundary segments collinear with the door wall, within about 0.7 mm,
-                            // are removed. The index is not adjusted after a removal, so the
-                            // segment that follows a removed one is not checked.
+                            // are removed.
                             if (JtLine.IsCollinear(allrommline[k], nearestLine, 0.0022965879265091863))
                             {
                                 allrommline.Remove(allrommline[k]);
+                                k--;
 
                             }
                             else
@@ -578,6 +578,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             if (JtLine.IsCollinear(allrommline[k], ppp, 0.0022965879265091863))
                             {
                                 allrommline.Remove(allrommline[k]);
+                                k--;
 
                             }
                         }
