@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
 using Newtonsoft.Json.Linq;
 using Autodesk.Revit.DB.Structure;
 
@@ -47,6 +48,15 @@ namespace Autodesk.Revit.Creation
         /// </summary>
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) =>
             NewFitting("弯头", connector1, connector2);
+
+        /// <summary>A flexible pipe of the type through the points (its location runs from the first point to the last).</summary>
+        public FlexPipe NewFlexPipe(System.Collections.Generic.IList<XYZ> points, FlexPipeType flexPipeType)
+        {
+            var pipe = new FlexPipe { TypeId = flexPipeType.Id };
+            pipe.Location = new LocationCurve(pipe, Line.CreateBound(points[0], points[points.Count - 1]));
+            document.AddElement(pipe);
+            return pipe;
+        }
 
         /// <summary>A detail line in the view.</summary>
         public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
