@@ -10,3 +10,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             Arc.Create(center, radius, 0, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY);
     }
 }
+

@@ -37,6 +37,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the element is still in the document.</summary>
         public static bool IsValid(this Element element, Document document) => element != null && document.GetElement(element.Id) != null;
+
+        /// <summary>The element's built-in parameter.</summary>
+        public static Parameter GetParameter(this Element element, BuiltInParameter parameter) => element.get_Parameter(parameter);
     }
 }
+
 

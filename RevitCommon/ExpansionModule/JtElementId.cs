@@ -31,7 +31,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>A copy of a list that is already one collection.</summary>
         public static List<T> MergeCollection<T>(this List<T> list) => list.ToList();
+
+        /// <summary>Whether the list holds the id.</summary>
+        public static bool IsContains(this List<Autodesk.Revit.DB.ElementId> ids, Autodesk.Revit.DB.ElementId id) => ids.Exists(x => x.IntegerValue == id.IntegerValue);
     }
 }
+
 
 

@@ -26,3 +26,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 }
 
 
+

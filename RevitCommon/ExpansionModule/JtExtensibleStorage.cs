@@ -67,3 +67,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
     }
 }
+

@@ -76,6 +76,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var p = new[] { centre - hand - facing, centre + hand - facing, centre + hand + facing, centre - hand + facing };
             return Enumerable.Range(0, 4).Select(i => Line.CreateBound(p[i], p[(i + 1) % 4])).ToList();
         }
+
+        /// <summary>A manifold's connector by number (1 for the first).</summary>
+        public static Connector GetManifoldConnector(this FamilyInstance instance, int number) => instance.GetInstanceConnector(number);
+
+
+        /// <summary>The opening line of a door or window (see the static GetWinDoorLine).</summary>
+        public static Line GetWinDoorLine(this FamilyInstance instance, bool inPlan = true) => GetWinDoorLine(instance);
     }
 }
+
 

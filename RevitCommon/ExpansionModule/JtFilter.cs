@@ -5,6 +5,7 @@ using ObnoRex.RevitCommon.Entity.RevitEnum;
 using System.Linq;
 using System.Collections.Generic;
 using System;
+using Autodesk.Revit.DB.Plumbing;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -21,6 +22,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             public bool AllowElement(Element elem) => type == FilterType.Room ? elem is Room : elem is CurveElement;
 
             public bool AllowReference(Reference reference, XYZ position) => false;
+            private readonly FilterType kind;
         }
 
         private class SelectFilter : ISelectionFilter
@@ -38,4 +40,5 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 .Where(e => e.Category != null && categories.Any(c => (int)c == e.Category.Id.IntegerValue)).ToList();
     }
 }
+
 

@@ -179,6 +179,107 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The points where a line of the one list meets a line of the other.</summary>
         public static List<XYZ> GetIntersection(this List<Line> lines, List<Line> others) => lines.SelectMany(l => l.GetIntersection(others)).ToList();
+
+        /// <summary>Where the two lines cross in plan (taken as unbounded when unbound is true, or allowed to miss their ends by tolerance feet), or null.</summary>
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool unbound = false, double? tolerance = null)
+        {
+            XYZ p = line1.GetEndPoint(0), d = line1.GetEndPoint(1) - p, q = line2.GetEndPoint(0), e = line2.GetEndPoint(1) - q;
+            var den = d.X * e.Y - d.Y * e.X;
+            if (Math.Abs(den) < 1e-12) return null;
+            double t = ((q.X - p.X) * e.Y - (q.Y - p.Y) * e.X) / den, u = ((q.X - p.X) * d.Y - (q.Y - p.Y) * d.X) / den;
+            var tol = (tolerance ?? 0) / System.Math.Max(1e-9, d.GetLength()) + 1e-9;
+            var tol2 = (tolerance ?? 0) / System.Math.Max(1e-9, e.GetLength()) + 1e-9;
+            if (!unbound && (t < -tol || t > 1 + tol || u < -tol2 || u > 1 + tol2)) return null;
+            return p + d * t;
+        }
+
+        /// <summary>The vector that carries this line onto the (parallel) other one: perpendicular to it, of length one.</summary>
+        public static XYZ ToLineVector(this Line line, Line other)
+        {
+            var p = line.GetEndPoint(0);
+            return (p.GetProject(other) - p).Normalize();
+        }
+
+        /// <summary>
+        /// The line cut at the points that lie on it, in order from its start; pieces shorter than minLength (mm)
+        /// are dropped.
+        /// </summary>
+        public static List<Line> SplitLine(this Line line, List<XYZ> points, double minLength)
+        {
+            var start = line.GetEndPoint(0);
+            var cuts = points.Where(p => p != null && p.IsInLine(line)).OrderBy(p => p.DistanceTo(start)).ToList();
+            cuts.Insert(0, start);
+            cuts.Add(line.GetEndPoint(1));
+            var result = new List<Line>();
+            for (int i = 1; i < cuts.Count; i++)
+                if (cuts[i].DistanceTo(cuts[i - 1]) >= minLength / 304.8) result.Add(Line.CreateBound(cuts[i - 1], cuts[i]));
+            return result;
+        }
+
+        /// <summary>The vector perpendicular to the line (in plan) that points into the room.</summary>
+        public static XYZ GetVectorByRoom(this Line line, Autodesk.Revit.DB.Architecture.Room room)
+        {
+            var mid = line.Evaluate(0.5, true);
+            var normal = new XYZ(-line.Direction.Y, line.Direction.X, 0).Normalize();
+            var probe = mid + normal * (100 / 304.8);
+            return room.IsPointInRoom(new XYZ(probe.X, probe.Y, room.Level.Elevation + 1 / 304.8)) ? normal : normal.Negate();
+        }
+
+        /// <summary>Makes the line of the path that this line is start at the point (the path's first line).</summary>
+        public static void SetLinesByFirst(this Line line, List<Line> lines, XYZ point)
+        {
+            var i = lines.IndexOf(line);
+            if (i >= 0 && point.DistanceTo(line.GetEndPoint(1)) > 1e-6) lines[i] = Line.CreateBound(point, line.GetEndPoint(1));
+        }
+
+        /// <summary>Makes the line of the path that this line is end at the point (the path's last line).</summary>
+        public static void SetLinesByLast(this Line line, List<Line> lines, XYZ point)
+        {
+            var i = lines.IndexOf(line);
+            if (i >= 0 && point.DistanceTo(line.GetEndPoint(0)) > 1e-6) lines[i] = Line.CreateBound(line.GetEndPoint(0), point);
+        }
+
+        /// <summary>Joins, in place, the lines that lie on one line and touch or overlap into one.</summary>
+        public static void Merge(ref List<Line> lines)
+        {
+            var curves = lines.Cast<Curve>().ToList();
+            JtCurve.Merge(ref curves, 1e-6);
+            lines = curves.Select(c => c.GetLine()).ToList();
+        }
+
+        /// <summary>
+        /// The part of this line that lies beside the other (parallel) line: this line cut to the stretch whose
+        /// projection falls on the other; null when they do not face each other.
+        /// </summary>
+        public static Line GetOverlappingLine2(this Line line, Line other)
+        {
+            if (!line.IsParallel(other)) return null;
+            var o = line.GetEndPoint(0);
+            var d = line.Direction;
+            double b0 = (other.GetEndPoint(0) - o).DotProduct(d), b1 = (other.GetEndPoint(1) - o).DotProduct(d);
+            double s = Math.Max(0, Math.Min(b0, b1)), e = Math.Min(line.Length, Math.Max(b0, b1));
+            return e - s > 1e-6 ? Line.CreateBound(o + d * s, o + d * e) : null;
+        }
+
+        /// <summary>The line of the list nearest to this one (by the distance of their middles); distance gets that distance.</summary>
+        public static Line GetNearLineByLine(this Line line, List<Line> lines, ref double distance)
+        {
+            Line best = null;
+            var mid = line.Evaluate(0.5, true);
+            foreach (var l in lines)
+            {
+                var d = l.Distance(mid);
+                if (best == null || d < distance) { best = l; distance = d; }
+            }
+            return best;
+        }
+
+        /// <summary>Whether the two lines cross in plan.</summary>
+        public static bool IsIntersect(this Line line1, Line line2) => line1.GetInterPoint(line2) != null;
+
+        /// <summary>The part two collinear lines share (see GetOverlappingLine).</summary>
+        public static Line GetOverlappingCurve(this Line line1, Line line2) => line1.GetOverlappingLine(line2);
     }
 }
+
 

@@ -127,7 +127,28 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static bool IsBedroom(this Room room) => room.Name.Contains("卧");
 
         public static bool IsCloakRoom(this Room room) => room.Name.Contains("衣帽");
+
+        /// <summary>The corners of each boundary loop: where each segment meets the next.</summary>
+        public static List<List<XYZ>> GetBoundaryIntersection(Room room, Document document) =>
+            GetCurve(room).Select(loop => loop.Select(c => c.GetEndPoint(1)).ToList()).ToList();
+
+        /// <summary>The elements that bound the room (mostly walls), each with the boundary segment along it.</summary>
+        public static Dictionary<Element, Curve> GetRoomElementAndCurve(this Room room, Document document)
+        {
+            var result = new Dictionary<Element, Curve>();
+            foreach (var loop in room.GetBoundarySegments(new SpatialElementBoundaryOptions()))
+                foreach (var s in loop)
+                {
+                    var e = document.GetElement(s.ElementId);
+                    if (e != null && !result.ContainsKey(e)) result.Add(e, s.GetCurve());
+                }
+            return result;
+        }
+
+        /// <summary>Whether the list holds the room.</summary>
+        public static bool IsContains(this List<Room> rooms, Room room) => room != null && rooms.Exists(r => r.Id.IntegerValue == room.Id.IntegerValue);
     }
 }
+
 
 

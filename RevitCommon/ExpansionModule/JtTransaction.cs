@@ -29,5 +29,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 return FailureProcessingResult.Continue;
             }
         }
+        /// <summary>Lets the transaction commit through warnings: they are deleted instead of shown.</summary>
+        public static void HandleError(this Transaction transaction)
+        {
+            var options = transaction.GetFailureHandlingOptions();
+            options.SetFailuresPreprocessor(new WarningSwallower(null));
+            transaction.SetFailureHandlingOptions(options);
+        }
     }
 }
+

@@ -17,7 +17,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         public static double GetMm2Foot(this int mm) => mm / MmPerFoot;
 
+        public static double FootToM(double foot) => foot * 0.3048;
+
     }
 }
+
 
 

@@ -164,6 +164,29 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var n = parts.Select(p => double.Parse(p.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             return new XYZ(n[0], n[1], n[2]);
         }
+
+        /// <summary>
+        /// Whether the point lies on the line: on the segment between its ends, or with unbound anywhere on its
+        /// unbounded line.
+        /// </summary>
+        public static bool IsInLine(this XYZ point, Line line, bool unbound = false)
+        {
+            if (point.DistanceTo(point.GetProject(line)) > 1e-6) return false;
+            if (unbound) return true;
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            return Math.Abs(point.DistanceTo(a) + point.DistanceTo(b) - a.DistanceTo(b)) <= 1e-6;
+        }
+
+        /// <summary>The vector turned about Z by angle degrees: counter-clockwise, or clockwise when clockwise is true.</summary>
+        public static XYZ RoteOration(this XYZ vector, double angle, bool clockwise)
+        {
+            var radians = angle * Math.PI / 180 * (clockwise ? -1 : 1);
+            return new XYZ(vector.X * Math.Cos(radians) - vector.Y * Math.Sin(radians), vector.X * Math.Sin(radians) + vector.Y * Math.Cos(radians), vector.Z);
+        }
+
+        /// <summary>Whether the list holds a point within 1e-6 feet of this one.</summary>
+        public static bool IsContains(this XYZ point, List<XYZ> points) => points.Exists(p => p.IsAlmostEqualTo(point, 1e-6));
     }
 }
+
 

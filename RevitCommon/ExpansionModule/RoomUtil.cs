@@ -6,5 +6,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     {
         /// <summary>Whether the room is a kitchen (厨房, chufang).</summary>
         public static bool IsCf(Room room) => room.Name.Contains("厨");
+        /// <summary>Whether the room is a WC (a bathroom: its name holds "卫").</summary>
+        public static bool IsWc(Room room) => room.Name.IsBathroom();
     }
 }
+

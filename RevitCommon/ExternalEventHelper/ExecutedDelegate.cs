@@ -4,3 +4,4 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
     public delegate void ExecutedDelegate();
 }
 
+

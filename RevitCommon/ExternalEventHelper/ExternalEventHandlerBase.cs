@@ -41,3 +41,4 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
 }
 
 
+

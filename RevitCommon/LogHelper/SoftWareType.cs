@@ -22,6 +22,12 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType Elec { get; } = new SoftWareType("Elec");
 
         public static SoftWareType ECW_RESIDENTIAL { get; } = new SoftWareType("ECW_RESIDENTIAL");
+
+        public static SoftWareType Arch { get; } = new SoftWareType("Arch");
+        public static SoftWareType Creat { get; } = new SoftWareType("Creat");
+        public static SoftWareType Warm { get; } = new SoftWareType("Warm");
+        public static SoftWareType Water { get; } = new SoftWareType("Water");
     }
 }
+
 

@@ -5,6 +5,7 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
     {
         Room,
         Curve,
-    }
+        Pipes    }
 }
+
 

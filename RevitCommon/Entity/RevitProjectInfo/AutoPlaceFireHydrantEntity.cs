@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
 {
@@ -7,4 +8,17 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
     {
         public List<FireHydrantXyzEntity> XyzAndSystem { get; set; } = new List<FireHydrantXyzEntity>();
     }
+
+    /// <summary>A hydrant point (feet) and its system's name.</summary>
+    public class XyzAndSystem
+    {
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Z { get; set; }
+        public string System { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public XYZ XYZ => new XYZ(X, Y, Z);
+    }
 }
+

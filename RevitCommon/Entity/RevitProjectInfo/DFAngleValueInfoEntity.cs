@@ -11,3 +11,4 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         public string MemberConId { get; set; }
     }
 }
+

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ObnoRex.RevitCommon.Entity.RevitEnum;
 
 namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
 {
@@ -11,3 +12,4 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         public List<ModelData> SubModelDatas { get; set; } = new List<ModelData>();
     }
 }
+

@@ -18,3 +18,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
         public static double ShowTime() => watch.Elapsed.TotalSeconds;
     }
 }
+

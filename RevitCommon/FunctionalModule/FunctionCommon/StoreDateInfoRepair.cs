@@ -104,3 +104,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
         }
     }
 }
+

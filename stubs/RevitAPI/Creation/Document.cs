@@ -4,6 +4,9 @@ using Autodesk.Revit.DB;
 using Newtonsoft.Json.Linq;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Architecture;
+// Stand-in for the Revit API (Autodesk.Revit.Creation): Document, whose creation calls add elements to the in-memory model.
+using System;
+using Autodesk.Revit.DB.Plumbing;
 
 namespace Autodesk.Revit.Creation
 {
@@ -141,6 +144,18 @@ namespace Autodesk.Revit.Creation
 
         public Autodesk.Revit.DB.Plumbing.FlexPipe NewFlexPipe(System.Collections.Generic.IList<XYZ> points, Autodesk.Revit.DB.Plumbing.FlexPipeType flexPipeType) =>
             Autodesk.Revit.DB.Plumbing.FlexPipe.Create(document, points, flexPipeType);
+
+        /// <summary>Where the unbounded lines of two curves meet (their closest point), or null when parallel.</summary>
+        private static XYZ Meet(Curve a, Curve b)
+        {
+            XYZ p = a.GetEndPoint(0), d = (a.GetEndPoint(1) - p).Normalize(), q = b.GetEndPoint(0), e = (b.GetEndPoint(1) - q).Normalize();
+            var w = p - q;
+            double bb = d.DotProduct(e), dd = d.DotProduct(w), ee = e.DotProduct(w), den = 1 - bb * bb;
+            if (Math.Abs(den) < 1e-9) return null;
+            var s = (bb * ee - dd) / den;
+            return p + d * s;
+        }
     }
 }
+
 

@@ -18,3 +18,4 @@ namespace Autodesk.Revit.DB
     }
 }
 
+

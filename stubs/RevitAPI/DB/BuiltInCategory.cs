@@ -40,3 +40,4 @@ namespace Autodesk.Revit.DB
         OST_FlexPipeCurves = -2011001    }
 }
 
+

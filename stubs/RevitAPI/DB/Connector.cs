@@ -97,3 +97,4 @@ namespace Autodesk.Revit.DB
         internal JArray WriteLinks() => new JArray(links.Select(l => new JArray(l.owner, l.index)));
     }
 }
+

@@ -41,3 +41,4 @@ namespace Autodesk.Revit.DB
         }
     }
 }
+

@@ -42,6 +42,15 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The instance parameters of the family, with the values a new instance starts with.</summary>
         internal JObject InstanceParameters { get; set; } = new JObject();
+
+        /// <summary>Gives a newly placed instance the family's instance parameters.</summary>
+        internal void AddInstanceParameters(FamilyInstance instance)
+        {
+            if (InstanceParameters == null) return;
+            var o = new JObject { ["parameters"] = InstanceParameters.DeepClone() };
+            instance.ReadInstanceParameters(o);
+        }
     }
 }
+
 

@@ -2,239 +2,331 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using ObnoRex.RevitCommon.ExpansionModule;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity;
-using Autodesk.Revit.DB.Architecture;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
 {
-    /// <summary>Route search in plan: a grid of cells blocked by boundary lines, and A* over it.</summary>
+    /// <summary>
+    /// Finds pipe routes in plan: GetMapData lays a grid over the area bounded by the given curves (the room
+    /// outlines), GetPath runs an A* search on it and returns the route as straight runs.
+    /// </summary>
     public static class SafePath
     {
+        /// <summary>Side of a grid cell, in mm.</summary>
+        public const double CellSizeMm = 50;
+
         /// <summary>
-        /// The grid over the lines' extent (one cell of margin) with cells of cellSize (mm); cells a
-        /// line passes through are blocked, except the one holding point when one is given.
+        /// The grid over the area the curves enclose (a point is inside when a ray from it crosses the curves
+        /// an odd number of times). A cell is free when its centre is inside and at least half of
+        /// clearWidth (mm) from every curve. With a seed point only the free cells joined to the seed's cell
+        /// stay free.
         /// </summary>
-        public static MapDataInfo GetMapData(Document document, ViewPlan viewPlan, List<Curve> curves, double cellSize, XYZ point = null)
+        public static MapDataInfo GetMapData(this Document document, ViewPlan viewPlan, List<Curve> curves, double clearWidth, XYZ seed = null)
         {
-            double size = cellSize.MmToFoot();
-            var pts = curves.SelectMany(c => c.Tessellate()).ToList();
-            double x0 = pts.Min(p => p.X) - size, y0 = pts.Min(p => p.Y) - size, x1 = pts.Max(p => p.X) + size, y1 = pts.Max(p => p.Y) + size;
+            var step = CellSizeMm / 304.8;
+            var points = curves.SelectMany(c => c.Tessellate()).ToList();
+            double minX = points.Min(p => p.X), minY = points.Min(p => p.Y), maxX = points.Max(p => p.X), maxY = points.Max(p => p.Y);
+            var z = viewPlan?.GenLevel?.Elevation ?? points[0].Z;
             var map = new MapDataInfo
             {
-                Origin = new XYZ(x0, y0, 0), CellSize = size,
-                Column = (int)Math.Ceiling((x1 - x0) / size), Row = (int)Math.Ceiling((y1 - y0) / size)
+                Origin = new XYZ(minX, minY, z),
+                Step = step,
+                Z = z,
+                Column = Math.Max(1, (int)Math.Ceiling((maxX - minX) / step)),
+                Row = Math.Max(1, (int)Math.Ceiling((maxY - minY) / step)),
             };
-            map.Blocked = new bool[map.Column, map.Row];
-            foreach (var c in curves)
+            map.PointGroups = new bool[map.Column, map.Row];
+            var segments = curves.SelectMany(c =>
             {
-                var ps = c.Tessellate();
-                for (int k = 0; k < ps.Count - 1; k++)
+                var t = c.Tessellate();
+                return Enumerable.Range(0, t.Count - 1).Select(i => (a: t[i], b: t[i + 1]));
+            }).ToList();
+            var half = clearWidth / 2 / 304.8;
+            for (int i = 0; i < map.Column; i++)
+                for (int j = 0; j < map.Row; j++)
                 {
-                    double len = ps[k].UniteZ(0).DistanceTo(ps[k + 1].UniteZ(0));
-                    int steps = Math.Max(1, (int)Math.Ceiling(len / (size / 4)));
-                    for (int s = 0; s <= steps; s++)
-                    {
-                        var p = ps[k] + (ps[k + 1] - ps[k]) * ((double)s / steps);
-                        var (i, j) = Cell(map, p);
-                        if (i >= 0 && j >= 0 && i < map.Column && j < map.Row) map.Blocked[i, j] = true;
-                    }
+                    var p = map.GetPoint(i, j);
+                    map.PointGroups[i, j] = IsInside(p, segments) && segments.All(s => DistanceToSegment(p, s.a, s.b) >= half);
                 }
-            }
-            if (point != null)
-            {
-                var (i, j) = Cell(map, point);
-                if (i >= 0 && j >= 0 && i < map.Column && j < map.Row) map.Blocked[i, j] = false;
-            }
+            if (seed != null) KeepRegionOf(map, seed);
             return map;
         }
 
         /// <summary>
-        /// The shortest route (4-way moves) from the start cell to the end cell through free cells,
-        /// as straight stretches between cell centres at the start's height; null when there is none.
+        /// The route from start to end through the free cells of the map (A*, four directions). Start and end
+        /// are moved to the nearest free cell; where that moves them, a first or last run joins the given
+        /// point. Runs lie at the height of start. Null when no route exists.
         /// </summary>
-        public static List<AstirsLine> GetPath(Document document, XYZ start, XYZ end, MapDataInfo map, double cellSize)
+        public static List<AstirsLine> GetPath(this Document document, XYZ start, XYZ end, MapDataInfo mapData, double clearWidth, SearchType searchType = SearchType.Normal)
         {
-            var s = Cell(map, start);
-            var e = Cell(map, end);
-            if (!Inside(map, s) || !Inside(map, e)) return null;
-            var open = new SortedSet<(double f, int i, int j)>();
-            var g = new Dictionary<(int, int), double> { [s] = 0 };
-            var from = new Dictionary<(int, int), (int, int)>();
-            Func<(int i, int j), double> h = c => Math.Abs(c.i - e.Item1) + Math.Abs(c.j - e.Item2);
-            open.Add((h(s), s.Item1, s.Item2));
-            var steps = new[] { (1, 0), (-1, 0), (0, 1), (0, -1) };
-            while (open.Count > 0)
+            if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return null;
+            var cells = AStar(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            if (cells == null) return null;
+            return Route(mapData, cells, start, end);
+        }
+
+        /// <summary>The runs of a found route of cells from start to end.</summary>
+        private static List<AstirsLine> Route(MapDataInfo mapData, List<(int c, int r)> cells, XYZ start, XYZ end)
+        {
+            var mid = new List<XYZ> { mapData.GetPoint(cells[0].c, cells[0].r) };
+            for (int k = 1; k < cells.Count - 1; k++)
             {
-                var cur = open.Min;
-                open.Remove(cur);
-                var c = (cur.i, cur.j);
-                if (c == e) break;
-                foreach (var (di, dj) in steps)
+                var (c0, r0) = cells[k - 1];
+                var (c1, r1) = cells[k];
+                var (c2, r2) = cells[k + 1];
+                if (c1 - c0 != c2 - c1 || r1 - r0 != r2 - r1) mid.Add(mapData.GetPoint(c1, r1));
+            }
+            if (cells.Count > 1) mid.Add(mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r));
+            // The first and last runs are shifted (by less than a cell) onto the line of the given point, so
+            // that the joining runs keep the route square.
+            if (mid.Count > 1)
+            {
+                AlignRun(mid, 0, 1, start, mapData.Step);
+                AlignRun(mid, mid.Count - 1, mid.Count - 2, end, mapData.Step);
+            }
+            var corners = new List<XYZ> { start };
+            corners.AddRange(mid);
+            corners.Add(end);
+            corners = corners.Select(p => new XYZ(p.X, p.Y, start.Z)).ToList();
+            var lines = new List<AstirsLine>();
+            var tolerance = 1 / 304.8;
+            // Corners on a straight line (a joining run that goes on, or steps back, along the next run) are dropped.
+            var kept = new List<XYZ>();
+            foreach (var p in corners)
+            {
+                if (kept.Count > 0 && kept[kept.Count - 1].DistanceTo(p) < tolerance) continue;
+                if (kept.Count > 1)
                 {
-                    var n = (cur.i + di, cur.j + dj);
-                    if (!Inside(map, n) || map.Blocked[n.Item1, n.Item2] && n != e) continue;
-                    double ng = g[c] + 1;
-                    if (g.TryGetValue(n, out var old) && old <= ng) continue;
-                    if (g.ContainsKey(n)) open.Remove((old + h(n), n.Item1, n.Item2));
-                    g[n] = ng;
-                    from[n] = c;
-                    open.Add((ng + h(n), n.Item1, n.Item2));
+                    var d1 = (kept[kept.Count - 1] - kept[kept.Count - 2]).Normalize();
+                    var d2 = (p - kept[kept.Count - 1]).Normalize();
+                    if (Math.Abs(Math.Abs(d1.DotProduct(d2)) - 1) < 1e-9) kept.RemoveAt(kept.Count - 1);
                 }
+                kept.Add(p);
             }
-            if (!g.ContainsKey(e)) return null;
-            var cells = new List<(int, int)> { e };
-            while (cells.Last() != s) cells.Add(from[cells.Last()]);
-            cells.Reverse();
-            var result = new List<AstirsLine>();
-            int a = 0;
-            for (int k = 1; k < cells.Count; k++)
-            {
-                bool turn = k == cells.Count - 1 || Dir(cells[k - 1], cells[k]) != Dir(cells[k], cells[k + 1]);
-                if (!turn) continue;
-                result.Add(new AstirsLine(Center(map, cells[a], start.Z), Center(map, cells[k], start.Z)));
-                a = k;
-            }
-            return result;
+            for (int k = 1; k < kept.Count; k++) lines.Add(new AstirsLine(kept[k - 1], kept[k]));
+            return lines;
         }
 
-        private static (int, int) Cell(MapDataInfo map, XYZ p) =>
-            ((int)Math.Floor((p.X - map.Origin.X) / map.CellSize), (int)Math.Floor((p.Y - map.Origin.Y) / map.CellSize));
-
-        private static bool Inside(MapDataInfo map, (int i, int j) c) => c.i >= 0 && c.j >= 0 && c.i < map.Column && c.j < map.Row;
-
-        private static (int, int) Dir((int i, int j) a, (int i, int j) b) => (b.i - a.i, b.j - a.j);
-
-        private static XYZ Center(MapDataInfo map, (int i, int j) c, double z) =>
-            new XYZ(map.Origin.X + (c.i + 0.5) * map.CellSize, map.Origin.Y + (c.j + 0.5) * map.CellSize, z);
         /// <summary>
-        /// The map of the plan: cells of cellMm (millimetres) over the extent of its rooms, walls
-        /// and the obstacles (with a margin of two cells); the cells the walls (their thickness) or
-        /// the obstacle curves pass through are blocked.
+        /// The route from start to the nearest reachable place within reach (mm) of one of the target curves; end
+        /// is where it arrives (on the target). Null when none is reachable.
         /// </summary>
-        public static MapDataInfo GetMapData(Document document, ViewPlan view, List<Curve> obstacles, double cellMm, object options = null)
+        public static List<AstirsLine> GetPath(this Document document, XYZ start, List<Curve> targets, MapDataInfo mapData, out XYZ end, double clearWidth,
+            double reach = 200, SearchType searchType = SearchType.Normal)
         {
-            var size = cellMm / 304.8;
-            var walls = new FilteredElementCollector(document, view.Id).OfClass(typeof(Wall)).Cast<Wall>().Where(w => w.GetCurve() != null).ToList();
-            var rooms = new FilteredElementCollector(document, view.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
-            var points = walls.SelectMany(w => w.GetCurve().Tessellate())
-                .Concat(rooms.Select(r => r.get_BoundingBox(view)).Where(b => b != null).SelectMany(b => new[] { b.Min, b.Max }))
-                .Concat((obstacles ?? new List<Curve>()).SelectMany(c => c.Tessellate())).ToList();
-            if (points.Count == 0) return new MapDataInfo { Origin = XYZ.Zero, CellSize = size, Blocked = new bool[0, 0] };
-            var origin = new XYZ(points.Min(p => p.X) - 2 * size, points.Min(p => p.Y) - 2 * size, view.GenLevel?.Elevation ?? 0);
-            var map = new MapDataInfo
-            {
-                Origin = origin,
-                CellSize = size,
-                Column = (int)Math.Ceiling((points.Max(p => p.X) + 2 * size - origin.X) / size),
-                Row = (int)Math.Ceiling((points.Max(p => p.Y) + 2 * size - origin.Y) / size),
-            };
-            map.Blocked = new bool[map.Column, map.Row];
-            foreach (var wall in walls) Block(map, wall.GetCurve(), wall.Width / 2);
-            return SetMapData(map, obstacles, false);
+            end = null;
+            var segments = Segments(targets);
+            var goals = new HashSet<(int, int)>();
+            for (int i = 0; i < mapData.Column; i++)
+                for (int j = 0; j < mapData.Row; j++)
+                    if (mapData.PointGroups[i, j] && segments.Any(s => DistanceToSegment(mapData.GetPoint(i, j), s.a, s.b) <= reach / 304.8)) goals.Add((i, j));
+            if (goals.Count == 0 || !NearestFree(mapData, start, out var sc, out var sr)) return null;
+            var cells = AStar(mapData, sc, sr, goals, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            if (cells == null) return null;
+            var last = mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r);
+            var onTarget = segments.Select(s => Nearest(last, s.a, s.b)).OrderBy(p => p.DistanceTo(last)).First();
+            end = new XYZ(onTarget.X, onTarget.Y, start.Z);
+            return Route(mapData, cells, start, end);
         }
 
-        /// <summary>Blocks the cells the curves pass through (with clear, frees them instead). The same map.</summary>
-        public static MapDataInfo SetMapData(MapDataInfo map, List<Curve> curves, bool clear)
+        /// <summary>The rectangle (four lines, a closed loop) around each line, width (mm) wide.</summary>
+        public static List<Curve> SetObstacleBounds(List<Line> lines, double width)
         {
-            foreach (var curve in curves ?? new List<Curve>()) Block(map, curve, 0, !clear);
-            return map;
-        }
-
-        /// <summary>The outline, clearance (millimetres) wide on every side, around each line: four sides a line.</summary>
-        public static List<Curve> SetObstacleBounds(List<Line> lines, double clearanceMm)
-        {
-            var d = clearanceMm / 304.8;
             var result = new List<Curve>();
             foreach (var line in lines)
             {
-                var u = line.Direction.UniteZ(0).Normalize();
-                var v = XYZ.BasisZ.CrossProduct(u);
-                XYZ a = line.GetEndPoint(0) - u * d, b = line.GetEndPoint(1).UniteZ(line.GetEndPoint(0).Z) + u * d;
-                var p = new[] { a - v * d, b - v * d, b + v * d, a + v * d };
-                for (var i = 0; i < 4; i++) result.Add(Line.CreateBound(p[i], p[(i + 1) % 4]));
+                var d = line.Direction;
+                var n = new XYZ(-d.Y, d.X, 0).Normalize() * (width / 2 / 304.8);
+                XYZ a = line.GetEndPoint(0) - n, b = line.GetEndPoint(1) - n, c = line.GetEndPoint(1) + n, e = line.GetEndPoint(0) + n;
+                result.AddRange(new Curve[] { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, e), Line.CreateBound(e, a) });
             }
             return result;
+        }
+
+        /// <summary>A copy of the map with the cells the curves pass through made free (free true) or blocked.</summary>
+        public static MapDataInfo SetMapData(MapDataInfo mapData, List<Curve> curves, bool free)
+        {
+            var segments = Segments(curves);
+            var copy = new MapDataInfo { Origin = mapData.Origin, Step = mapData.Step, Z = mapData.Z, Column = mapData.Column, Row = mapData.Row, PointGroups = (bool[,])mapData.PointGroups.Clone() };
+            var near = mapData.Step * 0.75;
+            for (int i = 0; i < copy.Column; i++)
+                for (int j = 0; j < copy.Row; j++)
+                    if (segments.Any(s => DistanceToSegment(copy.GetPoint(i, j), s.a, s.b) <= near)) copy.PointGroups[i, j] = free;
+            return copy;
+        }
+
+        /// <summary>The runs of a route as lines.</summary>
+        public static List<Line> GetNewLines(this List<AstirsLine> path) => path.Select(l => l.Line).ToList();
+
+        /// <summary>The runs of a route searched from its far end, as lines in the forward order.</summary>
+        public static List<Line> GetNewLines2(this List<AstirsLine> path) =>
+            path.AsEnumerable().Reverse().Select(l => Line.CreateBound(l.End, l.Start)).ToList();
+
+        private static List<(XYZ a, XYZ b)> Segments(List<Curve> curves) => curves.SelectMany(c =>
+        {
+            var t = c.Tessellate();
+            return Enumerable.Range(0, t.Count - 1).Select(i => (a: t[i], b: t[i + 1]));
+        }).ToList();
+
+        private static XYZ Nearest(XYZ p, XYZ a, XYZ b)
+        {
+            double dx = b.X - a.X, dy = b.Y - a.Y, len2 = dx * dx + dy * dy;
+            var t = len2 == 0 ? 0 : Math.Max(0, Math.Min(1, ((p.X - a.X) * dx + (p.Y - a.Y) * dy) / len2));
+            return new XYZ(a.X + t * dx, a.Y + t * dy, p.Z);
+        }
+
+        private static void AlignRun(List<XYZ> mid, int i, int j, XYZ point, double step)
+        {
+            if (Math.Abs(mid[i].Y - mid[j].Y) < 1e-9 && Math.Abs(point.Y - mid[i].Y) <= step)
+            {
+                mid[i] = new XYZ(mid[i].X, point.Y, mid[i].Z);
+                mid[j] = new XYZ(mid[j].X, point.Y, mid[j].Z);
+            }
+            else if (Math.Abs(mid[i].X - mid[j].X) < 1e-9 && Math.Abs(point.X - mid[i].X) <= step)
+            {
+                mid[i] = new XYZ(point.X, mid[i].Y, mid[i].Z);
+                mid[j] = new XYZ(point.X, mid[j].Y, mid[j].Z);
+            }
+        }
+
+        private static List<(int c, int r)> AStar(MapDataInfo map, int sc, int sr, HashSet<(int, int)> goals, double turnCost, double heuristicWeight)
+        {
+            int[] dc = { 1, -1, 0, 0 }, dr = { 0, 0, 1, -1 };
+            // A state is a cell and the direction the route entered it by (4 = start), so bends can be charged.
+            int Key(int c, int r, int d) => ((c * map.Row) + r) * 5 + d;
+            var g = new Dictionary<int, double>();
+            var parent = new Dictionary<int, int>();
+            var open = new SortedSet<(double f, int n, int key)>();
+            int counter = 0;
+            var startKey = Key(sc, sr, 4);
+            g[startKey] = 0;
+            open.Add((Heuristic(sc, sr, goals) * heuristicWeight, counter++, startKey));
+            var closed = new HashSet<int>();
+            while (open.Count > 0)
+            {
+                var current = open.Min;
+                open.Remove(current);
+                var key = current.key;
+                if (!closed.Add(key)) continue;
+                int d = key % 5, cell = key / 5, c = cell / map.Row, r = cell % map.Row;
+                if (goals.Contains((c, r)))
+                {
+                    var cells = new List<(int, int)>();
+                    for (var k = key; ; k = parent[k])
+                    {
+                        cells.Add(((k / 5) / map.Row, (k / 5) % map.Row));
+                        if (!parent.ContainsKey(k)) break;
+                    }
+                    cells.Reverse();
+                    return cells;
+                }
+                for (int n = 0; n < 4; n++)
+                {
+                    int nc = c + dc[n], nr = r + dr[n];
+                    if (!map.IsFree(nc, nr)) continue;
+                    var nk = Key(nc, nr, n);
+                    if (closed.Contains(nk)) continue;
+                    var cost = g[key] + 1 + (d != 4 && d != n ? turnCost : 0);
+                    if (g.TryGetValue(nk, out var old) && old <= cost) continue;
+                    g[nk] = cost;
+                    parent[nk] = key;
+                    open.Add((cost + Heuristic(nc, nr, goals) * heuristicWeight, counter++, nk));
+                }
+            }
+            return null;
+        }
+
+        private static double Heuristic(int c, int r, HashSet<(int, int)> goals) => goals.Min(g => Math.Abs(c - g.Item1) + Math.Abs(r - g.Item2));
+
+        private static bool NearestFree(MapDataInfo map, XYZ point, out int column, out int row)
+        {
+            map.GetCell(point, out column, out row);
+            if (map.IsFree(column, row)) return true;
+            var best = double.MaxValue;
+            int bc = -1, br = -1;
+            for (int i = 0; i < map.Column; i++)
+                for (int j = 0; j < map.Row; j++)
+                {
+                    if (!map.PointGroups[i, j]) continue;
+                    var p = map.GetPoint(i, j);
+                    var dist = Math.Pow(p.X - point.X, 2) + Math.Pow(p.Y - point.Y, 2);
+                    if (dist < best) { best = dist; bc = i; br = j; }
+                }
+            column = bc;
+            row = br;
+            return bc >= 0;
+        }
+
+        private static void KeepRegionOf(MapDataInfo map, XYZ seed)
+        {
+            if (!NearestFree(map, seed, out var c0, out var r0)) return;
+            var keep = new bool[map.Column, map.Row];
+            var queue = new Queue<(int, int)>();
+            queue.Enqueue((c0, r0));
+            keep[c0, r0] = true;
+            while (queue.Count > 0)
+            {
+                var (c, r) = queue.Dequeue();
+                foreach (var (nc, nr) in new[] { (c + 1, r), (c - 1, r), (c, r + 1), (c, r - 1) })
+                    if (map.IsFree(nc, nr) && !keep[nc, nr]) { keep[nc, nr] = true; queue.Enqueue((nc, nr)); }
+            }
+            map.PointGroups = keep;
+        }
+
+        private static bool IsInside(XYZ p, List<(XYZ a, XYZ b)> segments)
+        {
+            var inside = false;
+            foreach (var (a, b) in segments)
+                if ((a.Y > p.Y) != (b.Y > p.Y) && p.X < a.X + (p.Y - a.Y) * (b.X - a.X) / (b.Y - a.Y))
+                    inside = !inside;
+            return inside;
+        }
+
+        private static double DistanceToSegment(XYZ p, XYZ a, XYZ b)
+        {
+            double dx = b.X - a.X, dy = b.Y - a.Y, len2 = dx * dx + dy * dy;
+            var t = len2 == 0 ? 0 : Math.Max(0, Math.Min(1, ((p.X - a.X) * dx + (p.Y - a.Y) * dy) / len2));
+            double x = a.X + t * dx - p.X, y = a.Y + t * dy - p.Y;
+            return Math.Sqrt(x * x + y * y);
         }
 
         /// <summary>
-        /// The shortest way over free cells from start to end, as straight runs (at start's
-        /// height), the first from start and the last to end; empty when there is none.
+        /// A map saved as XML in the folder: a MapDataInfo element with its origin, step, height and size as
+        /// attributes and one Row element per grid row (column by column, 1 free, 0 blocked).
         /// </summary>
-        public static List<AstirsLine> GetPath(Document document, XYZ start, XYZ end, MapDataInfo map, double cellMm, SearchType searchType)
+        public static MapDataInfo ReadMapDataInfoXMLData(string folder, string fileName)
         {
-            var result = new List<AstirsLine>();
-            if (map?.Blocked == null || map.Column == 0) return result;
-            var s = Cell(map, start);
-            var e = Cell(map, end);
-            if (!Inside(map, s) || !Inside(map, e)) return result;
-            var steps = searchType == SearchType.SharpLine
-                ? new[] { (1, 0), (-1, 0), (0, 1), (0, -1) }
-                : new[] { (1, 0), (-1, 0), (0, 1), (0, -1), (1, 1), (1, -1), (-1, 1), (-1, -1) };
-            var cost = new Dictionary<(int, int), double> { [s] = 0 };
-            var from = new Dictionary<(int, int), (int, int)>();
-            var open = new SortedSet<(double, int, int, int)> { (Heuristic(s, e), 0, s.Item1, s.Item2) };
-            var order = 0;
-            while (open.Count > 0)
+            var root = System.Xml.Linq.XElement.Load(System.IO.Path.Combine(folder, fileName));
+            double A(string n) => double.Parse((string)root.Attribute(n), System.Globalization.CultureInfo.InvariantCulture);
+            var map = new MapDataInfo
             {
-                var top = open.Min;
-                open.Remove(top);
-                var c = (top.Item3, top.Item4);
-                if (c == e) break;
-                foreach (var (dx, dy) in steps)
-                {
-                    var n = (c.Item1 + dx, c.Item2 + dy);
-                    if (!Inside(map, n) || (map.Blocked[n.Item1, n.Item2] && n != e)) continue;
-                    if (dx != 0 && dy != 0 && (map.Blocked[c.Item1 + dx, c.Item2] || map.Blocked[c.Item1, c.Item2 + dy])) continue;
-                    var turn = from.TryGetValue(c, out var p) && (c.Item1 - p.Item1, c.Item2 - p.Item2) != (dx, dy) ? 0.5 : 0;
-                    var g = cost[c] + Math.Sqrt(dx * dx + dy * dy) + turn;
-                    if (cost.TryGetValue(n, out var old) && old <= g) continue;
-                    cost[n] = g;
-                    from[n] = c;
-                    open.Add((g + Heuristic(n, e), ++order, n.Item1, n.Item2));
-                }
-            }
-            if (!from.ContainsKey(e) && s != e) return result;
-            var cells = new List<(int, int)> { e };
-            while (cells.Last() != s) cells.Add(from[cells.Last()]);
-            cells.Reverse();
-            var corners = new List<XYZ> { start };
-            for (var i = 1; i + 1 < cells.Count; i++)
-            {
-                var d1 = (cells[i].Item1 - cells[i - 1].Item1, cells[i].Item2 - cells[i - 1].Item2);
-                var d2 = (cells[i + 1].Item1 - cells[i].Item1, cells[i + 1].Item2 - cells[i].Item2);
-                if (d1 != d2) corners.Add(Centre(map, cells[i], start.Z));
-            }
-            corners.Add(end.UniteZ(start.Z));
-            for (var i = 0; i + 1 < corners.Count; i++)
-                if (corners[i].DistanceTo(corners[i + 1]) > 1e-6) result.Add(new AstirsLine { Start = corners[i], End = corners[i + 1] });
-            return result;
+                Origin = new XYZ(A("OriginX"), A("OriginY"), A("Z")),
+                Step = A("Step"),
+                Z = A("Z"),
+                Column = (int)A("Column"),
+                Row = (int)A("Row"),
+            };
+            map.PointGroups = new bool[map.Column, map.Row];
+            var rows = root.Elements("Row").Select(r => r.Value).ToList();
+            for (int j = 0; j < map.Row && j < rows.Count; j++)
+                for (int i = 0; i < map.Column && i < rows[j].Length; i++)
+                    map.PointGroups[i, j] = rows[j][i] == '1';
+            return map;
         }
 
-        private static double Heuristic((int, int) a, (int, int) b) => Math.Sqrt(Math.Pow(a.Item1 - b.Item1, 2) + Math.Pow(a.Item2 - b.Item2, 2));
-
-        private static XYZ Centre(MapDataInfo map, (int, int) c, double z) =>
-            new XYZ(map.Origin.X + (c.Item1 + 0.5) * map.CellSize, map.Origin.Y + (c.Item2 + 0.5) * map.CellSize, z);
-
-
-        /// <summary>Marks the cells within halfWidth (feet) of the curve, in plan.</summary>
-        private static void Block(MapDataInfo map, Curve curve, double halfWidth, bool blocked = true)
+        /// <summary>
+        /// The route from start to the nearest of the target curves through the rooms of the plan's level (their
+        /// outlines make the map), keeping clear of the pipes it leaves from (startCurves); end is where it arrives.
+        /// </summary>
+        public static List<AstirsLine> GetPath(this Document document, ViewPlan viewPlan, XYZ start, List<Curve> startCurves, List<Curve> targets, out XYZ end,
+            double clearWidth, double reach, SearchType searchType)
         {
-            var points = curve.Tessellate();
-            for (var k = 0; k + 1 < points.Count; k++)
-            {
-                XYZ a = points[k].UniteZ(0), b = points[k + 1].UniteZ(0);
-                var steps = Math.Max(1, (int)Math.Ceiling(a.DistanceTo(b) / (map.CellSize / 2)));
-                var reach = (int)Math.Ceiling(halfWidth / map.CellSize);
-                for (var i = 0; i <= steps; i++)
-                {
-                    var c = Cell(map, a + (b - a) * ((double)i / steps));
-                    for (var x = c.Item1 - reach; x <= c.Item1 + reach; x++)
-                        for (var y = c.Item2 - reach; y <= c.Item2 + reach; y++)
-                            if (Inside(map, (x, y))) map.Blocked[x, y] = blocked;
-                }
-            }
+            var outlines = new FilteredElementCollector(document).OfClass(typeof(Autodesk.Revit.DB.Architecture.Room)).Cast<Autodesk.Revit.DB.Architecture.Room>()
+                .Where(r => r.LevelId == viewPlan.GenLevel.Id)
+                .SelectMany(r => r.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Select(s => s.GetCurve())).ToList();
+            var map = GetMapData(document, viewPlan, outlines, clearWidth);
+            var obstacles = SetObstacleBounds(startCurves.Select(c => Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1))).ToList(), clearWidth);
+            return GetPath(document, start, targets, SetMapData(map, obstacles, false), out end, clearWidth, reach, searchType);
         }
     }
 }
-

@@ -105,3 +105,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
     }
 }
 
+

@@ -38,5 +38,21 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo
         }
 
         private static string Text(Room room, string name) => room.LookupParameter(name)?.AsString() ?? "";
+
+        /// <summary>The rooms reached from the room through the doors.</summary>
+        private static List<Room> Reach(Room start, List<FamilyInstance> doors)
+        {
+            var found = new List<Room> { start };
+            for (int i = 0; i < found.Count; i++)
+                foreach (var door in doors)
+                {
+                    Room from = door.FromRoom, to = door.ToRoom;
+                    if (from == null || to == null) continue;
+                    var next = from.Id == found[i].Id ? to : to.Id == found[i].Id ? from : null;
+                    if (next != null && found.All(r => r.Id != next.Id)) found.Add(next);
+                }
+            return found;
+        }
     }
 }
+

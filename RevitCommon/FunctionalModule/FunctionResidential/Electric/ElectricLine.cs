@@ -75,3 +75,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
     }
 }
 
+

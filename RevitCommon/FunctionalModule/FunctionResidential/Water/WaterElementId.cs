@@ -8,3 +8,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static bool IsValid(Element element, Document document) => element != null && document.GetElement(element.Id) != null;
     }
 }
+

@@ -111,6 +111,18 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             index = line == null ? -1 : lines.IndexOf(line);
             return line;
         }
+
+        /// <summary>The runs of a route as lines at height z.</summary>
+        public static List<Line> GetAstirsLineLines(List<FunctionCommon.PathAlgorithm.Entity.AstirsLine> path, double z) =>
+            path.Where(l => l.Start.UniteZ(z).DistanceTo(l.End.UniteZ(z)) > 1e-6).Select(l => Line.CreateBound(l.Start.UniteZ(z), l.End.UniteZ(z))).ToList();
+
+        /// <summary>Where the line crosses the lines of the list, in plan.</summary>
+        public static List<XYZ> GetLineIntersePoints(Line line, List<Line> lines) =>
+            lines.Select(l => line.GetInterPoint(l)).Where(p => p != null).ToList();
+
+        /// <summary>Joins, in place, the lines that lie on one line and touch or overlap.</summary>
+        public static void MergeLine(ref List<Line> lines) => JtLine.Merge(ref lines);
     }
 }
+
 

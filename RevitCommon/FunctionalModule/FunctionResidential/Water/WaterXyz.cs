@@ -1,5 +1,7 @@
 using Autodesk.Revit.DB;
 using ObnoRex.RevitCommon.ExpansionModule;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 {
@@ -22,5 +24,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             var far = line.GetEndPoint(0).DistanceTo(corner) >= line.GetEndPoint(1).DistanceTo(corner) ? line.GetEndPoint(0) : line.GetEndPoint(1);
             return (far - corner).UniteZ(0).Normalize();
         }
+        /// <summary>The point of the list farthest from the given point.</summary>
+        public static XYZ GetFarPointByPoint(XYZ point, List<XYZ> points) => points.OrderByDescending(p => p.DistanceTo(point)).FirstOrDefault();
     }
 }
+

@@ -6,3 +6,4 @@ namespace Autodesk.Revit.DB.Plumbing
         protected internal FlexPipeType() { CategoryValue = BuiltInCategory.OST_FlexPipeCurves; }
     }
 }
+

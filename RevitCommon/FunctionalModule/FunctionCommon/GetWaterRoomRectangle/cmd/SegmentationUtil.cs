@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using ObnoRex.RevitCommon.ExpansionModule;
+using System.Linq;
+using Autodesk.Revit.DB.Architecture;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GetWaterRoomRectangle.cmd
 {
@@ -27,5 +29,15 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GetWaterRoomRectan
             }
             return outlines;
         }
+        /// <summary>The thickest wall (mm) bounding the rooms; 0 when no wall bounds them.</summary>
+        public static double GetMaxWallWidthByRooms(Document document, List<Room> rooms) => WallWidths(document, rooms).DefaultIfEmpty(0).Max();
+
+        /// <summary>The thinnest wall (mm) bounding the rooms; 0 when no wall bounds them.</summary>
+        public static double GetMinWallWidthByRooms(Document document, List<Room> rooms) => WallWidths(document, rooms).DefaultIfEmpty(0).Min();
+
+        private static IEnumerable<double> WallWidths(Document document, List<Room> rooms) =>
+            rooms.SelectMany(r => r.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l))
+                .Select(s => document.GetElement(s.ElementId) as Wall).Where(w => w != null).Select(w => w.Width * 304.8);
     }
 }
+

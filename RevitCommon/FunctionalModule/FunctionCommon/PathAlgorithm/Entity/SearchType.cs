@@ -1,9 +1,16 @@
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity
 {
-    /// <summary>How a path may run over the map: square turns only (SharpLine), or diagonals too (Telescope).</summary>
+    /// <summary>
+    /// How SafePath searches. Normal weighs each bend so the route keeps few elbows; Fast does not and lets
+    /// the heuristic lead, so it expands fewer cells. The others search like Normal.
+    /// </summary>
     public enum SearchType
     {
-        Telescope,
-        SharpLine,
+        Normal,
+        Fast,
+        Manager,
+        NotManager,
+        BeginPathHaveAvoidpoint,
+        AvoidpointToBeginPath,
     }
 }

@@ -14,3 +14,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.pojo
         public List<Room> rooms { get; set; } = new List<Room>();
     }
 }
+

@@ -11,3 +11,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.pojo
         public override string ToString() => unitTypeName;
     }
 }
+

@@ -6,5 +6,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         public static double ToFoot(this double mm) => mm / 304.8;
 
         public static double ToMm(double foot) => foot * 304.8;
+
+        public static double MmToFoot(double mm) => mm / 304.8;
     }
 }
+

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.ExpansionModule;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 {
@@ -8,5 +9,12 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
     {
         /// <summary>The point of the list nearest to the point.</summary>
         public static XYZ GetNearPointByPoint(XYZ point, List<XYZ> points) => points.OrderBy(p => p.DistanceTo(point)).FirstOrDefault();
+
+        /// <summary>The direction a quarter turn to the left (counter-clockwise in plan).</summary>
+        public static XYZ LeftDirection(XYZ direction) => new XYZ(-direction.Y, direction.X, 0).Normalize();
+
+        /// <summary>The direction a quarter turn to the right (clockwise in plan).</summary>
+        public static XYZ RightDirection(XYZ direction) => new XYZ(direction.Y, -direction.X, 0).Normalize();
     }
 }
+

@@ -1,0 +1,8 @@
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
+{
+    public static class WaterElement
+    {
+    }
+}
