@@ -73,6 +73,8 @@ namespace Example
             string message = "";
             result.Result = cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
             result.Message = message;
+            // Revit runs the external events a modeless window raised once the command has returned.
+            ExternalEvent.RunPending(uiapp);
             result.Dialogs = TaskDialog.Shown.Skip(shown).ToList();
 
             var after = Snapshot(uidoc.Document);

@@ -6,5 +6,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     {
         /// <summary>The curve's midpoint.</summary>
         public static XYZ GetEvaluate(this Curve curve) => curve.Evaluate(0.5, true);
+    
+
+        /// <summary>The curve as a line between its end points.</summary>
+        public static Line GetLine(this Curve curve) => curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
     }
 }

@@ -27,5 +27,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The element's parameter of that name, or null.</summary>
         public static Parameter GetParameter(this Element element, string name) => element.LookupParameter(name);
+    
+
+        /// <summary>The element's location point (the midpoint of its location curve for curve-based elements).</summary>
+        public static XYZ GetPoint(this Element element) =>
+            element.Location is LocationPoint lp ? lp.Point : (element.Location as LocationCurve)?.Curve.Evaluate(0.5, true);
     }
 }

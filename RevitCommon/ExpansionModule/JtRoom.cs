@@ -10,5 +10,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The placed rooms (those with an area) that the plan shows.</summary>
         public static List<Room> GetRooms(Document document, ViewPlan viewPlan) =>
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
+    
+
+        /// <summary>The room's boundary loops (the outer one first), as curves.</summary>
+        public static List<List<Curve>> GetCurve(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(loop => loop.Select(s => s.GetCurve()).ToList()).ToList();
     }
 }

@@ -6,5 +6,63 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     {
         /// <summary>The point with its Z replaced.</summary>
         public static XYZ UniteZ(this XYZ point, double z = 0) => new XYZ(point.X, point.Y, z);
+    
+
+        /// <summary>Whether the point lies inside the closed outline (in plan; on the outline counts as inside when onEdge is true).</summary>
+        public static bool IsInPolygon(this XYZ point, System.Collections.Generic.List<Curve> curves, bool onEdge)
+        {
+            bool inside = false;
+            foreach (var curve in curves)
+            {
+                var pts = curve.Tessellate();
+                for (int i = 0; i + 1 < pts.Count; i++)
+                {
+                    XYZ a = pts[i], b = pts[i + 1];
+                    var seg = b - a;
+                    var rel = point - a;
+                    var len = System.Math.Sqrt(seg.X * seg.X + seg.Y * seg.Y);
+                    if (len > 1e-9 && System.Math.Abs(seg.X * rel.Y - seg.Y * rel.X) / len < 1e-6
+                        && rel.X * seg.X + rel.Y * seg.Y >= -1e-9 && rel.X * seg.X + rel.Y * seg.Y <= len * len + 1e-9)
+                        return onEdge;
+                    if ((a.Y > point.Y) != (b.Y > point.Y) && point.X < (b.X - a.X) * (point.Y - a.Y) / (b.Y - a.Y) + a.X)
+                        inside = !inside;
+                }
+            }
+            return inside;
+        }
+
+        /// <summary>The point projected onto the line made unbound.</summary>
+        public static XYZ GetProject(this XYZ point, Curve curve)
+        {
+            if (curve is Line line)
+            {
+                var o = line.GetEndPoint(0);
+                var d = (line.GetEndPoint(1) - o).Normalize();
+                return o + d * (point - o).DotProduct(d);
+            }
+            return curve.Project(point).XYZPoint;
+        }
+
+        /// <summary>Whether the point lies on the bounded line; with withEnds false, its end points do not count.</summary>
+        public static bool IsInLine(this XYZ point, Curve curve, bool withEnds)
+        {
+            if (curve.Distance(point) > 1e-6) return false;
+            if (withEnds) return true;
+            return !point.IsAlmostEqualTo(curve.GetEndPoint(0), 1e-6) && !point.IsAlmostEqualTo(curve.GetEndPoint(1), 1e-6);
+        }
+
+        /// <summary>The unit vector of the direction.</summary>
+        public static XYZ GetNormal(this XYZ vector) => vector.Normalize();
+
+        /// <summary>The angle in degrees (0 to 360, counter-clockwise in plan) that turns the first direction onto the second; -1 when either is zero.</summary>
+        public static double GetAngle(this XYZ from, XYZ to)
+        {
+            if (from.IsZeroLength() || to.IsZeroLength()) return -1;
+            var a = from.AngleOnPlaneTo(to, XYZ.BasisZ) * 180 / System.Math.PI;
+            return System.Math.Abs(a - 360) < 1e-9 ? 0 : a;
+        }
+
+        /// <summary>An axis through the point in the given direction, for rotations.</summary>
+        public static Line GetAxisRotation(this XYZ point, XYZ direction) => Line.CreateBound(point, point + direction);
     }
 }

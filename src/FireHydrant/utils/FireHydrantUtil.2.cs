@@ -17,7 +17,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
     /// Geometry helpers for fire hydrant placement. Lengths handed to Revit geometry are in feet,
     /// and PipelineRange takes millimetres and converts them.
     /// </summary>
-    public static class FireHydrantUtil
+    public static partial class FireHydrantUtil
     {
         /// <summary>
         /// 填充房间曲线实体

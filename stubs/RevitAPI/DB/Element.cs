@@ -196,5 +196,15 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
 
         public override string ToString() => GetType().Name + " " + Id + (string.IsNullOrEmpty(name) ? "" : " \"" + name + "\"");
+    
+        // ---- geometry objects ----
+
+        public GeometryElement get_Geometry(Options options) => new GeometryElement(GetGeometry(options));
+
+        /// <summary>The element's geometry: its location curve, if it has one.</summary>
+        protected internal virtual IEnumerable<GeometryObject> GetGeometry(Options options)
+        {
+            if (Location is LocationCurve lc) yield return lc.Curve;
+        }
     }
 }

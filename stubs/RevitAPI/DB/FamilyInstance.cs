@@ -128,5 +128,11 @@ namespace Autodesk.Revit.DB
             foreach (var c in connectors) foreach (Connector other in c.AllRefs) c.DisconnectFrom(other);
             return Document.Elements.OfType<FamilyInstance>().Where(i => i.HostId == Id).ToList();
         }
+    
+        /// <summary>The symbol's geometry placed by the instance's transform (the placeholder families hold no drawn curves).</summary>
+        protected internal override IEnumerable<GeometryObject> GetGeometry(Options options)
+        {
+            yield return new GeometryInstance(new List<Curve>(), GetTransform());
+        }
     }
 }

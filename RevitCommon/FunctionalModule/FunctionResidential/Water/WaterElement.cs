@@ -1,0 +1,11 @@
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
+{
+    public static class WaterElement
+    {
+        /// <summary>Sets the instance's offset from its level (feet).</summary>
+        public static void SetEmentOffset(Element element, double offset) =>
+            element.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(offset);
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Revit API (Autodesk.Revit.UI): ExternalEventRequest, plain, for running the add-in outside Revit.
+namespace Autodesk.Revit.UI
+{
+    public enum ExternalEventRequest
+    {
+        Accepted = 0,
+        Pending = 1,
+        Denied = 2,
+        TimedOut = 3
+    }
+}

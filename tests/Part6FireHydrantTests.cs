@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Autodesk.Revit.UI;
+using Example;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part6FireHydrantTests
+    {
+        private const string Model = "p6-hydrants.json";
+        // Element ids of p6-hydrants.json.
+        private const int B1 = 101, F1 = 103, F2 = 105, F3 = 107, F4 = 109, RF = 111;
+
+        /// <summary>The hydrant layouts the run stored on the project information, by level id.</summary>
+        private static Dictionary<int, XElement> Stored(RunResult r)
+        {
+            var info = r.Changed.Single(e => (int)e["id"] == 49504);
+            var xml = (string)((JObject)info["storage"]).Properties().Single().Value["Data"];
+            return XDocument.Parse(xml).Root.Elements("AutoPlaceFireHydrantEntity").ToDictionary(e => (int)e.Element("Level"));
+        }
+
+        private static string[] Hydrants(XElement level) =>
+            level.Element("XyzsAndType").Elements().Select(h => (string)h.Element("Type") + "#" + (string)h.Element("InstancId")).ToArray();
+
+        private static string[] Markers(XElement level) =>
+            level.Element("XyzAndSystem").Elements().Select(h => (string)h.Element("Type")).ToArray();
+
+        [Fact]
+        public void SaveHydrantDataStoresTheBasementLayoutAndRemovesItsDrawing()
+        {
+            var r = AddIn.Host.Run(AddIn.Model(Model), "SetFireHyDrantCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains("1: \n数据保存成功", r.Dialogs);
+            var stored = Stored(r);
+            Assert.Equal(new[] { B1 }, stored.Keys);
+            Assert.Equal(new[] { "familySymbol#1", "familySymbol#2" }, Hydrants(stored[B1]));
+            Assert.Equal(new[] { "立管-1", "立管-2" }, Markers(stored[B1]));
+            // The two basement hydrants and their two riser circles.
+            Assert.Equal(4, r.Deleted.Count);
+        }
+
+        [Fact]
+        public void ExistingHydrantRoomsStoreEveryFloorGroupThroughTheExternalEvent()
+        {
+            var r = AddIn.Host.Run(AddIn.Model(Model), "FireHydrantRoomExistProgram2018.Command");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var stored = Stored(r);
+            Assert.Equal(new[] { B1, F1, F2, F3, F4, RF }, stored.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "familySymbolTest#4" }, Hydrants(stored[RF]));
+            Assert.Equal(new[] { "环管-3" }, Markers(stored[F1]));
+            // 3F and 4F repeat 2F: its hydrants, and its riser points at their own heights.
+            Assert.Equal(Hydrants(stored[F2]), Hydrants(stored[F4]));
+            var z = stored[F3].Element("XyzAndSystem").Elements().Select(h => (double)h.Element("Point").Elements().Last()).Distinct();
+            Assert.Equal(new[] { 7500 / 304.8 }, z.Select(v => System.Math.Round(v, 6)), new DoubleTolerance());
+            // Every drawn hydrant and circle goes once its data is kept.
+            Assert.Equal(20, r.Deleted.Count);
+        }
+
+        private class DoubleTolerance : IEqualityComparer<double>
+        {
+            public bool Equals(double a, double b) => System.Math.Abs(a - b) < 1e-6;
+            public int GetHashCode(double v) => 0;
+        }
+    }
+}
