@@ -61,6 +61,28 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(20, r.Deleted.Count);
         }
 
+        [Fact]
+        public void SavingAgainKeepsANewBasementBesideTheStoredLevels()
+        {
+            // The layout of every level is stored; then a second basement B2 is drawn.
+            var first = AddIn.Host.Run(AddIn.Model(Model), "FireHydrantRoomExistProgram2018.Command");
+            var storage = first.Changed.Single(e => (int)e["id"] == 49504)["storage"];
+            var model = AddIn.ModelWith(Model, m =>
+            {
+                AddIn.Element(m, 49504)["storage"] = storage.DeepClone();
+                var els = (JArray)m["elements"];
+                els.Add(JObject.Parse("{'id':900,'class':'Level','name':'B2','elevation':" + (-6000 / 304.8) + "}"));
+                els.Add(JObject.Parse("{'id':901,'class':'ViewPlan','name':'B2-给排水建模平面','level':900,'viewType':'FloorPlan'}"));
+                els.Add(JObject.Parse("{'id':902,'class':'FamilyInstance','type':114,'category':'OST_FireAlarmDevices','level':900,'point':[5,5," + (-4900 / 304.8) + "],'parameters':{'id':{'storage':'Integer','value':7}}}"));
+            });
+            var r = AddIn.Host.Run(model, "SetFireHyDrantCmd");
+
+            var stored = Stored(r);
+            Assert.Equal(new[] { B1, F1, F2, F3, F4, RF, 900 }, stored.Keys.OrderBy(k => k == 900 ? int.MaxValue : k));
+            Assert.Equal(new[] { "familySymbol#7" }, Hydrants(stored[900]));
+            Assert.Contains(902, r.Deleted);
+        }
+
         private class DoubleTolerance : IEqualityComparer<double>
         {
             public bool Equals(double a, double b) => System.Math.Abs(a - b) < 1e-6;

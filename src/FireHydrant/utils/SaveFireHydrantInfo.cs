@@ -96,9 +96,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                                 }
                             }
                         }
-                        // isAdd becomes true on the first match of any level. New entries are
-                        // appended only when no stored level matched at all.
-                        if(!isAdd)autoPlaceFireHydrantEntities.AddRange(autoPlaceFireHydrantEntities1);
+                        // Collected levels that no stored entry matched are appended.
+                        autoPlaceFireHydrantEntities.AddRange(autoPlaceFireHydrantEntities1.Where(y => !autoPlaceFireHydrantEntities.Any(x => x.LevelId.Equals(y.LevelId))).ToList());
                     }
                     // This is stored before the delete below, so the positions are written while
                     // the elements still exist.
