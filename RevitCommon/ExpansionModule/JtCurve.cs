@@ -10,5 +10,39 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The curve as a line between its end points.</summary>
         public static Line GetLine(this Curve curve) => curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
+    
+
+        /// <summary>Whether the two curves have the same end points (either way round), to the tolerance.</summary>
+        public static bool IsEqual(this Curve curve1, Curve curve2, double tolerance = 1e-6)
+        {
+            XYZ a0 = curve1.GetEndPoint(0), a1 = curve1.GetEndPoint(1), b0 = curve2.GetEndPoint(0), b1 = curve2.GetEndPoint(1);
+            return (a0.IsAlmostEqualTo(b0, tolerance) && a1.IsAlmostEqualTo(b1, tolerance)) || (a0.IsAlmostEqualTo(b1, tolerance) && a1.IsAlmostEqualTo(b0, tolerance));
+        }
+
+        /// <summary>Joins, in place, the collinear lines of the list that touch or overlap (to the tolerance) into single lines.</summary>
+        public static void Merge(ref System.Collections.Generic.List<Curve> curves, double tolerance)
+        {
+            bool joined = true;
+            while (joined)
+            {
+                joined = false;
+                for (int i = 0; i < curves.Count && !joined; i++)
+                {
+                    for (int j = i + 1; j < curves.Count && !joined; j++)
+                    {
+                        if (!(curves[i] is Line a) || !(curves[j] is Line b) || !a.IsCollinear(b, tolerance)) continue;
+                        var d = a.Direction;
+                        var o = a.GetEndPoint(0);
+                        double a0 = 0, a1 = (a.GetEndPoint(1) - o).DotProduct(d);
+                        double b0 = (b.GetEndPoint(0) - o).DotProduct(d), b1 = (b.GetEndPoint(1) - o).DotProduct(d);
+                        double bMin = System.Math.Min(b0, b1), bMax = System.Math.Max(b0, b1);
+                        if (bMin > a1 + tolerance || bMax < a0 - tolerance) continue;
+                        curves[i] = Line.CreateBound(o + d * System.Math.Min(a0, bMin), o + d * System.Math.Max(a1, bMax));
+                        curves.RemoveAt(j);
+                        joined = true;
+                    }
+                }
+            }
+        }
     }
 }

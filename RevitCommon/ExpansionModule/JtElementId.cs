@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -7,5 +8,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     {
         /// <summary>The lists joined into one, in order.</summary>
         public static List<T> MergeCollection<T>(this List<List<T>> lists) => lists.SelectMany(l => l).ToList();
+    
+
+        /// <summary>The ids found in both lists.</summary>
+        public static List<ElementId> GetIntersectionIds(this List<ElementId> ids, List<ElementId> others) => ids.Where(others.Contains).Distinct().ToList();
+
+        /// <summary>Whether the two lists hold the same ids, in any order.</summary>
+        public static bool IsEquals(this List<ElementId> ids, List<ElementId> others) =>
+            ids != null && others != null && ids.Distinct().Count() == others.Distinct().Count() && ids.All(others.Contains);
     }
 }

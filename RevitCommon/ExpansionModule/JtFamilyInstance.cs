@@ -15,5 +15,15 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             for (int i = 0; i < 4; i++) lines.Add(Line.CreateBound(p[i], p[(i + 1) % 4]));
             return lines;
         }
+    
+
+        /// <summary>The opening of a window (or door) in its wall: a line across its width, through its point, along its hand direction.</summary>
+        public static Line GetWinDoorLine(this FamilyInstance instance)
+        {
+            var width = instance.LookupParameter("宽度")?.AsDouble() ?? instance.Symbol?.LookupParameter("宽度")?.AsDouble() ?? 0;
+            var point = ((LocationPoint)instance.Location).Point;
+            var half = instance.HandOrientation.Normalize() * (width / 2);
+            return Line.CreateBound(point - half, point + half);
+        }
     }
 }

@@ -26,5 +26,30 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var unbound = Line.CreateUnbound(line2.GetEndPoint(0), (line2.GetEndPoint(1) - line2.GetEndPoint(0)).Normalize());
             return unbound.Project(line1.GetEndPoint(0)).Distance;
         }
+    
+
+        /// <summary>Whether the two lines lie on one straight line, to the tolerance (feet).</summary>
+        public static bool IsCollinear(this Line line1, Line line2, double tolerance = 1e-6)
+        {
+            var unbound = Line.CreateUnbound(line1.GetEndPoint(0), (line1.GetEndPoint(1) - line1.GetEndPoint(0)).Normalize());
+            return unbound.Project(line2.GetEndPoint(0)).Distance <= tolerance && unbound.Project(line2.GetEndPoint(1)).Distance <= tolerance;
+        }
+
+        /// <summary>The line moved to height z.</summary>
+        public static Line UniteZ(this Line line, double z = 0) =>
+            Line.CreateBound(line.GetEndPoint(0).UniteZ(z), line.GetEndPoint(1).UniteZ(z));
+
+        /// <summary>Where the two lines cross (bounded, or made unbound when isUnbound), or null.</summary>
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool isUnbound)
+        {
+            XYZ p = line1.GetEndPoint(0), r = line1.GetEndPoint(1) - p;
+            XYZ q = line2.GetEndPoint(0), s = line2.GetEndPoint(1) - q;
+            double den = r.X * s.Y - r.Y * s.X;
+            if (System.Math.Abs(den) < 1e-12) return null;
+            double t = ((q.X - p.X) * s.Y - (q.Y - p.Y) * s.X) / den;
+            double u = ((q.X - p.X) * r.Y - (q.Y - p.Y) * r.X) / den;
+            if (!isUnbound && (t < -1e-9 || t > 1 + 1e-9 || u < -1e-9 || u > 1 + 1e-9)) return null;
+            return p + r * t;
+        }
     }
 }

@@ -15,5 +15,31 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The room's boundary loops (the outer one first), as curves.</summary>
         public static List<List<Curve>> GetCurve(this Room room) =>
             room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(loop => loop.Select(s => s.GetCurve()).ToList()).ToList();
+    
+
+        /// <summary>Each boundary loop of the room: its curves that run along walls, with their wall.</summary>
+        public static List<Dictionary<Curve, Wall>> GetCurveAndWall(this Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions())
+                .Select(loop => loop.Where(s => document.GetElement(s.ElementId) is Wall).ToDictionary(s => s.GetCurve(), s => (Wall)document.GetElement(s.ElementId)))
+                .ToList();
+
+        /// <summary>The walls that bound the room, per boundary loop (each wall once).</summary>
+        public static List<List<Wall>> GetBoundsIsWall(this Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions())
+                .Select(loop => loop.Select(s => document.GetElement(s.ElementId)).OfType<Wall>().Distinct().ToList())
+                .ToList();
+
+        private static bool NameHas(Room room, params string[] words) => words.Any(w => (room.Name ?? "").Contains(w));
+
+        public static bool IsStaircase(this Room room) => NameHas(room, "楼梯");
+        public static bool IsCorridor(this Room room) => NameHas(room, "走廊", "走道", "过道");
+        public static bool IsLobby(this Room room) => NameHas(room, "大堂", "门厅", "大厅");
+        public static bool IsElevatorHall(this Room room) => NameHas(room, "电梯厅", "候梯厅");
+        public static bool IsFrontRoom(this Room room) => NameHas(room, "前室");
+        public static bool IsTubeWell(this Room room) => NameHas(room, "管井");
+        /// <summary>A shaft for the water pipes (水管井, 给排水管井).</summary>
+        public static bool IsPlumbingWell(this Room room) => NameHas(room, "水管井", "给排水管井", "给水管井");
+        public static bool IsElectricRooms(this Room room) => NameHas(room, "配电", "电气室", "变电", "开关站");
+        public static bool IsElectricWells(this Room room) => NameHas(room, "电井", "强电", "弱电");
     }
 }

@@ -64,5 +64,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>An axis through the point in the given direction, for rotations.</summary>
         public static Line GetAxisRotation(this XYZ point, XYZ direction) => Line.CreateBound(point, point + direction);
+    
+
+        /// <summary>The point moved the distance (feet) along the direction.</summary>
+        public static XYZ GetExtendPoint(this XYZ point, XYZ direction, double distance) => point + direction.Normalize() * distance;
     }
 }

@@ -117,11 +117,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     // A wall already taken into an earlier entity is skipped. Each wall therefore
                     // ends up in at most one entity, even when it bounds the room with several
                     // curves.
-                    foreach (RoomCurveAndWallEntity roomCurveAndWallEntity in collects)
+                    foreach (RoomCurveAndWallEntity collected in collects)
                     {
-                        if (roomCurveAndWallEntity.Walls != null)
+                        if (collected.Walls != null)
                         {
-                            if (roomCurveAndWallEntity.Walls.Contains(keyValuePair.Value.Id))
+                            if (collected.Walls.Contains(keyValuePair.Value.Id))
                             {
                                 IsBre = true;
                                 break;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
@@ -13,6 +14,33 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
                 var dz = z - curves[i].GetEndPoint(0).Z;
                 curves[i] = (T)curves[i].CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, dz)));
             }
+        }
+    
+
+        public static List<Line> GetLinesByCurves(List<Curve> curves) => curves.Select(c => c as Line ?? Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1))).ToList();
+
+        public static List<Curve> GetCurvesByLines(List<Line> lines) => lines.Cast<Curve>().ToList();
+
+        /// <summary>
+        /// The parts of line that cut does not cover (cut lies on line): none, one or two lines.
+        /// message is set, and left empty when the cut worked.
+        /// </summary>
+        public static List<Curve> GetNointersectLines(Line line, Line cut, ref System.Text.StringBuilder message)
+        {
+            message = new System.Text.StringBuilder();
+            var result = new List<Curve>();
+            XYZ o = line.GetEndPoint(0), d = line.Direction;
+            double len = line.Length;
+            double c0 = (cut.GetEndPoint(0) - o).DotProduct(d), c1 = (cut.GetEndPoint(1) - o).DotProduct(d);
+            double from = System.Math.Max(0, System.Math.Min(c0, c1)), to = System.Math.Min(len, System.Math.Max(c0, c1));
+            if (to <= from)
+            {
+                message.Append("线段不相交");
+                return result;
+            }
+            if (from > 0.0005233) result.Add(Line.CreateBound(o, o + d * from));
+            if (len - to > 0.0005233) result.Add(Line.CreateBound(o + d * to, line.GetEndPoint(1)));
+            return result;
         }
     }
 }
