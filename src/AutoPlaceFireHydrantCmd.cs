@@ -32,7 +32,6 @@ namespace ObnoRex.ResidentialWaterMonomer
         /// </summary>
         public partial class AutoPlaceFireHydrantCmd: YjBaseCommand
         {
-            public static Document document = null;
             #region 目前认定
             /// <summary>
             /// 放置平层消火栓的筛选方法1  双栓最后无法选择情况

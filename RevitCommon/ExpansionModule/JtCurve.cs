@@ -44,5 +44,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 }
             }
         }
+    
+
+        /// <summary>Whether the list holds a curve with the same end points.</summary>
+        public static bool IsContains(this System.Collections.Generic.List<Curve> curves, Curve curve, double tolerance = 1e-6) =>
+            curves.Exists(c => c.IsEqual(curve, tolerance));
     }
 }

@@ -16,5 +16,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether the two lists hold the same ids, in any order.</summary>
         public static bool IsEquals(this List<ElementId> ids, List<ElementId> others) =>
             ids != null && others != null && ids.Distinct().Count() == others.Distinct().Count() && ids.All(others.Contains);
+    
+
+        /// <summary>Whether the list holds the id.</summary>
+        public static bool IsContains(this List<ElementId> ids, ElementId id) => ids.Exists(i => i == id);
     }
 }

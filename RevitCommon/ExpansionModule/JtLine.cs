@@ -40,7 +40,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             Line.CreateBound(line.GetEndPoint(0).UniteZ(z), line.GetEndPoint(1).UniteZ(z));
 
         /// <summary>Where the two lines cross (bounded, or made unbound when isUnbound), or null.</summary>
-        public static XYZ GetInterPoint(this Line line1, Line line2, bool isUnbound)
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool isUnbound = false)
         {
             XYZ p = line1.GetEndPoint(0), r = line1.GetEndPoint(1) - p;
             XYZ q = line2.GetEndPoint(0), s = line2.GetEndPoint(1) - q;

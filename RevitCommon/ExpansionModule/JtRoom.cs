@@ -29,17 +29,42 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 .Select(loop => loop.Select(s => document.GetElement(s.ElementId)).OfType<Wall>().Distinct().ToList())
                 .ToList();
 
-        private static bool NameHas(Room room, params string[] words) => words.Any(w => (room.Name ?? "").Contains(w));
+        private static bool NameHas(string name, params string[] words) => words.Any(w => (name ?? "").Contains(w));
 
-        public static bool IsStaircase(this Room room) => NameHas(room, "楼梯");
-        public static bool IsCorridor(this Room room) => NameHas(room, "走廊", "走道", "过道");
-        public static bool IsLobby(this Room room) => NameHas(room, "大堂", "门厅", "大厅");
-        public static bool IsElevatorHall(this Room room) => NameHas(room, "电梯厅", "候梯厅");
-        public static bool IsFrontRoom(this Room room) => NameHas(room, "前室");
-        public static bool IsTubeWell(this Room room) => NameHas(room, "管井");
+        public static bool IsStaircase(this string name) => NameHas(name, "楼梯");
+        public static bool IsCorridor(this string name) => NameHas(name, "走廊", "走道", "过道");
+        public static bool IsLobby(this string name) => NameHas(name, "大堂", "门厅", "大厅");
+        public static bool IsElevatorHall(this string name) => NameHas(name, "电梯厅", "候梯厅");
+        public static bool IsFrontRoom(this string name) => NameHas(name, "前室");
+        public static bool IsTubeWell(this string name) => NameHas(name, "管井");
         /// <summary>A shaft for the water pipes (水管井, 给排水管井).</summary>
-        public static bool IsPlumbingWell(this Room room) => NameHas(room, "水管井", "给排水管井", "给水管井");
-        public static bool IsElectricRooms(this Room room) => NameHas(room, "配电", "电气室", "变电", "开关站");
-        public static bool IsElectricWells(this Room room) => NameHas(room, "电井", "强电", "弱电");
+        public static bool IsPlumbingWell(this string name) => NameHas(name, "水管井", "给排水管井", "给水管井");
+        public static bool IsElectricRooms(this string name) => NameHas(name, "配电", "电气室", "变电", "开关站");
+        public static bool IsElectricWells(this string name) => NameHas(name, "电井", "强电", "弱电");
+
+        public static bool IsStaircase(this Room room) => room.Name.IsStaircase();
+        public static bool IsCorridor(this Room room) => room.Name.IsCorridor();
+        public static bool IsLobby(this Room room) => room.Name.IsLobby();
+        public static bool IsElevatorHall(this Room room) => room.Name.IsElevatorHall();
+        public static bool IsFrontRoom(this Room room) => room.Name.IsFrontRoom();
+        public static bool IsTubeWell(this Room room) => room.Name.IsTubeWell();
+        public static bool IsPlumbingWell(this Room room) => room.Name.IsPlumbingWell();
+        public static bool IsElectricRooms(this Room room) => room.Name.IsElectricRooms();
+        public static bool IsElectricWells(this Room room) => room.Name.IsElectricWells();
+    
+
+        /// <summary>The room's name without its number.</summary>
+        public static string GetName(this Room room) => room.Name;
+
+        /// <summary>The doors of the model that open from or into the room.</summary>
+        public static List<FamilyInstance> GetDoors(this Room room, Document document) =>
+            GetDoors(room, new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Doors).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList());
+
+        /// <summary>The doors of the list that open from or into the room.</summary>
+        public static List<FamilyInstance> GetDoors(this Room room, List<FamilyInstance> doors) =>
+            doors.Where(d => d.FromRoom?.Id == room.Id || d.ToRoom?.Id == room.Id).ToList();
+
+        /// <summary>The doors and windows of the list that sit in the room's boundary (either side of it).</summary>
+        public static List<FamilyInstance> GetDoorWindows(this Room room, List<FamilyInstance> doorWindows) => GetDoors(room, doorWindows);
     }
 }

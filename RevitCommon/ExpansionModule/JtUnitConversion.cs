@@ -9,5 +9,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Degrees to radians.</summary>
         public static double AngleToRadian(this double angle) => angle * System.Math.PI / 180;
+    
+
+        public static double MToFoot(this double m) => m * 1000 / 304.8;
+
+        public static double MToFoot(this int m) => m * 1000 / 304.8;
+
+        public static double FootToM(this double foot) => foot * 304.8 / 1000;
+
+        public static double FootToMm(this double foot) => foot * 304.8;
+
+        public static double SquareFeetToSquareMeter(this double squareFeet) => squareFeet * 0.3048 * 0.3048;
     }
 }

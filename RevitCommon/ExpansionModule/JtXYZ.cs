@@ -9,7 +9,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     
 
         /// <summary>Whether the point lies inside the closed outline (in plan; on the outline counts as inside when onEdge is true).</summary>
-        public static bool IsInPolygon(this XYZ point, System.Collections.Generic.List<Curve> curves, bool onEdge)
+        public static bool IsInPolygon(this XYZ point, System.Collections.Generic.List<Curve> curves, bool onEdge = true)
         {
             bool inside = false;
             foreach (var curve in curves)
@@ -44,7 +44,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>Whether the point lies on the bounded line; with withEnds false, its end points do not count.</summary>
-        public static bool IsInLine(this XYZ point, Curve curve, bool withEnds)
+        public static bool IsInLine(this XYZ point, Curve curve, bool withEnds = true)
         {
             if (curve.Distance(point) > 1e-6) return false;
             if (withEnds) return true;
@@ -68,5 +68,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The point moved the distance (feet) along the direction.</summary>
         public static XYZ GetExtendPoint(this XYZ point, XYZ direction, double distance) => point + direction.Normalize() * distance;
+    
+
+        /// <summary>Whether the two points are the same, to the tolerance (feet).</summary>
+        public static bool IsEqual(this XYZ point, XYZ other, double tolerance = 1e-6) => point.IsAlmostEqualTo(other, tolerance);
+
+        /// <summary>Whether the list holds the point, to the tolerance (feet).</summary>
+        public static bool IsContains(this System.Collections.Generic.List<XYZ> points, XYZ point, double tolerance = 1e-6) =>
+            points.Exists(p => p.IsAlmostEqualTo(point, tolerance));
     }
 }

@@ -14,9 +14,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 {
     public partial class AutoPlaceFireHydrantCmd : YjBaseCommand
     {
-        public static Document document;
-        private readonly BuiltInCategory[] winAndDoorsBuiltIns ={BuiltInCategory.OST_Windows,
-                                                         BuiltInCategory.OST_Doors};
 
         /// <summary>
         /// Technical errors go to the debug log and user-facing messages go to a dialog. Either

@@ -23,7 +23,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// <summary>
         /// Shared by all static placement methods; it must be set before BrightInstance runs.
         /// </summary>
-        public static Document document;//获取文档
 
         /// <summary>
         /// 计算明卫生间消防栓放置点

@@ -24,7 +24,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
     /// </summary>
     public partial class AutoPlaceFireHydrantCmd : YjBaseCommand
     {
-        public static Document document;
 
         /// <summary>
         /// 获取满足组合情况的点的方法

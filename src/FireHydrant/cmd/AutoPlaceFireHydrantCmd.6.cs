@@ -17,7 +17,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 {
     public partial class AutoPlaceFireHydrantCmd : YjBaseCommand
     {
-        public static Document document;
 
         /// <summary>
         /// </summary>

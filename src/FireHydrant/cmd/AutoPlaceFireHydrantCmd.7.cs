@@ -21,7 +21,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// <summary>
         /// 文档
         /// </summary>
-        public static Document document;
 
         /// <summary>
         /// 获取消火栓安放的实体

@@ -284,7 +284,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             List<Room> findRooms = JtRoom.GetRooms(Doc, findView).ToList();
 
                             //门廊
-                            var partitionFireEntityList = new BasemenFireHydrantCmd().GetFilledRegion(levels.First().Id, findRooms);
+                            var partitionFireEntityList = new BasemenFireHydrantCmd().GetFilledRegion(levels.First().Id, findRooms, levels.First().Elevation);
                             //分区的线
                             var partitionFireEntityLine = new List<List<Curve>>();
                             foreach (var item in partitionFireEntityList)
@@ -1225,7 +1225,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     var doorAndPoints_ = new List<XYZ>();
                     doorAndPoints_.AddRange(doorAndPoints.Values);
 
-                    var partitionFireEntityList = new BasemenFireHydrantCmd().GetFilledRegion(item.Key.Id, item.Value);
+                    var partitionFireEntityList = new BasemenFireHydrantCmd().GetFilledRegion(item.Key.Id, item.Value, item.Key.Elevation);
                     //分区的线
                     var partitionFireEntityLine = new List<List<Curve>>();
                     foreach (var partitionFireEntity in partitionFireEntityList)
@@ -1445,7 +1445,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             var returnFireService = new Dictionary<FamilyInstance, Pipe>();
 
             //门廊
-            var partitionFireEntityList = new BasemenFireHydrantCmd().GetFilledRegion(trueLevel.Id, trueRooms);
+            var partitionFireEntityList = new BasemenFireHydrantCmd().GetFilledRegion(trueLevel.Id, trueRooms, trueLevel.Elevation);
             //分区的线
             var partitionFireEntityLine = new List<List<Curve>>();
             foreach (var item in partitionFireEntityList)
@@ -1925,7 +1925,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 //求得点位
                 var fireHydrantPoint = sortLinePoint_ + outMost * vectorDirection;
-                var partitionFireEntityList = new BasemenFireHydrantCmd().GetFilledRegion(level.Id, rooms_);
+                var partitionFireEntityList = new BasemenFireHydrantCmd().GetFilledRegion(level.Id, rooms_, level.Elevation);
                 //分区的线
                 var partitionFireEntityLine = new List<List<Curve>>();
 
@@ -2134,7 +2134,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             var floorHeight = belowLevel.Elevation - nextLevel.Elevation;
 
             //获取该房间的图元
-            var ownStairRoomList = TestClass1.GetRoomElems(room, Doc, Doc.ActiveView, floorHeight);
+            var ownStairRoomList = TestClass1.GetRoomElems(room, Doc, Doc.ActiveView, floorHeight, 0);
 
             Stairs stairRoom = null;
 

@@ -17,9 +17,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         }
     
 
-        public static List<Line> GetLinesByCurves(List<Curve> curves) => curves.Select(c => c as Line ?? Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1))).ToList();
+        public static List<Line> GetLinesByCurves(this List<Curve> curves) => curves.Select(c => c as Line ?? Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1))).ToList();
 
-        public static List<Curve> GetCurvesByLines(List<Line> lines) => lines.Cast<Curve>().ToList();
+        public static List<Curve> GetCurvesByLines(this List<Line> lines) => lines.Cast<Curve>().ToList();
 
         /// <summary>
         /// The parts of line that cut does not cover (cut lies on line): none, one or two lines.
