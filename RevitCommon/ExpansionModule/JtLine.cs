@@ -51,5 +51,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (!isUnbound && (t < -1e-9 || t > 1 + 1e-9 || u < -1e-9 || u > 1 + 1e-9)) return null;
             return p + r * t;
         }
+    
+
+        /// <summary>A copy of the line.</summary>
+        public static Line Copy(this Line line) => Line.CreateBound(line.GetEndPoint(0), line.GetEndPoint(1));
+
+        /// <summary>The line moved the distance along the direction.</summary>
+        public static Line Move(this Line line, XYZ direction, double distance) =>
+            (Line)line.CreateTransformed(Transform.CreateTranslation(direction.Normalize() * distance));
+
+        /// <summary>Whether the two lines are perpendicular.</summary>
+        public static bool IsVertical(this Line line, Line other) => System.Math.Abs(line.Direction.DotProduct(other.Direction)) < 1e-6;
     }
 }

@@ -76,5 +76,32 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether the list holds the point, to the tolerance (feet).</summary>
         public static bool IsContains(this System.Collections.Generic.List<XYZ> points, XYZ point, double tolerance = 1e-6) =>
             points.Exists(p => p.IsAlmostEqualTo(point, tolerance));
+    
+
+        /// <summary>The direction turned a quarter turn counter-clockwise in plan.</summary>
+        public static XYZ GetVertical(this XYZ vector) => new XYZ(-vector.Y, vector.X, 0).Normalize();
+
+        /// <summary>The point with its coordinates rounded to that many decimals.</summary>
+        public static XYZ SetPrecision(this XYZ point, int digits) =>
+            new XYZ(System.Math.Round(point.X, digits), System.Math.Round(point.Y, digits), System.Math.Round(point.Z, digits));
+
+        /// <summary>Whether two directions are the same (or, with isParallel, also opposite), to the tolerance.</summary>
+        public static bool IsVectorsEqual(this XYZ vector, XYZ other, bool isParallel = false, double tolerance = 1e-6)
+        {
+            XYZ a = vector.Normalize(), b = other.Normalize();
+            return a.IsAlmostEqualTo(b, tolerance) || (isParallel && a.IsAlmostEqualTo(b.Negate(), tolerance));
+        }
+
+        /// <summary>The point's plan coordinates.</summary>
+        public static UV GetUV(this XYZ point) => new UV(point.X, point.Y);
+
+        /// <summary>Whether the two directions are perpendicular.</summary>
+        public static bool IsVertical(this XYZ vector, XYZ other) => System.Math.Abs(vector.Normalize().DotProduct(other.Normalize())) < 1e-6;
+
+        /// <summary>The unit direction from the point to its foot on the line (made unbound).</summary>
+        public static XYZ ToLineVector(this XYZ point, Line line) => (point.GetProject(line) - point).Normalize();
+
+        /// <summary>The point moved the distance along the direction.</summary>
+        public static XYZ Move(this XYZ point, XYZ direction, double distance) => point + direction.Normalize() * distance;
     }
 }

@@ -15,6 +15,7 @@ using ObnoRex.ResidentialWaterMonomer.FireHydrant.utils;
 using ObnoRex.RevitCommon;
 using ObnoRex.RevitCommon.Entity.RevitEnum;
 using ObnoRex.RevitCommon.Entity.RevitProjectInfo;
+using RevitProjectInfo = ObnoRex.RevitCommon.Entity.RevitProjectInfo;
 using ObnoRex.RevitCommon.LogHelper;
 using ObnoRex.RevitCommon.ParentWindowHandle;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;

@@ -232,7 +232,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             xyz = point23.GetExtendPoint(vector, JtUnitConversion.MmToFoot(184)).UniteZ(room.GetPoint().Z);
                                             if (room.IsPointInRoom(xyz))
                                             {
-                                                bool fgs = IsPipePoint(AutoPlaceFireHydrantCmd.Doc, xyz, familyInstance, room);
+                                                bool fgs = IsPipePoint(AutoPlaceFireHydrantCmd.Doc, xyz, familyInstance, room, null);
                                                 if (fgs)
                                                 {
                                                     fg = true;

@@ -28,5 +28,17 @@ namespace Autodesk.Revit.DB
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => Of(categoryId);
         public static Category GetCategory(Document document, ElementId categoryId) => Of((BuiltInCategory)categoryId.IntegerValue);
+    
+
+        // ---- subcategories (line styles) ----
+
+        private Category(GraphicsStyle style) : this(style.CategoryValue) { Style = style; }
+
+        /// <summary>The line style this subcategory stands for (null for a top-level category).</summary>
+        internal GraphicsStyle Style { get; }
+
+        internal static Category OfStyle(GraphicsStyle style) => new Category(style);
+
+        public GraphicsStyle GetGraphicsStyle(GraphicsStyleType type) => Style;
     }
 }

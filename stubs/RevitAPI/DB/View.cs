@@ -72,5 +72,19 @@ namespace Autodesk.Revit.DB
             if (!Origin.IsZeroLength()) o["origin"] = ModelJson.Write(Origin);
             if (hidden.Count > 0) o["hidden"] = new JArray(hidden.OrderBy(i => i));
         }
+    
+
+        /// <summary>The plane model curves in this view are drawn on: the sketch plane of the view's level (made in an open transaction when there is none yet).</summary>
+        public SketchPlane SketchPlane
+        {
+            get
+            {
+                var level = GenLevel;
+                if (level == null) return null;
+                var plane = Document.Elements.OfType<SketchPlane>().FirstOrDefault(p => p.LevelId == level.Id);
+                if (plane == null && Document.IsModifiable) plane = SketchPlane.OnLevel(Document, level);
+                return plane;
+            }
+        }
     }
 }

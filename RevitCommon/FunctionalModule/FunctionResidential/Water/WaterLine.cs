@@ -42,5 +42,29 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             if (len - to > 0.0005233) result.Add(Line.CreateBound(o + d * to, line.GetEndPoint(1)));
             return result;
         }
+    
+
+        /// <summary>A horizontal circle about the point (radius in feet).</summary>
+        public static Arc CreateArc(Document document, XYZ center, double radius) =>
+            Arc.Create(center, radius, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY);
+
+        /// <summary>
+        /// Gives the model curve the line style of that name (a subcategory of Lines, made with the
+        /// colour when the model has none yet) and returns it.
+        /// </summary>
+        public static Element SetLineColor(this ModelCurve curve, Document document, string styleName, Color color)
+        {
+            var style = new FilteredElementCollector(document).OfClass(typeof(GraphicsStyle)).Cast<GraphicsStyle>()
+                .FirstOrDefault(s => s.Name == styleName && s.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Lines);
+            if (style == null)
+            {
+                var categories = document.Settings.Categories;
+                var sub = categories.NewSubcategory(categories.get_Item(BuiltInCategory.OST_Lines), styleName);
+                sub.LineColor = color;
+                style = sub.GetGraphicsStyle(GraphicsStyleType.Projection);
+            }
+            curve.LineStyle = style;
+            return curve;
+        }
     }
 }

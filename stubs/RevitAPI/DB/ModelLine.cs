@@ -1,0 +1,9 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): ModelLine, plain, for running the add-in outside Revit.
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A straight model line.</summary>
+    public class ModelLine : ModelCurve
+    {
+        protected internal ModelLine() { }
+    }
+}
