@@ -49,5 +49,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether the list holds a curve with the same end points.</summary>
         public static bool IsContains(this System.Collections.Generic.List<Curve> curves, Curve curve, double tolerance = 1e-6) =>
             curves.Exists(c => c.IsEqual(curve, tolerance));
+    
+
+        /// <summary>Whether the two curves cross or touch.</summary>
+        public static bool IsIntersect(this Curve curve, Curve other) => curve.Intersect(other) == SetComparisonResult.Overlap;
+
+        /// <summary>Whether a curve of the first list crosses a curve of the second.</summary>
+        public static bool IsCrocess(this System.Collections.Generic.List<Curve> curves, System.Collections.Generic.List<Curve> others) =>
+            curves.Exists(c => others.Exists(o => c.IsIntersect(o)));
     }
 }

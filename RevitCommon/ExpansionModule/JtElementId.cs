@@ -20,5 +20,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the list holds the id.</summary>
         public static bool IsContains(this List<ElementId> ids, ElementId id) => ids.Exists(i => i == id);
+    
+
+        /// <summary>Whether the two ids are the same element.</summary>
+        public static bool IsEquals(this ElementId id, ElementId other) => id == other;
     }
 }

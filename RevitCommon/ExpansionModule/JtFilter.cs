@@ -12,5 +12,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var collector = viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId);
             return collector.OfCategory(category).OfClass(typeof(T)).Cast<T>().ToList();
         }
+    
+
+        /// <summary>The elements (not types) of the categories that the view shows.</summary>
+        public static List<Element> GetFilter(this Document document, BuiltInCategory[] categories, ElementId viewId) =>
+            new FilteredElementCollector(document, viewId).WhereElementIsNotElementType().Where(e => categories.Any(c => e.Category?.Id.IntegerValue == (int)c)).ToList();
     }
 }

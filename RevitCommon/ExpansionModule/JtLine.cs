@@ -62,5 +62,26 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the two lines are perpendicular.</summary>
         public static bool IsVertical(this Line line, Line other) => System.Math.Abs(line.Direction.DotProduct(other.Direction)) < 1e-6;
+    
+
+        /// <summary>Turns the line about the vertical through the point by the angle (radians), counter-clockwise unless clockwise.</summary>
+        public static Line Rote(this Line line, XYZ point, double angle, bool clockwise) =>
+            (Line)line.CreateTransformed(Transform.CreateRotationAtPoint(XYZ.BasisZ, clockwise ? -angle : angle, point));
+
+        /// <summary>Extends or trims both lines, in place, so that they meet where they cross (made unbound); unchanged when parallel.</summary>
+        public static void UniteInsterLine(ref Line line1, ref Line line2)
+        {
+            var p = line1.GetInterPoint(line2, true);
+            if (p == null) return;
+            line1 = Meet(line1, p);
+            line2 = Meet(line2, p);
+        }
+
+        private static Line Meet(Line line, XYZ p)
+        {
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            p = new XYZ(p.X, p.Y, a.Z);
+            return a.DistanceTo(p) < b.DistanceTo(p) ? Line.CreateBound(p, b) : Line.CreateBound(a, p);
+        }
     }
 }

@@ -103,5 +103,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The point moved the distance along the direction.</summary>
         public static XYZ Move(this XYZ point, XYZ direction, double distance) => point + direction.Normalize() * distance;
+    
+
+        /// <summary>Whether the point is one of the points, to the tolerance (feet).</summary>
+        public static bool IsContains(this XYZ point, System.Collections.Generic.List<XYZ> points, double tolerance = 1e-6) => points.IsContains(point, tolerance);
     }
 }

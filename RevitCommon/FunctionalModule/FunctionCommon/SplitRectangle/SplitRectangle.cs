@@ -9,7 +9,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
         /// Cleans an outline before it is split into rectangles: in place, two lines that are
         /// collinear and share an end point are joined into one, until no such pair remains.
         /// </summary>
-        public static void HandleCurves(List<Curve> curves)
+        public static void HandleCurves(this List<Curve> curves)
         {
             bool joined = true;
             while (joined)

@@ -66,5 +66,20 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             curve.LineStyle = style;
             return curve;
         }
+    
+
+        /// <summary>The line of the list nearest to the point.</summary>
+        public static Line GetNearLine(XYZ point, List<Line> lines) => lines.OrderBy(l => l.Distance(point)).FirstOrDefault();
+
+        /// <summary>The plan normal of the line that points into the room.</summary>
+        public static XYZ GetVectorByRoom(Line line, Autodesk.Revit.DB.Architecture.Room room)
+        {
+            var d = line.Direction;
+            var normal = new XYZ(-d.Y, d.X, 0).Normalize();
+            var mid = line.Evaluate(0.5, true);
+            var z = (room.Level?.Elevation ?? mid.Z) + 0.1;
+            var probe = new XYZ(mid.X, mid.Y, z) + normal * 0.3;
+            return room.IsPointInRoom(probe) ? normal : normal.Negate();
+        }
     }
 }
