@@ -68,13 +68,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static Line Rote(this Line line, XYZ point, double angle, bool clockwise) =>
             (Line)line.CreateTransformed(Transform.CreateRotationAtPoint(XYZ.BasisZ, clockwise ? -angle : angle, point));
 
-        /// <summary>Extends or trims both lines, in place, so that they meet where they cross (made unbound); unchanged when parallel.</summary>
-        public static void UniteInsterLine(ref Line line1, ref Line line2)
+        /// <summary>
+        /// Extends or trims both lines, in place, so that they meet where they cross (made
+        /// unbound), and returns that point; null, with the lines unchanged, when they are parallel.
+        /// </summary>
+        public static XYZ UniteInsterLine(ref Line line1, ref Line line2)
         {
             var p = line1.GetInterPoint(line2, true);
-            if (p == null) return;
+            if (p == null) return null;
             line1 = Meet(line1, p);
             line2 = Meet(line2, p);
+            return p;
         }
 
         private static Line Meet(Line line, XYZ p)

@@ -78,8 +78,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             points.Exists(p => p.IsAlmostEqualTo(point, tolerance));
     
 
-        /// <summary>The direction turned a quarter turn counter-clockwise in plan.</summary>
-        public static XYZ GetVertical(this XYZ vector) => new XYZ(-vector.Y, vector.X, 0).Normalize();
+        /// <summary>The two plan directions square to the direction: a quarter turn counter-clockwise, then clockwise.</summary>
+        public static System.Collections.Generic.List<XYZ> GetVertical(this XYZ vector)
+        {
+            var left = new XYZ(-vector.Y, vector.X, 0).Normalize();
+            return new System.Collections.Generic.List<XYZ> { left, left.Negate() };
+        }
 
         /// <summary>The point with its coordinates rounded to that many decimals.</summary>
         public static XYZ SetPrecision(this XYZ point, int digits) =>
