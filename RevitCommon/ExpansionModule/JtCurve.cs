@@ -57,5 +57,52 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether a curve of the first list crosses a curve of the second.</summary>
         public static bool IsCrocess(this System.Collections.Generic.List<Curve> curves, System.Collections.Generic.List<Curve> others) =>
             curves.Exists(c => others.Exists(o => c.IsIntersect(o)));
+    
+
+        /// <summary>
+        /// Puts the curves, in place, in head-to-tail order (reversing those that run the wrong
+        /// way), starting from the first; curves that touch no chain end are left at the end.
+        /// </summary>
+        public static void LineGroupSorting(this System.Collections.Generic.List<Curve> curves, System.Text.StringBuilder message = null, double tolerance = 0.001)
+        {
+            if (curves.Count < 2) return;
+            var rest = new System.Collections.Generic.List<Curve>(curves);
+            var sorted = new System.Collections.Generic.List<Curve> { rest[0] };
+            rest.RemoveAt(0);
+            while (rest.Count > 0)
+            {
+                var end = sorted[sorted.Count - 1].GetEndPoint(1);
+                int i = rest.FindIndex(c => c.GetEndPoint(0).DistanceTo(end) <= tolerance || c.GetEndPoint(1).DistanceTo(end) <= tolerance);
+                if (i < 0) { message?.AppendLine("曲线不连续"); sorted.AddRange(rest); break; }
+                var next = rest[i];
+                rest.RemoveAt(i);
+                sorted.Add(next.GetEndPoint(0).DistanceTo(end) <= tolerance ? next : next.CreateReversed());
+            }
+            curves.Clear();
+            curves.AddRange(sorted);
+        }
+
+        /// <summary>The area (square feet) inside a closed loop of curves, in plan.</summary>
+        public static double GetCalculateArea(this System.Collections.Generic.List<Curve> curves)
+        {
+            double area = 0;
+            foreach (var c in curves)
+            {
+                var pts = c.Tessellate();
+                for (int i = 0; i + 1 < pts.Count; i++) area += pts[i].X * pts[i + 1].Y - pts[i + 1].X * pts[i].Y;
+            }
+            return System.Math.Abs(area) / 2;
+        }
+
+        /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
+        public static void MergeGroups(ref System.Collections.Generic.List<System.Collections.Generic.List<Curve>> groups, double tolerance = 0.001, System.Text.StringBuilder message = null)
+        {
+            for (int i = 0; i < groups.Count; i++)
+            {
+                var group = groups[i];
+                Merge(ref group, tolerance);
+                groups[i] = group;
+            }
+        }
     }
 }

@@ -87,5 +87,22 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             p = new XYZ(p.X, p.Y, a.Z);
             return a.DistanceTo(p) < b.DistanceTo(p) ? Line.CreateBound(p, b) : Line.CreateBound(a, p);
         }
+    
+
+        /// <summary>The stretch two collinear lines share, or null when they are not collinear or do not overlap.</summary>
+        public static Line GetOverlappingLine(this Line line1, Line line2)
+        {
+            if (!line1.IsCollinear(line2, 1e-4)) return null;
+            XYZ o = line1.GetEndPoint(0), d = line1.Direction;
+            double a1 = line1.Length;
+            double b0 = (line2.GetEndPoint(0) - o).DotProduct(d), b1 = (line2.GetEndPoint(1) - o).DotProduct(d);
+            double from = System.Math.Max(0, System.Math.Min(b0, b1)), to = System.Math.Min(a1, System.Math.Max(b0, b1));
+            if (to - from < 0.0026) return null;
+            return Line.CreateBound(o + d * from, o + d * to);
+        }
+
+        /// <summary>Whether a line of the first list crosses a line of the second.</summary>
+        public static bool IsIntersetLines(this System.Collections.Generic.List<Line> lines, System.Collections.Generic.List<Line> others) =>
+            lines.Exists(l => others.Exists(o => l.GetInterPoint(o) != null));
     }
 }

@@ -66,5 +66,22 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The doors and windows of the list that sit in the room's boundary (either side of it).</summary>
         public static List<FamilyInstance> GetDoorWindows(this Room room, List<FamilyInstance> doorWindows) => GetDoors(room, doorWindows);
+    
+
+        /// <summary>Each boundary loop of the room: its walls, with the first curve each bounds it by.</summary>
+        public static List<Dictionary<Wall, Curve>> GetWallAndCurve(this Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(loop =>
+            {
+                var map = new Dictionary<Wall, Curve>();
+                foreach (var s in loop)
+                    if (document.GetElement(s.ElementId) is Wall wall && !map.ContainsKey(wall)) map[wall] = s.GetCurve();
+                return map;
+            }).ToList();
+
+        /// <summary>Whether the point, taken at the room's level, lies in the room in plan.</summary>
+        public static bool IsPointInRoomZ(this Room room, XYZ point) => room.IsPointInRoom(new XYZ(point.X, point.Y, (room.Level?.Elevation ?? 0) + 0.1));
+
+        public static bool IsAisle(this string name) => NameHas(name, "通道", "过道");
+        public static bool IsAisle(this Room room) => room.Name.IsAisle();
     }
 }

@@ -111,5 +111,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the point is one of the points, to the tolerance (feet).</summary>
         public static bool IsContains(this XYZ point, System.Collections.Generic.List<XYZ> points, double tolerance = 1e-6) => points.IsContains(point, tolerance);
+    
+
+        /// <summary>The angle between the two directions (0 to 180), in degrees, or in radians when isRadian.</summary>
+        public static double GetAngle(this XYZ from, XYZ to, bool isRadian)
+        {
+            var a = from.AngleTo(to);
+            return isRadian ? a : a * 180 / System.Math.PI;
+        }
     }
 }

@@ -81,5 +81,23 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             var probe = new XYZ(mid.X, mid.Y, z) + normal * 0.3;
             return room.IsPointInRoom(probe) ? normal : normal.Negate();
         }
+    
+
+        /// <summary>The index of the line in the list (same end points), or -1.</summary>
+        public static int GetLineIndex(Line line, List<Line> lines) => lines.FindIndex(l => ObnoRex.RevitCommon.ExpansionModule.JtCurve.IsEqual(l, line, 1e-4));
+
+        /// <summary>The line of the list nearest to the line (by the distance from its midpoint); distance is set.</summary>
+        public static Line GetNearLineByLine(Line line, List<Line> lines, ref double distance)
+        {
+            var mid = line.Evaluate(0.5, true);
+            var near = lines.Where(l => !ObnoRex.RevitCommon.ExpansionModule.JtCurve.IsEqual(l, line, 1e-4)).OrderBy(l => l.Distance(mid)).FirstOrDefault();
+            distance = near == null ? double.MaxValue : near.Distance(mid);
+            return near;
+        }
+
+        /// <summary>The stretch two collinear lines share, or null.</summary>
+        public static Line GetOverlappingLine2(Line line1, Line line2) => ObnoRex.RevitCommon.ExpansionModule.JtLine.GetOverlappingLine(line1, line2);
+
+        public static bool IsIntersetLines(List<Line> lines, List<Line> others) => ObnoRex.RevitCommon.ExpansionModule.JtLine.IsIntersetLines(lines, others);
     }
 }
