@@ -104,5 +104,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 groups[i] = group;
             }
         }
+    
+
+        /// <summary>Copies of the curves moved to height z.</summary>
+        public static System.Collections.Generic.List<Curve> UniteZ(this System.Collections.Generic.List<Curve> curves, double z = 0) =>
+            curves.ConvertAll(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - c.GetEndPoint(0).Z))));
+
+        /// <summary>Copies of the curves.</summary>
+        public static System.Collections.Generic.List<Curve> CopyCurves(this System.Collections.Generic.List<Curve> curves) => curves.ConvertAll(c => c.Clone());
     }
 }

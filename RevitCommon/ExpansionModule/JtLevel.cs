@@ -12,7 +12,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     
 
         /// <summary>The level just below this one, or the level itself when it is the lowest.</summary>
-        public static Level GetBottomLevel(Level level, Document document) =>
+        public static Level GetBottomLevel(this Level level, Document document) =>
             GetLevels(document).Cast<Level>().Where(l => l.Elevation < level.Elevation - 1e-9).LastOrDefault() ?? level;
 
         /// <summary>
@@ -41,5 +41,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
             return groups.ToDictionary(g => g.Count == 1 ? g[0].Name : g.First().Name + "~" + g.Last().Name, g => g);
         }
+    
+
+        /// <summary>The level just above this one, or the level itself when it is the highest.</summary>
+        public static Level GetTopLevel(this Level level, Document document) =>
+            GetLevels(document).Cast<Level>().FirstOrDefault(l => l.Elevation > level.Elevation + 1e-9) ?? level;
     }
 }

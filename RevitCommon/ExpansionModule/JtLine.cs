@@ -40,7 +40,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             Line.CreateBound(line.GetEndPoint(0).UniteZ(z), line.GetEndPoint(1).UniteZ(z));
 
         /// <summary>Where the two lines cross (bounded, or made unbound when isUnbound), or null.</summary>
-        public static XYZ GetInterPoint(this Line line1, Line line2, bool isUnbound = false)
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool isUnbound = false, System.Text.StringBuilder message = null)
         {
             XYZ p = line1.GetEndPoint(0), r = line1.GetEndPoint(1) - p;
             XYZ q = line2.GetEndPoint(0), s = line2.GetEndPoint(1) - q;
@@ -104,5 +104,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether a line of the first list crosses a line of the second.</summary>
         public static bool IsIntersetLines(this System.Collections.Generic.List<Line> lines, System.Collections.Generic.List<Line> others) =>
             lines.Exists(l => others.Exists(o => l.GetInterPoint(o) != null));
+    
+
+        /// <summary>Copies of the lines moved to height z.</summary>
+        public static System.Collections.Generic.List<Line> UniteZ(this System.Collections.Generic.List<Line> lines, double z = 0) => lines.ConvertAll(l => l.UniteZ(z));
     }
 }

@@ -83,5 +83,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         public static bool IsAisle(this string name) => NameHas(name, "通道", "过道");
         public static bool IsAisle(this Room room) => room.Name.IsAisle();
+    
+
+        /// <summary>A stair inside a dwelling (套内楼梯).</summary>
+        public static bool IsInTheSetStaircase(this string name) => NameHas(name, "套内楼梯");
+        public static bool IsInTheSetStaircase(this Room room) => room.Name.IsInTheSetStaircase();
+
+        /// <summary>A lift shaft (电梯, but not its hall or front room).</summary>
+        public static bool IsElevator(this string name) => NameHas(name, "电梯") && !NameHas(name, "厅", "前室");
+        public static bool IsElevator(this Room room) => room.Name.IsElevator();
     }
 }
