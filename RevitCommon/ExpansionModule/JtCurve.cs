@@ -20,7 +20,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>Joins, in place, the collinear lines of the list that touch or overlap (to the tolerance) into single lines.</summary>
-        public static void Merge(ref System.Collections.Generic.List<Curve> curves, double tolerance)
+        public static void Merge<T>(ref System.Collections.Generic.List<T> curves, double tolerance) where T : Curve
         {
             bool joined = true;
             while (joined)
@@ -37,7 +37,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                         double b0 = (b.GetEndPoint(0) - o).DotProduct(d), b1 = (b.GetEndPoint(1) - o).DotProduct(d);
                         double bMin = System.Math.Min(b0, b1), bMax = System.Math.Max(b0, b1);
                         if (bMin > a1 + tolerance || bMax < a0 - tolerance) continue;
-                        curves[i] = Line.CreateBound(o + d * System.Math.Min(a0, bMin), o + d * System.Math.Max(a1, bMax));
+                        curves[i] = (T)(Curve)Line.CreateBound(o + d * System.Math.Min(a0, bMin), o + d * System.Math.Max(a1, bMax));
                         curves.RemoveAt(j);
                         joined = true;
                     }

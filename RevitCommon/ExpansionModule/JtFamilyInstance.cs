@@ -25,5 +25,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var half = instance.HandOrientation.Normalize() * (width / 2);
             return Line.CreateBound(point - half, point + half);
         }
+    
+
+        /// <summary>The room on one side of a door: the room it opens from (FromRoom) or into (ToRoom).</summary>
+        public static Autodesk.Revit.DB.Architecture.Room GetHouseDoorRoom(this FamilyInstance door, ObnoRex.RevitCommon.Entity.RevitEnum.InOutType side) =>
+            side == ObnoRex.RevitCommon.Entity.RevitEnum.InOutType.FromRoom ? door.FromRoom : door.ToRoom;
     }
 }

@@ -14,8 +14,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>The point where the two bounded lines cross, or null when they do not.</summary>
-        public static XYZ GetIntersectionPoint(this Line line1, Line line2)
+        public static XYZ GetIntersectionPoint(this Line line1, Line line2, double tolerance = 0, bool isUnbound = false)
         {
+            if (isUnbound) return line1.GetInterPoint(line2, true);
             if (line1.Intersect(line2, out IntersectionResultArray results) != SetComparisonResult.Overlap || results == null || results.Size == 0) return null;
             return results[0].XYZPoint;
         }
@@ -108,5 +109,53 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Copies of the lines moved to height z.</summary>
         public static System.Collections.Generic.List<Line> UniteZ(this System.Collections.Generic.List<Line> lines, double z = 0) => lines.ConvertAll(l => l.UniteZ(z));
+    
+
+        /// <summary>Whether the two curves run parallel (either way round).</summary>
+        public static bool IsParallel_kz(this Curve curve, Curve other, bool eitherWay = true) =>
+            JtCurve.GetLine(curve).IsParallel(JtCurve.GetLine(other));
+
+        /// <summary>The stretch the line shares with the (collinear) curve, or null.</summary>
+        public static Line GetOverlappingCurve(this Line line, Curve curve) => line.GetOverlappingLine(JtCurve.GetLine(curve));
+
+        /// <summary>The parts of the line the (collinear) curve does not cover.</summary>
+        public static System.Collections.Generic.List<Line> GetNotOverlappingLine(this Line line, Curve curve)
+        {
+            System.Text.StringBuilder message = null;
+            var parts = ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetNointersectLines(line, JtCurve.GetLine(curve), ref message);
+            return message.Length > 0 ? new System.Collections.Generic.List<Line> { line } : parts.ConvertAll(c => (Line)c);
+        }
+
+        /// <summary>The plan direction square to the line that points towards the other line.</summary>
+        public static XYZ ToLineVector(this Line line, Line other) =>
+            ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterXyz.GetVectorByLines(line, other);
+
+        /// <summary>The lines in groups that touch end to end (each group a connected run).</summary>
+        public static System.Collections.Generic.List<System.Collections.Generic.List<Line>> CombinationLine(this System.Collections.Generic.List<Line> lines)
+        {
+            var groups = new System.Collections.Generic.List<System.Collections.Generic.List<Line>>();
+            var rest = new System.Collections.Generic.List<Line>(lines);
+            while (rest.Count > 0)
+            {
+                var group = new System.Collections.Generic.List<Line> { rest[0] };
+                rest.RemoveAt(0);
+                for (int i = 0; i < group.Count; i++)
+                {
+                    var touching = rest.FindAll(l => Touch(l, group[i]));
+                    rest.RemoveAll(touching.Contains);
+                    group.AddRange(touching);
+                }
+                groups.Add(group);
+            }
+            return groups;
+        }
+
+        private static bool Touch(Line a, Line b)
+        {
+            foreach (var p in new[] { a.GetEndPoint(0), a.GetEndPoint(1) })
+                foreach (var q in new[] { b.GetEndPoint(0), b.GetEndPoint(1) })
+                    if (p.IsAlmostEqualTo(q, 1e-4)) return true;
+            return false;
+        }
     }
 }

@@ -92,5 +92,24 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>A lift shaft (电梯, but not its hall or front room).</summary>
         public static bool IsElevator(this string name) => NameHas(name, "电梯") && !NameHas(name, "厅", "前室");
         public static bool IsElevator(this Room room) => room.Name.IsElevator();
+    
+
+        /// <summary>The elements that bound the room (walls, separation lines ...), each with the boundary curve it gives.</summary>
+        public static Dictionary<Element, Curve> GetRoomElementAndCurve(this Room room, Document document)
+        {
+            var map = new Dictionary<Element, Curve>();
+            foreach (var loop in room.GetBoundarySegments(new SpatialElementBoundaryOptions()))
+                foreach (var s in loop)
+                    if (document.GetElement(s.ElementId) is Element e && !map.ContainsKey(e)) map[e] = s.GetCurve();
+            return map;
+        }
+
+        /// <summary>The windows of the list that sit in the room's boundary.</summary>
+        public static List<FamilyInstance> GetWindows(this Room room, List<FamilyInstance> doorWindows) =>
+            GetDoors(room, doorWindows.Where(i => i.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Windows).ToList());
+
+        /// <summary>A room for the heating, ventilation and air-conditioning plant (空调, 暖通, 新风).</summary>
+        public static bool IsHVACRooms(this string name) => NameHas(name, "空调", "暖通", "新风");
+        public static bool IsHVACRooms(this Room room) => room.Name.IsHVACRooms();
     }
 }

@@ -11,5 +11,9 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType Revit { get; } = new SoftWareType("Revit");
 
         public override string ToString() => Name;
+    
+
+        public static SoftWareType General { get; } = new SoftWareType("General");
+        public static SoftWareType Water { get; } = new SoftWareType("Water");
     }
 }

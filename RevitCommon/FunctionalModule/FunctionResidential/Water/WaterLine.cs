@@ -72,7 +72,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static Line GetNearLine(XYZ point, List<Line> lines) => lines.OrderBy(l => l.Distance(point)).FirstOrDefault();
 
         /// <summary>The plan normal of the line that points into the room.</summary>
-        public static XYZ GetVectorByRoom(Line line, Autodesk.Revit.DB.Architecture.Room room)
+        public static XYZ GetVectorByRoom(this Line line, Autodesk.Revit.DB.Architecture.Room room)
         {
             var d = line.Direction;
             var normal = new XYZ(-d.Y, d.X, 0).Normalize();
@@ -96,7 +96,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         }
 
         /// <summary>The stretch two collinear lines share, or null.</summary>
-        public static Line GetOverlappingLine2(Line line1, Line line2) => ObnoRex.RevitCommon.ExpansionModule.JtLine.GetOverlappingLine(line1, line2);
+        public static Line GetOverlappingLine2(this Line line1, Line line2) => ObnoRex.RevitCommon.ExpansionModule.JtLine.GetOverlappingLine(line1, line2);
 
         public static bool IsIntersetLines(List<Line> lines, List<Line> others) => ObnoRex.RevitCommon.ExpansionModule.JtLine.IsIntersetLines(lines, others);
     }
