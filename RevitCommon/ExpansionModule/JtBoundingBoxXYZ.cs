@@ -17,3 +17,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     }
 }
 
+

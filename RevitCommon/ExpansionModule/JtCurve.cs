@@ -248,20 +248,73 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Copies of the curves.</summary>
         public static List<Curve> CopyCurves(this List<Curve> curves) => curves.Select(c => c.Clone()).ToList();
 
-        /// <summary>The curves ordered into a chain, each starting where the one before ends where they touch.</summary>
-        public static List<Curve> LineGroupSorting(this List<Curve> curves)
+
+        /// <summary>Joins, in place, the collinear lines of the list that touch or overlap (to the tolerance) into single lines.</summary>
+        public static void Merge<T>(ref System.Collections.Generic.List<T> curves, double tolerance) where T : Curve
         {
-            var rest = curves.ToList();
-            var chain = new List<Curve>();
-            while (rest.Count > 0)
+            bool joined = true;
+            while (joined)
             {
-                var next = chain.Count == 0 ? rest[0] : rest.FirstOrDefault(c => c.GetEndPoint(0).IsAlmostEqualTo(chain.Last().GetEndPoint(1), 1e-6)) ?? rest[0];
-                chain.Add(next);
-                rest.Remove(next);
+                joined = false;
+                for (int i = 0; i < curves.Count && !joined; i++)
+                {
+                    for (int j = i + 1; j < curves.Count && !joined; j++)
+                    {
+                        if (!(curves[i] is Line a) || !(curves[j] is Line b) || !a.IsCollinear(b, tolerance)) continue;
+                        var d = a.Direction;
+                        var o = a.GetEndPoint(0);
+                        double a0 = 0, a1 = (a.GetEndPoint(1) - o).DotProduct(d);
+                        double b0 = (b.GetEndPoint(0) - o).DotProduct(d), b1 = (b.GetEndPoint(1) - o).DotProduct(d);
+                        double bMin = System.Math.Min(b0, b1), bMax = System.Math.Max(b0, b1);
+                        if (bMin > a1 + tolerance || bMax < a0 - tolerance) continue;
+                        curves[i] = (T)(Curve)Line.CreateBound(o + d * System.Math.Min(a0, bMin), o + d * System.Math.Max(a1, bMax));
+                        curves.RemoveAt(j);
+                        joined = true;
+                    }
+                }
             }
-            return chain;
         }
+    
+
+        /// <summary>Whether the list holds a curve with the same end points.</summary>
+        public static bool IsContains(this System.Collections.Generic.List<Curve> curves, Curve curve, double tolerance = 1e-6) =>
+            curves.Exists(c => c.IsEqual(curve, tolerance));
+    
+
+        /// <summary>Whether the two curves cross or touch.</summary>
+        public static bool IsIntersect(this Curve curve, Curve other) => curve.Intersect(other) == SetComparisonResult.Overlap;
+    
+
+
+        /// <summary>The area (square feet) inside a closed loop of curves, in plan.</summary>
+        public static double GetCalculateArea(this System.Collections.Generic.List<Curve> curves)
+        {
+            double area = 0;
+            foreach (var c in curves)
+            {
+                var pts = c.Tessellate();
+                for (int i = 0; i + 1 < pts.Count; i++) area += pts[i].X * pts[i + 1].Y - pts[i + 1].X * pts[i].Y;
+            }
+            return System.Math.Abs(area) / 2;
+        }
+
+        /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
+        public static void MergeGroups(ref System.Collections.Generic.List<System.Collections.Generic.List<Curve>> groups, double tolerance = 0.001, System.Text.StringBuilder message = null)
+        {
+            for (int i = 0; i < groups.Count; i++)
+            {
+                var group = groups[i];
+                Merge(ref group, tolerance);
+                groups[i] = group;
+            }
+        }
+    
+
+        /// <summary>Copies of the curves moved to height z.</summary>
+        public static System.Collections.Generic.List<Curve> UniteZ(this System.Collections.Generic.List<Curve> curves, double z = 0) =>
+            curves.ConvertAll(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - c.GetEndPoint(0).Z))));
     }
 }
+
 
 

@@ -34,8 +34,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the list holds the id.</summary>
         public static bool IsContains(this List<Autodesk.Revit.DB.ElementId> ids, Autodesk.Revit.DB.ElementId id) => ids.Exists(x => x.IntegerValue == id.IntegerValue);
+    
+
+        /// <summary>The ids found in both lists.</summary>
+        public static List<ElementId> GetIntersectionIds(this List<ElementId> ids, List<ElementId> others) => ids.Where(others.Contains).Distinct().ToList();
+
+        /// <summary>Whether the two lists hold the same ids, in any order.</summary>
+        public static bool IsEquals(this List<ElementId> ids, List<ElementId> others) =>
+            ids != null && others != null && ids.Distinct().Count() == others.Distinct().Count() && ids.All(others.Contains);
     }
 }
+
 
 
 

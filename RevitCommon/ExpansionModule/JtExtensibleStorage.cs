@@ -68,3 +68,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     }
 }
 
+

@@ -83,7 +83,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The opening line of a door or window (see the static GetWinDoorLine).</summary>
         public static Line GetWinDoorLine(this FamilyInstance instance, bool inPlan = true) => GetWinDoorLine(instance);
+    
+
+        /// <summary>The room on one side of a door: the room it opens from (FromRoom) or into (ToRoom).</summary>
+        public static Autodesk.Revit.DB.Architecture.Room GetHouseDoorRoom(this FamilyInstance door, ObnoRex.RevitCommon.Entity.RevitEnum.InOutType side) =>
+            side == ObnoRex.RevitCommon.Entity.RevitEnum.InOutType.FromRoom ? door.FromRoom : door.ToRoom;
     }
 }
+
 
 

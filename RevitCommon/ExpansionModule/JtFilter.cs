@@ -38,7 +38,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Element> GetFilter(Document document, BuiltInCategory[] categories, ElementId viewId) =>
             new FilteredElementCollector(document, viewId).WhereElementIsNotElementType()
                 .Where(e => e.Category != null && categories.Any(c => (int)c == e.Category.Id.IntegerValue)).ToList();
+        /// <summary>The elements of class T and the category, in the view when a view id is given, else in the whole document.</summary>
+        public static List<T> GetElementsByClassAndCategory<T>(this Document document, BuiltInCategory category, ElementId viewId = null) where T : Element
+        {
+            var collector = viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId);
+            return collector.OfCategory(category).OfClass(typeof(T)).Cast<T>().ToList();
+        }
     }
 }
+
 
 

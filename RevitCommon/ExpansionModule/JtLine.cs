@@ -279,7 +279,66 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The part two collinear lines share (see GetOverlappingLine).</summary>
         public static Line GetOverlappingCurve(this Line line1, Line line2) => line1.GetOverlappingLine(line2);
+
+        /// <summary>Where the two lines cross (bounded, or made unbound when isUnbound), or null.</summary>
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool isUnbound, System.Text.StringBuilder message)
+        {
+            XYZ p = line1.GetEndPoint(0), r = line1.GetEndPoint(1) - p;
+            XYZ q = line2.GetEndPoint(0), s = line2.GetEndPoint(1) - q;
+            double den = r.X * s.Y - r.Y * s.X;
+            if (System.Math.Abs(den) < 1e-12) return null;
+            double t = ((q.X - p.X) * s.Y - (q.Y - p.Y) * s.X) / den;
+            double u = ((q.X - p.X) * r.Y - (q.Y - p.Y) * r.X) / den;
+            if (!isUnbound && (t < -1e-9 || t > 1 + 1e-9 || u < -1e-9 || u > 1 + 1e-9)) return null;
+            return p + r * t;
+        }
+    
+
+        /// <summary>Turns the line about the vertical through the point by the angle (radians), counter-clockwise unless clockwise.</summary>
+        public static Line Rote(this Line line, XYZ point, double angle, bool clockwise) =>
+            (Line)line.CreateTransformed(Transform.CreateRotationAtPoint(XYZ.BasisZ, clockwise ? -angle : angle, point));
+
+        private static Line Meet(Line line, XYZ p)
+        {
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            p = new XYZ(p.X, p.Y, a.Z);
+            return a.DistanceTo(p) < b.DistanceTo(p) ? Line.CreateBound(p, b) : Line.CreateBound(a, p);
+        }
+
+        /// <summary>Whether a line of the first list crosses a line of the second.</summary>
+        public static bool IsIntersetLines(this System.Collections.Generic.List<Line> lines, System.Collections.Generic.List<Line> others) =>
+            lines.Exists(l => others.Exists(o => l.GetInterPoint(o) != null));
+    
+
+        /// <summary>Copies of the lines moved to height z.</summary>
+        public static System.Collections.Generic.List<Line> UniteZ(this System.Collections.Generic.List<Line> lines, double z = 0) => lines.ConvertAll(l => l.UniteZ(z));
+    
+
+        /// <summary>Whether the two curves run parallel (either way round).</summary>
+        public static bool IsParallel_kz(this Curve curve, Curve other, bool eitherWay = true) =>
+            JtCurve.GetLine(curve).IsParallel(JtCurve.GetLine(other));
+
+        /// <summary>The stretch the line shares with the (collinear) curve, or null.</summary>
+        public static Line GetOverlappingCurve(this Line line, Curve curve) => line.GetOverlappingLine(JtCurve.GetLine(curve));
+
+        /// <summary>The parts of the line the (collinear) curve does not cover.</summary>
+        public static System.Collections.Generic.List<Line> GetNotOverlappingLine(this Line line, Curve curve)
+        {
+            System.Text.StringBuilder message = null;
+            var parts = ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetNointersectLines(line, JtCurve.GetLine(curve), ref message);
+            return message.Length > 0 ? new System.Collections.Generic.List<Line> { line } : parts.ConvertAll(c => (Line)c);
+        }
+
+
+        private static bool Touch(Line a, Line b)
+        {
+            foreach (var p in new[] { a.GetEndPoint(0), a.GetEndPoint(1) })
+                foreach (var q in new[] { b.GetEndPoint(0), b.GetEndPoint(1) })
+                    if (p.IsAlmostEqualTo(q, 1e-4)) return true;
+            return false;
+        }
     }
 }
+
 
 

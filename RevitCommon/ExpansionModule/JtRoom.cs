@@ -147,8 +147,57 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the list holds the room.</summary>
         public static bool IsContains(this List<Room> rooms, Room room) => room != null && rooms.Exists(r => r.Id.IntegerValue == room.Id.IntegerValue);
+    
+
+        /// <summary>Each boundary loop of the room: its curves that run along walls, with their wall.</summary>
+        public static List<Dictionary<Curve, Wall>> GetCurveAndWall(this Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions())
+                .Select(loop => loop.Where(s => document.GetElement(s.ElementId) is Wall).ToDictionary(s => s.GetCurve(), s => (Wall)document.GetElement(s.ElementId)))
+                .ToList();
+
+        private static bool NameHas(string name, params string[] words) => words.Any(w => (name ?? "").Contains(w));
+
+        public static bool IsStaircase(this string name) => NameHas(name, "楼梯");
+        public static bool IsCorridor(this string name) => NameHas(name, "走廊", "走道", "过道");
+        public static bool IsLobby(this string name) => NameHas(name, "大堂", "门厅", "大厅");
+        public static bool IsElevatorHall(this string name) => NameHas(name, "电梯厅", "候梯厅");
+        public static bool IsFrontRoom(this string name) => NameHas(name, "前室");
+        public static bool IsTubeWell(this string name) => NameHas(name, "管井");
+        /// <summary>A shaft for the water pipes (水管井, 给排水管井).</summary>
+        public static bool IsPlumbingWell(this string name) => NameHas(name, "水管井", "给排水管井", "给水管井");
+        public static bool IsElectricRooms(this string name) => NameHas(name, "配电", "电气室", "变电", "开关站");
+        public static bool IsElectricWells(this string name) => NameHas(name, "电井", "强电", "弱电");
+        public static bool IsElevatorHall(this Room room) => room.Name.IsElevatorHall();
+        public static bool IsPlumbingWell(this Room room) => room.Name.IsPlumbingWell();
+        public static bool IsElectricWells(this Room room) => room.Name.IsElectricWells();
+
+        /// <summary>The doors of the list that open from or into the room.</summary>
+        public static List<FamilyInstance> GetDoors(this Room room, List<FamilyInstance> doors) =>
+            doors.Where(d => d.FromRoom?.Id == room.Id || d.ToRoom?.Id == room.Id).ToList();
+
+        /// <summary>The doors and windows of the list that sit in the room's boundary (either side of it).</summary>
+        public static List<FamilyInstance> GetDoorWindows(this Room room, List<FamilyInstance> doorWindows) => GetDoors(room, doorWindows);
+
+        public static bool IsAisle(this string name) => NameHas(name, "通道", "过道");
+    
+
+        /// <summary>A stair inside a dwelling (套内楼梯).</summary>
+        public static bool IsInTheSetStaircase(this string name) => NameHas(name, "套内楼梯");
+        public static bool IsInTheSetStaircase(this Room room) => room.Name.IsInTheSetStaircase();
+
+        /// <summary>A lift shaft (电梯, but not its hall or front room).</summary>
+        public static bool IsElevator(this string name) => NameHas(name, "电梯") && !NameHas(name, "厅", "前室");
+
+        /// <summary>The windows of the list that sit in the room's boundary.</summary>
+        public static List<FamilyInstance> GetWindows(this Room room, List<FamilyInstance> doorWindows) =>
+            GetDoors(room, doorWindows.Where(i => i.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Windows).ToList());
+
+        /// <summary>A room for the heating, ventilation and air-conditioning plant (空调, 暖通, 新风).</summary>
+        public static bool IsHVACRooms(this string name) => NameHas(name, "空调", "暖通", "新风");
+        public static bool IsHVACRooms(this Room room) => room.Name.IsHVACRooms();
     }
 }
+
 
 
 

@@ -39,3 +39,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     }
 }
 
+

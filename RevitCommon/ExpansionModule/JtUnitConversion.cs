@@ -18,9 +18,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static double GetMm2Foot(this int mm) => mm / MmPerFoot;
 
         public static double FootToM(double foot) => foot * 0.3048;
+    
+
+        public static double MToFoot(this double m) => m * 1000 / 304.8;
+
+        public static double MToFoot(this int m) => m * 1000 / 304.8;
+
+        public static double SquareFeetToSquareMeter(this double squareFeet) => squareFeet * 0.3048 * 0.3048;
 
     }
 }
+
 
 
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.UI;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -37,6 +38,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The outer faces of the plan's outer walls (see GetOutWallIdAndCurves), each with its wall's id.</summary>
         public static Dictionary<Curve, ElementId> GetCurvesAndOutWallId(Document document, ViewPlan view) =>
             GetOutWallIdAndCurves(document, view).ToDictionary(p => p.Value, p => p.Key);
+        /// <summary>The four plan edges of the wall's bounding box, at its bottom.</summary>
+        public static List<Line> GetBoundingBoxLines(this Wall wall, ExternalCommandData commandData, Document document)
+        {
+            var box = wall.get_BoundingBox(document.ActiveView);
+            double z = box.Min.Z;
+            var p = new[] { new XYZ(box.Min.X, box.Min.Y, z), new XYZ(box.Max.X, box.Min.Y, z), new XYZ(box.Max.X, box.Max.Y, z), new XYZ(box.Min.X, box.Max.Y, z) };
+            var lines = new List<Line>();
+            for (int i = 0; i < 4; i++) lines.Add(Line.CreateBound(p[i], p[(i + 1) % 4]));
+            return lines;
+        }
     }
 }
+
 

@@ -186,7 +186,34 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the list holds a point within 1e-6 feet of this one.</summary>
         public static bool IsContains(this XYZ point, List<XYZ> points) => points.Exists(p => p.IsAlmostEqualTo(point, 1e-6));
+
+        /// <summary>The angle in degrees (0 to 360, counter-clockwise in plan) that turns the first direction onto the second; -1 when either is zero.</summary>
+        public static double GetAngle(this XYZ from, XYZ to)
+        {
+            if (from.IsZeroLength() || to.IsZeroLength()) return -1;
+            var a = from.AngleOnPlaneTo(to, XYZ.BasisZ) * 180 / System.Math.PI;
+            return System.Math.Abs(a - 360) < 1e-9 ? 0 : a;
+        }
+
+        /// <summary>Whether the list holds the point, to the tolerance (feet).</summary>
+        public static bool IsContains(this System.Collections.Generic.List<XYZ> points, XYZ point, double tolerance = 1e-6) =>
+            points.Exists(p => p.IsAlmostEqualTo(point, tolerance));
+
+        /// <summary>The point with its coordinates rounded to that many decimals.</summary>
+        public static XYZ SetPrecision(this XYZ point, int digits) =>
+            new XYZ(System.Math.Round(point.X, digits), System.Math.Round(point.Y, digits), System.Math.Round(point.Z, digits));
+
+        /// <summary>The unit direction from the point to its foot on the line (made unbound).</summary>
+        public static XYZ ToLineVector(this XYZ point, Line line) => (point.GetProject(line) - point).Normalize();
+
+        /// <summary>The point moved the distance along the direction.</summary>
+        public static XYZ Move(this XYZ point, XYZ direction, double distance) => point + direction.Normalize() * distance;
+    
+
+        /// <summary>Whether the point is one of the points, to the tolerance (feet).</summary>
+        public static bool IsContains(this XYZ point, System.Collections.Generic.List<XYZ> points, double tolerance = 1e-6) => points.IsContains(point, tolerance);
     }
 }
+
 
 

@@ -5,3 +5,4 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
 }
 
 
+

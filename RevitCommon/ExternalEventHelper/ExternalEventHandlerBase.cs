@@ -1,4 +1,5 @@
 using Autodesk.Revit.UI;
+using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExternalEventHelper
 {
@@ -37,8 +38,11 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
         }
 
         public abstract string GetName();
+
+        public Document Document { get; set; }
     }
 }
+
 
 
 

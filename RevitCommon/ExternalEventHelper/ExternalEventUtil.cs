@@ -18,5 +18,9 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
 
         public override string GetName() => "ExternalEventUtil";
 
+        public ExternalEventUtil(Document document) { Document = document; }
+
+
     }
 }
+

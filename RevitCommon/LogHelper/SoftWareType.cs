@@ -27,7 +27,11 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType Creat { get; } = new SoftWareType("Creat");
         public static SoftWareType Warm { get; } = new SoftWareType("Warm");
         public static SoftWareType Water { get; } = new SoftWareType("Water");
+    
+
+        public static SoftWareType General { get; } = new SoftWareType("General");
     }
 }
+
 
 

@@ -1899,7 +1899,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
             {
                 List<StairsLineType> stairsLineTypes = new List<StairsLineType>() { StairsLineType.IndirectStairs };
                 StringBuilder catchMessage1 = null, userMessage1 = null;
-                var stairsRuns = ElectricStairs.GetStairsRuns(Doc, stair1, ref catchMessage1, ref userMessage1);
+                var stairsRuns = ElectricStairs.GetStairsRuns(Doc, stair1, out catchMessage1, out userMessage1);
                 List<Curve> stairCurve = new List<Curve>();
                 foreach (var item in stairsRuns)
                 {
@@ -1948,7 +1948,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                 else
                 {
                     StringBuilder catchMessage12 = null, userMessage12 = null;
-                    stairsEntrance = ElectricStairs.GetStairsRestPlatform(Doc, stair1, level, room, ref catchMessage12, ref userMessage12);
+                    stairsEntrance = ElectricStairs.GetStairsRestPlatform(Doc, stair1, level, room, out catchMessage12, out userMessage12);
                     if (catchMessage12.Length > 0)
                     {
                         ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, catchMessage12);

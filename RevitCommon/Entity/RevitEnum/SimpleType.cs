@@ -9,5 +9,6 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
         _ElementId,
         SubModelDatas,
         Model,
-    }
+        字符串 = String    }
 }
+

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using System.Xml.Serialization;
 
 namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
 {
@@ -7,6 +8,26 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
     public class AutoPlaceFireHydrantEntity
     {
         public List<FireHydrantXyzEntity> XyzAndSystem { get; set; } = new List<FireHydrantXyzEntity>();
+        public AutoPlaceFireHydrantEntity() { }
+
+        public AutoPlaceFireHydrantEntity(ElementId levelId, List<FireHydrantXyzEntity> xyzsAndType, List<FireHydrantXyzEntity> xyzAndSystem)
+        {
+            LevelId = levelId;
+            XyzsAndType = xyzsAndType;
+            XyzAndSystem = xyzAndSystem;
+        }
+
+        [XmlIgnore]
+        public ElementId LevelId { get; set; }
+
+        /// <summary>The level's id number (the stored form of LevelId).</summary>
+        public int Level
+        {
+            get => LevelId == null ? -1 : LevelId.IntegerValue;
+            set => LevelId = new ElementId(value);
+        }
+
+        public List<FireHydrantXyzEntity> XyzsAndType { get; set; }
     }
 
     /// <summary>A hydrant point (feet) and its system's name.</summary>
@@ -21,4 +42,5 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         public XYZ XYZ => new XYZ(X, Y, Z);
     }
 }
+
 

@@ -14,3 +14,4 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
     }
 }
 
+

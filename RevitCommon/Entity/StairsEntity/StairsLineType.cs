@@ -4,5 +4,7 @@ namespace ObnoRex.RevitCommon.Entity.StairsEntity
     public enum StairsLineType
     {
         IndirectStairs,
+        RunLeftFace,        RunPath,        RunRightFace,        LandingPath
     }
 }
+

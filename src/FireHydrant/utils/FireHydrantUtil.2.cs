@@ -17,7 +17,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
     /// Geometry helpers for fire hydrant placement. Lengths handed to Revit geometry are in feet,
     /// and PipelineRange takes millimetres and converts them.
     /// </summary>
-    public static class FireHydrantUtil
+    public static partial class FireHydrantUtil
     {
         /// <summary>
         /// 填充房间曲线实体
@@ -117,11 +117,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     // A wall already taken into an earlier entity is skipped. Each wall therefore
                     // ends up in at most one entity, even when it bounds the room with several
                     // curves.
-                    foreach (RoomCurveAndWallEntity roomCurveAndWallEntity in collects)
+                    foreach (RoomCurveAndWallEntity collected in collects)
                     {
-                        if (roomCurveAndWallEntity.Walls != null)
+                        if (collected.Walls != null)
                         {
-                            if (roomCurveAndWallEntity.Walls.Contains(keyValuePair.Value.Id))
+                            if (collected.Walls.Contains(keyValuePair.Value.Id))
                             {
                                 IsBre = true;
                                 break;

@@ -6,3 +6,4 @@ namespace Autodesk.Revit.DB
     {
     }
 }
+

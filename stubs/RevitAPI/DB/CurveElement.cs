@@ -1,9 +1,29 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
+using Newtonsoft.Json.Linq;
+// Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     /// <summary>A line drawn in the model or in a view, along its location curve.</summary>
     public abstract class CurveElement : Element
     {
         public Curve GeometryCurve => ((LocationCurve)Location).Curve;
+        private ElementId lineStyleId = ElementId.InvalidElementId;
+
+        protected internal CurveElement() { CategoryValue = BuiltInCategory.OST_Lines; }
+
+        public Element LineStyle
+        {
+            get => Document.GetElement(lineStyleId);
+            set { Touch(); lineStyleId = value?.Id ?? ElementId.InvalidElementId; }
+        }
+
+        protected internal override void Read(JObject o) { base.Read(o); lineStyleId = ModelJson.Id(o["lineStyle"]); }
+
+        protected internal override void Write(JObject o)
+        {
+            base.Write(o);
+            if (lineStyleId != ElementId.InvalidElementId) o["lineStyle"] = lineStyleId.IntegerValue;
+        }
     }
 }
+

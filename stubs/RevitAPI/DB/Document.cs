@@ -218,5 +218,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The project's parameter bindings.</summary>
         public BindingMap ParameterBindings => parameterBindings ?? (parameterBindings = new BindingMap(this));
+    
+
+        public Settings Settings => new Settings(this);
     }
 }
+

@@ -210,6 +210,17 @@ namespace Autodesk.Revit.DB
             foreach (var p in ((JObject)o["parameters"]).Properties())
                 stored.Add(ReadParameter(p.Name, p.Value));
         }
+    
+        // ---- geometry objects ----
+
+        public GeometryElement get_Geometry(Options options) => new GeometryElement(GetGeometry(options));
+
+        /// <summary>The element's geometry: its location curve, if it has one.</summary>
+        protected internal virtual IEnumerable<GeometryObject> GetGeometry(Options options)
+        {
+            if (Location is LocationCurve lc) yield return lc.Curve;
+        }
     }
 }
+
 

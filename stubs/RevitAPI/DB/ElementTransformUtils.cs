@@ -67,3 +67,4 @@ namespace Autodesk.Revit.DB
 }
 
 
+

@@ -2,8 +2,9 @@
 namespace Autodesk.Revit.DB
 {
     /// <summary>A straight model line; its line is its location curve.</summary>
-    public class ModelLine : Element
+    public class ModelLine : ModelCurve
     {
         protected internal ModelLine() { }
     }
 }
+

@@ -77,3 +77,4 @@ namespace Autodesk.Revit.DB
         public SketchPlane SketchPlane => new SketchPlane { Plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, GenLevel?.Elevation ?? 0)) };
     }
 }
+

@@ -1,31 +1,44 @@
 // Stand-in for the Revit API (Autodesk.Revit.UI): ExternalEvent, plain, for running the add-in outside Revit.
-using System;
+using System.Collections.Generic;
 
 namespace Autodesk.Revit.UI
 {
     /// <summary>
-    /// An event a modeless window raises to have its handler run in Revit's API context. Outside
-    /// Revit nothing else runs at the same time, so Raise runs the handler at once, with the session
-    /// the host opened last.
+    /// An event a modeless window raises; Revit runs its handler later, once the command has
+    /// returned. Raise queues the event; the host drains the queue after the command (RunPending).
     /// </summary>
-    public class ExternalEvent : IDisposable
+    public class ExternalEvent
     {
         private readonly IExternalEventHandler handler;
+
+        /// <summary>The raised events that have not run yet, in the order raised.</summary>
+        public static Queue<ExternalEvent> Raised { get; } = new Queue<ExternalEvent>();
 
         private ExternalEvent(IExternalEventHandler handler) { this.handler = handler; }
 
         public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler);
 
-        public bool IsPending => false;
+        public bool IsPending => Raised.Contains(this);
 
         public ExternalEventRequest Raise()
         {
-            handler.Execute(UIApplication.Current);
+            if (IsPending) return ExternalEventRequest.Pending;
+            Raised.Enqueue(this);
             return ExternalEventRequest.Accepted;
         }
 
         public void Dispose() { }
+
+        /// <summary>Runs the raised events as Revit does when it is idle; returns how many ran.</summary>
+        public static int RunPending(UIApplication app)
+        {
+            int count = 0;
+            while (Raised.Count > 0)
+            {
+                Raised.Dequeue().handler.Execute(app);
+                count++;
+            }
+            return count;
+        }
     }
 }
-
-

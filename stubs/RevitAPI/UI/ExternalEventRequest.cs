@@ -10,3 +10,4 @@ namespace Autodesk.Revit.UI
     }
 }
 
+

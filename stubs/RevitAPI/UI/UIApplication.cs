@@ -6,7 +6,7 @@ namespace Autodesk.Revit.UI
     /// <summary>The session with its user interface; the host opens one model and makes it active.</summary>
     public class UIApplication
     {
-        public UIApplication(ApplicationServices.Application application) { Application = application; Current = this; }
+        public UIApplication(ApplicationServices.Application application) { Application = application; }
 
         public ApplicationServices.Application Application { get; }
         public UIDocument ActiveUIDocument { get; private set; }
@@ -17,8 +17,6 @@ namespace Autodesk.Revit.UI
             return ActiveUIDocument;
         }
 
-        /// <summary>The session made last: the one external events run in.</summary>
-        internal static UIApplication Current { get; private set; }
     }
 }
 

@@ -106,3 +106,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
 }
 
 
+

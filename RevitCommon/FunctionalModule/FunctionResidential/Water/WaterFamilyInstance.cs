@@ -41,7 +41,17 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         {
             if (offset != -1) instance.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM)?.Set(offset);
         }
+        /// <summary>The opening of a door in its wall: a line across the door's width (门宽度, else 宽度) through its point.</summary>
+        public static Line GetDoorLine(FamilyInstance door)
+        {
+            var width = door.LookupParameter("门宽度")?.AsDouble() ?? door.Symbol?.LookupParameter("门宽度")?.AsDouble();
+            if (width == null) return door.GetWinDoorLine();
+            var point = ((LocationPoint)door.Location).Point;
+            var half = door.HandOrientation.Normalize() * (width.Value / 2);
+            return Line.CreateBound(point - half, point + half);
+        }
     }
 }
+
 
 

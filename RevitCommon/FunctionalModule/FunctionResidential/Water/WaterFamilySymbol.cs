@@ -9,7 +9,13 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static FamilySymbol GetSymbolByCategory(Document document, BuiltInCategory category, string name) =>
             new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).OfCategory(category).Cast<FamilySymbol>()
                 .FirstOrDefault(s => s.Name == name || s.FamilyName == name);
+
+        /// <summary>The first type of the category whose family or type name holds every one of the names (null when none).</summary>
+        public static FamilySymbol GetSymbolByCategoryByName(Document document, BuiltInCategory category, params string[] names) =>
+            new FilteredElementCollector(document).OfCategory(category).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
+                .FirstOrDefault(s => names.All(n => s.FamilyName.Contains(n) || s.Name.Contains(n)));
     }
 }
+
 
 

@@ -11,3 +11,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             doorWindows.Where(d => d.Host != null && d.Host.Id == wall.Id).ToList();
     }
 }
+

@@ -6,7 +6,7 @@ using System.Linq;
 namespace Autodesk.Revit.DB.Architecture
 {
     /// <summary>One run of a stair (model field "stairs": the stair it belongs to), walked along its path line.</summary>
-    public class StairsRun : Element
+    public class StairsRun : StairsComponent
     {
         internal ElementId StairsId { get; private set; } = ElementId.InvalidElementId;
 
@@ -44,4 +44,5 @@ namespace Autodesk.Revit.DB.Architecture
         }
     }
 }
+
 

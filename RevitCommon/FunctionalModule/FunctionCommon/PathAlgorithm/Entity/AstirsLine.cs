@@ -15,5 +15,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         public XYZ End { get; set; }
         public double Length => Start.DistanceTo(End);
         public Line Line => Line.CreateBound(Start, End);
+        public AstirsLine() { }
     }
 }
+
