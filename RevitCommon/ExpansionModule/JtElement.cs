@@ -27,5 +27,15 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The element's parameter of that name, or null.</summary>
         public static Parameter GetParameter(this Element element, string name) => element.LookupParameter(name);
+
+        /// <summary>The point an element is placed at (null for elements along a curve).</summary>
+        public static XYZ GetPoint(this Element element) => (element.Location as LocationPoint)?.Point;
+
+        /// <summary>Draws an element's lines in a colour in a view.</summary>
+        public static void SetColor(this ElementId elementId, Color color, View view) =>
+            view.SetElementOverrides(elementId, new OverrideGraphicSettings().SetProjectionLineColor(color));
+
+        /// <summary>The element's built-in parameter.</summary>
+        public static Parameter GetParameter(this Element element, BuiltInParameter parameter) => element.get_Parameter(parameter);
     }
 }

@@ -10,5 +10,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The placed rooms (those with an area) that the plan shows.</summary>
         public static List<Room> GetRooms(Document document, ViewPlan viewPlan) =>
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
+
+        /// <summary>Whether a room is a pipe shaft (管井), by its name.</summary>
+        public static bool IsPlumbingWell(this Room room) => room.Name.Contains("管井");
     }
 }

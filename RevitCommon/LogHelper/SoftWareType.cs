@@ -10,6 +10,17 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType RevitArchitecture { get; } = new SoftWareType("RevitArchitecture");
         public static SoftWareType Revit { get; } = new SoftWareType("Revit");
 
+        public static SoftWareType RevitInternal { get; } = new SoftWareType("RevitInternal");
+        public static SoftWareType Residential_MonomerBlueBook { get; } = new SoftWareType("Residential_MonomerBlueBook");
+        public static SoftWareType RWaterMonomer { get; } = new SoftWareType("RWaterMonomer");
+        public static SoftWareType RVT16 { get; } = new SoftWareType("RVT16");
+        public static SoftWareType LauRevitAndSetup { get; } = new SoftWareType("LauRevitAndSetup");
+        public static SoftWareType HydropowerPlumbing { get; } = new SoftWareType("HydropowerPlumbing");
+        public static SoftWareType DesignTaskBook2018 { get; } = new SoftWareType("DesignTaskBook2018");
+        public static SoftWareType Default { get; } = new SoftWareType("Default");
+        public static SoftWareType CIVIL { get; } = new SoftWareType("CIVIL");
+        public static SoftWareType RasService { get; } = new SoftWareType("RasService");
+        public static SoftWareType RSTLCHK { get; } = new SoftWareType("RSTLCHK");
         public override string ToString() => Name;
     }
 }

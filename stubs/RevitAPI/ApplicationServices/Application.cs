@@ -13,5 +13,8 @@ namespace Autodesk.Revit.ApplicationServices
         public string Language => "Chinese_Simplified";
 
         public Document OpenDocumentFile(string modelPath) => Document.Open(this, modelPath);
+
+        /// <summary>Raised after a document changes (not raised by the stand-in, which has no user edits to report).</summary>
+        public event EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
     }
 }

@@ -35,5 +35,7 @@ namespace Autodesk.Revit.DB
         OST_Windows = -2000127,
         OST_ProjectInformation = -2000128,
         OST_TextNotes = -2000129,
+        OST_IOSModelGroups = -2008001,
+        OST_Dimensions = -2008002,
     }
 }

@@ -196,5 +196,18 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
 
         public override string ToString() => GetType().Name + " " + Id + (string.IsNullOrEmpty(name) ? "" : " \"" + name + "\"");
+
+        /// <summary>The element's geometry: here one solid, the box of its extent, whose faces refer to the element.</summary>
+        public GeometryElement get_Geometry(Options options)
+        {
+            var box = GetBox();
+            if (box == null) return null;
+            var g = new GeometryElement();
+            g.items.Add(Solid.Box(box.Min, box.Max, this));
+            if (!(this is FamilyInstance)) return g;
+            var wrapped = new GeometryElement();
+            wrapped.items.Add(new GeometryInstance(g, Transform.Identity));
+            return wrapped;
+        }
     }
 }

@@ -40,5 +40,7 @@ namespace Autodesk.Revit.DB
 
         public IEnumerator<Element> GetEnumerator() => items.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public FilteredElementCollector WhereElementIsViewIndependent() { items = items.Where(e => !e.ViewSpecific); return this; }
     }
 }

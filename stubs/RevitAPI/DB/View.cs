@@ -60,6 +60,10 @@ namespace Autodesk.Revit.DB
             if (o["origin"] != null) Origin = ModelJson.Point(o["origin"]);
             hidden.Clear();
             foreach (var id in (o["hidden"] as JArray) ?? new JArray()) hidden.Add((int)id);
+            cropBox = o["crop"] is JArray c ? new BoundingBoxXYZ { Min = ModelJson.Point(c[0]), Max = ModelJson.Point(c[1]) } : null;
+            cropBoxActive = (bool?)o["cropActive"] ?? false;
+            overrides.Clear();
+            if (o["overrides"] is JObject ov) foreach (var p in ov.Properties()) overrides[int.Parse(p.Name)] = ModelJson.Point(p.Value);
         }
 
         protected internal override void Write(JObject o)
@@ -71,6 +75,75 @@ namespace Autodesk.Revit.DB
             if (!RightDirection.IsAlmostEqualTo(XYZ.BasisX)) o["right"] = ModelJson.Write(RightDirection);
             if (!Origin.IsZeroLength()) o["origin"] = ModelJson.Write(Origin);
             if (hidden.Count > 0) o["hidden"] = new JArray(hidden.OrderBy(i => i));
+            if (cropBox != null) o["crop"] = new JArray(ModelJson.Write(cropBox.Min), ModelJson.Write(cropBox.Max));
+            if (cropBoxActive) o["cropActive"] = true;
+            if (overrides.Count > 0) { var ov = new JObject(); foreach (var p in overrides) ov[p.Key.ToString()] = ModelJson.Write(p.Value); o["overrides"] = ov; }
         }
+
+        // ---- crop box, copies, graphic overrides ----
+
+        private BoundingBoxXYZ cropBox;
+        private bool cropBoxActive;
+        private readonly Dictionary<int, XYZ> overrides = new Dictionary<int, XYZ>();
+
+        /// <summary>The crop box (in the view's coordinates; here plan views use model X and Y).</summary>
+        public BoundingBoxXYZ CropBox
+        {
+            get => cropBox ?? new BoundingBoxXYZ { Min = new XYZ(-1000, -1000, -1000), Max = new XYZ(1000, 1000, 1000) };
+            set { Touch(); cropBox = new BoundingBoxXYZ { Min = value.Min, Max = value.Max }; }
+        }
+
+        public bool CropBoxActive { get => cropBoxActive; set { Touch(); cropBoxActive = value; } }
+        public bool CropBoxVisible { get; set; } = true;
+
+        public ViewCropRegionShapeManager GetCropRegionShapeManager() => new ViewCropRegionShapeManager(this);
+
+        /// <summary>Copies the view under the name "name 副本 n"; with detailing, the elements drawn in it are copied too.</summary>
+        public ElementId Duplicate(ViewDuplicateOption duplicateOption)
+        {
+            var copy = (View)ModelFiles.NewElement(GetType().Name);
+            var o = new JObject();
+            Write(o);
+            o.Remove("hidden");
+            copy.Read(o);
+            Document.AddElement(copy);
+            int n = 1;
+            while (Document.Elements.OfType<View>().Any(v => v.Name == Name + " 副本 " + n)) n++;
+            copy.Name = Name + " 副本 " + n;
+            if (duplicateOption == ViewDuplicateOption.WithDetailing)
+                foreach (var e in Document.Elements.Where(e => e.OwnerViewId == Id).ToList())
+                {
+                    var c = ModelFiles.NewElement(e.GetType().Name);
+                    var eo = new JObject();
+                    e.Write(eo);
+                    c.Read(eo);
+                    Document.AddElement(c);
+                    c.OwnerViewId = copy.Id;
+                }
+            return copy.Id;
+        }
+
+        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings)
+        {
+            Touch();
+            var c = overrideGraphicSettings.ProjectionLineColor;
+            if (c == null) overrides.Remove(elementId.IntegerValue);
+            else overrides[elementId.IntegerValue] = new XYZ(c.Red, c.Green, c.Blue);
+        }
+
+        public OverrideGraphicSettings GetElementOverrides(ElementId elementId)
+        {
+            var s = new OverrideGraphicSettings();
+            if (overrides.TryGetValue(elementId.IntegerValue, out var c)) s.SetProjectionLineColor(new Color((byte)c.X, (byte)c.Y, (byte)c.Z));
+            return s;
+        }
+
+        /// <summary>The view's work plane (null until one is set).</summary>
+        public SketchPlane SketchPlane
+        {
+            get => Document.GetElement(sketchPlaneId) as SketchPlane;
+            set { Touch(); sketchPlaneId = value?.Id ?? ElementId.InvalidElementId; }
+        }
+        private ElementId sketchPlaneId = ElementId.InvalidElementId;
     }
 }

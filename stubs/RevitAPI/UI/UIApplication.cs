@@ -14,7 +14,12 @@ namespace Autodesk.Revit.UI
         public UIDocument OpenAndActivateDocument(string fileName)
         {
             ActiveUIDocument = new UIDocument(Application.OpenDocumentFile(fileName));
+            ExternalEvent.Session = this;
+            ActiveUIDocument.Application = this;
             return ActiveUIDocument;
         }
+
+        /// <summary>Asks Revit to run one of its commands once the add-in returns; here it writes which.</summary>
+        public void PostCommand(RevitCommandId commandId) => System.Console.WriteLine("[PostCommand] " + commandId.Name);
     }
 }

@@ -23,5 +23,15 @@ namespace Autodesk.Revit.UI
         public void ShowElements(ElementId elementId) => ShowElements(new List<ElementId> { elementId });
         public void ShowElements(Element element) => ShowElements(element.Id);
         public void RefreshActiveView() { }
+
+        /// <summary>The session this document is open in.</summary>
+        public UIApplication Application { get; internal set; }
+
+        /// <summary>Makes a view the active one once the add-in returns (here at once).</summary>
+        public void RequestViewChange(View view) => ActiveView = view;
+
+        /// <summary>Lets the user place instances of a type once the add-in returns; here it writes which.</summary>
+        public void PostRequestForElementTypePlacement(ElementType elementType) =>
+            Console.WriteLine("[PostRequestForElementTypePlacement] " + elementType.Id + " " + elementType.Name);
     }
 }

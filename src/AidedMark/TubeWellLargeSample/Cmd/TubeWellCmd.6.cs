@@ -14,15 +14,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
     /// <summary>
     /// 标注流向
     /// </summary>
-    [Transaction(TransactionMode.Manual)]
-    public class TubeWellCmd : YjBaseCommand
+    public partial class TubeWellCmd : YjBaseCommand
     {
         /// <summary>
         /// familySymbol1 is placed for arrows along vts[1] and familySymbol2 for arrows along
         /// vts[0]. Both must be set before FlowDirection runs.
         /// </summary>
-        FamilySymbol familySymbol1;
-        FamilySymbol familySymbol2;
         /// <summary>
         /// 流向方法
         /// </summary>

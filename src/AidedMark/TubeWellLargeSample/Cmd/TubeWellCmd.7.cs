@@ -25,30 +25,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
     /// <summary>
     /// 通关大样图命令
     /// </summary>
-    [Transaction(TransactionMode.Manual)]
-    public class TubeWellCmd : YjBaseCommand
+    public partial class TubeWellCmd : YjBaseCommand
     {
         #region 成员
-        /// <summary>
-        /// 用来创意建立尺寸标注的
-        /// </summary>
-        public List<Reference> SurvivalReference = null;
-        /// <summary>
-        /// 生成纵向引用
-        /// </summary>
-        public List<Reference> SurvivalReferences = null;
-        /// <summary>
-        /// 错误信息
-        /// </summary>
-        StringBuilder errorMessage = new StringBuilder("");
-        /// <summary>
-        /// 用户信息
-        /// </summary>
-        StringBuilder userMessage = new StringBuilder("");
-        //文字类型
-        FamilySymbol familySymbol1 = null;
-        FamilySymbol familySymbol2 = null;
-        FamilySymbol familySymbol3 = null;
         #endregion
 
         /// <summary>

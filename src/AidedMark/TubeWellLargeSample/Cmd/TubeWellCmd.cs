@@ -11,7 +11,6 @@ using ObnoRex.RevitCommon.ParentWindowHandle;
 using ObnoRex.RevitCommon.Utils;
 using ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Form;
 using ObnoRex.RevitCommon.WindowsFormAPI.MassageBox;
-using ObnoRex.Family.FamilyParameter;
 using Autodesk.Revit.DB.Architecture;
 using ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Model;
 using Autodesk.Revit.DB.Structure;

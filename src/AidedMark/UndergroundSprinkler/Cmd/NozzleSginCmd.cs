@@ -341,7 +341,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.UndergroundSprinkler.Cmd
                         ts.Commit();
                     }
 
-                    TextNoteType txt = Doc.DFTextNode(out StringBuilder s1, 2, RevitEnum.FontType.Arial);
+                    TextNoteType txt = Doc.DFTextNode(out StringBuilder s1, 2, RevitCommon.Entity.RevitEnum.FontType.Arial);
                     using (Transaction ts = new Transaction(Doc, "创建文字"))
                     {
                         ts.Start();

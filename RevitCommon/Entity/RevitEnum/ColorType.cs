@@ -1,0 +1,4 @@
+namespace ObnoRex.RevitCommon.Entity.RevitEnum
+{
+    public enum ColorType { Red, Green, Blue }
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtElementId
+    {
+        /// <summary>Shows elements in the first plan whose name holds viewName (made the active view).</summary>
+        public static void ShowElements(this ICollection<ElementId> elementIds, UIDocument uiDocument, string viewName)
+        {
+            var view = new FilteredElementCollector(uiDocument.Document).OfClass(typeof(ViewPlan)).Cast<ViewPlan>()
+                .FirstOrDefault(v => !v.IsTemplate && v.Name.Contains(viewName));
+            if (view != null) uiDocument.ActiveView = view;
+            uiDocument.ShowElements(elementIds);
+        }
+
+        public static void ShowElements(this List<ElementId> elementIds, UIDocument uiDocument, string viewName) =>
+            ShowElements((ICollection<ElementId>)elementIds, uiDocument, viewName);
+    }
+}

@@ -1,0 +1,28 @@
+using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.Entity.RevitEnum;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    /// <summary>Which way a section or elevation looks: its ViewDirection points back at the viewer (east: +X).</summary>
+    public static class JtView
+    {
+        public static bool IsEast(this View view) => view.ViewDirection.IsAlmostEqualTo(XYZ.BasisX, 1e-3);
+        public static bool IsWest(this View view) => view.ViewDirection.IsAlmostEqualTo(-XYZ.BasisX, 1e-3);
+        public static bool IsNorth(this View view) => view.ViewDirection.IsAlmostEqualTo(XYZ.BasisY, 1e-3);
+        public static bool IsSouth(this View view) => view.ViewDirection.IsAlmostEqualTo(-XYZ.BasisY, 1e-3);
+
+        /// <summary>
+        /// The plane a section looks at: YOZ for east/west facing views (left: seen from the east),
+        /// XOZ for north/south ones (right: seen from the north); Faced_One for a plan, Faced_Error otherwise.
+        /// </summary>
+        public static FacadeDirectionType IsFaced(this View view)
+        {
+            if (view.ViewDirection.IsAlmostEqualTo(XYZ.BasisZ, 1e-3)) return FacadeDirectionType.Faced_One;
+            if (view.IsEast()) return FacadeDirectionType.Faced_YOZ_Left;
+            if (view.IsWest()) return FacadeDirectionType.Faced_YOZ_Right;
+            if (view.IsNorth()) return FacadeDirectionType.Faced_XOZ_Right;
+            if (view.IsSouth()) return FacadeDirectionType.Faced_XOZ_Left;
+            return FacadeDirectionType.Faced_Error;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Interop;
+
+namespace ObnoRex.RevitCommon.ParentWindowHandle
+{
+    public static class ParentWPFOwner
+    {
+        /// <summary>Makes Revit's main window the owner of a window, so it stays above Revit.</summary>
+        public static void SetWinOwner(this Window window)
+        {
+            new WindowInteropHelper(window).Owner = Process.GetCurrentProcess().MainWindowHandle;
+        }
+    }
+}

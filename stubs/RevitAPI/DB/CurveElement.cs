@@ -1,0 +1,39 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A line drawn in the model or in a view, with its line style.</summary>
+    public class CurveElement : Element
+    {
+        private ElementId lineStyleId = ElementId.InvalidElementId;
+
+        protected internal CurveElement() { CategoryValue = BuiltInCategory.OST_Lines; }
+
+        public Curve GeometryCurve
+        {
+            get => ((LocationCurve)Location).Curve;
+            set => ((LocationCurve)Location).Curve = value;
+        }
+
+        public Element LineStyle
+        {
+            get => Document.GetElement(lineStyleId);
+            set { Touch(); lineStyleId = value?.Id ?? ElementId.InvalidElementId; }
+        }
+
+        protected internal override BoundingBoxXYZ GetBox()
+        {
+            XYZ a = GeometryCurve.GetEndPoint(0), b = GeometryCurve.GetEndPoint(1);
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(System.Math.Min(a.X, b.X), System.Math.Min(a.Y, b.Y), System.Math.Min(a.Z, b.Z)),
+                Max = new XYZ(System.Math.Max(a.X, b.X), System.Math.Max(a.Y, b.Y), System.Math.Max(a.Z, b.Z))
+            };
+        }
+
+        protected internal override void Read(JObject o) { base.Read(o); lineStyleId = ModelJson.Id(o["lineStyle"]); }
+        protected internal override void Write(JObject o) { base.Write(o); if (lineStyleId != ElementId.InvalidElementId) o["lineStyle"] = lineStyleId.IntegerValue; }
+    }
+}

@@ -1,0 +1,66 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): Dimension, plain, for running the add-in outside Revit.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>
+    /// A dimension string in a view: its line, the references it measures between, and the value
+    /// (for two references: their distance along the line).
+    /// </summary>
+    public class Dimension : Element
+    {
+        private List<ElementId> refs = new List<ElementId>();
+        private List<double> values = new List<double>();
+
+        protected internal Dimension() { CategoryValue = BuiltInCategory.OST_Dimensions; }
+
+        public Curve Curve => ((LocationCurve)Location).Curve;
+        public DimensionType DimensionType { get => Document.GetElement(TypeId) as DimensionType; set => ChangeTypeId(value.Id); }
+        public int NumberOfSegments => values.Count > 1 ? values.Count : 0;
+        public double? Value => values.Count == 1 ? values[0] : (double?)null;
+        public string ValueString => Value.HasValue ? Math.Round(Value.Value * 304.8).ToString() : null;
+
+        public ReferenceArray References
+        {
+            get { var a = new ReferenceArray(); foreach (var id in refs) a.Append(new Reference(id, null)); return a; }
+        }
+
+        /// <summary>The segment lengths between successive references, measured along the line.</summary>
+        internal void Measure(Line line, ReferenceArray references)
+        {
+            refs = references.items.Select(r => r.ElementId).ToList();
+            var dir = line.Direction;
+            var ts = references.items.Select(r => PointOf(r).DotProduct(dir)).ToList();
+            values = new List<double>();
+            for (int i = 1; i < ts.Count; i++) values.Add(Math.Abs(ts[i] - ts[i - 1]));
+        }
+
+        private XYZ PointOf(Reference r)
+        {
+            if (r.GlobalPoint != null) return r.GlobalPoint;
+            var e = Document.GetElement(r.ElementId);
+            if (e?.Location is LocationPoint lp) return lp.Point;
+            if (e?.Location is LocationCurve lc) return lc.Curve.GetEndPoint(0);
+            if (e is Grid g) return g.Curve.GetEndPoint(0);
+            var box = e?.get_BoundingBox(null);
+            return box == null ? XYZ.Zero : (box.Min + box.Max) / 2;
+        }
+
+        protected internal override void Read(JObject o)
+        {
+            base.Read(o);
+            refs = ((o["references"] as JArray) ?? new JArray()).Select(i => new ElementId((int)i)).ToList();
+            values = ((o["values"] as JArray) ?? new JArray()).Select(v => (double)v).ToList();
+        }
+
+        protected internal override void Write(JObject o)
+        {
+            base.Write(o);
+            o["references"] = new JArray(refs.Select(i => i.IntegerValue));
+            o["values"] = new JArray(values);
+        }
+    }
+}
