@@ -18,5 +18,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         public static void ShowElements(this List<ElementId> elementIds, UIDocument uiDocument, string viewName) =>
             ShowElements((ICollection<ElementId>)elementIds, uiDocument, viewName);
+
+        /// <summary>The lists joined into one, in order.</summary>
+        public static List<T> MergeCollection<T>(this List<List<T>> lists) => lists.SelectMany(l => l).ToList();
     }
 }

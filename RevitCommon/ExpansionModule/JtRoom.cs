@@ -13,5 +13,21 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether a room is a pipe shaft (管井), by its name.</summary>
         public static bool IsPlumbingWell(this Room room) => room.Name.Contains("管井");
+
+        /// <summary>The room's boundary loops, as curves.</summary>
+        public static List<List<Curve>> GetCurve(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.GetCurve()).ToList()).ToList();
+
+        /// <summary>The walls that bound the room, loop by loop (each wall once a loop).</summary>
+        public static List<List<Wall>> GetBoundsIsWall(this Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions())
+                .Select(l => l.Select(s => document.GetElement(s.ElementId) as Wall).Where(w => w != null).Distinct().ToList()).ToList();
+
+        /// <summary>Whether a point stands in the room in plan, whatever its height.</summary>
+        public static bool IsPointInRoomZ(this Room room, XYZ point)
+        {
+            var z = room.Level?.Elevation ?? 0;
+            return room.IsPointInRoom(new XYZ(point.X, point.Y, z + 1e-3));
+        }
     }
 }

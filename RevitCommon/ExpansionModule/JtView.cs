@@ -24,5 +24,19 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (view.IsSouth()) return FacadeDirectionType.Faced_XOZ_Left;
             return FacadeDirectionType.Faced_Error;
         }
+
+        /// <summary>
+        /// Gives the view a work plane through its origin, facing the viewer (in a transaction of its own
+        /// when none is open); dump tells what was set.
+        /// </summary>
+        public static void SetSketchPlane(this View view, Document document, out System.Text.StringBuilder dump)
+        {
+            dump = new System.Text.StringBuilder();
+            Transaction t = document.IsModifiable ? null : new Transaction(document, "设置工作平面");
+            t?.Start();
+            view.SketchPlane = SketchPlane.Create(document, Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin));
+            t?.Commit();
+            dump.AppendLine("视图" + view.Name + "工作平面：原点" + view.Origin + "，法向" + view.ViewDirection);
+        }
     }
 }

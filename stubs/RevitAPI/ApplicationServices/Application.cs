@@ -16,5 +16,15 @@ namespace Autodesk.Revit.ApplicationServices
 
         /// <summary>Raised after a document changes (not raised by the stand-in, which has no user edits to report).</summary>
         public event EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs> DocumentChanged;
+
+        public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+
+        /// <summary>The shared parameter file's path; the file itself is kept in memory.</summary>
+        public string SharedParametersFilename { get; set; } = "";
+        private DefinitionFile sharedParameters;
+
+        /// <summary>The shared parameter file (null while no file name is set).</summary>
+        public DefinitionFile OpenSharedParameterFile() =>
+            string.IsNullOrEmpty(SharedParametersFilename) ? null : sharedParameters ?? (sharedParameters = new DefinitionFile(SharedParametersFilename));
     }
 }

@@ -213,5 +213,8 @@ namespace Autodesk.Revit.DB
         public bool Close(bool saveModified) { if (saveModified && IsModified) Save(); return true; }
 
         public void Dispose() { }
+
+        /// <summary>The project parameters bound in this document.</summary>
+        public BindingMap ParameterBindings => new BindingMap(this);
     }
 }

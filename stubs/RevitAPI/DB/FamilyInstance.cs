@@ -128,5 +128,30 @@ namespace Autodesk.Revit.DB
             foreach (var c in connectors) foreach (Connector other in c.AllRefs) c.DisconnectFrom(other);
             return Document.Elements.OfType<FamilyInstance>().Where(i => i.HostId == Id).ToList();
         }
+
+        /// <summary>
+        /// A named reference plane of the family, through its point placed by the instance; the
+        /// centre planes pass through the instance's point when the family names no point for them.
+        /// </summary>
+        public Reference GetReferenceByName(string name)
+        {
+            var defs = Symbol?.ReferenceDefinitions;
+            var local = defs?[name] != null ? ModelJson.Point(defs[name]) : name.StartsWith("中心") || name == "参照标高" ? XYZ.Zero : null;
+            return local == null ? null : new Reference(Id, GetTransform().OfPoint(local));
+        }
+
+        public IList<Reference> GetReferences(FamilyInstanceReferenceType referenceType)
+        {
+            var names = new Dictionary<FamilyInstanceReferenceType, string>
+            {
+                [FamilyInstanceReferenceType.Left] = "左", [FamilyInstanceReferenceType.Right] = "右",
+                [FamilyInstanceReferenceType.Front] = "前", [FamilyInstanceReferenceType.Back] = "后",
+                [FamilyInstanceReferenceType.Top] = "顶", [FamilyInstanceReferenceType.Bottom] = "底",
+                [FamilyInstanceReferenceType.CenterLeftRight] = "中心(左/右)", [FamilyInstanceReferenceType.CenterFrontBack] = "中心(前/后)",
+                [FamilyInstanceReferenceType.CenterElevation] = "参照标高",
+            };
+            var r = names.TryGetValue(referenceType, out var n) ? GetReferenceByName(n) : null;
+            return r == null ? new List<Reference>() : new List<Reference> { r };
+        }
     }
 }

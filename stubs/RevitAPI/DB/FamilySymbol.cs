@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
             FamilyId = ModelJson.Id(o["family"]);
             ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
             active = (bool?)o["active"] ?? false;
+            ReferenceDefinitions = (JObject)(o["references"] as JObject)?.DeepClone() ?? new JObject();
         }
 
         protected internal override void Write(JObject o)
@@ -33,6 +34,10 @@ namespace Autodesk.Revit.DB
             o["family"] = FamilyId.IntegerValue;
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
+            if (ReferenceDefinitions.Count > 0) o["references"] = ReferenceDefinitions.DeepClone();
         }
+
+        /// <summary>The family's named reference planes: a point on each, in family coordinates ("references" in the family file).</summary>
+        internal JObject ReferenceDefinitions { get; set; } = new JObject();
     }
 }

@@ -506,7 +506,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.BranchDark.Cmd
             }
             if (userMessage.Length > 0)
             {
-                YjBaseCommand.TaskDialog.Show(userMessage.ToString());
+                JtTaskDialog.Show(YjBaseCommand.TaskDialog, userMessage.ToString());
 
             }
             errorMessage.Clear();

@@ -49,8 +49,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
       // cmdData is stored before the form is built, since the form receives this command object.
       cmdData = commandData;
       FireElevatorForm form = new FireElevatorForm(this, eventLayoutFurniture);
-      var hWndRevit = ParentWindowHandle.ParentWPFOwner;
-      hWndRevit.SetWinOwner(form);
+      ObnoRex.RevitCommon.ParentWindowHandle.ParentWPFOwner.SetWinOwner(form);
       form.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
       form.Left = 20;
       form.Top = 180;

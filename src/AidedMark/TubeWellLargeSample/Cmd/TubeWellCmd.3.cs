@@ -30,7 +30,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                 //当前视图是剖面则提示不可标注
                 if (viewSection != null)
                 {
-                    TaskDialog.Show("当前视图不可进行管道名称标注");
+                    JtTaskDialog.Show(TaskDialog, "当前视图不可进行管道名称标注");
                     return;
                 }
                 if (isck)

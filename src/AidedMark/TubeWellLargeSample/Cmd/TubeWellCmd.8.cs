@@ -24,7 +24,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
             // any other view type gets a message and nothing is created.
             if (!(Doc.ActiveView as ViewSection is ViewSection activeView))
             {
-                TaskDialog.Show("当前视图不可放置温控面板");
+                JtTaskDialog.Show(TaskDialog, "当前视图不可放置温控面板");
                 return;
             }
             try

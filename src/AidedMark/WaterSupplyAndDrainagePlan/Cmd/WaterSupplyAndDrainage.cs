@@ -115,7 +115,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
                     // The longest grid sets the direction and the two end positions used for every
                     // other grid in the group.
-                    gr = item.OrderByDescending(x=> x.Curve.Length).ToList();
+                    gr = item.OrderByDescending(g=> g.Curve.Length).ToList();
 
                     Line line01 = JtCurve.GetLine(gr.First().Curve);
 

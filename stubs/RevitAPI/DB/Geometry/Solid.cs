@@ -14,13 +14,16 @@ namespace Autodesk.Revit.DB
             double dx = max.X - min.X, dy = max.Y - min.Y, dz = max.Z - min.Z;
             s.Volume = dx * dy * dz;
             var c = (min + max) / 2;
-            void Add(XYZ origin, XYZ normal, double area) => s.Faces.items.Add(new PlanarFace(origin, normal, new Reference(element.Id, origin), area));
-            Add(new XYZ(c.X, c.Y, max.Z), XYZ.BasisZ, dx * dy);
-            Add(new XYZ(c.X, c.Y, min.Z), -XYZ.BasisZ, dx * dy);
-            Add(new XYZ(max.X, c.Y, c.Z), XYZ.BasisX, dy * dz);
-            Add(new XYZ(min.X, c.Y, c.Z), -XYZ.BasisX, dy * dz);
-            Add(new XYZ(c.X, max.Y, c.Z), XYZ.BasisY, dx * dz);
-            Add(new XYZ(c.X, min.Y, c.Z), -XYZ.BasisY, dx * dz);
+            XYZ P(double x, double y, double z) => new XYZ(x, y, z);
+            void Add(XYZ origin, XYZ normal, double area, params XYZ[] corners) =>
+                s.Faces.items.Add(new PlanarFace(origin, normal, new Reference(element.Id, origin), area) { Corners = new System.Collections.Generic.List<XYZ>(corners) });
+            double x0 = min.X, y0 = min.Y, z0 = min.Z, x1 = max.X, y1 = max.Y, z1 = max.Z;
+            Add(new XYZ(c.X, c.Y, z1), XYZ.BasisZ, dx * dy, P(x0, y0, z1), P(x1, y0, z1), P(x1, y1, z1), P(x0, y1, z1));
+            Add(new XYZ(c.X, c.Y, z0), -XYZ.BasisZ, dx * dy, P(x0, y0, z0), P(x0, y1, z0), P(x1, y1, z0), P(x1, y0, z0));
+            Add(new XYZ(x1, c.Y, c.Z), XYZ.BasisX, dy * dz, P(x1, y0, z0), P(x1, y1, z0), P(x1, y1, z1), P(x1, y0, z1));
+            Add(new XYZ(x0, c.Y, c.Z), -XYZ.BasisX, dy * dz, P(x0, y1, z0), P(x0, y0, z0), P(x0, y0, z1), P(x0, y1, z1));
+            Add(new XYZ(c.X, y1, c.Z), XYZ.BasisY, dx * dz, P(x1, y1, z0), P(x0, y1, z0), P(x0, y1, z1), P(x1, y1, z1));
+            Add(new XYZ(c.X, y0, c.Z), -XYZ.BasisY, dx * dz, P(x0, y0, z0), P(x1, y0, z0), P(x1, y0, z1), P(x0, y0, z1));
             return s;
         }
     }

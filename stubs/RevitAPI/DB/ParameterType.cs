@@ -1,0 +1,5 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): ParameterType, plain, for running the add-in outside Revit.
+namespace Autodesk.Revit.DB
+{
+    public enum ParameterType { Invalid, Text, Integer, Number, Length, YesNo }
+}
