@@ -9,11 +9,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 {
     public static class JtDocument
     {
-        /// <summary>A detail line in a view, in the named line style and colour (lineWeight -1: the style's own).</summary>
+        /// <summary>
+        /// A detail line in a view, in the named line style and colour (lineWeight -1: the style's
+        /// own), made in a transaction of its own when none is open.
+        /// </summary>
         public static DetailCurve CreateCurveByLines(Document document, Line line, View view, string lineStyleName, Color color, int lineWeight)
         {
-            var curve = document.Create.NewDetailCurve(view, line);
-            return curve.SetLineColor(document, lineStyleName, color);
+            Transaction t = document.IsModifiable ? null : new Transaction(document, "创建详图线");
+            t?.Start();
+            var curve = document.Create.NewDetailCurve(view, line).SetLineColor(document, lineStyleName, color);
+            t?.Commit();
+            return curve;
         }
 
         /// <summary>The drawing text type of a height (mm) and font (see JtText.DFTextNode).</summary>

@@ -46,11 +46,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
         }
 
-        /// <summary>A text note centred on a point of a view.</summary>
+        /// <summary>A text note centred on a point of a view, made in a transaction of its own when none is open.</summary>
         public static TextNote CreateCenterTextNode(this Document document, XYZ point, string text, View view, TextNoteType textNoteType)
         {
+            Transaction t = document.IsModifiable ? null : new Transaction(document, "创建文字");
+            t?.Start();
             var note = TextNote.Create(document, view.Id, point, text, textNoteType.Id);
             note.HorizontalAlignment = HorizontalTextAlignment.Center;
+            t?.Commit();
             return note;
         }
     }

@@ -48,6 +48,9 @@ namespace Autodesk.Revit.DB
             list.Add(new Parameter(this, BuiltInParameter.VIEW_NAME, "视图名称", StorageType.String, () => Name, v => Name = (string)v));
             list.Add(new Parameter(this, BuiltInParameter.VIEW_SCALE, "视图比例", StorageType.Integer, () => scale, v => scale = (int)v));
             list.Add(new Parameter(this, BuiltInParameter.VIEW_TEMPLATE, "视图样板", StorageType.ElementId, () => ViewTemplateId, v => ViewTemplateId = (ElementId)v));
+            list.Add(new Parameter(this, BuiltInParameter.VIEWER_CROP_REGION, "裁剪视图", StorageType.Integer, () => cropBoxActive ? 1 : 0, v => cropBoxActive = (int)v != 0));
+            list.Add(new Parameter(this, BuiltInParameter.VIEWER_CROP_REGION_VISIBLE, "裁剪区域可见", StorageType.Integer, () => CropBoxVisible ? 1 : 0, v => CropBoxVisible = (int)v != 0));
+            list.Add(new Parameter(this, BuiltInParameter.VIEW_DETAIL_LEVEL, "详细程度", StorageType.Integer, () => (int)DetailLevel, v => DetailLevel = (ViewDetailLevel)(int)v));
         }
 
         protected internal override void Read(JObject o)
