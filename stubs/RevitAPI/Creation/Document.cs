@@ -31,6 +31,7 @@ namespace Autodesk.Revit.Creation
             instance.Name = symbol.Name;
             instance.HostId = hostId;
             instance.MakeConnectors(symbol.ConnectorDefinitions);
+            instance.AddInstanceParameters(symbol.InstanceParameterDefinitions);
             document.AddElement(instance);
             instance.LevelId = levelId;
             return instance;
@@ -48,6 +49,7 @@ namespace Autodesk.Revit.Creation
             instance.Name = symbol.Name;
             instance.OwnerViewId = specView.Id;
             instance.MakeConnectors(symbol.ConnectorDefinitions);
+            instance.AddInstanceParameters(symbol.InstanceParameterDefinitions);
             document.AddElement(instance);
             return instance;
         }

@@ -209,5 +209,12 @@ namespace Autodesk.Revit.DB
             wrapped.items.Add(new GeometryInstance(g, Transform.Identity));
             return wrapped;
         }
+
+        /// <summary>Gives a new instance its family's instance parameters, with their defaults.</summary>
+        internal void AddInstanceParameters(JObject definitions)
+        {
+            foreach (var p in definitions.Properties())
+                if (LookupParameter(p.Name) == null) stored.Add(ReadParameter(p.Name, p.Value));
+        }
     }
 }

@@ -26,6 +26,7 @@ namespace Autodesk.Revit.DB
             ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
             active = (bool?)o["active"] ?? false;
             ReferenceDefinitions = (JObject)(o["references"] as JObject)?.DeepClone() ?? new JObject();
+            InstanceParameterDefinitions = (JObject)(o["instanceParameters"] as JObject)?.DeepClone() ?? new JObject();
         }
 
         protected internal override void Write(JObject o)
@@ -35,9 +36,13 @@ namespace Autodesk.Revit.DB
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
             if (ReferenceDefinitions.Count > 0) o["references"] = ReferenceDefinitions.DeepClone();
+            if (InstanceParameterDefinitions.Count > 0) o["instanceParameters"] = InstanceParameterDefinitions.DeepClone();
         }
 
         /// <summary>The family's named reference planes: a point on each, in family coordinates ("references" in the family file).</summary>
         internal JObject ReferenceDefinitions { get; set; } = new JObject();
+
+        /// <summary>The family's instance parameters with their defaults ("instanceParameters" in the family file), which each new instance gets.</summary>
+        internal JObject InstanceParameterDefinitions { get; set; } = new JObject();
     }
 }

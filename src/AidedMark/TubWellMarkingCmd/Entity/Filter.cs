@@ -21,9 +21,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubWellMarkingCmd.Entity
                 {
                     //判断方向是否竖直方向
                     var line = pipe.GetCurve().GetLine();
-                    // Any line not pointing straight up passes, including downward-pointing lines
-                    // with Z = -1; GetLine is assumed to yield a Line for the pipe curve.
-                    if (line.Direction.Z < 1) return true;
+                    // Any line that is not vertical (up or down) passes; GetLine is assumed to
+                    // yield a Line for the pipe curve.
+                    if (System.Math.Abs(line.Direction.Z) < 1) return true;
                 }
             }
             return false;
