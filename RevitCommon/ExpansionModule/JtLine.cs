@@ -62,10 +62,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return (a0.IsEqual(b0, tolerance) && a1.IsEqual(b1, tolerance)) || (a0.IsEqual(b1, tolerance) && a1.IsEqual(b0, tolerance));
         }
 
-        /// <summary>Where the two lines, extended, cross in plan (their Z taken as the first line's); null when parallel.</summary>
+        /// <summary>Where the two lines cross in plan (at the first line's start height, or at z); null when they do not.</summary>
         public static XYZ GetIntersectionPoint(this Line line1, Line line2, double z = double.NaN)
         {
-            var p = GetInterPoint(line1.UniteZ(0), line2.UniteZ(0), false);
+            var p = GetInterPoint(line1.UniteZ(0), line2.UniteZ(0), true);
             if (p == null) return null;
             return p.UniteZ(double.IsNaN(z) ? line1.GetEndPoint(0).Z : z);
         }
