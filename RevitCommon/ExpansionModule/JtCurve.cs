@@ -11,12 +11,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The curve as a line (a straight line between its ends when it is not one).</summary>
         public static Line GetLine(this Curve curve) => curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
 
-        /// <summary>Where two curves cross; with isBound false, the lines are taken unbounded.</summary>
-        public static List<XYZ> GetInsterPoint(Curve curve1, Curve curve2, bool isBound)
+        /// <summary>Where two curves cross; with isExtend, the lines are taken unbounded.</summary>
+        public static List<XYZ> GetInsterPoint(Curve curve1, Curve curve2, bool isExtend)
         {
             var points = new List<XYZ>();
             Curve a = curve1, b = curve2;
-            if (!isBound)
+            if (isExtend)
             {
                 a = Line.CreateUnbound(curve1.GetEndPoint(0), curve1.GetLine().Direction);
                 b = Line.CreateUnbound(curve2.GetEndPoint(0), curve2.GetLine().Direction);

@@ -8,11 +8,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 {
     public static class JtFilter
     {
-        /// <summary>The elements of a class and category, in the whole document or (with a view id) in what the view shows.</summary>
+        /// <summary>The elements of a class and category (INVALID: of any category), in the whole document or (with a view id) in what the view shows.</summary>
         public static List<T> GetElementsByClassAndCategory<T>(this Document document, BuiltInCategory category, ElementId viewId = null) where T : Element
         {
             var collector = viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId);
-            return collector.OfClass(typeof(T)).OfCategory(category).Cast<T>().ToList();
+            collector.OfClass(typeof(T));
+            if (category != BuiltInCategory.INVALID) collector.OfCategory(category);
+            return collector.Cast<T>().ToList();
         }
 
         /// <summary>A selection filter that lets through the elements of one kind.</summary>

@@ -23,11 +23,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static bool IsParallel(this Line line1, Line line2) => line1.Direction.CrossProduct(line2.Direction).IsZeroLength();
 
         /// <summary>
-        /// Where two lines cross: on the lines themselves when isBound, else on the lines extended.
+        /// Where two lines cross: on the lines extended when isExtend, else on the lines themselves.
         /// With a view, both lines are first flattened onto the view's plane (through the first
         /// line's start). Null when they do not cross.
         /// </summary>
-        public static XYZ GetInterPoint(this Line line1, Line line2, bool isBound = true, View view = null)
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool isExtend = false, View view = null)
         {
             Line a = line1, b = line2;
             if (view != null)
@@ -38,7 +38,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 a = Line.CreateBound(flat(line1.GetEndPoint(0)), flat(line1.GetEndPoint(1)));
                 b = Line.CreateBound(flat(line2.GetEndPoint(0)), flat(line2.GetEndPoint(1)));
             }
-            if (!isBound)
+            if (isExtend)
             {
                 a = Line.CreateUnbound(a.GetEndPoint(0), a.Direction);
                 b = Line.CreateUnbound(b.GetEndPoint(0), b.Direction);
@@ -65,7 +65,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Where the two lines cross in plan (at the first line's start height, or at z); null when they do not.</summary>
         public static XYZ GetIntersectionPoint(this Line line1, Line line2, double z = double.NaN)
         {
-            var p = GetInterPoint(line1.UniteZ(0), line2.UniteZ(0), true);
+            var p = GetInterPoint(line1.UniteZ(0), line2.UniteZ(0), false);
             if (p == null) return null;
             return p.UniteZ(double.IsNaN(z) ? line1.GetEndPoint(0).Z : z);
         }

@@ -33,7 +33,8 @@ namespace Autodesk.Revit.DB
         {
             refs = references.items.Select(r => r.ElementId).ToList();
             var dir = line.Direction;
-            var ts = references.items.Select(r => PointOf(r).DotProduct(dir)).ToList();
+            // As in Revit, the segments run between the references in their order along the line.
+            var ts = references.items.Select(r => PointOf(r).DotProduct(dir)).OrderBy(t => t).ToList();
             values = new List<double>();
             for (int i = 1; i < ts.Count; i++) values.Add(Math.Abs(ts[i] - ts[i - 1]));
         }
@@ -49,11 +50,20 @@ namespace Autodesk.Revit.DB
             return box == null ? XYZ.Zero : (box.Min + box.Max) / 2;
         }
 
+        private int leader = 1;
+
+        protected internal override void AddBuiltInParameters(List<Parameter> list)
+        {
+            base.AddBuiltInParameters(list);
+            list.Add(new Parameter(this, BuiltInParameter.DIM_LEADER, "引线", StorageType.Integer, () => leader, v => leader = (int)v));
+        }
+
         protected internal override void Read(JObject o)
         {
             base.Read(o);
             refs = ((o["references"] as JArray) ?? new JArray()).Select(i => new ElementId((int)i)).ToList();
             values = ((o["values"] as JArray) ?? new JArray()).Select(v => (double)v).ToList();
+            leader = (int?)o["leader"] ?? 1;
         }
 
         protected internal override void Write(JObject o)
@@ -61,6 +71,7 @@ namespace Autodesk.Revit.DB
             base.Write(o);
             o["references"] = new JArray(refs.Select(i => i.IntegerValue));
             o["values"] = new JArray(values);
+            if (leader != 1) o["leader"] = leader;
         }
     }
 }

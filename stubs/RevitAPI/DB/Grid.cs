@@ -5,5 +5,16 @@ namespace Autodesk.Revit.DB
     {
         protected internal Grid() { CategoryValue = BuiltInCategory.OST_Grids; }
         public Curve Curve => ((LocationCurve)Location).Curve;
+
+        /// <summary>A grid is a vertical datum plane: its extent spans every height, so every plan shows it.</summary>
+        protected internal override BoundingBoxXYZ GetBox()
+        {
+            XYZ a = Curve.GetEndPoint(0), b = Curve.GetEndPoint(1);
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(System.Math.Min(a.X, b.X), System.Math.Min(a.Y, b.Y), -1e4),
+                Max = new XYZ(System.Math.Max(a.X, b.X), System.Math.Max(a.Y, b.Y), 1e4)
+            };
+        }
     }
 }

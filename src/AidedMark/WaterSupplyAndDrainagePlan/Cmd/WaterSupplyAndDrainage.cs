@@ -309,7 +309,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
                     y.ForEach(x2 => y_array01.Append(new Reference(x2.grid)));
                     // 去重
 
-                    y_array01 = reartreatment(y_array01, x_Line02,viewPlan);
+                    y_array01 = reartreatment(y_array01, Y_Line12,viewPlan);
 
                     Line y_Line13 = Line.CreateBound(JtXYZ.GetExtendPoint(Y_Line12.GetEndPoint(0), zzz3, 1.6), JtXYZ.GetExtendPoint(Y_Line12.GetEndPoint(1), zzz3, 1.6));
 
