@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    /// <summary>Part 8: the annotation commands of AidedMark that need no window.</summary>
+    public class Part8AidedMarkTests
+    {
+        private static IEnumerable<JObject> OfClass(Example.RunResult r, string cls) => r.Added.Where(e => (string)e["class"] == cls);
+
+        private static List<double> Mm(JObject dimension) => dimension["values"].Select(v => System.Math.Round((double)v * 304.8)).ToList();
+
+        [Fact]
+        public void PipeDiameterMarkingLabelsEachPickedPipeAndDimensionsTheirSpacing()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p8-pipes.json"), "PipeDiameterMarking", new[] { "201", "202" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            Assert.Equal(new[] { "DN50 2800 mm", "DN32 2700 mm" }, OfClass(r, "TextNote").Select(t => (string)t["text"]));
+            var dimension = Assert.Single(OfClass(r, "Dimension"));
+            Assert.Equal(new[] { 201, 202 }, dimension["references"].Select(i => (int)i));
+            Assert.Equal(new[] { 300.0 }, Mm(dimension));
+            // Two 45° ticks, two leaders and the spine, all in the diameter line style.
+            Assert.Equal(5, OfClass(r, "DetailLine").Count());
+        }
+
+        [Fact]
+        public void TubeWellsLabelNumbersTheTagAfterTheLastOneAndRecordsItOnThePipes()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p8-tubewells.json"), "TubeWellsLabel", new[] { "201", "202" });
+
+            var tag = Assert.Single(OfClass(r, "AnnotationSymbol"));
+            Assert.Equal("W2", (string)tag["parameters"]["图集编号"]);
+            Assert.Equal(2, OfClass(r, "DetailLine").Count());
+            var pipes = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(e => (int)e["id"], e => (string)e["parameters"]["管井标注"]);
+            Assert.Equal((string)tag["id"], pipes[201]);
+            Assert.Equal((string)tag["id"], pipes[202]);
+            Assert.Null(pipes[203]);
+        }
+
+        [Fact]
+        public void TubeWellsLabelTakesNoRiserEvenOnePointingDown()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p8-tubewells.json"), "TubeWellsLabel", new[] { "203" });
+
+            Assert.Empty(r.Added);
+            Assert.Empty(r.Changed);
+        }
+
+        [Fact]
+        public void SprayPositioningMarkDimensionsHeadsToTheOuterWallFace()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p8-spray.json"), "SprayPositioningMark");
+
+            var dims = OfClass(r, "Dimension").Select(Mm).ToList();
+            // Heads at x 1500 and 4500, the right wall's outer face at 6100; in y 1000, 3000 and 4100.
+            Assert.Contains(new List<double> { 3000, 1600 }, dims);
+            Assert.Contains(new List<double> { 2000, 1100 }, dims);
+            // The trial dimensions that find coincident heads are rolled back.
+            Assert.Equal(2, dims.Count);
+        }
+
+        [Fact]
+        public void WaterSupplyAndDrainageDimensionsTheGridsOfEachStoreyToTheOuterWalls()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p8-grids.json"), "WaterSupplyAndDrainage");
+
+            var dims = OfClass(r, "Dimension").ToList();
+            Assert.All(dims, d => Assert.Equal(0, (int)d["leader"]));
+            var mm = dims.Select(Mm).ToList();
+            Assert.Equal(2, mm.Count(d => d.SequenceEqual(new[] { 12200.0 })));
+            Assert.Equal(2, mm.Count(d => d.SequenceEqual(new[] { 100.0, 6000, 6000, 100 })));
+            Assert.Equal(2, mm.Count(d => d.SequenceEqual(new[] { 9200.0 })));
+            Assert.Equal(2, mm.Count(d => d.SequenceEqual(new[] { 100.0, 9000, 100 })));
+        }
+    }
+}
