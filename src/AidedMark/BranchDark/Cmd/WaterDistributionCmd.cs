@@ -307,7 +307,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.BranchDark.Cmd
                     // A symbol must be active before instances of it can be placed.
                     if (!familysymbol.IsActive)
                     {
-                        familysymbol.Activate();
+                        using (Transaction activate = new Transaction(Doc, "激活族")) { activate.Start(); familysymbol.Activate(); activate.Commit(); }
                     }
                     // The title line length is 5 mm per character of the view name. The
                     // 13-character name gives 65 mm.

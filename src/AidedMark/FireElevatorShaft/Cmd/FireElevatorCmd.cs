@@ -658,7 +658,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
           FamilySymbol imFs = Doc.GetElement(imId) as FamilySymbol;
           // Revit requires a symbol to be active before an instance of it can be created.
           if (!imFs.IsActive)
-          { imFs.Activate(); }
+          { using (Transaction activate = new Transaction(Doc, "激活族")) { activate.Start(); imFs.Activate(); activate.Commit(); } }
           // The underline length is 5 mm per character of title and scale text; for example, a
           // 10-character title and "1:50" give 70 mm.
           double xt_length = text.Length * 5 + scale.Length * 5;

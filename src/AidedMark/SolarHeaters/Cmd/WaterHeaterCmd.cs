@@ -687,7 +687,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
                     FamilySymbol labelFamily = Doc.GetElement(figFamilySymbol) as FamilySymbol;
                     if (!labelFamily.IsActive)
                     {
-                        labelFamily.Activate();
+                        using (Transaction activate = new Transaction(Doc, "激活族")) { activate.Start(); labelFamily.Activate(); activate.Commit(); }
                     }
                     // The underline length is 5 mm per label character. The 11-character label
                     // gives 55 mm.

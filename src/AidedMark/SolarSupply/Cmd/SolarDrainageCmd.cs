@@ -317,7 +317,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarSupply.Cmd
                     FamilySymbol familySymbol = Doc.GetElement(inspectionFamilySymbol) as FamilySymbol;
                     if (!familySymbol.IsActive)
                     {
-                        familySymbol.Activate();
+                        using (Transaction activate = new Transaction(Doc, "激活族")) { activate.Start(); familySymbol.Activate(); activate.Commit(); }
                     }
                     //根据长度计算线型长度
                     double littleLength = viewName.Length * 5;

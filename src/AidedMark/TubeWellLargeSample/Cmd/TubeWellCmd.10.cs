@@ -157,7 +157,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         // A family type has to be active before NewFamilyInstance can place it.
                         if (!familySymbol.IsActive)
                         {
-                            familySymbol.Activate();
+                            using (Transaction activate = new Transaction(Doc, "激活族")) { activate.Start(); familySymbol.Activate(); activate.Commit(); }
                         }
                         //图名标注线长
                         double lineLen = viewName.Length * 10;
@@ -392,7 +392,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         FamilySymbol familySymbol = Doc.GetElement(setId) as FamilySymbol;
                         if (!familySymbol.IsActive)
                         {
-                            familySymbol.Activate();
+                            using (Transaction activate = new Transaction(Doc, "激活族")) { activate.Start(); familySymbol.Activate(); activate.Commit(); }
                         }
                         //图名标注线长
                         double lineLen = viewName.Length * 4.5;

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    /// <summary>
+    /// Part 8: annotation commands that open a window. WPF cannot load under Mono, so the command's
+    /// DoWork, which builds the window, does not run here; the test does what it does before the
+    /// window, then calls the work the window raises with the values the window hands on.
+    /// </summary>
+    public class Part8WindowJobsTests
+    {
+        /// <summary>Runs a command as the host does, up to its window; returns the command and its document.</summary>
+        private static (object cmd, UIDocument uidoc) Start(string model, string shortName, params object[] picks)
+        {
+            var name = AddIn.Host.Commands.First(c => c.EndsWith("." + shortName));
+            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var uidoc = uiapp.OpenAndActivateDocument(AddIn.Model(model));
+            foreach (var p in picks) uidoc.Selection.Picks.Enqueue(p);
+            TaskDialog.Answers.Clear();
+            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(name, true));
+            string message = "";
+            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains("PresentationFramework", ex.Message);
+            return (cmd, uidoc);
+        }
+
+        private static object Call(object o, string method) =>
+            o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, null);
+
+        private static void Set(object o, string field, object value) =>
+            o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+
+        private static T[] All<T>(Document doc) where T : Element => new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().ToArray();
+
+        [Fact]
+        public void WaterDistributionDrawsTheDiagramInACroppedCopyWithTitleAndLeader()
+        {
+            var (cmd, uidoc) = Start("p8-distribution.json", "WaterDistributionCmd", new XYZ(0, 90, 0), new XYZ(5, 95, 0));
+            var doc = uidoc.Document;
+            var shown = TaskDialog.Shown.Count;
+            // DoWork loads the diagram family (already in this model), then copies the plan.
+            Set(cmd, "familySymbol", doc.GetElement(new ElementId(151)));
+            Call(cmd, "AddView");
+            var view = uidoc.ActiveView;
+            Assert.Equal("给水配水支管暗敷安装示意图", view.Name);
+            Assert.Equal("给排水大样图", view.LookupParameter("子节点").AsString());
+            var diagram = All<FamilyInstance>(doc).Single(i => i.OwnerViewId == view.Id);
+            Assert.True(((LocationPoint)diagram.Location).Point.IsAlmostEqualTo(new XYZ(0, 100, 0)));
+            Assert.True(view.CropBoxActive);
+            Assert.Equal(100 - 1500 / 304.8 - 20, view.CropBox.Min.Y, 6);
+            Assert.True(view.IsHidden(All<Wall>(doc).Single().Id));
+
+            // The window's title button, then its leader window with two texts and two picks.
+            Call(cmd, "LabelText");
+            var title = All<FamilyInstance>(doc).Single(i => i.Name == "DF-图名标注");
+            Assert.Equal("给水配水支管暗敷安装示意图", title.LookupParameter("图名").AsString());
+            Set(cmd, "label1", "DN20 PP-R管");
+            Set(cmd, "lable2", "暗敷于垫层内");
+            Call(cmd, "LeadLabel");
+            Assert.Equal(new[] { "DN20 PP-R管", "暗敷于垫层内" }, All<TextNote>(doc).Select(t => t.Text));
+            var group = All<Group>(doc).Single();
+            Assert.Equal("引线标注-" + group.Id, group.GroupType.Name);
+            Assert.Equal(4, group.GetMemberIds().Count);
+            Assert.Equal(shown, TaskDialog.Shown.Count);
+        }
+    }
+}
