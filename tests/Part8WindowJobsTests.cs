@@ -42,7 +42,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WaterDistributionDrawsTheDiagramInACroppedCopyWithTitleAndLeader()
         {
-            var (cmd, uidoc) = Start("p8-distribution.json", "WaterDistributionCmd", new XYZ(0, 90, 0), new XYZ(5, 95, 0));
+            var (cmd, uidoc) = Start("p8-details.json", "WaterDistributionCmd", new XYZ(0, 90, 0), new XYZ(5, 95, 0));
             var doc = uidoc.Document;
             var shown = TaskDialog.Shown.Count;
             // DoWork loads the diagram family (already in this model), then copies the plan.
@@ -69,6 +69,31 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("引线标注-" + group.Id, group.GroupType.Name);
             Assert.Equal(4, group.GetMemberIds().Count);
             Assert.Equal(shown, TaskDialog.Shown.Count);
+        }
+
+        [Theory]
+        [InlineData("SprinkSystemCmd", 153, "喷淋系统末端试水装置详图")]
+        [InlineData("NozzleSginCmd", 155, "地下直立型标准喷头安装示意图")]
+        [InlineData("SolarDrainageCmd", 157, "太阳能给水原理图")]
+        public void DetailDiagramCommandsPlaceTheirDiagramInTheirOwnViewWithALeader(string command, int symbol, string viewName)
+        {
+            var (cmd, uidoc) = Start("p8-details.json", command, new XYZ(490, 495, 0), new XYZ(495, 500, 0));
+            var doc = uidoc.Document;
+            Set(cmd, "familySymbol", doc.GetElement(new ElementId(symbol)));
+            var shown = TaskDialog.Shown.Count;
+            Call(cmd, "AddView");
+            var view = uidoc.ActiveView;
+            Assert.Equal(new string[0], TaskDialog.Shown.Skip(shown));
+            Assert.Equal(viewName, view.Name);
+            var diagram = All<FamilyInstance>(doc).Single(i => i.OwnerViewId == view.Id);
+            Assert.True(((LocationPoint)diagram.Location).Point.IsAlmostEqualTo(new XYZ(500, 500, 0)));
+            Assert.True(view.CropBoxActive);
+
+            Set(cmd, "label1", "试水阀");
+            Set(cmd, "lable2", "DN25");
+            Call(cmd, "LeadLabel");
+            Assert.Equal(new[] { "试水阀", "DN25" }, All<TextNote>(doc).Where(t => t.OwnerViewId == view.Id).Select(t => t.Text));
+            Assert.Equal(4, All<Group>(doc).Single().GetMemberIds().Count);
         }
     }
 }

@@ -7,12 +7,20 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 {
     public static class JtElementId
     {
-        /// <summary>Shows elements in the first plan whose name holds viewName (made the active view).</summary>
+        /// <summary>
+        /// Shows elements: in the active view when it shows them all, else in the first plan whose
+        /// name holds viewName (made the active view).
+        /// </summary>
         public static void ShowElements(this ICollection<ElementId> elementIds, UIDocument uiDocument, string viewName)
         {
-            var view = new FilteredElementCollector(uiDocument.Document).OfClass(typeof(ViewPlan)).Cast<ViewPlan>()
-                .FirstOrDefault(v => !v.IsTemplate && v.Name.Contains(viewName));
-            if (view != null) uiDocument.ActiveView = view;
+            var doc = uiDocument.Document;
+            var shown = new FilteredElementCollector(doc, uiDocument.ActiveView.Id).ToElementIds();
+            if (!elementIds.All(id => shown.Contains(id)))
+            {
+                var view = new FilteredElementCollector(doc).OfClass(typeof(ViewPlan)).Cast<ViewPlan>()
+                    .FirstOrDefault(v => !v.IsTemplate && v.Name.Contains(viewName));
+                if (view != null) uiDocument.ActiveView = view;
+            }
             uiDocument.ShowElements(elementIds);
         }
 

@@ -51,6 +51,7 @@ namespace Autodesk.Revit.DB
             list.Add(new Parameter(this, BuiltInParameter.VIEWER_CROP_REGION, "裁剪视图", StorageType.Integer, () => cropBoxActive ? 1 : 0, v => cropBoxActive = (int)v != 0));
             list.Add(new Parameter(this, BuiltInParameter.VIEWER_CROP_REGION_VISIBLE, "裁剪区域可见", StorageType.Integer, () => CropBoxVisible ? 1 : 0, v => CropBoxVisible = (int)v != 0));
             list.Add(new Parameter(this, BuiltInParameter.VIEW_DETAIL_LEVEL, "详细程度", StorageType.Integer, () => (int)DetailLevel, v => DetailLevel = (ViewDetailLevel)(int)v));
+            list.Add(new Parameter(this, BuiltInParameter.VIEW_PARTS_VISIBILITY, "零件可见性", StorageType.Integer, () => partsVisibility, v => partsVisibility = (int)v));
         }
 
         protected internal override void Read(JObject o)
@@ -87,6 +88,7 @@ namespace Autodesk.Revit.DB
 
         private BoundingBoxXYZ cropBox;
         private bool cropBoxActive;
+        private int partsVisibility;
         private readonly Dictionary<int, XYZ> overrides = new Dictionary<int, XYZ>();
 
         /// <summary>The crop box (in the view's coordinates; here plan views use model X and Y).</summary>
