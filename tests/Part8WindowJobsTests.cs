@@ -31,8 +31,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             return (cmd, uidoc);
         }
 
-        private static object Call(object o, string method) =>
-            o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, null);
+        private static object Call(object o, string method, params object[] args) =>
+            o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 
         private static void Set(object o, string field, object value) =>
             o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);

@@ -171,9 +171,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.LeadingIndexCallout.Cmd
                         }
                     }
 
-                    if (xyzs.Count < 3)
+                    if (xyzs.Count < 4)
                     {
-                        // With fewer than three crop points, this returns null rather than a list
+                        // With fewer than four crop points, this returns null rather than a list
                         // and adds no message, so the caller's error check does not stop.
                         return null;
                     }
