@@ -95,5 +95,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "试水阀", "DN25" }, All<TextNote>(doc).Where(t => t.OwnerViewId == view.Id).Select(t => t.Text));
             Assert.Equal(4, All<Group>(doc).Single().GetMemberIds().Count);
         }
+
+        [Fact]
+        public void TubeWellPipeNamesLabelEachSupplyRiserAboveDn32AtItsWall()
+        {
+            var (cmd, uidoc) = Start("p8-tubewell.json", "TubeWellCmd");
+            var doc = uidoc.Document;
+            // DoWork loads the arrow and panel families and lists the valves before the window.
+            Call(cmd, "LoadFamily");
+            Call(cmd, "SelectValve");
+            // The main window's pipe-name button.
+            Call(cmd, "FigureAnnotation");
+
+            var leader = All<DetailLine>(doc).Single();
+            Assert.True(leader.GeometryCurve.GetEndPoint(0).IsAlmostEqualTo(new XYZ(500, 300, 0) / 304.8));
+            Assert.True(leader.GeometryCurve.GetEndPoint(1).IsAlmostEqualTo(new XYZ(500, -200, 0) / 304.8));
+            Assert.Equal("J1区给水", All<TextNote>(doc).Single().Text);
+            Assert.Equal(new[] { "DF-右箭头", "DF-左箭头", "DF-温控面板" }, All<Family>(doc).Select(f => f.Name));
+        }
     }
 }
