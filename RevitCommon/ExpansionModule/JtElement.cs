@@ -37,5 +37,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The element's built-in parameter.</summary>
         public static Parameter GetParameter(this Element element, BuiltInParameter parameter) => element.get_Parameter(parameter);
+
+        /// <summary>Of the plans given, the first on the element's level (the level itself for a Level); null when none is.</summary>
+        public static ViewPlan GetViewPlan(this Element element, Document document, System.Collections.Generic.List<ViewPlan> viewPlans)
+        {
+            var levelId = element is Level ? element.Id : element.LevelId;
+            return viewPlans.FirstOrDefault(v => v.GenLevel != null && v.GenLevel.Id == levelId);
+        }
     }
 }

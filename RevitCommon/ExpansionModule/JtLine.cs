@@ -69,5 +69,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (p == null) return null;
             return p.UniteZ(double.IsNaN(z) ? line1.GetEndPoint(0).Z : z);
         }
+
+        /// <summary>The distance between two parallel lines (from the second's start to the first, extended).</summary>
+        public static double GetDistance(this Line line1, Line line2)
+        {
+            var p = line2.GetEndPoint(0);
+            return p.DistanceTo(p.GetProject(line1));
+        }
     }
 }

@@ -59,5 +59,18 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (isBound) return line.Distance(point) <= tolerance;
             return point.GetProject(line).DistanceTo(point) <= tolerance;
         }
+
+        /// <summary>Whether the point lies inside a closed polygon in plan (on its edges counts when isOnEdgeInside).</summary>
+        public static bool IsInPolygon(this XYZ point, List<Curve> polygon, bool isOnEdgeInside)
+        {
+            bool inside = false;
+            foreach (var c in polygon)
+            {
+                XYZ a = c.GetEndPoint(0), b = c.GetEndPoint(1);
+                if (point.UniteZ(0).IsInLine(Line.CreateBound(a.UniteZ(0), b.UniteZ(0)), true, 1e-6)) return isOnEdgeInside;
+                if ((a.Y > point.Y) != (b.Y > point.Y) && point.X < (b.X - a.X) * (point.Y - a.Y) / (b.Y - a.Y) + a.X) inside = !inside;
+            }
+            return inside;
+        }
     }
 }

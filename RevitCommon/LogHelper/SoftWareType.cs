@@ -21,6 +21,7 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType CIVIL { get; } = new SoftWareType("CIVIL");
         public static SoftWareType RasService { get; } = new SoftWareType("RasService");
         public static SoftWareType RSTLCHK { get; } = new SoftWareType("RSTLCHK");
+        public static SoftWareType 独立 { get; } = new SoftWareType("独立");
         public override string ToString() => Name;
     }
 }

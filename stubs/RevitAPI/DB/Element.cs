@@ -216,5 +216,10 @@ namespace Autodesk.Revit.DB
             foreach (var p in definitions.Properties())
                 if (LookupParameter(p.Name) == null) stored.Add(ReadParameter(p.Name, p.Value));
         }
+
+        /// <summary>Whether the element can be hidden in a view (what the view shows, but views and types).</summary>
+        public bool CanBeHidden(View view) => !(this is View) && !(this is ElementType);
+
+        public bool IsHidden(View view) => view.IsHidden(Id);
     }
 }

@@ -243,7 +243,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.RiserMark.Cmd
                     groups.Add(group);
                 }
             }
-            var appp = this.UIDoc.Application.Application;
+            var appp = UIDoc.Application.Application;
             // The shared parameter must exist on pipe curves before Set at line 228 can write to
             // it.
             JtParameter.CreateSharInfo(appp,Doc, "管道名称",  new BuiltInCategory[] { BuiltInCategory.OST_PipeCurves },
