@@ -113,5 +113,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("J1区给水", All<TextNote>(doc).Single().Text);
             Assert.Equal(new[] { "DF-右箭头", "DF-左箭头", "DF-温控面板" }, All<Family>(doc).Select(f => f.Name));
         }
+
+        [Fact]
+        public void TotalValveLeaderNamesThePipeTypeAndTheSlabLayers()
+        {
+            var (cmd, uidoc) = Start("p8-valve.json", "TotalValveCmd");
+            var doc = uidoc.Document;
+            var shown = TaskDialog.Shown.Count;
+            // The window's leader button, in the section.
+            Call(cmd, "LeadLabel");
+
+            Assert.Equal(new string[0], TaskDialog.Shown.Skip(shown));
+            Assert.Equal(new[] { "PP-R", "垫层", "结构层" }, All<TextNote>(doc).Select(t => t.Text));
+            Assert.Equal(6, All<DetailLine>(doc).Count());
+            Assert.All(All<TextNote>(doc), t => Assert.Equal(uidoc.ActiveView.Id, t.OwnerViewId));
+        }
     }
 }

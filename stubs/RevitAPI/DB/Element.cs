@@ -55,6 +55,7 @@ namespace Autodesk.Revit.DB
         protected internal virtual void AddBuiltInParameters(List<Parameter> list)
         {
             list.Add(new Parameter(this, BuiltInParameter.ELEM_TYPE_PARAM, "类型", StorageType.ElementId, () => TypeId, v => TypeId = (ElementId)v));
+            list.Add(new Parameter(this, BuiltInParameter.SYMBOL_ID_PARAM, "类型 ID", StorageType.ElementId, () => TypeId));
         }
 
         private IEnumerable<Parameter> AllParameters()
