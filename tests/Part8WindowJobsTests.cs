@@ -128,5 +128,35 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(6, All<DetailLine>(doc).Count());
             Assert.All(All<TextNote>(doc), t => Assert.Equal(uidoc.ActiveView.Id, t.OwnerViewId));
         }
+
+        [Fact]
+        public void FireElevatorSetsThePumpLevelsFromTheSumpAndLabelsThePipesInTheSection()
+        {
+            var (cmd, uidoc) = Start("p8-elevator.json", "FireElevatorCmd");
+            var doc = uidoc.Document;
+            var section = uidoc.ActiveView;
+            // DoWork opens the lowest output plan and reads the sump before the window.
+            Call(cmd, "Initialization");
+            Assert.Equal("B1-给排水出图平面", uidoc.ActiveView.Name);
+            var levels = new[] { "stopPumpHeight", "startPumpHeight", "policePumpHeight", "doubleStartHeight" }
+                .Select(f => Math.Round((double)cmd.GetType().GetField(f).GetValue(cmd)));
+            Assert.Equal(new[] { -5700.0, -5100, -5000, -4900 }, levels);
+
+            // Back in the section, the window's pipe button labels each pipe longer than 400 mm.
+            uidoc.ActiveView = section;
+            Call(cmd, "TubeWark");
+            Assert.Equal(new[] { "DN100", "DN100" }, All<TextNote>(doc).Select(t => t.Text));
+        }
+
+        [Fact]
+        public void TubeWellPipeNamesRefuseASectionWithAMessage()
+        {
+            var (cmd, uidoc) = Start("p8-valve.json", "TubeWellCmd");
+            var shown = TaskDialog.Shown.Count;
+            Call(cmd, "FigureAnnotation");
+
+            Assert.Equal(new[] { "提示: 当前视图不可进行管道名称标注" }, TaskDialog.Shown.Skip(shown));
+            Assert.Empty(All<TextNote>(uidoc.Document));
+        }
     }
 }
