@@ -149,7 +149,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
-        public void TubeWellPipeNamesRefuseASectionWithAMessage()
+        public void TubeWellInASectionRefusesPipeNamesButLabelsDiameters()
         {
             var (cmd, uidoc) = Start("p8-valve.json", "TubeWellCmd");
             var shown = TaskDialog.Shown.Count;
@@ -157,6 +157,12 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
             Assert.Equal(new[] { "提示: 当前视图不可进行管道名称标注" }, TaskDialog.Shown.Skip(shown));
             Assert.Empty(All<TextNote>(uidoc.Document));
+
+            // The diameter button labels the supply pipes across the section, 100 mm above them.
+            Call(cmd, "DiameterMarking");
+            var text = All<TextNote>(uidoc.Document).Single();
+            Assert.Equal("DN20", text.Text);
+            Assert.True(text.Coord.IsAlmostEqualTo(new XYZ(300, 0, 20) / 304.8));
         }
     }
 }
