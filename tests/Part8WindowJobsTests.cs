@@ -164,5 +164,28 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("DN20", text.Text);
             Assert.True(text.Coord.IsAlmostEqualTo(new XYZ(300, 0, 20) / 304.8));
         }
+
+        [Fact]
+        public void WaterHeaterDimensionsTheRisersToTheWallAndTheTankBetweenTheSlabs()
+        {
+            var (cmd, uidoc) = Start("p8-heater.json", "WaterHeaterCmd");
+            var doc = uidoc.Document;
+            // DoWork keeps the plan it starts in; the window's dimension button then works in the section.
+            Set(cmd, "view", doc.GetElement(new ElementId(103)));
+            var shown = TaskDialog.Shown.Count;
+            Call(cmd, "Dimensioning");
+
+            Assert.Equal(new string[0], TaskDialog.Shown.Skip(shown));
+            var dims = All<Dimension>(doc).ToList();
+            Assert.Equal(2, dims.Count);
+            // Wall face line, then the risers at 500 and 800 mm.
+            Assert.Equal(new[] { 500.0, 300 }, Segments(dims[0]));
+            // Slab top, tank bottom (2200), branch (2500), roof slab top (3000); the tank's left plane stands at its height.
+            Assert.Equal(new[] { 2200.0, 200, 100, 500 }, Segments(dims[1]));
+        }
+
+        private static double[] Segments(Dimension d) => d.NumberOfSegments == 0
+            ? new[] { Math.Round(d.Value.Value * 304.8) }
+            : d.Segments.Cast<DimensionSegment>().Select(g => Math.Round(g.Value.Value * 304.8)).ToArray();
     }
 }

@@ -73,5 +73,11 @@ namespace Autodesk.Revit.DB
             o["values"] = new JArray(values);
             if (leader != 1) o["leader"] = leader;
         }
+
+        /// <summary>The segments of a dimension with more than two references (empty otherwise).</summary>
+        public DimensionSegmentArray Segments
+        {
+            get { var a = new DimensionSegmentArray(); if (values.Count > 1) foreach (var v in values) a.items.Add(new DimensionSegment(v)); return a; }
+        }
     }
 }
