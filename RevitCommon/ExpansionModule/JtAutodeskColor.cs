@@ -9,3 +9,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static Color GetColor(ColorType colorType) => new Color(255, 165, 0);
     }
 }
+

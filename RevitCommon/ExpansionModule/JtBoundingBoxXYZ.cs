@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using System.Linq;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -14,7 +15,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The box's centre.</summary>
         public static XYZ GetCenterPoint(this BoundingBoxXYZ box) => (box.Min + box.Max) / 2;
+        /// <summary>The box's centre in plan, at a height.</summary>
+        public static XYZ GetCenterPoint(this BoundingBoxXYZ box, double z) => new XYZ((box.Min.X + box.Max.X) / 2, (box.Min.Y + box.Max.Y) / 2, z);
     }
 }
+
 
 

@@ -313,8 +313,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Copies of the curves moved to height z.</summary>
         public static System.Collections.Generic.List<Curve> UniteZ(this System.Collections.Generic.List<Curve> curves, double z = 0) =>
             curves.ConvertAll(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - c.GetEndPoint(0).Z))));
+
+        /// <summary>The curve moved along a direction by a distance in mm.</summary>
+        public static Curve OffsetCurve(this Curve curve, XYZ direction, double distanceMm) =>
+            curve.CreateTransformed(Transform.CreateTranslation(direction.Normalize() * (distanceMm / 304.8)));
     }
 }
+
 
 
 

@@ -1,5 +1,9 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using System.Linq;
+using System.Text;
+using Autodesk.Revit.DB.Architecture;
+using ObnoRex.RevitCommon.Entity.RevitEnum;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -31,5 +35,26 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 CreateCurveByLines(document, Line.CreateBound(point - XYZ.BasisY * arm, point + XYZ.BasisY * arm)),
             };
         }
+        /// <summary>
+        /// A detail line in a view, in the named line style and colour (lineWeight -1: the style's
+        /// own), made in a transaction of its own when none is open.
+        /// </summary>
+        public static DetailCurve CreateCurveByLines(Document document, Line line, View view, string lineStyleName, Color color, int lineWeight)
+        {
+            Transaction t = document.IsModifiable ? null : new Transaction(document, "创建详图线");
+            t?.Start();
+            var curve = document.Create.NewDetailCurve(view, line).SetLineColor(document, lineStyleName, color);
+            t?.Commit();
+            return curve;
+        }
+
+        /// <summary>The drawing text type of a height (mm) and font (see JtText.DFTextNode).</summary>
+        public static TextNoteType DFTextNode(this Document document, out StringBuilder message, double textHeight = 3.5, FontType fontType = FontType.宋体) =>
+            JtText.DFTextNode(document, out message, textHeight, fontType);
+
+        /// <summary>The placed rooms a plan shows.</summary>
+        public static List<Room> GetRooms(this Document document, ViewPlan viewPlan) => JtRoom.GetRooms(document, viewPlan);
+
     }
 }
+

@@ -42,8 +42,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether the two lists hold the same ids, in any order.</summary>
         public static bool IsEquals(this List<ElementId> ids, List<ElementId> others) =>
             ids != null && others != null && ids.Distinct().Count() == others.Distinct().Count() && ids.All(others.Contains);
+
+        public static void ShowElements(this List<ElementId> elementIds, UIDocument uiDocument, string viewName) =>
+            ShowElements((ICollection<ElementId>)elementIds, uiDocument, viewName);
     }
 }
+
 
 
 

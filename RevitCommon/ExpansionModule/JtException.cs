@@ -27,3 +27,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

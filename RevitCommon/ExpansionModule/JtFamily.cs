@@ -14,7 +14,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// file path names the family after the file. The load runs in its own transaction unless
         /// one is open. Null, with the reason in message, when it cannot be loaded.
         /// </summary>
-        public static Family Load(Document document, string familyName, string path, out StringBuilder message)
+        public static Family Load(this Document document, string familyName, string path, out StringBuilder message)
         {
             message = new StringBuilder();
             var name = familyName.EndsWith(".rfa", StringComparison.OrdinalIgnoreCase) ? Path.GetFileNameWithoutExtension(familyName.Replace('\\', '/')) : familyName;
@@ -49,6 +49,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         private static string Local(string path) => Path.DirectorySeparatorChar == '\\' ? path : path.Replace('\\', Path.DirectorySeparatorChar);
     }
 }
+
 
 
 

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using System.Text;
+using ObnoRex.RevitCommon.Entity.RevitEnum;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -88,8 +90,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The room on one side of a door: the room it opens from (FromRoom) or into (ToRoom).</summary>
         public static Autodesk.Revit.DB.Architecture.Room GetHouseDoorRoom(this FamilyInstance door, ObnoRex.RevitCommon.Entity.RevitEnum.InOutType side) =>
             side == ObnoRex.RevitCommon.Entity.RevitEnum.InOutType.FromRoom ? door.FromRoom : door.ToRoom;
+        /// <summary>The instance's reference of a kind (its family's left, bottom... plane); null, with a note in message, when it has none.</summary>
+        public static Reference GetSpecialFamilyReference(Document document, FamilyInstance instance, SpecialReferenceType type, ref StringBuilder message)
+        {
+            var kind = (FamilyInstanceReferenceType)System.Enum.Parse(typeof(FamilyInstanceReferenceType), type.ToString());
+            var reference = instance.GetReferences(kind).FirstOrDefault();
+            if (reference == null) (message ?? (message = new StringBuilder())).AppendLine("族实例" + instance.Id + "没有参照" + type);
+            return reference;
+        }
     }
 }
+
 
 
 

@@ -49,3 +49,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

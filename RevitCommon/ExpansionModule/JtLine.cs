@@ -180,18 +180,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The points where a line of the one list meets a line of the other.</summary>
         public static List<XYZ> GetIntersection(this List<Line> lines, List<Line> others) => lines.SelectMany(l => l.GetIntersection(others)).ToList();
 
-        /// <summary>Where the two lines cross in plan (taken as unbounded when unbound is true, or allowed to miss their ends by tolerance feet), or null.</summary>
-        public static XYZ GetInterPoint(this Line line1, Line line2, bool unbound = false, double? tolerance = null)
-        {
-            XYZ p = line1.GetEndPoint(0), d = line1.GetEndPoint(1) - p, q = line2.GetEndPoint(0), e = line2.GetEndPoint(1) - q;
-            var den = d.X * e.Y - d.Y * e.X;
-            if (Math.Abs(den) < 1e-12) return null;
-            double t = ((q.X - p.X) * e.Y - (q.Y - p.Y) * e.X) / den, u = ((q.X - p.X) * d.Y - (q.Y - p.Y) * d.X) / den;
-            var tol = (tolerance ?? 0) / System.Math.Max(1e-9, d.GetLength()) + 1e-9;
-            var tol2 = (tolerance ?? 0) / System.Math.Max(1e-9, e.GetLength()) + 1e-9;
-            if (!unbound && (t < -tol || t > 1 + tol || u < -tol2 || u > 1 + tol2)) return null;
-            return p + d * t;
-        }
 
         /// <summary>The vector that carries this line onto the (parallel) other one: perpendicular to it, of length one.</summary>
         public static XYZ ToLineVector(this Line line, Line other)
@@ -280,18 +268,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The part two collinear lines share (see GetOverlappingLine).</summary>
         public static Line GetOverlappingCurve(this Line line1, Line line2) => line1.GetOverlappingLine(line2);
 
-        /// <summary>Where the two lines cross (bounded, or made unbound when isUnbound), or null.</summary>
-        public static XYZ GetInterPoint(this Line line1, Line line2, bool isUnbound, System.Text.StringBuilder message)
-        {
-            XYZ p = line1.GetEndPoint(0), r = line1.GetEndPoint(1) - p;
-            XYZ q = line2.GetEndPoint(0), s = line2.GetEndPoint(1) - q;
-            double den = r.X * s.Y - r.Y * s.X;
-            if (System.Math.Abs(den) < 1e-12) return null;
-            double t = ((q.X - p.X) * s.Y - (q.Y - p.Y) * s.X) / den;
-            double u = ((q.X - p.X) * r.Y - (q.Y - p.Y) * r.X) / den;
-            if (!isUnbound && (t < -1e-9 || t > 1 + 1e-9 || u < -1e-9 || u > 1 + 1e-9)) return null;
-            return p + r * t;
-        }
     
 
         /// <summary>Turns the line about the vertical through the point by the angle (radians), counter-clockwise unless clockwise.</summary>
@@ -337,8 +313,66 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                     if (p.IsAlmostEqualTo(q, 1e-4)) return true;
             return false;
         }
+        /// <summary>The angle between two lines' directions, in degrees (0 to 180).</summary>
+        public static double GetAngle(this Line line1, Line line2) => line1.Direction.AngleTo(line2.Direction) * 180 / Math.PI;
+
+        /// <summary>
+        /// The angle from one line to another in degrees, measured in the plane of the view (its
+        /// ViewDirection as the normal; the XY plane without a view); with isSigned, clockwise turns are negative.
+        /// </summary>
+        public static double GetAngle(this Line line1, Line line2, bool isSigned, View view = null)
+        {
+            var normal = view?.ViewDirection ?? XYZ.BasisZ;
+            var angle = line1.Direction.AngleOnPlaneTo(line2.Direction, normal) * 180 / Math.PI;
+            if (isSigned && angle > 180) angle -= 360;
+            return angle;
+        }
+
+        /// <summary>
+        /// Where two lines cross: on the lines extended when isExtend, else on the lines themselves.
+        /// With a view, both lines are first flattened onto the view's plane (through the first
+        /// line's start). Null when they do not cross.
+        /// </summary>
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool isExtend = false, View view = null)
+        {
+            Line a = line1, b = line2;
+            if (view != null)
+            {
+                var n = view.ViewDirection.Normalize();
+                var o = line1.GetEndPoint(0);
+                Func<XYZ, XYZ> flat = p => p - n * (p - o).DotProduct(n);
+                a = Line.CreateBound(flat(line1.GetEndPoint(0)), flat(line1.GetEndPoint(1)));
+                b = Line.CreateBound(flat(line2.GetEndPoint(0)), flat(line2.GetEndPoint(1)));
+            }
+            if (isExtend)
+            {
+                a = Line.CreateUnbound(a.GetEndPoint(0), a.Direction);
+                b = Line.CreateUnbound(b.GetEndPoint(0), b.Direction);
+            }
+            if (a.Intersect(b, out IntersectionResultArray results) != SetComparisonResult.Overlap || results == null || results.Size == 0) return null;
+            return results[0].XYZPoint;
+        }
+
+        public static Line UniteX(this Line line, double x = 0) => Line.CreateBound(line.GetEndPoint(0).UniteX(x), line.GetEndPoint(1).UniteX(x));
+        public static Line UniteY(this Line line, double y = 0) => Line.CreateBound(line.GetEndPoint(0).UniteY(y), line.GetEndPoint(1).UniteY(y));
+
+        /// <summary>Whether two lines have the same ends (in either order).</summary>
+        public static bool IsEqual(this Line line1, Line line2, double tolerance = 1e-6)
+        {
+            XYZ a0 = line1.GetEndPoint(0), a1 = line1.GetEndPoint(1), b0 = line2.GetEndPoint(0), b1 = line2.GetEndPoint(1);
+            return (a0.IsEqual(b0, tolerance) && a1.IsEqual(b1, tolerance)) || (a0.IsEqual(b1, tolerance) && a1.IsEqual(b0, tolerance));
+        }
+
+        /// <summary>Where the two lines cross in plan (at the first line's start height, or at z); null when they do not.</summary>
+        public static XYZ GetIntersectionPoint(this Line line1, Line line2, double z = double.NaN)
+        {
+            var p = GetInterPoint(line1.UniteZ(0), line2.UniteZ(0), false);
+            if (p == null) return null;
+            return p.UniteZ(double.IsNaN(z) ? line1.GetEndPoint(0).Z : z);
+        }
     }
 }
+
 
 
 

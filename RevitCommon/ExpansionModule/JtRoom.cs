@@ -201,3 +201,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -36,7 +36,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             options.SetFailuresPreprocessor(new WarningSwallower(null));
             transaction.SetFailureHandlingOptions(options);
         }
+
+        private class WarningDeleter : IFailuresPreprocessor
+        {
+            public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
+            {
+                foreach (var f in failuresAccessor.GetFailureMessages()) failuresAccessor.DeleteWarning(f);
+                return FailureProcessingResult.Continue;
+            }
+        }
     }
 }
+
 
 

@@ -25,9 +25,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static double MToFoot(this int m) => m * 1000 / 304.8;
 
         public static double SquareFeetToSquareMeter(this double squareFeet) => squareFeet * 0.3048 * 0.3048;
+        public static double RadianToAngle(this double radian) => radian * 180 / Math.PI;
 
     }
 }
+
 
 
 

@@ -91,13 +91,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>
-        /// Whether two directions are the same within the tolerance; with ignoreSense true a vector
+        /// Whether two directions are the same within the precision; with isAbs true a vector
         /// and its opposite also count as the same.
         /// </summary>
-        public static bool IsVectorsEqual(this XYZ vector, XYZ other, bool ignoreSense, double tolerance)
+        public static bool IsVectorsEqual(this XYZ vector, XYZ other, bool isAbs = true, double precision = 1e-6)
         {
             XYZ a = vector.Normalize(), b = other.Normalize();
-            return a.IsAlmostEqualTo(b, tolerance) || ignoreSense && a.IsAlmostEqualTo(b.Negate(), tolerance);
+            return a.IsAlmostEqualTo(b, precision) || isAbs && a.IsAlmostEqualTo(b.Negate(), precision);
         }
 
         /// <summary>The point's plan coordinates.</summary>
@@ -212,8 +212,23 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the point is one of the points, to the tolerance (feet).</summary>
         public static bool IsContains(this XYZ point, System.Collections.Generic.List<XYZ> points, double tolerance = 1e-6) => points.IsContains(point, tolerance);
+
+        public static XYZ UniteX(this XYZ point, double x = 0) => new XYZ(x, point.Y, point.Z);
+        public static XYZ UniteY(this XYZ point, double y = 0) => new XYZ(point.X, y, point.Z);
+
+        /// <summary>The vector from one point to another.</summary>
+        public static XYZ GetVector(this XYZ start, XYZ end) => end - start;
+
+        /// <summary>Whether the point lies on the curve's line (on the curve itself when isBound).</summary>
+        public static bool IsInLine(this XYZ point, Curve curve, bool isBound = false, double tolerance = 1e-6)
+        {
+            var line = curve.GetLine();
+            if (isBound) return line.Distance(point) <= tolerance;
+            return point.GetProject(line).DistanceTo(point) <= tolerance;
+        }
     }
 }
+
 
 
 

@@ -6,3 +6,4 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
 
 
 
+

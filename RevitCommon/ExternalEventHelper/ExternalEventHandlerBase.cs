@@ -40,8 +40,11 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
         public abstract string GetName();
 
         public Document Document { get; set; }
+        /// <summary>The event; null until RegisterEvent.</summary>
+        public ExternalEvent ExternalEvent { get; protected set; }
     }
 }
+
 
 
 

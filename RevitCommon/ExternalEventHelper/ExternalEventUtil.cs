@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 
 namespace ObnoRex.RevitCommon.ExternalEventHelper
 {
@@ -19,8 +20,14 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
         public override string GetName() => "ExternalEventUtil";
 
         public ExternalEventUtil(Document document) { Document = document; }
+        public ExecutedDelegate ExecutedDelegate { get; set; }
+
+        public void ClearExecutedDelegate() => ExecutedDelegate = null;
+
+        public override void Execute(UIApplication app) => ExecutedDelegate?.Invoke();
 
 
     }
 }
+
 

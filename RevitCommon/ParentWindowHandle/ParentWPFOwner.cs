@@ -15,3 +15,4 @@ namespace ObnoRex.RevitCommon.ParentWindowHandle
 }
 
 
+

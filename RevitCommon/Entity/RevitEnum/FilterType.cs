@@ -5,7 +5,8 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
     {
         Room,
         Curve,
-        Pipes    }
+        Pipes    ,        WallFilter}
 }
+
 
 

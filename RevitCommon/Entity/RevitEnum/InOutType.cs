@@ -13,5 +13,6 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
         外侧面 = OutFace,
         ToRoom = OutFace,
         UnEquals
-    }
+,内侧面    }
 }
+

@@ -28,6 +28,10 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>The shared parameter file, or null when none is set or it does not exist.</summary>
         public DefinitionFile OpenSharedParameterFile() =>
             string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : new DefinitionFile(SharedParametersFilename);
+
+        public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+        private DefinitionFile sharedParameters;
     }
 }
+
 

@@ -21,3 +21,6 @@ namespace Autodesk.Revit.DB
         public TypeBinding(CategorySet categories) : base(categories) { }
     }
 }
+
+
+

@@ -38,3 +38,4 @@ namespace Autodesk.Revit.DB
         }
     }
 }
+

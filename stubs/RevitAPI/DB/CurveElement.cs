@@ -1,6 +1,8 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
 using Newtonsoft.Json.Linq;
 // Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
+using System.Collections.Generic;
+// Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     /// <summary>A line drawn in the model or in a view, along its location curve.</summary>
@@ -24,6 +26,17 @@ namespace Autodesk.Revit.DB
             base.Write(o);
             if (lineStyleId != ElementId.InvalidElementId) o["lineStyle"] = lineStyleId.IntegerValue;
         }
+
+        protected internal override BoundingBoxXYZ GetBox()
+        {
+            XYZ a = GeometryCurve.GetEndPoint(0), b = GeometryCurve.GetEndPoint(1);
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(System.Math.Min(a.X, b.X), System.Math.Min(a.Y, b.Y), System.Math.Min(a.Z, b.Z)),
+                Max = new XYZ(System.Math.Max(a.X, b.X), System.Math.Max(a.Y, b.Y), System.Math.Max(a.Z, b.Z))
+            };
+        }
     }
 }
+
 

@@ -68,6 +68,7 @@ namespace Autodesk.Revit.DB
         internal DefinitionGroup(DefinitionFile file, string name) { Name = name; Definitions = new Definitions(file, this); }
         public string Name { get; }
         public Definitions Definitions { get; }
+        internal DefinitionGroup(string name) { Name = name; }
     }
 
     public class Definitions : IEnumerable
@@ -94,3 +95,7 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 }
+
+
+
+

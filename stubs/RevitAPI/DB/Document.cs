@@ -224,3 +224,4 @@ namespace Autodesk.Revit.DB
     }
 }
 
+

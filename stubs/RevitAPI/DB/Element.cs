@@ -55,6 +55,7 @@ namespace Autodesk.Revit.DB
         protected internal virtual void AddBuiltInParameters(List<Parameter> list)
         {
             list.Add(new Parameter(this, BuiltInParameter.ELEM_TYPE_PARAM, "类型", StorageType.ElementId, () => TypeId, v => TypeId = (ElementId)v));
+            list.Add(new Parameter(this, BuiltInParameter.SYMBOL_ID_PARAM, "类型 ID", StorageType.ElementId, () => TypeId));
         }
 
         private IEnumerable<Parameter> AllParameters()
@@ -220,7 +221,20 @@ namespace Autodesk.Revit.DB
         {
             if (Location is LocationCurve lc) yield return lc.Curve;
         }
+
+        /// <summary>Gives a new instance its family's instance parameters, with their defaults.</summary>
+        internal void AddInstanceParameters(JObject definitions)
+        {
+            foreach (var p in definitions.Properties())
+                if (LookupParameter(p.Name) == null) stored.Add(ReadParameter(p.Name, p.Value));
+        }
+
+        /// <summary>Whether the element can be hidden in a view (what the view shows, but views and types).</summary>
+        public bool CanBeHidden(View view) => !(this is View) && !(this is ElementType);
+
+        public bool IsHidden(View view) => view.IsHidden(Id);
     }
 }
+
 
 

@@ -68,3 +68,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

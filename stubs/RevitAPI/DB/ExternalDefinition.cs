@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
             ParameterType == ParameterType.Text || ParameterType == ParameterType.URL ? StorageType.String
             : ParameterType == ParameterType.Integer || ParameterType == ParameterType.YesNo ? StorageType.Integer
             : ParameterType == ParameterType.Material ? StorageType.ElementId : StorageType.Double;
+        internal ExternalDefinition(string name, ParameterType type) : base(name) { ParameterType = type; }
     }
 
     public class ExternalDefinitionCreationOptions
@@ -27,5 +28,8 @@ namespace Autodesk.Revit.DB
         public string Name { get; set; }
         public ParameterType Type { get; set; }
         public Guid GUID { get; set; } = Guid.NewGuid();
+        public bool Visible { get; set; } = true;
     }
 }
+
+

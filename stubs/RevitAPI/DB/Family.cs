@@ -42,3 +42,4 @@ namespace Autodesk.Revit.DB
     }
 }
 
+

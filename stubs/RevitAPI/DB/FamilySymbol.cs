@@ -50,7 +50,14 @@ namespace Autodesk.Revit.DB
             var o = new JObject { ["parameters"] = InstanceParameters.DeepClone() };
             instance.ReadInstanceParameters(o);
         }
+
+        /// <summary>The family's named reference planes: a point on each, in family coordinates ("references" in the family file).</summary>
+        internal JObject ReferenceDefinitions { get; set; } = new JObject();
+
+        /// <summary>The family's instance parameters with their defaults ("instanceParameters" in the family file), which each new instance gets.</summary>
+        internal JObject InstanceParameterDefinitions { get; set; } = new JObject();
     }
 }
+
 
 

@@ -10,3 +10,4 @@ namespace Autodesk.Revit.DB
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Coarse;
     }
 }
+

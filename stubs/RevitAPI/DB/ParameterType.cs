@@ -3,3 +3,4 @@ namespace Autodesk.Revit.DB
 {
     public enum ParameterType { Invalid, Text, Integer, Number, Length, Area, Volume, Angle, URL, Material, YesNo }
 }
+

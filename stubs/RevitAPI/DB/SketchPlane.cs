@@ -22,6 +22,15 @@ namespace Autodesk.Revit.DB
 
         protected internal override void Read(JObject o) { base.Read(o); elevation = (double?)o["elevation"] ?? 0; }
         protected internal override void Write(JObject o) { base.Write(o); o["elevation"] = elevation; }
+        private XYZ origin = XYZ.Zero, normal = XYZ.BasisZ;
+
+        public static SketchPlane Create(Document document, Plane plane)
+        {
+            var s = new SketchPlane { origin = plane.Origin, normal = plane.Normal };
+            document.AddElement(s);
+            return s;
+        }
     }
 }
+
 

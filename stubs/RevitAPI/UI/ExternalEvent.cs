@@ -40,5 +40,9 @@ namespace Autodesk.Revit.UI
             }
             return count;
         }
+
+        /// <summary>The session handed to handlers (the host's, set when it opens a document).</summary>
+        internal static UIApplication Session;
     }
 }
+

@@ -11,3 +11,4 @@ namespace Autodesk.Revit.UI
 
 
 
+

@@ -48,5 +48,16 @@ namespace Autodesk.Revit.UI
             }
             throw new Exceptions.OperationCanceledException("The user aborted the placement.");
         }
+
+        /// <summary>The session this document is open in.</summary>
+        public UIApplication Application { get; internal set; }
+
+        /// <summary>Makes a view the active one once the add-in returns (here at once).</summary>
+        public void RequestViewChange(View view) => ActiveView = view;
+
+        /// <summary>Lets the user place instances of a type once the add-in returns; here it writes which.</summary>
+        public void PostRequestForElementTypePlacement(ElementType elementType) =>
+            Console.WriteLine("[PostRequestForElementTypePlacement] " + elementType.Id + " " + elementType.Name);
     }
 }
+

@@ -25,3 +25,4 @@ namespace Autodesk.Revit.DB.Events
         public ICollection<ElementId> GetDeletedElementIds() => deleted.ToList();
     }
 }
+

@@ -13,5 +13,7 @@ namespace Autodesk.Revit.DB
 
         public IEnumerator<GeometryObject> GetEnumerator() => objects.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        internal readonly List<GeometryObject> items = new List<GeometryObject>();
     }
 }
+

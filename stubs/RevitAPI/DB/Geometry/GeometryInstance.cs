@@ -27,5 +27,8 @@ namespace Autodesk.Revit.DB
             placed.GraphicsStyleId = c.GraphicsStyleId;
             return (GeometryObject)placed;
         }));
+        private readonly GeometryElement geometry;
+        internal GeometryInstance(GeometryElement geometry, Transform transform) { this.geometry = geometry; Transform = transform; }
     }
 }
+

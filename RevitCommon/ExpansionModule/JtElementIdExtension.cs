@@ -1,0 +1,8 @@
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtElementIdExtension
+    {
+    }
+}

@@ -1,0 +1,191 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    /// <summary>
+    /// Part 8: annotation commands that open a window. WPF cannot load under Mono, so the command's
+    /// DoWork, which builds the window, does not run here; the test does what it does before the
+    /// window, then calls the work the window raises with the values the window hands on.
+    /// </summary>
+    public class Part8WindowJobsTests
+    {
+        /// <summary>Runs a command as the host does, up to its window; returns the command and its document.</summary>
+        private static (object cmd, UIDocument uidoc) Start(string model, string shortName, params object[] picks)
+        {
+            var name = AddIn.Host.Commands.First(c => c.EndsWith("." + shortName));
+            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var uidoc = uiapp.OpenAndActivateDocument(AddIn.Model(model));
+            foreach (var p in picks) uidoc.Selection.Picks.Enqueue(p);
+            TaskDialog.Answers.Clear();
+            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(name, true));
+            string message = "";
+            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains("PresentationFramework", ex.Message);
+            return (cmd, uidoc);
+        }
+
+        private static object Call(object o, string method, params object[] args) =>
+            o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+
+        private static void Set(object o, string field, object value) =>
+            o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+
+        private static T[] All<T>(Document doc) where T : Element => new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().ToArray();
+
+        [Fact]
+        public void WaterDistributionDrawsTheDiagramInACroppedCopyWithTitleAndLeader()
+        {
+            var (cmd, uidoc) = Start("p8-details.json", "WaterDistributionCmd", new XYZ(0, 90, 0), new XYZ(5, 95, 0));
+            var doc = uidoc.Document;
+            var shown = TaskDialog.Shown.Count;
+            // DoWork loads the diagram family (already in this model), then copies the plan.
+            Set(cmd, "familySymbol", doc.GetElement(new ElementId(151)));
+            Call(cmd, "AddView");
+            var view = uidoc.ActiveView;
+            Assert.Equal("给水配水支管暗敷安装示意图", view.Name);
+            Assert.Equal("给排水大样图", view.LookupParameter("子节点").AsString());
+            var diagram = All<FamilyInstance>(doc).Single(i => i.OwnerViewId == view.Id);
+            Assert.True(((LocationPoint)diagram.Location).Point.IsAlmostEqualTo(new XYZ(0, 100, 0)));
+            Assert.True(view.CropBoxActive);
+            Assert.Equal(100 - 1500 / 304.8 - 20, view.CropBox.Min.Y, 6);
+            Assert.True(view.IsHidden(All<Wall>(doc).Single().Id));
+
+            // The window's title button, then its leader window with two texts and two picks.
+            Call(cmd, "LabelText");
+            var title = All<FamilyInstance>(doc).Single(i => i.Name == "DF-图名标注");
+            Assert.Equal("给水配水支管暗敷安装示意图", title.LookupParameter("图名").AsString());
+            Set(cmd, "label1", "DN20 PP-R管");
+            Set(cmd, "lable2", "暗敷于垫层内");
+            Call(cmd, "LeadLabel");
+            Assert.Equal(new[] { "DN20 PP-R管", "暗敷于垫层内" }, All<TextNote>(doc).Select(t => t.Text));
+            var group = All<Group>(doc).Single();
+            Assert.Equal("引线标注-" + group.Id, group.GroupType.Name);
+            Assert.Equal(4, group.GetMemberIds().Count);
+            Assert.Equal(shown, TaskDialog.Shown.Count);
+        }
+
+        [Theory]
+        [InlineData("SprinkSystemCmd", 153, "喷淋系统末端试水装置详图")]
+        [InlineData("NozzleSginCmd", 155, "地下直立型标准喷头安装示意图")]
+        [InlineData("SolarDrainageCmd", 157, "太阳能给水原理图")]
+        public void DetailDiagramCommandsPlaceTheirDiagramInTheirOwnViewWithALeader(string command, int symbol, string viewName)
+        {
+            var (cmd, uidoc) = Start("p8-details.json", command, new XYZ(490, 495, 0), new XYZ(495, 500, 0));
+            var doc = uidoc.Document;
+            Set(cmd, "familySymbol", doc.GetElement(new ElementId(symbol)));
+            var shown = TaskDialog.Shown.Count;
+            Call(cmd, "AddView");
+            var view = uidoc.ActiveView;
+            Assert.Equal(new string[0], TaskDialog.Shown.Skip(shown));
+            Assert.Equal(viewName, view.Name);
+            var diagram = All<FamilyInstance>(doc).Single(i => i.OwnerViewId == view.Id);
+            Assert.True(((LocationPoint)diagram.Location).Point.IsAlmostEqualTo(new XYZ(500, 500, 0)));
+            Assert.True(view.CropBoxActive);
+
+            Set(cmd, "label1", "试水阀");
+            Set(cmd, "lable2", "DN25");
+            Call(cmd, "LeadLabel");
+            Assert.Equal(new[] { "试水阀", "DN25" }, All<TextNote>(doc).Where(t => t.OwnerViewId == view.Id).Select(t => t.Text));
+            Assert.Equal(4, All<Group>(doc).Single().GetMemberIds().Count);
+        }
+
+        [Fact]
+        public void TubeWellPipeNamesLabelEachSupplyRiserAboveDn32AtItsWall()
+        {
+            var (cmd, uidoc) = Start("p8-tubewell.json", "TubeWellCmd");
+            var doc = uidoc.Document;
+            // DoWork loads the arrow and panel families and lists the valves before the window.
+            Call(cmd, "LoadFamily");
+            Call(cmd, "SelectValve");
+            // The main window's pipe-name button.
+            Call(cmd, "FigureAnnotation");
+
+            var leader = All<DetailLine>(doc).Single();
+            Assert.True(leader.GeometryCurve.GetEndPoint(0).IsAlmostEqualTo(new XYZ(500, 300, 0) / 304.8));
+            Assert.True(leader.GeometryCurve.GetEndPoint(1).IsAlmostEqualTo(new XYZ(500, -200, 0) / 304.8));
+            Assert.Equal("J1区给水", All<TextNote>(doc).Single().Text);
+            Assert.Equal(new[] { "DF-右箭头", "DF-左箭头", "DF-温控面板" }, All<Family>(doc).Select(f => f.Name));
+        }
+
+        [Fact]
+        public void TotalValveLeaderNamesThePipeTypeAndTheSlabLayers()
+        {
+            var (cmd, uidoc) = Start("p8-valve.json", "TotalValveCmd");
+            var doc = uidoc.Document;
+            var shown = TaskDialog.Shown.Count;
+            // The window's leader button, in the section.
+            Call(cmd, "LeadLabel");
+
+            Assert.Equal(new string[0], TaskDialog.Shown.Skip(shown));
+            Assert.Equal(new[] { "PP-R", "垫层", "结构层" }, All<TextNote>(doc).Select(t => t.Text));
+            Assert.Equal(6, All<DetailLine>(doc).Count());
+            Assert.All(All<TextNote>(doc), t => Assert.Equal(uidoc.ActiveView.Id, t.OwnerViewId));
+        }
+
+        [Fact]
+        public void FireElevatorSetsThePumpLevelsFromTheSumpAndLabelsThePipesInTheSection()
+        {
+            var (cmd, uidoc) = Start("p8-elevator.json", "FireElevatorCmd");
+            var doc = uidoc.Document;
+            var section = uidoc.ActiveView;
+            // DoWork opens the lowest output plan and reads the sump before the window.
+            Call(cmd, "Initialization");
+            Assert.Equal("B1-给排水出图平面", uidoc.ActiveView.Name);
+            var levels = new[] { "stopPumpHeight", "startPumpHeight", "policePumpHeight", "doubleStartHeight" }
+                .Select(f => Math.Round((double)cmd.GetType().GetField(f).GetValue(cmd)));
+            Assert.Equal(new[] { -5700.0, -5100, -5000, -4900 }, levels);
+
+            // Back in the section, the window's pipe button labels each pipe longer than 400 mm.
+            uidoc.ActiveView = section;
+            Call(cmd, "TubeWark");
+            Assert.Equal(new[] { "DN100", "DN100" }, All<TextNote>(doc).Select(t => t.Text));
+        }
+
+        [Fact]
+        public void TubeWellInASectionRefusesPipeNamesButLabelsDiameters()
+        {
+            var (cmd, uidoc) = Start("p8-valve.json", "TubeWellCmd");
+            var shown = TaskDialog.Shown.Count;
+            Call(cmd, "FigureAnnotation");
+
+            Assert.Equal(new[] { "提示: 当前视图不可进行管道名称标注" }, TaskDialog.Shown.Skip(shown));
+            Assert.Empty(All<TextNote>(uidoc.Document));
+
+            // The diameter button labels the supply pipes across the section, 100 mm above them.
+            Call(cmd, "DiameterMarking");
+            var text = All<TextNote>(uidoc.Document).Single();
+            Assert.Equal("DN20", text.Text);
+            Assert.True(text.Coord.IsAlmostEqualTo(new XYZ(300, 0, 20) / 304.8));
+        }
+
+        [Fact]
+        public void WaterHeaterDimensionsTheRisersToTheWallAndTheTankBetweenTheSlabs()
+        {
+            var (cmd, uidoc) = Start("p8-heater.json", "WaterHeaterCmd");
+            var doc = uidoc.Document;
+            // DoWork keeps the plan it starts in; the window's dimension button then works in the section.
+            Set(cmd, "view", doc.GetElement(new ElementId(103)));
+            var shown = TaskDialog.Shown.Count;
+            Call(cmd, "Dimensioning");
+
+            Assert.Equal(new string[0], TaskDialog.Shown.Skip(shown));
+            var dims = All<Dimension>(doc).ToList();
+            Assert.Equal(2, dims.Count);
+            // Wall face line, then the risers at 500 and 800 mm.
+            Assert.Equal(new[] { 500.0, 300 }, Segments(dims[0]));
+            // Slab top, tank bottom (2200), branch (2500), roof slab top (3000); the tank's left plane stands at its height.
+            Assert.Equal(new[] { 2200.0, 200, 100, 500 }, Segments(dims[1]));
+        }
+
+        private static double[] Segments(Dimension d) => d.NumberOfSegments == 0
+            ? new[] { Math.Round(d.Value.Value * 304.8) }
+            : d.Segments.Cast<DimensionSegment>().Select(g => Math.Round(g.Value.Value * 304.8)).ToArray();
+    }
+}
