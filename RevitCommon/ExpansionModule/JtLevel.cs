@@ -9,5 +9,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The document's levels, lowest first.</summary>
         public static List<Element> GetLevels(Document document) =>
             new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).Cast<Element>().ToList();
+
+        /// <summary>The building's levels by floor, lowest first: each level under its own name.</summary>
+        public static Dictionary<string, List<Level>> GetEntityLevels(this Document document) =>
+            GetLevels(document).Cast<Level>().ToDictionary(l => l.Name, l => new List<Level> { l });
     }
 }

@@ -11,5 +11,8 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType Revit { get; } = new SoftWareType("Revit");
 
         public override string ToString() => Name;
+
+        public static SoftWareType RevitModel { get; } = new SoftWareType("RevitModel");
+        public static SoftWareType 日志文件 { get; } = new SoftWareType("日志文件");
     }
 }

@@ -17,8 +17,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
 
     #region 消火栓布局
 
-    [Transaction(TransactionMode.Manual)]
-    public class FireSprinklerLayoutCmd : YjBaseCommand
+    public partial class FireSprinklerLayoutCmd : YjBaseCommand
     {
         /// <summary>
         /// 角落喷头

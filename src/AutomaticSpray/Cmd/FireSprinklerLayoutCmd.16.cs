@@ -38,8 +38,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
     /// <summary>
     /// 【功能描述：外部命令功能】
     /// </summary>
-    [Transaction(TransactionMode.Manual)]
-    public class FireSprinklerLayoutCmd : YjBaseCommand
+    public partial class FireSprinklerLayoutCmd : YjBaseCommand
     {
     }
 

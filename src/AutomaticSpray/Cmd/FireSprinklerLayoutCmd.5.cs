@@ -8,8 +8,7 @@ using System.Collections.Generic;
 
 namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
 {
-    [Transaction(TransactionMode.Manual)]
-    public class FireSprinklerLayoutCmd : YjBaseCommand
+    public partial class FireSprinklerLayoutCmd : YjBaseCommand
     {
         /// <summary>
         /// Recursively visits every block below regionBlock through

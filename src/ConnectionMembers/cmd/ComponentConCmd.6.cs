@@ -18,8 +18,7 @@ using Line = Autodesk.Revit.DB.Line;
 
 namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
 {
-    [Transaction(TransactionMode.Manual)]
-    public class ComponentConCmd : YjBaseCommand
+    public partial class ComponentConCmd : YjBaseCommand
     {
         /// <summary>
         /// The pipe end nearer to xyz is moved onto xyz. Nothing changes when xyz already lies on

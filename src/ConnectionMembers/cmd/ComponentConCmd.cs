@@ -27,7 +27,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
     /// 构件连接
     /// </summary>
     [Transaction(TransactionMode.Manual)]
-    public class ComponentConCmd : YjBaseCommand
+    public partial class ComponentConCmd : YjBaseCommand
     {
         /// <summary>
         /// 操作入口

@@ -17,7 +17,7 @@ using ObnoRex.RevitCommon.LogHelper;
 namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
 {
     [Transaction(TransactionMode.Manual)]
-    class SprayTheConnectionLCmd : YjBaseCommand
+    public class SprayTheConnectionLCmd : YjBaseCommand
     {
         DebugLog errorLog = new DebugLog("喷淋", SoftWareType.日志文件);
         StringBuilder errorMessage = new StringBuilder();
@@ -109,6 +109,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         //寻找最近管道使用z=0比较
                         StringBuilder catchMessage, userMessage;
                         mostClosePipe = TheNearestPipe(connector, pipes, out catchMessage, out userMessage);
+                        errorMessage.Append(catchMessage); this.userMessage.Append(userMessage);
                         pipeLine = mostClosePipe.GetCurve().GetLine();
                         // The projection uses the real 3D line, so mappingXYZ keeps the pipe's
                         // elevation, unlike the z=0 search.

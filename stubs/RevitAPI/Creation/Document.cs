@@ -1,5 +1,6 @@
 // Stand-in for the Revit API (Autodesk.Revit.Creation): Document, whose creation calls add elements to the in-memory model.
 using Autodesk.Revit.DB;
+using System.Linq;
 using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.Creation
@@ -34,6 +35,62 @@ namespace Autodesk.Revit.Creation
             document.AddElement(instance);
             instance.LevelId = levelId;
             return instance;
+        }
+
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => NewFitting("弯头", connector1, connector2);
+
+        /// <summary>connector1 and connector2 are the run, connector3 the branch.</summary>
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => NewFitting("三通", connector1, connector2, connector3);
+
+        /// <summary>
+        /// A pipe fitting of the loaded fitting family whose name holds the kind (弯头, 三通), placed where
+        /// the first and last connectors' runs meet. The pipe ends are brought to that point, and the
+        /// fitting gets one connector per end, joined to it.
+        /// </summary>
+        private FamilyInstance NewFitting(string kind, params Connector[] ends)
+        {
+            var symbol = document.Elements.OfType<FamilySymbol>().FirstOrDefault(s => s.CategoryValue == BuiltInCategory.OST_PipeFitting && (s.FamilyName + s.Name).Contains(kind))
+                ?? throw new Exceptions.InvalidOperationException("No " + kind + " fitting is loaded for the pipe type.");
+            var at = Meet(ends[0], ends[ends.Length - 1]);
+            foreach (var end in ends)
+                if (end.Owner is MEPCurve pipe && !end.Origin.IsAlmostEqualTo(at))
+                {
+                    var line = (LocationCurve)pipe.Location;
+                    line.Curve = end.Id == 0 ? Line.CreateBound(at, line.Curve.GetEndPoint(1)) : Line.CreateBound(line.Curve.GetEndPoint(0), at);
+                }
+            var definitions = new Newtonsoft.Json.Linq.JArray(ends.Select(e => new Newtonsoft.Json.Linq.JObject
+            {
+                ["origin"] = ModelJson.Write(XYZ.Zero), ["direction"] = ModelJson.Write(e.CoordinateSystem.BasisZ.Negate()), ["radius"] = e.Radius
+            }));
+            var fitting = new FamilyInstance();
+            fitting.Location = new LocationPoint(fitting, at, 0);
+            fitting.TypeId = symbol.Id;
+            fitting.CategoryValue = BuiltInCategory.OST_PipeFitting;
+            fitting.Name = symbol.Name;
+            fitting.MakeConnectors(definitions);
+            document.AddElement(fitting);
+            fitting.LevelId = ends[0].Owner.LevelId;
+            for (int i = 0; i < ends.Length; i++) fitting.MEPModel.ConnectorManager.Lookup(i).ConnectTo(ends[i]);
+            return fitting;
+        }
+
+        /// <summary>The point of the first connector's run nearest the second's (their crossing when they cross).</summary>
+        private static XYZ Meet(Connector a, Connector b)
+        {
+            XYZ p = a.Origin, u = a.CoordinateSystem.BasisZ, q = b.Origin, v = b.CoordinateSystem.BasisZ;
+            double uv = u.DotProduct(v), d = 1 - uv * uv;
+            if (d < 1e-9) return (p + q) / 2;
+            var w = p - q;
+            var s = (uv * v.DotProduct(w) - u.DotProduct(w)) / d;
+            return p + u * s;
+        }
+
+        /// <summary>A group of the elements.</summary>
+        public Group NewGroup(System.Collections.Generic.ICollection<ElementId> elementIds)
+        {
+            var group = new Group();
+            group.MemberIds.AddRange(elementIds);
+            return document.AddElement(group);
         }
     }
 }

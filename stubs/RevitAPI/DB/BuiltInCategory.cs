@@ -35,5 +35,8 @@ namespace Autodesk.Revit.DB
         OST_Windows = -2000127,
         OST_ProjectInformation = -2000128,
         OST_TextNotes = -2000129,
+        OST_IOSModelGroups = -2009001,
+        OST_Sheets = -2009002,
+        OST_Viewports = -2009003,
     }
 }

@@ -51,5 +51,6 @@ namespace Autodesk.Revit.DB
         WALL_ATTR_WIDTH_PARAM = -1000144,
         WALL_KEY_REF_PARAM = -1000145,
         CURVE_ELEM_LENGTH = -1000146,
+        SHEET_NAME = -1009001,
     }
 }

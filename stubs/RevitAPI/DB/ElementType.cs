@@ -6,7 +6,7 @@ namespace Autodesk.Revit.DB
     {
         protected internal ElementType() { }
 
-        public virtual string FamilyName => GetType().Name;
+        public virtual string FamilyName => familyName ?? GetType().Name;
 
         /// <summary>Makes a copy of this type under a new name.</summary>
         public ElementType Duplicate(string name)
@@ -19,5 +19,12 @@ namespace Autodesk.Revit.DB
             copy.Name = name;
             return copy;
         }
+
+        /// <summary>The family name a model file gives a system type (e.g. 视口 for viewport types).</summary>
+        private string familyName;
+
+        protected internal override void Read(Newtonsoft.Json.Linq.JObject o) { base.Read(o); familyName = (string)o["familyName"]; }
+
+        protected internal override void Write(Newtonsoft.Json.Linq.JObject o) { base.Write(o); if (familyName != null) o["familyName"] = familyName; }
     }
 }

@@ -40,5 +40,8 @@ namespace Autodesk.Revit.DB
 
         public IEnumerator<Element> GetEnumerator() => items.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>Keeps the elements owned by the view (view-specific elements drawn in it).</summary>
+        public FilteredElementCollector OwnedByView(ElementId viewId) { items = items.Where(e => e.OwnerViewId == viewId); return this; }
     }
 }

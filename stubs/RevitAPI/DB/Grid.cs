@@ -5,5 +5,15 @@ namespace Autodesk.Revit.DB
     {
         protected internal Grid() { CategoryValue = BuiltInCategory.OST_Grids; }
         public Curve Curve => ((LocationCurve)Location).Curve;
+
+        protected internal override BoundingBoxXYZ GetBox()
+        {
+            XYZ a = Curve.GetEndPoint(0), b = Curve.GetEndPoint(1);
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(System.Math.Min(a.X, b.X), System.Math.Min(a.Y, b.Y), System.Math.Min(a.Z, b.Z)),
+                Max = new XYZ(System.Math.Max(a.X, b.X), System.Math.Max(a.Y, b.Y), System.Math.Max(a.Z, b.Z))
+            };
+        }
     }
 }

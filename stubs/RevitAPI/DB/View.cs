@@ -72,5 +72,8 @@ namespace Autodesk.Revit.DB
             if (!Origin.IsZeroLength()) o["origin"] = ModelJson.Write(Origin);
             if (hidden.Count > 0) o["hidden"] = new JArray(hidden.OrderBy(i => i));
         }
+
+        /// <summary>The view's crop box, in its own right/up coordinates (feet); null when the view is not cropped.</summary>
+        public BoundingBoxXYZ CropBox { get; set; }
     }
 }
