@@ -184,6 +184,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticLayout.Cmd
             }
 
             List<ViewportEntity> viewplanData1 = new List<ViewportEntity>();
+            viewplanData1.AddRange(drawingEntitys);
             viewplanData1.AddRange(data2);
             //4图纸创建
             CretareViewSheet(viewplanData1, viewplanData, 1, v);

@@ -35,6 +35,9 @@ namespace Autodesk.Revit.DB
 
         internal override bool Shows(Element e) => e.OwnerViewId == Id;
 
+        /// <summary>Deleting a sheet deletes what it owns: its title block and viewports.</summary>
+        internal override IEnumerable<Element> OnDeleting() => Document.Elements.Where(e => e.OwnerViewId == Id).ToList();
+
         protected internal override void AddBuiltInParameters(List<Parameter> list)
         {
             base.AddBuiltInParameters(list);
