@@ -52,5 +52,6 @@ namespace Autodesk.Revit.DB
         WALL_KEY_REF_PARAM = -1000145,
         CURVE_ELEM_LENGTH = -1000146,
         SHEET_NAME = -1009001,
+        ELEM_FAMILY_PARAM = -1009002,
     }
 }

@@ -93,6 +93,7 @@ namespace Autodesk.Revit.DB
             base.AddBuiltInParameters(list);
             list.Add(new Parameter(this, BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM, "族与类型", StorageType.ElementId, () => TypeId, v => TypeId = (ElementId)v));
             list.Add(new Parameter(this, BuiltInParameter.SYMBOL_ID_PARAM, "族类型", StorageType.ElementId, () => TypeId));
+            list.Add(new Parameter(this, BuiltInParameter.ELEM_FAMILY_PARAM, "族", StorageType.ElementId, () => Symbol?.FamilyId ?? ElementId.InvalidElementId));
             list.Add(new Parameter(this, BuiltInParameter.INSTANCE_ELEVATION_PARAM, "标高中的高程", StorageType.Double, () => Point.Z - ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0),
                 v => ((LocationPoint)Location).Point = new XYZ(Point.X, Point.Y, (double)v + ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0))) { IsLength = true });
             list.Add(new Parameter(this, BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM, "偏移", StorageType.Double, () => Point.Z - ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0),
