@@ -12,5 +12,19 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The line with both ends at the height z.</summary>
         public static Line UniteZ(this Line line, double z = 0) => Line.CreateBound(line.GetEndPoint(0).UniteZ(z), line.GetEndPoint(1).UniteZ(z));
+
+        /// <summary>Whether two curves have the same ends (in either order) within the tolerance (feet).</summary>
+        public static bool IsEqual(this Curve curve, Curve other, double tolerance = 1e-6)
+        {
+            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1), c = other.GetEndPoint(0), d = other.GetEndPoint(1);
+            return a.IsEqual(c, tolerance) && b.IsEqual(d, tolerance) || a.IsEqual(d, tolerance) && b.IsEqual(c, tolerance);
+        }
+
+        /// <summary>Whether two curves cross or touch.</summary>
+        public static bool IsIntersect(this Curve curve, Curve other)
+        {
+            var result = curve.Intersect(other);
+            return result == SetComparisonResult.Overlap || result == SetComparisonResult.Subset || result == SetComparisonResult.Superset || result == SetComparisonResult.Equal;
+        }
     }
 }

@@ -30,5 +30,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The element's location point (null for elements placed along a curve).</summary>
         public static XYZ GetPoint(this Element element) => (element.Location as LocationPoint)?.Point;
+
+        /// <summary>The element's built-in parameter.</summary>
+        public static Parameter GetParameter(this Element element, BuiltInParameter parameter) => element.get_Parameter(parameter);
+
+        /// <summary>The opening of a door or window: along its hand orientation, through its point, as wide as its 宽度.</summary>
+        public static Line GetWinDoorLine(this FamilyInstance instance)
+        {
+            var width = (instance.LookupParameter("宽度") ?? instance.Symbol.LookupParameter("宽度")).AsDouble();
+            var point = instance.GetPoint();
+            return Line.CreateBound(point - instance.HandOrientation * (width / 2), point + instance.HandOrientation * (width / 2));
+        }
     }
 }

@@ -14,5 +14,7 @@ namespace ObnoRex.RevitCommon.LogHelper
 
         public static SoftWareType RevitModel { get; } = new SoftWareType("RevitModel");
         public static SoftWareType 日志文件 { get; } = new SoftWareType("日志文件");
+        public static SoftWareType ResidentialWaterMonomer { get; } = new SoftWareType("ResidentialWaterMonomer");
+        public static SoftWareType BaseResidential { get; } = new SoftWareType("BaseResidential");
     }
 }

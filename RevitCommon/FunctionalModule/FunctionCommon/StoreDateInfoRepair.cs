@@ -66,5 +66,18 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
             builder.AddSimpleField(Field, typeof(string));
             return builder.Finish();
         }
+
+        /// <summary>Fills the record with the one of type T stored on the element (left as it is when there is none).</summary>
+        public static void RevitDateGet<T>(Document document, ElementId elementId, T record)
+        {
+            var entity = document.GetElement(elementId)?.GetEntity(SchemaOf<T>());
+            if (entity == null || !entity.IsValid()) return;
+            var xml = entity.Get<string>(Field);
+            if (string.IsNullOrEmpty(xml)) return;
+            T stored;
+            using (var reader = new StringReader(xml)) stored = (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            foreach (var property in typeof(T).GetProperties())
+                if (property.CanRead && property.CanWrite) property.SetValue(record, property.GetValue(stored));
+        }
     }
 }

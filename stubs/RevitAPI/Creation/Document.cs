@@ -92,5 +92,17 @@ namespace Autodesk.Revit.Creation
             group.MemberIds.AddRange(elementIds);
             return document.AddElement(group);
         }
+
+        /// <summary>A hose of the type from the first connector's place to the second's, sized to the first; its ends are left unconnected.</summary>
+        public DB.Plumbing.FlexPipe NewFlexPipe(Connector connector1, Connector connector2, DB.Plumbing.FlexPipeType pipeType)
+        {
+            var hose = new DB.Plumbing.FlexPipe { TypeId = pipeType?.Id ?? ElementId.InvalidElementId };
+            hose.Location = new LocationCurve(hose, Line.CreateBound(connector1.Origin, connector2.Origin));
+            document.AddElement(hose);
+            hose.LevelId = connector1.Owner.LevelId;
+            if (connector1.Owner is MEPCurve pipe) hose.SystemTypeId = pipe.SystemTypeId;
+            hose.Diameter = connector1.Radius * 2;
+            return hose;
+        }
     }
 }

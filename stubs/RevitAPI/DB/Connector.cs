@@ -29,7 +29,17 @@ namespace Autodesk.Revit.DB
         internal PipeSystemType LocalSystemType { get; set; } = PipeSystemType.UndefinedSystemType;
         public FlowDirectionType Direction { get; internal set; } = FlowDirectionType.Bidirectional;
 
-        public XYZ Origin => Owner is MEPCurve c ? c.ConnectorOrigin(Id) : ((FamilyInstance)Owner).GetTransform().OfPoint(LocalOrigin);
+        /// <summary>Setting it moves the end of a pipe (connectors of family instances cannot be moved).</summary>
+        public XYZ Origin
+        {
+            get => Owner is MEPCurve c ? c.ConnectorOrigin(Id) : ((FamilyInstance)Owner).GetTransform().OfPoint(LocalOrigin);
+            set
+            {
+                if (!(Owner is MEPCurve c)) throw new Exceptions.InvalidOperationException("Only the connectors of MEP curves can be moved.");
+                var line = (LocationCurve)c.Location;
+                line.Curve = Id == 0 ? Line.CreateBound(value, line.Curve.GetEndPoint(1)) : Line.CreateBound(line.Curve.GetEndPoint(0), value);
+            }
+        }
 
         /// <summary>BasisZ points out of the element, along the flow leaving it.</summary>
         public Transform CoordinateSystem

@@ -6,5 +6,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Rotates the element about the axis by the angle (radians).</summary>
         public static void RotateElement(Document document, ElementId elementId, Line axis, double angle) =>
             document.GetElement(elementId).Location.Rotate(axis, angle);
+
+        /// <summary>Moves the element by the vector.</summary>
+        public static void MoveElement(Document document, ElementId elementId, XYZ translation) =>
+            document.GetElement(elementId).Location.Move(translation);
     }
 }

@@ -58,5 +58,46 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// <summary>The pipe's system type.</summary>
         public static MEPSystemType GetMepSystemType(this MEPCurve mepCurve, Document document) =>
             document.GetElement(mepCurve.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId()) as MEPSystemType;
+
+        /// <summary>Moves the pipe's end that lies nearest the point from to the point to.</summary>
+        public static void MovePipeCon(this MEPCurve pipe, XYZ from, XYZ to)
+        {
+            var end = pipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(from)).First();
+            end.Origin = to;
+        }
+
+        /// <summary>Sets the pipe's diameter (feet).</summary>
+        public static void UpdateMepCurveDiameter(this MEPCurve pipe, double diameter) =>
+            pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(diameter);
+
+        /// <summary>The abbreviation of the pipe's system type.</summary>
+        public static string GetMepSystemAbbreviate(this MEPCurve pipe, Document document) => pipe.GetMepSystemType(document)?.Abbreviation ?? "";
+
+        /// <summary>The piping system type of that name, or null.</summary>
+        public static PipingSystemType GetMepSystemTypeByName(Document document, string name) =>
+            new FilteredElementCollector(document).OfClass(typeof(PipingSystemType)).Cast<PipingSystemType>().FirstOrDefault(t => t.Name == name);
+
+        /// <summary>The first pipe or hose type whose name holds name (and familyName, when given), or null.</summary>
+        public static MEPCurveType GetMEPCurveTypeByName(Document document, string name, string familyName) =>
+            new FilteredElementCollector(document).OfClass(typeof(MEPCurveType)).Cast<MEPCurveType>()
+                .FirstOrDefault(t => t.Name.Contains(name) && (string.IsNullOrEmpty(familyName) || t.FamilyName.Contains(familyName)));
+
+        /// <summary>Whether the element is still in the document.</summary>
+        public static bool IsValid(this Element element, Document document) => element != null && element.IsValidObject && document.GetElement(element.Id) != null;
+
+        /// <summary>
+        /// A tee where three pipes end at one point: the two that run in line are the run, the third
+        /// is the branch.
+        /// </summary>
+        public static FamilyInstance NewTeeFitting(Document document, List<MEPCurve> pipes)
+        {
+            var ends = pipes.Select(p => p.ConnectorManager.Connectors.Cast<Connector>()
+                .OrderBy(c => pipes.Where(o => o != p).Min(o => o.GetCurve().Distance(c.Origin))).First()).ToList();
+            for (int i = 0; i < 3; i++)
+                for (int j = i + 1; j < 3; j++)
+                    if (ends[i].CoordinateSystem.BasisZ.CrossProduct(ends[j].CoordinateSystem.BasisZ).GetLength() < 1e-6)
+                        return document.Create.NewTeeFitting(ends[i], ends[j], ends[3 - i - j]);
+            return null;
+        }
     }
 }

@@ -1,0 +1,39 @@
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtLine
+    {
+        /// <summary>The angle (radians, 0 to π) between the two lines' directions.</summary>
+        public static double GetAngle(this Line line, Line other) => line.Direction.AngleTo(other.Direction);
+
+        /// <summary>Whether two lines run the same or the opposite way.</summary>
+        public static bool IsParallel(this Line line, Line other) => line.Direction.CrossProduct(other.Direction).GetLength() < 1e-6;
+
+        /// <summary>Whether two lines stand at right angles.</summary>
+        public static bool IsVertical(this Line line, Line other) => line.Direction.IsVertical(other.Direction);
+
+        /// <summary>Whether the line runs vertically (along Z).</summary>
+        public static bool IsVCurve(this Line line) => line.Direction.CrossProduct(XYZ.BasisZ).GetLength() < 1e-6;
+
+        /// <summary>
+        /// Where two lines cross, taken as unbounded unless isBound; null when they are parallel, do
+        /// not meet within the tolerance (feet), or (bound) the point lies off either segment.
+        /// </summary>
+        public static XYZ GetIntersectionPoint(this Line line, Line other, double tolerance, bool isBound)
+        {
+            if (line.IsParallel(other)) return null;
+            XYZ p = line.GetEndPoint(0), u = line.Direction, q = other.GetEndPoint(0), v = other.Direction;
+            double uv = u.DotProduct(v), d = 1 - uv * uv;
+            var w = p - q;
+            double s = (uv * v.DotProduct(w) - u.DotProduct(w)) / d, t = (v.DotProduct(w) - uv * u.DotProduct(w)) / d;
+            XYZ a = p + u * s, b = q + v * t;
+            if (a.DistanceTo(b) > tolerance + 1e-6) return null;
+            if (isBound && (s < -1e-6 || s > line.Length + 1e-6 || t < -1e-6 || t > other.Length + 1e-6)) return null;
+            return a;
+        }
+
+        /// <summary>Where two lines cross (bounded when isBound), or null.</summary>
+        public static XYZ GetInterPoint(this Line line, Line other, bool isBound) => line.GetIntersectionPoint(other, 0, isBound);
+    }
+}
