@@ -255,10 +255,9 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                     var r = Doc.GetElement(t) as RevitRoom;
                                     if (r.Id != room.Id)
                                     {
-                                        // This tests room.IsGxs() rather than r.IsGxs(), so when
-                                        // the current room is a Gxs room, every adjacent room is
-                                        // searched for a manifold.
-                                        if (r.IsBathroom() || room.IsGxs())
+                                        // Only adjacent bathrooms and wash-up rooms are searched
+                                        // for a manifold.
+                                        if (r.IsBathroom() || r.IsGxs())
                                         {
                                             var eleList = r.GetAllElements(Doc);
                                             if (eleList != null && eleList.Count > 0)

@@ -52,6 +52,8 @@ namespace Autodesk.Revit.Creation
             var symbol = document.Elements.OfType<FamilySymbol>().FirstOrDefault(s => s.CategoryValue == BuiltInCategory.OST_PipeFitting && (s.FamilyName + s.Name).Contains(kind))
                 ?? throw new Exceptions.InvalidOperationException("No " + kind + " fitting is loaded for the pipe type.");
             var at = Meet(ends[0], ends[ends.Length - 1]);
+            // Ends joined straight to each other are parted: the fitting goes between them.
+            foreach (var a in ends) foreach (var b in ends) if (a != b && a.IsConnectedTo(b)) a.DisconnectFrom(b);
             foreach (var end in ends)
                 if (end.Owner is MEPCurve pipe && !end.Origin.IsAlmostEqualTo(at))
                 {

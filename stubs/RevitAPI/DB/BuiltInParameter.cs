@@ -53,5 +53,6 @@ namespace Autodesk.Revit.DB
         CURVE_ELEM_LENGTH = -1000146,
         SHEET_NAME = -1009001,
         ELEM_FAMILY_PARAM = -1009002,
+        ROOM_LEVEL_ID = -1009003,
     }
 }

@@ -31,6 +31,7 @@ namespace Autodesk.Revit.DB.Architecture
         {
             base.AddBuiltInParameters(list);
             list.Add(new Parameter(this, BuiltInParameter.ROOM_AREA, "面积", StorageType.Double, () => Area));
+            list.Add(new Parameter(this, BuiltInParameter.ROOM_LEVEL_ID, "标高", StorageType.ElementId, () => LevelId));
         }
 
         protected internal override void Read(JObject o) { base.Read(o); height = (double?)o["height"] ?? height; }
