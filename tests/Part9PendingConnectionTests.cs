@@ -1,0 +1,51 @@
+using System.Linq;
+using Autodesk.Revit.UI;
+using Example;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    /// <summary>
+    /// Jobs whose command waits for another part's class (ComponentConCmd: part 5's
+    /// CreateHorizontalSewagePipeCmd; FireHydrantConnectionCmd: part 2's TestClass1). Each test runs
+    /// once its command is in the build and the manifest, and passes over it until then.
+    /// </summary>
+    public class Part9PendingConnectionTests
+    {
+        private const double F = 304.8;
+
+        private static bool Registered(string command) => AddIn.Host.Commands.Any(c => c.EndsWith("." + command));
+
+        private static string Points(RunResult r) =>
+            string.Join(" ", r.Added.Where(e => (string)e["category"] == "OST_PipeFitting")
+                .Select(f => string.Join(",", f["point"].Select(v => System.Math.Round((double)v * F))) + "/" + ((JArray)f["connectors"]).Count));
+
+        [Fact]
+        public void ComponentConnectionDropsEachTapToTheMainAndTeesItIn()
+        {
+            if (!Registered("ComponentConCmd")) return;
+            var r = AddIn.Host.Run(AddIn.Model("p9-component.json"), "ComponentConCmd", new[] { "115" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // Each tap: 80 mm to the wall, down to the main, across to it; the nearer tap is teed in,
+            // the farther one takes the main's free end with an elbow.
+            Assert.Equal("2500,1780,1000/2 2500,1780,200/2 1000,1780,1000/2 1000,1780,200/2 2500,1000,200/3 1000,1000,200/2", Points(r));
+            var main = r.Changed.First(e => (int)e["id"] == 123);
+            Assert.Equal(new[] { 1000.0, 2500 }, main["curve"]["line"].Select(p => System.Math.Round((double)p[0] * F)));
+        }
+
+        [Fact]
+        public void HydrantsAreTeedIntoTheirZonesRiserOrElbowedOntoItsFreeEnd()
+        {
+            if (!Registered("FireHydrantConnectionCmd")) return;
+            var r = AddIn.Host.Run(AddIn.Model("p9-hydrant.json"), "FireHydrantConnectionCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            // Below 54 m the DXHS riser gets a tee at the cabinet's height; above, the GXHS riser's
+            // bottom end (100 mm off) is brought to the cabinet and elbowed.
+            Assert.Equal("0,0,1100/3 0,0,57100/2", Points(r));
+        }
+    }
+}
