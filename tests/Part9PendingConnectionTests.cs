@@ -8,8 +8,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
     /// Jobs whose command waits for another part's class (ComponentConCmd: part 5's
-    /// CreateHorizontalSewagePipeCmd; FireHydrantConnectionCmd: part 2's TestClass1). Each test runs
-    /// once its command is in the build and the manifest, and passes over it until then.
+    /// CreateHorizontalSewagePipeCmd; FireHydrantConnectionCmd: part 2's TestClass1;
+    /// ConnectionSewagePipeCmd: both, part 5's GenerationComponentsCmd and a SewageVentRiserCmd).
+    /// Each test runs once its command is in the build and the manifest, and passes over it until then.
     /// </summary>
     public class Part9PendingConnectionTests
     {
@@ -46,6 +47,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // Below 54 m the DXHS riser gets a tee at the cabinet's height; above, the GXHS riser's
             // bottom end (100 mm off) is brought to the cabinet and elbowed.
             Assert.Equal("0,0,1100/3 0,0,57100/2", Points(r));
+        }
+
+        [Fact]
+        public void FloorDrainGetsATrapAndIsTeedIntoTheSewageMain()
+        {
+            if (!Registered("ConnectionSewagePipeCmd")) return;
+            var r = AddIn.Host.Run(AddIn.Model("p9-sewage.json"), "ConnectionSewagePipeCmd", new[] { "114" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            // A 50 mm drop, the S-trap (turned to face the main) at its foot, down from the trap's
+            // outlet to the main's height, an elbow, across to the main and a tee there.
+            var trap = r.Added.Single(e => (string)e["class"] == "FamilyInstance" && (string)e["category"] == "OST_PipeAccessory");
+            Assert.Equal("1000,1500,-50", string.Join(",", trap["point"].Select(v => System.Math.Round((double)v * F))));
+            Assert.Equal(50, System.Math.Round((double)trap["parameters"]["公称直径"]["value"] * F));
+            Assert.Equal("1000,1600,-300/2 1000,1000,-300/3", Points(r));
         }
     }
 }

@@ -10,9 +10,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The curve as a line: a line itself, else the line between its ends.</summary>
         public static Line GetLine(this Curve curve) => curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
 
-        /// <summary>The line with both ends at the height z.</summary>
-        public static Line UniteZ(this Line line, double z = 0) => Line.CreateBound(line.GetEndPoint(0).UniteZ(z), line.GetEndPoint(1).UniteZ(z));
-
         /// <summary>Whether two curves have the same ends (in either order) within the tolerance (feet).</summary>
         public static bool IsEqual(this Curve curve, Curve other, double tolerance = 1e-6)
         {

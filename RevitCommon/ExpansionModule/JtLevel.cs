@@ -13,5 +13,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The building's levels by floor, lowest first: each level under its own name.</summary>
         public static Dictionary<string, List<Level>> GetEntityLevels(this Document document) =>
             GetLevels(document).Cast<Level>().ToDictionary(l => l.Name, l => new List<Level> { l });
+
+        /// <summary>The level next below the level, or null for the lowest.</summary>
+        public static Level GetBottomLevel(Level level, Document document) =>
+            GetLevels(document).Cast<Level>().LastOrDefault(l => l.Elevation < level.Elevation - 1e-6);
     }
 }

@@ -4,8 +4,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 {
     public static class JtLine
     {
-        /// <summary>The angle (radians, 0 to π) between the two lines' directions.</summary>
-        public static double GetAngle(this Line line, Line other) => line.Direction.AngleTo(other.Direction);
+        /// <summary>The angle in degrees (0 to 180) between the two lines' directions.</summary>
+        public static double GetAngle(this Line line, Line other) => line.Direction.AngleTo(other.Direction) * 180 / System.Math.PI;
 
         /// <summary>Whether two lines run the same or the opposite way.</summary>
         public static bool IsParallel(this Line line, Line other) => line.Direction.CrossProduct(other.Direction).GetLength() < 1e-6;
@@ -35,5 +35,28 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Where two lines cross (bounded when isBound), or null.</summary>
         public static XYZ GetInterPoint(this Line line, Line other, bool isBound) => line.GetIntersectionPoint(other, 0, isBound);
+
+        /// <summary>The line with both ends at the height z.</summary>
+        public static Line UniteZ(this Line line, double z = 0) => Line.CreateBound(line.GetEndPoint(0).UniteZ(z), line.GetEndPoint(1).UniteZ(z));
+
+        /// <summary>The line lengthened by endLength (feet) beyond its end and startLength before its start.</summary>
+        public static Line Extend(Line line, double endLength, double startLength) =>
+            Line.CreateBound(line.GetEndPoint(0) - line.Direction * startLength, line.GetEndPoint(1) + line.Direction * endLength);
+
+        /// <summary>Turns both lines to start where they meet (as unbounded lines), keeping their far ends; parallel lines are left as they are.</summary>
+        public static void UniteInsterLine(ref Line line1, ref Line line2)
+        {
+            var meet = line1.GetIntersectionPoint(line2, double.MaxValue, false);
+            if (meet == null) return;
+            line1 = FromPoint(line1, meet);
+            line2 = FromPoint(line2, meet);
+        }
+
+        private static Line FromPoint(Line line, XYZ point)
+        {
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            var far = a.DistanceTo(point) > b.DistanceTo(point) ? a : b;
+            return far.DistanceTo(point) < 1e-6 ? line : Line.CreateBound(point, far);
+        }
     }
 }

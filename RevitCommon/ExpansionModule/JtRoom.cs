@@ -58,5 +58,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .Where(f => !f.ViewSpecific && f.Location is LocationPoint && room.IsPointInRoom(f.GetPoint().UniteZ(room.Level.Elevation + 1 / 304.8)))
                 .Select(f => f.Id).ToList();
+
+        /// <summary>A kitchen (厨房).</summary>
+        public static bool IsKitchen(this Room room) => room.Name.Contains("厨");
+
+        /// <summary>The rooms, on every level, whose outline holds the point in plan.</summary>
+        public static List<Room> GetVerticalRooms(Document document, XYZ point) =>
+            new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>()
+                .Where(r => r.Area > 0 && r.IsPointInRoom(point.UniteZ(r.Level.Elevation + 1 / 304.8))).ToList();
     }
 }

@@ -71,5 +71,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             XYZ a = vector.Normalize(), b = other.Normalize();
             return a.IsAlmostEqualTo(b, 1e-6) || containsOpposite && a.IsAlmostEqualTo(b.Negate(), 1e-6);
         }
+
+        /// <summary>The angle in degrees (0 to 360) turning from the first horizontal vector to the second, counterclockwise, or clockwise when isCK.</summary>
+        public static double GetAngle(XYZ from, XYZ to, bool isCK)
+        {
+            var angle = (System.Math.Atan2(to.Y, to.X) - System.Math.Atan2(from.Y, from.X)) * 180 / System.Math.PI;
+            angle = (angle % 360 + 360) % 360;
+            return isCK ? (360 - angle) % 360 : angle;
+        }
     }
 }

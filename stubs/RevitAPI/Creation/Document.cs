@@ -32,6 +32,7 @@ namespace Autodesk.Revit.Creation
             instance.Name = symbol.Name;
             instance.HostId = hostId;
             instance.MakeConnectors(symbol.ConnectorDefinitions);
+            if (symbol.InstanceParameters != null) instance.AddStoredParameters(symbol.InstanceParameters);
             document.AddElement(instance);
             instance.LevelId = levelId;
             return instance;
@@ -106,5 +107,9 @@ namespace Autodesk.Revit.Creation
             hose.Diameter = connector1.Radius * 2;
             return hose;
         }
+
+        /// <summary>connector1 and connector2 are one run, connector3 and connector4 the other.</summary>
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) =>
+            NewFitting("四通", connector1, connector2, connector3, connector4);
     }
 }

@@ -196,5 +196,12 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
 
         public override string ToString() => GetType().Name + " " + Id + (string.IsNullOrEmpty(name) ? "" : " \"" + name + "\"");
+
+        /// <summary>Adds stored parameters written as in the model file (a family's instance parameters).</summary>
+        internal void AddStoredParameters(JObject parameters)
+        {
+            foreach (var p in parameters.Properties()) stored.Add(ReadParameter(p.Name, p.Value));
+            ResetParameters();
+        }
     }
 }

@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
             FamilyId = ModelJson.Id(o["family"]);
             ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
             active = (bool?)o["active"] ?? false;
+            InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone();
         }
 
         protected internal override void Write(JObject o)
@@ -33,6 +34,10 @@ namespace Autodesk.Revit.DB
             o["family"] = FamilyId.IntegerValue;
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
+            if (InstanceParameters != null) o["instanceParameters"] = InstanceParameters.DeepClone();
         }
+
+        /// <summary>The family's instance parameters with their defaults, as in the family file; each new instance gets them.</summary>
+        internal JObject InstanceParameters { get; set; }
     }
 }

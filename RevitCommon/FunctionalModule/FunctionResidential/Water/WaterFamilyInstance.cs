@@ -16,5 +16,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// <summary>The instance's connector of that number (1 for the first), or null.</summary>
         public static Connector GetInstanceConnector(FamilyInstance instance, int number) =>
             instance.MEPModel?.ConnectorManager.Connectors.Cast<Connector>().Skip(number - 1).FirstOrDefault();
+
+        /// <summary>As CreateInstance; the callers' last value (0 or -1) changes nothing here.</summary>
+        public static FamilyInstance CreateInstance(Document document, XYZ point, FamilySymbol symbol, Level level, int flag) =>
+            CreateInstance(document, point, symbol, level);
     }
 }

@@ -74,5 +74,32 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             b.Origin = a.Origin;
             a.ConnectTo(b);
         }
+
+        /// <summary>
+        /// Tees two curves, finding which is the run: the one whose line the other's nearest end
+        /// meets (the refs are swapped when it is the second). newCurve gets the run's far part and
+        /// count goes up by one for the tee made.
+        /// </summary>
+        public static FamilyInstance NewTeeFittingAuto(Document document, ref MEPCurve curve1, ref MEPCurve curve2, ref MEPCurve newCurve, ref int count)
+        {
+            var line1 = curve1.GetCurve().GetLine();
+            var line2 = curve2.GetCurve().GetLine();
+            double d2on1 = curve2.ConnectorManager.Connectors.Cast<Connector>().Min(c => line1.Distance(c.Origin));
+            double d1on2 = curve1.ConnectorManager.Connectors.Cast<Connector>().Min(c => line2.Distance(c.Origin));
+            if (d1on2 < d2on1) { var t = curve1; curve1 = curve2; curve2 = t; }
+            var tee = NewTeeFitting(document, ref curve1, curve2, ref newCurve);
+            count++;
+            return tee;
+        }
+
+        /// <summary>A cross where two curves pass through each other: both are broken at the crossing and joined by the cross.</summary>
+        public static FamilyInstance NewCrossFitting(Document document, MEPCurve curve1, MEPCurve curve2)
+        {
+            var at = curve1.GetCurve().GetLine().GetIntersectionPoint(curve2.GetCurve().GetLine(), 1e-6, true);
+            var second1 = (MEPCurve)document.GetElement(PlumbingUtils.BreakCurve(document, curve1.Id, at));
+            var second2 = (MEPCurve)document.GetElement(PlumbingUtils.BreakCurve(document, curve2.Id, at));
+            Connector EndAt(MEPCurve c) => c.ConnectorManager.Connectors.Cast<Connector>().First(x => x.Origin.IsEqual(at, 1e-6));
+            return document.Create.NewCrossFitting(EndAt(curve1), EndAt(second1), EndAt(curve2), EndAt(second2));
+        }
     }
 }

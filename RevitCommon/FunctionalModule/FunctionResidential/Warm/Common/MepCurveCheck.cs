@@ -11,5 +11,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             var curve = mepCurve.GetCurve();
             return System.Math.Abs(curve.GetEndPoint(0).Z - curve.GetEndPoint(1).Z) < 1 / 304.8;
         }
+
+        /// <summary>Whether a pipe runs level (as IsHorizontal_Kz).</summary>
+        public static bool IsHorizontal(MEPCurve mepCurve) => mepCurve.IsHorizontal_Kz();
     }
 }

@@ -1,0 +1,10 @@
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtArc
+    {
+        /// <summary>The horizontal circle about the centre.</summary>
+        public static Arc CreateRound(XYZ center, double radius) => Arc.Create(center, radius, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY);
+    }
+}
