@@ -4,7 +4,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 {
     public static class JtArc
     {
-        /// <summary>The horizontal circle about the centre.</summary>
+        /// <summary>The full circle of the radius (feet) about the centre, in plan.</summary>
         public static Arc CreateRound(XYZ center, double radius) => Arc.Create(center, radius, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY);
     }
 }

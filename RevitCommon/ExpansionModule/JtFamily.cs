@@ -7,26 +7,31 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     public static class JtFamily
     {
         /// <summary>
-        /// Loads the family from the file unless a family of that name is already loaded; what goes
-        /// wrong is written to message (empty when all is well).
+        /// Loads the family file unless a family of that name is in the document already; what goes wrong is
+        /// written to message.
         /// </summary>
         public static Family Load(Document document, string familyName, string path, out StringBuilder message)
         {
             message = new StringBuilder();
             var family = new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().FirstOrDefault(f => f.Name == familyName);
             if (family != null) return family;
-            using (var transaction = new Transaction(document, "载入族"))
+            try
             {
-                try
+                if (document.IsModifiable)
                 {
-                    if (!document.IsModifiable) transaction.Start();
                     document.LoadFamily(path, out family);
-                    if (transaction.HasStarted()) transaction.Commit();
+                    return family;
                 }
-                catch (System.Exception ex)
+                using (var transaction = new Transaction(document, "载入族"))
                 {
-                    message.AppendLine("族载入失败：" + path + " " + ex.Message);
+                    transaction.Start();
+                    document.LoadFamily(path, out family);
+                    transaction.Commit();
                 }
+            }
+            catch (System.Exception e)
+            {
+                message.AppendLine("载入族" + familyName + "失败:" + e.Message);
             }
             return family;
         }

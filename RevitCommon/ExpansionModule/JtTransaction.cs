@@ -4,7 +4,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 {
     public static class JtTransaction
     {
-        /// <summary>Makes the transaction drop the warnings Revit raises, so they do not stop the commit.</summary>
+        /// <summary>Lets the transaction commit through warnings: they are deleted instead of shown.</summary>
         public static void HandleError(this Transaction transaction)
         {
             var options = transaction.GetFailureHandlingOptions();
@@ -16,7 +16,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         {
             public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
             {
-                foreach (var failure in failuresAccessor.GetFailureMessages()) failuresAccessor.DeleteWarning(failure);
+                foreach (var message in failuresAccessor.GetFailureMessages())
+                    failuresAccessor.DeleteWarning(message);
                 return FailureProcessingResult.Continue;
             }
         }

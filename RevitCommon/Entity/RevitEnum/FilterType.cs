@@ -1,9 +1,9 @@
 namespace ObnoRex.RevitCommon.Entity.RevitEnum
 {
-    /// <summary>What a pick accepts (JtFilter.GetSelectFilter).</summary>
+    /// <summary>The kinds of element a pick may be limited to.</summary>
     public enum FilterType
     {
-        /// <summary>Rooms.</summary>
-        Room
+        Room,
+        Pipes,
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for the Revit API (Autodesk.Revit.Creation): Document, whose creation calls add elements to the in-memory model.
-using Autodesk.Revit.DB;
+using System;
 using System.Linq;
+using Autodesk.Revit.DB;
+using Newtonsoft.Json.Linq;
 using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.Creation
@@ -32,60 +34,78 @@ namespace Autodesk.Revit.Creation
             instance.Name = symbol.Name;
             instance.HostId = hostId;
             instance.MakeConnectors(symbol.ConnectorDefinitions);
-            if (symbol.InstanceParameters != null) instance.AddStoredParameters(symbol.InstanceParameters);
+            symbol.AddInstanceParameters(instance);
             document.AddElement(instance);
             instance.LevelId = levelId;
             return instance;
         }
 
-        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => NewFitting("弯头", connector1, connector2);
-
-        /// <summary>connector1 and connector2 are the run, connector3 the branch.</summary>
-        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => NewFitting("三通", connector1, connector2, connector3);
-
         /// <summary>
-        /// A pipe fitting of the loaded fitting family whose name holds the kind (弯头, 三通), placed where
-        /// the first and last connectors' runs meet. The pipe ends are brought to that point, and the
-        /// fitting gets one connector per end, joined to it.
+        /// An elbow joining two pipe ends: an instance of the document's first pipe-fitting type (one whose
+        /// name holds "弯头" first), placed where the two pipes' lines meet, with one connector toward each pipe.
+        /// The pipe ends are moved to that point and connected to the elbow.
         /// </summary>
-        private FamilyInstance NewFitting(string kind, params Connector[] ends)
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) =>
+            NewFitting("弯头", connector1, connector2);
+
+        /// <summary>A detail line in the view.</summary>
+        public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
         {
-            var symbol = document.Elements.OfType<FamilySymbol>().FirstOrDefault(s => s.CategoryValue == BuiltInCategory.OST_PipeFitting && (s.FamilyName + s.Name).Contains(kind))
-                ?? throw new Exceptions.InvalidOperationException("No " + kind + " fitting is loaded for the pipe type.");
-            var at = Meet(ends[0], ends[ends.Length - 1]);
+            var line = new DetailCurve();
+            line.Location = new LocationCurve(line, geometryCurve);
+            line.OwnerViewId = view.Id;
+            document.AddElement(line);
+            return line;
+        }
+
+        /// <summary>A tee joining three pipe ends (the first two the run, the third the branch), placed like an elbow, at the run's meeting point.</summary>
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) =>
+            NewFitting("三通", connector1, connector2, connector3);
+
+        /// <summary>A cross joining four pipe ends (the first two one run, the last two the other), placed like a tee.</summary>
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) =>
+            NewFitting("四通", connector1, connector2, connector3, connector4);
+
+        private FamilyInstance NewFitting(string name, params Connector[] ends)
+        {
+            var symbols = document.Elements.OfType<FamilySymbol>().Where(s => s.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting).ToList();
+            var symbol = symbols.FirstOrDefault(s => (s.Name + s.FamilyName).Contains(name)) ?? symbols.FirstOrDefault()
+                ?? throw new Exceptions.InvalidOperationException("No pipe fitting type is loaded.");
+            var curves = ends.Select(c => (MEPCurve)c.Owner).ToList();
+            var a = ((LocationCurve)curves[0].Location).Curve;
+            var b = ((LocationCurve)curves[1].Location).Curve;
+            var point = Meet(a, b) ?? ends[0].Origin;
             // Ends joined straight to each other are parted: the fitting goes between them.
-            foreach (var a in ends) foreach (var b in ends) if (a != b && a.IsConnectedTo(b)) a.DisconnectFrom(b);
+            foreach (var x in ends) foreach (var y in ends) if (x != y && x.IsConnectedTo(y)) x.DisconnectFrom(y);
+            var definitions = new JArray();
             foreach (var end in ends)
-                if (end.Owner is MEPCurve pipe && !end.Origin.IsAlmostEqualTo(at))
-                {
-                    var line = (LocationCurve)pipe.Location;
-                    line.Curve = end.Id == 0 ? Line.CreateBound(at, line.Curve.GetEndPoint(1)) : Line.CreateBound(line.Curve.GetEndPoint(0), at);
-                }
-            var definitions = new Newtonsoft.Json.Linq.JArray(ends.Select(e => new Newtonsoft.Json.Linq.JObject
             {
-                ["origin"] = ModelJson.Write(XYZ.Zero), ["direction"] = ModelJson.Write(e.CoordinateSystem.BasisZ.Negate()), ["radius"] = e.Radius
-            }));
-            var fitting = new FamilyInstance();
-            fitting.Location = new LocationPoint(fitting, at, 0);
-            fitting.TypeId = symbol.Id;
-            fitting.CategoryValue = BuiltInCategory.OST_PipeFitting;
-            fitting.Name = symbol.Name;
+                var curve = ((LocationCurve)end.Owner.Location).Curve;
+                var far = curve.GetEndPoint(1 - end.Id);
+                ((LocationCurve)end.Owner.Location).Curve = end.Id == 0 ? Line.CreateBound(point, far) : Line.CreateBound(far, point);
+                definitions.Add(new JObject
+                {
+                    ["origin"] = new JArray(0.0, 0.0, 0.0),
+                    ["direction"] = new JArray((far - point).Normalize().X, (far - point).Normalize().Y, (far - point).Normalize().Z),
+                    ["radius"] = end.Radius,
+                });
+            }
+            if (!symbol.IsActive) symbol.Activate();
+            var fitting = Place(point, symbol, ends[0].Owner.LevelId, ElementId.InvalidElementId);
             fitting.MakeConnectors(definitions);
-            document.AddElement(fitting);
-            fitting.LevelId = ends[0].Owner.LevelId;
             for (int i = 0; i < ends.Length; i++) fitting.MEPModel.ConnectorManager.Lookup(i).ConnectTo(ends[i]);
             return fitting;
         }
 
-        /// <summary>The point of the first connector's run nearest the second's (their crossing when they cross).</summary>
-        private static XYZ Meet(Connector a, Connector b)
+        /// <summary>Where the unbounded lines of two curves meet (their closest point), or null when parallel.</summary>
+        private static XYZ Meet(Curve a, Curve b)
         {
-            XYZ p = a.Origin, u = a.CoordinateSystem.BasisZ, q = b.Origin, v = b.CoordinateSystem.BasisZ;
-            double uv = u.DotProduct(v), d = 1 - uv * uv;
-            if (d < 1e-9) return (p + q) / 2;
+            XYZ p = a.GetEndPoint(0), d = (a.GetEndPoint(1) - p).Normalize(), q = b.GetEndPoint(0), e = (b.GetEndPoint(1) - q).Normalize();
             var w = p - q;
-            var s = (uv * v.DotProduct(w) - u.DotProduct(w)) / d;
-            return p + u * s;
+            double bb = d.DotProduct(e), dd = d.DotProduct(w), ee = e.DotProduct(w), den = 1 - bb * bb;
+            if (Math.Abs(den) < 1e-9) return null;
+            var s = (bb * ee - dd) / den;
+            return p + d * s;
         }
 
         /// <summary>A group of the elements.</summary>
@@ -107,9 +127,5 @@ namespace Autodesk.Revit.Creation
             hose.Diameter = connector1.Radius * 2;
             return hose;
         }
-
-        /// <summary>connector1 and connector2 are one run, connector3 and connector4 the other.</summary>
-        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) =>
-            NewFitting("四通", connector1, connector2, connector3, connector4);
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): BoundingBoxIntersectsFilter, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
-    /// <summary>Passes the elements whose box meets the outline.</summary>
+    /// <summary>Passes the elements whose bounding box meets the outline.</summary>
     public class BoundingBoxIntersectsFilter : ElementQuickFilter
     {
         private readonly Outline outline;

@@ -38,6 +38,6 @@ namespace Autodesk.Revit.DB
         OST_IOSModelGroups = -2009001,
         OST_Sheets = -2009002,
         OST_Viewports = -2009003,
-        OST_FlexPipeCurves = -2009004,
+        OST_FlexPipeCurves = -2004001,
     }
 }

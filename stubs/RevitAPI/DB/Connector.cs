@@ -29,15 +29,15 @@ namespace Autodesk.Revit.DB
         internal PipeSystemType LocalSystemType { get; set; } = PipeSystemType.UndefinedSystemType;
         public FlowDirectionType Direction { get; internal set; } = FlowDirectionType.Bidirectional;
 
-        /// <summary>Setting it moves the end of a pipe (connectors of family instances cannot be moved).</summary>
         public XYZ Origin
         {
             get => Owner is MEPCurve c ? c.ConnectorOrigin(Id) : ((FamilyInstance)Owner).GetTransform().OfPoint(LocalOrigin);
+            // Setting a pipe end's origin moves that end of the pipe, as in Revit.
             set
             {
-                if (!(Owner is MEPCurve c)) throw new Exceptions.InvalidOperationException("Only the connectors of MEP curves can be moved.");
-                var line = (LocationCurve)c.Location;
-                line.Curve = Id == 0 ? Line.CreateBound(value, line.Curve.GetEndPoint(1)) : Line.CreateBound(line.Curve.GetEndPoint(0), value);
+                var location = (LocationCurve)((MEPCurve)Owner).Location;
+                var other = location.Curve.GetEndPoint(1 - Id);
+                location.Curve = Id == 0 ? Line.CreateBound(value, other) : Line.CreateBound(other, value);
             }
         }
 

@@ -197,11 +197,11 @@ namespace Autodesk.Revit.DB
 
         public override string ToString() => GetType().Name + " " + Id + (string.IsNullOrEmpty(name) ? "" : " \"" + name + "\"");
 
-        /// <summary>Adds stored parameters written as in the model file (a family's instance parameters).</summary>
-        internal void AddStoredParameters(JObject parameters)
+        /// <summary>Adds the stored parameters of a JSON object's "parameters" (a family's instance parameters on a new instance).</summary>
+        internal void ReadInstanceParameters(JObject o)
         {
-            foreach (var p in parameters.Properties()) stored.Add(ReadParameter(p.Name, p.Value));
-            ResetParameters();
+            foreach (var p in ((JObject)o["parameters"]).Properties())
+                stored.Add(ReadParameter(p.Name, p.Value));
         }
     }
 }

@@ -3,11 +3,11 @@ namespace Autodesk.Revit.DB
 {
     public static class ElementTransformUtils
     {
-        /// <summary>Rotates the element about the axis by the angle (radians).</summary>
+        /// <summary>Turns the element about the axis by angle (radians).</summary>
         public static void RotateElement(Document document, ElementId elementId, Line axis, double angle) =>
             document.GetElement(elementId).Location.Rotate(axis, angle);
 
-        /// <summary>Moves the element by the vector.</summary>
+        /// <summary>Moves the element by the translation.</summary>
         public static void MoveElement(Document document, ElementId elementId, XYZ translation) =>
             document.GetElement(elementId).Location.Move(translation);
     }

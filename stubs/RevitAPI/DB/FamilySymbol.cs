@@ -37,7 +37,15 @@ namespace Autodesk.Revit.DB
             if (InstanceParameters != null) o["instanceParameters"] = InstanceParameters.DeepClone();
         }
 
-        /// <summary>The family's instance parameters with their defaults, as in the family file; each new instance gets them.</summary>
+        /// <summary>The instance parameters the family gives each placed instance (name to default value), as in the family file.</summary>
         internal JObject InstanceParameters { get; set; }
+
+        /// <summary>Gives a newly placed instance the family's instance parameters.</summary>
+        internal void AddInstanceParameters(FamilyInstance instance)
+        {
+            if (InstanceParameters == null) return;
+            var o = new JObject { ["parameters"] = InstanceParameters.DeepClone() };
+            instance.ReadInstanceParameters(o);
+        }
     }
 }
