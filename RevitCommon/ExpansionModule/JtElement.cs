@@ -28,8 +28,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The element's parameter of that name, or null.</summary>
         public static Parameter GetParameter(this Element element, string name) => element.LookupParameter(name);
 
-        /// <summary>The element's location point (null for elements placed along a curve).</summary>
-        public static XYZ GetPoint(this Element element) => (element.Location as LocationPoint)?.Point;
+        /// <summary>The element's location point (a room's or a family instance's point), or the middle of its location curve.</summary>
+        public static XYZ GetPoint(this Element element) =>
+            (element.Location as LocationPoint)?.Point ?? (element.Location as LocationCurve)?.Curve.Evaluate(0.5, true);
 
         /// <summary>The element's built-in parameter.</summary>
         public static Parameter GetParameter(this Element element, BuiltInParameter parameter) => element.get_Parameter(parameter);

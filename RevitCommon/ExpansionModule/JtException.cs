@@ -19,8 +19,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             TaskDialog.Show(title ?? "错误", exception.ExceptionMessage());
         }
 
-        /// <summary>The exception's message, after a heading when one is given.</summary>
+        /// <summary>The exception's message, headed by title when one is given.</summary>
         public static string ExceptionMessage(this Exception exception, string title) =>
-            string.IsNullOrEmpty(title) ? exception.ExceptionMessage() : title + "：" + exception.ExceptionMessage();
+            (string.IsNullOrEmpty(title) ? "" : title + Environment.NewLine) + exception.ExceptionMessage();
     }
 }

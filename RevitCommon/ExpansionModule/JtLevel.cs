@@ -10,6 +10,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Element> GetLevels(Document document) =>
             new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).Cast<Element>().ToList();
 
+        /// <summary>The next level above this one, or null for the top level.</summary>
+        public static Level GetTopLevel(Level level, Document document) =>
+            GetLevels(document).Cast<Level>().FirstOrDefault(l => l.Elevation > level.Elevation + 1e-9);
+
         /// <summary>The building's levels by floor, lowest first: each level under its own name.</summary>
         public static Dictionary<string, List<Level>> GetEntityLevels(this Document document) =>
             GetLevels(document).Cast<Level>().ToDictionary(l => l.Name, l => new List<Level> { l });

@@ -12,5 +12,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (!text.EndsWith("\n")) builder.AppendLine();
             return builder;
         }
+
+        /// <summary>Whether a room name names a bathroom (it holds "卫").</summary>
+        public static bool IsBathroom(this string roomName) => roomName.Contains("卫");
+
+        /// <summary>Whether a room name names a balcony (it holds "阳台").</summary>
+        public static bool IsBalcony(this string roomName) => roomName.Contains("阳台");
+
+        /// <summary>Whether a room name names a kitchen (it holds "厨").</summary>
+        public static bool IsKitchen(this string roomName) => roomName.Contains("厨");
     }
 }

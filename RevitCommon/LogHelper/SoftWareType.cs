@@ -12,6 +12,11 @@ namespace ObnoRex.RevitCommon.LogHelper
 
         public override string ToString() => Name;
 
+        public static SoftWareType Arch { get; } = new SoftWareType("Arch");
+        public static SoftWareType Creat { get; } = new SoftWareType("Creat");
+        public static SoftWareType Warm { get; } = new SoftWareType("Warm");
+        public static SoftWareType Water { get; } = new SoftWareType("Water");
+
         public static SoftWareType RevitModel { get; } = new SoftWareType("RevitModel");
         public static SoftWareType 日志文件 { get; } = new SoftWareType("日志文件");
         public static SoftWareType ResidentialWaterMonomer { get; } = new SoftWareType("ResidentialWaterMonomer");

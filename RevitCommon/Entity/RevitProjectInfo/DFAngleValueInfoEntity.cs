@@ -1,8 +1,10 @@
 namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
 {
-    /// <summary>What is stored on an angle valve or tap: the id of the fixture it serves.</summary>
+    /// <summary>What an angle valve is joined to, stored on the valve: the member (a collector tank) by id.</summary>
     public class DFAngleValueInfoEntity
     {
+        public string ElementId { get; set; }
         public string MemberId { get; set; }
+        public string MemberConId { get; set; }
     }
 }

@@ -1,15 +1,14 @@
 namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
 {
-    /// <summary>
-    /// The water settings of one house type of a unit, as the pre-treatment step stores them in the
-    /// model (XML-serialized by StoreDateInfoRepair): whether an indoor valve is installed.
-    /// </summary>
+    /// <summary>Which shaft (water room) serves a dwelling type of a unit, as the pre-treatment step stores it.</summary>
     public class DFWaterHouseTypeInfo
     {
-        /// <summary>The unit (单元信息).</summary>
+        public int waterRoomId { get; set; }
+
+        /// <summary>The unit (单元) the dwelling belongs to.</summary>
         public string entrance { get; set; }
 
-        /// <summary>The house type (户型信息).</summary>
+        /// <summary>The dwelling type (户型).</summary>
         public string houseType { get; set; }
 
         /// <summary>"安装" when the flat gets an indoor shut-off valve.</summary>

@@ -67,7 +67,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
             return builder.Finish();
         }
 
-        /// <summary>Fills the record with the one of type T stored on the element (left as it is when there is none).</summary>
+        /// <summary>Fills the record with the values of the record of its type stored on the element (left as it is when none is).</summary>
         public static void RevitDateGet<T>(Document document, ElementId elementId, T record)
         {
             var entity = document.GetElement(elementId)?.GetEntity(SchemaOf<T>());

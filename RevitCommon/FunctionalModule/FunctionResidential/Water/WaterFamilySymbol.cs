@@ -5,9 +5,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 {
     public static class WaterFamilySymbol
     {
-        /// <summary>The first family type of the category whose family name holds the name, or null.</summary>
+        /// <summary>The first type of the category whose family name holds the name, or null.</summary>
         public static FamilySymbol GetSymbolByCategory(Document document, BuiltInCategory category, string familyName) =>
-            new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).OfCategory(category).Cast<FamilySymbol>()
-                .FirstOrDefault(s => s.FamilyName.Contains(familyName));
+            new FilteredElementCollector(document).OfCategory(category).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().FirstOrDefault(s => s.FamilyName.Contains(familyName));
     }
 }

@@ -1,66 +1,119 @@
+using ObnoRex.RevitCommon.ExpansionModule;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
-using ObnoRex.RevitCommon.ExpansionModule;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 {
     public static class MEPCurveLinkUtils
     {
         /// <summary>
-        /// Tees a branch into a run: the run is broken where the branch's nearest end meets it;
-        /// mepCurve keeps the first part, newCurve gets the second, and the tee joins both parts
-        /// and the branch.
+        /// Joins a branch to the middle of a main with a tee: the main is cut where the branch's nearer end
+        /// meets it; mainCurve keeps the part from its start, newCurve gets the rest (a new pipe of the same
+        /// type, system and size), and the tee joins the two parts and the branch.
         /// </summary>
-        public static FamilyInstance NewTeeFitting(Document document, ref MEPCurve mepCurve, MEPCurve branch, ref MEPCurve newCurve)
+        public static FamilyInstance NewTeeFitting(Document document, ref MEPCurve mainCurve, MEPCurve branchCurve, ref MEPCurve newCurve)
         {
-            var line = mepCurve.GetCurve().GetLine();
-            var branchEnd = branch.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(c.Origin.GetProject(line))).First();
-            var point = branchEnd.Origin.GetProject(line);
-            newCurve = document.GetElement(PlumbingUtils.BreakCurve(document, mepCurve.Id, point)) as MEPCurve;
-            var first = mepCurve.ConnectorManager.Connectors.Cast<Connector>().First(c => c.Origin.IsEqual(point, 1e-6));
-            var second = newCurve.ConnectorManager.Connectors.Cast<Connector>().First(c => c.Origin.IsEqual(point, 1e-6));
-            return document.Create.NewTeeFitting(first, second, branchEnd);
+            var main = ((LocationCurve)mainCurve.Location).Curve;
+            XYZ a = main.GetEndPoint(0), b = main.GetEndPoint(1);
+            var branch = ((LocationCurve)branchCurve.Location).Curve;
+            var mainLine = Line.CreateBound(a, b);
+            var end = new[] { branch.GetEndPoint(0), branch.GetEndPoint(1) }.OrderBy(p => mainLine.Distance(p)).First();
+            var direction = (b - a).Normalize();
+            var cut = a + direction * (end - a).DotProduct(direction);
+            var pipe = (Pipe)mainCurve;
+            var systemTypeId = pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId();
+            var rest = Pipe.Create(document, systemTypeId, pipe.PipeType.Id, pipe.LevelId, cut, b);
+            rest.Diameter = pipe.Diameter;
+            var far = pipe.ConnectorManager.Lookup(1);
+            foreach (Connector other in far.AllRefs.Cast<Connector>().ToList())
+            {
+                far.DisconnectFrom(other);
+                rest.ConnectorManager.Lookup(1).ConnectTo(other);
+            }
+            ((LocationCurve)pipe.Location).Curve = Line.CreateBound(a, cut);
+            newCurve = rest;
+            var branchEnd = branchCurve.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(end)).First();
+            return document.Create.NewTeeFitting(pipe.ConnectorManager.Lookup(1), rest.ConnectorManager.Lookup(0), branchEnd);
         }
 
-        /// <summary>The two ends, one of each curve, that lie nearest each other.</summary>
-        private static (Connector, Connector) NearestEnds(MEPCurve curve1, MEPCurve curve2) =>
-            (from Connector a in curve1.ConnectorManager.Connectors
-             from Connector b in curve2.ConnectorManager.Connectors
-             orderby a.Origin.DistanceTo(b.Origin)
-             select (a, b)).First();
+        /// <summary>A tee joining the three pipes at the ends where they meet (the first two the run).</summary>
+        public static FamilyInstance NewTeeFittingAuto(MEPCurve run1, MEPCurve run2, MEPCurve branch)
+        {
+            var ends = new[] { run1, run2, branch }.Select(p => p.ConnectorManager.Connectors.Cast<Connector>()).ToList();
+            var meet = ends[0].SelectMany(a => ends[1].Select(b => (a, b))).OrderBy(x => x.a.Origin.DistanceTo(x.b.Origin)).First();
+            var third = ends[2].OrderBy(c => c.Origin.DistanceTo(meet.a.Origin)).First();
+            return run1.Document.Create.NewTeeFitting(meet.a, meet.b, third);
+        }
 
-        /// <summary>
-        /// Joins two curves with an elbow at their nearest ends (the ends are brought to where the
-        /// runs meet). The flag, false in every caller, changes nothing here.
-        /// </summary>
-        public static FamilyInstance NewElbowFitting(Document document, MEPCurve curve1, MEPCurve curve2, bool flag = false)
+        /// <summary>A tee from a branch to the middle of the main (see NewTeeFitting); count is set to the number of fittings made.</summary>
+        public static FamilyInstance NewTeeFittingAuto(MEPCurve mainCurve, MEPCurve branchCurve, ref MEPCurve newCurve, ref int count)
+        {
+            var tee = NewTeeFitting(mainCurve.Document, ref mainCurve, branchCurve, ref newCurve);
+            count = tee == null ? 0 : 1;
+            return tee;
+        }
+
+        /// <summary>An elbow between the two pipes at the ends where they come nearest.</summary>
+        public static FamilyInstance NewElbowFitting(Document document, MEPCurve curve1, MEPCurve curve2, bool trim)
         {
             var (a, b) = NearestEnds(curve1, curve2);
             return document.Create.NewElbowFitting(a, b);
         }
 
         /// <summary>
-        /// Joins two curves: curves in line are merged into the first (it is stretched over both and
-        /// takes the second's far connections; the second is deleted) and the first is returned;
-        /// other curves get an elbow, which is returned. The remaining flags and values, which the
-        /// callers leave at false and null, change nothing here.
+        /// Joins two pipes at their nearest ends (or at connector1/connector2 when given): pipes on one line become
+        /// one pipe (the first, stretched over both; the second is deleted and the first returned), others get an
+        /// elbow (returned). The remaining flags and the point are taken as the callers pass them (false, null).
         /// </summary>
-        public static Element ElowOrMerge(this MEPCurve curve1, MEPCurve curve2, bool flag1 = false, bool flag2 = false, object value1 = null, object value2 = null, object value3 = null, bool flag3 = false, bool flag4 = false)
+        public static Element ElowOrMerge(MEPCurve curve1, MEPCurve curve2, bool flag1 = false, bool flag2 = false, Connector connector1 = null, Connector connector2 = null, XYZ point = null, bool flag3 = false, bool flag4 = false)
         {
-            var document = curve1.Document;
-            Line line1 = curve1.GetCurve().GetLine(), line2 = curve2.GetCurve().GetLine();
-            var inLine = line1.Direction.CrossProduct(line2.Direction).GetLength() < 1e-6 && line1.Direction.CrossProduct(line2.GetEndPoint(0) - line1.GetEndPoint(0)).GetLength() < 1e-6;
-            if (!inLine) return NewElbowFitting(document, curve1, curve2);
-            var (near1, near2) = NearestEnds(curve1, curve2);
-            var far2 = curve2.ConnectorManager.Lookup(1 - near2.Id);
-            var links = far2.AllRefs.Cast<Connector>().ToList();
-            foreach (var c in links) far2.DisconnectFrom(c);
-            var farPoint = far2.Origin;
-            document.Delete(curve2.Id);
-            near1.Origin = farPoint;
-            foreach (var c in links) near1.ConnectTo(c);
-            return curve1;
+            var ends = NearestEnds(curve1, curve2);
+            Connector a = connector1 ?? ends.Item1, b = connector2 ?? ends.Item2;
+            Line l1 = curve1.GetCurve().GetLine(), l2 = curve2.GetCurve().GetLine();
+            if (l1.IsCollinear(l2, 1e-6))
+            {
+                var farA = l1.GetEndPoint(1 - a.Id);
+                var farB = l2.GetEndPoint(1 - b.Id);
+                var outer = curve2.ConnectorManager.Lookup(1 - b.Id).AllRefs.Cast<Connector>().ToList();
+                ((LocationCurve)curve1.Location).Curve = a.Id == 1 ? Line.CreateBound(farA, farB) : Line.CreateBound(farB, farA);
+                curve1.Document.Delete(curve2.Id);
+                foreach (var other in outer) if (other.Owner.IsValidObject) curve1.ConnectorManager.Lookup(a.Id).ConnectTo(other);
+                return curve1;
+            }
+            return curve1.Document.Create.NewElbowFitting(a, b);
+        }
+
+        /// <summary>
+        /// A cross where two branches (branch1, branch2, on one line across the main) meet the main's middle: the main
+        /// is cut there; mainCurve keeps its first part, newCurve gets the rest.
+        /// </summary>
+        public static FamilyInstance NewCrossFitting(Document document, ref MEPCurve mainCurve, MEPCurve branch1, MEPCurve branch2, ref MEPCurve newCurve)
+        {
+            MEPCurve rest = null;
+            var tee = NewTeeFitting(document, ref mainCurve, branch1, ref rest);
+            var teeEnds = tee.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Select(c => c.AllRefs.Cast<Connector>().First()).ToList();
+            document.Delete(tee.Id);
+            var point = teeEnds[0].Origin;
+            var end2 = branch2.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
+            newCurve = rest;
+            return document.Create.NewCrossFitting(teeEnds[0], teeEnds[1], teeEnds[2], end2);
+        }
+
+        private static (Connector, Connector) NearestEnds(MEPCurve curve1, MEPCurve curve2) =>
+            curve1.ConnectorManager.Connectors.Cast<Connector>().SelectMany(a => curve2.ConnectorManager.Connectors.Cast<Connector>().Select(b => (a, b)))
+                .OrderBy(x => x.a.Origin.DistanceTo(x.b.Origin)).First();
+
+        /// <summary>
+        /// A tee where three pipes meet: the run is the two whose ends meet (see the three-pipe NewTeeFittingAuto);
+        /// count is set to the number of fittings made.
+        /// </summary>
+        public static FamilyInstance NewTeeFittingAuto(Document document, ref MEPCurve curve1, ref MEPCurve curve2, ref MEPCurve curve3, ref int count)
+        {
+            // With no third curve, the second is teed into the middle of the first, which gets cut (see NewTeeFitting).
+            var tee = curve3 == null ? NewTeeFitting(document, ref curve1, curve2, ref curve3) : NewTeeFittingAuto(curve1, curve2, curve3);
+            count = tee == null ? 0 : 1;
+            return tee;
         }
 
         /// <summary>
@@ -75,27 +128,10 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             a.ConnectTo(b);
         }
 
-        /// <summary>
-        /// Tees two curves, finding which is the run: the one whose line the other's nearest end
-        /// meets (the refs are swapped when it is the second). newCurve gets the run's far part and
-        /// count goes up by one for the tee made.
-        /// </summary>
-        public static FamilyInstance NewTeeFittingAuto(Document document, ref MEPCurve curve1, ref MEPCurve curve2, ref MEPCurve newCurve, ref int count)
-        {
-            var line1 = curve1.GetCurve().GetLine();
-            var line2 = curve2.GetCurve().GetLine();
-            double d2on1 = curve2.ConnectorManager.Connectors.Cast<Connector>().Min(c => line1.Distance(c.Origin));
-            double d1on2 = curve1.ConnectorManager.Connectors.Cast<Connector>().Min(c => line2.Distance(c.Origin));
-            if (d1on2 < d2on1) { var t = curve1; curve1 = curve2; curve2 = t; }
-            var tee = NewTeeFitting(document, ref curve1, curve2, ref newCurve);
-            count++;
-            return tee;
-        }
-
         /// <summary>A cross where two curves pass through each other: both are broken at the crossing and joined by the cross.</summary>
         public static FamilyInstance NewCrossFitting(Document document, MEPCurve curve1, MEPCurve curve2)
         {
-            var at = curve1.GetCurve().GetLine().GetIntersectionPoint(curve2.GetCurve().GetLine(), 1e-6, true);
+            var at = curve1.GetCurve().GetLine().GetInterPoint(curve2.GetCurve().GetLine());
             var second1 = (MEPCurve)document.GetElement(PlumbingUtils.BreakCurve(document, curve1.Id, at));
             var second2 = (MEPCurve)document.GetElement(PlumbingUtils.BreakCurve(document, curve2.Id, at));
             Connector EndAt(MEPCurve c) => c.ConnectorManager.Connectors.Cast<Connector>().First(x => x.Origin.IsEqual(at, 1e-6));

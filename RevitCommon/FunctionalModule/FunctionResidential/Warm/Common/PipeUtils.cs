@@ -1,36 +1,43 @@
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Plumbing;
-using ObnoRex.RevitCommon.ExpansionModule;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 {
     public static class PipeUtils
     {
+        /// <summary>The pipe's first end that is not connected, or null.</summary>
+        public static Connector GetNoConnectedCon(MEPCurve pipe) => pipe.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault(c => !c.IsConnected);
+
+        /// <summary>The pipe type new heating pipes take: the first pipe type of the document.</summary>
+        public static Autodesk.Revit.DB.Plumbing.PipeType GetDefaultPipeType(Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(Autodesk.Revit.DB.Plumbing.PipeType)).Cast<Autodesk.Revit.DB.Plumbing.PipeType>().FirstOrDefault();
+
         /// <summary>
-        /// Puts an in-line valve into the pipe: the pipe is broken where the valve stands, each part is
-        /// brought to the valve connector on its side and, when connect, joined to it. Returns the part
-        /// beyond the valve (from the valve to the pipe's end).
+        /// Cuts the valve (a family instance with two connectors, placed on the pipe) into the pipe: the pipe is
+        /// cut at the valve's connectors, its first part joined to the connector nearer its start, a new pipe (of
+        /// the same type, system and size) from the other connector to the old end joined to the other. Returns the
+        /// new pipe. connectEnds false leaves the parts unconnected.
         /// </summary>
-        public static MEPCurve InsertHPipeValve(this Pipe pipe, Document document, FamilyInstance valve, bool connect)
+        public static MEPCurve InsertHPipeValve(this MEPCurve pipe, Document document, FamilyInstance valve, bool connectEnds)
         {
-            var line = pipe.GetCurve().GetLine();
-            var at = valve.GetPoint().GetProject(line);
-            var second = (Pipe)document.GetElement(PlumbingUtils.BreakCurve(document, pipe.Id, at));
-            var valveEnds = valve.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
-            var start = line.GetEndPoint(0);
-            var first = valveEnds.OrderBy(c => c.Origin.DistanceTo(start)).First();
-            var last = valveEnds.First(c => c != first);
-            var pipeEnd = pipe.ConnectorManager.Lookup(1);
-            var secondStart = second.ConnectorManager.Lookup(0);
-            pipeEnd.Origin = first.Origin;
-            secondStart.Origin = last.Origin;
-            if (connect)
+            var curve = ((LocationCurve)pipe.Location).Curve;
+            XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
+            var ends = valve.MEPModel.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(a)).ToList();
+            var far = pipe.ConnectorManager.Lookup(1);
+            var outer = far.AllRefs.Cast<Connector>().ToList();
+            foreach (var o in outer) far.DisconnectFrom(o);
+            var pipeType = (Autodesk.Revit.DB.Plumbing.Pipe)pipe;
+            var rest = Autodesk.Revit.DB.Plumbing.Pipe.Create(document, pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId(),
+                pipeType.PipeType.Id, pipe.LevelId, ends[ends.Count - 1].Origin, b);
+            rest.Diameter = pipe.Diameter;
+            ((LocationCurve)pipe.Location).Curve = Line.CreateBound(a, ends[0].Origin);
+            foreach (var o in outer) rest.ConnectorManager.Lookup(1).ConnectTo(o);
+            if (connectEnds)
             {
-                pipeEnd.ConnectTo(first);
-                secondStart.ConnectTo(last);
+                pipe.ConnectorManager.Lookup(1).ConnectTo(ends[0]);
+                rest.ConnectorManager.Lookup(0).ConnectTo(ends[ends.Count - 1]);
             }
-            return second;
+            return rest;
         }
     }
 }
