@@ -34,8 +34,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static string GetName(this Room room) => room.Name;
 
         /// <summary>
-        /// The ids of the elements the room holds: the family instances and pipes whose point (or curve middle)
-        /// lies in it.
+        /// The ids of the elements the room holds: the family instances (not drawn in a view) whose point lies
+        /// in it.
         /// </summary>
         public static List<ElementId> GetAllElements(this Room room, Document document) =>
             new FilteredElementCollector(document).WhereElementIsNotElementType().Where(e => e is FamilyInstance && !e.ViewSpecific && e.Location != null)
