@@ -51,8 +51,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var levelId = element is Level ? element.Id : element.LevelId;
             return viewPlans.FirstOrDefault(v => v.GenLevel != null && v.GenLevel.Id == levelId);
         }
+
     }
 }
+
 
 
 

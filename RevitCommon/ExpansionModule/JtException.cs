@@ -28,3 +28,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -54,3 +54,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

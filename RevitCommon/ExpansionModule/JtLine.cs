@@ -143,7 +143,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// lines are taken without ends. Null when they are parallel or, bound, do not meet
         /// within the tolerance (feet).
         /// </summary>
-        public static XYZ GetIntersectionPoint(this Line line, Line other, double tolerance, bool extended)
+        public static XYZ GetIntersectionPoint(this Line line, Line other, double tolerance, bool extended= false)
         {
             XYZ p = line.GetEndPoint(0), r = line.Direction.UniteZ(0), q = other.GetEndPoint(0), s = other.Direction.UniteZ(0);
             var cross = r.X * s.Y - r.Y * s.X;
@@ -328,6 +328,20 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return angle;
         }
 
+
+        public static Line UniteX(this Line line, double x = 0) => Line.CreateBound(line.GetEndPoint(0).UniteX(x), line.GetEndPoint(1).UniteX(x));
+        public static Line UniteY(this Line line, double y = 0) => Line.CreateBound(line.GetEndPoint(0).UniteY(y), line.GetEndPoint(1).UniteY(y));
+
+
+        /// <summary>Where the two lines cross in plan (at the first line's start height, or at z); null when they do not.</summary>
+        public static XYZ GetIntersectionPoint(this Line line1, Line line2, double z = double.NaN)
+        {
+            var p = GetInterPoint(line1.UniteZ(0), line2.UniteZ(0), false);
+            if (p == null) return null;
+            return p.UniteZ(double.IsNaN(z) ? line1.GetEndPoint(0).Z : z);
+        }
+
+
         /// <summary>
         /// Where two lines cross: on the lines extended when isExtend, else on the lines themselves.
         /// With a view, both lines are first flattened onto the view's plane (through the first
@@ -353,25 +367,18 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return results[0].XYZPoint;
         }
 
-        public static Line UniteX(this Line line, double x = 0) => Line.CreateBound(line.GetEndPoint(0).UniteX(x), line.GetEndPoint(1).UniteX(x));
-        public static Line UniteY(this Line line, double y = 0) => Line.CreateBound(line.GetEndPoint(0).UniteY(y), line.GetEndPoint(1).UniteY(y));
+        /// <summary>Whether the line runs vertically (along Z).</summary>
+        public static bool IsVCurve(this Line line) => line.Direction.CrossProduct(XYZ.BasisZ).GetLength() < 1e-6;
 
-        /// <summary>Whether two lines have the same ends (in either order).</summary>
-        public static bool IsEqual(this Line line1, Line line2, double tolerance = 1e-6)
+        private static Line FromPoint(Line line, XYZ point)
         {
-            XYZ a0 = line1.GetEndPoint(0), a1 = line1.GetEndPoint(1), b0 = line2.GetEndPoint(0), b1 = line2.GetEndPoint(1);
-            return (a0.IsEqual(b0, tolerance) && a1.IsEqual(b1, tolerance)) || (a0.IsEqual(b1, tolerance) && a1.IsEqual(b0, tolerance));
-        }
-
-        /// <summary>Where the two lines cross in plan (at the first line's start height, or at z); null when they do not.</summary>
-        public static XYZ GetIntersectionPoint(this Line line1, Line line2, double z = double.NaN)
-        {
-            var p = GetInterPoint(line1.UniteZ(0), line2.UniteZ(0), false);
-            if (p == null) return null;
-            return p.UniteZ(double.IsNaN(z) ? line1.GetEndPoint(0).Z : z);
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            var far = a.DistanceTo(point) > b.DistanceTo(point) ? a : b;
+            return far.DistanceTo(point) < 1e-6 ? line : Line.CreateBound(point, far);
         }
     }
 }
+
 
 
 

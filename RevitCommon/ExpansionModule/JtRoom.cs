@@ -59,7 +59,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>The rooms on any level that stand over or under the point (contain it in plan).</summary>
-        public static List<Room> GetVerticalRooms(Document document, XYZ point) =>
+        public static List<Room> GetVerticalRooms(this Document document, XYZ point) =>
             new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>()
                 .Where(r => r.Level != null && r.IsPointInRoom(point.UniteZ(r.Level.Elevation + 0.01))).ToList();
 
@@ -195,8 +195,15 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>A room for the heating, ventilation and air-conditioning plant (空调, 暖通, 新风).</summary>
         public static bool IsHVACRooms(this string name) => NameHas(name, "空调", "暖通", "新风");
         public static bool IsHVACRooms(this Room room) => room.Name.IsHVACRooms();
+
+        /// <summary>A wash-up room (盥洗室).</summary>
+        public static bool IsGxs(this Room room) => room.Name.Contains("盥洗");
+
+        /// <summary>A kitchen (厨房).</summary>
+        public static bool IsCf(this Room room) => room.Name.Contains("厨");
     }
 }
+
 
 
 

@@ -23,3 +23,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static bool IsKitchen(this string roomName) => roomName.Contains("厨");
     }
 }
+

@@ -50,3 +50,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -34,3 +34,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

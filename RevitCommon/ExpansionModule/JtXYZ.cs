@@ -232,3 +232,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -9,6 +9,7 @@ namespace ObnoRex.RevitCommon.LogHelper
 
         public static SoftWareType RevitArchitecture { get; } = new SoftWareType("RevitArchitecture");
         public static SoftWareType Revit { get; } = new SoftWareType("Revit");
+
         public override string ToString() => Name;
 
         public static SoftWareType Primary { get; } = new SoftWareType("Primary");
@@ -42,8 +43,14 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType RasService { get; } = new SoftWareType("RasService");
         public static SoftWareType RSTLCHK { get; } = new SoftWareType("RSTLCHK");
         public static SoftWareType 独立 { get; } = new SoftWareType("独立");
+
+        public static SoftWareType RevitModel { get; } = new SoftWareType("RevitModel");
+        public static SoftWareType 日志文件 { get; } = new SoftWareType("日志文件");
+        public static SoftWareType ResidentialWaterMonomer { get; } = new SoftWareType("ResidentialWaterMonomer");
+        public static SoftWareType BaseResidential { get; } = new SoftWareType("BaseResidential");
     }
 }
+
 
 
 

@@ -21,3 +21,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

@@ -37,8 +37,9 @@ namespace Autodesk.Revit.DB
         OST_TextNotes = -2000129,
         OST_StairsRuns = -2002001,
         OST_RoomSeparationLines = -2002002,
-        OST_FlexPipeCurves = -2011001    ,        OST_IOSModelGroups = -2008001,        OST_Dimensions = -2008002}
+        OST_FlexPipeCurves = -2011001    ,        OST_IOSModelGroups = -2008001,        OST_Dimensions = -2008002,        OST_Sheets = -2009002,        OST_Viewports = -2009003}
 }
+
 
 
 

@@ -52,5 +52,6 @@ namespace Autodesk.Revit.DB
         WALL_KEY_REF_PARAM = -1000145,
         CURVE_ELEM_LENGTH = -1000146,
         ELEM_FAMILY_PARAM = -1002001,
-    }
+        SHEET_NAME = -1009001,        ROOM_LEVEL_ID = -1009003    }
 }
+

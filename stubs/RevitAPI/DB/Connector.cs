@@ -98,3 +98,4 @@ namespace Autodesk.Revit.DB
     }
 }
 
+

@@ -238,3 +238,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

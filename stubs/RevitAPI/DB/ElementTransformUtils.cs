@@ -69,3 +69,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

@@ -43,3 +43,4 @@ namespace Autodesk.Revit.DB
 }
 
 
+

@@ -164,3 +164,4 @@ namespace Autodesk.Revit.DB
 }
 
 
+

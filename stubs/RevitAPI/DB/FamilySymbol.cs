@@ -61,3 +61,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

@@ -42,5 +42,9 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public FilteredElementCollector WhereElementIsViewIndependent() { items = items.Where(e => !e.ViewSpecific); return this; }
+
+        /// <summary>Keeps the elements owned by the view (view-specific elements drawn in it).</summary>
+        public FilteredElementCollector OwnedByView(ElementId viewId) { items = items.Where(e => e.OwnerViewId == viewId); return this; }
     }
 }
+

@@ -18,5 +18,18 @@ namespace Autodesk.Revit.DB
 
         protected internal override void Read(JObject o) { base.Read(o); members = ((o["members"] as JArray) ?? new JArray()).Select(i => new ElementId((int)i)).ToList(); }
         protected internal override void Write(JObject o) { base.Write(o); o["members"] = new JArray(members.Select(i => i.IntegerValue)); }
+        internal readonly List<ElementId> MemberIds = new List<ElementId>();
+
+        protected internal override BoundingBoxXYZ GetBox()
+        {
+            var boxes = MemberIds.Select(id => Document.GetElement(id)?.get_BoundingBox(null)).Where(b => b != null).ToList();
+            if (boxes.Count == 0) return null;
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(boxes.Min(b => b.Min.X), boxes.Min(b => b.Min.Y), boxes.Min(b => b.Min.Z)),
+                Max = new XYZ(boxes.Max(b => b.Max.X), boxes.Max(b => b.Max.Y), boxes.Max(b => b.Max.Z))
+            };
+        }
     }
 }
+

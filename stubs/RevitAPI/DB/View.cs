@@ -156,3 +156,4 @@ namespace Autodesk.Revit.DB
 }
 
 
+

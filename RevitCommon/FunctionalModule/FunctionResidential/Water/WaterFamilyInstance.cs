@@ -55,3 +55,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
 
 
+

@@ -20,3 +20,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
 
 
+

@@ -73,7 +73,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             new FilteredElementCollector(document).OfClass(typeof(PipingSystemType)).Cast<PipingSystemType>().FirstOrDefault(t => t.Name.Contains(name));
 
         /// <summary>Moves the pipe's end that lies at (or nearest) the point from to the point to.</summary>
-        public static void MovePipeCon(MEPCurve pipe, XYZ from, XYZ to)
+        public static void MovePipeCon(this MEPCurve pipe, XYZ from, XYZ to)
         {
             var location = (LocationCurve)pipe.Location;
             var curve = location.Curve;
@@ -224,7 +224,30 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         /// <summary>Whether the pipe is one of the list (by id).</summary>
         public static bool IsExit(Pipe pipe, List<Pipe> pipes) => pipe != null && pipes.Exists(p => p.Id.IntegerValue == pipe.Id.IntegerValue);
+
+        /// <summary>Whether the element is still in the document (not deleted or undone).</summary>
+        public static bool IsValid(this Element element, Document document) =>
+            element != null && element.IsValidObject && document.GetElement(element.Id) != null;
+
+        /// <summary>
+        /// A tee where three pipes end at one point: the two that run in line are the run, the third
+        /// is the branch.
+        /// </summary>
+        public static FamilyInstance NewTeeFitting(Document document, List<MEPCurve> pipes)
+        {
+            var ends = pipes.Select(p => p.ConnectorManager.Connectors.Cast<Connector>()
+                .OrderBy(c => pipes.Where(o => o != p).Min(o => o.GetCurve().Distance(c.Origin))).First()).ToList();
+            for (int i = 0; i < 3; i++)
+                for (int j = i + 1; j < 3; j++)
+                    if (ends[i].CoordinateSystem.BasisZ.CrossProduct(ends[j].CoordinateSystem.BasisZ).GetLength() < 1e-6)
+                        return document.Create.NewTeeFitting(ends[i], ends[j], ends[3 - i - j]);
+            return null;
+        }
+
+        /// <summary>The abbreviation of the pipe's system type.</summary>
+        public static string GetMepSystemAbbreviate(this MEPCurve pipe, Document document) => pipe.GetMepSystemType(document)?.Abbreviation ?? "";
     }
 }
+
 
 

@@ -30,3 +30,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 }
 
 
+

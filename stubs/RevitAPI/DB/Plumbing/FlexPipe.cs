@@ -22,3 +22,4 @@ namespace Autodesk.Revit.DB.Plumbing
     }
 }
 
+

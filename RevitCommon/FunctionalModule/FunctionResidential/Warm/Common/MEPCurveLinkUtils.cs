@@ -102,6 +102,29 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             count = tee == null ? 0 : 1;
             return tee;
         }
+
+        /// <summary>
+        /// Joins the second curve to the first end to end: the second's nearest end is brought onto the
+        /// first's nearest end and the two are connected. The flag, false in every caller, changes
+        /// nothing here.
+        /// </summary>
+        public static void ConnectToMEPCurve(Document document, MEPCurve curve1, MEPCurve curve2, bool flag = false)
+        {
+            var (a, b) = NearestEnds(curve1, curve2);
+            b.Origin = a.Origin;
+            a.ConnectTo(b);
+        }
+
+        /// <summary>A cross where two curves pass through each other: both are broken at the crossing and joined by the cross.</summary>
+        public static FamilyInstance NewCrossFitting(Document document, MEPCurve curve1, MEPCurve curve2)
+        {
+            var at = curve1.GetCurve().GetLine().GetInterPoint(curve2.GetCurve().GetLine());
+            var second1 = (MEPCurve)document.GetElement(PlumbingUtils.BreakCurve(document, curve1.Id, at));
+            var second2 = (MEPCurve)document.GetElement(PlumbingUtils.BreakCurve(document, curve2.Id, at));
+            Connector EndAt(MEPCurve c) => c.ConnectorManager.Connectors.Cast<Connector>().First(x => x.Origin.IsEqual(at, 1e-6));
+            return document.Create.NewCrossFitting(EndAt(curve1), EndAt(second1), EndAt(curve2), EndAt(second2));
+        }
     }
 }
+
 

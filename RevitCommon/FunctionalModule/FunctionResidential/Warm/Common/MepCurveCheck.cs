@@ -19,5 +19,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             XYZ a = c.GetEndPoint(0), b = c.GetEndPoint(1);
             return System.Math.Abs(a.X - b.X) < 1e-6 && System.Math.Abs(a.Y - b.Y) < 1e-6;
         }
+
+        /// <summary>Whether a pipe runs level (as IsHorizontal_Kz).</summary>
+        public static bool IsHorizontal(MEPCurve mepCurve) => mepCurve.IsHorizontal_Kz();
     }
 }
+

@@ -41,7 +41,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         /// the same type, system and size) from the other connector to the old end joined to the other. Returns the
         /// new pipe. connectEnds false leaves the parts unconnected.
         /// </summary>
-        public static MEPCurve InsertHPipeValve(MEPCurve pipe, Document document, FamilyInstance valve, bool connectEnds)
+        public static MEPCurve InsertHPipeValve(this MEPCurve pipe, Document document, FamilyInstance valve, bool connectEnds)
         {
             var curve = ((LocationCurve)pipe.Location).Curve;
             XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
@@ -64,4 +64,5 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         }
     }
 }
+
 

@@ -11,3 +11,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
     }
 }
 
+
