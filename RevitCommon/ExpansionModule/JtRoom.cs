@@ -8,7 +8,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     public static class JtRoom
     {
         /// <summary>The placed rooms (those with an area) that the plan shows.</summary>
-        public static List<Room> GetRooms(Document document, ViewPlan viewPlan) =>
+        public static List<Room> GetRooms(this Document document, ViewPlan viewPlan) =>
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
+
+        /// <summary>The room's boundary loops, each a list of curves.</summary>
+        public static List<List<Curve>> GetCurve(this Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.GetCurve()).ToList()).ToList();
+
+        /// <summary>Whether the room is a balcony (its name says 阳台).</summary>
+        public static bool IsBalcony(this Room room) => room.Name.Contains("阳台");
     }
 }

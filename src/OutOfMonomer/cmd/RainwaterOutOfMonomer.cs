@@ -298,7 +298,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 if (centerPointP.IsInPolygon(curvesSubSplit))
                 {
                     line = Line.CreateBound(centerPointP, intersectPoint);
-                    line.Extend(JtUnitConversion.MmToFoot(500), 1);
+                    line = line.Extend(JtUnitConversion.MmToFoot(500), 1);
                 }
                 else
                 {
@@ -309,7 +309,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     XYZ vector = line.Direction;
                     XYZ point = centerPointP + JtUnitConversion.MmToFoot(600) * vector;
                     line=Line.CreateBound(point, centerPointP);
-                    line.Extend(JtUnitConversion.MmToFoot(500), 1);
+                    line = line.Extend(JtUnitConversion.MmToFoot(500), 1);
                 }
                 
                 using (Transaction tx = new Transaction(Doc, "创建管道与弯头"))

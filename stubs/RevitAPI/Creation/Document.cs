@@ -1,5 +1,6 @@
 // Stand-in for the Revit API (Autodesk.Revit.Creation): Document, whose creation calls add elements to the in-memory model.
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.Creation
@@ -34,6 +35,66 @@ namespace Autodesk.Revit.Creation
             document.AddElement(instance);
             instance.LevelId = levelId;
             return instance;
+        }
+
+        public DetailCurve NewDetailCurve(View view, Curve geometryCurve) =>
+            CurveElement.Make(document, new DetailCurve(), geometryCurve, view.Id);
+
+        /// <summary>Room-separation lines on the plan's level; rooms placed on that level are bounded by them.</summary>
+        public ModelCurveArray NewRoomBoundaryLines(SketchPlane sketchPlane, CurveArray curves, View view)
+        {
+            var result = new ModelCurveArray();
+            foreach (Curve c in curves)
+            {
+                var line = CurveElement.Make(document, new ModelCurve { CategoryValue = BuiltInCategory.OST_RoomSeparationLines }, c, ElementId.InvalidElementId);
+                line.LevelId = view.LevelId;
+                result.Append(line);
+            }
+            return result;
+        }
+
+        /// <summary>A room at a point of a level, bounded by the smallest loop of room-separation lines on that level around the point.</summary>
+        public Room NewRoom(Level level, UV point)
+        {
+            var room = new Room();
+            var loop = RoomLoops.Around(document, level, new XYZ(point.U, point.V, level.Elevation));
+            document.AddElement(room);
+            room.LevelId = level.Id;
+            room.Name = "房间";
+            if (loop != null) room.Loops.Add(loop);
+            return room;
+        }
+
+        /// <summary>
+        /// An elbow (the curve type's Elbow) where the two runs' lines meet; the runs are drawn to
+        /// that point and connected to the elbow's two connectors.
+        /// </summary>
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
+        {
+            if (!(connector1.Owner is MEPCurve a) || !(connector2.Owner is MEPCurve b))
+                throw new Exceptions.InvalidOperationException("An elbow joins two pipes.");
+            var symbol = (document.GetElement(a.GetTypeId()) as MEPCurveType)?.Elbow
+                ?? throw new Exceptions.InvalidOperationException("The pipe type has no elbow.");
+            Line la = (Line)a.Curve, lb = (Line)b.Curve;
+            XYZ da = la.Direction, db = lb.Direction, w = la.GetEndPoint(0) - lb.GetEndPoint(0);
+            double ab = da.DotProduct(db), den = 1 - ab * ab;
+            if (den < 1e-9) throw new Exceptions.InvalidOperationException("The pipes are parallel.");
+            double s = (ab * db.DotProduct(w) - da.DotProduct(w)) / den, t = (db.DotProduct(w) - ab * da.DotProduct(w)) / den;
+            var point = (la.GetEndPoint(0) + da * s + lb.GetEndPoint(0) + db * t) / 2;
+            if (!symbol.IsActive) symbol.Activate();
+            var elbow = Place(point, symbol, a.LevelId, ElementId.InvalidElementId);
+            foreach (var (pipe, end) in new[] { (a, connector1.Id), (b, connector2.Id) })
+            {
+                var other = pipe.Curve.GetEndPoint(1 - end);
+                ((LocationCurve)pipe.Location).Curve = end == 0 ? Line.CreateBound(point, other) : Line.CreateBound(other, point);
+            }
+            var ends = elbow.MEPModel?.ConnectorManager;
+            if (ends != null && ends.Connectors.Size >= 2)
+            {
+                connector1.ConnectTo(ends.Lookup(0));
+                connector2.ConnectTo(ends.Lookup(1));
+            }
+            return elbow;
         }
     }
 }

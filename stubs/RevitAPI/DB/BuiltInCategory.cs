@@ -35,5 +35,6 @@ namespace Autodesk.Revit.DB
         OST_Windows = -2000127,
         OST_ProjectInformation = -2000128,
         OST_TextNotes = -2000129,
+        OST_RoomSeparationLines = -2010001,
     }
 }

@@ -51,5 +51,8 @@ namespace Autodesk.Revit.DB
         WALL_ATTR_WIDTH_PARAM = -1000144,
         WALL_KEY_REF_PARAM = -1000145,
         CURVE_ELEM_LENGTH = -1000146,
+        TEXT_WIDTH_SCALE = -1010001,
+        TEXT_BACKGROUND = -1010002,
+        LINE_COLOR = -1010003,
     }
 }

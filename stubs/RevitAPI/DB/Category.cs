@@ -28,5 +28,34 @@ namespace Autodesk.Revit.DB
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => Of(categoryId);
         public static Category GetCategory(Document document, ElementId categoryId) => Of((BuiltInCategory)categoryId.IntegerValue);
+
+        // ---- line styles: subcategories of Lines, each held by its GraphicsStyle element ----
+
+        private GraphicsStyle style;
+
+        private Category(GraphicsStyle style)
+        {
+            this.style = style;
+            BuiltInCategory = BuiltInCategory.OST_Lines;
+            Id = style.Id;
+            LineColor = style.LineColor;
+        }
+
+        internal static Category Sub(GraphicsStyle style) => new Category(style);
+
+        public Category Parent => style == null ? null : Of(BuiltInCategory.OST_Lines);
+
+        public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType)
+        {
+            if (style != null) style.LineWeight = lineWeight;
+        }
+
+        /// <summary>The style of a line subcategory, with the colour set on this category.</summary>
+        public GraphicsStyle GetGraphicsStyle(GraphicsStyleType graphicsStyleType)
+        {
+            if (style != null && (style.LineColor.Red != LineColor.Red || style.LineColor.Green != LineColor.Green || style.LineColor.Blue != LineColor.Blue))
+                style.LineColor = LineColor;
+            return style;
+        }
     }
 }

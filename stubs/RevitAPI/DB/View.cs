@@ -72,5 +72,8 @@ namespace Autodesk.Revit.DB
             if (!Origin.IsZeroLength()) o["origin"] = ModelJson.Write(Origin);
             if (hidden.Count > 0) o["hidden"] = new JArray(hidden.OrderBy(i => i));
         }
+
+        /// <summary>The work plane of a plan: horizontal at its level; null for views without a level.</summary>
+        public SketchPlane SketchPlane => GenLevel == null ? null : new SketchPlane { Document = Document, LevelId = LevelId };
     }
 }

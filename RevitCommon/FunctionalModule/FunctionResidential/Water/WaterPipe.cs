@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Plumbing;
@@ -26,5 +27,41 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         private static Curve UniteCurveZ0(this Curve curve) =>
             curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -curve.GetEndPoint(0).Z)));
+
+        /// <summary>The pipe's type.</summary>
+        public static MEPCurveType GetMEPCurveType(this MEPCurve pipe, Document document) => document.GetElement(pipe.GetTypeId()) as MEPCurveType;
+
+        /// <summary>The pipe's system type.</summary>
+        public static MEPSystemType GetMepSystemType(this MEPCurve pipe, Document document) =>
+            document.GetElement(pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId()) as MEPSystemType;
+
+        /// <summary>Sets the pipe's diameter (feet).</summary>
+        public static void UpdateMepCurveDiameter(this MEPCurve pipe, double diameter) =>
+            pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(diameter);
+
+        /// <summary>
+        /// An elbow joining the two pipes at their nearest ends; null, with the reason in the
+        /// messages, when Revit cannot make it.
+        /// </summary>
+        public static FamilyInstance CreateElbowInstance(Document document, MEPCurve pipe1, MEPCurve pipe2, out StringBuilder catchMessage, out StringBuilder userMessage)
+        {
+            catchMessage = new StringBuilder();
+            userMessage = new StringBuilder();
+            Connector best1 = null, best2 = null;
+            double distance = double.MaxValue;
+            foreach (Connector c1 in pipe1.ConnectorManager.Connectors)
+                foreach (Connector c2 in pipe2.ConnectorManager.Connectors)
+                    if (c1.Origin.DistanceTo(c2.Origin) < distance) { distance = c1.Origin.DistanceTo(c2.Origin); best1 = c1; best2 = c2; }
+            try
+            {
+                return document.Create.NewElbowFitting(best1, best2);
+            }
+            catch (System.Exception e)
+            {
+                catchMessage.AppendLine(e.ToString());
+                userMessage.AppendLine("管道" + pipe1.Id + "与管道" + pipe2.Id + "之间无法生成弯头");
+                return null;
+            }
+        }
     }
 }

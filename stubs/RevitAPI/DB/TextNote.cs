@@ -1,0 +1,38 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): TextNote, plain, for running the add-in outside Revit.
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A text note in one view: its text at a point, in a text type.</summary>
+    public class TextNote : Element
+    {
+        private string text = "";
+
+        protected internal TextNote() { CategoryValue = BuiltInCategory.OST_TextNotes; }
+
+        public string Text { get => text; set { Touch(); text = value ?? ""; } }
+        public XYZ Coord => (Location as LocationPoint)?.Point;
+        public TextNoteType TextNoteType => Document?.GetElement(TypeId) as TextNoteType;
+        public TextNoteType Symbol => TextNoteType;
+
+        /// <summary>Height of the text on paper (feet): the type's text size a line.</summary>
+        public double Height => (TextNoteType?.TextSize ?? 0) * (text.Split('\n').Length);
+
+        public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, ElementId typeId)
+        {
+            if (!(document.GetElement(typeId) is TextNoteType)) throw new Exceptions.ArgumentException("typeId is not a text type.");
+            var note = new TextNote { text = text ?? "", TypeId = typeId, OwnerViewId = viewId };
+            note.Location = new LocationPoint(note, position, 0);
+            return document.AddElement(note);
+        }
+
+        protected internal override void AddBuiltInParameters(List<Parameter> list)
+        {
+            base.AddBuiltInParameters(list);
+        }
+
+        protected internal override void Read(JObject o) { base.Read(o); text = (string)o["text"] ?? ""; }
+        protected internal override void Write(JObject o) { base.Write(o); o["text"] = text; }
+    }
+}
