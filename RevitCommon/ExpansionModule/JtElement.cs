@@ -27,5 +27,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The element's parameter of that name, or null.</summary>
         public static Parameter GetParameter(this Element element, string name) => element.LookupParameter(name);
+
+        /// <summary>The element's location point (null for elements along a curve).</summary>
+        public static XYZ GetPoint(this Element element) => (element.Location as LocationPoint)?.Point;
     }
 }

@@ -18,5 +18,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         {
             TaskDialog.Show(title ?? "错误", exception.ExceptionMessage());
         }
+
+        /// <summary>The exception's message and stack, after a title when one is given.</summary>
+        public static string ExceptionMessage(this Exception exception, string title) =>
+            (string.IsNullOrEmpty(title) ? "" : title + "\n") + exception.ExceptionMessage();
     }
 }

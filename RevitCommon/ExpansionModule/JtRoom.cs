@@ -17,5 +17,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the room is a balcony (its name says 阳台).</summary>
         public static bool IsBalcony(this Room room) => room.Name.Contains("阳台");
+
+        /// <summary>Whether the room is a plumbing shaft (its name says 管井 or 水井).</summary>
+        public static bool IsPlumbingWell(this Room room) => room.Name.Contains("管井") || room.Name.Contains("水井");
+
+        /// <summary>Whether the point lies in the room in plan, whatever its height.</summary>
+        public static bool IsPointInRoomZ(this Room room, XYZ point) =>
+            room.IsPointInRoom(new XYZ(point.X, point.Y, (room.Level?.Elevation ?? 0) + 1 / 304.8));
     }
 }

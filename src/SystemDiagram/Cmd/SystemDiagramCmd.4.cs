@@ -19,7 +19,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
         public void CreateSewageRiser() 
         {
             //通气帽集合
-            var ventilationCap = Doc.JtFilter().GetElementsByClassAndCategory<FamilyInstance>(BuiltInCategory.OST_PipeAccessory)
+            var ventilationCap = Doc.GetElementsByClassAndCategory<FamilyInstance>(BuiltInCategory.OST_PipeAccessory)
                 .Where(x => x.Symbol.FamilyName.Contains("通气帽")).ToList();
             // This runs before the transaction below is started.
             CommonUtil.AddParameter(Doc, UIDoc, ventilationCap, "污水", out errorMessage);
@@ -27,13 +27,13 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
             {
                 transaction.Start();
                 //通气帽注释族
-                var ventilationCapAnnotationFamilies = Doc.JtFilter().GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID)
+                var ventilationCapAnnotationFamilies = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID)
                     .Where(x => x.Name.Equals("通气帽-注释族")).ToList();
                 //地漏注释族
-                var drainAnnotationFamilies = Doc.JtFilter().GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID)
+                var drainAnnotationFamilies = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID)
                     .Where(x => x.Name.Equals("地漏-注释族")).ToList();
                 //管道延伸波浪线注释族
-                var pipeAnnotationFamilies = Doc.JtFilter().GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID)
+                var pipeAnnotationFamilies = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID)
                     .Where(x => x.Name.Equals("管道延伸波浪线-注释族-DF")).ToList();
                 //注释族
                 Family ventilationCapFamily = null;

@@ -92,7 +92,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
             {
                 // Any failure is only shown in a dialog, and the command still returns success.
                 // Transactions that already committed stay in place.
-                TaskDialog.Show(e.ToString());
+                TaskDialog.Show("提示", e.ToString());
             }
             return Result.Succeeded;
         }

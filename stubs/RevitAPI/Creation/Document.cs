@@ -96,5 +96,23 @@ namespace Autodesk.Revit.Creation
             }
             return elbow;
         }
+
+        /// <summary>An instance drawn in the view only (an annotation symbol for annotation families).</summary>
+        public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView)
+        {
+            if (!symbol.IsActive) throw new Exceptions.ArgumentException("The symbol is not active.");
+            var category = symbol.Family?.CategoryValue ?? symbol.CategoryValue;
+            var instance = category == BuiltInCategory.OST_GenericAnnotation ? new AnnotationSymbol() : new FamilyInstance();
+            instance.Location = new LocationPoint(instance, origin, 0);
+            instance.TypeId = symbol.Id;
+            instance.CategoryValue = category;
+            instance.Name = symbol.Name;
+            instance.OwnerViewId = specView.Id;
+            instance.MakeConnectors(symbol.ConnectorDefinitions);
+            return document.AddElement(instance);
+        }
+
+        public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType) =>
+            Dimension.Make(document, view, line, references, dimensionType);
     }
 }

@@ -36,5 +36,7 @@ namespace Autodesk.Revit.DB
         OST_ProjectInformation = -2000128,
         OST_TextNotes = -2000129,
         OST_RoomSeparationLines = -2010001,
+        OST_Dimensions = -2010002,
+        OST_FlexPipeCurves = -2010003,
     }
 }

@@ -8,5 +8,11 @@ namespace Autodesk.Revit.DB
             var e = document.GetElement(elementToMove) ?? throw new Exceptions.ArgumentException("The element does not exist in the document.");
             e.Location?.Move(translation);
         }
+
+        public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle)
+        {
+            var e = document.GetElement(elementToRotate) ?? throw new Exceptions.ArgumentException("The element does not exist in the document.");
+            e.Location?.Rotate(axis, angle);
+        }
     }
 }

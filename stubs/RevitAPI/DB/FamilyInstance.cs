@@ -128,5 +128,8 @@ namespace Autodesk.Revit.DB
             foreach (var c in connectors) foreach (Connector other in c.AllRefs) c.DisconnectFrom(other);
             return Document.Elements.OfType<FamilyInstance>().Where(i => i.HostId == Id).ToList();
         }
+
+        /// <summary>The instance's references of a kind: here its insertion point.</summary>
+        public IList<Reference> GetReferences(FamilyInstanceReferenceType referenceType) => new List<Reference> { new Reference(Id, Point) };
     }
 }

@@ -34,5 +34,8 @@ namespace Autodesk.Revit.DB
 
         protected internal override void Read(JObject o) { base.Read(o); text = (string)o["text"] ?? ""; }
         protected internal override void Write(JObject o) { base.Write(o); o["text"] = text; }
+
+        /// <summary>The direction the text runs (turned with the note).</summary>
+        public XYZ BaseDirection => Transform.CreateRotation(XYZ.BasisZ, (Location as LocationPoint)?.Rotation ?? 0).OfVector(XYZ.BasisX);
     }
 }
