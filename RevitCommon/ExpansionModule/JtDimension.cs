@@ -18,7 +18,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 message.AppendLine("文档中没有尺寸标注类型");
                 return null;
             }
-            return (DimensionType)types[0].Duplicate("DF_尺寸标注");
+            // Opens its own transaction when called outside one.
+            var transaction = document.IsModifiable ? null : new Transaction(document, "创建尺寸标注类型");
+            transaction?.Start();
+            type = (DimensionType)types[0].Duplicate("DF_尺寸标注");
+            transaction?.Commit();
+            return type;
         }
     }
 }

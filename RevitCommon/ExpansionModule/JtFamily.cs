@@ -15,12 +15,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             message = new StringBuilder();
             var family = new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().FirstOrDefault(f => f.Name == familyName);
             if (family != null) return family;
+            // Opens its own transaction when called outside one.
+            var transaction = document.IsModifiable ? null : new Transaction(document, "载入族");
+            transaction?.Start();
             try
             {
                 document.LoadFamily(path, out family);
+                transaction?.Commit();
             }
             catch (System.Exception e)
             {
+                transaction?.RollBack();
                 message.AppendLine("族" + familyName + "载入失败：" + e.Message);
             }
             return family;

@@ -34,14 +34,24 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 message.AppendLine("文档中没有文字类型");
                 return null;
             }
+            // Opens its own transaction when called outside one.
+            var transaction = document.IsModifiable ? null : new Transaction(document, "创建文字类型");
+            transaction?.Start();
             type = (TextNoteType)types[0].Duplicate(name);
             type.get_Parameter(BuiltInParameter.TEXT_SIZE).Set(textSizeMm / 304.8);
             type.get_Parameter(BuiltInParameter.TEXT_FONT).Set(FontName(font));
+            transaction?.Commit();
             return type;
         }
 
-        /// <summary>A text note in the view at the point, in the text type.</summary>
-        public static TextNote CreateCenterTextNode(Document document, XYZ point, string text, View view, TextNoteType textNoteType) =>
-            TextNote.Create(document, view.Id, point, text, textNoteType.Id);
+        /// <summary>A text note in the view at the point, in the text type (in its own transaction when called outside one).</summary>
+        public static TextNote CreateCenterTextNode(Document document, XYZ point, string text, View view, TextNoteType textNoteType)
+        {
+            var transaction = document.IsModifiable ? null : new Transaction(document, "创建文字");
+            transaction?.Start();
+            var note = TextNote.Create(document, view.Id, point, text, textNoteType.Id);
+            transaction?.Commit();
+            return note;
+        }
     }
 }

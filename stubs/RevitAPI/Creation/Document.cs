@@ -34,6 +34,7 @@ namespace Autodesk.Revit.Creation
             instance.MakeConnectors(symbol.ConnectorDefinitions);
             document.AddElement(instance);
             instance.LevelId = levelId;
+            symbol.AddInstanceParameters(instance);
             return instance;
         }
 
@@ -100,7 +101,6 @@ namespace Autodesk.Revit.Creation
         /// <summary>An instance drawn in the view only (an annotation symbol for annotation families).</summary>
         public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView)
         {
-            if (!symbol.IsActive) throw new Exceptions.ArgumentException("The symbol is not active.");
             var category = symbol.Family?.CategoryValue ?? symbol.CategoryValue;
             var instance = category == BuiltInCategory.OST_GenericAnnotation ? new AnnotationSymbol() : new FamilyInstance();
             instance.Location = new LocationPoint(instance, origin, 0);
@@ -109,7 +109,9 @@ namespace Autodesk.Revit.Creation
             instance.Name = symbol.Name;
             instance.OwnerViewId = specView.Id;
             instance.MakeConnectors(symbol.ConnectorDefinitions);
-            return document.AddElement(instance);
+            document.AddElement(instance);
+            symbol.AddInstanceParameters(instance);
+            return instance;
         }
 
         public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType) =>

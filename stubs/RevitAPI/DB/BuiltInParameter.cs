@@ -54,5 +54,6 @@ namespace Autodesk.Revit.DB
         TEXT_WIDTH_SCALE = -1010001,
         TEXT_BACKGROUND = -1010002,
         LINE_COLOR = -1010003,
+        TEXT_BOX_VISIBILITY = -1010004,
     }
 }

@@ -31,7 +31,8 @@ namespace Autodesk.Revit.DB
                 var def = new JObject
                 {
                     ["name"] = t["name"], ["category"] = family.CategoryValue.ToString(), ["family"] = family.Id.IntegerValue,
-                    ["parameters"] = t["parameters"], ["connectors"] = t["connectors"] ?? o["connectors"]
+                    ["parameters"] = t["parameters"], ["connectors"] = t["connectors"] ?? o["connectors"],
+                    ["instanceParameters"] = t["instanceParameters"] ?? o["instanceParameters"]
                 };
                 symbol.Read(def);
                 doc.AddElement(symbol);

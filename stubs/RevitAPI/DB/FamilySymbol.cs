@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
             FamilyId = ModelJson.Id(o["family"]);
             ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
             active = (bool?)o["active"] ?? false;
+            InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone() ?? new JObject();
         }
 
         protected internal override void Write(JObject o)
@@ -33,6 +34,19 @@ namespace Autodesk.Revit.DB
             o["family"] = FamilyId.IntegerValue;
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
+            if (InstanceParameters.Count > 0) o["instanceParameters"] = InstanceParameters.DeepClone();
+        }
+
+        /// <summary>The family's instance parameters with their defaults (name to value), as in the family file.</summary>
+        internal JObject InstanceParameters { get; set; } = new JObject();
+
+        /// <summary>Gives a new instance the family's instance parameters.</summary>
+        internal void AddInstanceParameters(Element instance)
+        {
+            foreach (var p in InstanceParameters.Properties())
+                if (instance.LookupParameter(p.Name) == null)
+                    instance.AddParameter(p.Name, p.Value.Type == JTokenType.String ? StorageType.String : StorageType.Double,
+                        p.Value.Type == JTokenType.String ? (object)(string)p.Value : (double)p.Value);
         }
     }
 }

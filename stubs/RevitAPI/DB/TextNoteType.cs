@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
     public class TextNoteType : ElementType
     {
         private double size = 3.5 / 304.8, widthScale = 1;
-        private int color, background;
+        private int color, background, border;
         private string font = "Arial";
 
         protected internal TextNoteType() { CategoryValue = BuiltInCategory.OST_TextNotes; }
@@ -23,6 +23,7 @@ namespace Autodesk.Revit.DB
             list.Add(new Parameter(this, BuiltInParameter.LINE_COLOR, "颜色", StorageType.Integer, () => color, v => color = (int)v));
             list.Add(new Parameter(this, BuiltInParameter.TEXT_BACKGROUND, "背景", StorageType.Integer, () => background, v => background = (int)v));
             list.Add(new Parameter(this, BuiltInParameter.TEXT_FONT, "文字字体", StorageType.String, () => font, v => font = (string)v));
+            list.Add(new Parameter(this, BuiltInParameter.TEXT_BOX_VISIBILITY, "显示边框", StorageType.Integer, () => border, v => border = (int)v));
         }
 
         protected internal override void Read(JObject o)
@@ -33,6 +34,7 @@ namespace Autodesk.Revit.DB
             color = (int?)o["color"] ?? 0;
             background = (int?)o["background"] ?? 0;
             font = (string)o["font"] ?? "Arial";
+            border = (int?)o["border"] ?? 0;
         }
 
         protected internal override void Write(JObject o)
@@ -43,6 +45,7 @@ namespace Autodesk.Revit.DB
             o["color"] = color;
             o["background"] = background;
             o["font"] = font;
+            o["border"] = border;
         }
     }
 }

@@ -13,14 +13,18 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         {
             var type = new FilteredElementCollector(document).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>()
                 .FirstOrDefault(t => t.ViewFamily == ViewFamily.Drafting);
-            var view = ViewDrafting.Create(document, type?.Id ?? ElementId.InvalidElementId);
             var names = new FilteredElementCollector(document).OfClass(typeof(View)).Select(v => v.Name).ToList();
             var unique = name;
             for (int i = 1; names.Contains(unique); i++) unique = name + "(" + i + ")";
+            // Opens its own transaction when called outside one.
+            var transaction = document.IsModifiable ? null : new Transaction(document, "创建绘图视图");
+            transaction?.Start();
+            var view = ViewDrafting.Create(document, type?.Id ?? ElementId.InvalidElementId);
             view.Name = unique;
             view.Scale = scale;
             view.LookupParameter("视图-父")?.Set(parent);
             view.LookupParameter("视图-子")?.Set(child);
+            transaction?.Commit();
             return view;
         }
     }
