@@ -730,10 +730,10 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                     List<FamilyInstance> familyInstances = JtFilter.GetElementsByClassAndCategory<FamilyInstance>(Doc, BuiltInCategory.OST_MechanicalEquipment).Where(x => x.Symbol.FamilyName.Contains("水泵接合器")).Where(x => JtElement.GetParameter(x, "系统名称").AsString() != null && JtElement.GetParameter(x, "系统名称").AsString().Contains("XHS")).ToList();
 
-                    // With no connector marked XHS, the command returns here. ErrorOutput is
-                    // skipped and the group is disposed without being committed.
+                    // With no connector marked XHS, the command reports the earlier sections' errors
+                    // and returns here; the group is disposed without being committed.
                     if (familyInstances.Count == 0)
-                        return Result.Succeeded;
+                    { ErrorOutput(); return Result.Succeeded; }
 
                     // Only plumbing-output plans at or below zero are used, sorted with the
                     // highest first. viewPlans[0] is therefore the level closest to ground.
