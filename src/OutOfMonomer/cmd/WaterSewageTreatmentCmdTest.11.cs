@@ -51,8 +51,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
     /// supply and drainage pipes; manual transaction mode means any model change must run inside a
     /// transaction the command opens itself.
     /// </summary>
-    [Transaction(TransactionMode.Manual)]
-    public class WaterSewageTreatmentCmdTest : YjBaseCommand
+    public partial class WaterSewageTreatmentCmdTest : YjBaseCommand
     {
         /// <summary>
         /// 根据点筛选出最近的墙

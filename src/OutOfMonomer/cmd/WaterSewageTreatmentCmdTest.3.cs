@@ -23,25 +23,8 @@ using ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd;
 
 namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 {
-	[Transaction(TransactionMode.Manual)]
-    public class WaterSewageTreatmentCmdTest : YjBaseCommand
+    public partial class WaterSewageTreatmentCmdTest : YjBaseCommand
     {
-        #region 全局变量
-        /// <summary>
-        /// 图集
-        /// </summary>
-        public ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity.MapDataInfo mapDataInfo;
-
-        /// <summary>
-        /// 首层房间的边线
-        /// </summary>
-        public List<Curve> roomCurves;
-
-        /// <summary>
-        /// 存储房间
-        /// </summary>
-        public List<Room> roomsByF1;
-        #endregion
 
 
         #region 各种情况处理方法

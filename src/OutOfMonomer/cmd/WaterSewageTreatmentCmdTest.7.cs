@@ -19,8 +19,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
     /// <summary>
     /// 给排水建筑体量程序
     /// </summary>
-    [Transaction(TransactionMode.Manual)]
-    public class WaterSewageTreatmentCmdTest : YjBaseCommand
+    public partial class WaterSewageTreatmentCmdTest : YjBaseCommand
     {
         /// <summary>
         /// 竖着得管子接口

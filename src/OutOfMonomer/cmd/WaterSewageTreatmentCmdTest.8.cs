@@ -16,8 +16,7 @@ using ObnoRex.RevitCommon.ExpansionModule.JtRevitCustomClass;
 
 namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 {
-    [Transaction(TransactionMode.Manual)]
-    public class WaterSewageTreatmentCmdTest : YjBaseCommand
+    public partial class WaterSewageTreatmentCmdTest : YjBaseCommand
     {
         /// <summary>
         /// 收进方法
