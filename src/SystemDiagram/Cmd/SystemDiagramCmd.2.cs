@@ -270,11 +270,10 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                         }
 
                         // A branch with fewer than two of meter, stop valve and pressure-reducing
-                        // valve ends the whole method, so later tees and the closing wavy mark at
-                        // xYZ are not drawn.
+                        // valve is not drawn; the next tee is taken.
                         if (objList.Count<2)
                         {
-                            return;
+                            break;
                         }
                         var point = new XYZ(xYZ.X, connector1.Origin.Z, connector1.Origin.Y);
                         // Branch length is 600 mm plus 80 mm per earlier branch on the same level;
@@ -342,8 +341,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
             }
             
             
-            // Closes the diagram with a wavy mark at the given point; it is drawn only when no
-            // branch ended the method early.
+            // Closes the diagram with a wavy mark at the given point.
             Doc.Create.NewFamilyInstance(xYZ, label4, Doc.ActiveView);
 
         }

@@ -420,9 +420,8 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                     {
 
-                        // Only pipes above the first-floor reference take part. FootToMm is
-                        // applied to the pipe side of the comparison only.
-                        if (JtUnitConversion.FootToMm(JtCurve.GetEvaluate(lineShow.GetCurve().GetLine()).Z) > firstFloorLevel.Elevation)
+                        // Only pipes above the first-floor reference take part (both sides in feet).
+                        if (JtCurve.GetEvaluate(lineShow.GetCurve().GetLine()).Z > firstFloorLevel.Elevation)
 
                         {
 
@@ -1318,7 +1317,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                         {
 
-                            if (JtUnitConversion.FootToMm(JtCurve.GetEvaluate(lineShow.GetCurve().GetLine()).Z) > firstFloorLevel.Elevation)
+                            if (JtCurve.GetEvaluate(lineShow.GetCurve().GetLine()).Z > firstFloorLevel.Elevation)
 
                             {
 
@@ -1859,7 +1858,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                 {
 
-                    if (JtUnitConversion.FootToMm(JtCurve.GetEvaluate(lineShow.GetCurve().GetLine()).Z) > firstFloorLevel.Elevation)
+                    if (JtCurve.GetEvaluate(lineShow.GetCurve().GetLine()).Z > firstFloorLevel.Elevation)
 
                     {
 

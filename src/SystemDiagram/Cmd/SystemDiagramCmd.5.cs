@@ -139,7 +139,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                         {
                             // Labels are spaced 2000 mm apart, the first at 3500 mm above diagram
                             // zero, counted from zero and not from the riser's own start.
-                            var poipo = new XYZ(hieg, JtUnitConversion.MmToFoot(1500 + 2000 * k), sp.Y);
+                            var poipo = new XYZ(hieg, JtUnitConversion.MmToFoot(1500 + 2000 * k), sp.Z);
                             //偏移处理
                             XYZ po = poipo.GetExtendPoint(new XYZ(-1, 0, 0), JtUnitConversion.MmToFoot(100));
                             TextNote tx = null;
