@@ -34,7 +34,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             {
                 var pts = c.Tessellate();
                 for (int i = 0; i + 1 < pts.Count; i++)
-                    if (Line.CreateBound(pts[i].UniteZ(), pts[i + 1].UniteZ()).Distance(flat) < 1e-6) return edgeIsIn;
+                    if (pts[i].UniteZ().DistanceTo(pts[i + 1].UniteZ()) > 1e-9 && Line.CreateBound(pts[i].UniteZ(), pts[i + 1].UniteZ()).Distance(flat) < 1e-6) return edgeIsIn;
             }
             bool inside = false;
             foreach (var c in curves)
