@@ -338,3 +338,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

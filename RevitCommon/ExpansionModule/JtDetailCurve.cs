@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -16,3 +17,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
     }
 }
+

@@ -52,9 +52,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static TextNoteType DFTextNode(this Document document, out StringBuilder message, double textHeight = 3.5, FontType fontType = FontType.宋体) =>
             JtText.DFTextNode(document, out message, textHeight, fontType);
 
-        /// <summary>The placed rooms a plan shows.</summary>
-        public static List<Room> GetRooms(this Document document, ViewPlan viewPlan) => JtRoom.GetRooms(document, viewPlan);
-
     }
 }
+
 

@@ -59,3 +59,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -29,3 +29,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

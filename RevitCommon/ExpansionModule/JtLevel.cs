@@ -53,3 +53,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

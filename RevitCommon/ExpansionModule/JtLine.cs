@@ -376,8 +376,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var far = a.DistanceTo(point) > b.DistanceTo(point) ? a : b;
             return far.DistanceTo(point) < 1e-6 ? line : Line.CreateBound(point, far);
         }
+
+        /// <summary>The angle between the two lines' directions, in degrees (0 to 180; 0 to 90 when acute).</summary>
+        public static double GetAngle(Line line1, Line line2, bool acute = false)
+        {
+            var a = line1.Direction.AngleTo(line2.Direction) * 180 / System.Math.PI;
+            return acute && a > 90 ? 180 - a : a;
+        }
     }
 }
+
 
 
 

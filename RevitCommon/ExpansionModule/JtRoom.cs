@@ -8,7 +8,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     public static class JtRoom
     {
         /// <summary>The placed rooms (those with an area) that the plan shows.</summary>
-        public static List<Room> GetRooms(Document document, ViewPlan viewPlan) =>
+        public static List<Room> GetRooms(this Document document, ViewPlan viewPlan) =>
             new FilteredElementCollector(document, viewPlan.Id).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>().Where(r => r.Area > 0).ToList();
 
         /// <summary>The document's placed rooms (those with an area).</summary>
@@ -203,6 +203,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static bool IsCf(this Room room) => room.Name.Contains("厨");
     }
 }
+
 
 
 

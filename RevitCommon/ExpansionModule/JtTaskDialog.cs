@@ -18,3 +18,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

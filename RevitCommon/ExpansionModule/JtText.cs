@@ -58,3 +58,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
     }
 }
+

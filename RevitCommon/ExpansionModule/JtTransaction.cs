@@ -51,3 +51,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

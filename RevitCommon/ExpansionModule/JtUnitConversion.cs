@@ -35,3 +35,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -36,7 +36,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>The outer faces of the plan's outer walls (see GetOutWallIdAndCurves), each with its wall's id.</summary>
-        public static Dictionary<Curve, ElementId> GetCurvesAndOutWallId(Document document, ViewPlan view) =>
+        public static Dictionary<Curve, ElementId> GetCurvesAndOutWallId(this Document document, ViewPlan view) =>
             GetOutWallIdAndCurves(document, view).ToDictionary(p => p.Value, p => p.Key);
         /// <summary>The four plan edges of the wall's bounding box, at its bottom.</summary>
         public static List<Line> GetBoundingBoxLines(this Wall wall, ExternalCommandData commandData, Document document)
@@ -69,6 +69,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
     }
 }
+
 
 
 

@@ -233,3 +233,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -16,5 +16,6 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
         HEIGI,
         Arial,
         宋体_仿宋_GB2312,
-    }
+        SongTi,        古典明细表字体    }
 }
+

@@ -107,7 +107,7 @@ namespace Autodesk.Revit.Creation
             var room = new Room();
             var edges = document.Elements.Where(e => e.LevelId == level.Id && (e is Wall || e.CategoryValue == BuiltInCategory.OST_RoomSeparationLines))
                 .Where(e => e.Location is LocationCurve).Select(e => (((LocationCurve)e.Location).Curve, e.Id)).ToList();
-            var loop = RoomLoops.Enclosing(edges, new XYZ(point.U, point.V, 0), level.Elevation);
+            var loop = DB.Architecture.RoomLoops.Enclosing(edges, new XYZ(point.U, point.V, 0), level.Elevation);
             if (loop != null) room.Loops.Add(loop);
             room.Name = "房间";
             document.AddElement(room);
@@ -231,6 +231,7 @@ namespace Autodesk.Revit.Creation
         }
     }
 }
+
 
 
 

@@ -7,3 +7,4 @@ namespace Autodesk.Revit.DB
         protected internal AnnotationSymbol() { }
     }
 }
+

@@ -24,3 +24,4 @@ namespace Autodesk.Revit.DB
         }
     }
 }
+

@@ -40,5 +40,19 @@ namespace Autodesk.Revit.DB
         internal static Category OfStyle(GraphicsStyle style) => new Category(style);
 
         public GraphicsStyle GetGraphicsStyle(GraphicsStyleType type) => Style;
+
+        // ---- line styles: subcategories of Lines, each held by its GraphicsStyle element ----
+
+        private GraphicsStyle style;
+
+        internal static Category Sub(GraphicsStyle style) => new Category(style);
+
+        public Category Parent => style == null ? null : Of(BuiltInCategory.OST_Lines);
+
+        public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType)
+        {
+            if (style != null) style.LineWeight = lineWeight;
+        }
     }
 }
+

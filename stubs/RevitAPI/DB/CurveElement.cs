@@ -36,7 +36,15 @@ namespace Autodesk.Revit.DB
                 Max = new XYZ(System.Math.Max(a.X, b.X), System.Math.Max(a.Y, b.Y), System.Math.Max(a.Z, b.Z))
             };
         }
+
+        internal static T Make<T>(Document document, T element, Curve curve, ElementId ownerViewId) where T : CurveElement
+        {
+            element.Location = new LocationCurve(element, curve);
+            element.OwnerViewId = ownerViewId;
+            return document.AddElement(element);
+        }
     }
 }
+
 
 

@@ -79,5 +79,19 @@ namespace Autodesk.Revit.DB
         {
             get { var a = new DimensionSegmentArray(); if (values.Count > 1) foreach (var v in values) a.items.Add(new DimensionSegment(v)); return a; }
         }
+        private readonly List<XYZ> points = new List<XYZ>();
+
+        internal static Dimension Make(Document document, View view, Line line, ReferenceArray references, DimensionType type)
+        {
+            var d = new Dimension { OwnerViewId = view.Id, TypeId = type?.Id ?? ElementId.InvalidElementId };
+            d.Location = new LocationCurve(d, line);
+            foreach (Reference r in references)
+            {
+                var p = r.GlobalPoint ?? (document.GetElement(r.ElementId)?.Location as LocationPoint)?.Point;
+                if (p != null) d.points.Add(p);
+            }
+            return document.AddElement(d);
+        }
     }
 }
+

@@ -225,3 +225,4 @@ namespace Autodesk.Revit.DB
 }
 
 
+

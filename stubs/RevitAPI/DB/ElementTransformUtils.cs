@@ -70,3 +70,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

@@ -44,3 +44,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

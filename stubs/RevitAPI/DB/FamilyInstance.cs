@@ -165,3 +165,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

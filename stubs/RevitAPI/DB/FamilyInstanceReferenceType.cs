@@ -3,3 +3,4 @@ namespace Autodesk.Revit.DB
 {
     public enum FamilyInstanceReferenceType { Left, CenterLeftRight, Right, Front, CenterFrontBack, Back, Bottom, CenterElevation, Top, NotAReference, StrongReference, WeakReference }
 }
+

@@ -56,8 +56,18 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The family's instance parameters with their defaults ("instanceParameters" in the family file), which each new instance gets.</summary>
         internal JObject InstanceParameterDefinitions { get; set; } = new JObject();
+
+        /// <summary>Gives a new instance the family's instance parameters.</summary>
+        internal void AddInstanceParameters(Element instance)
+        {
+            foreach (var p in InstanceParameters.Properties())
+                if (instance.LookupParameter(p.Name) == null)
+                    instance.AddParameter(p.Name, p.Value.Type == JTokenType.String ? StorageType.String : StorageType.Double,
+                        p.Value.Type == JTokenType.String ? (object)(string)p.Value : (double)p.Value);
+        }
     }
 }
+
 
 
 

@@ -8,8 +8,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<ModelCurve> items = new List<ModelCurve>();
         public int Size => items.Count;
-        public ModelCurve get_Item(int index) => items[index];
         public void Append(ModelCurve item) => items.Add(item);
         public IEnumerator GetEnumerator() => items.GetEnumerator();
+        public ModelCurve this[int index] => items[index];
     }
 }
+

@@ -34,3 +34,4 @@ namespace Autodesk.Revit.DB
 }
 
 
+

@@ -157,3 +157,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

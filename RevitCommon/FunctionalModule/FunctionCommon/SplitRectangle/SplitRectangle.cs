@@ -107,3 +107,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
 
 
 
+

@@ -13,7 +13,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// The curves that bound closed areas: curves with an end that no other curve meets are
         /// dropped, repeatedly, until every end is shared.
         /// </summary>
-        public static List<Curve> ClosedArea(List<Curve> curves)
+        public static List<Curve> ClosedArea(this List<Curve> curves)
         {
             var rest = curves.ToList();
             bool removed = true;
@@ -83,5 +83,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         }
     }
 }
+
 
 

@@ -93,7 +93,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         }
 
         /// <summary>The line of the list nearest to the point in plan.</summary>
-        public static Line GetNearLine(XYZ point, List<Line> lines) =>
+        public static Line GetNearLine(this XYZ point, List<Line> lines) =>
             lines.OrderBy(l => l.UniteZ(0).Distance(point.UniteZ(0))).FirstOrDefault();
     
 
@@ -188,8 +188,15 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static Line GetOverlappingLine2(this Line line1, Line line2) => ObnoRex.RevitCommon.ExpansionModule.JtLine.GetOverlappingLine(line1, line2);
 
         public static bool IsIntersetLines(List<Line> lines, List<Line> others) => ObnoRex.RevitCommon.ExpansionModule.JtLine.IsIntersetLines(lines, others);
+
+        private static double GetProjectDistance(this XYZ point, Line line)
+        {
+            XYZ o = line.GetEndPoint(0), d = line.Direction;
+            return point.DistanceTo(o + d * (point - o).DotProduct(d));
+        }
     }
 }
+
 
 
 

@@ -251,3 +251,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
 
 
+

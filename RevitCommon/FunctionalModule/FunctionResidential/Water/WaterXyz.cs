@@ -11,7 +11,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// For two lines that meet at a corner: the direction that halves the corner, into the
         /// angle the two lines open (the sum of the unit vectors from the corner along each line).
         /// </summary>
-        public static XYZ GetVectorByLines(Line line, Line other)
+        public static XYZ GetVectorByLines(this Line line, Line other)
         {
             var corner = line.GetIntersectionPoint(other, 0, true) ?? line.GetEndPoint(1);
             var a = Away(line, corner);
@@ -28,6 +28,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static XYZ GetFarPointByPoint(XYZ point, List<XYZ> points) => points.OrderByDescending(p => p.DistanceTo(point)).FirstOrDefault();
     }
 }
+
 
 
 

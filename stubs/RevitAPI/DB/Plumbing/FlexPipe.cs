@@ -23,3 +23,4 @@ namespace Autodesk.Revit.DB.Plumbing
 }
 
 
+

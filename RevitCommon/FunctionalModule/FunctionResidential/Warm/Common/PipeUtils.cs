@@ -66,3 +66,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 }
 
 
+

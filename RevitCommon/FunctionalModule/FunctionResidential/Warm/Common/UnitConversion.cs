@@ -12,3 +12,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 }
 
 
+
