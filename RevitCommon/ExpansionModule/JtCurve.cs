@@ -169,5 +169,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 groups[i] = lines.Cast<T>().ToList();
             }
         }
+
+        /// <summary>The points where two curves meet, as bounded curves.</summary>
+        public static List<XYZ> GetInsterPoint(this Curve curve, Curve other) => GetInsterPoint(curve, other, false);
+
+        /// <summary>Joins, in place, the curves (as lines) that continue one another within the gap.</summary>
+        public static void Merge(ref List<Curve> curves, double gap)
+        {
+            var lines = curves.Select(c => c.GetLine()).ToList();
+            Merge(ref lines, gap);
+            curves = lines.Cast<Curve>().ToList();
+        }
     }
 }

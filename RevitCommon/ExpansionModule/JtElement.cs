@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 
@@ -30,5 +31,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The element's insertion point (its location point).</summary>
         public static XYZ GetPoint(this Element element) => (element.Location as LocationPoint)?.Point;
+
+        /// <summary>The outline of the element's bounding box in plan, widened by offset on each side (four lines at its base).</summary>
+        public static List<T> GetBoundingBoxCurves<T>(this Element element, View view, double offset) where T : Curve
+        {
+            var box = element.get_BoundingBox(view);
+            double z = box.Min.Z, x0 = box.Min.X - offset, y0 = box.Min.Y - offset, x1 = box.Max.X + offset, y1 = box.Max.Y + offset;
+            XYZ a = new XYZ(x0, y0, z), b = new XYZ(x1, y0, z), c = new XYZ(x1, y1, z), d = new XYZ(x0, y1, z);
+            return new List<Curve> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) }.OfType<T>().ToList();
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI.Selection;
@@ -19,5 +21,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
             public bool AllowReference(Reference reference, XYZ position) => false;
         }
+
+        /// <summary>The document's elements of the class T in the category.</summary>
+        public static IEnumerable<T> GetElementsByClassAndCategory<T>(this Document document, BuiltInCategory category) where T : Element =>
+            new FilteredElementCollector(document).OfClass(typeof(T)).OfCategory(category).Cast<T>();
     }
 }

@@ -11,7 +11,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).Cast<Element>().ToList();
 
         /// <summary>The level next above the given one (the lowest of those higher), or null for the top level.</summary>
-        public static Level GetTopLevel(Level level, Document document) =>
+        public static Level GetTopLevel(this Level level, Document document) =>
             new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().Where(l => l.Elevation > level.Elevation + 1e-6).OrderBy(l => l.Elevation).FirstOrDefault();
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
@@ -100,5 +101,22 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the line runs along X (either way).</summary>
         public static bool IsXOrNegateX(this Line line) => line.Direction.IsAlmostEqualTo(XYZ.BasisX, 1e-6) || line.Direction.IsAlmostEqualTo(XYZ.BasisX.Negate(), 1e-6);
+
+        /// <summary>The line lengthened by length at one end (0: its start, 1: its end).</summary>
+        public static Line Extend(this Line line, double length, int end)
+        {
+            XYZ p0 = line.GetEndPoint(0), p1 = line.GetEndPoint(1), d = line.Direction;
+            return end == 0 ? Line.CreateBound(p0 - d * length, p1) : Line.CreateBound(p0, p1 + d * length);
+        }
+
+        /// <summary>
+        /// The pieces of the line that the other (collinear) line does not cover (GetNotOverlappingLine);
+        /// when they do not overlap the message says so.
+        /// </summary>
+        public static List<Line> GetNointersectLines(this Line line, Line other, ref StringBuilder message)
+        {
+            if (line.GetOverlappingLine(other) == null) (message = message ?? new StringBuilder()).AppendLine("线不重叠");
+            return line.GetNotOverlappingLine(other);
+        }
     }
 }

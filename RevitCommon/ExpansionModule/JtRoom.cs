@@ -62,6 +62,27 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Room> GetVerticalRooms(Document document, XYZ point) =>
             new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Rooms).OfType<Room>()
                 .Where(r => r.Level != null && r.IsPointInRoom(point.UniteZ(r.Level.Elevation + 0.01))).ToList();
+
+        /// <summary>Whether the point lies in the room in plan (tested just above the room's level).</summary>
+        public static bool IsPointInRoomZ(this Room room, XYZ point) => room.IsPointInRoom(point.UniteZ(room.Level.Elevation + 0.01));
+
+        /// <summary>The room's boundary segments that are walls, per loop: each wall with its segment's curve (a wall once a loop).</summary>
+        public static List<Dictionary<Wall, Curve>> GetWallAndCurve(this Room room, Document document)
+        {
+            var result = new List<Dictionary<Wall, Curve>>();
+            foreach (var loop in room.GetBoundarySegments(new SpatialElementBoundaryOptions()))
+            {
+                var pairs = new Dictionary<Wall, Curve>();
+                foreach (var segment in loop)
+                    if (document.GetElement(segment.ElementId) is Wall wall && !pairs.Keys.Any(w => w.Id == wall.Id)) pairs.Add(wall, segment.GetCurve());
+                result.Add(pairs);
+            }
+            return result;
+        }
+
+        /// <summary>The ids of the family instances standing in the room (their point inside it).</summary>
+        public static List<ElementId> GetAllElements(this Room room, Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(f => f.GetPoint() != null && room.IsPointInRoomZ(f.GetPoint())).Select(f => f.Id).ToList();
     }
 }
-

@@ -102,5 +102,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The point's plan coordinates.</summary>
         public static UV GetUV(XYZ point) => new UV(point.X, point.Y);
+
+        /// <summary>The line nearest the point in plan.</summary>
+        public static Line GetNearLine(this XYZ point, List<Line> lines) =>
+            lines.OrderBy(l => l.Distance(new XYZ(point.X, point.Y, l.GetEndPoint(0).Z))).FirstOrDefault();
     }
 }

@@ -14,5 +14,7 @@ namespace ObnoRex.RevitCommon.LogHelper
 
         public static SoftWareType Primary { get; } = new SoftWareType("Primary");
         public static SoftWareType ApartmentDesignToolKit { get; } = new SoftWareType("ApartmentDesignToolKit");
+
+        public static SoftWareType 机电同立 { get; } = new SoftWareType("机电同立");
     }
 }

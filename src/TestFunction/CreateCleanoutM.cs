@@ -43,7 +43,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             List<Reference> roomRefernces = UIDoc.Selection.PickObjects(
-                ObjectType.Element, JtFilter.GetSelectFilter(FilterType.房间), "请选择开始房间").ToList();//选取房间
+                ObjectType.Element, JtFilter.GetSelectFilter(FilterType.Room), "请选择开始房间").ToList();//选取房间
             //开启秒表计时
                 StopWatchUtil.Start();
 

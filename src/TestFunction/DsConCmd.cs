@@ -11,7 +11,6 @@ using Autodesk.Revit.UI.Selection;
 using ObnoRex.RevitCommon.Command;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
-using ObnoRex.ResidentialWaterMonomer.Command;
 using ObnoRex.RevitCommon.ExpansionModule;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.RevitCommon.LogHelper;

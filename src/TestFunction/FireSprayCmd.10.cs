@@ -11,10 +11,8 @@ using ObnoRex.ResidentialWaterMonomer.FunctionModule.AutomaticLinkagePipeNetwork
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
-    [Transaction(TransactionMode.Manual)]
-    public class FireSprayCmd : YjBaseCommand
+    public partial class FireSprayCmd : YjBaseCommand
     {
-        private FamilySymbol symbol;
 
         /// <summary>
         /// Walks each pair of neighbouring boundary edges, finds their shared point and, when that

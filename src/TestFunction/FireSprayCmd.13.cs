@@ -25,7 +25,6 @@ using ObnoRex.RevitCommon.FunctionalModule;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
-    [Transaction(TransactionMode.Manual)]
     public partial class FireSprayCmd : YjBaseCommand
     {
         /// <summary>

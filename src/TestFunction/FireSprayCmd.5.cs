@@ -12,8 +12,7 @@ using TestProject.RegionSplit;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
-    [Transaction(TransactionMode.Manual)]
-    public class FireSprayCmd : YjBaseCommand
+    public partial class FireSprayCmd : YjBaseCommand
     {
 
         public void ProcessingLine(ref List<Line> lines)

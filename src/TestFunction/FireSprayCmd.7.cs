@@ -12,29 +12,8 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle.Enity;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
-    [Transaction(TransactionMode.Manual)]
-    public class FireSprayCmd : YjBaseCommand
+    public partial class FireSprayCmd : YjBaseCommand
     {
-        /// <summary>
-        /// 喷头框表布置最大间距
-        /// </summary>
-        private double spacingSprinkmax;
-        /// <summary>
-        /// 喷头距离墙面最大距离
-        /// </summary>
-        private double spacingWallmax;
-        /// <summary>
-        /// 喷头族
-        /// </summary>
-        private FamilySymbol symbol;
-        /// <summary>
-        /// 喷头距离墙面最小距离
-        /// </summary>
-        private double spacingWall;
-        /// <summary>
-        /// 喷头框表最小间距
-        /// </summary>
-        private double spacingSprink;
 
         /// <summary>
         /// 获取在线上放置喷头的点位

@@ -22,8 +22,6 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
     [Transaction(TransactionMode.Manual)]
     public partial class FireSprayCmd : YjBaseCommand
     {
-        private FamilySymbol symbol;
-        private List<Curve> roomCurves;
 
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {

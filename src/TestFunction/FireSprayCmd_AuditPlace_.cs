@@ -3,7 +3,6 @@ using ObnoRex.RevitCommon.ExpansionModule;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.EvacuationRoute.Core;
 using ObnoRex.ResidentialWaterMonomer.ExpansionModule;
 using ObnoRex.ResidentialWaterMonomer.FunctionalModule.StoreMeasureLayout;
-using ObnoRex.ResidentialWaterMonomer.View.FireStorageLayout;
 using Spire.Doc.Documents;
 using System;
 using System.Collections.Generic;

@@ -20,7 +20,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
     /// GetRoomLine, relies on a transaction being open around DoWork.
     /// </summary>
     [Transaction(TransactionMode.Manual)]
-    class RoomLineLCmd : YjBaseCommand
+    public class RoomLineLCmd : YjBaseCommand
 
     {
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)

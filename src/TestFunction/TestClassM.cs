@@ -14,7 +14,7 @@ using System.Text;
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
     [Transaction(TransactionMode.Manual)]
-    class TestClassM : YjBaseCommand
+    public class TestClassM : YjBaseCommand
     {
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {

@@ -14,5 +14,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
             watch.Stop();
             Debug.WriteLine("耗时: " + watch.Elapsed.TotalSeconds + " s");
         }
+
+        /// <summary>The seconds timed between Start and Stop (or until now while running).</summary>
+        public static double ShowTime() => watch.Elapsed.TotalSeconds;
     }
 }

@@ -28,5 +28,12 @@ namespace Autodesk.Revit.DB
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => Of(categoryId);
         public static Category GetCategory(Document document, ElementId categoryId) => Of((BuiltInCategory)categoryId.IntegerValue);
+
+        private readonly GraphicsStyle style;
+
+        /// <summary>A subcategory of the category, standing for the line style element.</summary>
+        internal Category(BuiltInCategory parent, GraphicsStyle style) { BuiltInCategory = parent; Id = style.Id; this.style = style; }
+
+        public GraphicsStyle GetGraphicsStyle(GraphicsStyleType type) => style;
     }
 }

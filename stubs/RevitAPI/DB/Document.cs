@@ -213,5 +213,7 @@ namespace Autodesk.Revit.DB
         public bool Close(bool saveModified) { if (saveModified && IsModified) Save(); return true; }
 
         public void Dispose() { }
+
+        public Settings Settings => new Settings(this);
     }
 }

@@ -65,5 +65,13 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
                 return null;
             }
         }
+
+        /// <summary>Moves the pipe's end that lies at the point "from" to the point "to" (the other end stays).</summary>
+        public static void MovePipeCon(this MEPCurve pipe, XYZ from, XYZ to)
+        {
+            var location = (LocationCurve)pipe.Location;
+            XYZ p0 = location.Curve.GetEndPoint(0), p1 = location.Curve.GetEndPoint(1);
+            location.Curve = p0.DistanceTo(from) <= p1.DistanceTo(from) ? Line.CreateBound(to, p1) : Line.CreateBound(p0, to);
+        }
     }
 }

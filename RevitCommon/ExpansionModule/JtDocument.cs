@@ -1,0 +1,22 @@
+using Autodesk.Revit.DB;
+
+namespace ObnoRex.RevitCommon.ExpansionModule
+{
+    public static class JtDocument
+    {
+        /// <summary>
+        /// Draws the curve as a detail line in the view (the active view when none is given), named after
+        /// its line style; the colour and weight (-1: the style's own) go with the style. Inside an open
+        /// transaction it draws there, else in one of its own.
+        /// </summary>
+        public static DetailCurve CreateCurveByLines(this Document document, Curve curve, View view = null, string styleName = null, Color color = null, int weight = -1)
+        {
+            Transaction t = document.IsModifiable ? null : new Transaction(document, "绘制线");
+            t?.Start();
+            var line = document.Create.NewDetailCurve(view ?? document.ActiveView, curve);
+            if (styleName != null) line.Name = styleName;
+            t?.Commit();
+            return line;
+        }
+    }
+}
