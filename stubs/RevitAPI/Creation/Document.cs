@@ -36,6 +36,7 @@ namespace Autodesk.Revit.Creation
             instance.MakeConnectors(symbol.ConnectorDefinitions);
             document.AddElement(instance);
             instance.LevelId = levelId;
+            instance.AddInstanceParameters(symbol);
             return instance;
         }
 
