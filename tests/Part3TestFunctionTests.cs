@@ -1,0 +1,134 @@
+using System.Linq;
+using Autodesk.Revit.UI;
+using Example;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part3TestFunctionTests
+    {
+        private static double[] Mm(JObject element) => ((JArray)element["point"]).Select(v => System.Math.Round((double)v * 304.8)).ToArray();
+
+        private static double[][] Ends(JObject element) => ((JArray)element["curve"]["line"])
+            .Select(p => ((JArray)p).Select(v => System.Math.Round((double)v * 304.8)).ToArray()).ToArray();
+
+        private static JObject Named(RunResult r, string name) => Assert.Single(r.Added, e => (string)e["name"] == name);
+
+        [Fact]
+        public void EachRiserOfTheFixedViewGetsItsDiameterCircleAndFillAndIsHidden()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p3-risers.json"), "TestClassM");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var circle = Assert.Single(r.Added, e => (string)e["class"] == "DetailCurve");
+            Assert.Equal("waterVJ1区给水", (string)circle["name"]);
+            Assert.NotNull(circle["curve"]["arc"]);
+            var fillType = Named(r, "J1区给水管道填充区域");
+            Assert.Equal(new[] { 0, 128, 255 }, fillType["color"].Select(v => (int)v));
+            var region = Assert.Single(r.Added, e => (string)e["class"] == "FilledRegion");
+            Assert.Equal((int)fillType["id"], (int)region["type"]);
+            Assert.Equal(2, region["loops"][0].Count());
+            // Only the riser (301) is hidden, not the level branch (302).
+            var view = Assert.Single(r.Changed, e => (int)e["id"] == 2767074);
+            Assert.Equal(new[] { 301 }, view["hidden"].Select(v => (int)v));
+        }
+
+        [Fact]
+        public void TheRoomOutlineIsCutAtItsDoorAndWindow()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p3-roomline.json"), "RoomLineLCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var lines = r.Added.Where(e => (string)e["name"] == "族线").Select(e => Ends(e).SelectMany(p => p.Take(2)).ToArray()).ToList();
+            Assert.Equal(6, lines.Count);
+            // The 900 mm door at x = 1500 in the south wall, the 1200 mm window at y = 2000 in the east wall.
+            Assert.Contains(new double[] { 0, 0, 1050, 0 }, lines);
+            Assert.Contains(new double[] { 1950, 0, 3000, 0 }, lines);
+            Assert.Contains(new double[] { 3000, 0, 3000, 1400 }, lines);
+            Assert.Contains(new double[] { 3000, 2600, 3000, 4000 }, lines);
+        }
+
+        [Fact]
+        public void TheBasinDrainDropsThroughATrapAndTeesIntoTheDrain()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p3-dscon.json"), "DsConCmd", new[] { "311" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
+            // 150 mm down from the outlet to the trap, then from the trap's outlet down to the drain.
+            Assert.Contains(pipes, p => Ends(p).SequenceEqual(new[] { new double[] { 1000, 1000, 500 }, new double[] { 1000, 1000, 350 } }, new Same()));
+            Assert.Contains(pipes, p => Ends(p).SequenceEqual(new[] { new double[] { 1000, 1150, 250 }, new double[] { 1000, 1150, -500 } }, new Same()));
+            var trap = Named(r, "S型存水弯");
+            Assert.Equal(new double[] { 1000, 1000, 350 }, Mm(trap));
+            Assert.Equal(50, System.Math.Round((double)trap["parameters"]["公称直径"] * 304.8));
+            var tee = Named(r, "三通");
+            Assert.Equal(new double[] { 1000, 1150, -500 }, Mm(tee));
+            // The drain is cut at the tee: its first half ends there, a copy runs on to its old end.
+            var drain = Assert.Single(r.Changed, e => (int)e["id"] == 321);
+            Assert.Equal(new double[] { 1000, 1150, -500 }, Ends(drain)[1]);
+            Assert.Contains(pipes, p => Ends(p).SequenceEqual(new[] { new double[] { 1000, 1150, -500 }, new double[] { 2800, 1150, -500 } }, new Same()));
+        }
+
+        [Fact]
+        public void TheWaterHeaterIsPipedThroughValvesToTheAngleValvesAndTheMains()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p3-gscon.json"), "GsConCmd", new[] { "311" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Single(r.Dialogs);
+            // Check valve 50 mm and shut-off valve 140 mm below the cold inlet (1400, 2800, 1200); shut-off valve 50 mm below the hot one.
+            Assert.Equal(new double[] { 1400, 2800, 1150 }, Mm(Named(r, "止回阀")));
+            var shutOff = r.Added.Where(e => (string)e["name"] == "截止阀").Select(Mm).ToList();
+            Assert.Contains(new double[] { 1400, 2800, 1060 }, shutOff);
+            Assert.Contains(new double[] { 1600, 2800, 1150 }, shutOff);
+            Assert.Equal(10, r.Added.Count(e => (string)e["name"] == "弯头"));
+            // The wall risers come down from 60 mm beside the angle valves to the mains' height and turn onto them.
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").Select(Ends).ToList();
+            Assert.Contains(new[] { new double[] { 890, 2900, 300 }, new double[] { 500, 2900, 300 } }, pipes, new SameLine());
+            Assert.Contains(new[] { new double[] { 2110, 2900, 300 }, new double[] { 2500, 2900, 300 } }, pipes, new SameLine());
+        }
+
+        [Fact]
+        public void AFlueOnOneSideOfTheToiletLeavesTheCleanoutOnTheOther()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p3-cleanout.json"), "CreateCleanoutM", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains("与房间内烟气道有碰撞", r.Dialogs.First());
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal("立式清扫口", (string)cleanout["name"]);
+            Assert.Equal(new double[] { 1550, 300, 0 }, Mm(cleanout));
+        }
+
+        [Fact]
+        public void OfTwoFreeCleanoutSpotsTheOneFartherFromTheStackIsTaken()
+        {
+            // Without the flue both spots 350 mm beside the toilet are free; the stack moves to the east corner.
+            var model = AddIn.ModelWith("p3-cleanout.json", m =>
+            {
+                var elements = (JArray)m["elements"];
+                elements.Where(e => (int)e["id"] == 312).ToList().ForEach(e => e.Remove());
+                var stack = elements.Single(e => (int)e["id"] == 321);
+                stack["curve"]["line"][0][0] = stack["curve"]["line"][1][0] = 2200 / 304.8;
+            });
+            var r = AddIn.Host.Run(model, "CreateCleanoutM", new[] { "301" });
+
+            Assert.Single(r.Dialogs);
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 850, 300, 0 }, Mm(cleanout));
+        }
+
+        private class Same : System.Collections.Generic.IEqualityComparer<double[]>
+        {
+            public bool Equals(double[] a, double[] b) => a.SequenceEqual(b);
+            public int GetHashCode(double[] a) => 0;
+        }
+
+        private class SameLine : System.Collections.Generic.IEqualityComparer<double[][]>
+        {
+            public bool Equals(double[][] a, double[][] b) => a.Length == b.Length && a.Zip(b, (x, y) => x.SequenceEqual(y)).All(t => t);
+            public int GetHashCode(double[][] a) => 0;
+        }
+    }
+}
