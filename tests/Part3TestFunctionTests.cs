@@ -119,6 +119,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new double[] { 850, 300, 0 }, Mm(cleanout));
         }
 
+        [Fact]
+        public void ARectangularRoomGetsAGridOfHeadsKeptFromItsWalls()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p3-spray.json"), "FireSprayCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "提示: 创建成功" }, r.Dialogs);
+            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").ToList();
+            Assert.All(heads, h => Assert.Equal("喷头-闭式-直立型-DF", (string)h["name"]));
+            // 6000 mm: one 2800 gap, 1600 from each wall; 4800 mm: 1600 from the walls leaves under 1800, so 1500.
+            // The pipe shaft beside it gets none.
+            Assert.Equal(new[] { "1600,1500", "1600,3300", "4400,1500", "4400,3300" },
+                heads.Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x));
+        }
+
         private class Same : System.Collections.Generic.IEqualityComparer<double[]>
         {
             public bool Equals(double[] a, double[] b) => a.SequenceEqual(b);

@@ -180,5 +180,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             Merge(ref lines, gap);
             curves = lines.Cast<Curve>().ToList();
         }
+
+        /// <summary>Whether the list holds a curve equal to this one.</summary>
+        public static bool IsContains(this List<Curve> curves, Curve curve) => curves.Any(c => c.IsEqual(curve));
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
@@ -18,5 +20,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             t?.Commit();
             return line;
         }
+
+        /// <summary>Draws each curve as a detail line (see the single-curve form).</summary>
+        public static List<DetailCurve> CreateCurveByLines<T>(this Document document, List<T> curves, View view = null, string styleName = null, Color color = null, int weight = -1) where T : Curve =>
+            curves.Select(c => document.CreateCurveByLines(c, view, styleName, color, weight)).ToList();
     }
 }

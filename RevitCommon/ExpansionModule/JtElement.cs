@@ -40,5 +40,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             XYZ a = new XYZ(x0, y0, z), b = new XYZ(x1, y0, z), c = new XYZ(x1, y1, z), d = new XYZ(x0, y1, z);
             return new List<Curve> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) }.OfType<T>().ToList();
         }
+
+        /// <summary>The element's built-in parameter.</summary>
+        public static Parameter GetParameter(this Element element, BuiltInParameter parameter) => element.get_Parameter(parameter);
     }
 }

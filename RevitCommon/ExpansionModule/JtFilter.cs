@@ -22,8 +22,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             public bool AllowReference(Reference reference, XYZ position) => false;
         }
 
-        /// <summary>The document's elements of the class T in the category.</summary>
-        public static IEnumerable<T> GetElementsByClassAndCategory<T>(this Document document, BuiltInCategory category) where T : Element =>
-            new FilteredElementCollector(document).OfClass(typeof(T)).OfCategory(category).Cast<T>();
+        /// <summary>The elements of the class T in the category (any category for INVALID), of the view when one is given, else of the document.</summary>
+        public static IEnumerable<T> GetElementsByClassAndCategory<T>(this Document document, BuiltInCategory category, ElementId viewId = null) where T : Element
+        {
+            var collector = (viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId)).OfClass(typeof(T));
+            return (category == BuiltInCategory.INVALID ? collector : collector.OfCategory(category)).Cast<T>();
+        }
     }
 }

@@ -118,5 +118,66 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (line.GetOverlappingLine(other) == null) (message = message ?? new StringBuilder()).AppendLine("线不重叠");
             return line.GetNotOverlappingLine(other);
         }
+
+        /// <summary>The distance from the other line's middle to this line's unbounded line (for parallel lines: the gap between them).</summary>
+        public static double GetDistance(this Line line, Line other) =>
+            Line.CreateUnbound(line.GetEndPoint(0), line.Direction).Distance(other.Evaluate(0.5, true));
+
+        /// <summary>An end of either line that lies on the other (within the tolerance), or null when they do not touch.</summary>
+        public static XYZ GetParallelLinesPoint(this Line line, Line other, double tolerance) =>
+            new[] { other.GetEndPoint(0), other.GetEndPoint(1) }.FirstOrDefault(p => line.Distance(p) <= tolerance + 1e-6)
+            ?? new[] { line.GetEndPoint(0), line.GetEndPoint(1) }.FirstOrDefault(p => other.Distance(p) <= tolerance + 1e-6);
+
+        /// <summary>The angle from this line's direction to the other's, counter-clockwise in degrees [0, 360).</summary>
+        public static double GetAngle(this Line line, Line other) => line.Direction.GetAngle(other.Direction, true);
+
+        /// <summary>The overlapping stretch of two collinear curves (as lines), or null.</summary>
+        public static Curve GetOverlappingCurve(this Curve curve, Curve other) => curve.GetLine().GetOverlappingLine(other.GetLine());
+
+        /// <summary>The unit vector square to this line pointing to the other (parallel) line.</summary>
+        public static XYZ ToLineVector(this Line line, Line other)
+        {
+            XYZ p = other.GetEndPoint(0);
+            return (p - Line.CreateUnbound(line.GetEndPoint(0), line.Direction).Project(p).XYZPoint).Normalize();
+        }
+
+        /// <summary>
+        /// The outer ends of two collinear lines that touch or overlap (within the tolerance), first
+        /// along this line's direction; none when they do not.
+        /// </summary>
+        public static List<XYZ> GetDiffPoints(this Line line, Line other, double tolerance)
+        {
+            if (!line.IsCollinear(other, tolerance) || line.GetParallelLinesPoint(other, tolerance) == null) return new List<XYZ>();
+            XYZ o = line.GetEndPoint(0), d = line.Direction;
+            var ends = new[] { line.GetEndPoint(0), line.GetEndPoint(1), other.GetEndPoint(0), other.GetEndPoint(1) }.OrderBy(p => (p - o).DotProduct(d)).ToList();
+            return new List<XYZ> { ends.First(), ends.Last() };
+        }
+
+        /// <summary>The two collinear lines that touch or overlap joined into one, or null.</summary>
+        public static Line MergeLine(this Line line, Line other, double tolerance)
+        {
+            var ends = line.GetDiffPoints(other, tolerance);
+            return ends.Count == 2 ? Line.CreateBound(ends[0], ends[1]) : null;
+        }
+
+        /// <summary>Joins, in place, the lines that continue one another within the gap.</summary>
+        public static void Merge(ref List<Line> lines, double gap = 0) => JtCurve.Merge(ref lines, gap);
+
+        /// <summary>The point where the two bounded lines cross (ends within the tolerance count), or null.</summary>
+        public static XYZ GetIntersectionPoint(Line line, Line other, double tolerance)
+        {
+            XYZ p = line.GetInterPoint(other, true);
+            return p != null && line.Distance(p) <= tolerance + 1e-6 && other.Distance(p) <= tolerance + 1e-6 ? p : null;
+        }
+
+        /// <summary>The point where the two bounded lines cross, or null.</summary>
+        public static XYZ GetInterPoint(this Line line, Line other) => line.GetInterPoint(other, false);
+
+        /// <summary>The point where the lines cross (as unbounded lines when isUnbound), or null; a failure is noted in message.</summary>
+        public static XYZ GetInterPoint(this Line line, Line other, bool isUnbound, StringBuilder message)
+        {
+            try { return line.GetInterPoint(other, isUnbound); }
+            catch (Exception e) { message?.AppendLine(e.Message); return null; }
+        }
     }
 }

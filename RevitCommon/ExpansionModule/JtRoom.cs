@@ -84,5 +84,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<ElementId> GetAllElements(this Room room, Document document) =>
             new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .Where(f => f.GetPoint() != null && room.IsPointInRoomZ(f.GetPoint())).Select(f => f.Id).ToList();
+
+        /// <summary>Whether the room is a corridor (走廊 / 走道 / 过道).</summary>
+        public static bool IsCorridor(this Room room) => room.Name.Contains("走廊") || room.Name.Contains("走道") || room.Name.Contains("过道");
     }
 }

@@ -91,13 +91,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>
-        /// Whether two directions are the same within the tolerance; with ignoreSense true a vector
+        /// Whether two directions are the same within the precision; with isAbs true a vector
         /// and its opposite also count as the same.
         /// </summary>
-        public static bool IsVectorsEqual(this XYZ vector, XYZ other, bool ignoreSense, double tolerance)
+        public static bool IsVectorsEqual(this XYZ vector, XYZ other, bool isAbs = true, double precision = 1e-6)
         {
             XYZ a = vector.Normalize(), b = other.Normalize();
-            return a.IsAlmostEqualTo(b, tolerance) || ignoreSense && a.IsAlmostEqualTo(b.Negate(), tolerance);
+            return a.IsAlmostEqualTo(b, precision) || isAbs && a.IsAlmostEqualTo(b.Negate(), precision);
         }
 
         /// <summary>The point's plan coordinates.</summary>
@@ -106,5 +106,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The line nearest the point in plan.</summary>
         public static Line GetNearLine(this XYZ point, List<Line> lines) =>
             lines.OrderBy(l => l.Distance(new XYZ(point.X, point.Y, l.GetEndPoint(0).Z))).FirstOrDefault();
+
+        /// <summary>The unit vector from this point to the other.</summary>
+        public static XYZ GetVector(this XYZ from, XYZ to) => (to - from).Normalize();
+
+        /// <summary>The point moved one foot along the direction (a second point of a line that way).</summary>
+        public static XYZ GetExtendPoint(this XYZ point, XYZ direction) => point.GetExtendPoint(direction, 1);
     }
 }

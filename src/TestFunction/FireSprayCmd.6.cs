@@ -276,7 +276,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             RectangleCurves recInfo = new RectangleCurves();
             List<RectangleCurves> otherRecCs = new List<RectangleCurves>();
             //获取矩形内部最大的矩形边界
-            bool b = SplitRectangle.GetMaxRectangleCurves(lines, out recInfo, out otherRecCs);
+            bool b = SplitRectangle.GetMaxRectangleCurves(lines, ref recInfo, ref otherRecCs);
 
             List<Curve> curves = new List<Curve>();
             List<XYZ> points = new List<XYZ>();

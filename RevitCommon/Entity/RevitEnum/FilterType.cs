@@ -5,5 +5,6 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
     {
         Room,
         Curve,
+        DetailLineFilter,
     }
 }
