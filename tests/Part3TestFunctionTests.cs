@@ -134,6 +134,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 heads.Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x));
         }
 
+        [Fact]
+        public void AnLShapedRoomIsSplitIntoItsLargestRectangleAndTheBlockBesideIt()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p3-sprayL.json"), "FireSprayCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // The block edges are drawn: the 9000 x 3600 mm rectangle, then the 3300 x 2700 mm block on its side.
+            var edges = r.Added.Where(e => (string)e["class"] == "DetailCurve").Select(e => string.Join(",", Ends(e).SelectMany(p => p.Take(2)))).ToList();
+            Assert.Equal(new[] { "0,0,9000,0", "9000,0,9000,3600", "9000,3600,0,3600", "0,3600,0,0",
+                "0,3600,3300,3600", "3300,3600,3300,6300", "3300,6300,0,6300", "0,6300,0,3600" }, edges);
+            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+            Assert.Equal(new[] { "1600,2700", "1600,900", "4500,2700", "4500,900", "7400,2700", "7400,900" }, heads);
+        }
+
         private class Same : System.Collections.Generic.IEqualityComparer<double[]>
         {
             public bool Equals(double[] a, double[] b) => a.SequenceEqual(b);
