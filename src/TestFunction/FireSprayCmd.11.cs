@@ -180,7 +180,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                                     position.Add(z - 50 - chae % 50 + z + i * distance * 1000);
                                                 else
                                                 {
-                                                    if (l == l - 2)
+                                                    if (i == l - 2)
                                                         position.Add(z - (50 - chae) % 50);
                                                     else
                                                         position.Add(z - (50 - chae % 50) + z);
@@ -280,7 +280,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                                     position.Add(chaeee - 50 - chae % 50 + chaeee + i * distance * 1000);
                                                 else
                                                 {
-                                                    if (l == l - 2)
+                                                    if (i == l - 2)
                                                         position.Add(chaeee - 50 - chae % 50);
                                                     else
                                                         position.Add(chaeee - 50 - chae % 50 + chaeee);

@@ -210,15 +210,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                         }
 
                                         // With no related points, the room for the move away from
-                                        // the edge comes from the wall distance. LeftWallDistance
-                                        // is added to itself, so only the left side sets the span.
+                                        // the edge comes from the wall distances on both sides.
                                         if (ptsMain.Count == 0)
                                         {
                                             XYZ moveVec1 = moveline.Direction.GetNormal().Negate();
                                             // Example: a 1500 mm wall distance and a 400 mm
                                             // moveline give floor((3000 - 400 - 100) / 50) = 50
                                             // steps.
-                                            double distance1 = Math.Floor(((growner_m.ProgramData.LeftWallDistance + growner_m.ProgramData.LeftWallDistance - moveline.Length).FootToMm() - 100) / 50);
+                                            double distance1 = Math.Floor(((growner_m.ProgramData.LeftWallDistance + growner_m.ProgramData.RightWallDistance - moveline.Length).FootToMm() - 100) / 50);
                                             postProPointData.MoveData.Add(moveVec1, distance1);
                                         }
                                         else
@@ -716,9 +715,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                                     if (ptsMain.Count == 0)
                                                     {
                                                         XYZ moveVec1 = moveline.Direction.GetNormal().Negate();
-                                                        // Same span as in the shared-edge case, based only
-                                                        // on LeftWallDistance taken twice.
-                                                        double distance1 = Math.Floor(((m_grow_m.ProgramData.LeftWallDistance + m_grow_m.ProgramData.LeftWallDistance - moveline.Length).FootToMm() - 100) / 50);
+                                                        // Same span as in the shared-edge case, from the
+                                                        // wall distances on both sides.
+                                                        double distance1 = Math.Floor(((m_grow_m.ProgramData.LeftWallDistance + m_grow_m.ProgramData.RightWallDistance - moveline.Length).FootToMm() - 100) / 50);
                                                         postProPointData.MoveData.Add(moveVec1, distance1);
                                                     }
                                                     else

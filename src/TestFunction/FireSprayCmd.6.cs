@@ -284,7 +284,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             ObtainPlacePoint(recInfo.curves, out curves, out points, out errorInfo);
             // Any error text from finding the placement points ends the method with no entities
             // built.
-            if (errorInfo != null)
+            if (errorInfo != null && errorInfo.Length > 0)
             {
                 return;
             }
