@@ -34,9 +34,9 @@ namespace Autodesk.Revit.Creation
             instance.Name = symbol.Name;
             instance.HostId = hostId;
             instance.MakeConnectors(symbol.ConnectorDefinitions);
+            instance.AddStoredParameters(symbol.InstanceParameters);
             document.AddElement(instance);
             instance.LevelId = levelId;
-            instance.AddInstanceParameters(symbol);
             return instance;
         }
 

@@ -195,6 +195,13 @@ namespace Autodesk.Revit.DB
 
         public void Dispose() { }
 
+        /// <summary>Adds stored parameters given as in the model file (name to value), as a new family instance gets its family's instance parameters.</summary>
+        internal void AddStoredParameters(JObject parameters)
+        {
+            foreach (var p in parameters.Properties()) stored.Add(ReadParameter(p.Name, p.Value));
+            ResetParameters();
+        }
+
         public override string ToString() => GetType().Name + " " + Id + (string.IsNullOrEmpty(name) ? "" : " \"" + name + "\"");
     }
 }

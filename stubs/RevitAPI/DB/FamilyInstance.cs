@@ -129,15 +129,5 @@ namespace Autodesk.Revit.DB
             foreach (var c in connectors) foreach (Connector other in c.AllRefs) c.DisconnectFrom(other);
             return Document.Elements.OfType<FamilyInstance>().Where(i => i.HostId == Id).ToList();
         }
-
-        /// <summary>Gives the new instance the family's instance parameters, at their defaults.</summary>
-        internal void AddInstanceParameters(FamilySymbol symbol)
-        {
-            if (symbol.InstanceParameters == null) return;
-            var o = new JObject();
-            Write(o);
-            o["parameters"] = symbol.InstanceParameters.DeepClone();
-            Read(o);
-        }
     }
 }

@@ -25,7 +25,7 @@ namespace Autodesk.Revit.DB
             FamilyId = ModelJson.Id(o["family"]);
             ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
             active = (bool?)o["active"] ?? false;
-            InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone();
+            InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone() ?? new JObject();
         }
 
         protected internal override void Write(JObject o)
@@ -34,13 +34,13 @@ namespace Autodesk.Revit.DB
             o["family"] = FamilyId.IntegerValue;
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
-            if (InstanceParameters != null) o["instanceParameters"] = InstanceParameters.DeepClone();
+            if (InstanceParameters.Count > 0) o["instanceParameters"] = InstanceParameters.DeepClone();
         }
 
         /// <summary>The type's preview picture; the placeholder family files hold none.</summary>
         public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => null;
 
-        /// <summary>The family's instance parameters with their defaults, which each new instance gets.</summary>
-        internal JObject InstanceParameters { get; set; }
+        /// <summary>The instance parameters of the family, with the values a new instance starts with.</summary>
+        internal JObject InstanceParameters { get; set; } = new JObject();
     }
 }
