@@ -50,6 +50,16 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void PickingSomethingOtherThanARoomDrawsNothingAndShowsTheError()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p3-roomline.json"), "RoomLineLCmd", new[] { "104" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.StartsWith("标题: NullReferenceException", Assert.Single(r.Dialogs));
+            Assert.Empty(r.Added);
+        }
+
+        [Fact]
         public void TheBasinDrainDropsThroughATrapAndTeesIntoTheDrain()
         {
             var r = AddIn.Host.Run(AddIn.Model("p3-dscon.json"), "DsConCmd", new[] { "311" });
@@ -87,6 +97,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").Select(Ends).ToList();
             Assert.Contains(new[] { new double[] { 890, 2900, 300 }, new double[] { 500, 2900, 300 } }, pipes, new SameLine());
             Assert.Contains(new[] { new double[] { 2110, 2900, 300 }, new double[] { 2500, 2900, 300 } }, pipes, new SameLine());
+        }
+
+        [Fact]
+        public void WithoutItsFixedRoomTheHeaterJobReportsEachStageThatFailed()
+        {
+            var model = AddIn.ModelWith("p3-gscon.json", m => ((JArray)m["elements"]).Where(e => (int)e["id"] == 3483682).ToList().ForEach(e => e.Remove()));
+            var r = AddIn.Host.Run(model, "GsConCmd", new[] { "311" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal("标题: 初始化出错创建阀门管道出错创建小横竖管弯头出错创建墙内立管弯头出错创建主连接热冷管和弯头出错", r.Dialogs.Last());
+            Assert.Empty(r.Added);
         }
 
         [Fact]
