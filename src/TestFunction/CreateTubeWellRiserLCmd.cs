@@ -93,7 +93,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 for (int i = 0; i < upperLevel.Count; i++)
                 {
                     if (upperLevel[i].Name.Contains("室外"))
-                        upperLevel.RemoveAt(i);
+                        upperLevel.RemoveAt(i--);
                 }
 
                 foreach (Element item in revelElements)
@@ -147,8 +147,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 //移出室外层
                 for (int i = 0; i < levelCollection.Count; i++)
                 {
-                    if (revelElements[i].Name.Contains("室外"))
-                        revelElements.RemoveAt(i);
+                    if (levelCollection[i].Name.Contains("室外"))
+                        levelCollection.RemoveAt(i--);
                 }
 
                 //取第一个平面图
@@ -160,7 +160,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 newRooms = new FilteredElementCollector(Doc, viewSection.Id).WherePasses(new RoomFilter()).ToElements().Where(x => x.Name.Contains("水") || x.Name.Contains("S") || x.Name.Contains("s")).Cast<Room>().ToList();
  
                 //获取给水系统类型
-                List<MEPSystemType> waterSys = PipeWellRiserBranchCmd.AllSystemType(PipeWellRiserBranchCmd.WaterSystemType.Water, this.Doc);
+                List<MEPSystemType> waterSys = PipeWellRiserBranchCmd.AllSystemType(PipeWellRiserBranchCmd.WaterSystemType.Water, Doc);
                 // Each system type is the first whose name contains the tag, or null. The list
                 // keeps J1 to J4 first and waste last, in that order.
                 WaterOutType1 = waterSys.Where(x => x.Name.Contains("J1区给水")).FirstOrDefault();
