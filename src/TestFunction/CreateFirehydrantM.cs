@@ -2161,7 +2161,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     curveWalls = curveWalls.OrderByDescending(x => x.RemainCurveLength).ToList();
                                     StringBuilder errorMessage;
                                     // Rest-platform curves are taken at offset 0, and their
-                                    // distance output is not used.
+                                    // second message output is not used.
                                     List<Curve> accessPlatform = FireHydrantUtil.AccessPlatform(room, Doc, 0, out errorMessage, out var accessdis);
                                     //先创建一端的消火栓
                                     if (fireHydrant1 == null)
