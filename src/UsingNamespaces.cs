@@ -308,7 +308,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.Flow { }
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GeometricTopology { }
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GeometryDemo { }
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GetWaterRoomRectangle { }
-namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GetWaterRoomRectangle.cmd { }
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GetWaterRoomRectangle.pojo { }
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.InfoCheck.Residential.Core { }
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.InfoCheck.Residential.Entity { }

@@ -10,3 +10,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     }
 }
 
+

@@ -331,8 +331,15 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
             return chain;
         }
+
+        /// <summary>The points where two curves meet, as bounded curves.</summary>
+        public static List<XYZ> GetInsterPoint(this Curve curve, Curve other) => GetInsterPoint(curve, other, false);
+
+        /// <summary>Whether the list holds a curve equal to this one.</summary>
+        public static bool IsContains(this List<Curve> curves, Curve curve) => curves.Any(c => c.IsEqual(curve));
     }
 }
+
 
 
 

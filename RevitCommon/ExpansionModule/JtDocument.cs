@@ -13,7 +13,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// Draws the curve as a detail line in the view (the active view when none is given), as a guide. The
         /// stand-in keeps no line styles, so the style name, colour and weight only name how it would be drawn.
         /// </summary>
-        public static DetailCurve CreateCurveByLines(Document document, Curve curve, View view = null, string styleName = null, Color color = null, int weight = -1)
+        public static DetailCurve CreateCurveByLines(this Document document, Curve curve, View view = null, string styleName = null, Color color = null, int weight = -1)
         {
             if (document.IsModifiable) return document.Create.NewDetailCurve(view ?? document.ActiveView, curve);
             using (var transaction = new Transaction(document, "绘制线"))
@@ -52,7 +52,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static TextNoteType DFTextNode(this Document document, out StringBuilder message, double textHeight = 3.5, FontType fontType = FontType.宋体) =>
             JtText.DFTextNode(document, out message, textHeight, fontType);
 
+        /// <summary>Draws each curve as a detail line (see the single-curve form).</summary>
+        public static List<DetailCurve> CreateCurveByLines<T>(this Document document, List<T> curves, View view = null, string styleName = null, Color color = null, int weight = -1) where T : Curve =>
+            curves.Select(c => document.CreateCurveByLines(c, view, styleName, color, weight)).ToList();
+
     }
 }
+
 
 

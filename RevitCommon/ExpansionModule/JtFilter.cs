@@ -52,3 +52,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using System.Text;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
@@ -342,12 +343,68 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
 
+
+        /// <summary>Whether the line runs vertically (along Z).</summary>
+        public static bool IsVCurve(this Line line) => line.Direction.CrossProduct(XYZ.BasisZ).GetLength() < 1e-6;
+
+        private static Line FromPoint(Line line, XYZ point)
+        {
+            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
+            var far = a.DistanceTo(point) > b.DistanceTo(point) ? a : b;
+            return far.DistanceTo(point) < 1e-6 ? line : Line.CreateBound(point, far);
+        }
+
+        /// <summary>The angle between the two lines' directions, in degrees (0 to 180; 0 to 90 when acute).</summary>
+        public static double GetAngle(Line line1, Line line2, bool acute = false)
+        {
+            var a = line1.Direction.AngleTo(line2.Direction) * 180 / System.Math.PI;
+            return acute && a > 90 ? 180 - a : a;
+        }
+
+        /// <summary>
+        /// The pieces of the line that the other (collinear) line does not cover (GetNotOverlappingLine);
+        /// when they do not overlap the message says so.
+        /// </summary>
+        public static List<Line> GetNointersectLines(this Line line, Line other, ref StringBuilder message)
+        {
+            if (line.GetOverlappingLine(other) == null) (message = message ?? new StringBuilder()).AppendLine("线不重叠");
+            return line.GetNotOverlappingLine(other);
+        }
+
+        /// <summary>The overlapping stretch of two collinear curves (as lines), or null.</summary>
+        public static Curve GetOverlappingCurve(this Curve curve, Curve other) => curve.GetLine().GetOverlappingLine(other.GetLine());
+
+        /// <summary>
+        /// The outer ends of two collinear lines that touch or overlap (within the tolerance), first
+        /// along this line's direction; none when they do not.
+        /// </summary>
+        public static List<XYZ> GetDiffPoints(this Line line, Line other, double tolerance)
+        {
+            if (!line.IsCollinear(other, tolerance) || line.GetParallelLinesPoint(other, tolerance) == null) return new List<XYZ>();
+            XYZ o = line.GetEndPoint(0), d = line.Direction;
+            var ends = new[] { line.GetEndPoint(0), line.GetEndPoint(1), other.GetEndPoint(0), other.GetEndPoint(1) }.OrderBy(p => (p - o).DotProduct(d)).ToList();
+            return new List<XYZ> { ends.First(), ends.Last() };
+        }
+
+        /// <summary>The two collinear lines that touch or overlap joined into one, or null.</summary>
+        public static Line MergeLine(this Line line, Line other, double tolerance)
+        {
+            var ends = line.GetDiffPoints(other, tolerance);
+            return ends.Count == 2 ? Line.CreateBound(ends[0], ends[1]) : null;
+        }
+
+        /// <summary>Joins, in place, the lines that continue one another within the gap.</summary>
+        public static void Merge(ref List<Line> lines, double gap = 0) => JtCurve.Merge(ref lines, gap);
+
+        /// <summary>The point where the two bounded lines cross, or null.</summary>
+        public static XYZ GetInterPoint(this Line line, Line other) => line.GetInterPoint(other, false);
+
         /// <summary>
         /// Where two lines cross: on the lines extended when isExtend, else on the lines themselves.
         /// With a view, both lines are first flattened onto the view's plane (through the first
         /// line's start). Null when they do not cross.
         /// </summary>
-        public static XYZ GetInterPoint(this Line line1, Line line2, bool isExtend = false, View view = null)
+        public static XYZ GetInterPoint(this Line line1, Line line2, bool isExtend, View view)
         {
             Line a = line1, b = line2;
             if (view != null)
@@ -366,25 +423,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (a.Intersect(b, out IntersectionResultArray results) != SetComparisonResult.Overlap || results == null || results.Size == 0) return null;
             return results[0].XYZPoint;
         }
-
-        /// <summary>Whether the line runs vertically (along Z).</summary>
-        public static bool IsVCurve(this Line line) => line.Direction.CrossProduct(XYZ.BasisZ).GetLength() < 1e-6;
-
-        private static Line FromPoint(Line line, XYZ point)
-        {
-            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
-            var far = a.DistanceTo(point) > b.DistanceTo(point) ? a : b;
-            return far.DistanceTo(point) < 1e-6 ? line : Line.CreateBound(point, far);
-        }
-
-        /// <summary>The angle between the two lines' directions, in degrees (0 to 180; 0 to 90 when acute).</summary>
-        public static double GetAngle(Line line1, Line line2, bool acute = false)
-        {
-            var a = line1.Direction.AngleTo(line2.Direction) * 180 / System.Math.PI;
-            return acute && a > 90 ? 180 - a : a;
-        }
     }
 }
+
 
 
 

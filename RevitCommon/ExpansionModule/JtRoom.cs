@@ -210,3 +210,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

@@ -21,6 +21,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether a room name names a kitchen (it holds "厨").</summary>
         public static bool IsKitchen(this string roomName) => roomName.Contains("厨");
+
+
+
+
     }
 }
+
 

@@ -19,3 +19,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
 
 
+

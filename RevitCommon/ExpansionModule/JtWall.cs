@@ -67,8 +67,19 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
             return result;
         }
+
+        /// <summary>The doors hosted by the wall that the view shows.</summary>
+        public static List<FamilyInstance> GetDoors(this Wall wall, Document document, View view) => Hosted(wall, document, view, BuiltInCategory.OST_Doors);
+
+        /// <summary>The windows hosted by the wall that the view shows.</summary>
+        public static List<FamilyInstance> GetWindows(this Wall wall, Document document, View view) => Hosted(wall, document, view, BuiltInCategory.OST_Windows);
+
+        private static List<FamilyInstance> Hosted(Wall wall, Document document, View view, BuiltInCategory category) =>
+            new FilteredElementCollector(document, view.Id).OfClass(typeof(FamilyInstance)).OfCategory(category).Cast<FamilyInstance>()
+                .Where(f => f.Host?.Id == wall.Id).ToList();
     }
 }
+
 
 
 

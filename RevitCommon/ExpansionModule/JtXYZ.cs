@@ -25,15 +25,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return curve.Project(point).XYZPoint;
         }
 
-        /// <summary>
-        /// Whether the point lies on the line (within 0.001 ft): on the segment, or anywhere on
-        /// its unbounded extension when isUnbound is true.
-        /// </summary>
-        public static bool IsInLine(this XYZ point, Curve curve, bool isUnbound = false)
-        {
-            if (isUnbound) return point.GetProject(curve).IsEqual(point);
-            return curve.Distance(point) <= 0.001;
-        }
 
         /// <summary>
         /// Whether the point lies inside the closed outline, in plan (Z ignored). A point on an edge
@@ -226,8 +217,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (isBound) return line.Distance(point) <= tolerance;
             return point.GetProject(line).DistanceTo(point) <= tolerance;
         }
+
+
+        /// <summary>The point moved one foot along the direction (a second point of a line that way).</summary>
+        public static XYZ GetExtendPoint(this XYZ point, XYZ direction) => point.GetExtendPoint(direction, 1);
     }
 }
+
 
 
 

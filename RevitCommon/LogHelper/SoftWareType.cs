@@ -48,8 +48,11 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType 日志文件 { get; } = new SoftWareType("日志文件");
         public static SoftWareType ResidentialWaterMonomer { get; } = new SoftWareType("ResidentialWaterMonomer");
         public static SoftWareType BaseResidential { get; } = new SoftWareType("BaseResidential");
+
+        public static SoftWareType 机电同立 { get; } = new SoftWareType("机电同立");
     }
 }
+
 
 
 

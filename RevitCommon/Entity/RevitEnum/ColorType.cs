@@ -7,3 +7,4 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
 Red,Green,Blue     }
 }
 
+

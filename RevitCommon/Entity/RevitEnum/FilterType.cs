@@ -5,8 +5,9 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
     {
         Room,
         Curve,
-        Pipes    ,        WallFilter}
+        Pipes    ,        WallFilter,        DetailLineFilter}
 }
+
 
 
 

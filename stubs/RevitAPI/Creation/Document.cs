@@ -237,3 +237,4 @@ namespace Autodesk.Revit.Creation
 
 
 
+

@@ -25,3 +25,4 @@ namespace Autodesk.Revit.DB
     }
 }
 
+

@@ -53,6 +53,10 @@ namespace Autodesk.Revit.DB
         {
             if (style != null) style.LineWeight = lineWeight;
         }
+
+        /// <summary>A subcategory of the category, standing for the line style element.</summary>
+        internal Category(BuiltInCategory parent, GraphicsStyle style) { BuiltInCategory = parent; Id = style.Id; this.style = style; }
     }
 }
+
 

@@ -226,3 +226,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

@@ -239,3 +239,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

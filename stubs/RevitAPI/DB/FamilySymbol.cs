@@ -72,3 +72,4 @@ namespace Autodesk.Revit.DB
 
 
 
+

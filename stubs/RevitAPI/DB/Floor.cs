@@ -23,3 +23,4 @@ namespace Autodesk.Revit.DB
         protected internal override void Write(JObject o) { base.Write(o); o["box"] = new JArray(ModelJson.Write(min), ModelJson.Write(max)); }
     }
 }
+

@@ -35,3 +35,4 @@ namespace Autodesk.Revit.DB
 }
 
 
+

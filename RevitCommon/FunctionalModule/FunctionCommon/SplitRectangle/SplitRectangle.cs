@@ -102,8 +102,19 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
                 if (list.Count == 0 || x - list.Last() > 1e-6) list.Add(x);
             return list;
         }
+
+        /// <summary>
+        /// The largest rectangle inside the outline and the others, largest first (see
+        /// GetAllPossibilityByCurves); false when the outline holds none.
+        /// </summary>
+        public static bool GetMaxRectangleCurves(List<Curve> curves, ref RectangleCurves max, ref List<RectangleCurves> others)
+        {
+            GetMaxCurvesAndMatchingCurves(GetAllPossibilityByCurves(curves), ref max, ref others);
+            return max != null;
+        }
     }
 }
+
 
 
 

@@ -25,9 +25,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             return instance;
         }
 
-        /// <summary>The instance's connector with that id, or null.</summary>
-        public static Connector GetInstanceConnector(FamilyInstance instance, int id) =>
-            instance.MEPModel?.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault(c => c.Id == id);
 
         /// <summary>As CreateInstance, hosted by the element (a wall, a pipe).</summary>
         public static FamilyInstance CreateFamilyInstance(Document document, XYZ point, FamilySymbol symbol, Element host, Level level, double offset = -1)
@@ -50,8 +47,12 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             var half = door.HandOrientation.Normalize() * (width.Value / 2);
             return Line.CreateBound(point - half, point + half);
         }
+
+        /// <summary>The instance's connector of that index.</summary>
+        public static Connector GetInstanceConnector(FamilyInstance instance, int index) => instance.GetInstanceConnector(index);
     }
 }
+
 
 
 

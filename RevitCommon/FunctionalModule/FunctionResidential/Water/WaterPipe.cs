@@ -252,3 +252,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
 
 
+

@@ -1,13 +1,19 @@
 using System.Collections.Generic;
-using Autodesk.Revit.DB;
-using ObnoRex.RevitCommon.ExpansionModule;
 using System.Linq;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+using ObnoRex.RevitCommon.ExpansionModule;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GetWaterRoomRectangle.cmd
 {
     public static class SegmentationUtil
     {
+        /// <summary>The thickness (mm) of the thinnest wall that bounds the rooms; 0 when none does.</summary>
+        public static double GetMinWallWidthByRooms(Document document, List<Room> rooms)
+        {
+            var widths = rooms.SelectMany(r => r.GetBoundsIsWall(document).MergeCollection()).Select(w => w.Width).ToList();
+            return widths.Count == 0 ? 0 : widths.Min().FootToMm();
+        }
         /// <summary>
         /// The outlines the lines occupy when widened to width (mm): for each line, its two sides
         /// at half the width and its two ends.
@@ -31,9 +37,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.GetWaterRoomRectan
         }
         /// <summary>The thickest wall (mm) bounding the rooms; 0 when no wall bounds them.</summary>
         public static double GetMaxWallWidthByRooms(Document document, List<Room> rooms) => WallWidths(document, rooms).DefaultIfEmpty(0).Max();
-
-        /// <summary>The thinnest wall (mm) bounding the rooms; 0 when no wall bounds them.</summary>
-        public static double GetMinWallWidthByRooms(Document document, List<Room> rooms) => WallWidths(document, rooms).DefaultIfEmpty(0).Min();
 
         private static IEnumerable<double> WallWidths(Document document, List<Room> rooms) =>
             rooms.SelectMany(r => r.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l))

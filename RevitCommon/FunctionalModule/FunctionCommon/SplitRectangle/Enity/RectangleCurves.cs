@@ -10,3 +10,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle.Eni
         public double area { get; set; }
     }
 }
+

@@ -124,7 +124,20 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             Connector EndAt(MEPCurve c) => c.ConnectorManager.Connectors.Cast<Connector>().First(x => x.Origin.IsEqual(at, 1e-6));
             return document.Create.NewCrossFitting(EndAt(curve1), EndAt(second1), EndAt(curve2), EndAt(second2));
         }
+        /// <summary>Joins the two pipes with an elbow at their nearest ends.</summary>
+        public static FamilyInstance NewElbowFitting(MEPCurve first, MEPCurve second)
+        {
+            var pair = (from a in first.ConnectorManager.Connectors.Cast<Connector>()
+                        from b in second.ConnectorManager.Connectors.Cast<Connector>()
+                        orderby a.Origin.DistanceTo(b.Origin)
+                        select new { a, b }).First();
+            return first.Document.Create.NewElbowFitting(pair.a, pair.b);
+        }
+
+        private static Connector Nearest(MEPCurve curve, XYZ point) =>
+            curve.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
     }
 }
+
 
 

@@ -25,3 +25,4 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
     }
 }
 
+

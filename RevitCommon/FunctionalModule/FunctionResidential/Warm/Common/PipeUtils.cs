@@ -8,26 +8,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 {
     public static class PipeUtils
     {
-        /// <summary>
-        /// Puts an in-line accessory (valve, gauge ...) into a horizontal pipe: the accessory is
-        /// brought onto the pipe's line (at the pipe's height when toPipeHeight), the pipe is split
-        /// there, and the accessory's first two connectors join the two parts (the nearer part to
-        /// the pipe's start on the first). The pipe keeps its first part.
-        /// </summary>
-        public static void InsertHPipeValve(Pipe pipe, Document document, FamilyInstance valve, bool toPipeHeight)
-        {
-            var line = pipe.GetCurve().GetLine();
-            var location = (LocationPoint)valve.Location;
-            var point = location.Point.GetProject(line);
-            if (!toPipeHeight) point = new XYZ(point.X, point.Y, location.Point.Z);
-            location.Point = point;
-            var newPipe = WaterPipe.BreakPipe(document, pipe, point);
-            var connectors = valve.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Take(2).ToList();
-            var first = pipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
-            var second = newPipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
-            connectors[0].ConnectTo(first);
-            connectors[1].ConnectTo(second);
-        }
         /// <summary>The pipe's first end that is not connected, or null.</summary>
         public static Connector GetNoConnectedCon(MEPCurve pipe) => pipe.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault(c => !c.IsConnected);
 
@@ -62,8 +42,11 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             }
             return rest;
         }
+        /// <summary>The id of the pipe's piping system type.</summary>
+        public static ElementId GetPipingSystemType(Pipe pipe) => pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId();
     }
 }
+
 
 
 

@@ -38,5 +38,16 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             sub.SetLineWeight(lineWeight, styleType);
             return sub.GetGraphicsStyle(styleType);
         }
+        /// <summary>The line style of that name (a subcategory of 线 / Lines), made in the colour when missing.</summary>
+        public static GraphicsStyle GetOrCreateGraphicsStyle(Document document, string name, Color color)
+        {
+            var existing = new FilteredElementCollector(document).OfClass(typeof(GraphicsStyle)).Cast<GraphicsStyle>().FirstOrDefault(s => s.Name == name);
+            if (existing != null) return existing;
+            Category lines = document.Settings.Categories.get_Item(BuiltInCategory.OST_Lines);
+            Category style = document.Settings.Categories.NewSubcategory(lines, name);
+            style.LineColor = color;
+            return style.GetGraphicsStyle(GraphicsStyleType.Projection);
+        }
     }
 }
+
