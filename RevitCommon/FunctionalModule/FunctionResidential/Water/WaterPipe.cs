@@ -226,7 +226,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static bool IsExit(Pipe pipe, List<Pipe> pipes) => pipe != null && pipes.Exists(p => p.Id.IntegerValue == pipe.Id.IntegerValue);
 
         /// <summary>Whether the element is still in the document (not deleted or undone).</summary>
-        public static bool IsValid(this Element element, Document document) =>
+        public static bool IsValid(Element element, Document document) =>
             element != null && element.IsValidObject && document.GetElement(element.Id) != null;
 
         /// <summary>
