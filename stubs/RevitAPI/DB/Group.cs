@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>A group of elements.</summary>
+    /// <summary>A group of elements; its box holds its members' boxes.</summary>
     public class Group : Element
     {
         internal List<ElementId> members = new List<ElementId>();
@@ -18,11 +18,10 @@ namespace Autodesk.Revit.DB
 
         protected internal override void Read(JObject o) { base.Read(o); members = ((o["members"] as JArray) ?? new JArray()).Select(i => new ElementId((int)i)).ToList(); }
         protected internal override void Write(JObject o) { base.Write(o); o["members"] = new JArray(members.Select(i => i.IntegerValue)); }
-        internal readonly List<ElementId> MemberIds = new List<ElementId>();
 
         protected internal override BoundingBoxXYZ GetBox()
         {
-            var boxes = MemberIds.Select(id => Document.GetElement(id)?.get_BoundingBox(null)).Where(b => b != null).ToList();
+            var boxes = members.Select(id => Document.GetElement(id)?.get_BoundingBox(null)).Where(b => b != null).ToList();
             if (boxes.Count == 0) return null;
             return new BoundingBoxXYZ
             {
