@@ -52,9 +52,25 @@ namespace Autodesk.Revit.Creation
             return document.AddElement(curve);
         }
 
-        /// <summary>Joins two pipe ends with an elbow (a pipe-fitting type named 弯头).</summary>
-        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) =>
-            Fitting("弯头", connector1, connector2);
+        /// <summary>
+        /// Joins two pipe ends with an elbow (a pipe-fitting type named 弯头). As in Revit, the elbow
+        /// goes where the two pipes' lines meet and both ends are brought there (trimmed or
+        /// extended); ends that already meet stay where they are.
+        /// </summary>
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
+        {
+            if (connector1.Owner is MEPCurve a && connector2.Owner is MEPCurve b
+                && a.Location is LocationCurve la && b.Location is LocationCurve lb)
+            {
+                var point = Meet(la.Curve, lb.Curve);
+                if (point != null)
+                {
+                    connector1.Origin = point;
+                    connector2.Origin = point;
+                }
+            }
+            return Fitting("弯头", connector1, connector2);
+        }
 
         /// <summary>Joins three pipe ends with a tee (a pipe-fitting type named 三通); the third is the branch.</summary>
         public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) =>
