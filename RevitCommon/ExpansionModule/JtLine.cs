@@ -164,15 +164,26 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>
         /// Brings two lines that cross (or would, lengthened) to their corner: each keeps its end
-        /// farther from the corner and now ends at it. The corner, or null when they are parallel.
+        /// farther from the corner and now ends at it. Parallel lines (a line and itself, or two
+        /// in a row) have no crossing: then the corner is the first end they share (this line's
+        /// start before its end), and each line is turned to end at it. The corner, or null when
+        /// they are parallel and share no end.
         /// </summary>
         public static XYZ UniteInsterLine(ref Line line, ref Line other)
         {
-            var corner = line.GetIntersectionPoint(other, 0, true);
+            var corner = line.GetIntersectionPoint(other, 0, true) ?? SharedEnd(line, other);
             if (corner == null) return null;
             line = Line.CreateBound(FarEnd(line, corner), corner);
             other = Line.CreateBound(FarEnd(other, corner), corner);
             return corner;
+        }
+
+        private static XYZ SharedEnd(Line line, Line other)
+        {
+            for (int i = 0; i < 2; i++)
+                for (int j = 0; j < 2; j++)
+                    if (line.GetEndPoint(i).IsAlmostEqualTo(other.GetEndPoint(j))) return line.GetEndPoint(i);
+            return null;
         }
 
         private static XYZ FarEnd(Line line, XYZ point) =>

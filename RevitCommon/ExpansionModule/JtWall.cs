@@ -35,9 +35,36 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return result;
         }
 
-        /// <summary>The outer faces of the plan's outer walls (see GetOutWallIdAndCurves), each with its wall's id.</summary>
-        public static Dictionary<Curve, ElementId> GetCurvesAndOutWallId(this Document document, ViewPlan view) =>
-            GetOutWallIdAndCurves(document, view).ToDictionary(p => p.Value, p => p.Key);
+        /// <summary>
+        /// The exterior walls the plan shows, by their location curve (so that neighbouring walls
+        /// meet at their ends and the curves close into the building's outline), each with its
+        /// wall's id: a wall is exterior when, from its midpoint, one side of it meets no other
+        /// wall. Unlike GetOutWallIdAndCurves this needs no rooms: a plan whose rooms are not all
+        /// placed still gives its whole outline.
+        /// </summary>
+        public static Dictionary<Curve, ElementId> GetCurvesAndOutWallId(this Document document, ViewPlan view)
+        {
+            var walls = new FilteredElementCollector(document, view.Id).OfClass(typeof(Wall)).Cast<Wall>()
+                .Where(w => w.Location is LocationCurve).ToList();
+            var result = new Dictionary<Curve, ElementId>();
+            foreach (var wall in walls)
+            {
+                var curve = ((LocationCurve)wall.Location).Curve;
+                XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1), mid = (a + b) / 2;
+                var d = (b - a).Normalize();
+                var normal = new XYZ(-d.Y, d.X, 0);
+                bool Open(XYZ dir) => !walls.Where(o => o.Id != wall.Id).Any(o =>
+                {
+                    var c = ((LocationCurve)o.Location).Curve;
+                    var start = new XYZ(mid.X, mid.Y, 0) + dir * (wall.Width / 2);
+                    var ray = Line.CreateBound(start, start + dir * 10000);
+                    var flat = Line.CreateBound(c.GetEndPoint(0).UniteZ(), c.GetEndPoint(1).UniteZ());
+                    return ray.Intersect(flat) == SetComparisonResult.Overlap;
+                });
+                if (Open(normal) || Open(normal.Negate())) result[curve] = wall.Id;
+            }
+            return result;
+        }
         /// <summary>The four plan edges of the wall's bounding box, at its bottom.</summary>
         public static List<Line> GetBoundingBoxLines(this Wall wall, ExternalCommandData commandData, Document document)
         {

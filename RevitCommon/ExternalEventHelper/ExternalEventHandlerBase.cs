@@ -18,6 +18,7 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
         public void RegisterEvent()
         {
             externalEvent = ExternalEvent.Create(this);
+            ExternalEvent = externalEvent;
         }
 
         public void ClearExecutedDelegate()

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI;
 
 namespace ObnoRex.RevitCommon.ExternalEventHelper
 {
@@ -14,19 +13,13 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
             TempData = tempData;
         }
 
-        public Document Document { get; }
+        // Document, ExecutedDelegate, ClearExecutedDelegate and Execute are the base class's: a
+        // caller that holds the handler as ExternalEventHandlerBase sets the same delegate that runs.
         public BimTempData TempData { get; }
 
         public override string GetName() => "ExternalEventUtil";
 
         public ExternalEventUtil(Document document) { Document = document; }
-        public ExecutedDelegate ExecutedDelegate { get; set; }
-
-        public void ClearExecutedDelegate() => ExecutedDelegate = null;
-
-        public override void Execute(UIApplication app) => ExecutedDelegate?.Invoke();
-
-
     }
 }
 
