@@ -10,19 +10,18 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     public static class JtDocument
     {
         /// <summary>
-        /// Draws the curve as a detail line in the view (the active view when none is given), as a guide. The
-        /// stand-in keeps no line styles, so the style name, colour and weight only name how it would be drawn.
+        /// Draws the curve as a detail line in the view (the active view when none is given), as a guide, named after
+        /// its line style (when one is given); the colour and weight (-1: the style's own) go with the style. Inside an
+        /// open transaction it draws there, else in one of its own.
         /// </summary>
         public static DetailCurve CreateCurveByLines(this Document document, Curve curve, View view = null, string styleName = null, Color color = null, int weight = -1)
         {
-            if (document.IsModifiable) return document.Create.NewDetailCurve(view ?? document.ActiveView, curve);
-            using (var transaction = new Transaction(document, "绘制线"))
-            {
-                transaction.Start();
-                var line = document.Create.NewDetailCurve(view ?? document.ActiveView, curve);
-                transaction.Commit();
-                return line;
-            }
+            Transaction t = document.IsModifiable ? null : new Transaction(document, "绘制线");
+            t?.Start();
+            var line = document.Create.NewDetailCurve(view ?? document.ActiveView, curve);
+            if (styleName != null) line.Name = styleName;
+            t?.Commit();
+            return line;
         }
 
         /// <summary>Marks the point with a short cross of detail lines (100 mm arms) in the active view.</summary>

@@ -15,10 +15,20 @@ namespace Autodesk.Revit.DB
 
         protected internal CurveElement() { CategoryValue = BuiltInCategory.OST_Lines; }
 
+        /// <summary>
+        /// The line style (a graphics style). The curve carries its style's name; one named but given no style
+        /// (see the maker's CreateCurveByLines) answers the graphics style of that name.
+        /// </summary>
         public Element LineStyle
         {
-            get => Document.GetElement(lineStyleId);
-            set { Touch(); lineStyleId = value?.Id ?? ElementId.InvalidElementId; }
+            get => lineStyleId != ElementId.InvalidElementId ? Document.GetElement(lineStyleId)
+                : Name == null ? null : Document.Elements.OfType<GraphicsStyle>().FirstOrDefault(s => s.Name == Name);
+            set
+            {
+                Touch();
+                lineStyleId = value?.Id ?? ElementId.InvalidElementId;
+                if (value != null) Name = value.Name;
+            }
         }
 
         protected internal override void Read(JObject o) { base.Read(o); lineStyleId = ModelJson.Id(o["lineStyle"]); }

@@ -98,9 +98,35 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         /// </summary>
         public static FamilyInstance NewTeeFittingAuto(Document document, ref MEPCurve curve1, ref MEPCurve curve2, ref MEPCurve curve3, ref int count)
         {
-            var tee = NewTeeFittingAuto(curve1, curve2, curve3);
+            // With no third curve, one of the two is teed into the middle of the other, which gets cut (see NewTeeFitting)
+            // and keeps its first part, the third getting the rest. The main is the one whose middle the other's end
+            // lies on; callers give it first or second, so it is found from the geometry (the first when both fit).
+            FamilyInstance tee;
+            if (curve3 != null) tee = NewTeeFittingAuto(curve1, curve2, curve3);
+            else if (BranchGap(curve2, curve1) < BranchGap(curve1, curve2)) tee = NewTeeFitting(document, ref curve2, curve1, ref curve3);
+            else tee = NewTeeFitting(document, ref curve1, curve2, ref curve3);
             count = tee == null ? 0 : 1;
             return tee;
+        }
+
+        /// <summary>
+        /// How far the branch's nearer end lies off the main's line, or infinity when it meets the line
+        /// at (or beyond) one of the main's ends, so that the main could not be cut there.
+        /// </summary>
+        private static double BranchGap(MEPCurve main, MEPCurve branch)
+        {
+            var line = main.GetCurve().GetLine();
+            XYZ start = line.GetEndPoint(0), end = line.GetEndPoint(1);
+            var direction = (end - start).Normalize();
+            var length = start.DistanceTo(end);
+            var best = double.PositiveInfinity;
+            foreach (Connector c in branch.ConnectorManager.Connectors)
+            {
+                var along = (c.Origin - start).DotProduct(direction);
+                var gap = (start + direction * along).DistanceTo(c.Origin);
+                if (along > 1e-6 && along < length - 1e-6 && gap < best) best = gap;
+            }
+            return best;
         }
 
         /// <summary>
