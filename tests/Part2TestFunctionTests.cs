@@ -24,7 +24,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         private static double[][] Lines(RunResult r, string name) => r.Added
-            .Where(e => (string)e["class"] == "DetailCurve" && (string)e["name"] == name)
+            .Where(e => ((string)e["class"] == "DetailCurve" || (string)e["class"] == "DetailLine") && (string)e["name"] == name)
             .Select(e => ((JArray)e["curve"]["line"]).SelectMany(p => ((JArray)p).Take(2).Select(v => System.Math.Round((double)v * 304.8 / 10) * 10)).ToArray())
             .ToArray();
 

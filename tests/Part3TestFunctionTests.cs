@@ -162,7 +162,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
             Assert.Equal(Result.Succeeded, r.Result);
             // The block edges are drawn: the 9000 x 3600 mm rectangle, then the 3300 x 2700 mm block on its side.
-            var edges = r.Added.Where(e => (string)e["class"] == "DetailCurve").Select(e => string.Join(",", Ends(e).SelectMany(p => p.Take(2)))).ToList();
+            var edges = r.Added.Where(e => (string)e["class"] == "DetailCurve" || (string)e["class"] == "DetailLine").Select(e => string.Join(",", Ends(e).SelectMany(p => p.Take(2)))).ToList();
             Assert.Equal(new[] { "0,0,9000,0", "9000,0,9000,3600", "9000,3600,0,3600", "0,3600,0,0",
                 "0,3600,3300,3600", "3300,3600,3300,6300", "3300,6300,0,6300", "0,6300,0,3600" }, edges);
             var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);

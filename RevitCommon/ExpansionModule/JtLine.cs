@@ -101,12 +101,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the line runs along X (either way).</summary>
         public static bool IsXOrNegateX(this Line line) => line.Direction.IsAlmostEqualTo(XYZ.BasisX, 1e-6) || line.Direction.IsAlmostEqualTo(XYZ.BasisX.Negate(), 1e-6);
-        /// <summary>The point where the two lines meet, or null when they do not.</summary>
-        public static XYZ GetIntersectionPoint(this Line line, Line other)
-        {
-            if (line.Intersect(other, out IntersectionResultArray results) != SetComparisonResult.Overlap || results == null || results.Size == 0) return null;
-            return results[0].XYZPoint;
-        }
 
         /// <summary>
         /// For two parallel lines whose extents overlap along their direction (the other one
@@ -334,7 +328,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static Line UniteY(this Line line, double y = 0) => Line.CreateBound(line.GetEndPoint(0).UniteY(y), line.GetEndPoint(1).UniteY(y));
 
 
-        /// <summary>Where the two lines cross in plan (at the first line's start height, or at z); null when they do not.</summary>
+        /// <summary>
+        /// Where the two lines cross in plan (at the first line's start height, or at z); null when they do not.
+        /// For lines in one plane this is the point where they meet.
+        /// </summary>
         public static XYZ GetIntersectionPoint(this Line line1, Line line2, double z = double.NaN)
         {
             var p = GetInterPoint(line1.UniteZ(0), line2.UniteZ(0), false);

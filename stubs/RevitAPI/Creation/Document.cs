@@ -43,10 +43,10 @@ namespace Autodesk.Revit.Creation
             return instance;
         }
 
-        /// <summary>Draws a curve in the view (a detail curve owned by that view).</summary>
+        /// <summary>Draws a curve in the view (a detail curve owned by that view; a line makes a DetailLine, as in Revit).</summary>
         public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
         {
-            var curve = new DetailCurve();
+            var curve = geometryCurve is Line ? new DetailLine() : new DetailCurve();
             curve.Location = new LocationCurve(curve, geometryCurve);
             curve.OwnerViewId = view.Id;
             return document.AddElement(curve);

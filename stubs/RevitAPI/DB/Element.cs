@@ -216,10 +216,16 @@ namespace Autodesk.Revit.DB
 
         public GeometryElement get_Geometry(Options options) => new GeometryElement(GetGeometry(options));
 
-        /// <summary>The element's geometry: its location curve, if it has one.</summary>
+        /// <summary>
+        /// The element's geometry: its location curve, if it has one, then (but for lines drawn as
+        /// curve elements) one solid, the box of its extent, whose faces refer to the element.
+        /// </summary>
         protected internal virtual IEnumerable<GeometryObject> GetGeometry(Options options)
         {
             if (Location is LocationCurve lc) yield return lc.Curve;
+            if (this is CurveElement) yield break;
+            var box = GetBox();
+            if (box != null) yield return Solid.Box(box.Min, box.Max, this);
         }
 
         /// <summary>Gives a new instance its family's instance parameters, with their defaults.</summary>

@@ -130,10 +130,15 @@ namespace Autodesk.Revit.DB
             return Document.Elements.OfType<FamilyInstance>().Where(i => i.HostId == Id).ToList();
         }
     
-        /// <summary>The symbol's geometry placed by the instance's transform (the placeholder families hold no drawn curves).</summary>
+        /// <summary>
+        /// The symbol's geometry placed by the instance's transform (the placeholder families hold no drawn
+        /// curves); the placed geometry also holds the box of the instance's extent, as a solid.
+        /// </summary>
         protected internal override IEnumerable<GeometryObject> GetGeometry(Options options)
         {
-            yield return new GeometryInstance(new List<Curve>(), GetTransform());
+            var box = GetBox();
+            var placed = box == null ? new List<GeometryObject>() : new List<GeometryObject> { Solid.Box(box.Min, box.Max, this) };
+            yield return new GeometryInstance(new List<Curve>(), GetTransform(), placed);
         }
 
         /// <summary>

@@ -13,7 +13,6 @@ namespace Autodesk.Revit.DB
 
         public IEnumerator<GeometryObject> GetEnumerator() => objects.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        internal readonly List<GeometryObject> items = new List<GeometryObject>();
     }
 }
 

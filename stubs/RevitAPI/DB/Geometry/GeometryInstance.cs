@@ -9,9 +9,13 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Curve> symbolCurves;
 
-        internal GeometryInstance(List<Curve> symbolCurves, Transform transform)
+        /// <summary>Solids already in place (the box of the instance), added to the instance geometry.</summary>
+        private readonly List<GeometryObject> placedSolids;
+
+        internal GeometryInstance(List<Curve> symbolCurves, Transform transform, List<GeometryObject> placedSolids = null)
         {
             this.symbolCurves = symbolCurves;
+            this.placedSolids = placedSolids ?? new List<GeometryObject>();
             Transform = transform;
         }
 
@@ -20,15 +24,13 @@ namespace Autodesk.Revit.DB
         /// <summary>The symbol's geometry in the symbol's own coordinates.</summary>
         public GeometryElement GetSymbolGeometry() => new GeometryElement(symbolCurves);
 
-        /// <summary>The symbol's geometry placed where the instance is, each curve keeping its line style.</summary>
+        /// <summary>The symbol's geometry placed where the instance is, each curve keeping its line style, then the instance's box.</summary>
         public GeometryElement GetInstanceGeometry() => new GeometryElement(symbolCurves.Select(c =>
         {
             var placed = c.CreateTransformed(Transform);
             placed.GraphicsStyleId = c.GraphicsStyleId;
             return (GeometryObject)placed;
-        }));
-        private readonly GeometryElement geometry;
-        internal GeometryInstance(GeometryElement geometry, Transform transform) { this.geometry = geometry; Transform = transform; }
+        }).Concat(placedSolids));
     }
 }
 
