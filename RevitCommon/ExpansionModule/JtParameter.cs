@@ -56,33 +56,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>
         /// Binds a shared instance parameter to categories (in a transaction of its own when none is
         /// open): its definition is taken from, or added to, the group named after the product in the
-        /// session's shared parameter file (a file in the temp folder when the session has none).
+        /// session's shared parameter file (a file of the product's own in the temp folder when the session has none; see the form with isInstance).
         /// False, with the reason in message, when it cannot be bound.
         /// </summary>
         public static bool CreateSharInfo(Application application, Document document, string name, BuiltInCategory[] categories,
-            ParameterType parameterType, BuiltInParameterGroup parameterGroup, SoftWareType softWareType, out StringBuilder message)
-        {
-            message = new StringBuilder();
-            if (string.IsNullOrEmpty(application.SharedParametersFilename))
-                application.SharedParametersFilename = Path.Combine(Path.GetTempPath(), "ObnoRex", softWareType.Name + "-SharedParameters.txt");
-            var file = application.OpenSharedParameterFile();
-            if (file == null)
-            {
-                message.AppendLine("无法打开共享参数文件");
-                return false;
-            }
-            var group = file.Groups.get_Item(softWareType.Name) ?? file.Groups.Create(softWareType.Name);
-            var definition = group.Definitions.get_Item(name) ?? group.Definitions.Create(new ExternalDefinitionCreationOptions(name, parameterType));
-            var set = application.Create.NewCategorySet();
-            foreach (var c in categories) set.Insert(Category.GetCategory(document, c));
-            var binding = application.Create.NewInstanceBinding(set);
-            Transaction t = document.IsModifiable ? null : new Transaction(document, "创建共享参数" + name);
-            t?.Start();
-            var ok = document.ParameterBindings.Insert(definition, binding, parameterGroup);
-            t?.Commit();
-            if (!ok) message.AppendLine("共享参数" + name + "未能绑定");
-            return ok;
-        }
+            ParameterType parameterType, BuiltInParameterGroup parameterGroup, SoftWareType softWareType, out StringBuilder message) =>
+            CreateSharInfo(application, document, name, categories, parameterType, parameterGroup, softWareType, out message, true);
     }
 }
 

@@ -31,7 +31,7 @@ namespace Autodesk.Revit.DB
                 var def = new JObject
                 {
                     ["name"] = t["name"], ["category"] = family.CategoryValue.ToString(), ["family"] = family.Id.IntegerValue,
-                    ["parameters"] = t["parameters"], ["connectors"] = t["connectors"] ?? o["connectors"],
+                    ["parameters"] = t["parameters"], ["connectors"] = t["connectors"] ?? o["connectors"], ["references"] = t["references"] ?? o["references"],
                     ["instanceParameters"] = t["instanceParameters"] ?? o["instanceParameters"]
                 };
                 symbol.Read(def);

@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
             FamilyId = ModelJson.Id(o["family"]);
             ConnectorDefinitions = (JArray)(o["connectors"] as JArray)?.DeepClone() ?? new JArray();
             active = (bool?)o["active"] ?? false;
+            ReferenceDefinitions = (JObject)(o["references"] as JObject)?.DeepClone() ?? new JObject();
             InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone() ?? new JObject();
         }
 
@@ -34,6 +35,7 @@ namespace Autodesk.Revit.DB
             o["family"] = FamilyId.IntegerValue;
             if (ConnectorDefinitions.Count > 0) o["connectors"] = ConnectorDefinitions.DeepClone();
             if (active) o["active"] = true;
+            if (ReferenceDefinitions.Count > 0) o["references"] = ReferenceDefinitions.DeepClone();
             if (InstanceParameters.Count > 0) o["instanceParameters"] = InstanceParameters.DeepClone();
         }
 
@@ -55,7 +57,7 @@ namespace Autodesk.Revit.DB
         internal JObject ReferenceDefinitions { get; set; } = new JObject();
 
         /// <summary>The family's instance parameters with their defaults ("instanceParameters" in the family file), which each new instance gets.</summary>
-        internal JObject InstanceParameterDefinitions { get; set; } = new JObject();
+        internal JObject InstanceParameterDefinitions => InstanceParameters;
 
         /// <summary>Gives a new instance the family's instance parameters.</summary>
         internal void AddInstanceParameters(Element instance)
