@@ -19,10 +19,17 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             private readonly FilterType type;
             public KindFilter(FilterType type) { this.type = type; }
 
-            public bool AllowElement(Element elem) => type == FilterType.Room ? elem is Room : elem is CurveElement;
+            public bool AllowElement(Element elem)
+            {
+                switch (type)
+                {
+                    case FilterType.Room: return elem is Room;
+                    case FilterType.WallFilter: return elem is Wall;
+                    default: return elem is CurveElement;
+                }
+            }
 
             public bool AllowReference(Reference reference, XYZ position) => false;
-            private readonly FilterType kind;
         }
 
         private class SelectFilter : ISelectionFilter
@@ -38,11 +45,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Element> GetFilter(Document document, BuiltInCategory[] categories, ElementId viewId) =>
             new FilteredElementCollector(document, viewId).WhereElementIsNotElementType()
                 .Where(e => e.Category != null && categories.Any(c => (int)c == e.Category.Id.IntegerValue)).ToList();
-        /// <summary>The elements of class T and the category, in the view when a view id is given, else in the whole document.</summary>
+        /// <summary>The elements of class T and the category (INVALID: of any category), in the view when a view id is given, else in the whole document.</summary>
         public static List<T> GetElementsByClassAndCategory<T>(this Document document, BuiltInCategory category= BuiltInCategory.INVALID, ElementId viewId = null) where T : Element
         {
             var collector = viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId);
-            return collector.OfCategory(category).OfClass(typeof(T)).Cast<T>().ToList();
+            collector.OfClass(typeof(T));
+            if (category != BuiltInCategory.INVALID) collector.OfCategory(category);
+            return collector.Cast<T>().ToList();
         }
     }
 }
