@@ -55,10 +55,12 @@ namespace Autodesk.Revit.Creation
         /// <summary>
         /// Joins two pipe ends with an elbow (a pipe-fitting type named 弯头). As in Revit, the elbow
         /// goes where the two pipes' lines meet and both ends are brought there (trimmed or
-        /// extended); ends that already meet stay where they are.
+        /// extended); ends that already meet stay where they are. A connector already in use fails,
+        /// as in Revit.
         /// </summary>
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
         {
+            if (connector1.IsConnected || connector2.IsConnected) throw new Exceptions.InvalidOperationException("The elbow cannot be inserted: a connector is already connected.");
             if (connector1.Owner is MEPCurve a && connector2.Owner is MEPCurve b
                 && a.Location is LocationCurve la && b.Location is LocationCurve lb)
             {
