@@ -7,18 +7,16 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     public class Part11PitAndPumpTests
     {
-        private const string WaitsForParts2And4 =
-            "CreatePitCmd and CreatePumpCmd stay out of the build until part 4's PipeWellRiserBranchCmd and part 2's TestClass1 are in it";
-
         private static double Mm(JToken feet) => (double)feet * 304.8;
 
-        [Fact(Skip = WaitsForParts2And4)]
+        [Fact]
         public void PitsGoIntoTheStairAndHeatMeterRoomsAndTheFireLiftLobbyDrainsToTheStairPit()
         {
             var r = AddIn.Host.Run(AddIn.Model("p11-pit.json"), "CreatePitCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
-            Assert.Empty(r.Dialogs);
+            // The closing message box is shown even when there is nothing to tell.
+            Assert.Equal(new[] { "提示: " }, r.Dialogs);
             var pits = r.Added.Where(e => (string)e["name"] == "集水坑" && (string)e["class"] == "FamilyInstance").ToList();
             Assert.Equal(2, pits.Count);
             // 1800 x 1800 mm pits pushed into a corner of each room: the heat-meter room's
@@ -47,6 +45,35 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains("<DateToStore>" + (int)stairPit["id"] + "</DateToStore>", stored);
             Assert.Contains("<DateToStore>117</DateToStore>", stored);
             Assert.Contains("<DateToStore>122</DateToStore>", stored);
+        }
+        [Fact]
+        public void TwoPumpsGoIntoTheStoredStairPitWithTheirValvesAndTheDischargeLeavesThroughTheOuterWall()
+        {
+            // p11-pump.json is p11-pit.json after CreatePitCmd, storing the stair pit only.
+            var r = AddIn.Host.Run(AddIn.Model("p11-pump.json"), "CreatePumpCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            var instances = r.Added.Where(e => (string)e["class"] == "FamilyInstance").ToList();
+            // Two pumps 600 mm apart at the stored connection point of the stair pit, 1000 mm down.
+            var pumps = instances.Where(e => (string)e["name"] == "潜污泵").ToList();
+            Assert.Equal(2, pumps.Count);
+            Assert.All(pumps, p => Assert.Equal(-1000, Mm(p["point"][2]), 0));
+            Assert.Equal(600, System.Math.Abs(Mm(pumps[0]["point"][1]) - Mm(pumps[1]["point"][1])), 0);
+
+            // On each riser a stop valve, a check valve and a gauge at the pipe size minus 400, 800
+            // and 1300 mm from the level (set through the instances' offset).
+            foreach (var (name, height) in new[] { ("DN20", -300.0), ("止回阀", -700.0), ("压力表", -1200.0) })
+            {
+                var valves = instances.Where(e => (string)e["name"] == name).ToList();
+                Assert.Equal(2, valves.Count);
+                Assert.All(valves, v => Assert.Equal(height, Mm(v["point"][2]), 0));
+            }
+            // The risers meet in a tee; the discharge runs on through elbows beyond the north wall (outer face at y 6200).
+            Assert.Single(instances, e => (string)e["name"] == "三通");
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
+            Assert.All(pipes, p => Assert.Equal(106, (int)p["system"]));
+            Assert.Contains(pipes, p => p["curve"]["line"].Any(q => Mm(q[1]) > 6200 && System.Math.Abs(Mm(q[2]) + 800) < 1));
         }
     }
 }

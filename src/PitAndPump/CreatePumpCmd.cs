@@ -1054,8 +1054,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                     Doc.Create.NewFamilyInstance(xYZ1, globeValveSymbol, level2, StructuralType.NonStructural);
                 FamilyInstance globeValveInstance2 =
                     Doc.Create.NewFamilyInstance(ysd, globeValveSymbol, level2, StructuralType.NonStructural);
-                globeValveInstance1.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(height1);
-                globeValveInstance2.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(height1);
+                globeValveInstance1.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(height1);
+                globeValveInstance2.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(height1);
                 // Regenerate is needed so that the offset change is reflected in the LocationPoint
                 // read just below.
                 Doc.Regenerate();
@@ -1111,8 +1111,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                     Doc.Create.NewFamilyInstance(xYZ1, checkValveSymbol, level2, StructuralType.NonStructural);
                 FamilyInstance checkValveInstance2 =
                     Doc.Create.NewFamilyInstance(ysd, checkValveSymbol, level2, StructuralType.NonStructural);
-                checkValveInstance1.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(height2);
-                checkValveInstance2.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(height2);
+                checkValveInstance1.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(height2);
+                checkValveInstance2.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(height2);
                 Doc.Regenerate();
                 point = ((checkValveInstance1.Location) as LocationPoint).Point;
                 point1 = ((checkValveInstance2.Location) as LocationPoint).Point;
@@ -1151,8 +1151,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                     Doc.Create.NewFamilyInstance(xYZ1, pressureGaugeSymbol, level2, StructuralType.NonStructural);
                 FamilyInstance pressureInstance2 =
                     Doc.Create.NewFamilyInstance(ysd, pressureGaugeSymbol, level2, StructuralType.NonStructural);
-                pressureInstance1.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(height3);
-                pressureInstance2.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(height3);
+                pressureInstance1.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(height3);
+                pressureInstance2.get_Parameter(BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM).Set(height3);
                 Doc.Regenerate();
                 point = ((pressureInstance1.Location) as LocationPoint).Point;
                 point1 = ((pressureInstance2.Location) as LocationPoint).Point;
