@@ -534,11 +534,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                         }
                         if (element.GetParameter("额定流量") != null)
                         {
-                            element.GetParameter("额定流量").Set(velocity);
+                            element.GetParameter("额定流量").Set(flow);
                         }
                         if (element.GetParameter("给水当量") != null)
                         {
-                            element.GetParameter("给水当量").Set(flow);
+                            element.GetParameter("给水当量").Set(equivalent);
                         }
                         t.Commit();
                     }

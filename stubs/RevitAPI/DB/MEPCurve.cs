@@ -29,7 +29,8 @@ namespace Autodesk.Revit.DB
         public double LevelOffset => Curve.GetEndPoint(0).Z - (ReferenceLevel?.Elevation ?? 0);
 
         internal ElementId SystemTypeId { get => systemTypeId; set { Touch(); systemTypeId = value; } }
-        public MEPSystem MEPSystem => null;
+        /// <summary>The system the curve belongs to: one per system type, typed by it (none without a system type).</summary>
+        public MEPSystem MEPSystem => systemTypeId == ElementId.InvalidElementId ? null : new MEPSystem { TypeId = systemTypeId, Document = Document };
 
         Connector IConnectorOwner.GetConnector(int index) => index >= 0 && index < ends.Count ? ends[index] : null;
 
@@ -67,6 +68,7 @@ namespace Autodesk.Revit.DB
                 ((LocationCurve)Location).Curve = Curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, dz)));
             }) { IsLength = true });
             list.Add(new Parameter(this, BuiltInParameter.CURVE_ELEM_LENGTH, "长度", StorageType.Double, () => Curve.Length) { IsLength = true });
+            list.Add(new Parameter(this, BuiltInParameter.ELEM_FAMILY_PARAM, "族", StorageType.String, () => this is Plumbing.Pipe ? "管道类型" : "系统族"));
         }
 
         protected internal override void Read(JObject o)
