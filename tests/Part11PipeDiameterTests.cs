@@ -7,24 +7,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     public class Part11PipeDiameterTests
     {
         [Fact]
-        public void TheRiserFromThePumpRoomAndItsBranchCarryTheBasinsLoadAndAreSizedFromIt()
+        public void TheRiserFromThePumpRoomCarriesTheSumOfItsBranchesAndEachPipeIsSizedFromItsLoad()
         {
-            // p11-diameter.json: a J riser from -500 mm in the basement water room (水泵房) up into
-            // the room above on F1, an elbow, a branch and a basin (给水当量 0.75, 额定流量 0.15), all DN50.
+            // p11-diameter.json: a J riser (113) from -500 mm in the basement water room (水泵房) up
+            // into the room above on F1, a tee, and two DN50 branches to basins: 115 to one with
+            // 给水当量 0.75 / 额定流量 0.15, 117 to one with 1.0 / 0.2.
             var r = AddIn.Host.Run(AddIn.Model("p11-diameter.json"), "CalculationPipeDiameter");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
-            var pipes = r.Changed.Where(e => (string)e["class"] == "Pipe").ToList();
-            Assert.Equal(new[] { 113, 115 }, pipes.Select(p => (int)p["id"]).OrderBy(i => i));
-            Assert.All(pipes, p =>
+            var pipes = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(p => (int)p["id"]);
+            Assert.Equal(new[] { 113, 115, 117 }, pipes.Keys.OrderBy(i => i));
+            foreach (var (id, equivalent, flow, dn) in new[] { (113, 1.75, 0.35, 20.0), (115, 0.75, 0.15, 15.0), (117, 1.0, 0.2, 20.0) })
             {
-                // Each pipe gets the load below it under its own name: equivalents and flow.
-                Assert.Equal(0.75, (double)p["parameters"]["给水当量"], 6);
-                Assert.Equal(0.15, (double)p["parameters"]["额定流量"], 6);
-                Assert.Equal(15, (double)p["parameters"]["新管径"]);
-                Assert.Equal(15, (double)p["diameter"] * 304.8, 3);
-            });
+                // Each pipe holds the load below it under its own name, and is sized from its equivalents.
+                Assert.Equal(equivalent, (double)pipes[id]["parameters"]["给水当量"], 6);
+                Assert.Equal(flow, (double)pipes[id]["parameters"]["额定流量"], 6);
+                Assert.Equal(dn, (double)pipes[id]["parameters"]["新管径"]);
+                Assert.Equal(dn, (double)pipes[id]["diameter"] * 304.8, 3);
+            }
         }
     }
 }
