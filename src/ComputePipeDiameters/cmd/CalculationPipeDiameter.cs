@@ -181,7 +181,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                             // Collects the network reachable from the connector into ParentPipe
                             // entries. The door-crossing pipes are passed along so the trace can
                             // use them.
-                            parentList = CommonUtil.MainGetConnectorPipe(con, parentList,listPipe);
+                            parentList = TestFunction.TestClass1.MainGetConnectorPipe(con, parentList,listPipe);
 
                             ParentPipe parent = null;
                             // The first entry of pipe type supplies the element used to check for
@@ -534,11 +534,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                         }
                         if (element.GetParameter("额定流量") != null)
                         {
-                            element.GetParameter("额定流量").Set(velocity);
+                            element.GetParameter("额定流量").Set(flow);
                         }
                         if (element.GetParameter("给水当量") != null)
                         {
-                            element.GetParameter("给水当量").Set(flow);
+                            element.GetParameter("给水当量").Set(equivalent);
                         }
                         t.Commit();
                     }
