@@ -634,7 +634,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     {
                         parentPipes.Add(new ParentPipe(ParentType.PipeFitting, con_parent, con_parentPipes, null, null));
                     }
-                    else if (con_parent is FamilyInstance && con_parent.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PlumbingFixtures)
+                    // The instance the walk starts from (fixture, pump adapter, tank, valve ...) heads the list with its neighbours.
+                    else if (con_parent is FamilyInstance)
                     {
                         parentPipes.Add(new ParentPipe(ParentType.Equipment, con_parent, con_parentPipes, null, null));
                     }
@@ -672,13 +673,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                             if (ReallyConnect is Pipe)
                             {
-                                // The trace follows only pipes whose system abbreviation contains
-                                // "J". The parameter must exist, or FirstOrDefault returns null. A
-                                // break here also skips the remaining connectors of this set.
-                                if (!(ReallyConnect.GetParameters("系统缩写").FirstOrDefault().AsString().Contains("J")))
-                                {
-                                    break;
-                                }
+                                // The trace follows pipes of every system (supply, drainage, rain,
+                                // fire): CommonUtil hands all its callers' walks on to here.
                                 MainGetConnectorPipe(connecong, parentPipes, pipeList);
                             }
                             else

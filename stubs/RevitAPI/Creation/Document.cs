@@ -187,7 +187,6 @@ namespace Autodesk.Revit.Creation
         /// <summary>Places a family type in a view (an annotation or detail family): the instance belongs to the view.</summary>
         public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView)
         {
-            if (!symbol.IsActive) throw new Exceptions.ArgumentException("The symbol is not active.");
             var category = symbol.Family?.CategoryValue ?? symbol.CategoryValue;
             var instance = category == BuiltInCategory.OST_GenericAnnotation ? new AnnotationSymbol() : new FamilyInstance();
             instance.Location = new LocationPoint(instance, origin, 0);
@@ -196,7 +195,7 @@ namespace Autodesk.Revit.Creation
             instance.Name = symbol.Name;
             instance.OwnerViewId = specView.Id;
             instance.MakeConnectors(symbol.ConnectorDefinitions);
-            instance.AddInstanceParameters(symbol.InstanceParameterDefinitions);
+            instance.AddStoredParameters(symbol.InstanceParameters);
             document.AddElement(instance);
             return instance;
         }
