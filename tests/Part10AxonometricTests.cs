@@ -1,0 +1,29 @@
+using System.Linq;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part10AxonometricTests
+    {
+        private const double F = 304.8;
+
+        [Fact]
+        public void FireAxonometricDrawsTheMainFromThePumpAdapterAndItsRiser()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p10-axonometric.json"), "AxonometricDrawing");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            var fire = r.Added.Single(e => (string)e["class"] == "ViewDrafting" && (string)e["name"] == "消防管道轴测图");
+            var lines = r.Added.Where(e => (string)e["class"] == "DetailCurve" && (int)e["ownerView"] == (int)fire["id"])
+                .Select(e => e["curve"]["line"]).ToList();
+            // The walk starts at the pump adapter (mechanical equipment), which heads it with its pipe:
+            // the 2900 mm main (plus the elbow) runs along X from it, the 3100 mm riser up the sheet.
+            Assert.Contains(lines, l => System.Math.Round(((double)l[1][0] - (double)l[0][0]) * F) == 3000 && (double)l[0][1] == (double)l[1][1]);
+            Assert.Contains(lines, l => System.Math.Round(((double)l[1][1] - (double)l[0][1]) * F) == 3100);
+            Assert.Contains(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "水泵接合器注释族");
+            Assert.Equal(2, r.Added.Count(e => (string)e["class"] == "TextNote" && ((string)e["text"]).StartsWith("DN100")));
+        }
+    }
+}

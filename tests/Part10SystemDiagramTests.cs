@@ -1,0 +1,43 @@
+using System.Linq;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part10SystemDiagramTests
+    {
+        private const double F = 304.8;
+
+        [Fact]
+        public void SystemDiagramDrawsLevelsRisersAndTheBranchValvesInADraftingView()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p10-system-diagram.json"), "SystemDiagramCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            var view = r.Added.Single(e => (string)e["class"] == "ViewDrafting");
+            Assert.Equal("管道系统图", (string)view["name"]);
+            var texts = r.Added.Where(e => (string)e["class"] == "TextNote").Select(e => (string)e["text"]).ToList();
+            // Level marks, the supply riser's two pipes (size and system), the vent notes.
+            Assert.Equal(new[] { "0.000", "  (1F)", "3.000", "  (2F)", "6.000", "  (3F)", "9.000", "  (屋面)" }, texts.Take(8));
+            Assert.Equal(2, texts.Count(t => t == "DN50"));
+            Assert.Equal(2, texts.Count(t => t == "J1"));
+            Assert.Contains("排气阀,余同", texts);
+            Assert.Contains("通气帽,余同", texts);
+            // The rain riser is reached from its roof drain through the shared walk (system Y1, not a
+            // supply system): one label per full 2 m of its 9.5 m, less one.
+            Assert.Equal(3, texts.Count(t => t == "Y1"));
+            // The tee's branch carries a stop valve and a water meter: drawn 100 and 450 mm along it.
+            var symbols = r.Added.Where(e => (string)e["class"] == "AnnotationSymbol").ToList();
+            var stop = symbols.Single(e => (string)e["name"] == "截止阀-注释族-DF");
+            var meter = symbols.Single(e => (string)e["name"] == "水表-注释族-DF");
+            Assert.Equal(350, System.Math.Round(((double)meter["point"][0] - (double)stop["point"][0]) * F));
+            Assert.Equal(0.2, (double)stop["parameters"]["缩放比例"]);
+            Assert.All(symbols, s => Assert.Equal((int)view["id"], (int)s["ownerView"]));
+            // The waste stacks under the two vent caps are named left to right.
+            var names = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(e => (int)e["id"], e => (string)e["parameters"]["管道名称"]);
+            Assert.Equal("W1污水系统L1", names[140]);
+            Assert.Equal("W1污水系统L2", names[142]);
+        }
+    }
+}
