@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Autodesk.Revit.UI;
 using Xunit;
@@ -38,6 +39,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var names = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(e => (int)e["id"], e => (string)e["parameters"]["管道名称"]);
             Assert.Equal("W1污水系统L1", names[140]);
             Assert.Equal("W1污水系统L2", names[142]);
+        }
+
+        [Fact]
+        public void TheSharedWalkFollowsADrainageStackWhoseSystemAbbreviationHasNoJ()
+        {
+            // p2-drainage's vent system is "TJ"; as "TL" the walk from each vent cap must still reach
+            // the stack below it, so the sheet lists the same lowest risers.
+            var model = AddIn.ModelWith("p2-drainage.json", o => AddIn.Element(o, 102)["abbreviation"] = "TL");
+            var path = AddIn.Desktop("排水计算书.docx");
+            File.Delete(path);
+            var r = AddIn.Host.Run(model, "DrainageCalculationCmd");
+
+            Assert.Equal(new[] { "温馨提示: 排水计算书已生成到桌面!" }, r.Dialogs);
+            Assert.Contains("|WS|2.56|立管|12|100|PVC-U|WS|1.2|立管|4.5|75|PVC-U|", AddIn.DocxText(path));
         }
     }
 }
