@@ -35,10 +35,12 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(350, System.Math.Round(((double)meter["point"][0] - (double)stop["point"][0]) * F));
             Assert.Equal(0.2, (double)stop["parameters"]["缩放比例"]);
             Assert.All(symbols, s => Assert.Equal((int)view["id"], (int)s["ownerView"]));
-            // The waste stacks under the two vent caps are named left to right.
+            // Each system's risers are named in turn: the waste stacks under the two vent caps left to
+            // right, then the rain riser under its drain.
             var names = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(e => (int)e["id"], e => (string)e["parameters"]["管道名称"]);
             Assert.Equal("W1污水系统L1", names[140]);
             Assert.Equal("W1污水系统L2", names[142]);
+            Assert.Equal("Y1雨水系统L1", names[138]);
         }
 
         [Fact]

@@ -35,8 +35,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util
         /// Names the risers of one system: for the stacks that start at the given instances (vent
         /// caps, air valves, roof drains), every vertical pipe of the system whose name holds
         /// typeName, standing under an instance, gets "管道名称" = its system name + "L" + a number,
-        /// the stacks numbered left to right. Creates the shared parameter "管道名称" first; does
-        /// nothing when the pipes already have it.
+        /// the stacks numbered left to right. Creates the shared parameter "管道名称" first when the
+        /// pipes lack it (each system of a drawing is named in turn).
         /// </summary>
         public static void AddParameter(Document doc, UIDocument uiDoc, List<FamilyInstance> instances, string typeName, out StringBuilder errorMessage)
         {
@@ -63,10 +63,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util
                     }
                 }
                 if (risers.Count == 0) return;
-                if (risers.Values.First().First().GetParameter("管道名称") != null) return;
-                var app = doc.Application;
-                JtParameter.CreateSharInfo(app, doc, "管道名称", new[] { BuiltInCategory.OST_PipeCurves }, ParameterType.Text, BuiltInParameterGroup.INVALID, SoftWareType.RevitSoftware, out StringBuilder message, true);
-                errorMessage.Append(message);
+                if (risers.Values.First().First().GetParameter("管道名称") == null)
+                {
+                    JtParameter.CreateSharInfo(doc.Application, doc, "管道名称", new[] { BuiltInCategory.OST_PipeCurves }, ParameterType.Text, BuiltInParameterGroup.INVALID, SoftWareType.RevitSoftware, out StringBuilder message, true);
+                    errorMessage.Append(message);
+                }
                 using (var transaction = new Transaction(doc, "赋值"))
                 {
                     transaction.Start();
