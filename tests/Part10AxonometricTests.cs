@@ -16,7 +16,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
             var fire = r.Added.Single(e => (string)e["class"] == "ViewDrafting" && (string)e["name"] == "消防管道轴测图");
-            var lines = r.Added.Where(e => (string)e["class"] == "DetailCurve" && (int)e["ownerView"] == (int)fire["id"])
+            var lines = r.Added.Where(e => ((string)e["class"] == "DetailCurve" || (string)e["class"] == "DetailLine") && (int)e["ownerView"] == (int)fire["id"])
                 .Select(e => e["curve"]["line"]).ToList();
             // The walk starts at the pump adapter (mechanical equipment), which heads it with its pipe:
             // the 2900 mm main (plus the elbow) runs along X from it, the 3100 mm riser up the sheet.

@@ -45,13 +45,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Element> GetFilter(Document document, BuiltInCategory[] categories, ElementId viewId) =>
             new FilteredElementCollector(document, viewId).WhereElementIsNotElementType()
                 .Where(e => e.Category != null && categories.Any(c => (int)c == e.Category.Id.IntegerValue)).ToList();
-        /// <summary>The elements of class T and the category (INVALID: of any category), in the view when a view id is given, else in the whole document.</summary>
-        public static List<T> GetElementsByClassAndCategory<T>(this Document document, BuiltInCategory category= BuiltInCategory.INVALID, ElementId viewId = null) where T : Element
-        {
-            var collector = viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId);
-            collector.OfClass(typeof(T));
-            if (category != BuiltInCategory.INVALID) collector.OfCategory(category);
-            return collector.Cast<T>().ToList();
         /// <summary>The elements of class T (of the category, unless INVALID), in the view when a view id is given, else in the whole document.</summary>
         public static List<T> GetElementsByClassAndCategory<T>(this Document document, BuiltInCategory category= BuiltInCategory.INVALID, ElementId viewId = null) where T : Element
         {
@@ -61,10 +54,3 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
     }
 }
-
-
-
-
-
-
-
