@@ -98,9 +98,30 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (reference == null) (message ?? (message = new StringBuilder())).AppendLine("族实例" + instance.Id + "没有参照" + type);
             return reference;
         }
+
+        /// <summary>
+        /// The lines of the instance's geometry (in model coordinates) drawn in the given line styles,
+        /// by style name (only the styles found).
+        /// </summary>
+        public static Dictionary<string, List<Line>> GetFamilyInstanceLineByLineStyleName(Document document, FamilyInstance instance, List<string> lineStyleNames)
+        {
+            var result = new Dictionary<string, List<Line>>();
+            var options = new Options { IncludeNonVisibleObjects = true, ComputeReferences = true };
+            GeometryElement geometry = instance.get_Geometry(options);
+            if (geometry == null) return result;
+            foreach (GeometryObject obj in geometry)
+            {
+                if (!(obj is GeometryInstance geometryInstance)) continue;
+                foreach (GeometryObject obj1 in geometryInstance.GetInstanceGeometry())
+                {
+                    if (!(obj1 is Line line) || obj1.GraphicsStyleId == ElementId.InvalidElementId) continue;
+                    string name = document.GetElement(obj1.GraphicsStyleId)?.Name;
+                    if (name == null || !lineStyleNames.Contains(name)) continue;
+                    if (!result.ContainsKey(name)) result[name] = new List<Line>();
+                    result[name].Add(line);
+                }
+            }
+            return result;
+        }
     }
 }
-
-
-
-

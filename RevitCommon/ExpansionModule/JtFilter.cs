@@ -19,7 +19,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             private readonly FilterType type;
             public KindFilter(FilterType type) { this.type = type; }
 
-            public bool AllowElement(Element elem) => type == FilterType.Room ? elem is Room : elem is CurveElement;
+            public bool AllowElement(Element elem) => type == FilterType.Room || type == FilterType.JtRoomSelectionFilter ? elem is Room : elem is CurveElement;
 
             public bool AllowReference(Reference reference, XYZ position) => false;
             private readonly FilterType kind;

@@ -201,13 +201,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>A kitchen (厨房).</summary>
         public static bool IsCf(this Room room) => room.Name.Contains("厨");
+
+        /// <summary>The ids of the elements bounding the room, per boundary loop in boundary order.</summary>
+        public static List<List<ElementId>> GetBoundsId(Room room) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.ElementId).ToList()).ToList();
     }
 }
-
-
-
-
-
-
-
-

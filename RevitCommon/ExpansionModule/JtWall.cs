@@ -14,7 +14,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// The outer walls the plan shows: straight walls of its level with a room on one side of
         /// them and none on the other. Each with its outer face, as a line at the level's height.
         /// </summary>
-        public static Dictionary<ElementId, Curve> GetOutWallIdAndCurves(Document document, View view)
+        public static Dictionary<ElementId, Curve> GetOutWallIdAndCurves(this Document document, View view)
         {
             var result = new Dictionary<ElementId, Curve>();
             var level = view.GenLevel;

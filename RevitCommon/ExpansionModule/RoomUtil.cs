@@ -8,6 +8,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static bool IsCf(Room room) => room.Name.Contains("厨");
         /// <summary>Whether the room is a WC (a bathroom: its name holds "卫").</summary>
         public static bool IsWc(Room room) => room.Name.IsBathroom();
+        /// <summary>Whether the room is a wash-up room (盥洗室).</summary>
+        public static bool IsGxs(Room room) => JtRoom.IsGxs(room);
     }
 }
 

@@ -5,7 +5,8 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
     {
         Room,
         Curve,
-        Pipes    ,        WallFilter,        DetailLineFilter}
+        Pipes    ,        WallFilter,        DetailLineFilter,
+        JtRoomSelectionFilter}
 }
 
 

@@ -17,6 +17,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
     using System.Linq;
     using System.Text;
     using Autodesk.Revit.UI;
+    using WaterRoom = ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterRoom;
     /// <summary>
     /// In manual mode each change to the model opens and commits its own transaction. The family
     /// activation and every placement are therefore separate undo steps.

@@ -705,7 +705,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // pipe ids as strings.
             Element element = Doc.GetElement(elementId);
             string fieldName = "RoomPipingInformation";
-            List<RevitProjectInfo.ModelData> datas = element.GetStoreDataEnitys(fieldName);
+            List<ObnoRex.RevitCommon.Entity.RevitProjectInfo.ModelData> datas = element.GetStoreDataEnitys(fieldName);
             // With no stored entries the object is left unchanged, so pipeId keeps whatever it was
             // created with.
             if (datas.Count > 0)

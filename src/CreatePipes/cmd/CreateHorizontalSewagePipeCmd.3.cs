@@ -15,7 +15,6 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionArchitecture;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using ComboBox = System.Windows.Controls.ComboBox;
 using Grid = System.Windows.Controls.Grid;
-using SelectionMode = Autodesk.Revit.UI.Selection.SelectionMode;
 using TextBox = System.Windows.Controls.TextBox;
 using MessageBox = System.Windows.MessageBox;
 using FontFamily = System.Drawing.FontFamily;

@@ -14,7 +14,6 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
-using Category = ObnoRex.RevitCommon.ExpansionModule.Category;
 using Connector = Autodesk.Revit.DB.Connector;
 
 namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd

@@ -66,7 +66,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 JtException.ShowExceptionMessage(e);
             }
             // Succeed is returned on both paths, including after an exception has been shown.
-            return Result.Succeed;
+            return Result.Succeeded;
         }
 
         //创建的水箱阀件封装的Method

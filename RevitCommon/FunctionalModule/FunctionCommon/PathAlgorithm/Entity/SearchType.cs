@@ -12,5 +12,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         NotManager,
         BeginPathHaveAvoidpoint,
         AvoidpointToBeginPath,
+        NotAllowClose,
+        direct,
     }
 }

@@ -136,8 +136,13 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 
         private static Connector Nearest(MEPCurve curve, XYZ point) =>
             curve.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
+
+        /// <summary>The curve's connector at its end (0: start, 1: end of its location curve).</summary>
+        public static Connector GetMepCurveConnector(int end, MEPCurve curve)
+        {
+            XYZ point = ((LocationCurve)curve.Location).Curve.GetEndPoint(end);
+            return curve.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End)
+                .OrderBy(c => c.Origin.DistanceTo(point)).FirstOrDefault();
+        }
     }
 }
-
-
-
