@@ -31,5 +31,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.DoesNotContain(r.Added, e => (string)e["class"] == "FamilyInstance");
         }
+
+        [Fact]
+        public void AnInspectionOpeningIsThreadedOntoTheRiserAMetreAboveTheFloor()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-checkpoint.json"), "GenerationComponentsCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var opening = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal("立式检查口", (string)opening["name"]);
+            Assert.Equal(new double[] { 1700, 1700, 1000 }, Mm(opening));
+            // The riser (0 to 3500 mm) is cut at the opening's two ends: 0-900 below, 1100-3500 above.
+            var riser = Assert.Single(r.Changed, e => (int)e["id"] == 321);
+            Assert.Equal(900, System.Math.Round((double)riser["curve"]["line"][1][2] * 304.8));
+            var above = Assert.Single(r.Added, e => (string)e["class"] == "Pipe");
+            Assert.Equal(new double[] { 1100, 3500 }, ((JArray)above["curve"]["line"]).Select(p => System.Math.Round((double)p[2] * 304.8)));
+        }
     }
 }
