@@ -54,7 +54,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         /// one pipe (the first, stretched over both; the second is deleted and the first returned), others get an
         /// elbow (returned). The remaining flags and the point are taken as the callers pass them (false, null).
         /// </summary>
-        public static Element ElowOrMerge(MEPCurve curve1, MEPCurve curve2, bool flag1 = false, bool flag2 = false, Connector connector1 = null, Connector connector2 = null, XYZ point = null, bool flag3 = false, bool flag4 = false)
+        public static Element ElowOrMerge(this MEPCurve curve1, MEPCurve curve2, bool flag1 = false, bool flag2 = false, Connector connector1 = null, Connector connector2 = null, XYZ point = null, bool flag3 = false, bool flag4 = false)
         {
             var ends = NearestEnds(curve1, curve2);
             Connector a = connector1 ?? ends.Item1, b = connector2 ?? ends.Item2;
