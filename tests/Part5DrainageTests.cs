@@ -47,5 +47,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var above = Assert.Single(r.Added, e => (string)e["class"] == "Pipe");
             Assert.Equal(new double[] { 1100, 3500 }, ((JArray)above["curve"]["line"]).Select(p => System.Math.Round((double)p[2] * 304.8)));
         }
+
+        [Fact]
+        public void ABathroomWithoutShowerGetsItsFloorDrain400mmAlongTheToiletsWall()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-cleanout.json"), "CreateFloorDrainCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var drain = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal("地漏", (string)drain["name"]);
+            // The toilet's drain at (700, 400) backs onto the south wall: the drain goes 400 mm along it.
+            Assert.Equal(new double[] { 1100, 400, 0 }, Mm(drain));
+            Assert.Equal(75, System.Math.Round((double)drain["parameters"]["出口直径"]["value"] * 304.8));
+        }
     }
 }
