@@ -60,5 +60,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new double[] { 1100, 400, 0 }, Mm(drain));
             Assert.Equal(75, System.Math.Round((double)drain["parameters"]["出口直径"]["value"] * 304.8));
         }
+
+        [Fact]
+        public void TheGroundFloorBathroomsRunsMeetAtTheRiserAndDropThroughATee()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-horizontal.json"), "CreateHorizontalSewagePipeCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
+            Assert.Equal(3, pipes.Count);
+            Assert.All(pipes, p => Assert.Equal(100, System.Math.Round((double)p["diameter"] * 304.8)));
+            // The run to the toilet ends at its drain's x (700 mm); all meet at the riser (1700, 1700).
+            Assert.Contains(pipes, p => System.Math.Round((double)p["curve"]["line"][0][0] * 304.8) == 700);
+            var tee = Assert.Single(r.Added, e => (string)e["name"] == "三通");
+            Assert.Equal(new double[] { 1700, 1700 }, Mm(tee).Take(2));
+            Assert.Equal(3, tee["connectors"].Count(c => c["links"].Any()));
+        }
     }
 }
