@@ -76,5 +76,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new double[] { 1700, 1700 }, Mm(tee).Take(2));
             Assert.Equal(3, tee["connectors"].Count(c => c["links"].Any()));
         }
+
+        [Fact]
+        public void ThePumpConnectorAtThePickedPointIsTiedIntoTheHydrantMainThroughItsValves()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-pump.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var connector = Assert.Single(r.Added, e => (string)e["name"] == "水泵接合器" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 3000, 1000, 0 }, Mm(connector));
+            Assert.Single(r.Added, e => (string)e["name"] == "止回阀" && (string)e["class"] == "FamilyInstance");
+            Assert.Single(r.Added, e => (string)e["name"] == "闸阀" && (string)e["class"] == "FamilyInstance");
+            // The main (at -1000 mm) is split and teed where the branch comes down to it.
+            var tee = Assert.Single(r.Added, e => (string)e["name"] == "三通");
+            Assert.Equal(new double[] { 300, 5000, -1000 }, Mm(tee));
+            Assert.Contains(r.Changed, e => (int)e["id"] == 401);
+        }
     }
 }
