@@ -439,9 +439,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         pipePoint = pipePoint.UniteZ(lastLine_endPoint.Z);
                         for (int i = 0; i < sortedResult.Count; i++)
                         {
-                            // The comparison is between a WallAndCurveClass and a Line, so this
-                            // match depends on how Equals is defined for that class.
-                            if (sortedResult[i].Equals(lastLine))
+                            if (sortedResult[i].line.Equals(lastLine))
                             {
                                 sortedResult[i].line = Line.CreateBound(lastLine.GetEndPoint(1), pipePoint);
                                 break;
