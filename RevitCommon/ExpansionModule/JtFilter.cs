@@ -23,7 +23,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             {
                 switch (type)
                 {
-                    case FilterType.Room: return elem is Room;
+                    case FilterType.Room:
+                    case FilterType.JtRoomSelectionFilter: return elem is Room;
                     case FilterType.WallFilter: return elem is Wall;
                     default: return elem is CurveElement;
                 }
@@ -54,3 +55,4 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
     }
 }
+

@@ -14,5 +14,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         AvoidpointToBeginPath,
         Telescope,
         SharpLine,
-    }
+        NotAllowClose,        direct    }
 }
+

@@ -54,7 +54,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         /// one pipe (the first, stretched over both; the second is deleted and the first returned), others get an
         /// elbow (returned). The remaining flags and the point are taken as the callers pass them (false, null).
         /// </summary>
-        public static Element ElowOrMerge(MEPCurve curve1, MEPCurve curve2, bool flag1 = false, bool flag2 = false, Connector connector1 = null, Connector connector2 = null, XYZ point = null, bool flag3 = false, bool flag4 = false)
+        public static Element ElowOrMerge(this MEPCurve curve1, MEPCurve curve2, bool flag1 = false, bool flag2 = false, Connector connector1 = null, Connector connector2 = null, XYZ point = null, bool flag3 = false, bool flag4 = false)
         {
             var ends = NearestEnds(curve1, curve2);
             Connector a = connector1 ?? ends.Item1, b = connector2 ?? ends.Item2;
@@ -162,8 +162,17 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 
         private static Connector Nearest(MEPCurve curve, XYZ point) =>
             curve.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
+
+        /// <summary>The curve's connector at its end (0: start, 1: end of its location curve).</summary>
+        public static Connector GetMepCurveConnector(int end, MEPCurve curve)
+        {
+            XYZ point = ((LocationCurve)curve.Location).Curve.GetEndPoint(end);
+            return curve.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End)
+                .OrderBy(c => c.Origin.DistanceTo(point)).FirstOrDefault();
+        }
     }
 }
+
 
 
 

@@ -1,0 +1,96 @@
+using System.Linq;
+using Autodesk.Revit.UI;
+using Example;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part5DrainageTests
+    {
+        private static double[] Mm(JObject element) => ((JArray)element["point"]).Select(v => System.Math.Round((double)v * 304.8)).ToArray();
+
+        [Fact]
+        public void TheCleanoutStandsBesideTheToiletOffTheSideWall()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-cleanout.json"), "CreateACleanoutCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal("立式清扫口", (string)cleanout["name"]);
+            // The toilet's drain is 700 mm from the west wall (200 mm thick): 200 mm + half the wall from its line.
+            Assert.Equal(new double[] { 300, 400, 0 }, Mm(cleanout));
+        }
+
+        [Fact]
+        public void ABathroomWithNoStoredRiserGetsNoCleanout()
+        {
+            var model = AddIn.ModelWith("p5-cleanout.json", m => AddIn.Element(m, 301).Remove("storage"));
+            var r = AddIn.Host.Run(model, "CreateACleanoutCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "FamilyInstance");
+        }
+
+        [Fact]
+        public void AnInspectionOpeningIsThreadedOntoTheRiserAMetreAboveTheFloor()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-checkpoint.json"), "GenerationComponentsCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var opening = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal("立式检查口", (string)opening["name"]);
+            Assert.Equal(new double[] { 1700, 1700, 1000 }, Mm(opening));
+            // The riser (0 to 3500 mm) is cut at the opening's two ends: 0-900 below, 1100-3500 above.
+            var riser = Assert.Single(r.Changed, e => (int)e["id"] == 321);
+            Assert.Equal(900, System.Math.Round((double)riser["curve"]["line"][1][2] * 304.8));
+            var above = Assert.Single(r.Added, e => (string)e["class"] == "Pipe");
+            Assert.Equal(new double[] { 1100, 3500 }, ((JArray)above["curve"]["line"]).Select(p => System.Math.Round((double)p[2] * 304.8)));
+        }
+
+        [Fact]
+        public void ABathroomWithoutShowerGetsItsFloorDrain400mmAlongTheToiletsWall()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-cleanout.json"), "CreateFloorDrainCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var drain = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal("地漏", (string)drain["name"]);
+            // The toilet's drain at (700, 400) backs onto the south wall: the drain goes 400 mm along it.
+            Assert.Equal(new double[] { 1100, 400, 0 }, Mm(drain));
+            Assert.Equal(75, System.Math.Round((double)drain["parameters"]["出口直径"]["value"] * 304.8));
+        }
+
+        [Fact]
+        public void TheGroundFloorBathroomsRunsMeetAtTheRiserAndDropThroughATee()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-horizontal.json"), "CreateHorizontalSewagePipeCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
+            Assert.Equal(3, pipes.Count);
+            Assert.All(pipes, p => Assert.Equal(100, System.Math.Round((double)p["diameter"] * 304.8)));
+            // The run to the toilet ends at its drain's x (700 mm); all meet at the riser (1700, 1700).
+            Assert.Contains(pipes, p => System.Math.Round((double)p["curve"]["line"][0][0] * 304.8) == 700);
+            var tee = Assert.Single(r.Added, e => (string)e["name"] == "三通");
+            Assert.Equal(new double[] { 1700, 1700 }, Mm(tee).Take(2));
+            Assert.Equal(3, tee["connectors"].Count(c => c["links"].Any()));
+        }
+
+        [Fact]
+        public void ThePumpConnectorAtThePickedPointIsTiedIntoTheHydrantMainThroughItsValves()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-pump.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var connector = Assert.Single(r.Added, e => (string)e["name"] == "水泵接合器" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 3000, 1000, 0 }, Mm(connector));
+            Assert.Single(r.Added, e => (string)e["name"] == "止回阀" && (string)e["class"] == "FamilyInstance");
+            Assert.Single(r.Added, e => (string)e["name"] == "闸阀" && (string)e["class"] == "FamilyInstance");
+            // The main (at -1000 mm) is split and teed where the branch comes down to it.
+            var tee = Assert.Single(r.Added, e => (string)e["name"] == "三通");
+            Assert.Equal(new double[] { 300, 5000, -1000 }, Mm(tee));
+            Assert.Contains(r.Changed, e => (int)e["id"] == 401);
+        }
+    }
+}
