@@ -92,7 +92,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>The point's plan coordinates.</summary>
-        public static UV GetUV(XYZ point) => new UV(point.X, point.Y);
+        public static UV GetUV(this XYZ point) => new UV(point.X, point.Y);
 
         /// <summary>The foot of the point on the line, the line taken without ends.</summary>
         public static XYZ GetProject(this XYZ point, Line line)

@@ -194,6 +194,24 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             XYZ o = line.GetEndPoint(0), d = line.Direction;
             return point.DistanceTo(o + d * (point - o).DotProduct(d));
         }
+
+        /// <summary>
+        /// The runs of a route as lines at height z, each straight leg one line: runs that go on in
+        /// the same direction are joined.
+        /// </summary>
+        public static List<Line> GetAstirsLineLines2(List<FunctionCommon.PathAlgorithm.Entity.AstirsLine> path, double z)
+        {
+            var lines = new List<Line>();
+            foreach (var line in GetAstirsLineLines(path, z))
+            {
+                var last = lines.Count == 0 ? null : lines[lines.Count - 1];
+                if (last != null && last.GetEndPoint(1).IsAlmostEqualTo(line.GetEndPoint(0)) && last.Direction.IsAlmostEqualTo(line.Direction))
+                    lines[lines.Count - 1] = Line.CreateBound(last.GetEndPoint(0), line.GetEndPoint(1));
+                else
+                    lines.Add(line);
+            }
+            return lines;
+        }
     }
 }
 

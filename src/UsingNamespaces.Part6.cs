@@ -1,0 +1,1 @@
+namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
