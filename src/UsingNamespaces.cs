@@ -528,3 +528,4 @@ namespace Spire.Doc.Reporting { }
 namespace Spire.Doc.Tables { }
 namespace UIExtend { }
 namespace log4net { }
+namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }

@@ -1,1 +1,0 @@
-namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
