@@ -7,16 +7,12 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
-    /// Jobs whose command waits for another part's class (ComponentConCmd: part 5's
-    /// CreateHorizontalSewagePipeCmd; FireHydrantConnectionCmd: part 2's TestClass1;
-    /// ConnectionSewagePipeCmd: both, part 5's GenerationComponentsCmd and a SewageVentRiserCmd).
-    /// Each test runs once its command is in the build and the manifest, and passes over it until then.
+    /// The connection jobs that waited for other parts' classes (part 5's CreateHorizontalSewagePipeCmd,
+    /// GenerationComponentsCmd and SewageVentRiserCmd; part 2's TestClass1): fixtures and hydrants joined to their mains.
     /// </summary>
     public class Part9PendingConnectionTests
     {
         private const double F = 304.8;
-
-        private static bool Registered(string command) => AddIn.Host.Commands.Any(c => c.EndsWith("." + command));
 
         private static string Points(RunResult r) =>
             string.Join(" ", r.Added.Where(e => (string)e["category"] == "OST_PipeFitting")
@@ -25,7 +21,6 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ComponentConnectionDropsEachTapToTheMainAndTeesItIn()
         {
-            if (!Registered("ComponentConCmd")) return;
             var r = AddIn.Host.Run(AddIn.Model("p9-component.json"), "ComponentConCmd", new[] { "115" });
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -39,7 +34,6 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void HydrantsAreTeedIntoTheirZonesRiserOrElbowedOntoItsFreeEnd()
         {
-            if (!Registered("FireHydrantConnectionCmd")) return;
             var r = AddIn.Host.Run(AddIn.Model("p9-hydrant.json"), "FireHydrantConnectionCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -52,7 +46,6 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void FloorDrainGetsATrapAndIsTeedIntoTheSewageMain()
         {
-            if (!Registered("ConnectionSewagePipeCmd")) return;
             var r = AddIn.Host.Run(AddIn.Model("p9-sewage.json"), "ConnectionSewagePipeCmd", new[] { "114" });
 
             Assert.Equal(Result.Succeeded, r.Result);

@@ -58,6 +58,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
                         double d = c1.Origin.DistanceTo(c2.Origin);
                         if (d < best) { best = d; a = c1; b = c2; }
                     }
+                if (a.IsConnectedTo(b)) a.DisconnectFrom(b);
                 return document.Create.NewElbowFitting(a, b);
             }
             catch (System.Exception e)
