@@ -56,7 +56,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>Splits the lines into groups that touch each other (end within gap feet of an end), transitively.</summary>
-        public static List<List<Line>> CombinationGrouping(List<Line> lines, double gap)
+        public static List<List<Line>> CombinationGrouping(this List<Line> lines, double gap)
         {
             var groups = new List<List<Line>>();
             var rest = lines.ToList();
@@ -337,12 +337,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the list holds a curve equal to this one.</summary>
         public static bool IsContains(this List<Curve> curves, Curve curve) => curves.Any(c => c.IsEqual(curve));
+
+        /// <summary>The part two (line) curves share, or null.</summary>
+        public static Curve GetOverlappingCurve(Curve curve, Curve other) => GetLine(curve).GetOverlappingLine(GetLine(other));
     }
 }
-
-
-
-
-
-
-

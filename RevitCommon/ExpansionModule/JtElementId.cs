@@ -45,12 +45,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         public static void ShowElements(this List<ElementId> elementIds, UIDocument uiDocument, string viewName) =>
             ShowElements((ICollection<ElementId>)elementIds, uiDocument, viewName);
+
+        /// <summary>A new unique id (a GUID's text).</summary>
+        public static string GetRandomId() => System.Guid.NewGuid().ToString();
     }
 }
-
-
-
-
-
-
-

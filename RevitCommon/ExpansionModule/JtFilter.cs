@@ -25,6 +25,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 {
                     case FilterType.Room:
                     case FilterType.JtRoomSelectionFilter: return elem is Room;
+                    case FilterType.房间边界墙:
                     case FilterType.WallFilter: return elem is Wall;
                     default: return elem is CurveElement;
                 }

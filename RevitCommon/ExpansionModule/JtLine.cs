@@ -431,12 +431,42 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (a.Intersect(b, out IntersectionResultArray results) != SetComparisonResult.Overlap || results == null || results.Size == 0) return null;
             return results[0].XYZPoint;
         }
+
+        /// <summary>GetDiffPoints at a tolerance of 0.001 ft.</summary>
+        public static List<XYZ> GetDiffPoints(this Line line, Line other) => line.GetDiffPoints(other, 0.001);
+
+        /// <summary>Brings the lines to height z and cuts each where another crosses or ends on it, in place.</summary>
+        public static void SplitLines(ref List<Line> lines, double z)
+        {
+            var flat = lines.Select(l => Line.CreateBound(new XYZ(l.GetEndPoint(0).X, l.GetEndPoint(0).Y, z), new XYZ(l.GetEndPoint(1).X, l.GetEndPoint(1).Y, z))).ToList();
+            var result = new List<Line>();
+            foreach (var line in flat)
+            {
+                var points = new List<XYZ>();
+                foreach (var other in flat)
+                {
+                    if (ReferenceEquals(other, line)) continue;
+                    var p = line.GetInterPoint(other);
+                    if (p != null) points.Add(p);
+                    points.Add(other.GetEndPoint(0));
+                    points.Add(other.GetEndPoint(1));
+                }
+                result.AddRange(line.SplitLine(points, 1));
+            }
+            lines = result;
+        }
+
+        /// <summary>Brings the lines to height z, drops repeats and joins the collinear ones that touch or overlap, in place.</summary>
+        public static void MergeRepairConnectLines(ref List<Line> lines, double z)
+        {
+            var flat = new List<Line>();
+            foreach (var l in lines)
+            {
+                var line = Line.CreateBound(new XYZ(l.GetEndPoint(0).X, l.GetEndPoint(0).Y, z), new XYZ(l.GetEndPoint(1).X, l.GetEndPoint(1).Y, z));
+                if (!flat.IsContains(line)) flat.Add(line);
+            }
+            JtCurve.Merge(ref flat, 0.001);
+            lines = flat;
+        }
     }
 }
-
-
-
-
-
-
-

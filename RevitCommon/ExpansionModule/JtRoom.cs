@@ -205,5 +205,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The ids of the elements bounding the room, per boundary loop in boundary order.</summary>
         public static List<List<ElementId>> GetBoundsId(Room room) =>
             room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Select(l => l.Select(s => s.ElementId).ToList()).ToList();
+
+        /// <summary>A store room's name (储藏, 库房, 储物).</summary>
+        public static bool IsStoreRoom(this string name) => NameHas(name, "储藏", "库房", "储物");
     }
 }

@@ -9,7 +9,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     public static class JtWall
     {
         /// <summary>Whether the list holds the wall (by id).</summary>
-        public static bool IsContains(List<Wall> walls, Wall wall) => walls.Any(w => w.Id == wall.Id);
+        public static bool IsContains(this List<Wall> walls, Wall wall) => walls.Any(w => w.Id == wall.Id);
         /// <summary>
         /// The outer walls the plan shows: straight walls of its level with a room on one side of
         /// them and none on the other. Each with its outer face, as a line at the level's height.
@@ -104,10 +104,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         private static List<FamilyInstance> Hosted(Wall wall, Document document, View view, BuiltInCategory category) =>
             new FilteredElementCollector(document, view.Id).OfClass(typeof(FamilyInstance)).OfCategory(category).Cast<FamilyInstance>()
                 .Where(f => f.Host?.Id == wall.Id).ToList();
+
+        /// <summary>The walls that are structural (WALL_STRUCTURAL_SIGNIFICANT set), or with false those that are not.</summary>
+        public static List<Wall> GetWallByStructuralType(this List<Wall> walls, bool structural) =>
+            walls.Where(w => (w.get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT)?.AsInteger() == 1) == structural).ToList();
     }
 }
-
-
-
-
-

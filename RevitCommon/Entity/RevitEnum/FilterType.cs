@@ -6,7 +6,9 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
         Room,
         Curve,
         Pipes    ,        WallFilter,        DetailLineFilter,
-        JtRoomSelectionFilter}
+        JtRoomSelectionFilter,
+        房间边界墙
+    }
 }
 
 

@@ -10,6 +10,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
     {
         contain,
         spoint,
-        epoint
+        epoint,
+        none
     }
 }

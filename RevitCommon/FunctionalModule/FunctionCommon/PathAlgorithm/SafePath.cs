@@ -328,5 +328,10 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             var obstacles = SetObstacleBounds(startCurves.Select(c => Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1))).ToList(), clearWidth);
             return GetPath(document, start, targets, SetMapData(map, obstacles, false), out end, clearWidth, reach, searchType);
         }
+        /// <summary>Runs each search of the batch; each keeps its route (the list stays the same).</summary>
+        public static void GetPathThread(ref List<ThreadEntity.PathPointLineThread> threads)
+        {
+            foreach (var thread in threads) thread.Run();
+        }
     }
 }

@@ -194,9 +194,15 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             XYZ o = line.GetEndPoint(0), d = line.Direction;
             return point.DistanceTo(o + d * (point - o).DotProduct(d));
         }
+
+        /// <summary>Snaps the point onto the nearest of the lines (its projection there, kept within the line); true when there was a line.</summary>
+        public static bool IsPointInLine(this List<Line> lines, ref XYZ point)
+        {
+            if (point == null || lines == null || lines.Count == 0) return false;
+            var p = point;
+            var projections = lines.Select(l => l.Project(p).XYZPoint).ToList();
+            point = projections.OrderBy(x => x.DistanceTo(p)).First();
+            return true;
+        }
     }
 }
-
-
-
-

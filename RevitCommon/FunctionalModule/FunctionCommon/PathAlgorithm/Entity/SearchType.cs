@@ -14,6 +14,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         AvoidpointToBeginPath,
         Telescope,
         SharpLine,
-        NotAllowClose,        direct    }
+        NotAllowClose,        direct,
+        BestFrist,
+        searchRoom
+    }
 }
 

@@ -49,8 +49,21 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
                         select new List<XYZ> { a, b };
             return pairs.OrderByDescending(p => p[0].DistanceTo(p[1])).First();
         }
+
+        /// <summary>The line nearest the point (in plan); nearPoint becomes the point's projection on it (null when there are no lines).</summary>
+        public static Line GetNearLineByXYZ(List<Line> lines, XYZ point, ref XYZ nearPoint)
+        {
+            Line best = null;
+            nearPoint = null;
+            double distance = double.MaxValue;
+            foreach (var line in lines)
+            {
+                var flat = Line.CreateBound(new XYZ(line.GetEndPoint(0).X, line.GetEndPoint(0).Y, point.Z), new XYZ(line.GetEndPoint(1).X, line.GetEndPoint(1).Y, point.Z));
+                var projected = flat.Project(point).XYZPoint;
+                double d = projected.DistanceTo(point);
+                if (d < distance) { distance = d; best = line; nearPoint = new XYZ(projected.X, projected.Y, line.GetEndPoint(0).Z); }
+            }
+            return best;
+        }
     }
 }
-
-
-

@@ -44,9 +44,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         }
         /// <summary>The id of the pipe's piping system type.</summary>
         public static ElementId GetPipingSystemType(Pipe pipe) => pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId();
+
+        /// <summary>Sets the pipe's diameter (feet).</summary>
+        public static void SetPipeDiameter(MEPCurve pipe, double diameter) => pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(diameter);
     }
 }
-
-
-
-
