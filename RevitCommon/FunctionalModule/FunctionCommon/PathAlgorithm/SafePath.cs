@@ -35,7 +35,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 Column = Math.Max(1, (int)Math.Ceiling((maxX - minX) / step)),
                 Row = Math.Max(1, (int)Math.Ceiling((maxY - minY) / step)),
             };
-            map.PointGroups = new bool[map.Column, map.Row];
+            map.PointGroups = new PointGroup[map.Column, map.Row];
             var segments = curves.SelectMany(c =>
             {
                 var t = c.Tessellate();
@@ -46,7 +46,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 for (int j = 0; j < map.Row; j++)
                 {
                     var p = map.GetPoint(i, j);
-                    map.PointGroups[i, j] = IsInside(p, segments) && segments.All(s => DistanceToSegment(p, s.a, s.b) >= half);
+                    map.SetFree(i, j, IsInside(p, segments) && segments.All(s => DistanceToSegment(p, s.a, s.b) >= half));
                 }
             if (seed != null) KeepRegionOf(map, seed);
             return map;
@@ -147,11 +147,11 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         public static MapDataInfo SetMapData(MapDataInfo mapData, List<Curve> curves, bool free)
         {
             var segments = Segments(curves);
-            var copy = new MapDataInfo { Origin = mapData.Origin, Step = mapData.Step, Z = mapData.Z, Column = mapData.Column, Row = mapData.Row, PointGroups = (bool[,])mapData.PointGroups.Clone() };
+            var copy = new MapDataInfo { Origin = mapData.Origin, Step = mapData.Step, Z = mapData.Z, Column = mapData.Column, Row = mapData.Row, PointGroups = (PointGroup[,])mapData.PointGroups.Clone() };
             var near = mapData.Step * 0.75;
             for (int i = 0; i < copy.Column; i++)
                 for (int j = 0; j < copy.Row; j++)
-                    if (segments.Any(s => DistanceToSegment(copy.GetPoint(i, j), s.a, s.b) <= near)) copy.PointGroups[i, j] = free;
+                    if (segments.Any(s => DistanceToSegment(copy.GetPoint(i, j), s.a, s.b) <= near)) copy.SetFree(i, j, free);
             return copy;
         }
 
@@ -270,7 +270,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 foreach (var (nc, nr) in new[] { (c + 1, r), (c - 1, r), (c, r + 1), (c, r - 1) })
                     if (map.IsFree(nc, nr) && !keep[nc, nr]) { keep[nc, nr] = true; queue.Enqueue((nc, nr)); }
             }
-            map.PointGroups = keep;
+            for (int i = 0; i < map.Column; i++)
+                for (int j = 0; j < map.Row; j++)
+                    if (!keep[i, j]) map.SetFree(i, j, false);
         }
 
         private static bool IsInside(XYZ p, List<(XYZ a, XYZ b)> segments)
@@ -306,11 +308,11 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 Column = (int)A("Column"),
                 Row = (int)A("Row"),
             };
-            map.PointGroups = new bool[map.Column, map.Row];
+            map.PointGroups = new PointGroup[map.Column, map.Row];
             var rows = root.Elements("Row").Select(r => r.Value).ToList();
             for (int j = 0; j < map.Row && j < rows.Count; j++)
                 for (int i = 0; i < map.Column && i < rows[j].Length; i++)
-                    map.PointGroups[i, j] = rows[j][i] == '1';
+                    map.SetFree(i, j, rows[j][i] == '1');
             return map;
         }
 

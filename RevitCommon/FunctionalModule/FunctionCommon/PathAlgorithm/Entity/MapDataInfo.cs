@@ -5,7 +5,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
 {
     /// <summary>
     /// The grid a route is searched on: Column x Row square cells of side Step (feet) from Origin (the
-    /// lower-left corner) at height Z. PointGroups[column, row] is true where a pipe may pass.
+    /// lower-left corner) at height Z. PointGroups[column, row] is the cell, free (IsWalk) where a pipe may pass.
     /// </summary>
     public class MapDataInfo
     {
@@ -14,7 +14,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         public double Z { get; set; }
         public int Column { get; set; }
         public int Row { get; set; }
-        public bool[,] PointGroups { get; set; }
+        public PointGroup[,] PointGroups { get; set; }
 
         /// <summary>The centre of a cell.</summary>
         public XYZ GetPoint(int column, int row) => new XYZ(Origin.X + (column + 0.5) * Step, Origin.Y + (row + 0.5) * Step, Z);
@@ -27,5 +27,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         }
 
         public bool IsFree(int column, int row) => column >= 0 && row >= 0 && column < Column && row < Row && PointGroups[column, row];
+
+        /// <summary>Makes the cell free or blocked (a new cell at its centre).</summary>
+        public void SetFree(int column, int row, bool free) => PointGroups[column, row] = new PointGroup { IsWalk = free, Real = GetPoint(column, row) };
     }
 }
