@@ -20,5 +20,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 .Select(e => string.Join(",", e["point"].Select(v => System.Math.Round((double)v * F)))).OrderBy(s => s);
             Assert.Equal(new[] { "1800,1000,-250", "1800,2950,-250", "4200,1000,-250", "4200,2950,-250" }, heads);
         }
+
+        [Fact]
+        public void IrregularRoomIsSplitIntoBlocksAndItsHeadsHangAtTheSameHeight()
+        {
+            // An L-shaped room goes through the region split; its heads are set to the same mounting
+            // height as a rectangular room's (the offset parameter sprinklers do not have was read).
+            var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-l.json"), "FireSprinklerLayoutCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var heads = r.Added.Where(e => (string)e["category"] == "OST_Sprinklers" && (string)e["class"] == "FamilyInstance").ToList();
+            Assert.NotEmpty(heads);
+            Assert.All(heads, h => Assert.Equal(-250, System.Math.Round((double)h["point"][2] * F)));
+        }
     }
 }

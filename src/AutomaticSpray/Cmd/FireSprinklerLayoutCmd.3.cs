@@ -146,7 +146,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                 FamilyInstance sprinkler = Doc.Create.NewFamilyInstance(xyz, symbol, viewPlan.GenLevel, StructuralType.NonStructural);
                                 // The instance is hosted on the view's level, and its offset is
                                 // set to the ceiling-derived mounting height.
-                                sprinkler.GetParameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(height);
+                                sprinkler.GetParameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM).Set(height);
 
                             }
                             process.Commit();
