@@ -138,10 +138,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                     if (Line.CreateBound(JtXYZ.UniteZ(sprayLine[i], nearPoint.Z), nearPoint).Length < width.MmToFoot())
                     {
                         tempLines.Add(Line.CreateBound(JtXYZ.UniteZ(sprayLine[i], nearPoint.Z), nearPoint));
-                        // Removing at i shifts the next point into slot i, and the loop then
-                        // advances, so the point right after a removed one is not checked against
-                        // the main.
+                        // Removing at i shifts the next point into slot i; stepping back checks it too.
                         sprayLine.RemoveAt(i);
+                        i--;
                     }
                 }
             }
