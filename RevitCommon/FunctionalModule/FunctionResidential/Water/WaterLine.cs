@@ -211,6 +211,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
                     lines.Add(line);
             }
             return lines;
+        }
+
         /// <summary>Snaps the point onto the nearest of the lines (its projection there, kept within the line); true when there was a line.</summary>
         public static bool IsPointInLine(this List<Line> lines, ref XYZ point)
         {
