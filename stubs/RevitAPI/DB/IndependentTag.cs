@@ -30,8 +30,8 @@ namespace Autodesk.Revit.DB
 
         protected internal override void AddBuiltInParameters(List<Parameter> list)
         {
-            base.AddBuiltInParameters(list);
             list.Add(new Parameter(this, BuiltInParameter.SYMBOL_ID_PARAM, "类型", StorageType.ElementId, () => TypeId, v => TypeId = (ElementId)v));
+            base.AddBuiltInParameters(list);
         }
 
         protected internal override void Read(JObject o)
