@@ -123,5 +123,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
             return result;
         }
+
+        /// <summary>The named family reference, read with the given geometry options.</summary>
+        public static Reference GetSpecialFamilyReference(Document document, FamilyInstance instance, SpecialReferenceType type, ref StringBuilder message, Options options) =>
+            GetSpecialFamilyReference(document, instance, type, ref message);
     }
 }

@@ -431,6 +431,25 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (a.Intersect(b, out IntersectionResultArray results) != SetComparisonResult.Overlap || results == null || results.Size == 0) return null;
             return results[0].XYZPoint;
         }
+
+        /// <summary>The line mirrored about the (unbounded) axis line, in the plane.</summary>
+        public static Line Mirror(Line line, Line axis)
+        {
+            XYZ o = axis.GetEndPoint(0), d = (axis.GetEndPoint(1) - o).Normalize();
+            Func<XYZ, XYZ> m = p =>
+            {
+                double vx = p.X - o.X, vy = p.Y - o.Y, f = vx * d.X + vy * d.Y;
+                return new XYZ(o.X + 2 * f * d.X - vx, o.Y + 2 * f * d.Y - vy, p.Z);
+            };
+            return Line.CreateBound(m(line.GetEndPoint(0)), m(line.GetEndPoint(1)));
+        }
+
+        /// <summary>The point where the line meets a curve (null when they do not meet).</summary>
+        public static XYZ GetIntersectionPoint(this Line line, Curve curve)
+        {
+            if (curve is Line other) return line.GetIntersectionPoint(other);
+            return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
+        }
     }
 }
 

@@ -12,5 +12,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             else if (detailLevel != ViewDetailLevel.Undefined) options.DetailLevel = detailLevel;
             return options;
         }
+
+        /// <summary>Geometry options at a detail level, with no view.</summary>
+        public static Options SetOptions(bool computeReferences, bool includeNonVisibleObjects, ViewDetailLevel detailLevel) =>
+            SetOptions(computeReferences, includeNonVisibleObjects, detailLevel, null);
     }
 }

@@ -38,5 +38,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             t?.Commit();
             dump.AppendLine("视图" + view.Name + "工作平面：原点" + view.Origin + "，法向" + view.ViewDirection);
         }
+
+        /// <summary>Whether the view is a plan whose name holds the given text.</summary>
+        public static bool IsNeedViewPlan(View view, string name) => view is ViewPlan && !view.IsTemplate && view.Name.Contains(name);
+
+        /// <summary>All plan views of the document (templates left out).</summary>
+        public static System.Collections.Generic.List<ViewPlan> GetAllViewPlan(Document document) =>
+            System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<ViewPlan>(new FilteredElementCollector(document).OfClass(typeof(ViewPlan))), v => !v.IsTemplate));
     }
 }

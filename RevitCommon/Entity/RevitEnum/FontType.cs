@@ -16,6 +16,9 @@ namespace ObnoRex.RevitCommon.Entity.RevitEnum
         HEIGI,
         Arial,
         宋体_仿宋_GB2312,
-        SongTi,        古典明细表字体    }
+        SongTi,        古典明细表字体,
+        Chinese,
+        Black_宋体
+    }
 }
 

@@ -705,8 +705,8 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                                 }
                             }
                             ReferenceArray ReferenceA = new ReferenceArray();
-                            Reference reference = wall.GetInOutFace(YjBaseCommand.commandData, room, InOutType.InnerFace).Reference;
-                            ReferenceA.Append(reference);
+                            Reference reference2 = wall.GetInOutFace(YjBaseCommand.commandData, room, InOutType.InnerFace).Reference;
+                            ReferenceA.Append(reference2);
                             Reference reference1 = null;
                             Options opt = JtOptions.SetOptions(true, true, ViewDetailLevel.Fine);
                             if (familyCloth.Symbol.FamilyName.Contains("立式清扫口") || familyCloth.Symbol.FamilyName.Contains("地漏"))

@@ -50,6 +50,7 @@ namespace Autodesk.Revit.DB
             list.Add(new Parameter(this, BuiltInParameter.VIEW_TEMPLATE, "视图样板", StorageType.ElementId, () => ViewTemplateId, v => ViewTemplateId = (ElementId)v));
             list.Add(new Parameter(this, BuiltInParameter.VIEWER_CROP_REGION, "裁剪视图", StorageType.Integer, () => cropBoxActive ? 1 : 0, v => cropBoxActive = (int)v != 0));
             list.Add(new Parameter(this, BuiltInParameter.VIEWER_CROP_REGION_VISIBLE, "裁剪区域可见", StorageType.Integer, () => CropBoxVisible ? 1 : 0, v => CropBoxVisible = (int)v != 0));
+            list.Add(new Parameter(this, BuiltInParameter.VIEW_MODEL_DISPLAY_MODE, "视觉样式", StorageType.Integer, () => modelDisplayMode, v => modelDisplayMode = (int)v));
             list.Add(new Parameter(this, BuiltInParameter.VIEW_DETAIL_LEVEL, "详细程度", StorageType.Integer, () => (int)DetailLevel, v => DetailLevel = (ViewDetailLevel)(int)v));
             list.Add(new Parameter(this, BuiltInParameter.VIEW_PARTS_VISIBILITY, "零件可见性", StorageType.Integer, () => partsVisibility, v => partsVisibility = (int)v));
         }
@@ -152,6 +153,12 @@ namespace Autodesk.Revit.DB
             return s;
         }
         private ElementId sketchPlaneId = ElementId.InvalidElementId;
+
+        /// <summary>The view's name (the older name of Name).</summary>
+        public string ViewName => Name;
+
+        /// <summary>The view's model display mode, as its "视觉样式" parameter holds it.</summary>
+        private int modelDisplayMode;
     }
 }
 

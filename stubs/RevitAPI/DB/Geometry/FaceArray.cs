@@ -11,5 +11,8 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty => items.Count == 0;
         public Face get_Item(int index) => items[index];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
+
+        [System.Runtime.CompilerServices.IndexerName("Face")]
+        public Face this[int index] => items[index];
     }
 }

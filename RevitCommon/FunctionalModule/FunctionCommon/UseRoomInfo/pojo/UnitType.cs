@@ -12,6 +12,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.pojo
         public Level level { get; set; }
         public FamilyInstance door { get; set; }
         public List<Room> rooms { get; set; } = new List<Room>();
+
+        /// <summary>The number of the dwelling within its house type on its floor (from 1).</summary>
+        public int id { get; set; }
     }
 }
 

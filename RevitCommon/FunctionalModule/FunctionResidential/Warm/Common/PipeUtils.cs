@@ -44,6 +44,40 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         }
         /// <summary>The id of the pipe's piping system type.</summary>
         public static ElementId GetPipingSystemType(Pipe pipe) => pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId();
+
+        /// <summary>
+        /// Draws each vertical pipe seen in the plan as a circle of its diameter at its top end, in
+        /// the line style named prefix + its piping system (made in the system's colour, kept in
+        /// styles by name), and hides the vertical pipes in the plan.
+        /// </summary>
+        public static void VPipeHideAndCreateDiameterDetailCurve(ViewPlan viewPlan, Document document, ref System.Collections.Generic.Dictionary<string, GraphicsStyle> styles, string prefix)
+        {
+            var hidden = new System.Collections.Generic.List<ElementId>();
+            Transaction t = document.IsModifiable ? null : new Transaction(document, "隐藏立管");
+            t?.Start();
+            foreach (Pipe pipe in new FilteredElementCollector(document, viewPlan.Id).OfClass(typeof(Pipe)).Cast<Pipe>().ToList())
+            {
+                if (!pipe.IsZMepCurve()) continue;
+                double diameter = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).AsDouble();
+                XYZ a = pipe.GetCurve().GetEndPoint(0), b = pipe.GetCurve().GetEndPoint(1);
+                XYZ top = a.Z > b.Z ? a : b;
+                DetailCurve curve = document.Create.NewDetailCurve(viewPlan, JtArc.CreateRound(top, diameter / 2));
+                var system = document.GetElement(GetPipingSystemType(pipe)) as PipingSystemType;
+                if (system != null)
+                {
+                    string name = prefix + system.Name;
+                    if (!styles.TryGetValue(name, out GraphicsStyle style))
+                    {
+                        style = TagHelp.GetOrCreateGraphicsStyle(document, name, system.LineColor);
+                        styles.Add(name, style);
+                    }
+                    curve.LineStyle = style;
+                }
+                hidden.Add(pipe.Id);
+            }
+            if (hidden.Count > 0) viewPlan.HideElements(hidden);
+            t?.Commit();
+        }
     }
 }
 

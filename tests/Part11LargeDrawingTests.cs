@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    /// <summary>
+    /// LargeApartmentCmd draws the drainage detail of each unit, then the water-supply detail, whose
+    /// step may ask a WPF question (MessageBox): that step cannot load under Mono, so the command stops
+    /// there and the test reads the drainage detail drawn before it.
+    /// </summary>
+    public class Part11LargeDrawingTests
+    {
+        [Fact]
+        public void EachUnitGetsACroppedDrainageDetailOfItsPlan()
+        {
+            // p11-large.json: the 2F drawing plan with unit 1单元 (a bathroom and a kitchen between
+            // grids 1–2 / A–B), a toilet, a sewage and a supply riser.
+            var name = AddIn.Host.Commands.First(c => c.EndsWith(".LargeApartmentCmd"));
+            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var uidoc = uiapp.OpenAndActivateDocument(AddIn.Model("p11-large.json"));
+            TaskDialog.Answers.Clear();
+            var shown = TaskDialog.Shown.Count;
+            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(name, true));
+            string message = "";
+            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains("PresentationFramework", ex.Message);
+
+            var doc = uidoc.Document;
+            Assert.Empty(TaskDialog.Shown.Skip(shown));
+            var view = new FilteredElementCollector(doc).OfClass(typeof(ViewPlan)).Cast<ViewPlan>().Single(v => v.Name == "标准层2F1单元排水大样图");
+            Assert.Equal(view.Id, uidoc.ActiveView.Id);
+            Assert.Equal(50, view.Scale);
+            Assert.Equal("03给排水设计", view.LookupParameter("视图-父").AsString());
+            Assert.True(view.CropBoxActive);
+            var curves = new FilteredElementCollector(doc).OfClass(typeof(CurveElement)).Where(c => c.OwnerViewId == view.Id).ToList();
+            var dims = new FilteredElementCollector(doc).OfClass(typeof(Dimension)).Where(c => c.OwnerViewId == view.Id).ToList();
+            // The two risers are drawn as circles of their diameter and hidden.
+            Assert.Equal(2, curves.Count);
+            Assert.All(new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.Plumbing.Pipe)).ToElementIds(), id => Assert.True(view.IsHidden(id)));
+            // The grids are dimensioned in two rows: 4000 mm across (1–2) and 6000 mm up (A–B).
+            Assert.Equal(new[] { 4000, 4000, 6000, 6000 }, dims.Select(d => (int)Math.Round(((Dimension)d).Value.Value * 304.8)).OrderBy(v => v));
+        }
+    }
+}
