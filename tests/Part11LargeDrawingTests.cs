@@ -17,7 +17,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void EachUnitGetsACroppedDrainageDetailOfItsPlan()
         {
             // p11-large.json: the 2F drawing plan with unit 1单元 (a bathroom and a kitchen between
-            // grids 1–2 / A–B), a toilet, a sewage and a supply riser.
+            // grids 1–2 / A–B), a toilet, a sewage riser under a vent cap and a supply riser.
             var name = AddIn.Host.Commands.First(c => c.EndsWith(".LargeApartmentCmd"));
             var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
             var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
@@ -38,9 +38,16 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.True(view.CropBoxActive);
             var curves = new FilteredElementCollector(doc).OfClass(typeof(CurveElement)).Where(c => c.OwnerViewId == view.Id).ToList();
             var dims = new FilteredElementCollector(doc).OfClass(typeof(Dimension)).Where(c => c.OwnerViewId == view.Id).ToList();
-            // The two risers are drawn as circles of their diameter and hidden.
-            Assert.Equal(2, curves.Count);
+            // The two risers are drawn as circles of their diameter and hidden; the sewage riser
+            // under the vent cap (通气帽) is named W污水L1 on a two-segment leader.
+            Assert.Equal(2, curves.Cast<DetailCurve>().Count(c => c.GeometryCurve is Arc));
+            Assert.Equal(2, curves.OfType<DetailLine>().Count());
+            Assert.Equal("W污水L1", new FilteredElementCollector(doc).OfClass(typeof(TextNote)).Cast<TextNote>().Single(t => t.OwnerViewId == view.Id).Text);
             Assert.All(new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.Plumbing.Pipe)).ToElementIds(), id => Assert.True(view.IsHidden(id)));
+            // The title (DF-图名标注) names the view at 1:50.
+            var title = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(i => i.OwnerViewId == view.Id);
+            Assert.Equal(view.Name, title.LookupParameter("图名").AsString());
+            Assert.Equal("1:50", title.LookupParameter("比例").AsString());
             // The grids are dimensioned in two rows: 4000 mm across (1–2) and 6000 mm up (A–B).
             Assert.Equal(new[] { 4000, 4000, 6000, 6000 }, dims.Select(d => (int)Math.Round(((Dimension)d).Value.Value * 304.8)).OrderBy(v => v));
         }
