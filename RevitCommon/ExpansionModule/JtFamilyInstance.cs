@@ -124,7 +124,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return result;
         }
 
-        /// <summary>The named family reference, read with the given geometry options.</summary>
+        /// <summary>The named family reference (named references do not depend on the geometry options).</summary>
         public static Reference GetSpecialFamilyReference(Document document, FamilyInstance instance, SpecialReferenceType type, ref StringBuilder message, Options options) =>
             GetSpecialFamilyReference(document, instance, type, ref message);
     }
