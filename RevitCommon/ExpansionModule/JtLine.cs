@@ -183,8 +183,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         private static XYZ FarEnd(Line line, XYZ point) =>
             line.GetEndPoint(0).DistanceTo(point) >= line.GetEndPoint(1).DistanceTo(point) ? line.GetEndPoint(0) : line.GetEndPoint(1);
 
-        /// <summary>The points where a line of the one list meets a line of the other.</summary>
-        public static List<XYZ> GetIntersection(this List<Line> lines, List<Line> others) => lines.SelectMany(l => l.GetIntersection(others)).ToList();
+        /// <summary>The lines of the one list that meet a line of the other.</summary>
+        public static List<Line> GetIntersection(this List<Line> lines, List<Line> others) => lines.Where(l => l.GetIntersection(others).Count > 0).ToList();
 
 
         /// <summary>The vector that carries this line onto the (parallel) other one: perpendicular to it, of length one.</summary>

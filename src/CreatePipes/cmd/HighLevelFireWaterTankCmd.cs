@@ -1518,7 +1518,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             indexAlonePoint = instance.GetPoint() + spaceValue * directionIndex;
                             //将阀件插入管段
                             MEPCurve indexPipe =
-                                PipeUtils.InsertHPipeValve(newFromPipe, Doc, instance); //管段被阀件截断了（需要判断管段的长度）
+                                PipeUtils.InsertHPipeValve(newFromPipe, Doc, instance, true); //管段被阀件截断了（需要判断管段的长度）
                             if (indexPipe.GetCurve().Length > newFromPipe.GetCurve().Length)
                             {
                                 newFromPipe = indexPipe as Pipe;
@@ -1915,7 +1915,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             xyzPointIndex = instance.GetPoint() + spaceValue * directionIndex;
                             // The valves are inserted into the first routed pipe; the longer piece
                             // left after each cut hosts the next valve.
-                            MEPCurve indexPipe = PipeUtils.InsertHPipeValve(firestIndexPipe, Doc, instance);
+                            MEPCurve indexPipe = PipeUtils.InsertHPipeValve(firestIndexPipe, Doc, instance, true);
                             if (indexPipe.GetCurve().Length > firestIndexPipe.GetCurve().Length)
                             {
                                 firestIndexPipe = indexPipe as Pipe;
