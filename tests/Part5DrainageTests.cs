@@ -92,5 +92,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new double[] { 300, 5000, -1000 }, Mm(tee));
             Assert.Contains(r.Changed, e => (int)e["id"] == 401);
         }
+
+        [Fact]
+        public void TheFireTankStandsInTheTankRoomOnThreeBaseStripsWithItsDrainAndSupplyValves()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-tank.json"), "HighLevelFireWaterTankCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // The tank goes to the room's centre, 500 mm above the top level (30 m).
+            var tank = Assert.Single(r.Added, e => (string)e["name"] == "消防水箱" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 4000, 3500, 30500 }, Mm(tank));
+            // A 4000 mm tank gets base strips at 1000, 2000 and 3000 mm across it.
+            Assert.Equal(3, r.Added.Count(e => (string)e["name"] == "水箱基础" && (string)e["class"] == "FamilyInstance"));
+            // The drain: 80 mm, 400 mm straight down from the tank's bottom connector.
+            Assert.Contains(r.Added, e => (string)e["class"] == "Pipe" && System.Math.Round((double)e["diameter"] * 304.8) == 80
+                && System.Math.Round(((double)e["curve"]["line"][0][2] - (double)e["curve"]["line"][1][2]) * 304.8) == 400);
+            foreach (var valve in new[] { "球阀", "Y型过滤器", "倒流防止器", "水表", "自动记录流量计", "闸阀" })
+                Assert.Contains(r.Added, e => (string)e["name"] == valve && (string)e["class"] == "FamilyInstance");
+        }
     }
 }

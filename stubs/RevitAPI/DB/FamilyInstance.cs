@@ -98,6 +98,7 @@ namespace Autodesk.Revit.DB
                 v => ((LocationPoint)Location).Point = new XYZ(Point.X, Point.Y, (double)v + ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0))) { IsLength = true });
             list.Add(new Parameter(this, BuiltInParameter.INSTANCE_FREE_HOST_OFFSET_PARAM, "偏移", StorageType.Double, () => Point.Z - ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0),
                 v => ((LocationPoint)Location).Point = new XYZ(Point.X, Point.Y, (double)v + ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0))) { IsLength = true });
+            list.Add(new Parameter(this, BuiltInParameter.INVALID, "标高", StorageType.ElementId, () => LevelId));
         }
 
         protected internal override void Read(JObject o)
