@@ -1,5 +1,9 @@
 using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
+using ObnoRex.RevitCommon.ExpansionModule;
 using Example;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -109,6 +113,32 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 && System.Math.Round(((double)e["curve"]["line"][0][2] - (double)e["curve"]["line"][1][2]) * 304.8) == 400);
             foreach (var valve in new[] { "球阀", "Y型过滤器", "倒流防止器", "水表", "自动记录流量计", "闸阀" })
                 Assert.Contains(r.Added, e => (string)e["name"] == valve && (string)e["class"] == "FamilyInstance");
+        }
+
+        [Fact]
+        public void TheEnlargeChoiceOfTheRiserWindowGivesEachWetRoomADn160RiserAndVentStoredOnTheRoom()
+        {
+            var doc = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(AddIn.Model("p5-riser.json")).Document;
+            var rooms = new[] { 301, 302, 303 }.Select(id => (Room)doc.GetElement(new ElementId(id))).ToList();
+            _ = AddIn.Host; // loads the add-in
+            var type = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
+                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.SewageVentRiserCmd", true);
+
+            // What MakeUpOfSewageRiserForm hands on when closed with "增大管径" and a vent riser wanted.
+            var args = new object[] { rooms, true, true, null, null, null, true };
+            type.GetMethod("MainMethodOfSewageRiser").Invoke(System.Activator.CreateInstance(type), args);
+
+            // The bathroom and the kitchen get a riser and a vent each; the bedroom none.
+            Assert.Equal(4, ((System.Collections.Generic.List<Element>)args[5]).Count);
+            var stored = doc.GetElement(new ElementId(301)).GetStoreDataEnitys("RoomPipingInformation");
+            var riser = (Pipe)doc.GetElement(new ElementId(int.Parse(stored.First(d => d.ParameterName == "pipeId").DateToStore)));
+            Assert.Equal(160, System.Math.Round(riser.Diameter * 304.8));
+            var line = (Line)((LocationCurve)riser.Location).Curve;
+            Assert.Equal(new double[] { 1700, 2100, 0 }, new[] { line.GetEndPoint(0).X, line.GetEndPoint(0).Y, line.GetEndPoint(0).Z }.Select(v => System.Math.Round(v * 304.8)));
+            Assert.Equal(3000, System.Math.Round(line.GetEndPoint(1).Z * 304.8));
+            var vent = (Pipe)doc.GetElement(new ElementId(int.Parse(stored.First(d => d.ParameterName == "ventilationId").DateToStore)));
+            Assert.Equal("T通气管", doc.GetElement(vent.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId()).Name);
+            Assert.Equal(75, System.Math.Round(vent.Diameter * 304.8));
         }
     }
 }

@@ -50,11 +50,7 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType BaseResidential { get; } = new SoftWareType("BaseResidential");
 
         public static SoftWareType 机电同立 { get; } = new SoftWareType("机电同立");
+
+        public static SoftWareType USE { get; } = new SoftWareType("USE");
     }
 }
-
-
-
-
-
-
