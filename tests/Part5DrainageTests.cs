@@ -140,5 +140,35 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("T通气管", doc.GetElement(vent.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId()).Name);
             Assert.Equal(75, System.Math.Round(vent.Diameter * 304.8));
         }
+
+        [Fact]
+        public void TheRiserButtonOfTheDrainageWindowGivesTheSelectedHouseTypeARiserOnEveryFloorAboveGround()
+        {
+            var name = AddIn.Host.Commands.First(c => c.EndsWith(".DrainageApplicationCmd"));
+            var asm = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(AddIn.Model("p5-drainage.json")).Document;
+            var cmd = (IExternalCommand)System.Activator.CreateInstance(asm.GetType(name, true));
+            string message = "";
+            var ex = Assert.ThrowsAny<System.Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains("PresentationFramework", ex.Message);
+
+            // The window lists the house types above ground and hands on the first dwelling of the one selected.
+            var sums = ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.UseRoomInfoUtil.GetRoomInfo(doc);
+            sums.ForEach(s => s.unitTypes = s.unitTypes.Where(u => u.level.Elevation > 0).OrderBy(u => u.floor).ToList());
+            var type = cmd.GetType();
+            type.GetField("trueSumUnitTypes").SetValue(cmd, sums);
+            type.GetField("unit").SetValue(cmd, sums[0]);
+            type.GetField("level").SetValue(cmd, sums[0].unitTypes[0].level);
+            type.GetField("unitTypeReturn").SetValue(cmd, sums[0].unitTypes[0]);
+            type.GetMethod("Jump").Invoke(cmd, null);
+            type.GetMethod("SewageRiser").Invoke(cmd, null);
+
+            // Bathroom and kitchen on 2F and 3F (not 1F, at ground level): four risers, stored on their rooms.
+            var risers = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().ToList();
+            Assert.Equal(4, risers.Count);
+            Assert.Equal(new double[] { 3000, 3000, 6000, 6000 }, risers.Select(p => System.Math.Round(((LocationCurve)p.Location).Curve.GetEndPoint(0).Z * 304.8)).OrderBy(z => z));
+            Assert.All(risers, p => Assert.Equal(110, System.Math.Round(p.Diameter * 304.8)));
+        }
     }
 }

@@ -40,7 +40,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
     [Transaction(TransactionMode.Manual)]
     public class DrainageApplicationCmd : YjBaseCommand
     {
-        private DrainageApplicationForm form;
+        // The window is held in DoWork only: a field of a WPF type keeps the command from loading outside Revit.
         private ExternalEventHandlerBase externalEventLayout = null;        //外部事件
 
         public List<UnitTypeSum> trueSumUnitTypes = new List<UnitTypeSum>();
@@ -100,7 +100,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 // receives the handler in its constructor and raises it later.
                 externalEventLayout = new ExternalEventUtil(Doc);
                 externalEventLayout.RegisterEvent();
-                form = new DrainageApplicationForm(commandData, externalEventLayout, this);
+                var form = new DrainageApplicationForm(commandData, externalEventLayout, this);
                 // Sets the owner so the modeless window stays above the Revit main window.
                 ParentWindowHandle.ParentWPFOwner.SetWinOwner(form);
                 // Manual placement is needed, otherwise WPF ignores Left and Top.
