@@ -529,3 +529,4 @@ namespace Spire.Doc.Tables { }
 namespace UIExtend { }
 namespace log4net { }
 namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
+namespace DesignTaskBook2015.ExtensibleStorages { }

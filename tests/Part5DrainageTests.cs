@@ -1,5 +1,9 @@
 using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
+using ObnoRex.RevitCommon.ExpansionModule;
 using Example;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -91,6 +95,80 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var tee = Assert.Single(r.Added, e => (string)e["name"] == "三通");
             Assert.Equal(new double[] { 300, 5000, -1000 }, Mm(tee));
             Assert.Contains(r.Changed, e => (int)e["id"] == 401);
+        }
+
+        [Fact]
+        public void TheFireTankStandsInTheTankRoomOnThreeBaseStripsWithItsDrainAndSupplyValves()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-tank.json"), "HighLevelFireWaterTankCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // The tank goes to the room's centre, 500 mm above the top level (30 m).
+            var tank = Assert.Single(r.Added, e => (string)e["name"] == "消防水箱" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 4000, 3500, 30500 }, Mm(tank));
+            // A 4000 mm tank gets base strips at 1000, 2000 and 3000 mm across it.
+            Assert.Equal(3, r.Added.Count(e => (string)e["name"] == "水箱基础" && (string)e["class"] == "FamilyInstance"));
+            // The drain: 80 mm, 400 mm straight down from the tank's bottom connector.
+            Assert.Contains(r.Added, e => (string)e["class"] == "Pipe" && System.Math.Round((double)e["diameter"] * 304.8) == 80
+                && System.Math.Round(((double)e["curve"]["line"][0][2] - (double)e["curve"]["line"][1][2]) * 304.8) == 400);
+            foreach (var valve in new[] { "球阀", "Y型过滤器", "倒流防止器", "水表", "自动记录流量计", "闸阀" })
+                Assert.Contains(r.Added, e => (string)e["name"] == valve && (string)e["class"] == "FamilyInstance");
+        }
+
+        [Fact]
+        public void TheEnlargeChoiceOfTheRiserWindowGivesEachWetRoomADn160RiserAndVentStoredOnTheRoom()
+        {
+            var doc = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(AddIn.Model("p5-riser.json")).Document;
+            var rooms = new[] { 301, 302, 303 }.Select(id => (Room)doc.GetElement(new ElementId(id))).ToList();
+            _ = AddIn.Host; // loads the add-in
+            var type = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
+                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.SewageVentRiserCmd", true);
+
+            // What MakeUpOfSewageRiserForm hands on when closed with "增大管径" and a vent riser wanted.
+            var args = new object[] { rooms, true, true, null, null, null, true };
+            type.GetMethod("MainMethodOfSewageRiser").Invoke(System.Activator.CreateInstance(type), args);
+
+            // The bathroom and the kitchen get a riser and a vent each; the bedroom none.
+            Assert.Equal(4, ((System.Collections.Generic.List<Element>)args[5]).Count);
+            var stored = doc.GetElement(new ElementId(301)).GetStoreDataEnitys("RoomPipingInformation");
+            var riser = (Pipe)doc.GetElement(new ElementId(int.Parse(stored.First(d => d.ParameterName == "pipeId").DateToStore)));
+            Assert.Equal(160, System.Math.Round(riser.Diameter * 304.8));
+            var line = (Line)((LocationCurve)riser.Location).Curve;
+            Assert.Equal(new double[] { 1700, 2100, 0 }, new[] { line.GetEndPoint(0).X, line.GetEndPoint(0).Y, line.GetEndPoint(0).Z }.Select(v => System.Math.Round(v * 304.8)));
+            Assert.Equal(3000, System.Math.Round(line.GetEndPoint(1).Z * 304.8));
+            var vent = (Pipe)doc.GetElement(new ElementId(int.Parse(stored.First(d => d.ParameterName == "ventilationId").DateToStore)));
+            Assert.Equal("T通气管", doc.GetElement(vent.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId()).Name);
+            Assert.Equal(75, System.Math.Round(vent.Diameter * 304.8));
+        }
+
+        [Fact]
+        public void TheRiserButtonOfTheDrainageWindowGivesTheSelectedHouseTypeARiserOnEveryFloorAboveGround()
+        {
+            var name = AddIn.Host.Commands.First(c => c.EndsWith(".DrainageApplicationCmd"));
+            var asm = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(AddIn.Model("p5-drainage.json")).Document;
+            var cmd = (IExternalCommand)System.Activator.CreateInstance(asm.GetType(name, true));
+            string message = "";
+            var ex = Assert.ThrowsAny<System.Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains("PresentationFramework", ex.Message);
+
+            // The window lists the house types above ground and hands on the first dwelling of the one selected.
+            var sums = ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.UseRoomInfoUtil.GetRoomInfo(doc);
+            sums.ForEach(s => s.unitTypes = s.unitTypes.Where(u => u.level.Elevation > 0).OrderBy(u => u.floor).ToList());
+            var type = cmd.GetType();
+            type.GetField("trueSumUnitTypes").SetValue(cmd, sums);
+            type.GetField("unit").SetValue(cmd, sums[0]);
+            type.GetField("level").SetValue(cmd, sums[0].unitTypes[0].level);
+            type.GetField("unitTypeReturn").SetValue(cmd, sums[0].unitTypes[0]);
+            type.GetMethod("Jump").Invoke(cmd, null);
+            type.GetMethod("SewageRiser").Invoke(cmd, null);
+
+            // Bathroom and kitchen on 2F and 3F (not 1F, at ground level): four risers, stored on their rooms.
+            var risers = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().ToList();
+            Assert.Equal(4, risers.Count);
+            Assert.Equal(new double[] { 3000, 3000, 6000, 6000 }, risers.Select(p => System.Math.Round(((LocationCurve)p.Location).Curve.GetEndPoint(0).Z * 304.8)).OrderBy(z => z));
+            Assert.All(risers, p => Assert.Equal(110, System.Math.Round(p.Diameter * 304.8)));
         }
     }
 }
