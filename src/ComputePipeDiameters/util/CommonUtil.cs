@@ -18,5 +18,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util
         {
             return TestClass1.MainGetConnectorPipe(connector, parentPipes, null);
         }
+
+        /// <summary>Collects the network reachable from the connector into parentPipes, stopping at the pipes of pipeList.</summary>
+        public static List<ParentPipe> MainGetConnectorPipe(Connector connector, List<ParentPipe> parentPipes, List<Autodesk.Revit.DB.Plumbing.Pipe> pipeList)
+        {
+            return TestClass1.MainGetConnectorPipe(connector, parentPipes, pipeList);
+        }
     }
 }

@@ -93,8 +93,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         }
 
         /// <summary>The line of the list nearest to the point in plan.</summary>
-        public static Line GetNearLine(this XYZ point, List<Line> lines) =>
-            lines.OrderBy(l => l.UniteZ(0).Distance(point.UniteZ(0))).FirstOrDefault();
+        public static Line GetNearLine(this XYZ point, List<Line> curves) =>
+            curves.OrderBy(l => l.UniteZ(0).Distance(point.UniteZ(0))).FirstOrDefault();
     
 
         /// <summary>Puts every line of the list at the height z, in place.</summary>
