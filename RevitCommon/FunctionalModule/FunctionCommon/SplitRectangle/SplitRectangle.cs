@@ -18,23 +18,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
         {
             var lines = curves.Select(c => c.GetLine()).ToList();
             JtCurve.Merge(ref lines, 0);
-            var split = new List<Curve>();
-            foreach (var line in lines)
-            {
-                var cuts = new List<double> { 0, line.Length };
-                foreach (var other in lines)
-                {
-                    if (other == line || other.IsParallel(line)) continue;
-                    XYZ p = line.GetInterPoint(other, false);
-                    if (p != null) cuts.Add((p - line.GetEndPoint(0)).DotProduct(line.Direction));
-                }
-                cuts = cuts.OrderBy(t => t).ToList();
-                for (int i = 0; i < cuts.Count - 1; i++)
-                    if (cuts[i + 1] - cuts[i] > 0.001)
-                        split.Add(Line.CreateBound(line.GetEndPoint(0) + line.Direction * cuts[i], line.GetEndPoint(0) + line.Direction * cuts[i + 1]));
-            }
+            JtCurve.SplitCurves(ref lines, 0, false);
             curves.Clear();
-            curves.AddRange(split.Cast<T>());
+            curves.AddRange(lines.Cast<Curve>().Cast<T>());
         }
         /// <summary>Joins the curves of the outline that lie on one line and touch into one line each, in place.</summary>
         public static void HandleCurves(List<Curve> curves)
