@@ -30,26 +30,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>Stores the values on the element under the setting's name, in place of those stored before (in a transaction of its own when none is open).</summary>
-        public static void SetStoreDataEnitys(Document document, Element element, List<ModelData> modelDatas, StoreDataSetting setting)
-        {
-            var entity = new StorageEntity(SchemaOf(setting.EntityName, setting));
-            using (var writer = new StringWriter())
-            {
-                new XmlSerializer(typeof(List<ModelData>)).Serialize(writer, modelDatas);
-                entity.Set(Field, writer.ToString());
-            }
-            if (document.IsModifiable)
-            {
-                element.SetEntity(entity);
-                return;
-            }
-            using (var transaction = new Transaction(document, "保存数据"))
-            {
-                transaction.Start();
-                element.SetEntity(entity);
-                transaction.Commit();
-            }
-        }
+        public static void SetStoreDataEnitys(Document document, Element element, List<ModelData> modelDatas, StoreDataSetting setting) =>
+            FunctionalModule.FunctionCommon.StoreDateInfoRepair.SetXml(document, element, SchemaOf(setting.EntityName, setting), Field, modelDatas, typeof(List<ModelData>));
 
         private static Schema SchemaOf(string name, StoreDataSetting setting)
         {

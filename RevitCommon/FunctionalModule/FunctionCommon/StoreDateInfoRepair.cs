@@ -30,26 +30,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
         }
 
         /// <summary>Replaces the records of type T stored in the model with the list.</summary>
-        public static void RevitDateSet<T>(Document document, List<T> list)
-        {
-            var entity = new StorageEntity(SchemaOf<T>());
-            using (var writer = new StringWriter())
-            {
-                new XmlSerializer(typeof(List<T>)).Serialize(writer, list);
-                entity.Set(Field, writer.ToString());
-            }
-            if (document.IsModifiable)
-            {
-                document.ProjectInformation.SetEntity(entity);
-                return;
-            }
-            using (var transaction = new Transaction(document, "保存数据"))
-            {
-                transaction.Start();
-                document.ProjectInformation.SetEntity(entity);
-                transaction.Commit();
-            }
-        }
+        public static void RevitDateSet<T>(Document document, List<T> list) =>
+            SetXml(document, document.ProjectInformation, SchemaOf<T>(), Field, list, typeof(List<T>));
 
         /// <summary>Fills the record with the values of its type stored on the element (left as it is when none are).</summary>
         public static void RevitDateGet<T>(Document document, ElementId elementId, T record)
@@ -65,14 +47,17 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
         }
 
         /// <summary>Stores the record (XML-serialized) on the element, in place of one of its type stored before.</summary>
-        public static void RevitDateSet<T>(Document document, ElementId elementId, T record)
+        public static void RevitDateSet<T>(Document document, ElementId elementId, T record) =>
+            SetXml(document, document.GetElement(elementId), SchemaOf<T>(), Field, record, typeof(T));
+
+        /// <summary>Stores the value, XML-serialized as the type, in the schema's field on the element (in a transaction of its own when none is open).</summary>
+        internal static void SetXml(Document document, Element element, Schema schema, string field, object value, Type type)
         {
-            var element = document.GetElement(elementId);
-            var entity = new StorageEntity(SchemaOf<T>());
+            var entity = new StorageEntity(schema);
             using (var writer = new StringWriter())
             {
-                new XmlSerializer(typeof(T)).Serialize(writer, record);
-                entity.Set(Field, writer.ToString());
+                new XmlSerializer(type).Serialize(writer, value);
+                entity.Set(field, writer.ToString());
             }
             if (document.IsModifiable)
             {
