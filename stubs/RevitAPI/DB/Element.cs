@@ -205,13 +205,6 @@ namespace Autodesk.Revit.DB
 
         public override string ToString() => GetType().Name + " " + Id + (string.IsNullOrEmpty(name) ? "" : " \"" + name + "\"");
 
-        /// <summary>Adds the stored parameters of a JSON object's "parameters" (a family's instance parameters on a new instance).</summary>
-        internal void ReadInstanceParameters(JObject o)
-        {
-            foreach (var p in ((JObject)o["parameters"]).Properties())
-                stored.Add(ReadParameter(p.Name, p.Value));
-        }
-    
         // ---- geometry objects ----
 
         public GeometryElement get_Geometry(Options options) => new GeometryElement(GetGeometry(options));
@@ -226,13 +219,6 @@ namespace Autodesk.Revit.DB
             if (this is CurveElement) yield break;
             var box = GetBox();
             if (box != null) yield return Solid.Box(box.Min, box.Max, this);
-        }
-
-        /// <summary>Gives a new instance its family's instance parameters, with their defaults.</summary>
-        internal void AddInstanceParameters(JObject definitions)
-        {
-            foreach (var p in definitions.Properties())
-                if (LookupParameter(p.Name) == null) stored.Add(ReadParameter(p.Name, p.Value));
         }
 
         /// <summary>Whether the element can be hidden in a view (what the view shows, but views and types).</summary>

@@ -45,28 +45,8 @@ namespace Autodesk.Revit.DB
         /// <summary>The instance parameters of the family, with the values a new instance starts with.</summary>
         internal JObject InstanceParameters { get; set; } = new JObject();
 
-        /// <summary>Gives a newly placed instance the family's instance parameters.</summary>
-        internal void AddInstanceParameters(FamilyInstance instance)
-        {
-            if (InstanceParameters == null) return;
-            var o = new JObject { ["parameters"] = InstanceParameters.DeepClone() };
-            instance.ReadInstanceParameters(o);
-        }
-
         /// <summary>The family's named reference planes: a point on each, in family coordinates ("references" in the family file).</summary>
         internal JObject ReferenceDefinitions { get; set; } = new JObject();
-
-        /// <summary>The family's instance parameters with their defaults ("instanceParameters" in the family file), which each new instance gets.</summary>
-        internal JObject InstanceParameterDefinitions => InstanceParameters;
-
-        /// <summary>Gives a new instance the family's instance parameters.</summary>
-        internal void AddInstanceParameters(Element instance)
-        {
-            foreach (var p in InstanceParameters.Properties())
-                if (instance.LookupParameter(p.Name) == null)
-                    instance.AddParameter(p.Name, p.Value.Type == JTokenType.String ? StorageType.String : StorageType.Double,
-                        p.Value.Type == JTokenType.String ? (object)(string)p.Value : (double)p.Value);
-        }
     }
 }
 
