@@ -210,15 +210,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return result;
         }
 
-        /// <summary>The vector perpendicular to the line (in plan) that points into the room.</summary>
-        public static XYZ GetVectorByRoom(this Line line, Autodesk.Revit.DB.Architecture.Room room)
-        {
-            var mid = line.Evaluate(0.5, true);
-            var normal = new XYZ(-line.Direction.Y, line.Direction.X, 0).Normalize();
-            var probe = mid + normal * (100 / 304.8);
-            return room.IsPointInRoom(new XYZ(probe.X, probe.Y, room.Level.Elevation + 1 / 304.8)) ? normal : normal.Negate();
-        }
-
         /// <summary>Makes the line of the path that this line is start at the point (the path's first line).</summary>
         public static void SetLinesByFirst(this Line line, List<Line> lines, XYZ point)
         {
@@ -239,20 +230,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             var curves = lines.Cast<Curve>().ToList();
             JtCurve.Merge(ref curves, 1e-6);
             lines = curves.Select(c => c.GetLine()).ToList();
-        }
-
-        /// <summary>
-        /// The part of this line that lies beside the other (parallel) line: this line cut to the stretch whose
-        /// projection falls on the other; null when they do not face each other.
-        /// </summary>
-        public static Line GetOverlappingLine2(this Line line, Line other)
-        {
-            if (!line.IsParallel(other)) return null;
-            var o = line.GetEndPoint(0);
-            var d = line.Direction;
-            double b0 = (other.GetEndPoint(0) - o).DotProduct(d), b1 = (other.GetEndPoint(1) - o).DotProduct(d);
-            double s = Math.Max(0, Math.Min(b0, b1)), e = Math.Min(line.Length, Math.Max(b0, b1));
-            return e - s > 1e-6 ? Line.CreateBound(o + d * s, o + d * e) : null;
         }
 
         /// <summary>The line of the list nearest to this one (by the distance of their middles); distance gets that distance.</summary>

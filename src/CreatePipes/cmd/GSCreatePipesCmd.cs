@@ -20,7 +20,6 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.pojo;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
-using WaterRoom = ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterRoom;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util;
 using System.Collections.Generic;

@@ -16,7 +16,6 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.export;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.pojo;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.util;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
-using WaterRoom = ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterRoom;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using log4net;
 using System;

@@ -49,7 +49,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     }
                     else
                     {
-                        Line line2 = WaterLine.GetOverlappingLine2(line, hotLine);
+                        Line line2 = line.GetOverlappingLine2(hotLine);
                         if (line2 != null)
                         {
                             overLapingLines.Add(line);
@@ -86,7 +86,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 // closest parallel wall that overlaps the run.
                 if (direction.IsVectorsEqual((curve.GetLine().Direction.GetNormal()), false, 0.01))
                 {
-                    Line line = WaterLine.GetOverlappingLine2(curve.GetLine(), hotLine);
+                    Line line = curve.GetLine().GetOverlappingLine2(hotLine);
                     if (line != null)
                     {
                         overLapingLines2.Add(curve.GetLine());
@@ -515,7 +515,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     }
                     else
                     {
-                        newline = WaterLine.GetOverlappingLine2(line, curve.GetLine());
+                        newline = line.GetOverlappingLine2(curve.GetLine());
                     }
                     if (newline != null)
                     {
@@ -579,7 +579,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         }
                         else
                         {
-                            newline = WaterLine.GetOverlappingLine2(line, line1);
+                            newline = line.GetOverlappingLine2(line1);
                         }
                         if (newline != null)
                         {

@@ -10,7 +10,6 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PointComputate;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
-using WaterRoom = ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterRoom;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Warm;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.entity;
@@ -688,7 +687,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
                     XYZ doorDir = Line.CreateBound(doorNearPoint, doorFarPoint).Direction;
                     Pipe interPipe = WaterPipe.GetInterPipe(pipes, Doc, kitchenDoorWallLine);
                     double interDistance = interPipe.GetCurve().Distance(doorNearPoint);
-                    XYZ roomDir = WaterLine.GetVectorByRoom(kitchenDoorWallLine, kitchenRoom);
+                    XYZ roomDir = kitchenDoorWallLine.GetVectorByRoom(kitchenRoom);
                     // The outlet point is 200 mm from the door edge nearest the stop valve. If a
                     // supply pipe crossing the door wall is within 210 mm, it is moved a further
                     // distance equal to that gap. It is then pushed back one wall width out of the
@@ -702,7 +701,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
                         doorSidePoint = doorNearPoint + doorDir * (200.MmToFoot() + interDistance);
                     }
                     doorSidePoint += roomDir.Negate() * wallWidth;
-                    XYZ valveWallDir = WaterLine.GetVectorByRoom(valveWallCurve.GetLine(), kitchenRoom);
+                    XYZ valveWallDir = valveWallCurve.GetLine().GetVectorByRoom(kitchenRoom);
                     Line valveWallDirLine = Line.CreateBound(teePoint, teePoint + valveWallDir * 10);
                     outPoint = doorSidePoint.GetProject(valveWallDirLine).UniteZ(pipeZ);
                 }
@@ -1831,7 +1830,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
         /// <param name="isExit"></param>
         public void MoveLine(List<Line> getLines, Line line, Line baseline, Room room, ref List<PipePointEntity> pipePointEntitys, int isExit)
         {
-            XYZ baseDir = WaterLine.GetVectorByRoom(baseline, room); //基准线围绕房间的方向
+            XYZ baseDir = baseline.GetVectorByRoom(room); //基准线围绕房间的方向
             XYZ stPoint = line.GetEndPoint(0);
             XYZ enPoint = line.GetEndPoint(1);
             // Both ends move 200 mm along the boundary's into-room vector. The neighbouring
@@ -2076,7 +2075,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
             XYZ getNearRoomDoorPoint = doorNotEqBConoyRoomDoor.GetPoint();
 
             //往门的地上布置管线
-            XYZ dir = WaterLine.GetVectorByRoom(getNearRoomDoorLine, thisRoom);
+            XYZ dir = getNearRoomDoorLine.GetVectorByRoom(thisRoom);
 
             XYZ balconyRoomDoorPoint;
             Wall balconyRoomDoorWall;
