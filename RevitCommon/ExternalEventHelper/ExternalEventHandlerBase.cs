@@ -33,6 +33,14 @@ namespace ObnoRex.RevitCommon.ExternalEventHelper
             externalEvent.Raise();
         }
 
+        /// <summary>Sets the work to run, in place of the one set before, and asks Revit to run it.</summary>
+        public void TriggerExecute(ExecutedDelegate work)
+        {
+            ClearExecutedDelegate();
+            ExecutedDelegate = work;
+            TriggerExecute();
+        }
+
         public virtual void Execute(UIApplication app)
         {
             ExecutedDelegate?.Invoke();

@@ -20,14 +20,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireWaterTank.Form
             this.eventLayoutFurniture = eventLayoutFurniture;
         }
 
-        private void Raise(ExecutedDelegate work)
-        {
-            eventLayoutFurniture.ClearExecutedDelegate();
-            eventLayoutFurniture.ExecutedDelegate = work;
-            eventLayoutFurniture.TriggerExecute();
-        }
-
-        private void LeadLabel_Click(object sender, RoutedEventArgs e) => Raise(fireWaterTankCmd.LeadLabel);
-        private void FigureNameAnnotation_Click(object sender, RoutedEventArgs e) => Raise(fireWaterTankCmd.FigureNameAnnotation);
+        private void LeadLabel_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(fireWaterTankCmd.LeadLabel);
+        private void FigureNameAnnotation_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(fireWaterTankCmd.FigureNameAnnotation);
     }
 }

@@ -17,15 +17,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Form
             this.eventLayoutFurniture = eventLayoutFurniture;
         }
 
-        private void Raise(ExecutedDelegate work)
-        {
-            eventLayoutFurniture.ClearExecutedDelegate();
-            eventLayoutFurniture.ExecutedDelegate = work;
-            eventLayoutFurniture.TriggerExecute();
-        }
-
-        private void ConnInstance_Click(object sender, RoutedEventArgs e) => Raise(waterHeaterCmd.ConnInstance);
-        private void Dimensioning_Click(object sender, RoutedEventArgs e) => Raise(waterHeaterCmd.Dimensioning);
-        private void FigureAnnotation_Click(object sender, RoutedEventArgs e) => Raise(waterHeaterCmd.FigureAnnotation);
+        private void ConnInstance_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(waterHeaterCmd.ConnInstance);
+        private void Dimensioning_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(waterHeaterCmd.Dimensioning);
+        private void FigureAnnotation_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(waterHeaterCmd.FigureAnnotation);
     }
 }

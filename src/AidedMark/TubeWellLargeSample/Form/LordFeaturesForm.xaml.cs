@@ -21,13 +21,6 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Form
             this.eventLayoutFurniture = eventLayoutFurniture;
         }
 
-        private void Raise(ExecutedDelegate work)
-        {
-            eventLayoutFurniture.ClearExecutedDelegate();
-            eventLayoutFurniture.ExecutedDelegate = work;
-            eventLayoutFurniture.TriggerExecute();
-        }
-
         private void Open(Window window)
         {
             ParentWPFOwner.SetWinOwner(window);
@@ -35,12 +28,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Form
         }
 
         private void Positioning_Click(object sender, RoutedEventArgs e) => Open(new HorizoPositionForm(this, tubeWellCmd, eventLayoutFurniture));
-        private void FigureAnnotation_Click(object sender, RoutedEventArgs e) => Raise(tubeWellCmd.FigureAnnotation);
+        private void FigureAnnotation_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(tubeWellCmd.FigureAnnotation);
         private void LeadLabel_Click(object sender, RoutedEventArgs e) => Open(new LeadLabelForm(this, tubeWellCmd, eventLayoutFurniture));
-        private void DiameterMarking_Click(object sender, RoutedEventArgs e) => Raise(tubeWellCmd.DiameterMarking);
-        private void FlowDirection_Click(object sender, RoutedEventArgs e) => Raise(tubeWellCmd.FlowDirection);
-        private void TempControl_Click(object sender, RoutedEventArgs e) => Raise(tubeWellCmd.TempControl);
-        private void CasingLabel_Click(object sender, RoutedEventArgs e) => Raise(tubeWellCmd.CasingLabel);
+        private void DiameterMarking_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(tubeWellCmd.DiameterMarking);
+        private void FlowDirection_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(tubeWellCmd.FlowDirection);
+        private void TempControl_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(tubeWellCmd.TempControl);
+        private void CasingLabel_Click(object sender, RoutedEventArgs e) => eventLayoutFurniture.TriggerExecute(tubeWellCmd.CasingLabel);
         private void ImageLabel_Click(object sender, RoutedEventArgs e) => Open(new ImageLabelForm(this, tubeWellCmd, eventLayoutFurniture));
         private void CaseShow_Click(object sender, RoutedEventArgs e) => Open(new FormCaseShow());
     }
