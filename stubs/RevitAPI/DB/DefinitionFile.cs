@@ -1,4 +1,4 @@
-// Stand-in for the Revit API (Autodesk.Revit.DB): DefinitionFile, DefinitionGroups, DefinitionGroup, Definitions, plain, for running the add-in outside Revit.
+// Stand-in for the Revit API (Autodesk.Revit.DB): DefinitionFile, plain, for running the add-in outside Revit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -41,61 +41,4 @@ namespace Autodesk.Revit.DB
             File.WriteAllText(Filename, text.ToString(), Encoding.UTF8);
         }
     }
-
-    public class DefinitionGroups : IEnumerable
-    {
-        private readonly DefinitionFile file;
-        private readonly List<DefinitionGroup> items = new List<DefinitionGroup>();
-
-        internal DefinitionGroups(DefinitionFile file) { this.file = file; }
-
-        public int Size => items.Count;
-        public DefinitionGroup get_Item(string name) => items.FirstOrDefault(g => g.Name == name);
-
-        public DefinitionGroup Create(string name)
-        {
-            var group = get_Item(name) ?? Add(name);
-            file.Save();
-            return group;
-        }
-
-        internal DefinitionGroup Add(string name) { var g = new DefinitionGroup(file, name); items.Add(g); return g; }
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
-    }
-
-    public class DefinitionGroup
-    {
-        internal DefinitionGroup(DefinitionFile file, string name) { Name = name; Definitions = new Definitions(file, this); }
-        public string Name { get; }
-        public Definitions Definitions { get; }
-        internal DefinitionGroup(string name) { Name = name; }
-    }
-
-    public class Definitions : IEnumerable
-    {
-        private readonly DefinitionFile file;
-        private readonly DefinitionGroup group;
-        private readonly List<Definition> items = new List<Definition>();
-
-        internal Definitions(DefinitionFile file, DefinitionGroup group) { this.file = file; this.group = group; }
-
-        public int Size => items.Count;
-        public Definition get_Item(string name) => items.FirstOrDefault(d => d.Name == name);
-
-        public Definition Create(ExternalDefinitionCreationOptions option)
-        {
-            if (get_Item(option.Name) != null) throw new Exceptions.ArgumentException("A definition named " + option.Name + " already exists.");
-            var d = new ExternalDefinition(option.Name, option.Type, option.GUID, group);
-            items.Add(d);
-            file.Save();
-            return d;
-        }
-
-        internal void Add(Definition d) => items.Add(d);
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
-    }
 }
-
-
-
-

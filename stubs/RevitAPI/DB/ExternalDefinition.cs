@@ -21,15 +21,4 @@ namespace Autodesk.Revit.DB
             : ParameterType == ParameterType.Material ? StorageType.ElementId : StorageType.Double;
         internal ExternalDefinition(string name, ParameterType type) : base(name) { ParameterType = type; }
     }
-
-    public class ExternalDefinitionCreationOptions
-    {
-        public ExternalDefinitionCreationOptions(string name, ParameterType type) { Name = name; Type = type; }
-        public string Name { get; set; }
-        public ParameterType Type { get; set; }
-        public Guid GUID { get; set; } = Guid.NewGuid();
-        public bool Visible { get; set; } = true;
-    }
 }
-
-
