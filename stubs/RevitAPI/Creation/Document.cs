@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Newtonsoft.Json.Linq;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Architecture;
-// Stand-in for the Revit API (Autodesk.Revit.Creation): Document, whose creation calls add elements to the in-memory model.
 using System;
 using Autodesk.Revit.DB.Plumbing;
 

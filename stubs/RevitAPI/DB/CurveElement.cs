@@ -1,10 +1,7 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
 using Newtonsoft.Json.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
 using System.Collections.Generic;
-// Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
 using System.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB): CurveElement, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     /// <summary>A line drawn in the model or in a view, along its location curve.</summary>

@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB): FilledRegion, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     /// <summary>A filled region drawn in a view (fire compartments are drawn as such).</summary>

@@ -1,6 +1,5 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): GraphicsStyle, plain, for running the add-in outside Revit.
 using Newtonsoft.Json.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB): GraphicsStyle, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     /// <summary>A line style (its name is the style's name).</summary>

@@ -1,6 +1,5 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): Grid, plain, for running the add-in outside Revit.
 using System.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB): Grid, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     public class Grid : Element

@@ -1,6 +1,5 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): SketchPlane, plain, for running the add-in outside Revit.
 using Newtonsoft.Json.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB): SketchPlane, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     /// <summary>The plane that sketched lines lie in.</summary>

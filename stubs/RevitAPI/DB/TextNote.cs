@@ -1,7 +1,6 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): TextNote, plain, for running the add-in outside Revit.
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB): TextNote, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     /// <summary>A text note in a view.</summary>

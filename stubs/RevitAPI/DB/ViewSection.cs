@@ -1,6 +1,5 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): ViewSection, plain, for running the add-in outside Revit.
 using Newtonsoft.Json.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB): ViewSection, plain, for running the add-in outside Revit.
 namespace Autodesk.Revit.DB
 {
     /// <summary>A section view: looks along ViewDirection from its Origin.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB.Architecture): StairsRun, plain, for running the add-in outside Revit.
 using Newtonsoft.Json.Linq;
-// Stand-in for the Revit API (Autodesk.Revit.DB.Architecture): StairsRun, plain, for running the add-in outside Revit.
 using System.Linq;
 
 namespace Autodesk.Revit.DB.Architecture
