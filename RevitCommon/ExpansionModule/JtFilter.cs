@@ -54,6 +54,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (category != BuiltInCategory.INVALID) collector.OfCategory(category);
             return collector.OfClass(typeof(T)).Cast<T>().ToList();
         }
+
+        /// <summary>The ids of the elements of the class (and category, and view when given).</summary>
+        public static List<ElementId> GetElementIdsByClassAndCategory<T>(Document document, BuiltInCategory category = BuiltInCategory.INVALID, ElementId viewId = null) where T : Element =>
+            document.GetElementsByClassAndCategory<T>(category, viewId).Select(e => e.Id).ToList();
+
+        /// <summary>The elements of any of the classes (in the view when given).</summary>
+        public static List<Element> GetFilter(this Document document, Type[] types, ElementId viewId = null) =>
+            (viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId))
+                .WhereElementIsNotElementType().Where(e => types.Any(t => t.IsInstanceOfType(e))).ToList();
     }
 }
-

@@ -464,5 +464,39 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (curve is Line other) return line.GetIntersectionPoint(other);
             return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
         }
+
+        /// <summary>
+        /// The lines of the set of that connect type (FrameworkModule.JtRevit.ConnectType), each with its free ends: the
+        /// ends that touch no other line of the set (within 1 mm). 递增: lines with one free end; 递减: both ends free.
+        /// </summary>
+        public static Dictionary<Line, List<XYZ>> GetTypeLines(this List<Line> lines, string connectType)
+        {
+            var wanted = connectType == FrameworkModule.JtRevit.ConnectType.递减 ? 2 : 1;
+            var tolerance = 1 / 304.8;
+            var result = new Dictionary<Line, List<XYZ>>();
+            foreach (var line in lines)
+            {
+                var free = new[] { line.GetEndPoint(0), line.GetEndPoint(1) }
+                    .Where(p => !lines.Any(o => !ReferenceEquals(o, line) && o.Distance(p) <= tolerance)).ToList();
+                if (free.Count == wanted) result.Add(line, free);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The lines sorted as they lie in the plan: allCollinearLines the groups of lines on one straight line,
+        /// gradualChangeLines the lines with one free end (ConnectType.递增).
+        /// </summary>
+        public static void GetTypeLinesByGroup(this List<Line> lines, Document document, ViewPlan viewPlan, out List<Line> gradualChangeLines, out List<List<Line>> allCollinearLines)
+        {
+            gradualChangeLines = lines.GetTypeLines(FrameworkModule.JtRevit.ConnectType.递增).Keys.ToList();
+            allCollinearLines = new List<List<Line>>();
+            foreach (var line in lines)
+            {
+                var group = allCollinearLines.FirstOrDefault(g => g[0].IsCollinear(line));
+                if (group == null) allCollinearLines.Add(new List<Line> { line });
+                else group.Add(line);
+            }
+        }
     }
 }

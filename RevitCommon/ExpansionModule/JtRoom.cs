@@ -45,7 +45,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// The outer outline of a set of rooms: the boundary curves that have one of the rooms on one
         /// side only (tested 0.1 ft either side of their middle).
         /// </summary>
-        public static List<Curve> GetMaxBounds(List<Room> rooms, Document document, ViewPlan viewPlan)
+        public static List<Curve> GetMaxBounds(this List<Room> rooms, Document document, ViewPlan viewPlan)
         {
             var all = rooms.SelectMany(r => r.GetCurve().MergeCollection()).ToList();
             return all.Where(c =>
@@ -208,5 +208,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>A store room's name (储藏, 库房, 储物).</summary>
         public static bool IsStoreRoom(this string name) => NameHas(name, "储藏", "库房", "储物");
+
+        /// <summary>A patio or light well (天井, 中庭, 庭院), open to the sky.</summary>
+        public static bool IsPatio(this string name) => NameHas(name, "天井", "中庭", "庭院");
+        public static bool IsPatio(this Room room) => room.Name.IsPatio();
     }
 }

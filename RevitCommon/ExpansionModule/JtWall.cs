@@ -108,5 +108,24 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The walls that are structural (WALL_STRUCTURAL_SIGNIFICANT set), or with false those that are not.</summary>
         public static List<Wall> GetWallByStructuralType(this List<Wall> walls, bool structural) =>
             walls.Where(w => (w.get_Parameter(BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT)?.AsInteger() == 1) == structural).ToList();
+
+        /// <summary>
+        /// The wall's location line moved half its width to one face: the face toward the room (内侧) or the one away
+        /// from it (外侧), in plan at the line's height. Null when the room lies on neither side of the wall.
+        /// </summary>
+        public static Curve GetInOutCurve(this Wall wall, ExternalCommandData commandData, Document document, Room room, Entity.RevitEnum.InOutType inOutType)
+        {
+            var line = wall.GetCurve()?.GetLine();
+            if (line == null || room?.Level == null) return null;
+            var normal = XYZ.BasisZ.CrossProduct(line.Direction).Normalize();
+            var half = wall.Width / 2;
+            var mid = line.GetEvaluate().UniteZ(room.Level.Elevation + 0.01);
+            XYZ towardRoom;
+            if (room.IsPointInRoom(mid + normal * (half + 0.1))) towardRoom = normal;
+            else if (room.IsPointInRoom(mid - normal * (half + 0.1))) towardRoom = normal.Negate();
+            else return null;
+            var side = inOutType == Entity.RevitEnum.InOutType.内侧 ? towardRoom : towardRoom.Negate();
+            return Line.CreateBound(line.GetEndPoint(0) + side * half, line.GetEndPoint(1) + side * half);
+        }
     }
 }

@@ -221,12 +221,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The point moved one foot along the direction (a second point of a line that way).</summary>
         public static XYZ GetExtendPoint(this XYZ point, XYZ direction) => point.GetExtendPoint(direction, 1);
+
+        /// <summary>The unit direction half way between two directions (their bisector).</summary>
+        public static XYZ GetEvaluateVector(XYZ first, XYZ second) => (first.Normalize() + second.Normalize()).Normalize();
     }
 }
-
-
-
-
-
-
-

@@ -1199,7 +1199,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                 // to that point.
                                 XYZ interPoint = JtLine.GetInterPoint(line, movedLine, true);
                                 XYZ lineStart = line.GetEndPoint(0);
-                                XYZ lineEnd = line.GetEndPoint(1);
+                                XYZ lineEndPoint = line.GetEndPoint(1);
                                 if (interPoint != null)
                                 {
                                     if (JtXYZ.IsInLine(interPoint, line, false) && interPoint.DistanceTo(line.GetEndPoint(0)) > item.distance + JtUnitConversion.MmToFoot(1) && interPoint.DistanceTo(line.GetEndPoint(1)) > item.distance + JtUnitConversion.MmToFoot(1))
@@ -1208,9 +1208,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                     }
                                     else
                                     {
-                                        if (interPoint.DistanceTo(lineStart) < interPoint.DistanceTo(lineEnd))
+                                        if (interPoint.DistanceTo(lineStart) < interPoint.DistanceTo(lineEndPoint))
                                         {
-                                            adjustedLines.Add(Line.CreateBound(interPoint, lineEnd));
+                                            adjustedLines.Add(Line.CreateBound(interPoint, lineEndPoint));
                                         }
                                         else
                                         {

@@ -335,5 +335,28 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         {
             foreach (var thread in threads) thread.Run();
         }
+
+        /// <summary>A copy of the map whose cells can be changed without touching the original.</summary>
+        public static MapDataInfo CopyMapData(MapDataInfo mapData)
+        {
+            var copy = new MapDataInfo { Origin = mapData.Origin, Step = mapData.Step, Z = mapData.Z, Column = mapData.Column, Row = mapData.Row, PointGroups = new PointGroup[mapData.Column, mapData.Row] };
+            for (int i = 0; i < copy.Column; i++)
+                for (int j = 0; j < copy.Row; j++)
+                    copy.SetFree(i, j, mapData.PointGroups[i, j]);
+            return copy;
+        }
+
+        /// <summary>
+        /// The free cells a pipe of clearWidth (mm) standing at the point would need: those whose centre lies within
+        /// clearWidth / 2 x factor of it in plan. Empty when the point has no free room around it.
+        /// </summary>
+        public static List<PointGroup> GetNeedPointGroup(XYZ point, PointGroup[,] pointGroups, int clearWidth, double factor)
+        {
+            var radius = clearWidth / 2.0 * factor / 304.8;
+            var result = new List<PointGroup>();
+            foreach (var cell in pointGroups)
+                if (cell && Math.Sqrt(Math.Pow(cell.Real.X - point.X, 2) + Math.Pow(cell.Real.Y - point.Y, 2)) <= radius) result.Add(cell);
+            return result;
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
         /// or out of it when outward; each side moves square to itself and the corners are where
         /// the moved sides meet.
         /// </summary>
-        public static void CreateViaOffset(List<Curve> curves, double distance, bool outward, ref List<Curve> result)
+        public static bool CreateViaOffset(this List<Curve> curves, double distance, bool outward, ref List<Curve> result)
         {
             var sides = curves.Select(c => c.GetLine()).ToList();
             sides.LineGroupSorting();
@@ -71,8 +71,41 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             }).ToList();
             var corners = moved.Select((l, i) => l.GetIntersectionPoint(moved[(i + 1) % moved.Count], 0, true) ?? l.GetEndPoint(1)).ToList();
             result = moved.Select((l, i) => (Curve)Line.CreateBound(corners[(i + moved.Count - 1) % moved.Count], corners[i])).ToList();
+            return result.Count > 0;
+        }
+
+        /// <summary>
+        /// Puts the routes in order, shortest first, and keeps them apart: a middle run of a route that lies on a run of
+        /// a route before it is moved aside by gap (feet) times the number of routes already there, and the runs on
+        /// either side of it are stretched to meet it again. The first and last runs stay where they are (they leave
+        /// from and reach the elements). message receives what could not be done.
+        /// </summary>
+        public static void GetSortLoopLines(Document document, ref List<entity.LayoutRouteEntity> routes, double gap, ref System.Text.StringBuilder message)
+        {
+            message = new System.Text.StringBuilder();
+            routes = routes.OrderBy(r => r.LoopLines.Sum(l => l.Length)).ToList();
+            var placed = new List<Line>();
+            foreach (var route in routes)
+            {
+                var lines = route.LoopLines;
+                for (int i = 1; i < lines.Count - 1; i++)
+                {
+                    var line = lines[i];
+                    var shared = placed.Count(p => p.IsCollinear(line) && p.GetOverlappingLine(line) != null);
+                    if (shared == 0) continue;
+                    var side = XYZ.BasisZ.CrossProduct(line.Direction).Normalize() * (gap * shared);
+                    XYZ start = line.GetEndPoint(0) + side, end = line.GetEndPoint(1) + side;
+                    if (lines[i - 1].GetEndPoint(0).DistanceTo(start) < 0.001 || end.DistanceTo(lines[i + 1].GetEndPoint(1)) < 0.001)
+                    {
+                        message.AppendLine("回路" + route.ElementId + "的第" + i + "段无法让开。");
+                        continue;
+                    }
+                    lines[i - 1] = Line.CreateBound(lines[i - 1].GetEndPoint(0), start);
+                    lines[i] = Line.CreateBound(start, end);
+                    lines[i + 1] = Line.CreateBound(end, lines[i + 1].GetEndPoint(1));
+                }
+                placed.AddRange(lines);
+            }
         }
     }
 }
-
-

@@ -222,5 +222,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             point = projections.OrderBy(x => x.DistanceTo(p)).First();
             return true;
         }
+
+        /// <summary>Where the curve itself (the same object) stands in the list; -1 when it is not there.</summary>
+        public static int GetCurveIndex(Curve curve, List<Curve> curves) => curves.IndexOf(curve);
     }
 }

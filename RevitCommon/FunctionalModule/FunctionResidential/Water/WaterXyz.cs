@@ -25,7 +25,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             return (far - corner).UniteZ(0).Normalize();
         }
         /// <summary>The point of the list farthest from the given point.</summary>
-        public static XYZ GetFarPointByPoint(XYZ point, List<XYZ> points) => points.OrderByDescending(p => p.DistanceTo(point)).FirstOrDefault();
+        public static XYZ GetFarPointByPoint(this XYZ point, List<XYZ> points) => points.OrderByDescending(p => p.DistanceTo(point)).FirstOrDefault();
     }
 }
 

@@ -16,7 +16,10 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         SharpLine,
         NotAllowClose,        direct,
         BestFrist,
-        searchRoom
+        searchRoom,
+        Vertical,
+        Esdfs,
+        JPS
     }
 }
 

@@ -65,5 +65,30 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             }
             return best;
         }
+
+        /// <summary>Whether the two curves' lines are parallel (eitherWay: also when they run opposite ways).</summary>
+        public static bool IsParallel_kz(Curve curve, Curve other, bool eitherWay) => curve.IsParallel_kz(other, eitherWay);
+
+        /// <summary>Whether the line runs along +X (its unit direction within tolerance of it).</summary>
+        public static bool IsX(Line line, double tolerance) => line.Direction.Normalize().IsAlmostEqualTo(XYZ.BasisX, tolerance);
+
+        /// <summary>Whether the line runs along -X.</summary>
+        public static bool IsNegateX(Line line, double tolerance) => line.Direction.Normalize().IsAlmostEqualTo(XYZ.BasisX.Negate(), tolerance);
+
+        /// <summary>Whether the line runs along +Y.</summary>
+        public static bool IsY(Line line, double tolerance) => line.Direction.Normalize().IsAlmostEqualTo(XYZ.BasisY, tolerance);
+
+        /// <summary>Whether the line runs along -Y.</summary>
+        public static bool IsNegateY(Line line, double tolerance) => line.Direction.Normalize().IsAlmostEqualTo(XYZ.BasisY.Negate(), tolerance);
+
+        /// <summary>Whether the line runs along X, either way.</summary>
+        public static bool IsXOrNegateX(Line line, double tolerance) => IsX(line, tolerance) || IsNegateX(line, tolerance);
+
+        /// <summary>Whether the curve meets any of the curves; inPlan compares them at the curve's height.</summary>
+        public static bool IsIntersectCurves(Curve curve, List<Curve> curves, bool inPlan) =>
+            !inPlan ? IsIntersectCurves(curve, curves) : curves.Any(c => IntersectCurve(curve, c, out _, false, false, true));
+
+        /// <summary>Where the two curves (both bounded) cross; false, with point null, when they do not.</summary>
+        public static bool IntersectCurve(Curve curve1, Curve curve2, out XYZ point) => IntersectCurve(curve1, curve2, out point, false);
     }
 }

@@ -15,7 +15,11 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
 
         /// <summary>The direction a quarter turn to the right (clockwise in plan).</summary>
         public static XYZ RightDirection(XYZ direction) => new XYZ(direction.Y, -direction.X, 0).Normalize();
+
+        /// <summary>Whether the direction runs along X (either way).</summary>
+        public static bool IsXOrNegateX(XYZ direction) => direction.Normalize().IsAlmostEqualTo(XYZ.BasisX, 1e-6) || direction.Normalize().IsAlmostEqualTo(XYZ.BasisX.Negate(), 1e-6);
+
+        /// <summary>Whether the direction runs along Y (either way).</summary>
+        public static bool IsYOrNegateY(XYZ direction) => direction.Normalize().IsAlmostEqualTo(XYZ.BasisY, 1e-6) || direction.Normalize().IsAlmostEqualTo(XYZ.BasisY.Negate(), 1e-6);
     }
 }
-
-
