@@ -530,3 +530,4 @@ namespace UIExtend { }
 namespace log4net { }
 namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
 namespace DesignTaskBook2015.ExtensibleStorages { }
+namespace kea.ost.DFM { }

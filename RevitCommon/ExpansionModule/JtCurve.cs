@@ -347,5 +347,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
         public static void MergeGroups(ref List<List<Line>> groups) => MergeGroups(ref groups, 0.001, null);
+
+        /// <summary>A copy of each curve, as the list's type.</summary>
+        public static List<T> CopyCurves<T>(this List<T> curves) where T : Curve => curves.Select(c => (T)c.Clone()).ToList();
+
+        /// <summary>The index of the curve in the list (the first equal one), or -1.</summary>
+        public static int GetCurveIndex<T>(Curve curve, List<T> curves) where T : Curve => curves.FindIndex(c => c.IsEqual(curve));
+
+        /// <summary>Splits the curves where they cross and drops repeats (as SplitRectangle.HandleCurves).</summary>
+        public static void HandleCurves(this List<Curve> curves) => ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle.SplitRectangle.HandleCurves(curves);
     }
 }

@@ -25,7 +25,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>Marks the point with a short cross of detail lines (100 mm arms) in the active view.</summary>
-        public static List<DetailCurve> CreateLineByPoints(Document document, XYZ point)
+        public static List<DetailCurve> CreateLineByPoints(this Document document, XYZ point)
         {
             var arm = 100 / 304.8;
             return new List<DetailCurve>

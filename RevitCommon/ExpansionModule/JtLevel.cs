@@ -45,6 +45,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             }
             return groups.ToDictionary(g => g.Count == 1 ? g[0].Name : g.First().Name + "~" + g.Last().Name, g => g);
         }
+
+        /// <summary>The level of the list just below this one, or null when none is lower.</summary>
+        public static Level GetBottomLevel(this Level level, List<Level> levels) =>
+            levels.Where(l => l.Elevation < level.Elevation - 1e-9).OrderBy(l => l.Elevation).LastOrDefault();
     }
 }
 

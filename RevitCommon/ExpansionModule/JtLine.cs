@@ -498,5 +498,32 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 else group.Add(line);
             }
         }
+
+        /// <summary>A copy of each line.</summary>
+        public static List<Line> CopyLines(this List<Line> lines) => lines.Select(l => l.Copy()).ToList();
+
+        /// <summary>Whether both lists hold the same lines (each line of one equals a line of the other), in any order.</summary>
+        public static bool IsEqual(this List<Line> lines, List<Line> others) =>
+            lines.Count == others.Count && lines.All(l => others.Any(o => l.IsEqual(o))) && others.All(o => lines.Any(l => l.IsEqual(o)));
+
+        /// <summary>
+        /// The narrowest clear width (feet) of the outline the lines make: the least distance between two parallel
+        /// lines, not on one line, that face each other (their projections overlap).
+        /// </summary>
+        public static double GetMinClearWidth(this List<Line> lines)
+        {
+            var min = double.MaxValue;
+            for (int i = 0; i < lines.Count; i++)
+                for (int j = i + 1; j < lines.Count; j++)
+                {
+                    Line a = lines[i], b = lines[j];
+                    if (!a.IsParallel(b) || a.IsCollinear(b)) continue;
+                    var d = a.Direction.Normalize();
+                    double b0 = (b.GetEndPoint(0) - a.GetEndPoint(0)).DotProduct(d), b1 = (b.GetEndPoint(1) - a.GetEndPoint(0)).DotProduct(d);
+                    if (Math.Min(a.Length, Math.Max(b0, b1)) - Math.Max(0, Math.Min(b0, b1)) <= 1e-6) continue;
+                    min = Math.Min(min, a.GetDistance(b));
+                }
+            return min;
+        }
     }
 }

@@ -212,5 +212,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>A patio or light well (天井, 中庭, 庭院), open to the sky.</summary>
         public static bool IsPatio(this string name) => NameHas(name, "天井", "中庭", "庭院");
         public static bool IsPatio(this Room room) => room.Name.IsPatio();
+
+        /// <summary>Whether the point lies in the room (in plan, at the room's height range).</summary>
+        public static bool IsPointInRoomZ(this XYZ point, Room room) => room.IsPointInRoomZ(point);
     }
 }

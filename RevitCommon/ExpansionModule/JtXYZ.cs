@@ -11,8 +11,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static XYZ UniteZ(this XYZ point, double z = 0) => new XYZ(point.X, point.Y, z);
 
         /// <summary>Whether two points lie within the tolerance (feet) of each other.</summary>
-        public static bool IsEqual(this XYZ point, XYZ other, double tolerance = 0.001) =>
-            point != null && other != null && point.DistanceTo(other) <= tolerance;
+        public static bool IsEqual(this XYZ point, XYZ other, double coefficient = 0.001) =>
+            point != null && other != null && point.DistanceTo(other) <= coefficient;
 
         /// <summary>The foot of the perpendicular from the point to the line, taken as unbounded.</summary>
         public static XYZ GetProject(this XYZ point, Curve curve)

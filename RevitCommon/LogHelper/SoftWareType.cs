@@ -54,5 +54,7 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType USE { get; } = new SoftWareType("USE");
         public static SoftWareType Mono { get; } = new SoftWareType("Mono");
         public static SoftWareType RevitPlugIn { get; } = new SoftWareType("RevitPlugIn");
+        public static SoftWareType Building { get; } = new SoftWareType("Building");
+        public static SoftWareType 市政 { get; } = new SoftWareType("市政");
     }
 }

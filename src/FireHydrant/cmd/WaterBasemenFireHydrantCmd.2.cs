@@ -29,6 +29,8 @@ using System.Text;
 
 namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 {
+    using Global = ObnoRex.RevitCommon.Global.Global;
+    using LogHelper = ObnoRex.RevitCommon.LogHelper;
     /// <summary>
     /// 地下室生成消火栓(双进水口情况)
     /// </summary>

@@ -1,4 +1,3 @@
-using ObnoRex.Family;
 using ObnoRex.RevitCommon.Global;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -15,10 +14,5 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
     [Transaction(TransactionMode.Manual)]
     public partial class WaterBasemenFireHydrantCmd : YjBaseCommand
     {
-        /// <summary>
-        /// Static field: one value is shared by every instance of this command and stays set
-        /// between runs until assigned again.
-        /// </summary>
-        public static Autodesk.Revit.ApplicationServices.Application app;
     }
 }

@@ -130,7 +130,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         }
 
         /// <summary>The rectangle (four lines, a closed loop) around each line, width (mm) wide.</summary>
-        public static List<Curve> SetObstacleBounds(List<Line> lines, double width)
+        public static List<Curve> SetObstacleBounds(this List<Line> lines, double width)
         {
             var result = new List<Curve>();
             foreach (var line in lines)
@@ -144,7 +144,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         }
 
         /// <summary>A copy of the map with the cells the curves pass through made free (free true) or blocked.</summary>
-        public static MapDataInfo SetMapData(MapDataInfo mapData, List<Curve> curves, bool free)
+        public static MapDataInfo SetMapData(this MapDataInfo mapData, List<Curve> curves, bool free = false)
         {
             var segments = Segments(curves);
             var copy = new MapDataInfo { Origin = mapData.Origin, Step = mapData.Step, Z = mapData.Z, Column = mapData.Column, Row = mapData.Row, PointGroups = (PointGroup[,])mapData.PointGroups.Clone() };
@@ -156,7 +156,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         }
 
         /// <summary>The runs of a route as lines.</summary>
-        public static List<Line> GetNewLines(this List<AstirsLine> path) => path.Select(l => l.Line).ToList();
+        public static List<Line> GetNewLines(this IEnumerable<AstirsLine> path) => path.Select(l => l.Line).ToList();
 
         /// <summary>The runs of a route searched from its far end, as lines in the forward order.</summary>
         public static List<Line> GetNewLines2(this List<AstirsLine> path) =>
@@ -337,7 +337,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         }
 
         /// <summary>A copy of the map whose cells can be changed without touching the original.</summary>
-        public static MapDataInfo CopyMapData(MapDataInfo mapData)
+        public static MapDataInfo CopyMapData(this MapDataInfo mapData)
         {
             var copy = new MapDataInfo { Origin = mapData.Origin, Step = mapData.Step, Z = mapData.Z, Column = mapData.Column, Row = mapData.Row, PointGroups = new PointGroup[mapData.Column, mapData.Row] };
             for (int i = 0; i < copy.Column; i++)
@@ -357,6 +357,61 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             foreach (var cell in pointGroups)
                 if (cell && Math.Sqrt(Math.Pow(cell.Real.X - point.X, 2) + Math.Pow(cell.Real.Y - point.Y, 2)) <= radius) result.Add(cell);
             return result;
+        }
+
+        /// <summary>
+        /// The point itself when it lies inside the outline the curves enclose; else the nearest point of the
+        /// outline, moved half a grid cell inside, at the point's height.
+        /// </summary>
+        public static XYZ MoveInBounds(List<Curve> curves, XYZ point)
+        {
+            var segments = Segments(curves);
+            if (IsInside(point, segments)) return point;
+            var near = segments.Select(s => Nearest(point, s.a, s.b)).OrderBy(p => p.DistanceTo(point)).First();
+            var step = CellSizeMm / 2 / 304.8;
+            foreach (var d in new[] { XYZ.BasisX, XYZ.BasisY, -XYZ.BasisX, -XYZ.BasisY })
+            {
+                var moved = near + d * step;
+                if (IsInside(moved, segments)) return new XYZ(moved.X, moved.Y, point.Z);
+            }
+            return new XYZ(near.X, near.Y, point.Z);
+        }
+
+        /// <summary>
+        /// The routes from start to end, by how each was joined to its end points: when start (or end) lies in a
+        /// blocked cell the route leaves from (arrives at) the nearest free cell and a run joins it to the point
+        /// (AddStart, AddEnd, AddStartAndEndPoint), else NoAdd. Empty when no route exists.
+        /// </summary>
+        public static Dictionary<PointGroupType, List<PointGroupResultData>> GetPointGroupTypePaths(this Document document, XYZ start, XYZ end, MapDataInfo mapData,
+            double clearWidth, SearchType searchType)
+        {
+            var result = new Dictionary<PointGroupType, List<PointGroupResultData>>();
+            var path = GetPath(document, start, end, mapData, clearWidth, searchType);
+            if (path == null || path.Count == 0) return result;
+            mapData.GetCell(start, out var sc, out var sr);
+            mapData.GetCell(end, out var ec, out var er);
+            bool addStart = !mapData.IsFree(sc, sr), addEnd = !mapData.IsFree(ec, er);
+            var type = addStart && addEnd ? PointGroupType.AddStartAndEndPoint : addStart ? PointGroupType.AddStart : addEnd ? PointGroupType.AddEnd : PointGroupType.NoAdd;
+            result.Add(type, new List<PointGroupResultData> { new PointGroupResultData { AstirsLines = path } });
+            return result;
+        }
+
+        /// <summary>Saves the map in the folder as ReadMapDataInfoXMLData reads it (the folder is made when missing).</summary>
+        public static void WriteMapDataInfoXMLData(MapDataInfo mapData, string folder, string fileName)
+        {
+            System.IO.Directory.CreateDirectory(folder);
+            string F(double v) => v.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+            var root = new System.Xml.Linq.XElement("MapDataInfo",
+                new System.Xml.Linq.XAttribute("OriginX", F(mapData.Origin.X)), new System.Xml.Linq.XAttribute("OriginY", F(mapData.Origin.Y)),
+                new System.Xml.Linq.XAttribute("Z", F(mapData.Z)), new System.Xml.Linq.XAttribute("Step", F(mapData.Step)),
+                new System.Xml.Linq.XAttribute("Column", mapData.Column), new System.Xml.Linq.XAttribute("Row", mapData.Row));
+            for (int j = 0; j < mapData.Row; j++)
+            {
+                var row = new System.Text.StringBuilder(mapData.Column);
+                for (int i = 0; i < mapData.Column; i++) row.Append(mapData.PointGroups[i, j] ? '1' : '0');
+                root.Add(new System.Xml.Linq.XElement("Row", row.ToString()));
+            }
+            root.Save(System.IO.Path.Combine(folder, fileName));
         }
     }
 }

@@ -117,7 +117,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             path.Where(l => l.Start.UniteZ(z).DistanceTo(l.End.UniteZ(z)) > 1e-6).Select(l => Line.CreateBound(l.Start.UniteZ(z), l.End.UniteZ(z))).ToList();
 
         /// <summary>Where the line crosses the lines of the list, in plan.</summary>
-        public static List<XYZ> GetLineIntersePoints(Line line, List<Line> lines) =>
+        public static List<XYZ> GetLineIntersePoints(this Line line, List<Line> lines) =>
             lines.Select(l => line.GetInterPoint(l)).Where(p => p != null).ToList();
 
         /// <summary>Joins, in place, the lines that lie on one line and touch or overlap.</summary>
@@ -225,5 +225,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         /// <summary>Where the curve itself (the same object) stands in the list; -1 when it is not there.</summary>
         public static int GetCurveIndex(Curve curve, List<Curve> curves) => curves.IndexOf(curve);
+
+        /// <summary>The sum of the lines' lengths.</summary>
+        public static double GetLengths(this List<Line> lines) => lines.Sum(l => l.Length);
     }
 }

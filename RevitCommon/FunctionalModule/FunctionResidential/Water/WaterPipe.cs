@@ -15,7 +15,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// The pipes the view shows that stand in the room: a pipe counts when a point of its
         /// plan line lies in the room, or within offset (feet) of its boundary.
         /// </summary>
-        public static List<Element> GetRoomPipes(Room room, Document document, View view, double offset)
+        public static List<Element> GetRoomPipes(this Room room, Document document, View view, double offset)
         {
             var boundary = room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Select(s => s.GetCurve()).ToList();
             return new FilteredElementCollector(document, view.Id).OfClass(typeof(Pipe)).Where(p =>
@@ -217,7 +217,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             CreatePipe(document, systemType, curveType, level, start.UniteZ(level.Elevation + offset), end.UniteZ(level.Elevation + offset), diameter);
 
         /// <summary>Whether the pipe is one of the list.</summary>
-        public static bool IsIncludePipe(Pipe pipe, List<Pipe> pipes, Document document) => pipe != null && pipes.Exists(p => p.Id.IntegerValue == pipe.Id.IntegerValue);
+        public static bool IsIncludePipe(this Pipe pipe, List<Pipe> pipes, Document document) => pipe != null && pipes.Exists(p => p.Id.IntegerValue == pipe.Id.IntegerValue);
 
 
         /// <summary>The pipes the view shows that stand in the room (no allowance beyond its boundary).</summary>
@@ -247,6 +247,13 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         /// <summary>The abbreviation of the pipe's system type.</summary>
         public static string GetMepSystemAbbreviate(this MEPCurve pipe, Document document) => pipe.GetMepSystemType(document)?.Abbreviation ?? "";
+
+        /// <summary>The pipe's end connector nearest to the point.</summary>
+        public static Connector GetNearConByPoint(Pipe pipe, XYZ point) =>
+            pipe.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End).OrderBy(c => c.Origin.DistanceTo(point)).FirstOrDefault();
+
+        /// <summary>The pipe's end connector nearest to the point.</summary>
+        public static Connector GetNearPointCon(this Pipe pipe, XYZ point) => GetNearConByPoint(pipe, point);
     }
 }
 

@@ -19,7 +19,15 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         searchRoom,
         Vertical,
         Esdfs,
-        JPS
+        JPS,
+        Square,
+        Rectangular,
+        Direct_Route,
+        DFS,
+        Astar,
+        Width,
+        Walk,
+        Comprehensive
     }
 }
 

@@ -27,7 +27,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         /// Where the two curves' lines cross, taking the first (unbound1) or the second (unbound2) as unbounded;
         /// inPlan compares them in plan (at the first curve's height). False, with point null, when they do not cross.
         /// </summary>
-        public static bool IntersectCurve(Curve curve1, Curve curve2, out XYZ point, bool unbound1, bool unbound2 = false, bool inPlan = false)
+        public static bool IntersectCurve(this Curve curve1, Curve curve2, out XYZ point, bool unbound1, bool unbound2 = false, bool inPlan = false)
         {
             Line a = curve1.GetLine(), b = curve2.GetLine();
             var z = a.GetEndPoint(0).Z;

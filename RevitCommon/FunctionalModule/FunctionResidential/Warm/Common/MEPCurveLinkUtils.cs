@@ -170,6 +170,12 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             return curve.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End)
                 .OrderBy(c => c.Origin.DistanceTo(point)).FirstOrDefault();
         }
+
+        /// <summary>The curve's connector at its end (0: start, 1: end of its location curve).</summary>
+        public static Connector GetMepCurveConnector(this MEPCurve curve, int end = 0) => GetMepCurveConnector(end, curve);
+
+        /// <summary>An elbow between the two pipes at the ends where they come nearest.</summary>
+        public static FamilyInstance NewElbowFitting(MEPCurve curve1, MEPCurve curve2, bool trim) => NewElbowFitting(curve1.Document, curve1, curve2, trim);
     }
 }
 

@@ -80,5 +80,27 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             if (hidden.Count > 0) viewPlan.HideElements(hidden);
             t?.Commit();
         }
+
+        /// <summary>The pipe's end connector other than the given one.</summary>
+        public static Connector GetOtherCon(Pipe pipe, Connector connector) =>
+            pipe.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End).OrderByDescending(c => c.Origin.DistanceTo(connector.Origin)).First();
+
+        /// <summary>
+        /// What the pipe meets at the connector: the element joined there (a fitting), then the pipes that element
+        /// joins besides this pipe. Empty when the end is loose.
+        /// </summary>
+        public static System.Collections.Generic.List<ElementId> GetConIdsByOnePipe(Pipe pipe, Connector connector)
+        {
+            var ids = new System.Collections.Generic.List<ElementId>();
+            var joined = connector.AllRefs.Cast<Connector>().Select(c => c.Owner).FirstOrDefault(o => o != null && o.Id.IntegerValue != pipe.Id.IntegerValue);
+            if (joined == null) return ids;
+            ids.Add(joined.Id);
+            if (joined is FamilyInstance fitting && fitting.MEPModel?.ConnectorManager != null)
+                foreach (Connector c in fitting.MEPModel.ConnectorManager.Connectors)
+                    foreach (Connector other in c.AllRefs)
+                        if (other.Owner != null && other.Owner.Id.IntegerValue != pipe.Id.IntegerValue && other.Owner.Id.IntegerValue != fitting.Id.IntegerValue && !ids.Contains(other.Owner.Id))
+                            ids.Add(other.Owner.Id);
+            return ids;
+        }
     }
 }
