@@ -530,3 +530,4 @@ namespace UIExtend { }
 namespace log4net { }
 namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
 namespace DesignTaskBook2015.ExtensibleStorages { }
+namespace DesignTaskBook2018.DSH启动.cmd { }

@@ -157,7 +157,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>The curves moved by distance (feet) along the direction.</summary>
-        public static List<T> MoveCurves<T>(List<T> curves, XYZ direction, double distance) where T : Curve =>
+        public static List<T> MoveCurves<T>(this List<T> curves, XYZ direction, double distance) where T : Curve =>
             curves.Select(c => (T)c.MoveCurve(direction, distance)).ToList();
 
         /// <summary>Joins, in place and in each group, collinear lines that meet or overlap (within tolerance).</summary>
@@ -340,5 +340,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The part two (line) curves share, or null.</summary>
         public static Curve GetOverlappingCurve(Curve curve, Curve other) => GetLine(curve).GetOverlappingLine(GetLine(other));
+
+        /// <summary>Splits the curves into groups joined end to end (ends within gap).</summary>
+        public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap = 0.001) =>
+            curves.Select(c => c.GetLine()).ToList().CombinationGrouping(gap).Select(g => g.Cast<Curve>().ToList()).ToList();
     }
 }

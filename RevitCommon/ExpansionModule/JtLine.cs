@@ -464,5 +464,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (curve is Line other) return line.GetIntersectionPoint(other);
             return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
         }
+
+        /// <summary>Whether the two lists hold the same lines (each line of one equals a line of the other).</summary>
+        public static bool IsEqual(this List<Line> lines, List<Line> others) =>
+            lines.Count == others.Count && lines.All(l => others.IsContains(l)) && others.All(l => lines.IsContains(l));
     }
 }

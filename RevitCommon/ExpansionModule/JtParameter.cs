@@ -17,7 +17,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// instances (or, with isInstance false, the types) of those categories. False, with the
         /// reason in message, when it could not be made.
         /// </summary>
-        public static bool CreateSharInfo(Autodesk.Revit.ApplicationServices.Application app, Document document, string name, BuiltInCategory[] categories, ParameterType parameterType,
+        public static bool CreateSharInfo(this Autodesk.Revit.ApplicationServices.Application app, Document document, string name, BuiltInCategory[] categories, ParameterType parameterType,
             BuiltInParameterGroup parameterGroup, SoftWareType softWareType, out StringBuilder message, bool isInstance)
         {
             message = new StringBuilder();

@@ -45,7 +45,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// The outer outline of a set of rooms: the boundary curves that have one of the rooms on one
         /// side only (tested 0.1 ft either side of their middle).
         /// </summary>
-        public static List<Curve> GetMaxBounds(List<Room> rooms, Document document, ViewPlan viewPlan)
+        public static List<Curve> GetMaxBounds(this List<Room> rooms, Document document, ViewPlan viewPlan)
         {
             var all = rooms.SelectMany(r => r.GetCurve().MergeCollection()).ToList();
             return all.Where(c =>
@@ -208,5 +208,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>A store room's name (储藏, 库房, 储物).</summary>
         public static bool IsStoreRoom(this string name) => NameHas(name, "储藏", "库房", "储物");
+
+        /// <summary>A ventilation shaft (风井).</summary>
+        public static bool IsWindShaft(this string name) => NameHas(name, "风井");
+
+        /// <summary>A room of the property's own services (物业用房, 物业管理).</summary>
+        public static bool IsPropertyMatching(this Room room) => NameHas(room.Name, "物业");
+
+        /// <summary>The model lines (room-separation lines) among the room's boundary segments, per boundary loop.</summary>
+        public static List<List<ModelCurve>> GetModelCurve(this Room room, Document document) =>
+            room.GetBoundarySegments(new SpatialElementBoundaryOptions())
+                .Select(l => l.Select(s => document.GetElement(s.ElementId)).OfType<ModelCurve>().ToList()).ToList();
     }
 }

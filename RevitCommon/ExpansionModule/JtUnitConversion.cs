@@ -17,7 +17,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         public static double GetMm2Foot(this int mm) => mm / MmPerFoot;
 
-        public static double FootToM(double foot) => foot * 0.3048;
+        public static double FootToM(this double foot) => foot * 0.3048;
     
 
         public static double MToFoot(this double m) => m * 1000 / 304.8;

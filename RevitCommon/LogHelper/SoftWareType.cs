@@ -52,5 +52,6 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType 机电同立 { get; } = new SoftWareType("机电同立");
 
         public static SoftWareType USE { get; } = new SoftWareType("USE");
+        public static SoftWareType PrivateCloud { get; } = new SoftWareType("PrivateCloud");
     }
 }

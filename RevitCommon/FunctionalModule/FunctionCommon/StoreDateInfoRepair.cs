@@ -87,7 +87,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon
             builder.AddSimpleField(Field, typeof(string));
             return builder.Finish();
         }
+
+        /// <summary>Fills the record with the values of its type stored on the project information (left as it is when none are).</summary>
+        public static void RevitDateGet<T>(Document document, T record) => RevitDateGet(document, document.ProjectInformation.Id, record);
     }
 }
-
-

@@ -335,5 +335,27 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         {
             foreach (var thread in threads) thread.Run();
         }
+
+        /// <summary>
+        /// The route from start to end through the free cells of the map, as its runs between the free
+        /// cells nearest the two points, keyed by the joining runs it still needs: AddStart, AddEnd or
+        /// AddStartAndEndPoint when start, end or both lie off their cell; NoAdd when both lie on it.
+        /// Empty when no route exists.
+        /// </summary>
+        public static Dictionary<PointGroupType, List<PointGroupResultData>> GetPointGroupTypePaths(Document document, XYZ start, XYZ end, MapDataInfo mapData, int clearWidth)
+        {
+            var result = new Dictionary<PointGroupType, List<PointGroupResultData>>();
+            if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return result;
+            var cells = AStar(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, 4.0, 1.0);
+            if (cells == null || cells.Count < 2) return result;
+            XYZ first = mapData.GetPoint(sc, sr), last = mapData.GetPoint(ec, er);
+            first = new XYZ(first.X, first.Y, start.Z);
+            last = new XYZ(last.X, last.Y, start.Z);
+            var tolerance = 1 / 304.8;
+            bool addStart = first.DistanceTo(new XYZ(start.X, start.Y, start.Z)) > tolerance, addEnd = last.DistanceTo(new XYZ(end.X, end.Y, start.Z)) > tolerance;
+            var type = addStart && addEnd ? PointGroupType.AddStartAndEndPoint : addStart ? PointGroupType.AddStart : addEnd ? PointGroupType.AddEnd : PointGroupType.NoAdd;
+            result.Add(type, new List<PointGroupResultData> { new PointGroupResultData { AstirsLines = Route(mapData, cells, first, last) } });
+            return result;
+        }
     }
 }

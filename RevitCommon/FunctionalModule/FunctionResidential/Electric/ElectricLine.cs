@@ -56,7 +56,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
         /// or out of it when outward; each side moves square to itself and the corners are where
         /// the moved sides meet.
         /// </summary>
-        public static void CreateViaOffset(List<Curve> curves, double distance, bool outward, ref List<Curve> result)
+        public static bool CreateViaOffset(this List<Curve> curves, double distance, bool outward, ref List<Curve> result)
         {
             var sides = curves.Select(c => c.GetLine()).ToList();
             sides.LineGroupSorting();
@@ -71,8 +71,41 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             }).ToList();
             var corners = moved.Select((l, i) => l.GetIntersectionPoint(moved[(i + 1) % moved.Count], 0, true) ?? l.GetEndPoint(1)).ToList();
             result = moved.Select((l, i) => (Curve)Line.CreateBound(corners[(i + moved.Count - 1) % moved.Count], corners[i])).ToList();
+            return result.Count > 0;
+        }
+
+        /// <summary>
+        /// The parts of the line that the other line, brought onto it (its ends projected), does
+        /// not cover: none, one or two pieces; the whole line when they do not overlap.
+        /// </summary>
+        public static List<Line> GetNoOverlap(Line line, Line other, ref System.Text.StringBuilder message)
+        {
+            XYZ o = line.GetEndPoint(0), d = line.Direction;
+            double b0 = (other.GetEndPoint(0) - o).DotProduct(d), b1 = (other.GetEndPoint(1) - o).DotProduct(d);
+            double lo = System.Math.Max(0, System.Math.Min(b0, b1)), hi = System.Math.Min(line.Length, System.Math.Max(b0, b1));
+            if (hi - lo < 0.001) return new List<Line> { line };
+            var result = new List<Line>();
+            if (lo > 0.001) result.Add(Line.CreateBound(o, o + d * lo));
+            if (line.Length - hi > 0.001) result.Add(Line.CreateBound(o + d * hi, line.GetEndPoint(1)));
+            return result;
+        }
+        /// <summary>Joins, in place, the straight curves that lie on one line and touch or overlap.</summary>
+        public static void HandleCurves(this List<Curve> curves)
+        {
+            var message = new System.Text.StringBuilder();
+            curves.HandleCurves(ref message);
+        }
+
+        /// <summary>
+        /// Puts the outline's curves in order end to end, in place, and closes it: when the last
+        /// curve does not end where the first starts, a line joins them.
+        /// </summary>
+        public static void GetCloseCurves(this List<Curve> curves)
+        {
+            if (curves == null || curves.Count < 2) return;
+            curves.LineGroupSorting(null, 0.001);
+            XYZ end = curves.Last().GetEndPoint(1), start = curves.First().GetEndPoint(0);
+            if (end.DistanceTo(start) > 0.001) curves.Add(Line.CreateBound(end, start));
         }
     }
 }
-
-

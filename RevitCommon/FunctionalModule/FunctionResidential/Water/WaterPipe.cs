@@ -15,7 +15,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// The pipes the view shows that stand in the room: a pipe counts when a point of its
         /// plan line lies in the room, or within offset (feet) of its boundary.
         /// </summary>
-        public static List<Element> GetRoomPipes(Room room, Document document, View view, double offset)
+        public static List<Element> GetRoomPipes(this Room room, Document document, View view, double offset)
         {
             var boundary = room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Select(s => s.GetCurve()).ToList();
             return new FilteredElementCollector(document, view.Id).OfClass(typeof(Pipe)).Where(p =>
@@ -247,10 +247,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         /// <summary>The abbreviation of the pipe's system type.</summary>
         public static string GetMepSystemAbbreviate(this MEPCurve pipe, Document document) => pipe.GetMepSystemType(document)?.Abbreviation ?? "";
+
+        /// <summary>The pipe's end connector nearest the point.</summary>
+        public static Connector GetNearPointCon(MEPCurve pipe, XYZ point) =>
+            pipe.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End).OrderBy(c => c.Origin.DistanceTo(point)).First();
     }
 }
-
-
-
-
-

@@ -16,7 +16,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         SharpLine,
         NotAllowClose,        direct,
         BestFrist,
-        searchRoom
+        searchRoom,
+        ASTAR,
+        SearchLine
     }
 }
 

@@ -170,9 +170,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             return curve.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End)
                 .OrderBy(c => c.Origin.DistanceTo(point)).FirstOrDefault();
         }
+
+        /// <summary>Joins the two pipes with an elbow at their nearest ends (trimming or extending them when trim).</summary>
+        public static FamilyInstance NewElbowFitting(MEPCurve first, MEPCurve second, bool trim) =>
+            NewElbowFitting(first.Document, first, second, trim);
     }
 }
-
-
-
-

@@ -80,5 +80,26 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             if (hidden.Count > 0) viewPlan.HideElements(hidden);
             t?.Commit();
         }
+
+        /// <summary>The pipe's end connector at its other end from the connector.</summary>
+        public static Connector GetOtherCon(MEPCurve pipe, Connector connector) =>
+            pipe.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End && !c.Origin.IsAlmostEqualTo(connector.Origin)).OrderByDescending(c => c.Origin.DistanceTo(connector.Origin)).First();
+
+        /// <summary>
+        /// What is joined at the pipe's connector: the id of the fitting there, then the ids of the
+        /// other elements that fitting joins (the pipe itself left out). Empty when nothing is joined.
+        /// </summary>
+        public static System.Collections.Generic.List<ElementId> GetConIdsByOnePipe(MEPCurve pipe, Connector connector)
+        {
+            var ids = new System.Collections.Generic.List<ElementId>();
+            var fitting = connector.AllRefs.Cast<Connector>().Select(c => c.Owner).FirstOrDefault(o => o != null && o.Id != pipe.Id);
+            if (fitting == null) return ids;
+            ids.Add(fitting.Id);
+            if (fitting is FamilyInstance instance && instance.MEPModel?.ConnectorManager != null)
+                foreach (Connector c in instance.MEPModel.ConnectorManager.Connectors)
+                    foreach (Connector r in c.AllRefs)
+                        if (r.Owner != null && r.Owner.Id != pipe.Id && r.Owner.Id != fitting.Id && !ids.Contains(r.Owner.Id)) ids.Add(r.Owner.Id);
+            return ids;
+        }
     }
 }
