@@ -340,9 +340,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The part two (line) curves share, or null.</summary>
         public static Curve GetOverlappingCurve(Curve curve, Curve other) => GetLine(curve).GetOverlappingLine(GetLine(other));
-
         /// <summary>Splits the curves into groups joined end to end (ends within gap).</summary>
         public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap = 0.001) =>
             curves.Select(c => c.GetLine()).ToList().CombinationGrouping(gap).Select(g => g.Cast<Curve>().ToList()).ToList();
+
+        /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
+        public static void MergeGroups(ref List<List<Line>> groups) => MergeGroups(ref groups, 0.001, null);
     }
 }

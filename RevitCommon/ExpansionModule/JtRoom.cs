@@ -219,5 +219,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<List<ModelCurve>> GetModelCurve(this Room room, Document document) =>
             room.GetBoundarySegments(new SpatialElementBoundaryOptions())
                 .Select(l => l.Select(s => document.GetElement(s.ElementId)).OfType<ModelCurve>().ToList()).ToList();
+        /// <summary>A patio or light well (天井, 中庭, 庭院), open to the sky.</summary>
+        public static bool IsPatio(this string name) => NameHas(name, "天井", "中庭", "庭院");
+        public static bool IsPatio(this Room room) => room.Name.IsPatio();
     }
 }

@@ -53,5 +53,7 @@ namespace ObnoRex.RevitCommon.LogHelper
 
         public static SoftWareType USE { get; } = new SoftWareType("USE");
         public static SoftWareType PrivateCloud { get; } = new SoftWareType("PrivateCloud");
+        public static SoftWareType Mono { get; } = new SoftWareType("Mono");
+        public static SoftWareType RevitPlugIn { get; } = new SoftWareType("RevitPlugIn");
     }
 }

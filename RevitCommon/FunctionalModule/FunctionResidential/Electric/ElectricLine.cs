@@ -107,5 +107,39 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             XYZ end = curves.Last().GetEndPoint(1), start = curves.First().GetEndPoint(0);
             if (end.DistanceTo(start) > 0.001) curves.Add(Line.CreateBound(end, start));
         }
+
+        /// <summary>
+        /// Puts the routes in order, shortest first, and keeps them apart: a middle run of a route that lies on a run of
+        /// a route before it is moved aside by gap (feet) times the number of routes already there, and the runs on
+        /// either side of it are stretched to meet it again. The first and last runs stay where they are (they leave
+        /// from and reach the elements). message receives what could not be done.
+        /// </summary>
+        public static void GetSortLoopLines(Document document, ref List<entity.LayoutRouteEntity> routes, double gap, ref System.Text.StringBuilder message)
+        {
+            message = new System.Text.StringBuilder();
+            routes = routes.OrderBy(r => r.LoopLines.Sum(l => l.Length)).ToList();
+            var placed = new List<Line>();
+            foreach (var route in routes)
+            {
+                var lines = route.LoopLines;
+                for (int i = 1; i < lines.Count - 1; i++)
+                {
+                    var line = lines[i];
+                    var shared = placed.Count(p => p.IsCollinear(line) && p.GetOverlappingLine(line) != null);
+                    if (shared == 0) continue;
+                    var side = XYZ.BasisZ.CrossProduct(line.Direction).Normalize() * (gap * shared);
+                    XYZ start = line.GetEndPoint(0) + side, end = line.GetEndPoint(1) + side;
+                    if (lines[i - 1].GetEndPoint(0).DistanceTo(start) < 0.001 || end.DistanceTo(lines[i + 1].GetEndPoint(1)) < 0.001)
+                    {
+                        message.AppendLine("回路" + route.ElementId + "的第" + i + "段无法让开。");
+                        continue;
+                    }
+                    lines[i - 1] = Line.CreateBound(lines[i - 1].GetEndPoint(0), start);
+                    lines[i] = Line.CreateBound(start, end);
+                    lines[i + 1] = Line.CreateBound(end, lines[i + 1].GetEndPoint(1));
+                }
+                placed.AddRange(lines);
+            }
+        }
     }
 }

@@ -18,7 +18,10 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         BestFrist,
         searchRoom,
         ASTAR,
-        SearchLine
+        SearchLine,
+        Vertical,
+        Esdfs,
+        JPS
     }
 }
 
