@@ -531,3 +531,4 @@ namespace log4net { }
 namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
 namespace DesignTaskBook2015.ExtensibleStorages { }
 namespace kea.ost.DFM { }
+namespace DesignTaskBook2018.DSH启动.cmd { }

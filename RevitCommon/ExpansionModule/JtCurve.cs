@@ -340,9 +340,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The part two (line) curves share, or null.</summary>
         public static Curve GetOverlappingCurve(Curve curve, Curve other) => GetLine(curve).GetOverlappingLine(GetLine(other));
-
         /// <summary>Splits the curves into groups joined end to end (ends within gap).</summary>
-        public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap) =>
+        public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap = 0.001) =>
             curves.Select(c => c.GetLine()).ToList().CombinationGrouping(gap).Select(g => g.Cast<Curve>().ToList()).ToList();
 
         /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
@@ -353,8 +352,5 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The index of the curve in the list (the first equal one), or -1.</summary>
         public static int GetCurveIndex<T>(Curve curve, List<T> curves) where T : Curve => curves.FindIndex(c => c.IsEqual(curve));
-
-        /// <summary>Splits the curves where they cross and drops repeats (as SplitRectangle.HandleCurves).</summary>
-        public static void HandleCurves(this List<Curve> curves) => ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle.SplitRectangle.HandleCurves(curves);
     }
 }

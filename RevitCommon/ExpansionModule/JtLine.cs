@@ -465,6 +465,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
         }
 
+        /// <summary>Whether the two lists hold the same lines (each line of one equals a line of the other).</summary>
+        public static bool IsEqual(this List<Line> lines, List<Line> others) =>
+            lines.Count == others.Count && lines.All(l => others.IsContains(l)) && others.All(l => lines.IsContains(l));
         /// <summary>
         /// The lines of the set of that connect type (FrameworkModule.JtRevit.ConnectType), each with its free ends: the
         /// ends that touch no other line of the set (within 1 mm). 递增: lines with one free end; 递减: both ends free.
@@ -501,10 +504,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>A copy of each line.</summary>
         public static List<Line> CopyLines(this List<Line> lines) => lines.Select(l => l.Copy()).ToList();
-
-        /// <summary>Whether both lists hold the same lines (each line of one equals a line of the other), in any order.</summary>
-        public static bool IsEqual(this List<Line> lines, List<Line> others) =>
-            lines.Count == others.Count && lines.All(l => others.Any(o => l.IsEqual(o))) && others.All(o => lines.Any(l => l.IsEqual(o)));
 
         /// <summary>
         /// The narrowest clear width (feet) of the outline the lines make: the least distance between two parallel

@@ -254,10 +254,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         /// <summary>The pipe's end connector nearest to the point.</summary>
         public static Connector GetNearPointCon(this Pipe pipe, XYZ point) => GetNearConByPoint(pipe, point);
+        /// <summary>The pipe's end connector nearest the point.</summary>
+        public static Connector GetNearPointCon(MEPCurve pipe, XYZ point) =>
+            pipe.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.End).OrderBy(c => c.Origin.DistanceTo(point)).First();
     }
 }
-
-
-
-
-

@@ -17,6 +17,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         NotAllowClose,        direct,
         BestFrist,
         searchRoom,
+        ASTAR,
+        SearchLine,
         Vertical,
         Esdfs,
         JPS,

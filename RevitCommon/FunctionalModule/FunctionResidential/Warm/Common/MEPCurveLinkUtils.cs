@@ -171,14 +171,11 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
                 .OrderBy(c => c.Origin.DistanceTo(point)).FirstOrDefault();
         }
 
+        /// <summary>Joins the two pipes with an elbow at their nearest ends (trimming or extending them when trim).</summary>
+        public static FamilyInstance NewElbowFitting(MEPCurve first, MEPCurve second, bool trim) =>
+            NewElbowFitting(first.Document, first, second, trim);
+
         /// <summary>The curve's connector at its end (0: start, 1: end of its location curve).</summary>
         public static Connector GetMepCurveConnector(this MEPCurve curve, int end = 0) => GetMepCurveConnector(end, curve);
-
-        /// <summary>An elbow between the two pipes at the ends where they come nearest.</summary>
-        public static FamilyInstance NewElbowFitting(MEPCurve curve1, MEPCurve curve2, bool trim) => NewElbowFitting(curve1.Document, curve1, curve2, trim);
     }
 }
-
-
-
-
