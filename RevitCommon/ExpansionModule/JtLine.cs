@@ -487,19 +487,20 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>
-        /// The lines sorted as they lie in the plan: allCollinearLines the groups of lines on one straight line,
-        /// gradualChangeLines the lines with one free end (ConnectType.递增).
+        /// The lines grouped into their joined outlines (CombinationLine): gradualChangeLines the outline spanning the
+        /// largest box (the outer one), allCollinearLines the other outlines (the holes inside it), each a group.
         /// </summary>
         public static void GetTypeLinesByGroup(this List<Line> lines, Document document, ViewPlan viewPlan, out List<Line> gradualChangeLines, out List<List<Line>> allCollinearLines)
         {
-            gradualChangeLines = lines.GetTypeLines(FrameworkModule.JtRevit.ConnectType.递增).Keys.ToList();
-            allCollinearLines = new List<List<Line>>();
-            foreach (var line in lines)
+            // The outer outline spans the largest box.
+            double Span(List<Line> g)
             {
-                var group = allCollinearLines.FirstOrDefault(g => g[0].IsCollinear(line));
-                if (group == null) allCollinearLines.Add(new List<Line> { line });
-                else group.Add(line);
+                var p = g.SelectMany(l => new[] { l.GetEndPoint(0), l.GetEndPoint(1) }).ToList();
+                return (p.Max(q => q.X) - p.Min(q => q.X)) * (p.Max(q => q.Y) - p.Min(q => q.Y));
             }
+            var all = lines.CombinationLine().OrderByDescending(Span).ToList();
+            gradualChangeLines = all.FirstOrDefault() ?? new List<Line>();
+            allCollinearLines = all.Skip(1).ToList();
         }
 
         /// <summary>A copy of each line.</summary>

@@ -81,7 +81,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
                         }
                     }
                 }
-                BuiltInCategory[] subfix = new BuiltInCategory[] { BuiltInCategory.OST_Pipes };
+                BuiltInCategory[] subfix = new BuiltInCategory[] { BuiltInCategory.OST_PipeCurves };
                 app = commandData.Application.Application;
                 StringBuilder realUtilityParameter;
                 // The shared parameter must exist on the Pipes category before the first pipe is

@@ -461,7 +461,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         var insterPoint = JtLine.UniteInsterLine(ref tempLine, ref otherLine);
                         var vectorLine = WaterXyz.GetVectorByLines(tempLine, otherLine);
                         var extendPoint = insterPoint.GetExtendPoint(vectorLine, 1);
-                        if (extendPoint.IsInPolygon(getRoomsBunds))
+                        if (extendPoint.IsInPolygon(getRoomsBunds, false))
                         {
                             if (!extendPoint.IsInPolygon(otherCorners))
                             {

@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document document;
         private readonly Dictionary<string, Binding> bindings = new Dictionary<string, Binding>();
+        private readonly Dictionary<string, StorageType> definitions = new Dictionary<string, StorageType>();
 
         internal BindingMap(Document document) { this.document = document; }
 
@@ -26,6 +27,7 @@ namespace Autodesk.Revit.DB
             if (!document.IsModifiable) throw new Exceptions.ModificationOutsideTransactionException("The document is not in a transaction.");
             if (bindings.ContainsKey(key.Name) || !(item is ElementBinding binding)) return false;
             bindings[key.Name] = item;
+            definitions[key.Name] = (key as ExternalDefinition)?.StorageType ?? StorageType.Double;
             var categories = binding.Categories.Cast<Category>().ToList();
             var storage = (key as ExternalDefinition)?.StorageType ?? StorageType.Double;
             foreach (var e in document.Elements.ToList())
@@ -35,6 +37,18 @@ namespace Autodesk.Revit.DB
                 e.AddParameter(key.Name, storage, null);
             }
             return true;
+        }
+
+        /// <summary>A new element of a bound category gets the bound parameters it lacks, empty, as in Revit.</summary>
+        internal void Apply(Element element)
+        {
+            foreach (var pair in bindings)
+            {
+                if (!(pair.Value is ElementBinding binding) || !binding.Categories.Cast<Category>().Contains(element.Category)) continue;
+                if ((element is ElementType) != (pair.Value is TypeBinding) || element.LookupParameter(pair.Key) != null) continue;
+                var storage = definitions.TryGetValue(pair.Key, out var type) ? type : StorageType.Double;
+                element.AddParameter(pair.Key, storage, null);
+            }
         }
     }
 }

@@ -63,6 +63,7 @@ namespace Autodesk.Revit.DB
             element.Document = this;
             element.Id = new ElementId(nextId++);
             elements[element.Id.IntegerValue] = element;
+            parameterBindings?.Apply(element);
             IsModified = true;
             undoLog.Add(() => elements.Remove(element.Id.IntegerValue));
             scopes.Peek().Add(element);
