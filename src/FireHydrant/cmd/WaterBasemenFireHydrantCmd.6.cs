@@ -339,7 +339,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             Line firstLine = lines.FirstOrDefault();
             List<Line>otherLineList= lines.Where(x=>!x.IsEqual(firstLine, 0.01)).ToList();
             //生成管子
-            createPipes = FireHydrantUtil.CreatePipes(Doc, lines, mEPSystemType, mEPCurveType, routClass.pipeLevel, routClass.offset);
+            createPipes = FireHydrantUtil.CreatePipes(Doc, otherLineList, mEPSystemType, mEPCurveType, routClass.pipeLevel, routClass.offset);
             // This is the first created pipe, taken before LastPipeCon runs; GetOutPipe later
             // works from it at the wall.
             Pipe lastPipe0 = createPipes.FirstOrDefault();

@@ -400,19 +400,37 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         }
 
         /// <summary>
-        /// The routes from start to end, by how each was joined to its end points: when start (or end) lies in a
-        /// blocked cell the route leaves from (arrives at) the nearest free cell and a run joins it to the point
-        /// (AddStart, AddEnd, AddStartAndEndPoint), else NoAdd. Empty when no route exists.
+        /// The routes from start to end through the free cells, by how each was joined to its end points: the runs
+        /// go from the cell of start to the cell of end (the first and last runs brought onto the line of the given
+        /// point, as GetPath does), the caller joins the points to them. When start (or end) lies in a blocked cell
+        /// the route leaves from (arrives at) the nearest free cell (AddStart, AddEnd, AddStartAndEndPoint), else
+        /// NoAdd. Empty when no route exists or both points fall in one cell.
         /// </summary>
         public static Dictionary<PointGroupType, List<PointGroupResultData>> GetPointGroupTypePaths(this Document document, XYZ start, XYZ end, MapDataInfo mapData,
             double clearWidth, SearchType searchType)
         {
             var result = new Dictionary<PointGroupType, List<PointGroupResultData>>();
-            var path = GetPath(document, start, end, mapData, clearWidth, searchType);
-            if (path == null || path.Count == 0) return result;
-            mapData.GetCell(start, out var sc, out var sr);
-            mapData.GetCell(end, out var ec, out var er);
-            bool addStart = !mapData.IsFree(sc, sr), addEnd = !mapData.IsFree(ec, er);
+            if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return result;
+            var cells = AStar(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            if (cells == null || cells.Count < 2) return result;
+            var mid = new List<XYZ> { mapData.GetPoint(cells[0].c, cells[0].r) };
+            for (int k = 1; k < cells.Count - 1; k++)
+            {
+                var (c0, r0) = cells[k - 1];
+                var (c1, r1) = cells[k];
+                var (c2, r2) = cells[k + 1];
+                if (c1 - c0 != c2 - c1 || r1 - r0 != r2 - r1) mid.Add(mapData.GetPoint(c1, r1));
+            }
+            mid.Add(mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r));
+            AlignRun(mid, 0, 1, start, mapData.Step);
+            AlignRun(mid, mid.Count - 1, mid.Count - 2, end, mapData.Step);
+            var path = new List<AstirsLine>();
+            for (int k = 1; k < mid.Count; k++)
+                if (mid[k - 1].DistanceTo(mid[k]) > 1 / 304.8) path.Add(new AstirsLine(new XYZ(mid[k - 1].X, mid[k - 1].Y, start.Z), new XYZ(mid[k].X, mid[k].Y, start.Z)));
+            if (path.Count == 0) return result;
+            mapData.GetCell(start, out var gc, out var gr);
+            mapData.GetCell(end, out var hc, out var hr);
+            bool addStart = !mapData.IsFree(gc, gr), addEnd = !mapData.IsFree(hc, hr);
             var type = addStart && addEnd ? PointGroupType.AddStartAndEndPoint : addStart ? PointGroupType.AddStart : addEnd ? PointGroupType.AddEnd : PointGroupType.NoAdd;
             result.Add(type, new List<PointGroupResultData> { new PointGroupResultData { AstirsLines = path } });
             return result;
