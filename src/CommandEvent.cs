@@ -24,4 +24,8 @@ public static class CommandEvent
         handler.TriggerExecute();
         return Result.Succeeded;
     }
+
+    /// <summary>Lays the hydrants out: the work of AutoPlaceFireHydrantCmd on the active document (its window stores the layout).</summary>
+    public static Result FireHydrantRoomArrangementEvent(ExternalCommandData commandData, ref string message) =>
+        new ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.AutoPlaceFireHydrantCmd().Execute(commandData, ref message, new ElementSet());
 }

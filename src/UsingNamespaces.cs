@@ -530,3 +530,5 @@ namespace UIExtend { }
 namespace log4net { }
 namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
 namespace DesignTaskBook2015.ExtensibleStorages { }
+namespace DesignTaskBook2018.app { }
+namespace ResidentialWaterMonomer2018.utils { }

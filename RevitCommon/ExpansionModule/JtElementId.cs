@@ -48,5 +48,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>A new unique id (a GUID's text).</summary>
         public static string GetRandomId() => System.Guid.NewGuid().ToString();
+        /// <summary>Whether the list holds any of the other ids.</summary>
+        public static bool IsContains(this List<ElementId> ids, List<ElementId> others) => others != null && others.Any(ids.IsContains);
     }
 }

@@ -41,8 +41,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             // floor, place hydrants per stair unit, copy them to every floor, mark riser and loop
             // pipe points, place the roof test hydrant, group floors into zones and open the
             // review window. Any exception is only logged and the command still returns Succeeded.
+            Action showWindow = null;
             try
             {
+                // The messages are static: a warning left by an earlier run would block this run's copying and window.
+                cathMessage.Clear(); userMessage.Clear();
                 document = YjBaseCommand.Doc;
                 #region(激活族)
                 // Every step below runs in its own transaction inside this group, and the group is
@@ -1495,16 +1498,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         // an external event registered here.
                         ExternalEventHandlerBase eventBase = new ExternalEventUtil(document);
                         eventBase.RegisterEvent();
-                        AutoPlaceFireHydrantForm form = new AutoPlaceFireHydrantForm(commandData, eventBase, saveFireHydrantInfo1, 1, this);
-                        form.SetWinOwner();
-                        form.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
-                        form.Left = 225;
-                        form.Top = 150;
-                        form.Show();
+                        showWindow = () => ShowForm(commandData, eventBase, saveFireHydrantInfo1);
                     }
                     // Committing the group merges all transactions above into one undo step.
                     transactionGroup.Assimilate();
                 }
+                // The review window (modeless) opens once the layout is committed; its code is a method of its own, so the layout runs where WPF cannot load.
+                showWindow?.Invoke();
             }
             catch (Exception ex)
             {
@@ -1514,6 +1514,17 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             ExportMessage();
             return Autodesk.Revit.UI.Result.Succeeded;
 
+        }
+
+        /// <summary>Opens the review window, whose confirm stores the layout through the external event.</summary>
+        private void ShowForm(ExternalCommandData commandData, ExternalEventHandlerBase eventBase, SaveFireHydrantInfo saveFireHydrantInfo1)
+        {
+            AutoPlaceFireHydrantForm form = new AutoPlaceFireHydrantForm(commandData, eventBase, saveFireHydrantInfo1, 1, this);
+            form.SetWinOwner();
+            form.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
+            form.Left = 225;
+            form.Top = 150;
+            form.Show();
         }
     }
 }

@@ -72,6 +72,24 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             var corners = moved.Select((l, i) => l.GetIntersectionPoint(moved[(i + 1) % moved.Count], 0, true) ?? l.GetEndPoint(1)).ToList();
             result = moved.Select((l, i) => (Curve)Line.CreateBound(corners[(i + moved.Count - 1) % moved.Count], corners[i])).ToList();
         }
+        /// <summary>Joins, in place, the straight curves that lie on one line and touch or overlap.</summary>
+        public static void HandleCurves(List<Curve> curves)
+        {
+            var message = new System.Text.StringBuilder();
+            curves.HandleCurves(ref message);
+        }
+
+        /// <summary>
+        /// Puts the outline's curves in order end to end, in place, and closes it: when the last
+        /// curve does not end where the first starts, a line joins them.
+        /// </summary>
+        public static void GetCloseCurves(List<Curve> curves)
+        {
+            if (curves == null || curves.Count < 2) return;
+            curves.LineGroupSorting(null, 0.001);
+            XYZ end = curves.Last().GetEndPoint(1), start = curves.First().GetEndPoint(0);
+            if (end.DistanceTo(start) > 0.001) curves.Add(Line.CreateBound(end, start));
+        }
     }
 }
 

@@ -1,0 +1,6 @@
+namespace ObnoRex.ResidentialWaterMonomer
+{
+    public static class WaterMonomerConfig
+    {
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using ObnoRex.RevitCommon.Entity.RevitProjectInfo;
+using ObnoRex.RevitCommon.ExternalEventHelper;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    /// <summary>
+    /// Part 6: AutoPlaceFireHydrantCmd lays the hydrants out on p6-autoplace.json (a 24 m building:
+    /// 1F~3F typical, 屋面; per floor a stair, a shared front room 合用前室, a corridor and a flat).
+    /// Its review window cannot be built under Mono, so the test runs the window's confirm: the
+    /// external event with SaveFireHydrantInfo.IsOk, on the command's zones, as Button_Click does.
+    /// </summary>
+    public class Part6AutoPlaceTests
+    {
+        private const string Model = "p6-autoplace.json";
+
+        private static Type AddInType(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer").GetType(name, true);
+
+        private static FamilyInstance[] Hydrants(Document doc) =>
+            new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_FireAlarmDevices).OfClass(typeof(FamilyInstance))
+                .Cast<FamilyInstance>().OrderBy(h => ((LocationPoint)h.Location).Point.Z).ToArray();
+
+        [Fact]
+        public void AutoPlaceLaysOneHydrantPerFloorAndTheWindowsConfirmStoresTheLayout()
+        {
+            _ = AddIn.Host;
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(AddIn.Model(Model)).Document;
+            TaskDialog.Answers.Clear();
+            var shown = TaskDialog.Shown.Count;
+            var cmd = (IExternalCommand)Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.AutoPlaceFireHydrantCmd"));
+            string message = "";
+            Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            // No unit was left without a place (that would be a dialog, and stop the copying).
+            Assert.Equal(shown, TaskDialog.Shown.Count);
+
+            // The typical floor's hydrant goes on the front room's long free wall, at its middle
+            // (x 4500 mm), and is copied to every floor; the top one serves as the test hydrant.
+            var hydrants = Hydrants(doc);
+            Assert.Equal(new[] { "1F", "2F", "3F" }, hydrants.Select(h => doc.GetElement(h.LevelId).Name));
+            Assert.Equal(new[] { "单栓带灭火器箱组合式消防柜", "单栓带灭火器箱组合式消防柜", "消火栓兼做试验消火栓" }, hydrants.Select(h => h.Symbol.FamilyName));
+            foreach (var h in hydrants)
+            {
+                var p = ((LocationPoint)h.Location).Point;
+                Assert.Equal(4500, Math.Round(p.X * 304.8));
+                Assert.Equal(450, Math.Round(p.Y * 304.8));
+            }
+            // Each floor is marked with its riser and ring-main points.
+            var marks = new FilteredElementCollector(doc).OfClass(typeof(ModelArc)).Cast<ModelArc>().Select(a => a.LineStyle.Name).ToList();
+            var id = hydrants[0].LookupParameter("id").AsInteger();
+            Assert.Equal(3, marks.Count(n => n == "立管-" + id));
+            Assert.Equal(3, marks.Count(n => n == "环管-" + id));
+
+            // The window's confirm: its handler runs SaveFireHydrantInfo.IsOk on the zones the command made.
+            var partition = (Dictionary<string, List<Level>>)cmd.GetType().GetField("levelPartition").GetValue(cmd);
+            var save = Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"), doc, partition);
+            save.GetType().GetField("typeCmd").SetValue(save, 1);
+            ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
+            handler.RegisterEvent();
+            handler.ClearExecutedDelegate();
+            handler.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), save, "IsOk");
+            handler.TriggerExecute();
+            ExternalEvent.RunPending(uiapp);
+
+            Assert.Contains("1: \n数据保存成功", TaskDialog.Shown.Skip(shown));
+            var stored = new List<AutoPlaceFireHydrantEntity>();
+            StoreDateInfoRepair.RevitDateGet(doc, stored);
+            Assert.Equal(new[] { "1F", "2F", "3F" }, stored.Select(s => doc.GetElement(s.LevelId).Name).OrderBy(n => n));
+            Assert.All(stored, s => Assert.Single(s.XyzsAndType));
+            // The drawn layout goes once its data is kept.
+            Assert.Empty(Hydrants(doc));
+        }
+    }
+}
