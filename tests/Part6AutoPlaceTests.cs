@@ -77,5 +77,30 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // The drawn layout goes once its data is kept.
             Assert.Empty(Hydrants(doc));
         }
+    
+        [Fact]
+        public void AtMost21MetresHighTheUserMayLeaveTheHydrantsOut()
+        {
+            // The roof at 18 m: each unit asks whether to lay hydrants out at all.
+            var low = AddIn.ModelWith(Model, m => m["elements"].First(e => (string)e["name"] == "屋面")["elevation"] = 18000 / 304.8);
+            const string ask = "云帆提示: 本项目建筑高度≤21m，可不设置室内消火栓，是否继续布置消火栓？";
+
+            var no = AddIn.Host.Run(low, "AutoPlaceFireHydrantCmd", null, new[] { TaskDialogResult.CommandLink2 });
+            Assert.Contains(no.Dialogs, d => d.StartsWith(ask));
+            Assert.DoesNotContain(no.Added, e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance");
+
+            var yes = AddIn.Host.Run(low, "AutoPlaceFireHydrantCmd", null, new[] { TaskDialogResult.CommandLink1 });
+            Assert.Contains(yes.Dialogs, d => d.StartsWith(ask));
+            Assert.Contains(yes.Added, e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance");
+        }
+
+        [Fact]
+        public void TheRoomArrangementProgramRunsTheAutoPlaceLayout()
+        {
+            var r = AddIn.Host.Run(AddIn.Model(Model), "FireHydrantRoomArrangementProgram2018.Command");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(3, r.Added.Count(e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance"));
+        }
     }
 }

@@ -44,8 +44,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             Action showWindow = null;
             try
             {
-                // The messages are static: a warning left by an earlier run would block this run's copying and window.
-                cathMessage.Clear(); userMessage.Clear();
+                // userMessage is static: a warning left by an earlier run would block this run's copying and window.
+                userMessage.Clear();
                 document = YjBaseCommand.Doc;
                 #region(激活族)
                 // Every step below runs in its own transaction inside this group, and the group is

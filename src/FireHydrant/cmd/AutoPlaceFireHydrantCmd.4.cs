@@ -272,6 +272,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         {
                                             placeXyz = null;
                                             transaction.RollBack();
+                                            isOffsetFailed = true;
                                             break;
                                         }
 
