@@ -60,6 +60,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
             // The window's confirm: its handler runs SaveFireHydrantInfo.IsOk on the zones the command made.
             var partition = (Dictionary<string, List<Level>>)cmd.GetType().GetField("levelPartition").GetValue(cmd);
+            // The floors whose hydrants and pipe points repeat make one zone, which the window lists.
+            Assert.Equal(new[] { "1F---3F" }, partition.Keys);
             var save = Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"), doc, partition);
             save.GetType().GetField("typeCmd").SetValue(save, 1);
             ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
@@ -92,6 +94,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var yes = AddIn.Host.Run(low, "AutoPlaceFireHydrantCmd", null, new[] { TaskDialogResult.CommandLink1 });
             Assert.Contains(yes.Dialogs, d => d.StartsWith(ask));
             Assert.Contains(yes.Added, e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance");
+        }
+
+        [Fact]
+        public void Above54MetresEachUnitGetsTwoHydrantsOnLowAndHighZonePipes()
+        {
+            var high = AddIn.ModelWith(Model, m => m["elements"].First(e => (string)e["name"] == "屋面")["elevation"] = 60000 / 304.8);
+            var r = AddIn.Host.Run(high, "AutoPlaceFireHydrantCmd");
+
+            // 1F: the cabinet in the shared front room and a hydrant box in the corridor.
+            var firstFloor = r.Added.Where(e => (string)e["class"] == "FamilyInstance" && (int)e["level"] == 101).ToList();
+            Assert.Equal(new[] { "700x1800x240", "650x800x240" }, firstFloor.Select(e => (string)e["name"]));
+            var marks = r.Added.Where(e => (string)e["class"] == "ModelArc").Select(e => ((string)e["name"]).Split('-')[0]).Distinct();
+            Assert.Equal(new[] { "低区管", "高区管" }, marks);
         }
 
         [Fact]
