@@ -63,5 +63,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Element> GetFilter(this Document document, Type[] types, ElementId viewId = null) =>
             (viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId))
                 .WhereElementIsNotElementType().Where(e => types.Any(t => t.IsInstanceOfType(e))).ToList();
+
+        /// <summary>The elements of that class the view holds (in an area plan of fire compartments: their filled regions).</summary>
+        public static List<T> GetAllFireZoneByView<T>(this View view) where T : Element =>
+            new FilteredElementCollector(view.Document, view.Id).OfClass(typeof(T)).Cast<T>().ToList();
     }
 }

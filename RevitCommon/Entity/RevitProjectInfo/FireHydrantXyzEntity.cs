@@ -40,9 +40,9 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         }
 
         /// <summary>The outline lines as x0, y0, z0, x1, y1, z1 each (the stored form of BoxLines).</summary>
-        public List<double[]> Lines
+        public double[][] Lines
         {
-            get => BoxLines?.Select(l => new[] { l.GetEndPoint(0).X, l.GetEndPoint(0).Y, l.GetEndPoint(0).Z, l.GetEndPoint(1).X, l.GetEndPoint(1).Y, l.GetEndPoint(1).Z }).ToList();
+            get => BoxLines?.Select(l => new[] { l.GetEndPoint(0).X, l.GetEndPoint(0).Y, l.GetEndPoint(0).Z, l.GetEndPoint(1).X, l.GetEndPoint(1).Y, l.GetEndPoint(1).Z }).ToArray();
             set => BoxLines = value?.Select(v => Line.CreateBound(new XYZ(v[0], v[1], v[2]), new XYZ(v[3], v[4], v[5]))).ToList();
         }
     }

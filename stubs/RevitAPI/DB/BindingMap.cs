@@ -28,6 +28,8 @@ namespace Autodesk.Revit.DB
             bindings[key.Name] = item;
             var categories = binding.Categories.Cast<Category>().ToList();
             var storage = (key as ExternalDefinition)?.StorageType ?? StorageType.Double;
+            storageTypes[key.Name] = storage;
+            firstNewId[key.Name] = document.Elements.Select(e => e.Id.IntegerValue).DefaultIfEmpty(0).Max() + 1;
             foreach (var e in document.Elements.ToList())
             {
                 if (!categories.Contains(e.Category) || (e is ElementType) != (item is TypeBinding) || e.LookupParameter(key.Name) != null) continue;
@@ -36,6 +38,26 @@ namespace Autodesk.Revit.DB
             }
             return true;
         }
+
+        /// <summary>
+        /// Gives an element made after a binding was inserted the bound parameters of its category
+        /// (empty), as Revit does for every element of a bound category.
+        /// </summary>
+        internal void AddBoundParameters(Element element)
+        {
+            if (bindings.Count == 0 || element.Category == null) return;
+            foreach (var pair in bindings)
+            {
+                if (!(pair.Value is ElementBinding binding) || (element is ElementType) != (pair.Value is TypeBinding)) continue;
+                // Elements there when the binding was inserted got it then.
+                if (element.Id == null || element.Id.IntegerValue < firstNewId[pair.Key]) continue;
+                if (element.stored.Any(p => p.Definition.Name == pair.Key) || !binding.Categories.Cast<Category>().Contains(element.Category)) continue;
+                storageTypes.TryGetValue(pair.Key, out var storage);
+                element.AddParameter(pair.Key, storage, null);
+            }
+        }
+
+        private readonly Dictionary<string, StorageType> storageTypes = new Dictionary<string, StorageType>();
+        private readonly Dictionary<string, int> firstNewId = new Dictionary<string, int>();
     }
 }
-

@@ -61,6 +61,7 @@ namespace Autodesk.Revit.DB
         private IEnumerable<Parameter> AllParameters()
         {
             if (builtIns == null) { builtIns = new List<Parameter>(); AddBuiltInParameters(builtIns); }
+            Document?.ParameterBindings.AddBoundParameters(this);
             return builtIns.Concat(stored);
         }
 
