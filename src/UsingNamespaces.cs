@@ -532,3 +532,5 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
 namespace DesignTaskBook2015.ExtensibleStorages { }
 namespace kea.ost.DFM { }
 namespace DesignTaskBook2018.DSH启动.cmd { }
+namespace DesignTaskBook2018.app { }
+namespace ResidentialWaterMonomer2018.utils { }

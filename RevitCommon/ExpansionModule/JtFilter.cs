@@ -44,7 +44,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     
 
         /// <summary>The elements (not types) of the categories that the view shows.</summary>
-        public static List<Element> GetFilter(Document document, BuiltInCategory[] categories, ElementId viewId) =>
+        public static List<Element> GetFilter(this Document document, BuiltInCategory[] categories, ElementId viewId) =>
             new FilteredElementCollector(document, viewId).WhereElementIsNotElementType()
                 .Where(e => e.Category != null && categories.Any(c => (int)c == e.Category.Id.IntegerValue)).ToList();
         /// <summary>The elements of class T (of the category, unless INVALID), in the view when a view id is given, else in the whole document.</summary>
@@ -63,5 +63,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Element> GetFilter(this Document document, Type[] types, ElementId viewId = null) =>
             (viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId))
                 .WhereElementIsNotElementType().Where(e => types.Any(t => t.IsInstanceOfType(e))).ToList();
+
+        /// <summary>The elements of that class the view holds (in an area plan of fire compartments: their filled regions).</summary>
+        public static List<T> GetAllFireZoneByView<T>(this View view) where T : Element =>
+            new FilteredElementCollector(view.Document, view.Id).OfClass(typeof(T)).Cast<T>().ToList();
     }
 }
