@@ -361,10 +361,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>
         /// The outer ends of two collinear lines that touch or overlap (within the tolerance), first
-        /// along this line's direction; none when they do not.
+        /// along this line's direction; of two lines that leave from one shared end, their other ends;
+        /// none when they do neither.
         /// </summary>
         public static List<XYZ> GetDiffPoints(this Line line, Line other, double tolerance)
         {
+            // Two lines that are not collinear but leave from one shared end: their other ends (this line's first).
+            var own = new[] { line.GetEndPoint(0), line.GetEndPoint(1) };
+            var others = new[] { other.GetEndPoint(0), other.GetEndPoint(1) };
+            if (!line.IsCollinear(other, tolerance) && own.Any(p => others.Any(q => q.IsAlmostEqualTo(p, tolerance))))
+                return own.Where(p => !others.Any(q => q.IsAlmostEqualTo(p, tolerance))).Concat(others.Where(q => !own.Any(p => p.IsAlmostEqualTo(q, tolerance)))).ToList();
             if (!line.IsCollinear(other, tolerance) || line.GetParallelLinesPoint(other, tolerance) == null) return new List<XYZ>();
             XYZ o = line.GetEndPoint(0), d = line.Direction;
             var ends = new[] { line.GetEndPoint(0), line.GetEndPoint(1), other.GetEndPoint(0), other.GetEndPoint(1) }.OrderBy(p => (p - o).DotProduct(d)).ToList();

@@ -30,7 +30,9 @@ namespace Autodesk.Revit.Creation
         {
             if (!symbol.IsActive) throw new Exceptions.ArgumentException("The symbol is not active.");
             var instance = new FamilyInstance();
-            instance.Location = new LocationPoint(instance, location, 0);
+            // An instance hosted by a wall lies along it (its hand along the wall's line), as in Revit.
+            var wallLine = (hostId == null ? null : (document.GetElement(hostId) as Wall)?.Location as LocationCurve)?.Curve as Line;
+            instance.Location = new LocationPoint(instance, location, wallLine == null ? 0 : System.Math.Atan2(wallLine.Direction.Y, wallLine.Direction.X));
             instance.TypeId = symbol.Id;
             instance.CategoryValue = symbol.Family?.CategoryValue ?? symbol.CategoryValue;
             instance.Name = symbol.Name;

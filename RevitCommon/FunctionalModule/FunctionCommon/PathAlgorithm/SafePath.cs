@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -90,6 +90,17 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             corners = corners.Select(p => new XYZ(p.X, p.Y, start.Z)).ToList();
             var lines = new List<AstirsLine>();
             var tolerance = 1 / 304.8;
+            // A joining run that the shifts above could not square (both ends of a one-run route off its line) gets an
+            // elbow: it turns onto the next run's line, or (the last one) goes on along the run before it.
+            for (int k = 1; k < corners.Count; k++)
+            {
+                XYZ a = corners[k - 1], b = corners[k];
+                if (Math.Abs(a.X - b.X) <= tolerance || Math.Abs(a.Y - b.Y) <= tolerance) continue;
+                XYZ next = k + 1 < corners.Count ? corners[k + 1] : null, prev = k >= 2 ? corners[k - 2] : null;
+                var turnOntoY = next != null ? Math.Abs(next.Y - b.Y) <= tolerance : prev != null && Math.Abs(prev.X - a.X) <= tolerance;
+                corners.Insert(k, turnOntoY ? new XYZ(a.X, b.Y, a.Z) : new XYZ(b.X, a.Y, a.Z));
+                k++;
+            }
             // Corners on a straight line (a joining run that goes on, or steps back, along the next run) are dropped.
             var kept = new List<XYZ>();
             foreach (var p in corners)

@@ -75,10 +75,10 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
         }
 
         /// <summary>
-        /// Puts the routes in order, shortest first, and keeps them apart: a middle run of a route that lies on a run of
-        /// a route before it is moved aside by gap (feet) times the number of routes already there, and the runs on
-        /// either side of it are stretched to meet it again. The first and last runs stay where they are (they leave
-        /// from and reach the elements). message receives what could not be done.
+        /// Puts the routes in order, shortest first, and keeps them apart: a run of a route that lies on a run of a
+        /// route before it is moved aside (square to itself, to its left) by gap (feet), again and again until it
+        /// lies on none; the runs before and after it are stretched to meet it again (a first run's start and a last
+        /// run's end move with it). message receives the routes that could not be kept apart.
         /// </summary>
         public static void GetSortLoopLines(Document document, ref List<entity.LayoutRouteEntity> routes, double gap, ref System.Text.StringBuilder message)
         {
@@ -88,21 +88,31 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             foreach (var route in routes)
             {
                 var lines = route.LoopLines;
-                for (int i = 1; i < lines.Count - 1; i++)
+                for (int i = 0; i < lines.Count; i++)
                 {
                     var line = lines[i];
-                    var shared = placed.Count(p => p.IsCollinear(line) && p.GetOverlappingLine(line) != null);
-                    if (shared == 0) continue;
-                    var side = XYZ.BasisZ.CrossProduct(line.Direction).Normalize() * (gap * shared);
-                    XYZ start = line.GetEndPoint(0) + side, end = line.GetEndPoint(1) + side;
-                    if (lines[i - 1].GetEndPoint(0).DistanceTo(start) < 0.001 || end.DistanceTo(lines[i + 1].GetEndPoint(1)) < 0.001)
+                    var left = XYZ.BasisZ.CrossProduct(line.Direction).Normalize();
+                    int k = 0;
+                    while (placed.Any(p => p.IsCollinear(line) && p.GetOverlappingLine(line) != null) && k <= routes.Count)
                     {
-                        message.AppendLine("回路" + route.ElementId + "的第" + i + "段无法让开。");
+                        k++;
+                        line = lines[i].Move(left, gap * k);
+                    }
+                    if (k == 0) continue;
+                    if (k > routes.Count)
+                    {
+                        message.AppendLine("回路" + route.ElementId + "的第" + (i + 1) + "段无法让开。");
                         continue;
                     }
-                    lines[i - 1] = Line.CreateBound(lines[i - 1].GetEndPoint(0), start);
-                    lines[i] = Line.CreateBound(start, end);
-                    lines[i + 1] = Line.CreateBound(end, lines[i + 1].GetEndPoint(1));
+                    XYZ start = line.GetEndPoint(0), end = line.GetEndPoint(1);
+                    if ((i > 0 && lines[i - 1].GetEndPoint(0).DistanceTo(start) < 0.001) || (i < lines.Count - 1 && end.DistanceTo(lines[i + 1].GetEndPoint(1)) < 0.001))
+                    {
+                        message.AppendLine("回路" + route.ElementId + "的第" + (i + 1) + "段无法让开。");
+                        continue;
+                    }
+                    if (i > 0) lines[i - 1] = Line.CreateBound(lines[i - 1].GetEndPoint(0), start);
+                    lines[i] = line;
+                    if (i < lines.Count - 1) lines[i + 1] = Line.CreateBound(end, lines[i + 1].GetEndPoint(1));
                 }
                 placed.AddRange(lines);
             }
