@@ -530,3 +530,6 @@ namespace UIExtend { }
 namespace log4net { }
 namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form { }
 namespace DesignTaskBook2015.ExtensibleStorages { }
+namespace DesignTaskBook2018.DSH启动.cmd { }
+namespace DesignTaskBook2018.app { }
+namespace ResidentialWaterMonomer2018.utils { }

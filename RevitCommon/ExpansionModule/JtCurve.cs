@@ -201,7 +201,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>Whether a curve of the one list meets a curve of the other.</summary>
-        public static bool IsCrocess(List<Curve> curves, List<Curve> others) =>
+        public static bool IsCrocess(this List<Curve> curves, List<Curve> others) =>
             curves.Any(c => others.Any(o => c.Intersect(o) == SetComparisonResult.Overlap));
 
         /// <summary>The curve with both ends at the height z.</summary>
@@ -340,9 +340,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The part two (line) curves share, or null.</summary>
         public static Curve GetOverlappingCurve(Curve curve, Curve other) => GetLine(curve).GetOverlappingLine(GetLine(other));
-
         /// <summary>Splits the curves into groups joined end to end (ends within gap).</summary>
-        public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap) =>
+        public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap = 0.001) =>
             curves.Select(c => c.GetLine()).ToList().CombinationGrouping(gap).Select(g => g.Cast<Curve>().ToList()).ToList();
 
         /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
