@@ -536,5 +536,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 }
             return min == double.MaxValue ? 0 : min;
         }
+
+        /// <summary>
+        /// The narrowest clear width (feet) of the outline, as the one-argument form, but never more than max (feet), and
+        /// max when no two sides face each other; withCollinear also measures sides that lie on one line (as 0 apart).
+        /// </summary>
+        public static double GetMinClearWidth(List<Line> lines, double max, bool withCollinear)
+        {
+            if (withCollinear && lines.Any(a => lines.Any(b => !ReferenceEquals(a, b) && a.IsCollinear(b)))) return 0;
+            var width = lines.GetMinClearWidth();
+            return width == 0 ? max : Math.Min(width, max);
+        }
     }
 }

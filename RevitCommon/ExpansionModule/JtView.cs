@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using ObnoRex.RevitCommon.Entity.RevitEnum;
 
@@ -45,5 +47,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>All plan views of the document (templates left out).</summary>
         public static System.Collections.Generic.List<ViewPlan> GetAllViewPlan(Document document) =>
             System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<ViewPlan>(new FilteredElementCollector(document).OfClass(typeof(ViewPlan))), v => !v.IsTemplate));
+
+        /// <summary>The elements of the class drawn in the view (owned by it): in a fire-compartment area plan, its filled regions.</summary>
+        public static List<T> GetAllFireZoneByView<T>(this View view) where T : Element =>
+            new FilteredElementCollector(view.Document, view.Id).OfClass(typeof(T)).Cast<T>().Where(e => e.OwnerViewId == view.Id).ToList();
     }
 }

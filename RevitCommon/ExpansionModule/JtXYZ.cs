@@ -224,5 +224,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The unit direction half way between two directions (their bisector).</summary>
         public static XYZ GetEvaluateVector(XYZ first, XYZ second) => (first.Normalize() + second.Normalize()).Normalize();
+
+        /// <summary>The points ordered by X, then by Y (each rounded to that many decimals first); from the greatest when descending.</summary>
+        public static List<XYZ> SortByOrderByThenBy(this List<XYZ> points, int digits, bool descending) => descending
+            ? points.OrderByDescending(p => Math.Round(p.X, digits)).ThenByDescending(p => Math.Round(p.Y, digits)).ToList()
+            : points.OrderBy(p => Math.Round(p.X, digits)).ThenBy(p => Math.Round(p.Y, digits)).ToList();
     }
 }

@@ -1,4 +1,4 @@
-using Autodesk.Revit.Attributes;
+﻿using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
@@ -15,6 +15,7 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.NearestRoute.Core;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.NearestRoute.Entity;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
@@ -82,6 +83,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 {
                     tg.Start();
                     List<AutoPlaceFireHydrantEntity> autoPlaceFireHydrantEntities = new List<AutoPlaceFireHydrantEntity>();
+                    StoreDateInfoRepair.RevitDateGet(Doc, autoPlaceFireHydrantEntities);
                     List<Level> allLsLevels = new List<Level>();
                     Dictionary<string, List<Level>> keyValuePairs = new Dictionary<string, List<Level>>();
                     this.keyValuePairs = JtLevel.GetEntityLevels(Doc);

@@ -391,5 +391,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 if (cell && Math.Sqrt(Math.Pow(cell.Real.X - point.X, 2) + Math.Pow(cell.Real.Y - point.Y, 2)) <= radius) result.Add(cell);
             return result;
         }
+
+        /// <summary>The route through the rooms of the plan's level to the nearest of the targets, searched the Normal way (see the form with a SearchType).</summary>
+        public static List<AstirsLine> GetPath(this Document document, ViewPlan viewPlan, XYZ start, List<Curve> startCurves, List<Curve> targets, out XYZ end,
+            double clearWidth, double reach) => GetPath(document, viewPlan, start, startCurves, targets, out end, clearWidth, reach, SearchType.Normal);
     }
 }

@@ -225,5 +225,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         /// <summary>Where the curve itself (the same object) stands in the list; -1 when it is not there.</summary>
         public static int GetCurveIndex(Curve curve, List<Curve> curves) => curves.IndexOf(curve);
+
+        /// <summary>The line the point lies on (within 0.001 ft), else the one nearest it.</summary>
+        public static Line GetLineByPoint(XYZ point, List<Line> lines) =>
+            lines.FirstOrDefault(l => l.Distance(point) < 0.001) ?? lines.OrderBy(l => l.Distance(point)).FirstOrDefault();
     }
 }

@@ -10,7 +10,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static List<FamilyInstance> GetDoorWindowsDoorByWall(this Wall wall, List<FamilyInstance> doorWindows) =>
             doorWindows.Where(d => d.Host != null && d.Host.Id == wall.Id).ToList();
         /// <summary>Whether the wall is one of the walls (the same element).</summary>
-        public static bool IsConWall(Wall wall, List<Wall> walls) => wall != null && walls.Any(w => w.Id.IntegerValue == wall.Id.IntegerValue);
+        public static bool IsConWall(this Wall wall, List<Wall> walls) => wall != null && walls.Any(w => w.Id.IntegerValue == wall.Id.IntegerValue);
     }
 }
 

@@ -49,5 +49,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.GlobeVa
                 return null;
             }
         }
+
+        /// <summary>The wall whose curve lies nearest the point, among a room's walls and boundary curves (see JtXYZ.GetWallByPoint).</summary>
+        public static void GetWallByPoint(XYZ point, List<Dictionary<Wall, Curve>> wallsCurves, ref Wall wall, ref Curve curve) =>
+            ExpansionModule.JtXYZ.GetWallByPoint(point, wallsCurves, ref wall, ref curve);
     }
 }
