@@ -228,5 +228,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
 
         /// <summary>The sum of the lines' lengths.</summary>
         public static double GetLengths(this List<Line> lines) => lines.Sum(l => l.Length);
+        /// <summary>The line the point lies on (within 0.001 ft), else the one nearest it.</summary>
+        public static Line GetLineByPoint(XYZ point, List<Line> lines) =>
+            lines.FirstOrDefault(l => l.Distance(point) < 0.001) ?? lines.OrderBy(l => l.Distance(point)).FirstOrDefault();
     }
 }
