@@ -67,7 +67,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// tolerance.
         /// </summary>
         bool pq(Pipe x) => x.ReferenceLevel.Id == levelf1.Id && x.GetMepSystemAbbreviate(Doc).Contains("XHS") &&
-                         x.GetCurve().GetEndPoint(0).GetNormal().Z == levelf1.Elevation;
+                         x.GetCurve().GetEndPoint(0).Z == levelf1.Elevation;
 
         #region 一层挑战路线
         /// <summary>

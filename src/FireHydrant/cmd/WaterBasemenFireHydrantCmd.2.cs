@@ -118,7 +118,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     pipesf1 = (from x in new FilteredElementCollector(Doc).OfCategory(BuiltInCategory.OST_PipeCurves).OfClass(typeof(Pipe)).Cast<Pipe>()
                                where x.ReferenceLevel.Id == levelf1.Id &&
                                WaterPipe.GetMepSystemAbbreviate(x, Doc).Contains("XHS") &&
-                               x.GetCurve().GetEndPoint(0).GetNormal().Z == levelf1.Elevation
+                               x.GetCurve().GetEndPoint(0).Z == levelf1.Elevation
                                select x).ToList();
                     List<Room> elements1 = GetPublicRooms1(Doc, levelf1.GetViewPlan(Doc));
                     // Public rooms on the riser level are grouped by unit name. In per-unit mode
