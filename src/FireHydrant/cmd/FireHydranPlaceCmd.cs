@@ -444,7 +444,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 // With no door groups found, a venue name containing the residential text is
                 // reported as needing no run. Any other name is reported as a missing public-room
                 // problem.
-                if (venueType.Name.Contains("居民"))
+                if (venueType.Name.Contains("居住"))
                 {
                     userMessage.AddLine("该模型属于居民楼，无需运行此功能");
                 }

@@ -51,6 +51,7 @@ namespace Autodesk.Revit.DB
                 case StorageType.Integer: return AsInteger().ToString(CultureInfo.InvariantCulture);
                 case StorageType.ElementId: return Element?.Document?.GetElement(AsElementId())?.Name;
                 case StorageType.Double:
+                    if (Display != null) return Display();
                     var d = AsDouble();
                     return (IsLength ? Math.Round(d * 304.8) : Math.Round(d, 3)).ToString(CultureInfo.InvariantCulture) + (IsLength ? " mm" : "");
             }
@@ -79,5 +80,8 @@ namespace Autodesk.Revit.DB
             if (setter != null) setter(v); else value = v;
             return true;
         }
+
+        /// <summary>How the value shows in the project's units (AsValueString), where that is not mm or the plain number.</summary>
+        internal Func<string> Display { get; set; }
     }
 }

@@ -30,7 +30,7 @@ namespace Autodesk.Revit.DB.Architecture
         protected internal override void AddBuiltInParameters(List<Parameter> list)
         {
             base.AddBuiltInParameters(list);
-            list.Add(new Parameter(this, BuiltInParameter.ROOM_AREA, "面积", StorageType.Double, () => Area));
+            list.Add(new Parameter(this, BuiltInParameter.ROOM_AREA, "面积", StorageType.Double, () => Area) { Display = () => System.Math.Round(Area * 0.09290304).ToString(System.Globalization.CultureInfo.InvariantCulture) });
             list.Add(new Parameter(this, BuiltInParameter.ROOM_LEVEL_ID, "标高", StorageType.ElementId, () => LevelId));
         }
 
