@@ -99,5 +99,66 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains("a: 该模型属于居民楼，无需运行此功能\n", r.Dialogs.Select(d => d.Replace("\r", "")));
             Assert.DoesNotContain(r.Added, e => (string)e["class"] == "Pipe" || (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance");
         }
+
+        /// <summary>FireHydrantUtil.BusinessRoom(doc, true) on the model: its shop groups, as room names to unit-door ids.</summary>
+        private static string[] ShopGroups(string model)
+        {
+            var host = AddIn.Host;
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(model).Document;
+            var util = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
+                .GetType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.FireHydrantUtil", true);
+            var venue = util.GetMethod("BusinessRoom").Invoke(null, new object[] { doc, true });
+            var groups = (System.Collections.IDictionary)venue.GetType().GetProperty("doorRoom").GetValue(venue);
+            return groups.Keys.Cast<System.Collections.Generic.List<ElementId>>().Select(k =>
+                string.Join("+", k.Select(id => id.IntegerValue).OrderBy(id => id)) + ":" +
+                string.Join("+", ((System.Collections.Generic.List<FamilyInstance>)groups[k]).Select(d => d.Id.IntegerValue).OrderBy(id => id))).ToArray();
+        }
+
+        private static JObject Element(string json) => JObject.Parse(json);
+
+        private static string Box(double x0, double y0, double x1, double y1) =>
+            "[[" + string.Join(",", new[] { (x0, y0, x1, y0), (x1, y0, x1, y1), (x1, y1, x0, y1), (x0, y1, x0, y0) }
+                .Select(l => "{'line':[[" + l.Item1 / Ft + "," + l.Item2 / Ft + ",0],[" + l.Item3 / Ft + "," + l.Item4 / Ft + ",0]]}")) + "]]";
+
+        /// <summary>p6-place with a second shop east of the first (x 12~20 m), joined to it by an inner door and with its own street door.</summary>
+        private static void TwoShops(JObject m)
+        {
+            var els = (JArray)m["elements"];
+            els.Add(Element("{'id':201,'class':'Room','name':'商业','level':107,'height':" + 4500 / Ft + ",'point':[" + 16000 / Ft + "," + 5000 / Ft + ",0],'boundary':" + Box(12000, 0, 20000, 10000) + ",'parameters':{'户型信息':'','面积':'80'}}"));
+            els.Add(Element("{'id':202,'class':'FamilyInstance','type':106,'category':'OST_Doors','level':107,'point':[" + 12000 / Ft + "," + 5000 / Ft + ",0],'rotation':" + System.Math.PI / 2 + ",'parameters':{'单元门':'否'}}"));
+            els.Add(Element("{'id':203,'class':'FamilyInstance','type':106,'category':'OST_Doors','level':107,'point':[" + 16000 / Ft + ",0,0],'parameters':{'单元门':'是'}}"));
+        }
+
+        [Fact]
+        public void ShopsJoinedByAnInnerDoorAreOneGroupWithBothStreetDoors()
+        {
+            Assert.Equal(new[] { "119:120" }, ShopGroups(AddIn.Model(Place)));
+            Assert.Equal(new[] { "119+201:120+203" }, ShopGroups(AddIn.ModelWith(Place, TwoShops)));
+        }
+
+        [Fact]
+        public void AShopGroupThatReachesAShaftGetsNoHydrant()
+        {
+            var model = AddIn.ModelWith(Place, m =>
+            {
+                TwoShops(m);
+                var els = (JArray)m["elements"];
+                els.Add(Element("{'id':204,'class':'Room','name':'风井','level':107,'height':" + 4500 / Ft + ",'point':[" + 20500 / Ft + "," + 1000 / Ft + ",0],'boundary':" + Box(20000, 0, 21000, 2000) + ",'parameters':{'户型信息':''}}"));
+                els.Add(Element("{'id':205,'class':'FamilyInstance','type':106,'category':'OST_Doors','level':107,'point':[" + 20000 / Ft + "," + 1000 / Ft + ",0],'rotation':" + (-System.Math.PI / 2) + ",'parameters':{'单元门':'否'}}"));
+            });
+            Assert.Empty(ShopGroups(model));
+        }
+
+        [Fact]
+        public void RoomTestReadsTheShopGroupsAndChangesNothing()
+        {
+            var r = AddIn.Host.Run(AddIn.Model(Place), "RoomTest");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Added);
+            Assert.Empty(r.Changed);
+            Assert.Empty(r.Deleted);
+        }
     }
 }

@@ -222,5 +222,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>A patio or light well (天井, 中庭, 庭院), open to the sky.</summary>
         public static bool IsPatio(this string name) => NameHas(name, "天井", "中庭", "庭院");
         public static bool IsPatio(this Room room) => room.Name.IsPatio();
+
+        /// <summary>A plant room (机房).</summary>
+        public static bool IsEngineRoom(this Room room) => NameHas(room.Name, "机房");
     }
 }

@@ -24,7 +24,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
     /// Manual transaction mode; DoWork here only reads the model.
     /// </summary>
     [Transaction(TransactionMode.Manual)]
-    class RoomTest : YjBaseCommand
+    public class RoomTest : YjBaseCommand
 
     {
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
