@@ -160,5 +160,37 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Empty(r.Changed);
             Assert.Empty(r.Deleted);
         }
+
+        [Fact]
+        public void AZonedLayoutPutsTheLowRiserOnDxhsAndTheHighAndTestRisersOnGxhs()
+        {
+            var model = AddIn.ModelWith(WaterFire, m =>
+            {
+                var entry = ((JObject)AddIn.Element(m, 49504)["storage"]).Properties().Select(p => p.Value).Single(v => ((string)v["Data"]).Contains("XyzAndSystem"));
+                entry["Data"] = ((string)entry["Data"]).Replace("<Type>立管-1</Type>", "<Type>低区管-1</Type>").Replace("<Type>立管-2</Type>", "<Type>高区管-2</Type>");
+                var els = (JArray)m["elements"];
+                els.Add(Element("{'id':901,'class':'PipingSystemType','name':'DXHS消火栓','classification':'FireProtectWet','abbreviation':'DXHS'}"));
+                els.Add(Element("{'id':902,'class':'PipingSystemType','name':'GXHS消火栓','classification':'FireProtectWet','abbreviation':'GXHS'}"));
+            });
+            var r = AddIn.Host.Run(model, "WaterFireHydrantCmd");
+
+            Assert.Empty(r.Dialogs);
+            int SystemOf(Pipe p) => p.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId().IntegerValue;
+            var risers = Risers(r.Document);
+            Assert.Equal(901, SystemOf(risers.Single(p => p.LookupParameter("消火栓id").AsInteger() == 1)));
+            Assert.Equal(902, SystemOf(risers.Single(p => p.LookupParameter("消火栓id").AsInteger() == 2)));
+            Assert.All(risers.Where(p => p.LookupParameter("消火栓id").AsInteger() == 0), p => Assert.Equal(902, SystemOf(p)));
+        }
+
+        [Fact]
+        public void WithoutAGalvanisedSteelPipeTypeNothingIsBuilt()
+        {
+            var model = AddIn.ModelWith(WaterFire, m => AddIn.Element(m, 101)["name"] = "PP-R");
+            var r = AddIn.Host.Run(model, "WaterFireHydrantCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains("没有热浸镀锌钢管管材,请添加"));
+            Assert.Empty(r.Added);
+        }
     }
 }
