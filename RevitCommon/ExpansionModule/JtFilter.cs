@@ -44,7 +44,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
     
 
         /// <summary>The elements (not types) of the categories that the view shows.</summary>
-        public static List<Element> GetFilter(Document document, BuiltInCategory[] categories, ElementId viewId) =>
+        public static List<Element> GetFilter(this Document document, BuiltInCategory[] categories, ElementId viewId) =>
             new FilteredElementCollector(document, viewId).WhereElementIsNotElementType()
                 .Where(e => e.Category != null && categories.Any(c => (int)c == e.Category.Id.IntegerValue)).ToList();
         /// <summary>The elements of class T (of the category, unless INVALID), in the view when a view id is given, else in the whole document.</summary>

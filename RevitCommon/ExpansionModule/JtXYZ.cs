@@ -221,6 +221,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The point moved one foot along the direction (a second point of a line that way).</summary>
         public static XYZ GetExtendPoint(this XYZ point, XYZ direction) => point.GetExtendPoint(direction, 1);
+
+        /// <summary>The unit vector halfway between two directions (their normalised sum).</summary>
+        public static XYZ GetEvaluateVector(this XYZ vector, XYZ other) => (vector.Normalize() + other.Normalize()).Normalize();
     }
 }
 

@@ -52,5 +52,7 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType 机电同立 { get; } = new SoftWareType("机电同立");
 
         public static SoftWareType USE { get; } = new SoftWareType("USE");
+
+        public static SoftWareType JT { get; } = new SoftWareType("JT");
     }
 }

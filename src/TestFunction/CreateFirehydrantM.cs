@@ -23,7 +23,7 @@ using TransactionGroup = Autodesk.Revit.DB.TransactionGroup;
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
     [TransactionAttribute(TransactionMode.Manual)]
-    internal class CreateFirehydrantM : YjBaseCommand
+    public class CreateFirehydrantM : YjBaseCommand
     {
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -90,7 +90,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             }
 
             //在有视图的标高中找到标高的个数最多的值
-            Dictionary<string, List<Level>> levelInfo = JtLevel.GetLevelInfos(YjBaseCommand.Doc);
+            Dictionary<string, List<Level>> levelInfo = JtLevel.GetEntityLevels(YjBaseCommand.Doc);
             // The level group with the most levels is taken. Ties keep the first group found.
             int max = Int32.MinValue;
             List<Level> resultLevels = new List<Level>();

@@ -72,6 +72,22 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             var corners = moved.Select((l, i) => l.GetIntersectionPoint(moved[(i + 1) % moved.Count], 0, true) ?? l.GetEndPoint(1)).ToList();
             result = moved.Select((l, i) => (Curve)Line.CreateBound(corners[(i + moved.Count - 1) % moved.Count], corners[i])).ToList();
         }
+
+        /// <summary>
+        /// The parts of the line that the other line, brought onto it (its ends projected), does
+        /// not cover: none, one or two pieces; the whole line when they do not overlap.
+        /// </summary>
+        public static List<Line> GetNoOverlap(Line line, Line other, ref System.Text.StringBuilder message)
+        {
+            XYZ o = line.GetEndPoint(0), d = line.Direction;
+            double b0 = (other.GetEndPoint(0) - o).DotProduct(d), b1 = (other.GetEndPoint(1) - o).DotProduct(d);
+            double lo = System.Math.Max(0, System.Math.Min(b0, b1)), hi = System.Math.Min(line.Length, System.Math.Max(b0, b1));
+            if (hi - lo < 0.001) return new List<Line> { line };
+            var result = new List<Line>();
+            if (lo > 0.001) result.Add(Line.CreateBound(o, o + d * lo));
+            if (line.Length - hi > 0.001) result.Add(Line.CreateBound(o + d * hi, line.GetEndPoint(1)));
+            return result;
+        }
     }
 }
 

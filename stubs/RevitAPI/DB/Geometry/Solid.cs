@@ -26,5 +26,22 @@ namespace Autodesk.Revit.DB
             Add(new XYZ(c.X, y0, c.Z), -XYZ.BasisY, dx * dz, P(x0, y0, z0), P(x1, y0, z0), P(x1, y0, z1), P(x0, y0, z1));
             return s;
         }
+
+        /// <summary>The edges of the solid: each side of its faces, once.</summary>
+        public EdgeArray Edges
+        {
+            get
+            {
+                var edges = new EdgeArray();
+                foreach (Face f in Faces.items)
+                    for (int i = 0; i < f.Corners.Count; i++)
+                    {
+                        XYZ a = f.Corners[i], b = f.Corners[(i + 1) % f.Corners.Count];
+                        if (edges.items.Exists(e => e.AsCurve().GetEndPoint(0).IsAlmostEqualTo(b) && e.AsCurve().GetEndPoint(1).IsAlmostEqualTo(a))) continue;
+                        edges.items.Add(new Edge(Line.CreateBound(a, b)));
+                    }
+                return edges;
+            }
+        }
     }
 }
