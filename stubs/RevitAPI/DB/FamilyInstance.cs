@@ -70,7 +70,7 @@ namespace Autodesk.Revit.DB
             for (int i = 0; i < definitions.Count; i++)
             {
                 var d = (JObject)definitions[i];
-                connectors.Add(new Connector(this, i)
+                connectors.Add(new Connector(this, (int?)d["id"] ?? i)
                 {
                     LocalOrigin = ModelJson.Point(d["origin"]) ?? XYZ.Zero,
                     LocalDirection = ModelJson.Point(d["direction"]) ?? XYZ.BasisZ,
