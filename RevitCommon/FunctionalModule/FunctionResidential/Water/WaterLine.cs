@@ -184,8 +184,19 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// <summary>The index of the line in the list (same end points), or -1.</summary>
         public static int GetLineIndex(Line line, List<Line> lines) => lines.FindIndex(l => ObnoRex.RevitCommon.ExpansionModule.JtCurve.IsEqual(l, line, 1e-4));
 
-        /// <summary>The stretch two collinear lines share, or null.</summary>
-        public static Line GetOverlappingLine2(this Line line1, Line line2) => ObnoRex.RevitCommon.ExpansionModule.JtLine.GetOverlappingLine(line1, line2);
+        /// <summary>
+        /// The stretch of line2 that faces line1 (the part of it whose projection falls on line1), for two parallel
+        /// lines, collinear or apart (a wall's centre line and the room face beside it); null when they do not face
+        /// each other.
+        /// </summary>
+        public static Line GetOverlappingLine2(this Line line1, Line line2)
+        {
+            if (!line1.IsParallel(line2)) return null;
+            XYZ o = line2.GetEndPoint(0), d = line2.Direction;
+            double b0 = (line1.GetEndPoint(0) - o).DotProduct(d), b1 = (line1.GetEndPoint(1) - o).DotProduct(d);
+            double lo = System.Math.Max(0, System.Math.Min(b0, b1)), hi = System.Math.Min(line2.Length, System.Math.Max(b0, b1));
+            return hi - lo < 0.001 ? null : Line.CreateBound(o + d * lo, o + d * hi);
+        }
 
         public static bool IsIntersetLines(List<Line> lines, List<Line> others) => ObnoRex.RevitCommon.ExpansionModule.JtLine.IsIntersetLines(lines, others);
 
