@@ -102,6 +102,26 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AboveFiftyFourMetresTheUnitGetsASecondCabinetThePlainHydrantBox()
+        {
+            var model = AddIn.ModelWith("p3-firehydrant.json", o => AddIn.Element(o, 105)["elevation"] = 60000 / 304.8);
+
+            var r = AddIn.Host.Run(model, "CreateFirehydrantM");
+
+            Assert.Equal(new[] { "提示: 1F", "提示: 前室", "提示: 前室" }, r.Dialogs);
+            Assert.Equal(2, Instances(r, "700x1800x240").Count());
+            // The second one, the project's 消火栓箱, goes on the corridor side of the same wall, 400 mm from
+            // its west end, facing the other way (opposite cabinets are not spaced against each other).
+            var boxes = Instances(r, "消火栓箱").ToList();
+            Assert.Equal(2, boxes.Count);
+            Assert.All(boxes, b =>
+            {
+                Assert.Equal(new double[] { 3300, 2350, 1100 }, Mm(b["point"]));
+                Assert.Equal(System.Math.PI, (double)b["rotation"], 6);
+            });
+        }
+
+        [Fact]
         public void TestClassZRunsNothing()
         {
             var r = AddIn.Host.Run(AddIn.Model("p3-testz.json"), "TestClassZ");
