@@ -201,7 +201,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>Whether a curve of the one list meets a curve of the other.</summary>
-        public static bool IsCrocess(List<Curve> curves, List<Curve> others) =>
+        public static bool IsCrocess(this List<Curve> curves, List<Curve> others) =>
             curves.Any(c => others.Any(o => c.Intersect(o) == SetComparisonResult.Overlap));
 
         /// <summary>The curve with both ends at the height z.</summary>

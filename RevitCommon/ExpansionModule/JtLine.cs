@@ -464,5 +464,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (curve is Line other) return line.GetIntersectionPoint(other);
             return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
         }
+        /// <summary>The lines in groups of lines joined end to end (each group one chain or outline).</summary>
+        public static List<List<Line>> CombinationLine(List<Line> lines) => JtCurve.CombinationLine(lines);
+
+        /// <summary>Whether the two groups hold the same lines (in any order and direction).</summary>
+        public static bool IsEqual(List<Line> lines, List<Line> others) =>
+            lines.Count == others.Count && lines.All(l => others.Any(o => o.IsEqual(l))) && others.All(o => lines.Any(l => l.IsEqual(o)));
     }
 }

@@ -221,6 +221,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The point moved one foot along the direction (a second point of a line that way).</summary>
         public static XYZ GetExtendPoint(this XYZ point, XYZ direction) => point.GetExtendPoint(direction, 1);
+        /// <summary>The point brought to the height z (0 when not given), for comparing plan positions.</summary>
+        public static XYZ UnifyZ(this XYZ point, double z = 0) => point.UniteZ(z);
     }
 }
 

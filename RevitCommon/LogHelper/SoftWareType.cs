@@ -52,5 +52,8 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType 机电同立 { get; } = new SoftWareType("机电同立");
 
         public static SoftWareType USE { get; } = new SoftWareType("USE");
+        public static SoftWareType RevitAR { get; } = new SoftWareType("RevitAR");
+        public static SoftWareType Casing2018 { get; } = new SoftWareType("Casing2018");
+        public static SoftWareType RevitToSketchUpProject { get; } = new SoftWareType("RevitToSketchUpProject");
     }
 }

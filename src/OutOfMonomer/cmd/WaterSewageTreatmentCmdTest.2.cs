@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Plumbing;
 using ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -130,7 +130,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         }
 
         /// <summary>The rectangle (four lines, a closed loop) around each line, width (mm) wide.</summary>
-        public static List<Curve> SetObstacleBounds(List<Line> lines, double width)
+        public static List<Curve> SetObstacleBounds(this List<Line> lines, double width)
         {
             var result = new List<Curve>();
             foreach (var line in lines)
@@ -335,5 +335,12 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         {
             foreach (var thread in threads) thread.Run();
         }
+        /// <summary>The grid over the area the curves enclose, kept clear for a DN100 pipe (100 mm).</summary>
+        public static MapDataInfo GetMapData(this Document document, ViewPlan viewPlan, List<Curve> curves) =>
+            GetMapData(document, viewPlan, curves, 100);
+
+        /// <summary>The route from start to end through the map, clear for a DN100 pipe (100 mm).</summary>
+        public static List<AstirsLine> GetPath(this Document document, XYZ start, XYZ end, MapDataInfo mapData) =>
+            GetPath(document, start, end, mapData, 100);
     }
 }

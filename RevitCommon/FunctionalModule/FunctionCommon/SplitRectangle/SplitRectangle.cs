@@ -23,10 +23,11 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
             curves.AddRange(lines.Cast<Curve>().Cast<T>());
         }
         /// <summary>Joins the curves of the outline that lie on one line and touch into one line each, in place.</summary>
-        public static void HandleCurves(List<Curve> curves)
+        public static List<Curve> HandleCurves(List<Curve> curves)
         {
             StringBuilder message = null;
             curves?.HandleCurves(ref message);
+            return curves;
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
         /// or out of it when outward; each side moves square to itself and the corners are where
         /// the moved sides meet.
         /// </summary>
-        public static void CreateViaOffset(List<Curve> curves, double distance, bool outward, ref List<Curve> result)
+        public static void CreateViaOffset(this List<Curve> curves, double distance, bool outward, ref List<Curve> result)
         {
             var sides = curves.Select(c => c.GetLine()).ToList();
             sides.LineGroupSorting();

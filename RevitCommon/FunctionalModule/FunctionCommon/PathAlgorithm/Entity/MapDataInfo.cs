@@ -30,5 +30,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
 
         /// <summary>Makes the cell free or blocked (a new cell at its centre).</summary>
         public void SetFree(int column, int row, bool free) => PointGroups[column, row] = new PointGroup { IsWalk = free, Real = GetPoint(column, row) };
+        /// <summary>The plan (UV) points of the A* grid, when the caller keeps them; null on a map not yet built.</summary>
+        public UV[,] AstairUVs { get; set; }
     }
 }

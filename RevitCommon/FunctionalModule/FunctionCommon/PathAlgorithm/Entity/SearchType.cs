@@ -16,7 +16,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         SharpLine,
         NotAllowClose,        direct,
         BestFrist,
-        searchRoom
+        searchRoom,
+        Plumbing
     }
 }
 
