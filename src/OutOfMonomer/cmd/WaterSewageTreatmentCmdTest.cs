@@ -50,7 +50,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             {
                 errStr.AddLine(loadfamilyErr);
             }
-            cleanoutSymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeFitting, "普通清扫口");
+            cleanoutSymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeAccessory, "普通清扫口");
             // Activation must happen inside its own committed transaction, before the generation
             // step places any cleanout fitting with this symbol.
             using (var t99 = new Transaction(Doc, "激活族"))
