@@ -8,6 +8,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json.Linq;
+using Example;
 using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
@@ -16,10 +17,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     {
         private const double F = 304.8;
 
-        private static double[] Mm(JToken p) => p.Select(v => System.Math.Round((double)v * F)).ToArray();
+        private static double[] Mm(JToken p) => p.Select(v => Math.Round((double)v * F)).ToArray();
+
+        private static JArray Line(JObject e) => (JArray)e["curve"]["line"];
+
+        private static JObject PipeFrom(RunResult r, double x, double y, double z) =>
+            r.Added.Single(e => (string)e["class"] == "Pipe" && Mm(Line(e)[0]).SequenceEqual(new[] { x, y, z }));
+
+        private static JObject Model(JObject m, string cls, string name) =>
+            ((JArray)m["elements"]).Cast<JObject>().First(e => (string)e["class"] == cls && (string)e["name"] == name);
 
         [Fact]
-        public void SewageRiserInTheCorridorIsLedStraightThroughTheNearestOutsideWall()
+        public void SewageRiserOfTheBalconyIsLedOutUnderTheFloorAndTheBalconyDrainsIntoAnUlPipe()
         {
             var r = AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
 
@@ -27,20 +36,77 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // Only the timing dialog: no error was collected.
             Assert.Single(r.Dialogs);
             Assert.Contains("共用时长", r.Dialogs[0]);
-            // The cleanout family is loaded for the run.
-            Assert.Contains(r.Added, e => (string)e["class"] == "Family" && (string)e["name"] == "普通清扫口");
-            // The riser's foot (3000, 1500, -500) in the B1 corridor is led square to the south
-            // outside wall (y = 0) and 300 mm beyond it, DN100, joined by an elbow.
-            var pipe = r.Added.Single(e => (string)e["class"] == "Pipe");
-            var line = (JArray)pipe["curve"]["line"];
-            Assert.Equal(new[] { 3000.0, 1500, -500 }, Mm(line[0]));
-            Assert.Equal(new[] { 3000.0, -300, -500 }, Mm(line[1]));
-            Assert.Equal(100, System.Math.Round((double)pipe["diameter"] * F));
-            var elbow = r.Added.Single(e => (string)e["class"] == "FamilyInstance");
-            Assert.Equal("OST_PipeFitting", (string)elbow["category"]);
-            Assert.Equal(new[] { 119 }, r.Changed.Select(e => (int)e["id"]));
+            // The riser's foot projects inside the nearest outside wall (south, y = 0): a DN100 pipe at
+            // -900 runs from the riser square through it, 900 mm beyond, joined by an elbow, and the
+            // riser is brought down to it.
+            var outlet = PipeFrom(r, 3000, 1500, -900);
+            Assert.Equal(new[] { 3000.0, -900, -900 }, Mm(Line(outlet)[1]));
+            Assert.Equal(100, Math.Round((double)outlet["diameter"] * F));
+            var riser = r.Changed.Single(e => (int)e["id"] == 133);
+            Assert.Equal(new[] { 3000.0, 1500, -900 }, Mm(Line(riser)[0]));
+            // The balcony's own UL pipe starts 300 mm along the wall, inside the balcony, and leaves
+            // parallel to it; its riser comes down from 400 mm under the floor.
+            var ul = PipeFrom(r, 3300, 1500, -900);
+            Assert.Equal(new[] { 3300.0, -900, -900 }, Mm(Line(ul)[1]));
+            Assert.Equal(new[] { 3300.0, 1500, -900 }, Mm(Line(PipeFrom(r, 3300, 1500, -400))[1]));
+            // The follow-up puts a floor drain in the balcony with its S-trap, tied to that riser.
+            var drain = r.Added.Single(e => (string)e["class"] == "FamilyInstance" && (string)e["name"] == "地漏");
+            Assert.Equal(new[] { 3650.0, 1500, 0 }, Mm(drain["point"]));
+            Assert.Contains(r.Added, e => (string)e["class"] == "Family" && (string)e["name"] == "180°S型存水弯");
+            Assert.Equal(new[] { 3300.0, 1500, -400 }, Mm(Line(PipeFrom(r, 3750, 1500, -400))[1]));
+            Assert.Equal(4, r.Added.Count(e => (string)e["category"] == "OST_PipeFitting"));
         }
-    
+
+        [Fact]
+        public void ASecondRunInTheSessionStillLeadsTheRiserThroughTheNearestWall()
+        {
+            // The walls already used are kept in a static list; a new run must not inherit them.
+            AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
+            var r = AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
+
+            Assert.Single(r.Dialogs);
+            Assert.Equal(new[] { 3000.0, -900, -900 }, Mm(Line(PipeFrom(r, 3000, 1500, -900))[1]));
+        }
+
+        [Fact]
+        public void WithoutHouseTypedWetRoomsOnF1TheRiserIsLedThroughTheOutsideWallOfTheBasementCorridor()
+        {
+            var model = AddIn.ModelWith("p10-sewage.json", m => Model(m, "Room", "阳台")["name"] = "书房");
+            var r = AddIn.Host.Run(model, "WaterSewageTreatmentCmdTest");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Single(r.Dialogs);
+            // The riser's foot (3000, 1500, -500) in the B1 corridor is led square to the south
+            // outside wall (y = 0) and 300 mm beyond it, DN100, joined by an elbow; the walls of the
+            // plant room are not exits.
+            var pipe = r.Added.Single(e => (string)e["class"] == "Pipe");
+            Assert.Equal(new[] { 3000.0, 1500, -500 }, Mm(Line(pipe)[0]));
+            Assert.Equal(new[] { 3000.0, -300, -500 }, Mm(Line(pipe)[1]));
+            Assert.Equal(100, Math.Round((double)pipe["diameter"] * F));
+            Assert.Equal("OST_PipeFitting", (string)r.Added.Single(e => (string)e["class"] == "FamilyInstance")["category"]);
+            Assert.Equal(new[] { 133 }, r.Changed.Select(e => (int)e["id"]));
+        }
+
+        [Theory]
+        [InlineData("FamilyInstance", "通气帽", "该模型没有找到通气帽，请检查是否存在污水立管")]
+        [InlineData("Room", "阳台", "没有找到该模型中的符合出单体的污水立管，请检查")]
+        public void NothingIsLedOutWhenTheModelLacksWhatTheRoutingNeeds(string cls, string changed, string told)
+        {
+            var model = AddIn.ModelWith("p10-sewage.json", m =>
+            {
+                var e = Model(m, cls, changed);
+                if (changed == "通气帽") { e.Remove(); return; }
+                // No house-typed wet room, and the riser stops 100 mm above the junction height.
+                e["name"] = "书房";
+                ((JArray)AddIn.Element(m, 133)["curve"]["line"][0])[2] = -600 / F;
+            });
+            var r = AddIn.Host.Run(model, "WaterSewageTreatmentCmdTest");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains(told));
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "Pipe" || (string)e["class"] == "FamilyInstance");
+        }
+
         [Fact]
         public void ArcSewageLeadsTheRiserOutListsTheBasementRoomsOnTheWayAndItsWindowDeletesAll()
         {

@@ -64,7 +64,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 }
             }
 
-            pLevelsByDown.OrderByDescending(x => x.Elevation);
+            pLevelsByDown = pLevelsByDown.OrderByDescending(x => x.Elevation).ToList();
 
             Autodesk.Revit.DB.Level floor=null;
             for (int i = 0; i < pLevelsByDown.Count; i++)
@@ -72,13 +72,14 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 if (pLevelsByDown[i].Name.Contains("室外"))
                 {
                     pLevelsByDown.RemoveAt(i);
+                    i--;
                 }
             }
             // First throws when no level below zero is left after the outdoor ("室外") levels are
             // removed.
             floor = pLevelsByDown.First();
 
-            pLevelsByUp.OrderBy(x => x.Elevation);
+            pLevelsByUp = pLevelsByUp.OrderBy(x => x.Elevation).ToList();
 
             Autodesk.Revit.DB.Level floor2 = null;
             foreach (var level in pLevelsByUp)

@@ -127,8 +127,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
         //立管终止的Z值
         public double zValueOfRiserEndPoint = -JtUnitConversion.MmToFoot(400);
         /// <summary>
-        /// Shared state for the routing steps. barrierWall is static, so it outlives a single
-        /// command run and is shared by all instances.
+        /// Shared state for the routing steps. barrierWall is static (the static wall search reads
+        /// it); each run of WaterSewageTreatmentMethod starts it empty.
         /// </summary>
         public MapDataInfo mapDataInfo = new MapDataInfo();
         public static List<Wall> barrierWall = new List<Wall>();

@@ -39,6 +39,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             allElem = new List<Element>();
             errorMessage = new StringBuilder();
             userMessage = new StringBuilder();
+            barrierWall.Clear();
 
             DebugLog debug = new DebugLog("污水立管出单体", SoftWareType.Casing2018);
             // The junction height is -500 mm converted to feet, the internal length unit of Revit

@@ -412,7 +412,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                 }
                                 else
                                 {
-                                    mapInfo = SafePath.SetMapData(mapDataInfo, content, false);
+                                    mapInfo = SafePath.SetMapData(mapInfo, content, false);
                                 }
 
 

@@ -91,7 +91,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         pipe.UpdateMepCurveDiameter(UnitConversion.ToFoot(dia));
                         allElem.Add(pipe);
                         //使得立管达到透底的效果
-                        pipe.GetParameter("族").Set(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
+                        pipe.GetParameter("偏移").Set(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
                         //进行弯头的连接
                         var elbow = WaterPipe.CreateElbowInstance(Doc, key, pipe, out var errormessage, out var usermessage);
                         // Elbow problems are collected as messages and do not stop the loop.
@@ -222,7 +222,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                     // Dictionary.Add throws ArgumentException if two risers
                                     // resolve to the same targetRoom1.
                                     lqandoul.Add(targetRoom1, ulPipe);
-                                    ulPipe.GetParameter("族").Set(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
+                                    ulPipe.GetParameter("偏移").Set(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
                                     allElem.Add(ulPipe);
                                     //主要是判断标高是否正确：只要首层的点还在房间内，就认为是正确的
                                     if (!isD)
