@@ -27,8 +27,15 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         private static JObject Model(JObject m, string cls, string name) =>
             ((JArray)m["elements"]).Cast<JObject>().First(e => (string)e["class"] == cls && (string)e["name"] == name);
 
+        /// <summary>The model without house-typed wet rooms on F1 (its two balconies become studies).</summary>
+        private static void NoWetRooms(JObject m)
+        {
+            Model(m, "Room", "阳台")["name"] = "书房";
+            Model(m, "Room", "生活阳台")["name"] = "书房";
+        }
+
         [Fact]
-        public void SewageRiserOfTheBalconyIsLedOutUnderTheFloorAndTheBalconyDrainsIntoAnUlPipe()
+        public void SewageRisersOfTheBalconiesAreLedOutUnderTheFloorAndTheBalconiesDrainIntoThem()
         {
             var r = AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
 
@@ -36,25 +43,34 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // Only the timing dialog: no error was collected.
             Assert.Single(r.Dialogs);
             Assert.Contains("共用时长", r.Dialogs[0]);
-            // The riser's foot projects inside the nearest outside wall (south, y = 0): a DN100 pipe at
-            // -900 runs from the riser square through it, 900 mm beyond, joined by an elbow, and the
-            // riser is brought down to it.
+            // The first riser's foot projects inside its nearest outside wall (the 4 m one, y = 0): a
+            // DN100 pipe at -900 runs from the riser square through it, 900 mm beyond, joined by an
+            // elbow, and the riser is brought down to it.
             var outlet = PipeFrom(r, 3000, 1500, -900);
             Assert.Equal(new[] { 3000.0, -900, -900 }, Mm(Line(outlet)[1]));
             Assert.Equal(100, Math.Round((double)outlet["diameter"] * F));
-            var riser = r.Changed.Single(e => (int)e["id"] == 133);
-            Assert.Equal(new[] { 3000.0, 1500, -900 }, Mm(Line(riser)[0]));
+            Assert.Equal(new[] { 3000.0, 1500, -900 }, Mm(Line(r.Changed.Single(e => (int)e["id"] == 139))[0]));
             // The balcony's own UL pipe starts 300 mm along the wall, inside the balcony, and leaves
             // parallel to it; its riser comes down from 400 mm under the floor.
-            var ul = PipeFrom(r, 3300, 1500, -900);
-            Assert.Equal(new[] { 3300.0, -900, -900 }, Mm(Line(ul)[1]));
+            Assert.Equal(new[] { 3300.0, -900, -900 }, Mm(Line(PipeFrom(r, 3300, 1500, -900))[1]));
             Assert.Equal(new[] { 3300.0, 1500, -900 }, Mm(Line(PipeFrom(r, 3300, 1500, -400))[1]));
             // The follow-up puts a floor drain in the balcony with its S-trap, tied to that riser.
             var drain = r.Added.Single(e => (string)e["class"] == "FamilyInstance" && (string)e["name"] == "地漏");
             Assert.Equal(new[] { 3650.0, 1500, 0 }, Mm(drain["point"]));
             Assert.Contains(r.Added, e => (string)e["class"] == "Family" && (string)e["name"] == "180°S型存水弯");
             Assert.Equal(new[] { 3300.0, 1500, -400 }, Mm(Line(PipeFrom(r, 3750, 1500, -400))[1]));
-            Assert.Equal(4, r.Added.Count(e => (string)e["category"] == "OST_PipeFitting"));
+
+            // The second riser's nearest outside wall is the same 4 m wall, but its foot falls beyond
+            // it: two runs at -400, from the riser and from 300 mm beside it, lead (each with a
+            // cleanout at its head) to 200 mm either side of the wall's middle, then drop to -900
+            // and leave through the wall.
+            Assert.Equal(new[] { 4500.0, 1500, -400 }, Mm(Line(r.Changed.Single(e => (int)e["id"] == 140))[0]));
+            Assert.Equal(new[] { 1800.0, 1500, -400 }, Mm(Line(PipeFrom(r, 4500, 1500, -400))[1]));
+            Assert.Equal(new[] { 2200.0, 1200, -400 }, Mm(Line(PipeFrom(r, 4500, 1200, -400))[1]));
+            Assert.Equal(new[] { 1800.0, -289, -900 }, Mm(Line(PipeFrom(r, 1800, 311, -900))[1]));
+            Assert.Equal(new[] { 2200.0, -289, -900 }, Mm(Line(PipeFrom(r, 2200, 311, -900))[1]));
+            Assert.Equal(new[] { new[] { 1500.0, 1500, -400 }, new[] { 1900.0, 1200, -400 } },
+                r.Added.Where(e => (string)e["name"] == "普通清扫口" && (string)e["class"] == "FamilyInstance").Select(e => Mm(e["point"])));
         }
 
         [Fact]
@@ -69,36 +85,33 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
-        public void WithoutHouseTypedWetRoomsOnF1TheRiserIsLedThroughTheOutsideWallOfTheBasementCorridor()
+        public void WithoutHouseTypedWetRoomsOnF1TheRisersAreLedThroughTheOutsideWallsOfTheBasementCorridor()
         {
-            var model = AddIn.ModelWith("p10-sewage.json", m => Model(m, "Room", "阳台")["name"] = "书房");
-            var r = AddIn.Host.Run(model, "WaterSewageTreatmentCmdTest");
+            var r = AddIn.Host.Run(AddIn.ModelWith("p10-sewage.json", NoWetRooms), "WaterSewageTreatmentCmdTest");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Single(r.Dialogs);
-            // The riser's foot (3000, 1500, -500) in the B1 corridor is led square to the south
-            // outside wall (y = 0) and 300 mm beyond it, DN100, joined by an elbow; the walls of the
-            // plant room are not exits.
-            var pipe = r.Added.Single(e => (string)e["class"] == "Pipe");
-            Assert.Equal(new[] { 3000.0, 1500, -500 }, Mm(Line(pipe)[0]));
-            Assert.Equal(new[] { 3000.0, -300, -500 }, Mm(Line(pipe)[1]));
-            Assert.Equal(100, Math.Round((double)pipe["diameter"] * F));
-            Assert.Equal("OST_PipeFitting", (string)r.Added.Single(e => (string)e["class"] == "FamilyInstance")["category"]);
-            Assert.Equal(new[] { 133 }, r.Changed.Select(e => (int)e["id"]));
+            // Each riser's foot (at -500) in the B1 corridor is led square to the nearest outside wall
+            // that bounds no other room (y = 0), 300 mm beyond it, DN100, joined by an elbow.
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").OrderBy(e => (double)Line(e)[0][0]).ToList();
+            Assert.Equal(new[] { new[] { 3000.0, 1500, -500 }, new[] { 3000.0, -300, -500 } }, Line(pipes[0]).Select(Mm));
+            Assert.Equal(new[] { new[] { 4500.0, 1500, -500 }, new[] { 4500.0, -300, -500 } }, Line(pipes[1]).Select(Mm));
+            Assert.All(pipes, p => Assert.Equal(100, Math.Round((double)p["diameter"] * F)));
+            Assert.Equal(2, r.Added.Count(e => (string)e["category"] == "OST_PipeFitting"));
+            Assert.Equal(new[] { 139, 140 }, r.Changed.Select(e => (int)e["id"]).OrderBy(i => i));
         }
 
         [Theory]
-        [InlineData("FamilyInstance", "通气帽", "该模型没有找到通气帽，请检查是否存在污水立管")]
-        [InlineData("Room", "阳台", "没有找到该模型中的符合出单体的污水立管，请检查")]
-        public void NothingIsLedOutWhenTheModelLacksWhatTheRoutingNeeds(string cls, string changed, string told)
+        [InlineData("该模型没有找到通气帽，请检查是否存在污水立管")]
+        [InlineData("没有找到该模型中的符合出单体的污水立管，请检查")]
+        public void NothingIsLedOutWhenTheModelLacksWhatTheRoutingNeeds(string told)
         {
             var model = AddIn.ModelWith("p10-sewage.json", m =>
             {
-                var e = Model(m, cls, changed);
-                if (changed == "通气帽") { e.Remove(); return; }
-                // No house-typed wet room, and the riser stops 100 mm above the junction height.
-                e["name"] = "书房";
-                ((JArray)AddIn.Element(m, 133)["curve"]["line"][0])[2] = -600 / F;
+                if (told.Contains("通气帽")) { Model(m, "FamilyInstance", "通气帽").Remove(); return; }
+                // No house-typed wet room, and the risers stop 100 mm above the junction height.
+                NoWetRooms(m);
+                foreach (var id in new[] { 139, 140 }) ((JArray)AddIn.Element(m, id)["curve"]["line"][0])[2] = -600 / F;
             });
             var r = AddIn.Host.Run(model, "WaterSewageTreatmentCmdTest");
 

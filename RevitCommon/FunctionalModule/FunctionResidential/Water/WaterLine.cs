@@ -184,8 +184,16 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         /// <summary>The index of the line in the list (same end points), or -1.</summary>
         public static int GetLineIndex(Line line, List<Line> lines) => lines.FindIndex(l => ObnoRex.RevitCommon.ExpansionModule.JtCurve.IsEqual(l, line, 1e-4));
 
-        /// <summary>The stretch two collinear lines share, or null.</summary>
-        public static Line GetOverlappingLine2(this Line line1, Line line2) => ObnoRex.RevitCommon.ExpansionModule.JtLine.GetOverlappingLine(line1, line2);
+        /// <summary>
+        /// The stretch of line1 that the parallel line2 (collinear or beside it) lies against: the overlap of
+        /// line1 with line2's projection onto it; null when they are not parallel or do not overlap.
+        /// </summary>
+        public static Line GetOverlappingLine2(this Line line1, Line line2)
+        {
+            if (!ObnoRex.RevitCommon.ExpansionModule.JtLine.IsParallel(line1, line2)) return null;
+            XYZ o = line1.GetEndPoint(0), d = line1.Direction;
+            return ObnoRex.RevitCommon.ExpansionModule.JtLine.GetOverlappingLine(line1, Line.CreateBound(o + d * (line2.GetEndPoint(0) - o).DotProduct(d), o + d * (line2.GetEndPoint(1) - o).DotProduct(d)));
+        }
 
         public static bool IsIntersetLines(List<Line> lines, List<Line> others) => ObnoRex.RevitCommon.ExpansionModule.JtLine.IsIntersetLines(lines, others);
 
