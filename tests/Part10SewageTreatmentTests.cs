@@ -120,48 +120,69 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.DoesNotContain(r.Added, e => (string)e["class"] == "Pipe" || (string)e["class"] == "FamilyInstance");
         }
 
-        [Fact]
-        public void ArcSewageLeadsTheRiserOutListsTheBasementRoomsOnTheWayAndItsWindowDeletesAll()
+        /// <summary>
+        /// Runs ArcSewageTreatmentCmd as the host does: its DoWork builds the window (WPF, not loadable
+        /// here), so it stops there; then the work DoWork runs before the window, with what it hands
+        /// on: the rooms of the F2 plan and the basement plan (B1).
+        /// </summary>
+        private static (IExternalCommand cmd, Document doc, IList entities, object[] args) RunArc(string model)
         {
-            // DoWork builds the window (WPF, not loadable here): the test runs the work before it,
-            // as DoWork does, then the window's Delete.
+            Assert.NotNull(AddIn.Host);  // the host loads the add-in
             var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
             var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var doc = uiapp.OpenAndActivateDocument(AddIn.Model("p10-arcsewage.json")).Document;
+            var doc = uiapp.OpenAndActivateDocument(model).Document;
             TaskDialog.Answers.Clear();
-            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(AddIn.Host.Commands.First(c => c.EndsWith(".ArcSewageTreatmentCmd")), true));
+            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType("ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd.ArcSewageTreatmentCmd", true));
             string message = "";
             var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
             Assert.Contains("PresentationFramework", ex.Message);
-            var before = new FilteredElementCollector(doc).Select(e => e.Id.IntegerValue).ToList();
-
-            // DoWork hands on the rooms of the F2 plan and the basement plan (B1).
-            var rooms2 = new FilteredElementCollector(doc, new ElementId(115)).WherePasses(new RoomFilter()).Cast<Room>().ToList();
-            var args = new object[] { doc, rooms2, doc.GetElement(new ElementId(111)), null, null, null };
+            var rooms2 = new FilteredElementCollector(doc, new ElementId(117)).WherePasses(new RoomFilter()).Cast<Room>().ToList();
+            var args = new object[] { doc, rooms2, doc.GetElement(new ElementId(113)), null, null, null };
             var list = (IList)cmd.GetType().GetMethod("ArcSewageTreatmentMethod").Invoke(cmd, args);
+            return (cmd, doc, list, args);
+        }
+
+        [Fact]
+        public void ArcSewageLeadsTheRiserOutListsTheBasementRoomsOnTheWayAndItsWindowDeletesAll()
+        {
+            var before = new FilteredElementCollector(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())
+                .OpenAndActivateDocument(AddIn.Model("p10-arcsewage.json")).Document).Select(e => e.Id.IntegerValue).ToList();
+            var (cmd, doc, list, args) = RunArc(AddIn.Model("p10-arcsewage.json"));
             Assert.Equal("", args[3].ToString());
             var all = (List<Element>)args[5];
-
-            // The basement riser is led out of the corridor through the south wall (pipe and elbow);
-            // the F2 bathroom gets its DN110 riser (in the pump room's footprint).
-            var pipes = all.OfType<Pipe>().ToList();
-            Assert.Equal(2, pipes.Count);
-            var outPipe = (Line)((LocationCurve)pipes.Single(p => p.LevelId.IntegerValue == 112).Location).Curve;
-            Assert.True(outPipe.GetEndPoint(1).IsAlmostEqualTo(new XYZ(3000 / F, -300 / F, -500 / F)));
-            var riser = (Line)((LocationCurve)pipes.Single(p => p.LevelId.IntegerValue == 114).Location).Curve;
-            Assert.True(riser.GetEndPoint(0).IsAlmostEqualTo(new XYZ(3700 / F, 6700 / F, 3000 / F)));
-            Assert.Equal(110, Math.Round(pipes.Single(p => p.LevelId.IntegerValue == 114).Diameter * F));
+            // The balcony riser is led out under the floor (isIn): the walls of the basement's other
+            // rooms may be crossed, so the nearer west wall (it bounds the pump room) is no exit and
+            // the pipe leaves south, 900 mm past the wall, with an elbow; the UL pipe beside it gets
+            // no follow-up. The F2 bathroom gets its DN110 riser (above the pump room).
+            var pipes = all.OfType<Pipe>().Select(p => (p, l: (Line)((LocationCurve)p.Location).Curve)).ToList();
+            Assert.Equal(3, pipes.Count);
+            Assert.Contains(pipes, p => p.l.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1000 / F, 1500 / F, -900 / F)) && p.l.GetEndPoint(1).IsAlmostEqualTo(new XYZ(1000 / F, -900 / F, -900 / F)));
+            Assert.Contains(pipes, p => p.l.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1300 / F, 1500 / F, -900 / F)) && p.l.GetEndPoint(1).IsAlmostEqualTo(new XYZ(1300 / F, -900 / F, -900 / F)));
+            var riser = pipes.Single(p => p.p.LevelId.IntegerValue == 116);
+            Assert.True(riser.l.GetEndPoint(0).IsAlmostEqualTo(new XYZ(3700 / F, 6700 / F, 3000 / F)));
+            Assert.Equal(110, Math.Round(riser.p.Diameter * F));
             Assert.Single(all.OfType<FamilyInstance>());
             // One entity: the basement rooms the new work stands in or crosses, the corridor and the
             // pump room, not the plant room.
             var entity = list.Cast<object>().Single();
             var ids = (List<ElementId>)entity.GetType().GetProperty("roomIdList").GetValue(entity);
-            Assert.Equal(new[] { 122, 123 }, ids.Select(i => i.IntegerValue).OrderBy(i => i));
+            Assert.Equal(new[] { 124, 125 }, ids.Select(i => i.IntegerValue).OrderBy(i => i));
 
             // The window's Delete removes everything the run made.
             cmd.GetType().GetMethod("Delete").Invoke(cmd, new object[] { all });
             Assert.Equal(before, new FilteredElementCollector(doc).Select(e => e.Id.IntegerValue).ToList().Where(i => before.Contains(i)).ToList());
             Assert.All(all, e => Assert.Null(doc.GetElement(e.Id)));
         }
-}
+
+        [Fact]
+        public void ArcSewageDoesNothingInABuildingWithAMezzanine()
+        {
+            var model = AddIn.ModelWith("p10-arcsewage.json", m => AddIn.Element(m, 116)["name"] = "F2夹层");
+            var (cmd, doc, list, args) = RunArc(model);
+
+            Assert.Null(list);
+            Assert.Empty((List<Element>)args[5]);
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 140));
+        }
+    }
 }
