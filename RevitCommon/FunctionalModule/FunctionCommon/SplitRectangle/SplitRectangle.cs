@@ -22,7 +22,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle
             curves.Clear();
             curves.AddRange(lines.Cast<Curve>().Cast<T>());
         }
-        /// <summary>Joins the curves of the outline that lie on one line and touch into one line each, in place.</summary>
+        /// <summary>Joins the curves of the outline that lie on one line and touch into one line each, in place; returns the list.</summary>
         public static List<Curve> HandleCurves(List<Curve> curves)
         {
             StringBuilder message = null;
