@@ -224,6 +224,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>The unit vector halfway between two directions (their normalised sum).</summary>
         public static XYZ GetEvaluateVector(this XYZ vector, XYZ other) => (vector.Normalize() + other.Normalize()).Normalize();
+        /// <summary>The point brought to the height z (0 when not given), for comparing plan positions.</summary>
+        public static XYZ UnifyZ(this XYZ point, double z = 0) => point.UniteZ(z);
     }
 }
 

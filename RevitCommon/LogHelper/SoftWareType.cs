@@ -54,5 +54,8 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType USE { get; } = new SoftWareType("USE");
 
         public static SoftWareType JT { get; } = new SoftWareType("JT");
+        public static SoftWareType RevitAR { get; } = new SoftWareType("RevitAR");
+        public static SoftWareType Casing2018 { get; } = new SoftWareType("Casing2018");
+        public static SoftWareType RevitToSketchUpProject { get; } = new SoftWareType("RevitToSketchUpProject");
     }
 }

@@ -1,0 +1,187 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
+using Example;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part10SewageTreatmentTests
+    {
+        private const double F = 304.8;
+
+        private static double[] Mm(JToken p) => p.Select(v => Math.Round((double)v * F)).ToArray();
+
+        private static JArray Line(JObject e) => (JArray)e["curve"]["line"];
+
+        private static JObject PipeFrom(RunResult r, double x, double y, double z) =>
+            r.Added.Single(e => (string)e["class"] == "Pipe" && Mm(Line(e)[0]).SequenceEqual(new[] { x, y, z }));
+
+        private static JObject Model(JObject m, string cls, string name) =>
+            ((JArray)m["elements"]).Cast<JObject>().First(e => (string)e["class"] == cls && (string)e["name"] == name);
+
+        /// <summary>The model without house-typed wet rooms on F1 (its two balconies become studies).</summary>
+        private static void NoWetRooms(JObject m)
+        {
+            Model(m, "Room", "阳台")["name"] = "书房";
+            Model(m, "Room", "生活阳台")["name"] = "书房";
+        }
+
+        [Fact]
+        public void SewageRisersOfTheBalconiesAreLedOutUnderTheFloorAndTheBalconiesDrainIntoThem()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // Only the timing dialog: no error was collected.
+            Assert.Single(r.Dialogs);
+            Assert.Contains("共用时长", r.Dialogs[0]);
+            // The first riser's foot projects inside its nearest outside wall (the 4 m one, y = 0): a
+            // DN100 pipe at -900 runs from the riser square through it, 900 mm beyond, joined by an
+            // elbow, and the riser is brought down to it.
+            var outlet = PipeFrom(r, 3000, 1500, -900);
+            Assert.Equal(new[] { 3000.0, -900, -900 }, Mm(Line(outlet)[1]));
+            Assert.Equal(100, Math.Round((double)outlet["diameter"] * F));
+            Assert.Equal(new[] { 3000.0, 1500, -900 }, Mm(Line(r.Changed.Single(e => (int)e["id"] == 139))[0]));
+            // The balcony's own UL pipe starts 300 mm along the wall, inside the balcony, and leaves
+            // parallel to it; its riser comes down from 400 mm under the floor.
+            Assert.Equal(new[] { 3300.0, -900, -900 }, Mm(Line(PipeFrom(r, 3300, 1500, -900))[1]));
+            Assert.Equal(new[] { 3300.0, 1500, -900 }, Mm(Line(PipeFrom(r, 3300, 1500, -400))[1]));
+            // The follow-up puts a floor drain in the balcony with its S-trap, tied to that riser.
+            var drain = r.Added.Single(e => (string)e["class"] == "FamilyInstance" && (string)e["name"] == "地漏");
+            Assert.Equal(new[] { 3650.0, 1500, 0 }, Mm(drain["point"]));
+            Assert.Contains(r.Added, e => (string)e["class"] == "Family" && (string)e["name"] == "180°S型存水弯");
+            Assert.Equal(new[] { 3300.0, 1500, -400 }, Mm(Line(PipeFrom(r, 3750, 1500, -400))[1]));
+
+            // The second riser's nearest outside wall is the same 4 m wall, but its foot falls beyond
+            // it: two runs at -400, from the riser and from 300 mm beside it, lead (each with a
+            // cleanout at its head) to 200 mm either side of the wall's middle, then drop to -900
+            // and leave through the wall.
+            Assert.Equal(new[] { 4500.0, 1500, -400 }, Mm(Line(r.Changed.Single(e => (int)e["id"] == 140))[0]));
+            Assert.Equal(new[] { 1800.0, 1500, -400 }, Mm(Line(PipeFrom(r, 4500, 1500, -400))[1]));
+            Assert.Equal(new[] { 2200.0, 1200, -400 }, Mm(Line(PipeFrom(r, 4500, 1200, -400))[1]));
+            Assert.Equal(new[] { 1800.0, -289, -900 }, Mm(Line(PipeFrom(r, 1800, 311, -900))[1]));
+            Assert.Equal(new[] { 2200.0, -289, -900 }, Mm(Line(PipeFrom(r, 2200, 311, -900))[1]));
+            Assert.Equal(new[] { new[] { 1500.0, 1500, -400 }, new[] { 1900.0, 1200, -400 } },
+                r.Added.Where(e => (string)e["name"] == "普通清扫口" && (string)e["class"] == "FamilyInstance").Select(e => Mm(e["point"])));
+        }
+
+        [Fact]
+        public void ASecondRunInTheSessionStillLeadsTheRiserThroughTheNearestWall()
+        {
+            // The walls already used are kept in a static list; a new run must not inherit them.
+            AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
+            var r = AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
+
+            Assert.Single(r.Dialogs);
+            Assert.Equal(new[] { 3000.0, -900, -900 }, Mm(Line(PipeFrom(r, 3000, 1500, -900))[1]));
+        }
+
+        [Fact]
+        public void WithoutHouseTypedWetRoomsOnF1TheRisersAreLedThroughTheOutsideWallsOfTheBasementCorridor()
+        {
+            var r = AddIn.Host.Run(AddIn.ModelWith("p10-sewage.json", NoWetRooms), "WaterSewageTreatmentCmdTest");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Single(r.Dialogs);
+            // Each riser's foot (at -500) in the B1 corridor is led square to the nearest outside wall
+            // that bounds no other room (y = 0), 300 mm beyond it, DN100, joined by an elbow.
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").OrderBy(e => (double)Line(e)[0][0]).ToList();
+            Assert.Equal(new[] { new[] { 3000.0, 1500, -500 }, new[] { 3000.0, -300, -500 } }, Line(pipes[0]).Select(Mm));
+            Assert.Equal(new[] { new[] { 4500.0, 1500, -500 }, new[] { 4500.0, -300, -500 } }, Line(pipes[1]).Select(Mm));
+            Assert.All(pipes, p => Assert.Equal(100, Math.Round((double)p["diameter"] * F)));
+            Assert.Equal(2, r.Added.Count(e => (string)e["category"] == "OST_PipeFitting"));
+            Assert.Equal(new[] { 139, 140 }, r.Changed.Select(e => (int)e["id"]).OrderBy(i => i));
+        }
+
+        [Theory]
+        [InlineData("该模型没有找到通气帽，请检查是否存在污水立管")]
+        [InlineData("没有找到该模型中的符合出单体的污水立管，请检查")]
+        public void NothingIsLedOutWhenTheModelLacksWhatTheRoutingNeeds(string told)
+        {
+            var model = AddIn.ModelWith("p10-sewage.json", m =>
+            {
+                if (told.Contains("通气帽")) { Model(m, "FamilyInstance", "通气帽").Remove(); return; }
+                // No house-typed wet room, and the risers stop 100 mm above the junction height.
+                NoWetRooms(m);
+                foreach (var id in new[] { 139, 140 }) ((JArray)AddIn.Element(m, id)["curve"]["line"][0])[2] = -600 / F;
+            });
+            var r = AddIn.Host.Run(model, "WaterSewageTreatmentCmdTest");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains(told));
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "Pipe" || (string)e["class"] == "FamilyInstance");
+        }
+
+        /// <summary>
+        /// Runs ArcSewageTreatmentCmd as the host does: its DoWork builds the window (WPF, not loadable
+        /// here), so it stops there; then the work DoWork runs before the window, with what it hands
+        /// on: the rooms of the F2 plan and the basement plan (B1).
+        /// </summary>
+        private static (IExternalCommand cmd, Document doc, IList entities, object[] args) RunArc(string model)
+        {
+            Assert.NotNull(AddIn.Host);  // the host loads the add-in
+            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(model).Document;
+            TaskDialog.Answers.Clear();
+            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType("ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd.ArcSewageTreatmentCmd", true));
+            string message = "";
+            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains("PresentationFramework", ex.Message);
+            var rooms2 = new FilteredElementCollector(doc, new ElementId(117)).WherePasses(new RoomFilter()).Cast<Room>().ToList();
+            var args = new object[] { doc, rooms2, doc.GetElement(new ElementId(113)), null, null, null };
+            var list = (IList)cmd.GetType().GetMethod("ArcSewageTreatmentMethod").Invoke(cmd, args);
+            return (cmd, doc, list, args);
+        }
+
+        [Fact]
+        public void ArcSewageLeadsTheRiserOutListsTheBasementRoomsOnTheWayAndItsWindowDeletesAll()
+        {
+            var before = new FilteredElementCollector(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())
+                .OpenAndActivateDocument(AddIn.Model("p10-arcsewage.json")).Document).Select(e => e.Id.IntegerValue).ToList();
+            var (cmd, doc, list, args) = RunArc(AddIn.Model("p10-arcsewage.json"));
+            Assert.Equal("", args[3].ToString());
+            var all = (List<Element>)args[5];
+            // The balcony riser is led out under the floor (isIn): the walls of the basement's other
+            // rooms may be crossed, so the nearer west wall (it bounds the pump room) is no exit and
+            // the pipe leaves south, 900 mm past the wall, with an elbow; the UL pipe beside it gets
+            // no follow-up. The F2 bathroom gets its DN110 riser (above the pump room).
+            var pipes = all.OfType<Pipe>().Select(p => (p, l: (Line)((LocationCurve)p.Location).Curve)).ToList();
+            Assert.Equal(3, pipes.Count);
+            Assert.Contains(pipes, p => p.l.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1000 / F, 1500 / F, -900 / F)) && p.l.GetEndPoint(1).IsAlmostEqualTo(new XYZ(1000 / F, -900 / F, -900 / F)));
+            Assert.Contains(pipes, p => p.l.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1300 / F, 1500 / F, -900 / F)) && p.l.GetEndPoint(1).IsAlmostEqualTo(new XYZ(1300 / F, -900 / F, -900 / F)));
+            var riser = pipes.Single(p => p.p.LevelId.IntegerValue == 116);
+            Assert.True(riser.l.GetEndPoint(0).IsAlmostEqualTo(new XYZ(3700 / F, 6700 / F, 3000 / F)));
+            Assert.Equal(110, Math.Round(riser.p.Diameter * F));
+            Assert.Single(all.OfType<FamilyInstance>());
+            // One entity: the basement rooms the new work stands in or crosses, the corridor and the
+            // pump room, not the plant room.
+            var entity = list.Cast<object>().Single();
+            var ids = (List<ElementId>)entity.GetType().GetProperty("roomIdList").GetValue(entity);
+            Assert.Equal(new[] { 124, 125 }, ids.Select(i => i.IntegerValue).OrderBy(i => i));
+
+            // The window's Delete removes everything the run made.
+            cmd.GetType().GetMethod("Delete").Invoke(cmd, new object[] { all });
+            Assert.Equal(before, new FilteredElementCollector(doc).Select(e => e.Id.IntegerValue).ToList().Where(i => before.Contains(i)).ToList());
+            Assert.All(all, e => Assert.Null(doc.GetElement(e.Id)));
+        }
+
+        [Fact]
+        public void ArcSewageDoesNothingInABuildingWithAMezzanine()
+        {
+            var model = AddIn.ModelWith("p10-arcsewage.json", m => AddIn.Element(m, 116)["name"] = "F2夹层");
+            var (cmd, doc, list, args) = RunArc(model);
+
+            Assert.Null(list);
+            Assert.Empty((List<Element>)args[5]);
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 140));
+        }
+    }
+}
