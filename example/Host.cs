@@ -50,7 +50,7 @@ namespace Example
 
         /// <summary>
         /// Runs a command (its full or short class name) on a model file. Picks: an element id
-        /// ("123") or a point in feet ("x,y,z"). Answers: the TaskDialog results to give, in order.
+        /// ("123"), a point in feet ("x,y,z"), or "|" ending one PickObjects call. Answers: the TaskDialog results to give, in order.
         /// </summary>
         public RunResult Run(string modelPath, string command, IEnumerable<string> picks = null, IEnumerable<TaskDialogResult> answers = null)
         {
@@ -60,6 +60,7 @@ namespace Example
             var uidoc = uiapp.OpenAndActivateDocument(modelPath);
             foreach (var p in picks ?? Enumerable.Empty<string>())
             {
+                if (p == "|") { uidoc.Selection.Picks.Enqueue(Autodesk.Revit.UI.Selection.Selection.EndOfPicks); continue; }
                 var parts = p.Split(',');
                 uidoc.Selection.Picks.Enqueue(parts.Length == 3 ? (object)new XYZ(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture), double.Parse(parts[2], CultureInfo.InvariantCulture)) : new ElementId(int.Parse(p)));
             }

@@ -32,21 +32,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
-        public void GsPipesRunsTheBathroomColdPipeFromItsDoorToTheShowerAndReportsTheFailedPublicRoute()
+        public void GsPipesLaysTheWholeColdRunFromTheEntryPipeThroughTheLivingRoomToTheBathroomShower()
         {
             var (doc, dialogs) = RunGsPipes("p4-gspipes.json");
             var pipes = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127).ToList();
-            // The bathroom's run: from 300 mm inside the living room, through its door (x=1200), to the shower's height on the far side,
-            // 20 mm, at the entry pipe's offset, type and system.
+            // The public route leaves the entry pipe's end (3000,1000) square across the living room to the bathroom's
+            // line (x=1200), which runs on through its door to the shower's height: 20 mm, at the entry pipe's offset,
+            // type and system. It keeps clear of the entry pipe's own line (no fold onto it) and nothing is reported.
             var lines = pipes.Select(p => ((LocationCurve)p.Location).Curve).Select(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
                 .SelectMany(q => new[] { q.X, q.Y, q.Z }).Select(v => (int)Math.Round(v * 304.8)).ToArray()).ToArray();
-            Assert.Equal(new[] { new[] { 1200, 3700, 300, 1200, 5600, 300 } }, lines);
-            var pipe = pipes.Single();
-            Assert.Equal(20, (int)Math.Round(pipe.Diameter * 304.8));
-            Assert.Equal("家用冷水", pipe.LookupParameter("系统类型").AsValueString());
-            // The public route from the entry pipe (which ends 300 mm inside the unit) to that run folds onto the entry pipe's line:
-            // the user is told the public cold route failed.
-            Assert.Equal(new[] { "提示: 公区冷水处理线失败" }, dialogs.Select(d => d.Trim()).ToArray());
+            Assert.Equal(new[] { new[] { 3000, 1000, 300, 1200, 1000, 300 }, new[] { 1200, 1000, 300, 1200, 5600, 300 } }, lines);
+            Assert.All(pipes, p => Assert.Equal(20, (int)Math.Round(p.Diameter * 304.8)));
+            Assert.All(pipes, p => Assert.Equal("家用冷水", p.LookupParameter("系统类型").AsValueString()));
+            Assert.Empty(dialogs);
+            // An elbow at each bend joins the run into one network with the entry pipe.
+            var elbows = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting).ToList();
+            Assert.Equal(new[] { "3000,1000", "1200,1000" }, elbows.Select(e => ((LocationPoint)e.Location).Point)
+                .Select(q => (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8)).OrderByDescending(x => x));
+            Assert.All(elbows, e => Assert.All(e.MEPModel.ConnectorManager.Connectors.Cast<Connector>(), c => Assert.True(c.IsConnected)));
         }
     }
 }

@@ -242,6 +242,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 var d = l.Distance(mid);
                 if (best == null || d < distance) { best = l; distance = d; }
             }
+            if (best == null) distance = double.MaxValue;
             return best;
         }
 

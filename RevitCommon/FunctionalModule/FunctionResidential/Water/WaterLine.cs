@@ -54,7 +54,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
                 double d = l.UniteZ(0).Distance(mid);
                 if (d < best) { best = d; near = l; }
             }
-            if (near != null) distance = best;
+            distance = best;
             return near;
         }
 

@@ -48,6 +48,7 @@ namespace Autodesk.Revit.UI.Selection
         {
             var picked = new List<Reference>();
             while (Picks.Count > 0 && Picks.Peek() is ElementId) picked.Add(PickObject(objectType, selectionFilter, statusPrompt));
+            if (Picks.Count > 0 && Picks.Peek() == EndOfPicks) Picks.Dequeue();
             if (picked.Count == 0) throw new OperationCanceledException("The user aborted the pick operation.");
             return picked;
         }
@@ -59,5 +60,8 @@ namespace Autodesk.Revit.UI.Selection
             if (Picks.Count == 0 || !(Picks.Peek() is XYZ)) throw new OperationCanceledException("The user aborted the pick operation.");
             return (XYZ)Picks.Dequeue();
         }
+
+        /// <summary>The host's separator in the queue: it ends one PickObjects call (the user's Finish), so the next call takes the ids after it.</summary>
+        public static readonly object EndOfPicks = "|";
     }
 }
