@@ -52,5 +52,38 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 .Select(q => (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8)).OrderByDescending(x => x));
             Assert.All(elbows, e => Assert.All(e.MEPModel.ConnectorManager.Connectors.Cast<Connector>(), c => Assert.True(c.IsConnected)));
         }
+
+        [Fact]
+        public void GSCreatePipesDrawsThePickedRoomsOutlineAndTheRouteFromThePickedPointToTheEndPipe()
+        {
+            // Rooms: the living room; "|" ends that pick, then the end pipes and the start pipes (the entry pipe both
+            // times); then the start point, on the entry pipe's line 3500 mm up the living room.
+            var r = AddIn.Host.Run(AddIn.Model("p4-gspipes.json"), "GSCreatePipesCmd",
+                new[] { "118", "|", "127", "|", "127", (3000 / 304.8) + "," + (3500 / 304.8) + ",0" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            int[] Ends(Newtonsoft.Json.Linq.JToken o) => o["curve"]["line"].SelectMany(q => q.Take(2)).Select(v => (int)Math.Round((double)v * 304.8)).ToArray();
+            var lines = r.Added.Where(o => (string)o["class"] == "DetailLine").ToList();
+            // The outline, in the line style 房间路线: the living room's five walls (the top one split at the bathroom).
+            Assert.Equal(new[] { 0, 0, 6000, 0 }, Ends(lines.First(o => (string)o["name"] == "房间路线")));
+            Assert.Equal(5, lines.Count(o => (string)o["name"] == "房间路线"));
+            // The route: straight down to where the entry pipe ends in the room.
+            Assert.Equal(new[] { new[] { 3000, 3500, 3000, 1000 } }, lines.Where(o => o["name"] == null).Select(Ends));
+        }
+
+        [Fact]
+        public void HotPipesAfterTheColdRunOfAUnitWithoutACollectorTankLaysNothingAndSaysSo()
+        {
+            // ApplyToApartmentCmd's window runs GsPipes, then HotPipes on the state GsPipes left (the window's class holds
+            // a WPF field, so Mono cannot load it: the statics are run here as its buttons run them).
+            var (doc, _) = RunGsPipes("p4-gspipes.json");
+            var shown = TaskDialog.Shown.Count;
+            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
+                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
+            type.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
+
+            Assert.Equal(3, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Count());
+            Assert.Equal(new[] { "提示: 此户型没有热水器,无热水路由" }, TaskDialog.Shown.Skip(shown).Select(d => d.Trim()).ToArray());
+        }
     }
 }

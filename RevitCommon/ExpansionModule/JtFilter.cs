@@ -27,6 +27,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                     case FilterType.JtRoomSelectionFilter: return elem is Room;
                     case FilterType.房间边界墙:
                     case FilterType.WallFilter: return elem is Wall;
+                    case FilterType.Pipes: return elem is Pipe;
                     default: return elem is CurveElement;
                 }
             }
