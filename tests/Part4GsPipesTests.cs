@@ -13,16 +13,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     public class Part4GsPipesTests
     {
         /// <summary>Runs GsPipesCmd (its DoWork sets the command's document), then the unit's cold-water routing GsPipes.</summary>
-        private static (Document doc, string[] dialogs) RunGsPipes(string model)
+        private static (Document doc, string[] dialogs) RunGsPipes(string model, params int[] roomIds)
         {
-            var r = AddIn.Host.Run(AddIn.Model(model), "GsPipesCmd", new[] { "122", "118", "119" });
+            roomIds = roomIds.Length == 0 ? new[] { 118, 119 } : roomIds;
+            var r = AddIn.Host.Run(AddIn.Model(model), "GsPipesCmd", new[] { "122" }.Concat(roomIds.Select(i => i.ToString())).ToArray());
             Assert.Equal(Result.Succeeded, r.Result);
             var doc = r.Document;
             var unit = new UnitType
             {
                 door = (FamilyInstance)doc.GetElement(new ElementId(122)),
                 level = (Level)doc.GetElement(new ElementId(103)),
-                rooms = new[] { 118, 119 }.Select(i => (Room)doc.GetElement(new ElementId(i))).ToList(),
+                rooms = roomIds.Select(i => (Room)doc.GetElement(new ElementId(i))).ToList(),
             };
             var shown = TaskDialog.Shown.Count;
             var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
@@ -84,6 +85,34 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
             Assert.Equal(3, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Count());
             Assert.Equal(new[] { "提示: 此户型没有热水器,无热水路由" }, TaskDialog.Shown.Skip(shown).Select(d => d.Trim()).ToArray());
+        }
+
+        [Fact]
+        public void WithASecondBathroomTheSecondRouteRunsSquareFromTheFirstBranchAndJoinsItThroughATee()
+        {
+            // p4-gspipes-two.json: a second bathroom (卫生间2, 3600-6000 x 4000-6400, door at x=4800) beside the first.
+            var (doc, dialogs) = RunGsPipes("p4-gspipes-two.json", 118, 119, 135);
+
+            Assert.Empty(dialogs);
+            var lines = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127)
+                .Select(p => ((LocationCurve)p.Location).Curve).Select(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
+                .SelectMany(q => new[] { q.X, q.Y }).Select(v => (int)Math.Round(v * 304.8)).ToArray()).ToArray();
+            // The second bathroom's route leaves the first bathroom's line at 300 mm inside the living room, level
+            // (not drifting by the path grid's half cell), to its own line through its door.
+            Assert.Equal(new[]
+            {
+                new[] { 3000, 1000, 1200, 1000 }, new[] { 1200, 1000, 1200, 3700 }, new[] { 1200, 3700, 4800, 3700 },
+                new[] { 1200, 3700, 1200, 5600 }, new[] { 4800, 3700, 4800, 5600 },
+            }, lines);
+            // Where the two bathroom lines meet the first one's run, which is already in two pieces: a tee joins the
+            // three (the run is not cut again); elbows at the three bends.
+            var fittings = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
+                .ToDictionary(i => { var q = ((LocationPoint)i.Location).Point; return (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8); }, i => i.Symbol.FamilyName);
+            Assert.Equal("三通", fittings["1200,3700"]);
+            Assert.Equal(new[] { "1200,1000", "3000,1000", "4800,3700" }, fittings.Where(f => f.Value == "弯头").Select(f => f.Key).OrderBy(k => k));
+            Assert.All(new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>(),
+                p => Assert.All(p.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.Origin.Y * 304.8 < 5590 && c.Origin.Y * 304.8 > -990), c => Assert.True(c.IsConnected)));
         }
     }
 }

@@ -125,6 +125,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             if (cells == null) return null;
             var last = mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r);
             var onTarget = segments.Select(s => Nearest(last, s.a, s.b)).OrderBy(p => p.DistanceTo(last)).First();
+            var square = SquareArrival(mapData, cells, start, last, segments.OrderBy(s => DistanceToSegment(last, s.a, s.b)).First());
+            if (square != null) onTarget = square;
             end = new XYZ(onTarget.X, onTarget.Y, start.Z);
             return Route(mapData, cells, start, end);
         }
@@ -334,6 +336,28 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         public static void GetPathThread(ref List<ThreadEntity.PathPointLineThread> threads)
         {
             foreach (var thread in threads) thread.Run();
+        }
+
+        /// <summary>
+        /// Where the route's last run, carried on along its line, meets the target segment (so that it arrives square,
+        /// as Route then aligns the run onto that point): the run's line is the last cell's row or column, or the start's
+        /// when the whole route is one straight run that Route keeps on the start's line. Null when the run's line does
+        /// not cross the segment.
+        /// </summary>
+        private static XYZ SquareArrival(MapDataInfo mapData, List<(int c, int r)> cells, XYZ start, XYZ last, (XYZ a, XYZ b) target)
+        {
+            if (cells.Count < 2) return null;
+            var (pc, pr) = cells[cells.Count - 2];
+            var (lc, lr) = cells[cells.Count - 1];
+            bool horizontal = pr == lr;
+            double along = horizontal ? last.Y : last.X;
+            double fromStart = horizontal ? start.Y : start.X;
+            if (cells.All(k => horizontal ? k.r == lr : k.c == lc) && Math.Abs(fromStart - along) <= mapData.Step) along = fromStart;
+            double a = horizontal ? target.a.Y : target.a.X, b = horizontal ? target.b.Y : target.b.X;
+            if (Math.Abs(b - a) < 1e-9) return null;
+            var t = (along - a) / (b - a);
+            if (t < 0 || t > 1) return null;
+            return new XYZ(target.a.X + t * (target.b.X - target.a.X), target.a.Y + t * (target.b.Y - target.a.Y), last.Z);
         }
     }
 }

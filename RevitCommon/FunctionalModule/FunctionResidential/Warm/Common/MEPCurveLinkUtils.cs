@@ -19,7 +19,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             var mainLine = main.GetCurve().GetLine();
             var branchEnd = branch.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.GetProject(mainLine).DistanceTo(c.Origin)).First();
             var point = branchEnd.Origin.GetProject(mainLine);
-            newPipe = WaterPipe.BreakPipe(document, main, point);
+            // A run already in two pieces meeting there (newPipe given) is joined as it is; else the main is cut at the point.
+            if (newPipe == null) newPipe = WaterPipe.BreakPipe(document, main, point);
             var first = main.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
             var second = newPipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
             return document.Create.NewTeeFitting(first, second, branchEnd);
