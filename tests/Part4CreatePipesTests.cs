@@ -133,5 +133,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(Risers(r), Risers(again));
             Assert.DoesNotContain(again.Changed, o => (string)o["class"] == "ProjectInfo");
         }
+
+        [Fact]
+        public void ApplyToHouseTypeCopiesTheReferenceUnitsColdRunOntoTheUnitAboveAndJoinsItToThatUnitsEntryPipe()
+        {
+            // p4-housetype.json: unit 1单元A on 1F (laid out: entry pipe 127, two pipes and two elbows to the bathroom)
+            // and on 2F (3000 above: only its entry pipe 156, through its entrance door 153).
+            var r = AddIn.Host.Run(AddIn.Model("p4-housetype.json"), "ApplyToHouseTypeCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            // The run is copied up a storey; the copy of the entry pipe is dropped and 2F's own entry pipe takes its place.
+            int[][] Lines(System.Collections.Generic.IEnumerable<JObject> pipes) => pipes.Select(o => o["curve"]["line"].SelectMany(p => p.Select(v => (int)System.Math.Round((double)v * 304.8))).ToArray()).ToArray();
+            Assert.Equal(new[] { new[] { 3000, 1000, 3300, 1200, 1000, 3300 }, new[] { 1200, 1000, 3300, 1200, 5600, 3300 } },
+                Lines(r.Added.Where(o => (string)o["class"] == "Pipe")));
+            Assert.All(r.Added.Where(o => (string)o["class"] == "Pipe"), p => Assert.Equal(137, (int)p["level"]));
+            // Two elbows: one at the bend, one joining the run to the entry pipe 156 (which is the only element changed).
+            var elbows = r.Added.Where(o => (string)o["category"] == "OST_PipeFitting").ToList();
+            Assert.Equal(2, elbows.Count);
+            Assert.Equal(new[] { 156 }, r.Changed.Select(o => (int)o["id"]));
+            Assert.Contains(elbows, e => e["connectors"].Any(c => c["links"].Any(l => (int)l[0] == 156)));
+            Assert.Empty(r.Deleted);
+        }
     }
 }

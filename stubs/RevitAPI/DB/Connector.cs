@@ -58,7 +58,10 @@ namespace Autodesk.Revit.DB
         public Domain Domain => Domain.DomainPiping;
 
         public PipeSystemType PipeSystemType =>
-            Owner is MEPCurve c ? (c.Document.GetElement(c.SystemTypeId) as PipingSystemType)?.SystemClassification ?? PipeSystemType.UndefinedSystemType : LocalSystemType;
+            Owner is MEPCurve c ? (c.Document.GetElement(c.SystemTypeId) as PipingSystemType)?.SystemClassification ?? PipeSystemType.UndefinedSystemType
+            // A fitting's end that has no system of its own is in the system of the pipe it joins, as in Revit.
+            : LocalSystemType != PipeSystemType.UndefinedSystemType ? LocalSystemType
+            : Linked().Where(l => l.Owner is MEPCurve).Select(l => l.PipeSystemType).DefaultIfEmpty(PipeSystemType.UndefinedSystemType).First();
 
         public MEPSystem MEPSystem => (Owner as MEPCurve)?.MEPSystem;
 
