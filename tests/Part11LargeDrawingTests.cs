@@ -9,7 +9,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// <summary>
     /// LargeApartmentCmd draws the drainage detail of each unit, then the water-supply detail, whose
     /// step may ask a WPF question (MessageBox): that step cannot load under Mono, so the command stops
-    /// there and the test reads the drainage detail drawn before it.
+    /// there: the first test reads the drainage detail drawn before it, the second runs the water-supply step's work.
     /// </summary>
     public class Part11LargeDrawingTests
     {
@@ -50,6 +50,60 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("1:50", title.LookupParameter("比例").AsString());
             // The grids are dimensioned in two rows: 4000 mm across (1–2) and 6000 mm up (A–B).
             Assert.Equal(new[] { 4000, 4000, 6000, 6000 }, dims.Select(d => (int)Math.Round(((Dimension)d).Value.Value * 304.8)).OrderBy(v => v));
+        }
+
+        [Fact]
+        public void AfterTheQuestionTheWaterSupplyDetailOfTheUnitIsACroppedCopyWithItsRisersGridsAndTitle()
+        {
+            // The command runs up to the water-supply step (WaterSupplyLargeDrawing.CreateLargeDrawing), whose WPF
+            // question (delete the existing 给水大样图?) cannot load under Mono. With no such view in the model the
+            // question is not asked: the step's work for the unit 1单元 on the 2F drawing plan is run here, in its order.
+            var name = AddIn.Host.Commands.First(c => c.EndsWith(".LargeApartmentCmd"));
+            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var uidoc = uiapp.OpenAndActivateDocument(AddIn.Model("p11-large.json"));
+            TaskDialog.Answers.Clear();
+            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(name, true));
+            string message = "";
+            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet())).Message);
+            var doc = uidoc.Document;
+            var step = asm.GetType("ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd.WaterSupplyLargeDrawing", true);
+            object[] Call(string method, params object[] args) { step.GetMethod(method).Invoke(null, args); return args; }
+            string Messages(object[] args) => string.Concat(args.OfType<System.Text.StringBuilder>()).Trim();
+
+            var plan = (ViewPlan)doc.GetElement(new ElementId(102));
+            var rooms = ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetRooms(doc, plan).Where(r => r.LookupParameter("单元信息").AsString() == "1单元").ToList();
+            var viewName = "标准层2F1单元给水大样图";
+            var copy = new object[] { doc, uidoc, rooms, viewName, null, null };
+            var view = (ViewPlan)step.GetMethod("CopyView").Invoke(null, copy);
+            Assert.Equal("", Messages(copy));
+            Assert.Equal("", Messages(Call("CropView", doc, rooms.Select(r => r.Id).ToList(), view, viewName, null, null)));
+            var styles = new System.Collections.Generic.Dictionary<string, GraphicsStyle>();
+            ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common.PipeUtils.VPipeHideAndCreateDiameterDetailCurve(view, doc, ref styles, "Water-V");
+            var dimensionType = ObnoRex.RevitCommon.ExpansionModule.JtDimension.DFDimensionType(doc, out _);
+            ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Arch.GridUtil.RArchGridUtil.CretateGridMark(doc, view, dimensionType,
+                new System.Collections.Generic.List<ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Arch.GridUtil.Entity.LabelingLevelType>
+                { ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Arch.GridUtil.Entity.LabelingLevelType.Grading_First, ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Arch.GridUtil.Entity.LabelingLevelType.Grading_Second }, out _);
+            var crop = view.GetCropRegionShapeManager().GetCropShape().First().ToList();
+            Assert.Equal("", Messages(Call("FigureNameAnnotation", doc, crop, view, null, null)));
+            Assert.Equal("", Messages(Call("SolarEnergyAndCasing", doc, view, null, null)));
+            Call("CreateLabel", doc, view, crop);
+            Assert.Equal("", Messages(Call("PositioningAndSize", doc, new ExternalCommandData(uiapp), rooms, view, null)));
+
+            // A 1:50 copy of the drawing plan, filed under 03给排水设计 / 02出图, made active and cropped.
+            Assert.Equal(view.Id, uidoc.ActiveView.Id);
+            Assert.Equal(viewName, view.Name);
+            Assert.Equal(50, view.Scale);
+            Assert.Equal("02出图", view.LookupParameter("视图-子").AsString());
+            Assert.True(view.CropBoxActive);
+            // The two risers as circles in a line style per system (Water-V + the system's name); the grids
+            // dimensioned in two rows; the title names the view.
+            var curves = new FilteredElementCollector(doc).OfClass(typeof(CurveElement)).Cast<DetailCurve>().Where(c => c.OwnerViewId == view.Id).ToList();
+            Assert.Equal(new[] { "Water-VJ给水", "Water-VW污水" }, curves.Where(c => c.GeometryCurve is Arc).Select(c => c.LineStyle.Name).OrderBy(n => n));
+            var dims = new FilteredElementCollector(doc).OfClass(typeof(Dimension)).Cast<Dimension>().Where(d => d.OwnerViewId == view.Id);
+            Assert.Equal(new[] { 4000, 4000, 6000, 6000 }, dims.Select(d => (int)Math.Round(d.Value.Value * 304.8)).OrderBy(v => v));
+            var title = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(i => i.OwnerViewId == view.Id);
+            Assert.Equal(viewName, title.LookupParameter("图名").AsString());
         }
     }
 }
