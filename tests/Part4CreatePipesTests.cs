@@ -155,5 +155,37 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(elbows, e => e["connectors"].Any(c => c["links"].Any(l => (int)l[0] == 156)));
             Assert.Empty(r.Deleted);
         }
+
+        [Fact]
+        public void TubeWellBranchTeesEachStoreysBranchOffTheZoneRiserWithAStopValveAndAMeterDownToTheDoorPipe()
+        {
+            // p4-tubewell-branch.json: the shaft of p4-pipewell-riser (2400 x 1000, door at x=1200 in its y=1000 wall), its
+            // zone risers J1 (1F-2F, municipal) and J2, a unit 1单元A on 1F and 2F (entrance door 所属户型 A, stored house
+            // type info for the shaft) and on each of those storeys the door pipe (x=1200, 300 above the level) out of the shaft.
+            var r = AddIn.Host.Run(AddIn.Model("p4-tubewell-branch.json"), "TubeWellBranchCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            int Mm(JToken v) => (int)System.Math.Round((double)v * 304.8);
+            string FamilyOf(JObject o) => ((FamilySymbol)r.Document.GetElement(new ElementId((int)o["type"]))).FamilyName;
+            var instances = r.Added.Where(o => (string)o["class"] == "FamilyInstance").ToList();
+            foreach (var level in new[] { 0, 3000 })
+            {
+                string[] At(string family) => instances.Where(o => FamilyOf(o) == family && Mm(o["point"][2]) == level + 700)
+                    .Select(o => Mm(o["point"][0]) + "," + Mm(o["point"][1])).OrderBy(x => x).ToArray();
+                // 700 above the storey: a tee on the J1 riser, then along the shaft's line 132 mm in from the door wall a
+                // stop valve and a water meter (no pressure-reducing valve on municipal storeys).
+                Assert.Equal(new[] { "122,878" }, At("三通"));
+                Assert.Equal(new[] { "312,868" }, At("截止阀"));
+                Assert.Equal(new[] { "552,868" }, At("水表"));
+                Assert.Empty(At("减压阀"));
+                // The branch turns down past the door (elbows) to the door pipe, which now starts on the shaft's line.
+                Assert.Equal(4, instances.Count(o => FamilyOf(o) == "弯头" && Mm(o["point"][2]) >= level + 300 && Mm(o["point"][2]) <= level + 700));
+            }
+            var doorPipes = r.Changed.Where(o => (int)o["id"] == 139 || (int)o["id"] == 140)
+                .Select(o => string.Join(",", o["curve"]["line"].SelectMany(q => q).Select(Mm))).OrderBy(x => x);
+            Assert.Equal(new[] { "1200,868,300,1200,2400,300", "1200,868,3300,1200,2400,3300" }, doorPipes);
+            Assert.All(r.Added.Where(o => (string)o["class"] == "Pipe"), p => Assert.Equal("J1区给水", r.Document.GetElement(new ElementId((int)p["system"])).Name));
+        }
     }
 }

@@ -37,7 +37,7 @@ namespace Autodesk.Revit.DB
 
         internal object Value => getter != null ? getter() : value;
 
-        public double AsDouble() => Value == null || Value is string ? 0 : Convert.ToDouble(Value, CultureInfo.InvariantCulture);
+        public double AsDouble() => Value == null || Value is string || Value is ElementId ? 0 : Convert.ToDouble(Value, CultureInfo.InvariantCulture);
         public int AsInteger() => Value == null || Value is string || Value is ElementId ? (Value as ElementId)?.IntegerValue ?? 0 : Convert.ToInt32(Value, CultureInfo.InvariantCulture);
         public string AsString() => StorageType == StorageType.String ? (string)Value : null;
         public ElementId AsElementId() => Value as ElementId ?? ElementId.InvalidElementId;
