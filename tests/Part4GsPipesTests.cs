@@ -114,5 +114,33 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.All(new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>(),
                 p => Assert.All(p.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.Origin.Y * 304.8 < 5590 && c.Origin.Y * 304.8 > -990), c => Assert.True(c.IsConnected)));
         }
+
+        [Fact]
+        public void HotPipesRunTheHotLineBesideTheColdFromTheCollectorTanksBathroomToTheOtherBathroom()
+        {
+            // p4-gspipes-hot.json: p4-gspipes-two with a collector tank (集热器水箱-立式) in the first bathroom.
+            var (doc, _) = RunGsPipes("p4-gspipes-hot.json", 118, 119, 135);
+            var shown = TaskDialog.Shown.Count;
+            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
+                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
+            type.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
+
+            Assert.Empty(TaskDialog.Shown.Skip(shown));
+            var hot = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.LookupParameter("系统类型").AsValueString() == "家用热水")
+                .Select(p => ((LocationCurve)p.Location).Curve).Select(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
+                .SelectMany(q => new[] { q.X, q.Y, q.Z }).Select(v => (int)Math.Round(v * 304.8)).ToArray()).ToArray();
+            // Each bathroom's hot line 100 mm to the left of its cold line, pulled back 150 mm more at the door; the
+            // public hot line joins them from the tank's bathroom, 150 mm short of the cold one, at the same height.
+            Assert.Equal(new[]
+            {
+                new[] { 1100, 3550, 300, 4700, 3550, 300 }, new[] { 1100, 3550, 300, 1100, 5600, 300 }, new[] { 4700, 3550, 300, 4700, 5600, 300 },
+            }, hot);
+            // Joined by elbows at its two corners.
+            var corners = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
+                .Select(i => ((LocationPoint)i.Location).Point).Select(q => (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8)).ToList();
+            Assert.Contains("1100,3550", corners);
+            Assert.Contains("4700,3550", corners);
+        }
     }
 }
