@@ -142,5 +142,29 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains("1100,3550", corners);
             Assert.Contains("4700,3550", corners);
         }
+
+        [Fact]
+        public void ARouteSegmentWithNoColdPipeAlongsideIsNotTakenForAnOverlap()
+        {
+            // publicRout shifts a segment off a cold pipe while the nearest parallel overlapping cold pipe is closer than
+            // 10 mm (a while(true) that ends only when none is): with none alongside there must be no near line and no
+            // small distance, else every segment counts as overlapping and the shifting never ends.
+            Assert.NotNull(AddIn.Host);
+            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
+                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
+            Line L(double x0, double y0, double x1, double y1) => Line.CreateBound(new XYZ(x0 / 304.8, y0 / 304.8, 0), new XYZ(x1 / 304.8, y1 / 304.8, 0));
+            var segment = L(1200, 3700, 4800, 3700);
+            var cold = new System.Collections.Generic.List<Line> { L(3000, -1000, 3000, 1000), L(0, 1000, 1000, 1000) };
+            var alongside = (System.Collections.Generic.List<Line>)type.GetMethod("GetParLines").Invoke(null, new object[] { segment, cold });
+            Assert.Empty(alongside);
+            double d = 0;
+            Assert.Null(ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetNearLineByLine(segment, alongside, ref d));
+            Assert.True(d > 10 / 304.8);
+            // A cold pipe 5 mm beside it over most of its length is one.
+            cold.Add(L(1500, 3705, 4500, 3705));
+            alongside = (System.Collections.Generic.List<Line>)type.GetMethod("GetParLines").Invoke(null, new object[] { segment, cold });
+            Assert.Equal(cold[2], ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetNearLineByLine(segment, alongside, ref d));
+            Assert.Equal(5, d * 304.8, 3);
+        }
     }
 }

@@ -185,7 +185,18 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static int GetLineIndex(Line line, List<Line> lines) => lines.FindIndex(l => ObnoRex.RevitCommon.ExpansionModule.JtCurve.IsEqual(l, line, 1e-4));
 
         /// <summary>The stretch two collinear lines share, or null.</summary>
-        public static Line GetOverlappingLine2(this Line line1, Line line2) => ObnoRex.RevitCommon.ExpansionModule.JtLine.GetOverlappingLine(line1, line2);
+        /// <summary>
+        /// The stretch of line1 that the parallel line2 covers when projected onto it (the lines need not be collinear:
+        /// callers use it for pipes side by side), or null when they are not parallel or do not overlap.
+        /// </summary>
+        public static Line GetOverlappingLine2(this Line line1, Line line2)
+        {
+            if (!line1.IsParallel(line2)) return null;
+            XYZ o = line1.GetEndPoint(0), d = line1.Direction;
+            double b0 = (line2.GetEndPoint(0) - o).DotProduct(d), b1 = (line2.GetEndPoint(1) - o).DotProduct(d);
+            double s = System.Math.Max(0, System.Math.Min(b0, b1)), e = System.Math.Min(line1.Length, System.Math.Max(b0, b1));
+            return e - s > 1e-6 ? Line.CreateBound(o + d * s, o + d * e) : null;
+        }
 
         public static bool IsIntersetLines(List<Line> lines, List<Line> others) => ObnoRex.RevitCommon.ExpansionModule.JtLine.IsIntersetLines(lines, others);
 
