@@ -166,5 +166,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(cold[2], ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetNearLineByLine(segment, alongside, ref d));
             Assert.Equal(5, d * 304.8, 3);
         }
+
+        [Fact]
+        public void ABalconyWithAWashingMachineTapGetsItsOwnRouteTeedOffTheEntryPipesEnd()
+        {
+            // p4-gspipes-balcony.json: p4-gspipes with a balcony (阳台, 6000-7500 x 0-4000) off the living room, door at
+            // (6000,2000), and a washing machine tap (洗衣机水龙头) at (7000,3850).
+            var (doc, dialogs) = RunGsPipes("p4-gspipes-balcony.json", 118, 119, 135);
+
+            Assert.Empty(dialogs);
+            var lines = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127)
+                .Select(p => ((LocationCurve)p.Location).Curve).Select(c => string.Join(",", new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
+                .SelectMany(q => new[] { q.X, q.Y }).Select(v => (int)Math.Round(v * 304.8)))).OrderBy(x => x).ToArray();
+            // The bathroom's route as before; the balcony's runs straight through its door to the tap's depth, and the
+            // public route carries the entry pipe's line on to it.
+            Assert.Equal(new[] { "1200,1000,1200,5600", "3000,1000,1200,1000", "3000,1000,3000,2000", "3000,2000,7000,2000" }, lines);
+            var fittings = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
+                .ToDictionary(i => { var q = ((LocationPoint)i.Location).Point; return (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8); }, i => i.Symbol.FamilyName);
+            Assert.Equal("三通", fittings["3000,1000"]);
+            Assert.Equal("弯头", fittings["1200,1000"]);
+            Assert.Equal("弯头", fittings["3000,2000"]);
+        }
     }
 }
