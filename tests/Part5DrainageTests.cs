@@ -164,11 +164,107 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             type.GetMethod("Jump").Invoke(cmd, null);
             type.GetMethod("SewageRiser").Invoke(cmd, null);
 
-            // Bathroom and kitchen on 2F and 3F (not 1F, at ground level): four risers, stored on their rooms.
-            var risers = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().ToList();
+            // Bathroom and kitchen on 2F and 3F (not 1F, at ground level): four risers, stored on their rooms
+            // (the model's two stacks from B1 stand below ground).
+            var risers = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => ((LocationCurve)p.Location).Curve.GetEndPoint(0).Z >= 0).ToList();
             Assert.Equal(4, risers.Count);
-            Assert.Equal(new double[] { 3000, 3000, 6000, 6000 }, risers.Select(p => System.Math.Round(((LocationCurve)p.Location).Curve.GetEndPoint(0).Z * 304.8)).OrderBy(z => z));
+            Assert.Equal(new double[] { 3300, 3300, 6600, 6600 }, risers.Select(p => System.Math.Round(((LocationCurve)p.Location).Curve.GetEndPoint(0).Z * 304.8)).OrderBy(z => z));
             Assert.All(risers, p => Assert.Equal(110, System.Math.Round(p.Diameter * 304.8)));
+        }
+            /// <summary>
+        /// The drainage window's command on p5-drainage.json with the first house type selected (2F), as the
+        /// window hands it on; then the steps named, in the order of the window's buttons.
+        /// </summary>
+        private static Document DrainageSteps(params string[] steps)
+        {
+            var name = AddIn.Host.Commands.First(c => c.EndsWith(".DrainageApplicationCmd"));
+            var asm = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(AddIn.Model("p5-drainage.json")).Document;
+            var cmd = (IExternalCommand)System.Activator.CreateInstance(asm.GetType(name, true));
+            string message = "";
+            Assert.ThrowsAny<System.Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            var type = cmd.GetType();
+            var sums = ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.UseRoomInfoUtil.GetRoomInfo(doc);
+            sums.ForEach(s => s.unitTypes = s.unitTypes.Where(u => u.level.Elevation > 0).OrderBy(u => u.floor).ToList());
+            type.GetField("trueSumUnitTypes").SetValue(cmd, sums);
+            type.GetField("sumUnitTypes").SetValue(cmd, sums);
+            type.GetField("unit").SetValue(cmd, sums[0]);
+            type.GetField("level").SetValue(cmd, sums[0].unitTypes[0].level);
+            type.GetField("unitTypeReturn").SetValue(cmd, sums[0].unitTypes[0]);
+            type.GetMethod("Jump").Invoke(cmd, null);
+            foreach (var step in steps) type.GetMethod(step).Invoke(cmd, null);
+            return doc;
+        }
+
+        private static System.Collections.Generic.List<FamilyInstance> Instances(Document doc, string name) =>
+            new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(f => f.Name == name).ToList();
+
+        private static double[] Mm(XYZ p) => new[] { p.X, p.Y, p.Z }.Select(v => System.Math.Round(v * 304.8)).ToArray();
+
+        private static double[] Mm(Pipe pipe, int end) => Mm(((LocationCurve)pipe.Location).Curve.GetEndPoint(end));
+
+        private static System.Collections.Generic.List<Pipe> PipesAt(Document doc, double zMm) =>
+            new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => Mm(p, 0)[2] == zMm && Mm(p, 1)[2] == zMm).ToList();
+
+        [Fact]
+        public void TheCleanoutAndFloorDrainButtonsPlaceThemInTheBathroomBesideTheToilet()
+        {
+            var doc = DrainageSteps("CreateAcleaningPort", "FloorDrainGeneration");
+
+            // The toilet (400, 1000) faces east: the cleanout goes 350 mm from its drain toward the south wall,
+            // the side away from the riser (1700, 2100); the floor drain 400 mm along its wall to the north.
+            var cleanout = Assert.Single(Instances(doc, "立式清扫口"));
+            Assert.Equal(new double[] { 400, 650, 3300 }, Mm(((LocationPoint)cleanout.Location).Point));
+            var drain = Assert.Single(Instances(doc, "地漏"));
+            Assert.Equal(new double[] { 400, 1400, 3300 }, Mm(((LocationPoint)drain.Location).Point));
+            Assert.Equal(75, System.Math.Round(drain.LookupParameter("出口直径").AsDouble() * 304.8));
+        }
+
+        [Fact]
+        public void TheInspectionOpeningButtonThreadsAnOpeningOntoEachStackAMetreAboveEveryStoreyButTheTop()
+        {
+            var doc = DrainageSteps("CreateCheckpointAndConnector");
+
+            var openings = Instances(doc, "立式检查口");
+            Assert.Equal(6, openings.Count);
+            // B1, 1F and 2F (3F is the top storey under the roof): -2300, 1000 and 4300 mm on both stacks.
+            foreach (var x in new double[] { 1700, 4700 })
+                Assert.Equal(new double[] { -2300, 1000, 4300 }, openings.Select(o => Mm(((LocationPoint)o.Location).Point)).Where(p => p[0] == x && p[1] == 2100).Select(p => p[2]).OrderBy(z => z));
+            // Each stack is cut into four pieces between its openings.
+            Assert.Equal(8, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).GetElementCount());
+        }
+
+        [Fact]
+        public void TheBranchButtonRunsTheBathroomAndKitchenBranchesToTheirStacks()
+        {
+            var doc = DrainageSteps("WastewaterHorizontalPipe");
+
+            // The bathroom's branches: dn100, 400 mm under the floor (3300 mm), meeting at its stack.
+            var bath = PipesAt(doc, 2900);
+            Assert.Equal(2, bath.Count);
+            Assert.All(bath, p => Assert.Equal(100, System.Math.Round(p.Diameter * 304.8)));
+            Assert.All(bath, p => Assert.Equal(new double[] { 1700, 2100, 2900 }, Mm(p, 1)));
+            // The kitchen's: dn75 from the sink (3500, 300) to its stack, 150 mm above the floor.
+            var kitchen = Assert.Single(PipesAt(doc, 3450));
+            Assert.Equal(75, System.Math.Round(kitchen.Diameter * 304.8));
+            Assert.Equal(new double[] { 3500, 300, 3450 }, Mm(kitchen, 0));
+            Assert.Equal(new double[] { 4700, 2100, 3450 }, Mm(kitchen, 1));
+        }
+
+        [Fact]
+        public void TheFixtureAndStackButtonsTieTheToiletIntoItsBranchAndTheKitchenBranchIntoItsStack()
+        {
+            var doc = DrainageSteps("WastewaterHorizontalPipe", "ComponentConnection", "HorizontalRiserConnection");
+
+            // The toilet's drain drops 120 mm, turns through an elbow and joins the bathroom branch in a tee.
+            var elbow = Assert.Single(Instances(doc, "弯头"));
+            Assert.Equal(new double[] { 400, 1000, 3180 }, Mm(((LocationPoint)elbow.Location).Point));
+            var tees = Instances(doc, "三通").Select(t => Mm(((LocationPoint)t.Location).Point)).ToList();
+            Assert.Contains(new double[] { 400, 2100, 2900 }, tees);
+            // The kitchen branch meets its stack in a tee, which cuts the stack there.
+            Assert.Contains(new double[] { 4700, 2100, 3450 }, tees);
+            Assert.Equal(3450, Mm((Pipe)doc.GetElement(new ElementId(120)), 1)[2]);
         }
     }
 }

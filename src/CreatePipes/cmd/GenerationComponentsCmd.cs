@@ -193,7 +193,6 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                 }
                                                 else
                                                 {
-                                                    insertionPoint = JtXYZ.UniteZ(insertionPoint, JtUnitConversion.MmToFoot(1000));
                                                     //立式检查口的创建
                                                     FamilyInstance floorDrain = WaterFamilyInstance.CreateInstance(Doc, insertionPoint, newFamilySymbol,
                                                         level3,-1);
