@@ -172,15 +172,15 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.All(risers, p => Assert.Equal(110, System.Math.Round(p.Diameter * 304.8)));
         }
             /// <summary>
-        /// The drainage window's command on p5-drainage.json with the first house type selected (2F), as the
+        /// The drainage window's command on a model with the first house type selected (2F), as the
         /// window hands it on; then the steps named, in the order of the window's buttons.
         /// </summary>
-        private static Document DrainageSteps(params string[] steps)
+        private static Document DrainageSteps(string model, params string[] steps)
         {
             var name = AddIn.Host.Commands.First(c => c.EndsWith(".DrainageApplicationCmd"));
             var asm = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
             var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var doc = uiapp.OpenAndActivateDocument(AddIn.Model("p5-drainage.json")).Document;
+            var doc = uiapp.OpenAndActivateDocument(model).Document;
             var cmd = (IExternalCommand)System.Activator.CreateInstance(asm.GetType(name, true));
             string message = "";
             Assert.ThrowsAny<System.Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
@@ -210,7 +210,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheCleanoutAndFloorDrainButtonsPlaceThemInTheBathroomBesideTheToilet()
         {
-            var doc = DrainageSteps("CreateAcleaningPort", "FloorDrainGeneration");
+            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "CreateAcleaningPort", "FloorDrainGeneration");
 
             // The toilet (400, 1000) faces east: the cleanout goes 350 mm from its drain toward the south wall,
             // the side away from the riser (1700, 2100); the floor drain 400 mm along its wall to the north.
@@ -224,7 +224,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheInspectionOpeningButtonThreadsAnOpeningOntoEachStackAMetreAboveEveryStoreyButTheTop()
         {
-            var doc = DrainageSteps("CreateCheckpointAndConnector");
+            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "CreateCheckpointAndConnector");
 
             var openings = Instances(doc, "立式检查口");
             Assert.Equal(6, openings.Count);
@@ -238,7 +238,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheBranchButtonRunsTheBathroomAndKitchenBranchesToTheirStacks()
         {
-            var doc = DrainageSteps("WastewaterHorizontalPipe");
+            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "WastewaterHorizontalPipe");
 
             // The bathroom's branches: dn100, 400 mm under the floor (3300 mm), meeting at its stack.
             var bath = PipesAt(doc, 2900);
@@ -255,7 +255,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheFixtureAndStackButtonsTieTheToiletIntoItsBranchAndTheKitchenBranchIntoItsStack()
         {
-            var doc = DrainageSteps("WastewaterHorizontalPipe", "ComponentConnection", "HorizontalRiserConnection");
+            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "WastewaterHorizontalPipe", "ComponentConnection", "HorizontalRiserConnection");
 
             // The toilet's drain drops 120 mm, turns through an elbow and joins the bathroom branch in a tee.
             var elbow = Assert.Single(Instances(doc, "弯头"));
@@ -264,7 +264,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(new double[] { 400, 2100, 2900 }, tees);
             // The kitchen branch meets its stack in a tee, which cuts the stack there.
             Assert.Contains(new double[] { 4700, 2100, 3450 }, tees);
-            Assert.Equal(3450, Mm((Pipe)doc.GetElement(new ElementId(120)), 1)[2]);
+            var stack = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Single(p => Mm(p, 0).SequenceEqual(new double[] { 4700, 2100, -3300 }));
+            Assert.Equal(3450, Mm(stack, 1)[2]);
+        }
+
+        [Fact]
+        public void TheDiameterButtonTagsTheKitchenBranchOnTheDrawingPlanOnceTheStepsBeforeHaveRun()
+        {
+            // A house type with no stacks yet: the riser button draws them a storey high, the branch sits on the riser.
+            var model = AddIn.ModelWith("p5-drainage.json", m =>
+            {
+                ((JArray)m["elements"]).Where(e => (string)e["class"] == "Pipe").ToList().ForEach(e => e.Remove());
+                foreach (var e in m["elements"]) ((JObject)e).Remove("storage");
+            });
+            var doc = DrainageSteps(model, "SewageRiser", "WastewaterHorizontalPipe", "ComponentConnection", "HorizontalRiserConnection", "Calculation");
+
+            var tag = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(IndependentTag)).Cast<IndependentTag>());
+            Assert.Equal("2F-给排水出图平面", doc.GetElement(tag.OwnerViewId).Name);
+            Assert.Equal("管道尺寸标记-0.8", doc.GetElement(tag.GetTypeId()).Name);
+            var branch = (Pipe)doc.GetElement(tag.TaggedLocalElementId);
+            Assert.Equal(new double[] { 3500, 300, 3450 }, Mm(branch, 0));
+            Assert.Equal(75, System.Math.Round(branch.Diameter * 304.8));
         }
     }
 }
