@@ -187,5 +187,66 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         private static double[] Segments(Dimension d) => d.NumberOfSegments == 0
             ? new[] { Math.Round(d.Value.Value * 304.8) }
             : d.Segments.Cast<DimensionSegment>().Select(g => Math.Round(g.Value.Value * 304.8)).ToArray();
+            /// <summary>What IndexLabelForm hands on: the selected kind and its text boxes.</summary>
+        private static System.Dynamic.ExpandoObject IndexForm(object selected, string mapName, string method, string page = "", string number = "")
+        {
+            dynamic Box(string text) { dynamic b = new System.Dynamic.ExpandoObject(); b.Text = text; return b; }
+            dynamic form = new System.Dynamic.ExpandoObject();
+            dynamic list = new System.Dynamic.ExpandoObject();
+            list.SelectedItem = selected;
+            form.listview = list;
+            form.Txt_MapName = Box(mapName);
+            form.Txt_MethodName = Box(method);
+            form.Txt_Page = Box(page);
+            form.Txt_MapNum = Box(number);
+            form.MapPractice = Box("");
+            return form;
+        }
+
+        [Fact]
+        public void IndexLeaderLabelsEachWaterMeterNotYetLabelledWithItsAtlasIndexAtThePickedPoint()
+        {
+            var (cmd, uidoc) = Start("p8-index.json", "IndexLeaderLabel");
+            var doc = uidoc.Document;
+            // DoWork loads the two families and lists the kinds found in the view before the window.
+            Call(cmd, "LoadFamily", new System.Collections.Generic.List<string> { "引线族", "索引族" });
+            var args = new object[] { uidoc.ActiveView, null };
+            var kinds = (System.Collections.IList)Call(cmd, "DataInput", args);
+            var meters = Assert.Single(kinds.Cast<object>());
+            Assert.Equal(2, ((System.Collections.IList)meters.GetType().GetField("elements").GetValue(meters)).Count);
+
+            // The window's automatic button with the meters selected; the leader ends 2 m to the right of meter 201.
+            Set(cmd, "indexLabelForm", IndexForm(meters, "水表", "水表安装", "12", "05S502"));
+            uidoc.Selection.Picks.Enqueue(new XYZ(3000, 1000, 0) / 304.8);
+            Call(cmd, "AutomaticLabeling");
+
+            // Meter 202 was labelled before: only 201 gets an index symbol, and is marked.
+            var symbol = All<AnnotationSymbol>(doc).Single();
+            Assert.Equal("索引族", symbol.Symbol.FamilyName);
+            Assert.Equal(new[] { "水表", "水表安装", "12", "05S502", "201" }, new[] { "X", "Y", "图集页码", "图集编号", "索引引线标记" }.Select(n => symbol.LookupParameter(n).AsString()));
+            Assert.Equal(2000 / 100.0, Math.Round(symbol.LookupParameter("L1").AsDouble() * 304.8, 6));
+            Assert.Equal(1, doc.GetElement(new ElementId(201)).LookupParameter("索引引线标注").AsInteger());
+        }
+
+        [Fact]
+        public void IndexLeaderFreeLeaderTakesTwoPicksAndMarksNoElement()
+        {
+            var (cmd, uidoc) = Start("p8-index.json", "IndexLeaderLabel");
+            Call(cmd, "LoadFamily", new System.Collections.Generic.List<string> { "引线族", "索引族" });
+            var meters = ((System.Collections.IList)Call(cmd, "DataInput", uidoc.ActiveView, null))[0];
+            Set(cmd, "indexLeaderEntity", meters);
+            Set(cmd, "instructions", "引线族");
+            Set(cmd, "indexLabelForm", IndexForm(meters, "DN20", "水表"));
+            uidoc.Selection.Picks.Enqueue(new XYZ(1000, 1000, 0) / 304.8);
+            uidoc.Selection.Picks.Enqueue(new XYZ(1000, 2500, 0) / 304.8);
+            Call(cmd, "FreeAnnotation");
+
+            var symbol = All<AnnotationSymbol>(uidoc.Document).Single();
+            Assert.Equal("引线族", symbol.Symbol.FamilyName);
+            Assert.Equal(new[] { "DN20", "水表", "" }, new[] { "X", "Y", "索引引线标记" }.Select(n => symbol.LookupParameter(n).AsString()));
+            // The leader rises from the first pick to the second: 90° from the horizontal.
+            Assert.Equal(Math.PI / 2, symbol.LookupParameter("角度").AsDouble(), 6);
+            Assert.Equal(0, uidoc.Document.GetElement(new ElementId(201)).LookupParameter("索引引线标注").AsInteger());
+        }
     }
 }

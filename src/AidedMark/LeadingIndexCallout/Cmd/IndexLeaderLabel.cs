@@ -40,7 +40,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.LeadingIndexCallout.Cmd
         /// <summary>
         /// 索引标注窗体
         /// </summary>
-        private IndexLabelForm indexLabelForm;
+        private dynamic indexLabelForm; // dynamic: a field of a WPF type keeps the command from loading outside Revit
         /// <summary>
         /// 标注说明
         /// </summary>
