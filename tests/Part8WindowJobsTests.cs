@@ -248,5 +248,90 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(Math.PI / 2, symbol.LookupParameter("角度").AsDouble(), 6);
             Assert.Equal(0, uidoc.Document.GetElement(new ElementId(201)).LookupParameter("索引引线标注").AsInteger());
         }
+            private static double[] Mm(XYZ p) => new[] { p.X, p.Y, p.Z }.Select(v => Math.Round(v * 304.8)).ToArray();
+
+        [Fact]
+        public void TubeWellFlowArrowsPointTheReturnBranchToItsRiserAndTheSupplyBranchAway()
+        {
+            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            Call(cmd, "LoadFamily");
+            // The main window's flow button, in the section: the low-zone risers stand left of their branches.
+            Call(cmd, "FlowDirection");
+
+            var arrows = All<AnnotationSymbol>(uidoc.Document).ToDictionary(a => a.Name, a => Mm(((LocationPoint)a.Location).Point));
+            // Return branch (z 800, middle at 1150): a left arrow 60 mm right of its middle; supply (z 1000, middle
+            // at 1000): a right arrow 20 mm left of it; both 20 mm above the pipe.
+            Assert.Equal(new double[] { 1210, 0, 820 }, arrows["DF-左箭头"]);
+            Assert.Equal(new double[] { 980, 0, 1020 }, arrows["DF-右箭头"]);
+        }
+
+        [Fact]
+        public void TubeWellSleeveAndValveLeadersCarryTheWindowsTexts()
+        {
+            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var doc = uidoc.Document;
+            // The sleeve button with the texts the main window hands on: a leader from the sleeve on the supply riser.
+            Set(cmd, "casingTextUp", "DN50刚性防水套管");
+            Set(cmd, "casingTextDown", "详见05S502");
+            Call(cmd, "CasingLabel");
+            var sleeve = All<Group>(doc).Single().GetMemberIds().Select(doc.GetElement).ToList();
+            var lines = sleeve.OfType<DetailLine>().Select(l => l.GeometryCurve).ToList();
+            Assert.Equal(new double[] { 1500, 0, -150 }, Mm(lines[0].GetEndPoint(0)));
+            // 300 mm across and 500 mm up, then 35 mm a character of the upper text.
+            Assert.Equal(new double[] { 1800, 0, 350 }, Mm(lines[1].GetEndPoint(0)));
+            Assert.Equal(new double[] { 2150, 0, 350 }, Mm(lines[1].GetEndPoint(1)));
+            Assert.Equal(new[] { "DN50刚性防水套管", "详见05S502" }, sleeve.OfType<TextNote>().Select(t => t.Text));
+
+            // The valve leader window with 截止阀 checked: its name and size (from its connector) above the leader.
+            Set(cmd, "valueNames", new System.Collections.Generic.List<string> { "截止阀" });
+            Call(cmd, "CollectValveName");
+            var valve = All<Group>(doc).Last().GetMemberIds().Select(doc.GetElement).ToList();
+            Assert.Equal(new[] { "截止阀", "DN50" }, valve.OfType<TextNote>().Select(t => t.Text));
+            Assert.Equal(1450, Mm(valve.OfType<DetailLine>().First().GeometryCurve.GetEndPoint(1))[2]);
+        }
+
+        [Fact]
+        public void TubeWellPositioningDimensionsTheBranchesToTheSlabInTheSectionAndTheRisersToTheWallsInThePlan()
+        {
+            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var doc = uidoc.Document;
+            // "套管上放置" in the section: the two branch heights and the slab, on a line 250 mm right of the supply riser.
+            Set(cmd, "isok", false);
+            Call(cmd, "Positioning");
+            var section = All<Dimension>(doc).Single();
+            Assert.Equal(new[] { 203, 204 }, section.References.Cast<Reference>().Take(2).Select(r => r.ElementId.IntegerValue));
+            Assert.Equal(200, Math.Round(section.Segments.get_Item(0).Value.Value * 304.8));
+            Assert.Equal(1750, Mm(((Line)section.Curve).GetEndPoint(0))[0]);
+
+            // "进户管上放置" in the shaft's plan, on the picked south wall: the risers above DN32 and the far wall's faces.
+            uidoc.ActiveView = (View)doc.GetElement(new ElementId(150));
+            uidoc.Selection.Picks.Enqueue(new ElementId(160));
+            Set(cmd, "isok", true);
+            Call(cmd, "Positioning");
+            var plan = All<Dimension>(doc).Single(d => d.OwnerViewId.IntegerValue == 150);
+            Assert.Equal(new[] { 201, 205, 161, 161 }, plan.References.Cast<Reference>().Select(r => r.ElementId.IntegerValue));
+            // The line lies on the wall's inner face (half its 200 mm inward).
+            Assert.Equal(-500, Mm(((Line)plan.Curve).GetEndPoint(0))[1]);
+            Assert.Equal(new double[] { 1500, 400, 200 }, Enumerable.Range(0, 3).Select(i => Math.Round(plan.Segments.get_Item(i).Value.Value * 304.8)));
+        }
+
+        [Fact]
+        public void TubeWellTitleGoesUnderTheShaftInItsDetailPlanWithTheNotes()
+        {
+            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var doc = uidoc.Document;
+            uidoc.ActiveView = (View)doc.GetElement(new ElementId(150));
+            // The title window's values.
+            Set(cmd, "viewName", "管井详图");
+            Set(cmd, "tb_ann", new System.Collections.Generic.List<string> { "管道穿楼板处设套管", "阀门距地1.2m" });
+            Call(cmd, "ImageLabel");
+
+            var title = All<AnnotationSymbol>(doc).Single();
+            Assert.Equal("DF-图名标注", title.Symbol.FamilyName);
+            // 1.5 ft under the middle of the shaft's south side (y -600).
+            Assert.Equal(new double[] { 1000, -1057, 0 }, Mm(((LocationPoint)title.Location).Point));
+            Assert.Equal(new[] { "管井详图", "1:20" }, new[] { "图名", "比例" }.Select(n => title.LookupParameter(n).AsString()));
+            Assert.Equal(new[] { "注：", "管道穿楼板处设套管", "阀门距地1.2m" }, All<TextNote>(doc).Select(t => t.Text));
+        }
     }
 }

@@ -215,11 +215,14 @@ namespace Autodesk.Revit.DB
         /// </summary>
         protected internal virtual IEnumerable<GeometryObject> GetGeometry(Options options)
         {
-            if (Location is LocationCurve lc) yield return lc.Curve;
+            // With references computed (as Revit gives them), the curve is a copy that refers to the element.
+            if (Location is LocationCurve lc) yield return options != null && options.ComputeReferences ? WithReference(lc.Curve.Clone(), this) : lc.Curve;
             if (this is CurveElement) yield break;
             var box = GetBox();
             if (box != null) yield return Solid.Box(box.Min, box.Max, this);
         }
+
+        private static Curve WithReference(Curve curve, Element element) { curve.Reference = new Reference(element); return curve; }
 
         /// <summary>Whether the element can be hidden in a view (what the view shows, but views and types).</summary>
         public bool CanBeHidden(View view) => !(this is View) && !(this is ElementType);

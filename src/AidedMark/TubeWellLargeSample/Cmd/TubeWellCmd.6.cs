@@ -118,7 +118,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                     // any pipe elevation.
                     XYZ referencePoint1 = JtXYZ.GetExtendPoint(referencePipe1CenterPoint, new XYZ(0, 0, 1), 50);
                     XYZ referencePoint2 = JtXYZ.GetExtendPoint(referencePipe1CenterPoint, new XYZ(0, 0, -1), 50);
-                    Line referenceLine1 = Line.CreateBound(referencePoint1, referencePoint2);
+                    Line referenceLine1 = Line.CreateBound(referencePoint2, referencePoint1);
                     translationLine1 = DirLine(translationLine1);
                     translationLine2 = DirLine(translationLine2);
                     referenceLine1 = DirLine(referenceLine1);
@@ -174,7 +174,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                     XYZ referencePipe2CenterPoint = JtCurve.GetEvaluate(JtCurve.GetLine(JtElement.GetCurve(referencePipe2)));
                     XYZ referencePoint1 = JtXYZ.GetExtendPoint(referencePipe2CenterPoint, new XYZ(0, 0, 1), 50);
                     XYZ referencePoint2 = JtXYZ.GetExtendPoint(referencePipe2CenterPoint, new XYZ(0, 0, -1), 50);
-                    Line referenceLine2 = Line.CreateBound(referencePoint1, referencePoint2);
+                    Line referenceLine2 = Line.CreateBound(referencePoint2, referencePoint1);
                     translationLine1 = DirLine(translationLine1);
                     translationLine2 = DirLine(translationLine2);
                     referenceLine2 = DirLine(referenceLine2);
