@@ -77,5 +77,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(2, mm.Count(d => d.SequenceEqual(new[] { 9200.0 })));
             Assert.Equal(2, mm.Count(d => d.SequenceEqual(new[] { 100.0, 9000, 100 })));
         }
+            [Fact]
+        public void RiserMarkNamesTheStackUnderItsVentCapOnEveryPlanAndLabelsTheCap()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p8-risers.json"), "RiserMarkMain");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            // The stack the cap stands on (two storeys) is numbered after its system and named on both plans.
+            Assert.All(r.Changed.Where(e => (string)e["class"] == "Pipe"), p => Assert.Equal("W污水L1", (string)p["parameters"]["管道名称"]));
+            var notes = r.Added.Where(e => (string)e["class"] == "TextNote").ToList();
+            Assert.Equal(new[] { "W污水L1", "W污水L1", "通气帽", "引用图集" }, notes.Select(n => (string)n["text"]));
+            Assert.Equal(2, notes.Select(n => (int)n["ownerView"]).Take(2).Distinct().Count());
+            // Each name sits over a leader that leaves the riser (1000, 1000) at 45°.
+            var leader = (JArray)r.Added.First(e => (string)e["class"] == "DetailLine")["curve"]["line"];
+            Assert.Equal(new double[] { 1000, 1000, 1431, 1431 }, leader.SelectMany(p => new[] { (double)p[0], (double)p[1] }).Select(v => System.Math.Round(v * 304.8)));
+        }
     }
 }

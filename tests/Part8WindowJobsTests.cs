@@ -333,5 +333,24 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "管井详图", "1:20" }, new[] { "图名", "比例" }.Select(n => title.LookupParameter(n).AsString()));
             Assert.Equal(new[] { "注：", "管道穿楼板处设套管", "阀门距地1.2m" }, All<TextNote>(doc).Select(t => t.Text));
         }
+            [Fact]
+        public void SystemAnnotationWritesTheSystemAbbreviationAlongThePickedRunAtTheWindowsSpacing()
+        {
+            var (cmd, uidoc) = Start("p8-system.json", "SystemAnnotation");
+            // The window's confirm button with a spacing of 1000 mm; then the pick of pipe 201.
+            dynamic form = new System.Dynamic.ExpandoObject();
+            dynamic size = new System.Dynamic.ExpandoObject();
+            size.Text = "1000";
+            form.size = size;
+            Set(cmd, "systemAnnotation", (object)form);
+            uidoc.Selection.Picks.Enqueue(new ElementId(201));
+            Call(cmd, "Label");
+
+            // "J1" every 1000 mm along 201 and on along 202, which it feeds, but not on the sewage pipe; each
+            // text is centred on the pipe (half its 150 mm height above the point).
+            var notes = All<TextNote>(uidoc.Document);
+            Assert.All(notes, t => Assert.Equal("J1", t.Text));
+            Assert.Equal(new[] { "1000,75", "2000,75", "3000,1075" }, notes.Select(t => Math.Round(t.Coord.X * 304.8) + "," + Math.Round(t.Coord.Y * 304.8)).OrderBy(k => k));
+        }
     }
 }

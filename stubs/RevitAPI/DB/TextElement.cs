@@ -24,7 +24,18 @@ namespace Autodesk.Revit.DB
         public TextElementType Symbol => Document.GetElement(TypeId) as TextElementType;
         public TextNoteType TextNoteType => Document.GetElement(TypeId) as TextNoteType;
 
-        protected internal override BoundingBoxXYZ GetBox() => new BoundingBoxXYZ { Min = Coord, Max = Coord };
+        /// <summary>
+        /// In a plan, the text's extent: from its point (top left, top centre or top right as aligned) one text
+        /// height (its type's size at the view's scale) down and that width for each character across; elsewhere its point.
+        /// </summary>
+        protected internal override BoundingBoxXYZ GetBox()
+        {
+            var view = Document?.GetElement(OwnerViewId) as ViewPlan;
+            if (view == null || TextNoteType == null) return new BoundingBoxXYZ { Min = Coord, Max = Coord };
+            double h = TextNoteType.TextSize * view.Scale, w = h * text.Length;
+            double left = align == HorizontalTextAlignment.Center ? -w / 2 : align == HorizontalTextAlignment.Right ? -w : 0;
+            return new BoundingBoxXYZ { Min = Coord + new XYZ(left, -h, 0), Max = Coord + new XYZ(left + w, 0, 0) };
+        }
 
         protected internal override void Read(JObject o) { base.Read(o); text = (string)o["text"] ?? ""; align = ModelJson.Enum(o["align"], HorizontalTextAlignment.Left); }
         protected internal override void Write(JObject o) { base.Write(o); o["text"] = text; if (align != HorizontalTextAlignment.Left) o["align"] = align.ToString(); }

@@ -31,7 +31,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SystemTypeLabel.Cmd
 
         private ExternalEventUtil eventLayoutFurniture;
 
-        private SystemAnnotationForm systemAnnotation;
+        private dynamic systemAnnotation; // dynamic: a field of a WPF type keeps the command from loading outside Revit
 
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
