@@ -352,5 +352,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.All(notes, t => Assert.Equal("J1", t.Text));
             Assert.Equal(new[] { "1000,75", "2000,75", "3000,1075" }, notes.Select(t => Math.Round(t.Coord.X * 304.8) + "," + Math.Round(t.Coord.Y * 304.8)).OrderBy(k => k));
         }
+            [Fact]
+        public void FireWaterTankMarksItsWaterLevelsAboveTheSlabAndNamesItsOverflow()
+        {
+            var (cmd, uidoc) = Start("p8-tank.json", "FireWaterTankCmd");
+            var doc = uidoc.Document;
+            // The window's leader button in the tank's section (it places the title first).
+            Call(cmd, "LeadLabel");
+
+            // The tank stands 500 mm above the roof slab (30 m): the levels h+2.15 ... h+2.30 are drawn across it.
+            var across = All<DetailLine>(doc).Select(l => l.GeometryCurve).Where(c => Math.Round(c.GetEndPoint(0).X * 304.8) == -2000 && Math.Round(c.GetEndPoint(1).X * 304.8) == 2000);
+            Assert.Equal(new double[] { 30850, 32150, 32200, 32250, 32300 }, across.Select(c => Math.Round(c.GetEndPoint(0).Z * 304.8)).OrderBy(z => z));
+            var texts = All<TextNote>(doc).Select(t => t.Text).ToList();
+            foreach (var t in new[] { "有效水位", "最低报警水位", "h+2.15", "正常水位", "h+2.20", "最高报警水位", "h+2.25", "溢流水位", "h+2.30", "DN100溢水管", "带防虫网" })
+                Assert.Contains(t, texts);
+            Assert.Equal(3, All<Dimension>(doc).Count());
+            var title = All<AnnotationSymbol>(doc).Single();
+            Assert.Equal(new[] { "水箱剖面示意图", "1:50" }, new[] { "图名", "比例" }.Select(n => title.LookupParameter(n).AsString()));
+        }
     }
 }
