@@ -233,6 +233,13 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 Assert.Equal(new double[] { -2300, 1000, 4300 }, openings.Select(o => Mm(((LocationPoint)o.Location).Point)).Where(p => p[0] == x && p[1] == 2100).Select(p => p[2]).OrderBy(z => z));
             // Each stack is cut into four pieces between its openings.
             Assert.Equal(8, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).GetElementCount());
+
+            // A stack shorter than 3 m gets none.
+            var shortStacks = AddIn.ModelWith("p5-drainage.json", m =>
+            {
+                foreach (var e in ((JArray)m["elements"]).Where(e => (string)e["class"] == "Pipe")) e["curve"]["line"][1][2] = (-3300 + 2900) / 304.8;
+            });
+            Assert.Empty(Instances(DrainageSteps(shortStacks, "CreateCheckpointAndConnector"), "立式检查口"));
         }
 
         [Fact]
