@@ -370,5 +370,29 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var title = All<AnnotationSymbol>(doc).Single();
             Assert.Equal(new[] { "水箱剖面示意图", "1:50" }, new[] { "图名", "比例" }.Select(n => title.LookupParameter(n).AsString()));
         }
+            [Fact]
+        public void FireElevatorMarksTheSumpLevelsAndLeadsToThePipeAndTheOpeningInTheSection()
+        {
+            var (cmd, uidoc) = Start("p8-elevator.json", "FireElevatorCmd");
+            var doc = uidoc.Document;
+            var section = uidoc.ActiveView;
+            Call(cmd, "Initialization");
+            uidoc.ActiveView = section;
+            // The window's water-level button: each pump level read from the sump, the sump bottom and the ground floor.
+            Call(cmd, "WaterLevel");
+            var levels = All<TextNote>(doc).Select(t => t.Text).ToList();
+            foreach (var t in new[] { "-6", "-5.7(停泵水位)", "-5.1(开泵水位)", "-5(报警水位)", "-4.9(双泵开启水位)", "0" })
+                Assert.Contains(t, levels);
+
+            // The leader button: the pump's rising main by its system, then the opening, at the picked point.
+            uidoc.Selection.Picks.Enqueue(new XYZ(2500, 0, -2000) / 304.8);
+            Call(cmd, "LeadLabel");
+            var leaders = All<Group>(doc).Select(g => g.GetMemberIds().Select(doc.GetElement).OfType<TextNote>().Single().Text);
+            Assert.Equal(new[] { "YF压力废水", "预留洞  300X300" }, leaders);
+
+            // The title button.
+            Call(cmd, "FigureAnnotation");
+            Assert.Equal("消防电梯集水坑剖面图", All<AnnotationSymbol>(doc).Single().LookupParameter("图名").AsString());
+        }
     }
 }
