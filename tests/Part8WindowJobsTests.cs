@@ -394,5 +394,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Call(cmd, "FigureAnnotation");
             Assert.Equal("消防电梯集水坑剖面图", All<AnnotationSymbol>(doc).Single().LookupParameter("图名").AsString());
         }
+            [Fact]
+        public void TotalValveDimensionsTheBranchToTheSlabAndTheRisersAndTitlesTheSection()
+        {
+            var (cmd, uidoc) = Start("p8-valve.json", "TotalValveCmd");
+            var doc = uidoc.Document;
+            // The window's dimension button: the branch through the valve 80 mm under the slab top, the risers 600 mm apart.
+            Call(cmd, "Dimensioning");
+            Assert.Equal(new[] { 80.0, 600 }, All<Dimension>(doc).Select(d => Math.Round(d.Value.Value * 304.8)));
+
+            // The title window hands on its name: the title goes 1500 mm under the valve.
+            Set(cmd, "viewName", "入户总阀门接管大样图");
+            Call(cmd, "PlaceTextAnnotation");
+            var title = All<AnnotationSymbol>(doc).Single();
+            Assert.Equal(new[] { "入户总阀门接管大样图", "1:10" }, new[] { "图名", "比例" }.Select(n => title.LookupParameter(n).AsString()));
+            Assert.Equal(new double[] { 300, 0, -1580 }, Mm(((LocationPoint)title.Location).Point));
+        }
     }
 }
