@@ -187,5 +187,228 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         private static double[] Segments(Dimension d) => d.NumberOfSegments == 0
             ? new[] { Math.Round(d.Value.Value * 304.8) }
             : d.Segments.Cast<DimensionSegment>().Select(g => Math.Round(g.Value.Value * 304.8)).ToArray();
+            /// <summary>What IndexLabelForm hands on: the selected kind and its text boxes.</summary>
+        private static System.Dynamic.ExpandoObject IndexForm(object selected, string mapName, string method, string page = "", string number = "")
+        {
+            dynamic Box(string text) { dynamic b = new System.Dynamic.ExpandoObject(); b.Text = text; return b; }
+            dynamic form = new System.Dynamic.ExpandoObject();
+            dynamic list = new System.Dynamic.ExpandoObject();
+            list.SelectedItem = selected;
+            form.listview = list;
+            form.Txt_MapName = Box(mapName);
+            form.Txt_MethodName = Box(method);
+            form.Txt_Page = Box(page);
+            form.Txt_MapNum = Box(number);
+            form.MapPractice = Box("");
+            return form;
+        }
+
+        [Fact]
+        public void IndexLeaderLabelsEachWaterMeterNotYetLabelledWithItsAtlasIndexAtThePickedPoint()
+        {
+            var (cmd, uidoc) = Start("p8-index.json", "IndexLeaderLabel");
+            var doc = uidoc.Document;
+            // DoWork loads the two families and lists the kinds found in the view before the window.
+            Call(cmd, "LoadFamily", new System.Collections.Generic.List<string> { "引线族", "索引族" });
+            var args = new object[] { uidoc.ActiveView, null };
+            var kinds = (System.Collections.IList)Call(cmd, "DataInput", args);
+            var meters = Assert.Single(kinds.Cast<object>());
+            Assert.Equal(2, ((System.Collections.IList)meters.GetType().GetField("elements").GetValue(meters)).Count);
+
+            // The window's automatic button with the meters selected; the leader ends 2 m to the right of meter 201.
+            Set(cmd, "indexLabelForm", IndexForm(meters, "水表", "水表安装", "12", "05S502"));
+            uidoc.Selection.Picks.Enqueue(new XYZ(3000, 1000, 0) / 304.8);
+            Call(cmd, "AutomaticLabeling");
+
+            // Meter 202 was labelled before: only 201 gets an index symbol, and is marked.
+            var symbol = All<AnnotationSymbol>(doc).Single();
+            Assert.Equal("索引族", symbol.Symbol.FamilyName);
+            Assert.Equal(new[] { "水表", "水表安装", "12", "05S502", "201" }, new[] { "X", "Y", "图集页码", "图集编号", "索引引线标记" }.Select(n => symbol.LookupParameter(n).AsString()));
+            Assert.Equal(2000 / 100.0, Math.Round(symbol.LookupParameter("L1").AsDouble() * 304.8, 6));
+            Assert.Equal(1, doc.GetElement(new ElementId(201)).LookupParameter("索引引线标注").AsInteger());
+        }
+
+        [Fact]
+        public void IndexLeaderFreeLeaderTakesTwoPicksAndMarksNoElement()
+        {
+            var (cmd, uidoc) = Start("p8-index.json", "IndexLeaderLabel");
+            Call(cmd, "LoadFamily", new System.Collections.Generic.List<string> { "引线族", "索引族" });
+            var meters = ((System.Collections.IList)Call(cmd, "DataInput", uidoc.ActiveView, null))[0];
+            Set(cmd, "indexLeaderEntity", meters);
+            Set(cmd, "instructions", "引线族");
+            Set(cmd, "indexLabelForm", IndexForm(meters, "DN20", "水表"));
+            uidoc.Selection.Picks.Enqueue(new XYZ(1000, 1000, 0) / 304.8);
+            uidoc.Selection.Picks.Enqueue(new XYZ(1000, 2500, 0) / 304.8);
+            Call(cmd, "FreeAnnotation");
+
+            var symbol = All<AnnotationSymbol>(uidoc.Document).Single();
+            Assert.Equal("引线族", symbol.Symbol.FamilyName);
+            Assert.Equal(new[] { "DN20", "水表", "" }, new[] { "X", "Y", "索引引线标记" }.Select(n => symbol.LookupParameter(n).AsString()));
+            // The leader rises from the first pick to the second: 90° from the horizontal.
+            Assert.Equal(Math.PI / 2, symbol.LookupParameter("角度").AsDouble(), 6);
+            Assert.Equal(0, uidoc.Document.GetElement(new ElementId(201)).LookupParameter("索引引线标注").AsInteger());
+        }
+            private static double[] Mm(XYZ p) => new[] { p.X, p.Y, p.Z }.Select(v => Math.Round(v * 304.8)).ToArray();
+
+        [Fact]
+        public void TubeWellFlowArrowsPointTheReturnBranchToItsRiserAndTheSupplyBranchAway()
+        {
+            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            Call(cmd, "LoadFamily");
+            // The main window's flow button, in the section: the low-zone risers stand left of their branches.
+            Call(cmd, "FlowDirection");
+
+            var arrows = All<AnnotationSymbol>(uidoc.Document).ToDictionary(a => a.Name, a => Mm(((LocationPoint)a.Location).Point));
+            // Return branch (z 800, middle at 1150): a left arrow 60 mm right of its middle; supply (z 1000, middle
+            // at 1000): a right arrow 20 mm left of it; both 20 mm above the pipe.
+            Assert.Equal(new double[] { 1210, 0, 820 }, arrows["DF-左箭头"]);
+            Assert.Equal(new double[] { 980, 0, 1020 }, arrows["DF-右箭头"]);
+        }
+
+        [Fact]
+        public void TubeWellSleeveAndValveLeadersCarryTheWindowsTexts()
+        {
+            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var doc = uidoc.Document;
+            // The sleeve button with the texts the main window hands on: a leader from the sleeve on the supply riser.
+            Set(cmd, "casingTextUp", "DN50刚性防水套管");
+            Set(cmd, "casingTextDown", "详见05S502");
+            Call(cmd, "CasingLabel");
+            var sleeve = All<Group>(doc).Single().GetMemberIds().Select(doc.GetElement).ToList();
+            var lines = sleeve.OfType<DetailLine>().Select(l => l.GeometryCurve).ToList();
+            Assert.Equal(new double[] { 1500, 0, -150 }, Mm(lines[0].GetEndPoint(0)));
+            // 300 mm across and 500 mm up, then 35 mm a character of the upper text.
+            Assert.Equal(new double[] { 1800, 0, 350 }, Mm(lines[1].GetEndPoint(0)));
+            Assert.Equal(new double[] { 2150, 0, 350 }, Mm(lines[1].GetEndPoint(1)));
+            Assert.Equal(new[] { "DN50刚性防水套管", "详见05S502" }, sleeve.OfType<TextNote>().Select(t => t.Text));
+
+            // The valve leader window with 截止阀 checked: its name and size (from its connector) above the leader.
+            Set(cmd, "valueNames", new System.Collections.Generic.List<string> { "截止阀" });
+            Call(cmd, "CollectValveName");
+            var valve = All<Group>(doc).Last().GetMemberIds().Select(doc.GetElement).ToList();
+            Assert.Equal(new[] { "截止阀", "DN50" }, valve.OfType<TextNote>().Select(t => t.Text));
+            Assert.Equal(1450, Mm(valve.OfType<DetailLine>().First().GeometryCurve.GetEndPoint(1))[2]);
+        }
+
+        [Fact]
+        public void TubeWellPositioningDimensionsTheBranchesToTheSlabInTheSectionAndTheRisersToTheWallsInThePlan()
+        {
+            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var doc = uidoc.Document;
+            // "套管上放置" in the section: the two branch heights and the slab, on a line 250 mm right of the supply riser.
+            Set(cmd, "isok", false);
+            Call(cmd, "Positioning");
+            var section = All<Dimension>(doc).Single();
+            Assert.Equal(new[] { 203, 204 }, section.References.Cast<Reference>().Take(2).Select(r => r.ElementId.IntegerValue));
+            Assert.Equal(200, Math.Round(section.Segments.get_Item(0).Value.Value * 304.8));
+            Assert.Equal(1750, Mm(((Line)section.Curve).GetEndPoint(0))[0]);
+
+            // "进户管上放置" in the shaft's plan, on the picked south wall: the risers above DN32 and the far wall's faces.
+            uidoc.ActiveView = (View)doc.GetElement(new ElementId(150));
+            uidoc.Selection.Picks.Enqueue(new ElementId(160));
+            Set(cmd, "isok", true);
+            Call(cmd, "Positioning");
+            var plan = All<Dimension>(doc).Single(d => d.OwnerViewId.IntegerValue == 150);
+            Assert.Equal(new[] { 201, 205, 161, 161 }, plan.References.Cast<Reference>().Select(r => r.ElementId.IntegerValue));
+            // The line lies on the wall's inner face (half its 200 mm inward).
+            Assert.Equal(-500, Mm(((Line)plan.Curve).GetEndPoint(0))[1]);
+            Assert.Equal(new double[] { 1500, 400, 200 }, Enumerable.Range(0, 3).Select(i => Math.Round(plan.Segments.get_Item(i).Value.Value * 304.8)));
+        }
+
+        [Fact]
+        public void TubeWellTitleGoesUnderTheShaftInItsDetailPlanWithTheNotes()
+        {
+            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var doc = uidoc.Document;
+            uidoc.ActiveView = (View)doc.GetElement(new ElementId(150));
+            // The title window's values.
+            Set(cmd, "viewName", "管井详图");
+            Set(cmd, "tb_ann", new System.Collections.Generic.List<string> { "管道穿楼板处设套管", "阀门距地1.2m" });
+            Call(cmd, "ImageLabel");
+
+            var title = All<AnnotationSymbol>(doc).Single();
+            Assert.Equal("DF-图名标注", title.Symbol.FamilyName);
+            // 1.5 ft under the middle of the shaft's south side (y -600).
+            Assert.Equal(new double[] { 1000, -1057, 0 }, Mm(((LocationPoint)title.Location).Point));
+            Assert.Equal(new[] { "管井详图", "1:20" }, new[] { "图名", "比例" }.Select(n => title.LookupParameter(n).AsString()));
+            Assert.Equal(new[] { "注：", "管道穿楼板处设套管", "阀门距地1.2m" }, All<TextNote>(doc).Select(t => t.Text));
+        }
+            [Fact]
+        public void SystemAnnotationWritesTheSystemAbbreviationAlongThePickedRunAtTheWindowsSpacing()
+        {
+            var (cmd, uidoc) = Start("p8-system.json", "SystemAnnotation");
+            // The window's confirm button with a spacing of 1000 mm; then the pick of pipe 201.
+            dynamic form = new System.Dynamic.ExpandoObject();
+            dynamic size = new System.Dynamic.ExpandoObject();
+            size.Text = "1000";
+            form.size = size;
+            Set(cmd, "systemAnnotation", (object)form);
+            uidoc.Selection.Picks.Enqueue(new ElementId(201));
+            Call(cmd, "Label");
+
+            // "J1" every 1000 mm along 201 and on along 202, which it feeds, but not on the sewage pipe; each
+            // text is centred on the pipe (half its 150 mm height above the point).
+            var notes = All<TextNote>(uidoc.Document);
+            Assert.All(notes, t => Assert.Equal("J1", t.Text));
+            Assert.Equal(new[] { "1000,75", "2000,75", "3000,1075" }, notes.Select(t => Math.Round(t.Coord.X * 304.8) + "," + Math.Round(t.Coord.Y * 304.8)).OrderBy(k => k));
+        }
+            [Fact]
+        public void FireWaterTankMarksItsWaterLevelsAboveTheSlabAndNamesItsOverflow()
+        {
+            var (cmd, uidoc) = Start("p8-tank.json", "FireWaterTankCmd");
+            var doc = uidoc.Document;
+            // The window's leader button in the tank's section (it places the title first).
+            Call(cmd, "LeadLabel");
+
+            // The tank stands 500 mm above the roof slab (30 m): the levels h+2.15 ... h+2.30 are drawn across it.
+            var across = All<DetailLine>(doc).Select(l => l.GeometryCurve).Where(c => Math.Round(c.GetEndPoint(0).X * 304.8) == -2000 && Math.Round(c.GetEndPoint(1).X * 304.8) == 2000);
+            Assert.Equal(new double[] { 30850, 32150, 32200, 32250, 32300 }, across.Select(c => Math.Round(c.GetEndPoint(0).Z * 304.8)).OrderBy(z => z));
+            var texts = All<TextNote>(doc).Select(t => t.Text).ToList();
+            foreach (var t in new[] { "有效水位", "最低报警水位", "h+2.15", "正常水位", "h+2.20", "最高报警水位", "h+2.25", "溢流水位", "h+2.30", "DN100溢水管", "带防虫网" })
+                Assert.Contains(t, texts);
+            Assert.Equal(3, All<Dimension>(doc).Count());
+            var title = All<AnnotationSymbol>(doc).Single();
+            Assert.Equal(new[] { "水箱剖面示意图", "1:50" }, new[] { "图名", "比例" }.Select(n => title.LookupParameter(n).AsString()));
+        }
+            [Fact]
+        public void FireElevatorMarksTheSumpLevelsAndLeadsToThePipeAndTheOpeningInTheSection()
+        {
+            var (cmd, uidoc) = Start("p8-elevator.json", "FireElevatorCmd");
+            var doc = uidoc.Document;
+            var section = uidoc.ActiveView;
+            Call(cmd, "Initialization");
+            uidoc.ActiveView = section;
+            // The window's water-level button: each pump level read from the sump, the sump bottom and the ground floor.
+            Call(cmd, "WaterLevel");
+            var levels = All<TextNote>(doc).Select(t => t.Text).ToList();
+            foreach (var t in new[] { "-6", "-5.7(停泵水位)", "-5.1(开泵水位)", "-5(报警水位)", "-4.9(双泵开启水位)", "0" })
+                Assert.Contains(t, levels);
+
+            // The leader button: the pump's rising main by its system, then the opening, at the picked point.
+            uidoc.Selection.Picks.Enqueue(new XYZ(2500, 0, -2000) / 304.8);
+            Call(cmd, "LeadLabel");
+            var leaders = All<Group>(doc).Select(g => g.GetMemberIds().Select(doc.GetElement).OfType<TextNote>().Single().Text);
+            Assert.Equal(new[] { "YF压力废水", "预留洞  300X300" }, leaders);
+
+            // The title button.
+            Call(cmd, "FigureAnnotation");
+            Assert.Equal("消防电梯集水坑剖面图", All<AnnotationSymbol>(doc).Single().LookupParameter("图名").AsString());
+        }
+            [Fact]
+        public void TotalValveDimensionsTheBranchToTheSlabAndTheRisersAndTitlesTheSection()
+        {
+            var (cmd, uidoc) = Start("p8-valve.json", "TotalValveCmd");
+            var doc = uidoc.Document;
+            // The window's dimension button: the branch through the valve 80 mm under the slab top, the risers 600 mm apart.
+            Call(cmd, "Dimensioning");
+            Assert.Equal(new[] { 80.0, 600 }, All<Dimension>(doc).Select(d => Math.Round(d.Value.Value * 304.8)));
+
+            // The title window hands on its name: the title goes 1500 mm under the valve.
+            Set(cmd, "viewName", "入户总阀门接管大样图");
+            Call(cmd, "PlaceTextAnnotation");
+            var title = All<AnnotationSymbol>(doc).Single();
+            Assert.Equal(new[] { "入户总阀门接管大样图", "1:10" }, new[] { "图名", "比例" }.Select(n => title.LookupParameter(n).AsString()));
+            Assert.Equal(new double[] { 300, 0, -1580 }, Mm(((LocationPoint)title.Location).Point));
+        }
     }
 }
