@@ -464,33 +464,33 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (curve is Line other) return line.GetIntersectionPoint(other);
             return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
         }
-        /// <summary>Splits the lines into groups joined end to end (as the extension JtCurve.CombinationLine).</summary>
+        /// <summary>The lines in groups of lines joined end to end (each group one chain or outline).</summary>
         public static List<List<Line>> CombinationLine(List<Line> lines) => JtCurve.CombinationLine(lines);
 
         /// <summary>UniteInsterLine(ref line, ref other), called on a line: brings the two lines to their corner.</summary>
         public static XYZ UniteInsterLine(this Line self, ref Line line, ref Line other) => UniteInsterLine(ref line, ref other);
 
         /// <summary>A copy of each line.</summary>
-        public static List<Line> CopyLines(this List<Line> lines) => lines.Select(l => (Line)l.Clone()).ToList();
+        public static List<Line> CopyLines(this List<Line> lines) => lines.Select(l => l.Copy()).ToList();
 
         /// <summary>
-        /// The narrowest clear width (feet) of the outline: the least distance between two of its
-        /// parallel sides that face each other (overlap seen square to them); 0 when no two do.
+        /// The narrowest clear width (feet) of the outline the lines make: the least distance between two parallel
+        /// lines, not on one line, that face each other (their projections overlap).
         /// </summary>
         public static double GetMinClearWidth(this List<Line> lines)
         {
-            double min = double.MaxValue;
-            foreach (var a in lines)
-                foreach (var b in lines)
+            var min = double.MaxValue;
+            for (int i = 0; i < lines.Count; i++)
+                for (int j = i + 1; j < lines.Count; j++)
                 {
-                    if (ReferenceEquals(a, b) || !a.IsParallel(b)) continue;
-                    XYZ origin = a.GetEndPoint(0), direction = a.Direction.Normalize();
-                    double b0 = (b.GetEndPoint(0) - origin).DotProduct(direction), b1 = (b.GetEndPoint(1) - origin).DotProduct(direction);
+                    Line a = lines[i], b = lines[j];
+                    if (!a.IsParallel(b) || a.IsCollinear(b)) continue;
+                    var d = a.Direction.Normalize();
+                    double b0 = (b.GetEndPoint(0) - a.GetEndPoint(0)).DotProduct(d), b1 = (b.GetEndPoint(1) - a.GetEndPoint(0)).DotProduct(d);
                     if (Math.Min(a.Length, Math.Max(b0, b1)) - Math.Max(0, Math.Min(b0, b1)) <= 1e-6) continue;
-                    double distance = ((b.GetEndPoint(0) - origin) - direction * b0).GetLength();
-                    if (distance > 1e-6) min = Math.Min(min, distance);
+                    min = Math.Min(min, a.GetDistance(b));
                 }
-            return min == double.MaxValue ? 0 : min;
+            return min;
         }
     }
 }

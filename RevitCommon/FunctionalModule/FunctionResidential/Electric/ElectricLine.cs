@@ -73,7 +73,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             result = moved.Select((l, i) => (Curve)Line.CreateBound(corners[(i + moved.Count - 1) % moved.Count], corners[i])).ToList();
         }
         /// <summary>Joins, in place, the straight curves that lie on one line and touch or overlap.</summary>
-        public static void HandleCurves(List<Curve> curves)
+        public static void HandleCurves(this List<Curve> curves)
         {
             var message = new System.Text.StringBuilder();
             curves.HandleCurves(ref message);
@@ -83,7 +83,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
         /// Puts the outline's curves in order end to end, in place, and closes it: when the last
         /// curve does not end where the first starts, a line joins them.
         /// </summary>
-        public static void GetCloseCurves(List<Curve> curves)
+        public static void GetCloseCurves(this List<Curve> curves)
         {
             if (curves == null || curves.Count < 2) return;
             curves.LineGroupSorting(null, 0.001);
