@@ -492,5 +492,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 }
             return min;
         }
+        /// <summary>Whether the two groups hold the same lines (in any order and direction).</summary>
+        public static bool IsEqual(List<Line> lines, List<Line> others) =>
+            lines.Count == others.Count && lines.All(l => others.Any(o => o.IsEqual(l))) && others.All(o => lines.Any(l => l.IsEqual(o)));
     }
 }
