@@ -41,8 +41,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // No unit was left without a place (that would be a dialog, and stop the copying).
             Assert.Equal(shown, TaskDialog.Shown.Count);
 
-            // The typical floor's hydrant goes on the front room's long free wall, at its middle
-            // (x 4500 mm), and is copied to every floor; the top one serves as the test hydrant.
+            // The typical floor's cabinet goes against the front room's outer wall (face at y 100 mm),
+            // at its middle (x 4500 mm), and is copied to every floor; the top one doubles as the test hydrant.
             var hydrants = Hydrants(doc);
             Assert.Equal(new[] { "1F", "2F", "3F" }, hydrants.Select(h => doc.GetElement(h.LevelId).Name));
             Assert.Equal(new[] { "单栓带灭火器箱组合式消防柜", "单栓带灭火器箱组合式消防柜", "消火栓兼做试验消火栓" }, hydrants.Select(h => h.Symbol.FamilyName));
