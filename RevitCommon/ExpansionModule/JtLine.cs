@@ -468,6 +468,31 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The lines in groups of lines joined end to end (each group one chain or outline).</summary>
         public static List<List<Line>> CombinationLine(List<Line> lines) => JtCurve.CombinationLine(lines);
 
+        /// <summary>UniteInsterLine(ref line, ref other), called on a line: brings the two lines to their corner.</summary>
+        public static XYZ UniteInsterLine(this Line self, ref Line line, ref Line other) => UniteInsterLine(ref line, ref other);
+
+        /// <summary>A copy of each line.</summary>
+        public static List<Line> CopyLines(this List<Line> lines) => lines.Select(l => l.Copy()).ToList();
+
+        /// <summary>
+        /// The narrowest clear width (feet) of the outline the lines make: the least distance between two parallel
+        /// lines, not on one line, that face each other (their projections overlap).
+        /// </summary>
+        public static double GetMinClearWidth(this List<Line> lines)
+        {
+            var min = double.MaxValue;
+            for (int i = 0; i < lines.Count; i++)
+                for (int j = i + 1; j < lines.Count; j++)
+                {
+                    Line a = lines[i], b = lines[j];
+                    if (!a.IsParallel(b) || a.IsCollinear(b)) continue;
+                    var d = a.Direction.Normalize();
+                    double b0 = (b.GetEndPoint(0) - a.GetEndPoint(0)).DotProduct(d), b1 = (b.GetEndPoint(1) - a.GetEndPoint(0)).DotProduct(d);
+                    if (Math.Min(a.Length, Math.Max(b0, b1)) - Math.Max(0, Math.Min(b0, b1)) <= 1e-6) continue;
+                    min = Math.Min(min, a.GetDistance(b));
+                }
+            return min;
+        }
         /// <summary>Whether the two groups hold the same lines (in any order and direction).</summary>
         public static bool IsEqual(List<Line> lines, List<Line> others) =>
             lines.Count == others.Count && lines.All(l => others.Any(o => o.IsEqual(l))) && others.All(o => lines.Any(l => l.IsEqual(o)));

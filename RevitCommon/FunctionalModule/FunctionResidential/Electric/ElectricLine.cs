@@ -88,6 +88,24 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             if (line.Length - hi > 0.001) result.Add(Line.CreateBound(o + d * hi, line.GetEndPoint(1)));
             return result;
         }
+        /// <summary>Joins, in place, the straight curves that lie on one line and touch or overlap.</summary>
+        public static void HandleCurves(this List<Curve> curves)
+        {
+            var message = new System.Text.StringBuilder();
+            curves.HandleCurves(ref message);
+        }
+
+        /// <summary>
+        /// Puts the outline's curves in order end to end, in place, and closes it: when the last
+        /// curve does not end where the first starts, a line joins them.
+        /// </summary>
+        public static void GetCloseCurves(this List<Curve> curves)
+        {
+            if (curves == null || curves.Count < 2) return;
+            curves.LineGroupSorting(null, 0.001);
+            XYZ end = curves.Last().GetEndPoint(1), start = curves.First().GetEndPoint(0);
+            if (end.DistanceTo(start) > 0.001) curves.Add(Line.CreateBound(end, start));
+        }
     }
 }
 
