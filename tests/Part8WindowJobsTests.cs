@@ -215,15 +215,15 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var meters = Assert.Single(kinds.Cast<object>());
             Assert.Equal(2, ((System.Collections.IList)meters.GetType().GetField("elements").GetValue(meters)).Count);
 
-            // The window's automatic button with the meters selected; the leader ends 2 m to the right of meter 201.
-            Set(cmd, "indexLabelForm", IndexForm(meters, "水表", "水表安装", "12", "05S502"));
+            // The window's automatic button with the meters selected and the map name edited; the leader ends 2 m to the right of meter 201.
+            Set(cmd, "indexLabelForm", IndexForm(meters, "水表大样", "水表安装", "12", "05S502"));
             uidoc.Selection.Picks.Enqueue(new XYZ(3000, 1000, 0) / 304.8);
             Call(cmd, "AutomaticLabeling");
 
             // Meter 202 was labelled before: only 201 gets an index symbol, and is marked.
             var symbol = All<AnnotationSymbol>(doc).Single();
             Assert.Equal("索引族", symbol.Symbol.FamilyName);
-            Assert.Equal(new[] { "水表", "水表安装", "12", "05S502", "201" }, new[] { "X", "Y", "图集页码", "图集编号", "索引引线标记" }.Select(n => symbol.LookupParameter(n).AsString()));
+            Assert.Equal(new[] { "水表大样", "水表安装", "12", "05S502", "201" }, new[] { "X", "Y", "图集页码", "图集编号", "索引引线标记" }.Select(n => symbol.LookupParameter(n).AsString()));
             Assert.Equal(2000 / 100.0, Math.Round(symbol.LookupParameter("L1").AsDouble() * 304.8, 6));
             Assert.Equal(1, doc.GetElement(new ElementId(201)).LookupParameter("索引引线标注").AsInteger());
         }

@@ -242,7 +242,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.LeadingIndexCallout.Cmd
                 // carry either pair.
                 if (this.instructions.Equals("索引族"))
                 {
-                    this.indexLabelForm.Txt_MapName.Text = this.indexLeaderEntity.TypeName;
+                    this.indexLabelForm.Txt_MapName.Text = this.indexLeaderEntity.MapName;
                     this.indexLabelForm.Txt_MethodName.Text = this.indexLeaderEntity.PracticeName;
                     this.indexLabelForm.Txt_Page.Text = this.indexLeaderEntity.Page;
                     this.indexLabelForm.Txt_MapNum.Text = this.indexLeaderEntity.Number;
@@ -282,7 +282,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.LeadingIndexCallout.Cmd
                 this.indexLeaderEntity = this.indexLabelForm.listview.SelectedItem as IndexLeaderEntity;
                 if (this.instructions.Equals("索引族"))
                 {
-                    this.indexLeaderEntity.TypeName = this.indexLabelForm.Txt_MapName.Text;
+                    this.indexLeaderEntity.MapName = this.indexLabelForm.Txt_MapName.Text;
                     this.indexLeaderEntity.PracticeName = this.indexLabelForm.Txt_MethodName.Text;
                     this.indexLeaderEntity.Page = this.indexLabelForm.Txt_Page.Text;
                     this.indexLeaderEntity.Number = this.indexLabelForm.Txt_MapNum.Text;
