@@ -222,7 +222,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The point moved one foot along the direction (a second point of a line that way).</summary>
         public static XYZ GetExtendPoint(this XYZ point, XYZ direction) => point.GetExtendPoint(direction, 1);
 
-        /// <summary>The unit direction half way between two directions (their bisector).</summary>
-        public static XYZ GetEvaluateVector(XYZ first, XYZ second) => (first.Normalize() + second.Normalize()).Normalize();
+        /// <summary>The unit vector halfway between two directions (their normalised sum).</summary>
+        public static XYZ GetEvaluateVector(this XYZ vector, XYZ other) => (vector.Normalize() + other.Normalize()).Normalize();
+        /// <summary>The point brought to the height z (0 when not given), for comparing plan positions.</summary>
+        public static XYZ UnifyZ(this XYZ point, double z = 0) => point.UniteZ(z);
     }
 }

@@ -55,5 +55,10 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType PrivateCloud { get; } = new SoftWareType("PrivateCloud");
         public static SoftWareType Mono { get; } = new SoftWareType("Mono");
         public static SoftWareType RevitPlugIn { get; } = new SoftWareType("RevitPlugIn");
+
+        public static SoftWareType JT { get; } = new SoftWareType("JT");
+        public static SoftWareType RevitAR { get; } = new SoftWareType("RevitAR");
+        public static SoftWareType Casing2018 { get; } = new SoftWareType("Casing2018");
+        public static SoftWareType RevitToSketchUpProject { get; } = new SoftWareType("RevitToSketchUpProject");
     }
 }

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Plumbing;
 using ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -38,6 +39,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             allElem = new List<Element>();
             errorMessage = new StringBuilder();
             userMessage = new StringBuilder();
+            barrierWall.Clear();
 
             DebugLog debug = new DebugLog("污水立管出单体", SoftWareType.Casing2018);
             // The junction height is -500 mm converted to feet, the internal length unit of Revit

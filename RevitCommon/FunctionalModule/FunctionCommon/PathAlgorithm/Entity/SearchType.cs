@@ -21,7 +21,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         SearchLine,
         Vertical,
         Esdfs,
-        JPS
+        JPS,
+        Plumbing
     }
 }
 

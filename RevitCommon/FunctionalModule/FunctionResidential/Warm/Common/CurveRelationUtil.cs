@@ -24,11 +24,18 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             return distance < 1e-9 ? null : across.Normalize();
         }
         /// <summary>
-        /// Where the two curves' lines cross, taking the first (unbound1) or the second (unbound2) as unbounded;
+        /// Where the two curves' lines cross (arcs: where the curves cross), taking the first (unbound1) or the second (unbound2) as unbounded;
         /// inPlan compares them in plan (at the first curve's height). False, with point null, when they do not cross.
         /// </summary>
         public static bool IntersectCurve(Curve curve1, Curve curve2, out XYZ point, bool unbound1, bool unbound2 = false, bool inPlan = false)
         {
+            if (!(curve1 is Line) || !(curve2 is Line))
+            {
+                // An arc (a pipe's circle) meets the other curve where the curves themselves cross.
+                var crossed = curve1.Intersect(curve2, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0;
+                point = crossed ? results[0].XYZPoint : null;
+                return crossed;
+            }
             Line a = curve1.GetLine(), b = curve2.GetLine();
             var z = a.GetEndPoint(0).Z;
             if (inPlan) b = b.UniteZ(z);
