@@ -1,6 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json.Linq;
+using ObnoRex.RevitCommon.Entity.RevitProjectInfo;
+using ObnoRex.RevitCommon.ExternalEventHelper;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon;
 using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
@@ -61,6 +67,61 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(r.Dialogs, d => d.Contains("Sequence contains no elements"));
             Assert.Empty(r.Added);
             Assert.Empty(r.Deleted);
+        }
+
+        // p6-basement.json: a 20 m x 12 m garage on B1 and B2 (one fire compartment, drawn in the area plan B1-防火分区);
+        // the typical floor's stored layout: two hydrant boxes, at the south wall (x 6000) and the north wall (x 14000).
+        private const string Basement = "p6-basement.json";
+
+        private static Type AddInType(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer").GetType(name, true);
+
+        private static string[] Hydrants(Document doc, string level) =>
+            new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_FireAlarmDevices).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(h => doc.GetElement(h.LevelId).Name == level)
+                .Select(h => h.Symbol.Name + "@" + Math.Round(((LocationPoint)h.Location).Point.X * Ft) + "," + Math.Round(((LocationPoint)h.Location).Point.Y * Ft))
+                .OrderBy(h => h).ToArray();
+
+        [Fact]
+        public void BasementTakesTheStoredLayoutOverBothBasementsAndTheWindowsConfirmStoresIt()
+        {
+            _ = AddIn.Host;
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(AddIn.Model(Basement)).Document;
+            TaskDialog.Answers.Clear();
+            var cmd = (IExternalCommand)Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.BasemenFireHydrantCmd"));
+            string message = "";
+            Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+
+            // The top basement takes the boxes where they stand on the typical floor (both on a wall of the garage);
+            // the two of them cover the whole compartment twice over, so none is added, and B2 gets cabinets there.
+            Assert.Equal(new[] { "消火栓箱@14000,11980", "消火栓箱@6000,220" }, Hydrants(doc, "B1"));
+            Assert.Equal(new[] { "700x1800x240@14000,11980", "700x1800x240@6000,220" }, Hydrants(doc, "B2"));
+            // Each is marked with its riser (a 55 mm circle at the stored riser point, on the plan of its level).
+            var risers = new FilteredElementCollector(doc).OfClass(typeof(ModelArc)).Cast<ModelArc>().Where(a => a.LineStyle.Name.StartsWith("立管-")).ToList();
+            Assert.Equal(4, risers.Count);
+            Assert.Contains(risers, a => Math.Round(((Arc)a.GeometryCurve).Center.X * Ft) == 6500 && Math.Round(((Arc)a.GeometryCurve).Center.Y * Ft) == 420);
+            Assert.All(risers, a => Assert.Equal(55, ((Arc)a.GeometryCurve).Radius * Ft, 3));
+
+            // The window's confirm (typeCmd 2): the handler runs SaveFireHydrantInfo.IsOk, which keeps the basements'
+            // layout with the stored one and removes the drawing.
+            var save = Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"));
+            save.GetType().GetField("Doc").SetValue(save, doc);
+            save.GetType().GetField("typeCmd").SetValue(save, 2);
+            ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
+            handler.RegisterEvent();
+            handler.ClearExecutedDelegate();
+            handler.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), save, "IsOk");
+            var shown = TaskDialog.Shown.Count;
+            handler.TriggerExecute();
+            ExternalEvent.RunPending(uiapp);
+
+            Assert.Contains("1: \n数据保存成功", TaskDialog.Shown.Skip(shown));
+            var stored = new List<AutoPlaceFireHydrantEntity>();
+            StoreDateInfoRepair.RevitDateGet(doc, stored);
+            Assert.Equal(new[] { "1F", "B1", "B2" }, stored.Select(e => doc.GetElement(e.LevelId).Name).OrderBy(n => n));
+            Assert.All(stored, e => Assert.Equal(2, e.XyzsAndType.Count));
+            Assert.Empty(Hydrants(doc, "B1").Concat(Hydrants(doc, "B2")));
         }
     }
 }

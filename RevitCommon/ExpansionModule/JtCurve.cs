@@ -1,4 +1,4 @@
-using System.Text;
+﻿using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -160,15 +160,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<T> MoveCurves<T>(this List<T> curves, XYZ direction, double distance) where T : Curve =>
             curves.Select(c => (T)c.MoveCurve(direction, distance)).ToList();
 
-        /// <summary>Joins, in place and in each group, collinear lines that meet or overlap (within tolerance).</summary>
+        /// <summary>
+        /// Joins, in place, the outlines (closed loops, one a group) that overlap or touch into one outline of their
+        /// union (see JtCurveBoolean.UnionGroups); collinear sides come out joined.
+        /// </summary>
         public static void MergeGroups<T>(ref List<List<T>> groups, double tolerance, StringBuilder message) where T : Curve
         {
-            for (int i = 0; i < groups.Count; i++)
-            {
-                var lines = groups[i].Select(c => c.GetLine()).ToList();
-                Merge(ref lines, tolerance);
-                groups[i] = lines.Cast<T>().ToList();
-            }
+            groups = JtCurveBoolean.UnionGroups(groups);
         }
 
         /// <summary>The lines as curves.</summary>
@@ -298,15 +296,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return System.Math.Abs(area) / 2;
         }
 
-        /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
+        /// <summary>Joins, in place, the outlines that overlap or touch into the outline of their union (as the generic form).</summary>
         public static void MergeGroups(ref System.Collections.Generic.List<System.Collections.Generic.List<Curve>> groups, double tolerance = 0.001, System.Text.StringBuilder message = null)
         {
-            for (int i = 0; i < groups.Count; i++)
-            {
-                var group = groups[i];
-                Merge(ref group, tolerance);
-                groups[i] = group;
-            }
+            groups = JtCurveBoolean.UnionGroups(groups);
         }
     
 

@@ -28,17 +28,30 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static bool IsEqual(this List<Curve> curves, List<Curve> others) =>
             curves.Count == others.Count && curves.All(c => others.Any(o => c.IsEqual(o))) && others.All(o => curves.Any(c => o.IsEqual(c)));
 
+        /// <summary>The outlines (one a group) with those that overlap or touch joined into one: the outlines of their union.</summary>
+        public static List<List<T>> UnionGroups<T>(List<List<T>> groups) where T : Curve
+        {
+            var z = groups.SelectMany(g => g).Select(c => c.GetEndPoint(0).Z).DefaultIfEmpty(0).First();
+            var subject = new Paths64();
+            foreach (var group in groups) subject.AddRange(Paths(group.Cast<Curve>().ToList()));
+            return Clipper.Union(subject, FillRule.NonZero).Select(path => Lines(path, z).Select(l => (T)(Curve)l).ToList()).Where(g => g.Count > 0).ToList();
+        }
+
         private static List<Curve> Boolean(List<Curve> subject, List<Curve> clip, ClipType clipType)
         {
             var z = subject.Concat(clip).Select(c => c.GetEndPoint(0).Z).DefaultIfEmpty(0).First();
             var solution = Clipper.BooleanOp(clipType, Paths(subject), Paths(clip), FillRule.NonZero);
-            var result = new List<Curve>();
-            foreach (var path in solution)
-                for (int i = 0; i < path.Count; i++)
-                {
-                    XYZ a = Point(path[i], z), b = Point(path[(i + 1) % path.Count], z);
-                    if (a.DistanceTo(b) > 1e-4) result.Add(Line.CreateBound(a, b));
-                }
+            return solution.SelectMany(path => Lines(path, z)).Cast<Curve>().ToList();
+        }
+
+        private static List<Line> Lines(Path64 path, double z)
+        {
+            var result = new List<Line>();
+            for (int i = 0; i < path.Count; i++)
+            {
+                XYZ a = Point(path[i], z), b = Point(path[(i + 1) % path.Count], z);
+                if (a.DistanceTo(b) > 1e-4) result.Add(Line.CreateBound(a, b));
+            }
             return result;
         }
 

@@ -1,13 +1,14 @@
-using System.Text;
+﻿using System.Text;
 
 namespace ObnoRex.RevitCommon.ExpansionModule
 {
     public static class JtString
     {
-        /// <summary>Appends a message as a line of its own (a builder's whole text is appended as is).</summary>
+        /// <summary>Appends a message as a line of its own (a builder's whole text is appended as is); an empty message adds nothing.</summary>
         public static StringBuilder AddLine(this StringBuilder builder, object message)
         {
             var text = message?.ToString() ?? "";
+            if (text.Length == 0) return builder;
             builder.Append(text);
             if (!text.EndsWith("\n")) builder.AppendLine();
             return builder;

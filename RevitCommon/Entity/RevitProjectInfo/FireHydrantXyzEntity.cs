@@ -1,4 +1,4 @@
-using Autodesk.Revit.DB;
+﻿using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
@@ -40,9 +40,10 @@ namespace ObnoRex.RevitCommon.Entity.RevitProjectInfo
         }
 
         /// <summary>The outline lines as x0, y0, z0, x1, y1, z1 each (the stored form of BoxLines).</summary>
-        public List<double[]> Lines
+        public double[][] Lines
         {
-            get => BoxLines?.Select(l => new[] { l.GetEndPoint(0).X, l.GetEndPoint(0).Y, l.GetEndPoint(0).Z, l.GetEndPoint(1).X, l.GetEndPoint(1).Y, l.GetEndPoint(1).Z }).ToList();
+            // An array (not a list): the serializer reading a list fills one it made itself after handing it to the setter, so the lines never arrived.
+            get => BoxLines?.Select(l => new[] { l.GetEndPoint(0).X, l.GetEndPoint(0).Y, l.GetEndPoint(0).Z, l.GetEndPoint(1).X, l.GetEndPoint(1).Y, l.GetEndPoint(1).Z }).ToArray();
             set => BoxLines = value?.Select(v => Line.CreateBound(new XYZ(v[0], v[1], v[2]), new XYZ(v[3], v[4], v[5]))).ToList();
         }
     }

@@ -76,6 +76,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// <returns></returns>
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
+            Action showWindow = null;
             try
             {
                 document = Doc;
@@ -407,20 +408,16 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     }
                     if (cathMessage.Length == 0)
                     {
-                        SaveFireHydrantInfo saveFireHydrantUtil = new SaveFireHydrantInfo();
+                        SaveFireHydrantInfo saveFireHydrantUtil = new SaveFireHydrantInfo() { Doc = Doc };
                         ExternalEventHandlerBase externalEvent = new ExternalEventUtil(Doc);
                         externalEvent.RegisterEvent();
-                        AutoPlaceFireHydrantForm autoPlaceFireHydrantForm = new AutoPlaceFireHydrantForm(commandData, externalEvent,
-                            saveFireHydrantUtil, isNew ? 1 : 2, this);
-                        ParentWPFOwner.SetWinOwner(autoPlaceFireHydrantForm);
-                        autoPlaceFireHydrantForm.WindowStartupLocation = WindowStartupLocation.Manual;
-                        autoPlaceFireHydrantForm.Left = 225;
-                        autoPlaceFireHydrantForm.Top = 150;
-                        autoPlaceFireHydrantForm.Show();
+                        showWindow = () => ShowForm(commandData, externalEvent, saveFireHydrantUtil, isNew);
                     }
                     // Assimilate merges all the inner transactions into a single undo step.
                     tg.Assimilate();
                 }
+                // The review window (modeless) opens once the layout is committed; its code is a method of its own, so the layout runs where WPF cannot load.
+                showWindow?.Invoke();
             }
             catch (Exception ee)
             {
@@ -429,6 +426,18 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             ExportMessage();
             // Always returns Succeeded. Failures reach the user only through ExportMessage.
             return Result.Succeeded;
+        }
+
+        /// <summary>Opens the review window (typeCmd 2 for the basement), whose confirm stores the layout through the external event.</summary>
+        private void ShowForm(ExternalCommandData commandData, ExternalEventHandlerBase externalEvent, SaveFireHydrantInfo saveFireHydrantUtil, bool isNew)
+        {
+            AutoPlaceFireHydrantForm autoPlaceFireHydrantForm = new AutoPlaceFireHydrantForm(commandData, externalEvent,
+                saveFireHydrantUtil, isNew ? 1 : 2, this);
+            ParentWPFOwner.SetWinOwner(autoPlaceFireHydrantForm);
+            autoPlaceFireHydrantForm.WindowStartupLocation = WindowStartupLocation.Manual;
+            autoPlaceFireHydrantForm.Left = 225;
+            autoPlaceFireHydrantForm.Top = 150;
+            autoPlaceFireHydrantForm.Show();
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Revit API (Autodesk.Revit.DB): FamilyInstance, plain, for running the add-in outside Revit.
+﻿// Stand-in for the Revit API (Autodesk.Revit.DB): FamilyInstance, plain, for running the add-in outside Revit.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Architecture;
@@ -85,6 +85,14 @@ namespace Autodesk.Revit.DB
         protected internal override BoundingBoxXYZ GetBox()
         {
             var s = (Symbol?.LookupParameter("尺寸")?.AsDouble() ?? 0.5) / 2;
+            // A type that gives its 宽度 (along its hand) and 深度 (along its facing) is that rectangle, turned as the instance is.
+            Parameter width = Symbol?.LookupParameter("宽度"), depth = Symbol?.LookupParameter("深度");
+            if (width != null && depth != null)
+            {
+                XYZ hand = HandOrientation * (width.AsDouble() / 2), facing = FacingOrientation * (depth.AsDouble() / 2);
+                var half = new XYZ(System.Math.Abs(hand.X) + System.Math.Abs(facing.X), System.Math.Abs(hand.Y) + System.Math.Abs(facing.Y), 0);
+                return new BoundingBoxXYZ { Min = Point - half, Max = Point + half + new XYZ(0, 0, 2 * s) };
+            }
             return new BoundingBoxXYZ { Min = Point - new XYZ(s, s, 0), Max = Point + new XYZ(s, s, 2 * s) };
         }
 
