@@ -123,5 +123,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.All(stored, e => Assert.Equal(2, e.XyzsAndType.Count));
             Assert.Empty(Hydrants(doc, "B1").Concat(Hydrants(doc, "B2")));
         }
+
+        [Fact]
+        public void BasementWithoutAFireCompartmentPlanPlacesNothing()
+        {
+            // The coverage is checked per fire compartment, read from the level's area plan named 防火: without it the
+            // command stops before placing anything.
+            var model = AddIn.ModelWith(Basement, o => ((JArray)o["elements"]).Where(e => (string)e["class"] == "FilledRegion" || (string)e["name"] == "B1-防火分区").ToList().ForEach(e => e.Remove()));
+
+            var r = AddIn.Host.Run(model, "BasemenFireHydrantCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains("获取防火分区失败"));
+            Assert.DoesNotContain(r.Added, e => (string)e["category"] == "OST_FireAlarmDevices" || (string)e["class"] == "ModelArc");
+        }
     }
 }
