@@ -65,8 +65,5 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             (viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId))
                 .WhereElementIsNotElementType().Where(e => types.Any(t => t.IsInstanceOfType(e))).ToList();
 
-        /// <summary>The elements of that class the view holds (in an area plan of fire compartments: their filled regions).</summary>
-        public static List<T> GetAllFireZoneByView<T>(this View view) where T : Element =>
-            new FilteredElementCollector(view.Document, view.Id).OfClass(typeof(T)).Cast<T>().ToList();
     }
 }

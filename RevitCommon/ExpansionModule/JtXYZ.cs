@@ -226,5 +226,10 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static XYZ GetEvaluateVector(this XYZ vector, XYZ other) => (vector.Normalize() + other.Normalize()).Normalize();
         /// <summary>The point brought to the height z (0 when not given), for comparing plan positions.</summary>
         public static XYZ UnifyZ(this XYZ point, double z = 0) => point.UniteZ(z);
+
+        /// <summary>The points ordered by X, then by Y (each rounded to that many decimals first); from the greatest when descending.</summary>
+        public static List<XYZ> SortByOrderByThenBy(this List<XYZ> points, int digits, bool descending) => descending
+            ? points.OrderByDescending(p => Math.Round(p.X, digits)).ThenByDescending(p => Math.Round(p.Y, digits)).ToList()
+            : points.OrderBy(p => Math.Round(p.X, digits)).ThenBy(p => Math.Round(p.Y, digits)).ToList();
     }
 }
