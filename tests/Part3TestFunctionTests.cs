@@ -166,7 +166,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "0,0,9000,0", "9000,0,9000,3600", "9000,3600,0,3600", "0,3600,0,0",
                 "0,3600,3300,3600", "3300,3600,3300,6300", "3300,6300,0,6300", "0,6300,0,3600" }, edges);
             var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
-            Assert.Equal(new[] { "1600,2700", "1600,900", "4500,2700", "4500,900", "7400,2700", "7400,900" }, heads);
+            // The block beside it (3300 x 2700, each side under 3600) gets one head at its middle.
+            Assert.Equal(new[] { "1600,2700", "1600,900", "1650,4950", "4500,2700", "4500,900", "7400,2700", "7400,900" }, heads);
         }
 
         private class Same : System.Collections.Generic.IEqualityComparer<double[]>

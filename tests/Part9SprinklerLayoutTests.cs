@@ -22,16 +22,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
-        public void IrregularRoomIsSplitIntoBlocksAndItsHeadsHangAtTheSameHeight()
+        public void IrregularRoomIsSplitIntoBlocksAndEachBlockGetsItsHeads()
         {
-            // An L-shaped room goes through the region split; its heads are set to the same mounting
-            // height as a rectangular room's (the offset parameter sprinklers do not have was read).
+            // An L-shaped room goes through the region split: the 7500 x 4000 mm block below (7500: two
+            // gaps of 1950 from 1800 off the walls; 4000: 1100 off the walls, 1800 apart) and the 3000 x
+            // 5500 mm wing on its side (3000: one head at the middle; 5500: 1800 off the walls, 1900
+            // apart), all at the same mounting height as a rectangular room's.
             var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-l.json"), "FireSprinklerLayoutCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
-            var heads = r.Added.Where(e => (string)e["category"] == "OST_Sprinklers" && (string)e["class"] == "FamilyInstance").ToList();
-            Assert.NotEmpty(heads);
-            Assert.All(heads, h => Assert.Equal(-250, System.Math.Round((double)h["point"][2] * F)));
+            var heads = r.Added.Where(e => (string)e["category"] == "OST_Sprinklers" && (string)e["class"] == "FamilyInstance")
+                .Select(e => string.Join(",", e["point"].Select(v => System.Math.Round((double)v * F)))).OrderBy(s => s);
+            Assert.Equal(new[] { "1500,5800,-250", "1500,7700,-250", "1800,1100,-250", "1800,2900,-250",
+                "3750,1100,-250", "3750,2900,-250", "5700,1100,-250", "5700,2900,-250" }, heads);
         }
     }
 }

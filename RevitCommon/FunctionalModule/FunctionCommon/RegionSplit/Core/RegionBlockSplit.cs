@@ -15,7 +15,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.RegionSplit.Core
         /// Splits the room's plan into rectangular blocks: the largest rectangle inside its outline is
         /// the root, then again and again the largest rectangle that overlaps no block yet, is at least
         /// minWidth (mm) across and shares a stretch of side with a block is attached to that block as
-        /// a child (with the shared stretch), until none is left.
+        /// a child (with the block's side it sits on), until none is left.
         /// </summary>
         public static RegionBlock GetMaxRegionAttached(ExternalCommandData commandData, Room room, ViewPlan viewPlan, double minWidth)
         {
@@ -73,9 +73,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.RegionSplit.Core
 
             public bool Overlaps(Rect o) => System.Math.Min(X1, o.X1) - System.Math.Max(X0, o.X0) > 1e-6 && System.Math.Min(Y1, o.Y1) - System.Math.Max(Y0, o.Y0) > 1e-6;
 
-            /// <summary>The stretch of side the two rectangles share, or null.</summary>
+            /// <summary>This rectangle's side that shares a stretch with a side of the other, or null.</summary>
             public Curve Shared(Rect o) =>
-                Shape.curves.Select(a => o.Shape.curves.Select(b => a.GetLine().GetOverlappingLine(b.GetLine())).FirstOrDefault(l => l != null)).FirstOrDefault(l => l != null);
+                Shape.curves.FirstOrDefault(a => o.Shape.curves.Any(b => a.GetLine().GetOverlappingLine(b.GetLine()) != null));
         }
     }
 }

@@ -5,7 +5,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.RegionSplit.Entity
 {
     /// <summary>
     /// A rectangular block of a room's plan: its sides, its parent block and the child blocks attached
-    /// to it, each with the stretch of side the two share.
+    /// to it, each with the side of this block it sits on.
     /// </summary>
     public class RegionBlock
     {
