@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -222,12 +222,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>The point moved one foot along the direction (a second point of a line that way).</summary>
         public static XYZ GetExtendPoint(this XYZ point, XYZ direction) => point.GetExtendPoint(direction, 1);
 
-        /// <summary>The unit direction half way between two directions (their bisector).</summary>
-        public static XYZ GetEvaluateVector(XYZ first, XYZ second) => (first.Normalize() + second.Normalize()).Normalize();
-
         /// <summary>The points ordered by X, then by Y (each rounded to that many decimals first); from the greatest when descending.</summary>
         public static List<XYZ> SortByOrderByThenBy(this List<XYZ> points, int digits, bool descending) => descending
             ? points.OrderByDescending(p => Math.Round(p.X, digits)).ThenByDescending(p => Math.Round(p.Y, digits)).ToList()
             : points.OrderBy(p => Math.Round(p.X, digits)).ThenBy(p => Math.Round(p.Y, digits)).ToList();
+        /// <summary>The unit vector halfway between two directions (their normalised sum).</summary>
+        public static XYZ GetEvaluateVector(this XYZ vector, XYZ other) => (vector.Normalize() + other.Normalize()).Normalize();
+        /// <summary>The point brought to the height z (0 when not given), for comparing plan positions.</summary>
+        public static XYZ UnifyZ(this XYZ point, double z = 0) => point.UniteZ(z);
     }
 }

@@ -1,4 +1,4 @@
-namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity
+﻿namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity
 {
     /// <summary>
     /// How SafePath searches. Normal weighs each bend so the route keeps few elbows; Fast does not and lets
@@ -21,7 +21,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         SearchLine,
         Vertical,
         Esdfs,
-        JPS
+        JPS,
+        Plumbing
     }
 }
 
