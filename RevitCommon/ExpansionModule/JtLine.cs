@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -362,10 +362,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>
         /// The outer ends of two collinear lines that touch or overlap (within the tolerance), first
-        /// along this line's direction; none when they do not.
+        /// along this line's direction; of two lines that leave from one shared end, their other ends;
+        /// none when they do neither.
         /// </summary>
         public static List<XYZ> GetDiffPoints(this Line line, Line other, double tolerance)
         {
+            // Two lines that are not collinear but leave from one shared end: their other ends (this line's first).
+            var own = new[] { line.GetEndPoint(0), line.GetEndPoint(1) };
+            var others = new[] { other.GetEndPoint(0), other.GetEndPoint(1) };
+            if (!line.IsCollinear(other, tolerance) && own.Any(p => others.Any(q => q.IsAlmostEqualTo(p, tolerance))))
+                return own.Where(p => !others.Any(q => q.IsAlmostEqualTo(p, tolerance))).Concat(others.Where(q => !own.Any(p => p.IsAlmostEqualTo(q, tolerance)))).ToList();
             if (!line.IsCollinear(other, tolerance) || line.GetParallelLinesPoint(other, tolerance) == null) return new List<XYZ>();
             XYZ o = line.GetEndPoint(0), d = line.Direction;
             var ends = new[] { line.GetEndPoint(0), line.GetEndPoint(1), other.GetEndPoint(0), other.GetEndPoint(1) }.OrderBy(p => (p - o).DotProduct(d)).ToList();
@@ -465,6 +471,45 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             if (curve is Line other) return line.GetIntersectionPoint(other);
             return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
         }
+
+        /// <summary>Whether the two lists hold the same lines (each line of one equals a line of the other).</summary>
+        public static bool IsEqual(this List<Line> lines, List<Line> others) =>
+            lines.Count == others.Count && lines.All(l => others.IsContains(l)) && others.All(l => lines.IsContains(l));
+        /// <summary>
+        /// The lines of the set of that connect type (FrameworkModule.JtRevit.ConnectType), each with its free ends: the
+        /// ends that touch no other line of the set (within 1 mm). 递增: lines with one free end; 递减: both ends free.
+        /// </summary>
+        public static Dictionary<Line, List<XYZ>> GetTypeLines(this List<Line> lines, string connectType)
+        {
+            var wanted = connectType == FrameworkModule.JtRevit.ConnectType.递减 ? 2 : 1;
+            var tolerance = 1 / 304.8;
+            var result = new Dictionary<Line, List<XYZ>>();
+            foreach (var line in lines)
+            {
+                var free = new[] { line.GetEndPoint(0), line.GetEndPoint(1) }
+                    .Where(p => !lines.Any(o => !ReferenceEquals(o, line) && o.Distance(p) <= tolerance)).ToList();
+                if (free.Count == wanted) result.Add(line, free);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The lines sorted as they lie in the plan: allCollinearLines the groups of lines on one straight line,
+        /// gradualChangeLines the lines with one free end (ConnectType.递增).
+        /// </summary>
+        public static void GetTypeLinesByGroup(this List<Line> lines, Document document, ViewPlan viewPlan, out List<Line> gradualChangeLines, out List<List<Line>> allCollinearLines)
+        {
+            gradualChangeLines = lines.GetTypeLines(FrameworkModule.JtRevit.ConnectType.递增).Keys.ToList();
+            allCollinearLines = new List<List<Line>>();
+            foreach (var line in lines)
+            {
+                var group = allCollinearLines.FirstOrDefault(g => g[0].IsCollinear(line));
+                if (group == null) allCollinearLines.Add(new List<Line> { line });
+                else group.Add(line);
+            }
+        }
+
+        /// <summary>Splits the lines into groups joined end to end (as the extension JtCurve.CombinationLine).</summary>
         /// <summary>The lines in groups of lines joined end to end (each group one chain or outline).</summary>
         public static List<List<Line>> CombinationLine(List<Line> lines) => JtCurve.CombinationLine(lines);
 
@@ -493,8 +538,16 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 }
             return min;
         }
-        /// <summary>Whether the two groups hold the same lines (in any order and direction).</summary>
-        public static bool IsEqual(List<Line> lines, List<Line> others) =>
-            lines.Count == others.Count && lines.All(l => others.Any(o => o.IsEqual(l))) && others.All(o => lines.Any(l => l.IsEqual(o)));
+
+        /// <summary>
+        /// The narrowest clear width (feet) of the outline, as the one-argument form, but never more than max (feet), and
+        /// max when no two sides face each other; withCollinear also measures sides that lie on one line (as 0 apart).
+        /// </summary>
+        public static double GetMinClearWidth(List<Line> lines, double max, bool withCollinear)
+        {
+            if (withCollinear && lines.Any(a => lines.Any(b => !ReferenceEquals(a, b) && a.IsCollinear(b)))) return 0;
+            var width = lines.GetMinClearWidth();
+            return width == 0 ? max : Math.Min(width, max);
+        }
     }
 }

@@ -52,6 +52,9 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType 机电同立 { get; } = new SoftWareType("机电同立");
 
         public static SoftWareType USE { get; } = new SoftWareType("USE");
+        public static SoftWareType PrivateCloud { get; } = new SoftWareType("PrivateCloud");
+        public static SoftWareType Mono { get; } = new SoftWareType("Mono");
+        public static SoftWareType RevitPlugIn { get; } = new SoftWareType("RevitPlugIn");
 
         public static SoftWareType JT { get; } = new SoftWareType("JT");
         public static SoftWareType RevitAR { get; } = new SoftWareType("RevitAR");

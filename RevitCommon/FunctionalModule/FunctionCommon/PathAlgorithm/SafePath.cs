@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -90,6 +90,17 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             corners = corners.Select(p => new XYZ(p.X, p.Y, start.Z)).ToList();
             var lines = new List<AstirsLine>();
             var tolerance = 1 / 304.8;
+            // A joining run that the shifts above could not square (both ends of a one-run route off its line) gets an
+            // elbow: it turns onto the next run's line, or (the last one) goes on along the run before it.
+            for (int k = 1; k < corners.Count; k++)
+            {
+                XYZ a = corners[k - 1], b = corners[k];
+                if (Math.Abs(a.X - b.X) <= tolerance || Math.Abs(a.Y - b.Y) <= tolerance) continue;
+                XYZ next = k + 1 < corners.Count ? corners[k + 1] : null, prev = k >= 2 ? corners[k - 2] : null;
+                var turnOntoY = next != null ? Math.Abs(next.Y - b.Y) <= tolerance : prev != null && Math.Abs(prev.X - a.X) <= tolerance;
+                corners.Insert(k, turnOntoY ? new XYZ(a.X, b.Y, a.Z) : new XYZ(b.X, a.Y, a.Z));
+                k++;
+            }
             // Corners on a straight line (a joining run that goes on, or steps back, along the next run) are dropped.
             var kept = new List<XYZ>();
             foreach (var p in corners)
@@ -337,6 +348,55 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         {
             foreach (var thread in threads) thread.Run();
         }
+
+        /// <summary>
+        /// The route from start to end through the free cells of the map, as its runs between the free
+        /// cells nearest the two points, keyed by the joining runs it still needs: AddStart, AddEnd or
+        /// AddStartAndEndPoint when start, end or both lie off their cell; NoAdd when both lie on it.
+        /// Empty when no route exists.
+        /// </summary>
+        public static Dictionary<PointGroupType, List<PointGroupResultData>> GetPointGroupTypePaths(Document document, XYZ start, XYZ end, MapDataInfo mapData, int clearWidth)
+        {
+            var result = new Dictionary<PointGroupType, List<PointGroupResultData>>();
+            if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return result;
+            var cells = AStar(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, 4.0, 1.0);
+            if (cells == null || cells.Count < 2) return result;
+            XYZ first = mapData.GetPoint(sc, sr), last = mapData.GetPoint(ec, er);
+            first = new XYZ(first.X, first.Y, start.Z);
+            last = new XYZ(last.X, last.Y, start.Z);
+            var tolerance = 1 / 304.8;
+            bool addStart = first.DistanceTo(new XYZ(start.X, start.Y, start.Z)) > tolerance, addEnd = last.DistanceTo(new XYZ(end.X, end.Y, start.Z)) > tolerance;
+            var type = addStart && addEnd ? PointGroupType.AddStartAndEndPoint : addStart ? PointGroupType.AddStart : addEnd ? PointGroupType.AddEnd : PointGroupType.NoAdd;
+            result.Add(type, new List<PointGroupResultData> { new PointGroupResultData { AstirsLines = Route(mapData, cells, first, last) } });
+            return result;
+        }
+
+        /// <summary>A copy of the map whose cells can be changed without touching the original.</summary>
+        public static MapDataInfo CopyMapData(MapDataInfo mapData)
+        {
+            var copy = new MapDataInfo { Origin = mapData.Origin, Step = mapData.Step, Z = mapData.Z, Column = mapData.Column, Row = mapData.Row, PointGroups = new PointGroup[mapData.Column, mapData.Row] };
+            for (int i = 0; i < copy.Column; i++)
+                for (int j = 0; j < copy.Row; j++)
+                    copy.SetFree(i, j, mapData.PointGroups[i, j]);
+            return copy;
+        }
+
+        /// <summary>
+        /// The free cells a pipe of clearWidth (mm) standing at the point would need: those whose centre lies within
+        /// clearWidth / 2 x factor of it in plan. Empty when the point has no free room around it.
+        /// </summary>
+        public static List<PointGroup> GetNeedPointGroup(XYZ point, PointGroup[,] pointGroups, int clearWidth, double factor)
+        {
+            var radius = clearWidth / 2.0 * factor / 304.8;
+            var result = new List<PointGroup>();
+            foreach (var cell in pointGroups)
+                if (cell && Math.Sqrt(Math.Pow(cell.Real.X - point.X, 2) + Math.Pow(cell.Real.Y - point.Y, 2)) <= radius) result.Add(cell);
+            return result;
+        }
+
+        /// <summary>The route through the rooms of the plan's level to the nearest of the targets, searched the Normal way (see the form with a SearchType).</summary>
+        public static List<AstirsLine> GetPath(this Document document, ViewPlan viewPlan, XYZ start, List<Curve> startCurves, List<Curve> targets, out XYZ end,
+            double clearWidth, double reach) => GetPath(document, viewPlan, start, startCurves, targets, out end, clearWidth, reach, SearchType.Normal);
         /// <summary>The grid over the area the curves enclose, kept clear for a DN100 pipe (100 mm).</summary>
         public static MapDataInfo GetMapData(this Document document, ViewPlan viewPlan, List<Curve> curves) =>
             GetMapData(document, viewPlan, curves, 100);

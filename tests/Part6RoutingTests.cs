@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
+using ObnoRex.RevitCommon.Entity.RevitProjectInfo;
+using ObnoRex.RevitCommon.ExternalEventHelper;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part6RoutingTests
+    {
+        private const string Routing = "p6-routing.json";
+        // Element ids of p6-routing.json: the shop risers stored with their cabinets (front-wall ones 125, 129),
+        // the two main risers that feed the loop, the pipe and system types.
+        private const int Riser1 = 123, Riser2 = 125, Riser3 = 127, Riser4 = 129, Main1 = 130, Main2 = 131, PipeType = 105, System = 106;
+        private const double Ft = 304.8;
+
+        private static string Category(JObject e) => (string)e["category"];
+
+        [Fact]
+        public void RoutingLaysTheHydrantLoopAtTheCeilingAndTeesItIntoTheFrontRisers()
+        {
+            var r = AddIn.Host.Run(AddIn.Model(Routing), "FireHydrantRoutingCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains("共用时长"));
+            // The loop: 100 mm pipes of the risers' type and system, level, 3550 mm above the floor.
+            var loop = r.Added.Where(e => (string)e["class"] == "Pipe" && (double)e["curve"]["line"][0][2] == (double)e["curve"]["line"][1][2]).ToList();
+            Assert.Equal(5, loop.Count);
+            Assert.All(loop, p =>
+            {
+                Assert.Equal(3550, (double)p["curve"]["line"][0][2] * Ft, 1);
+                Assert.Equal(100, (double)p["diameter"] * Ft, 1);
+                Assert.Equal(PipeType, (int)p["type"]);
+                Assert.Equal(System, (int)p["system"]);
+            });
+            // It closes on itself: four elbows at its corners, each end of each pipe linked.
+            Assert.Equal(4, r.Added.Count(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "弯头"));
+            Assert.All(loop, p => Assert.All((JArray)p["connectors"], c => Assert.Single((JArray)c["links"])));
+            // The two front-wall risers the loop passes over are cut at it and teed in; the cut-off tops are new pipes.
+            var tees = r.Added.Where(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "三通").ToList();
+            Assert.Equal(2, tees.Count);
+            foreach (var id in new[] { Riser2, Riser4 })
+            {
+                var riser = r.Changed.Single(e => (int)e["id"] == id);
+                Assert.Equal(3550, (double)riser["curve"]["line"][1][2] * Ft, 1);
+                Assert.Contains(tees, t => t["connectors"].Any(c => (int)c["links"][0][0] == id));
+            }
+            Assert.DoesNotContain(r.Changed, e => new[] { Riser1, Riser3, Main1, Main2 }.Contains((int)e["id"]));
+            // The window placed to find the wall the loop leaves from is gone again.
+            Assert.DoesNotContain(r.Added, e => Category(e) == "OST_Windows");
+        }
+
+        [Fact]
+        public void RoutingWithoutAMainRiserStopsAndLeavesTheModelAsItWas()
+        {
+            // With no hydrant pipe in the plan other than the stored shop risers, there is nothing to route from.
+            var model = AddIn.ModelWith(Routing, o => ((JArray)o["elements"]).Where(e => new[] { Main1, Main2 }.Contains((int)e["id"])).ToList().ForEach(e => e.Remove()));
+
+            var r = AddIn.Host.Run(model, "FireHydrantRoutingCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains("Sequence contains no elements"));
+            Assert.Empty(r.Added);
+            Assert.Empty(r.Deleted);
+        }
+
+        // p6-basement.json: a 20 m x 12 m garage on B1 and B2 (one fire compartment, drawn in the area plan B1-防火分区);
+        // the typical floor's stored layout: two hydrant boxes, at the south wall (x 6000) and the north wall (x 14000).
+        private const string Basement = "p6-basement.json";
+
+        private static Type AddInType(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer").GetType(name, true);
+
+        private static string[] Hydrants(Document doc, string level) =>
+            new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_FireAlarmDevices).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(h => doc.GetElement(h.LevelId).Name == level)
+                .Select(h => h.Symbol.Name + "@" + Math.Round(((LocationPoint)h.Location).Point.X * Ft) + "," + Math.Round(((LocationPoint)h.Location).Point.Y * Ft))
+                .OrderBy(h => h).ToArray();
+
+        [Fact]
+        public void BasementTakesTheStoredLayoutOverBothBasementsAndTheWindowsConfirmStoresIt()
+        {
+            _ = AddIn.Host;
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(AddIn.Model(Basement)).Document;
+            TaskDialog.Answers.Clear();
+            var cmd = (IExternalCommand)Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.BasemenFireHydrantCmd"));
+            string message = "";
+            Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+
+            // The top basement takes the boxes where they stand on the typical floor (both on a wall of the garage);
+            // the two of them cover the whole compartment twice over, so none is added, and B2 gets cabinets there.
+            Assert.Equal(new[] { "消火栓箱@14000,11980", "消火栓箱@6000,220" }, Hydrants(doc, "B1"));
+            Assert.Equal(new[] { "700x1800x240@14000,11980", "700x1800x240@6000,220" }, Hydrants(doc, "B2"));
+            // Each is marked with its riser (a 55 mm circle at the stored riser point, on the plan of its level).
+            var risers = new FilteredElementCollector(doc).OfClass(typeof(ModelArc)).Cast<ModelArc>().Where(a => a.LineStyle.Name.StartsWith("立管-")).ToList();
+            Assert.Equal(4, risers.Count);
+            Assert.Contains(risers, a => Math.Round(((Arc)a.GeometryCurve).Center.X * Ft) == 6500 && Math.Round(((Arc)a.GeometryCurve).Center.Y * Ft) == 420);
+            Assert.All(risers, a => Assert.Equal(55, ((Arc)a.GeometryCurve).Radius * Ft, 3));
+
+            // The window's confirm (typeCmd 2): the handler runs SaveFireHydrantInfo.IsOk, which keeps the basements'
+            // layout with the stored one and removes the drawing.
+            var save = Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"));
+            save.GetType().GetField("Doc").SetValue(save, doc);
+            save.GetType().GetField("typeCmd").SetValue(save, 2);
+            ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
+            handler.RegisterEvent();
+            handler.ClearExecutedDelegate();
+            handler.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), save, "IsOk");
+            var shown = TaskDialog.Shown.Count;
+            handler.TriggerExecute();
+            ExternalEvent.RunPending(uiapp);
+
+            Assert.Contains("1: \n数据保存成功", TaskDialog.Shown.Skip(shown));
+            var stored = new List<AutoPlaceFireHydrantEntity>();
+            StoreDateInfoRepair.RevitDateGet(doc, stored);
+            Assert.Equal(new[] { "1F", "B1", "B2" }, stored.Select(e => doc.GetElement(e.LevelId).Name).OrderBy(n => n));
+            Assert.All(stored, e => Assert.Equal(2, e.XyzsAndType.Count));
+            Assert.Empty(Hydrants(doc, "B1").Concat(Hydrants(doc, "B2")));
+        }
+
+        [Fact]
+        public void BasementWithoutAFireCompartmentPlanPlacesNothing()
+        {
+            // The coverage is checked per fire compartment, read from the level's area plan named 防火: without it the
+            // command stops before placing anything.
+            var model = AddIn.ModelWith(Basement, o => ((JArray)o["elements"]).Where(e => (string)e["class"] == "FilledRegion" || (string)e["name"] == "B1-防火分区").ToList().ForEach(e => e.Remove()));
+
+            var r = AddIn.Host.Run(model, "BasemenFireHydrantCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains("获取防火分区失败"));
+            Assert.DoesNotContain(r.Added, e => (string)e["category"] == "OST_FireAlarmDevices" || (string)e["class"] == "ModelArc");
+        }
+    }
+}
