@@ -90,8 +90,15 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
             Assert.Equal(new[] { "提示: 1F", "提示: 前室" }, r.Dialogs);
             // The run's edge beside the stair wall is the line the cabinet is checked against.
-            Assert.All(r.Added.Where(e => (string)e["class"] == "DetailLine"),
-                l => Assert.Equal(new[] { new double[] { 2700, 4400, 0 }, new double[] { 2700, 600, 0 } }, Ends(l)));
+            var lines = r.Added.Where(e => (string)e["class"] == "DetailLine").ToList();
+            var runEdge = new[] { new double[] { 2700, 4400, 0 }, new double[] { 2700, 600, 0 } };
+            Assert.Equal(2, lines.Count(l => Ends(l).SelectMany(p => p).SequenceEqual(runEdge.SelectMany(p => p))));
+            // Each of the cabinet's four outline lines (its family's 大风_单双栓专用线) is checked against both
+            // doors, and the code draws each door's swing (two legs and the arc) at each check.
+            Assert.Equal(4 * 2 * 2, lines.Count - 2);
+            Assert.Equal(4 * 2, r.Added.Count(e => (string)e["class"] == "DetailCurve"));
+            Assert.Equal(new[] { "1800,500", "2800,1500", "4700,3600", "5700,2600" },
+                lines.Where(l => Ends(l)[0][2] != 0).Select(l => Ends(l)[1][0] + "," + Ends(l)[1][1]).Distinct().OrderBy(k => k));
             var cabinets = Instances(r, "700x1800x240").ToList();
             Assert.Equal(2, cabinets.Count);
             Assert.All(cabinets, c =>

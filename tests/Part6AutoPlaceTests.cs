@@ -42,10 +42,13 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(shown, TaskDialog.Shown.Count);
 
             // The typical floor's cabinet goes against the front room's outer wall (face at y 100 mm),
-            // at its middle (x 4500 mm), and is copied to every floor; the top one doubles as the test hydrant.
+            // at its middle (x 4500 mm), and is copied to every floor; the roof, a floor of its own, gets a
+            // cabinet that doubles as the test hydrant, in the same place (its outline is the family's
+            // 大风_单双栓专用线 lines, checked against the roof's rooms and doors).
             var hydrants = Hydrants(doc);
-            Assert.Equal(new[] { "1F", "2F", "3F" }, hydrants.Select(h => doc.GetElement(h.LevelId).Name));
-            Assert.Equal(new[] { "单栓带灭火器箱组合式消防柜", "单栓带灭火器箱组合式消防柜", "消火栓兼做试验消火栓" }, hydrants.Select(h => h.Symbol.FamilyName));
+            Assert.Equal(new[] { "1F", "2F", "3F", "屋面" }, hydrants.Select(h => doc.GetElement(h.LevelId).Name));
+            Assert.Equal(new[] { "单栓带灭火器箱组合式消防柜", "单栓带灭火器箱组合式消防柜", "单栓带灭火器箱组合式消防柜", "消火栓兼做试验消火栓" },
+                hydrants.Select(h => h.Symbol.FamilyName));
             foreach (var h in hydrants)
             {
                 var p = ((LocationPoint)h.Location).Point;
@@ -57,11 +60,12 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var id = hydrants[0].LookupParameter("id").AsInteger();
             Assert.Equal(3, marks.Count(n => n == "立管-" + id));
             Assert.Equal(3, marks.Count(n => n == "环管-" + id));
+            Assert.Equal(1, marks.Count(n => n == "试验消火栓管道"));
 
             // The window's confirm: its handler runs SaveFireHydrantInfo.IsOk on the zones the command made.
             var partition = (Dictionary<string, List<Level>>)cmd.GetType().GetField("levelPartition").GetValue(cmd);
-            // The floors whose hydrants and pipe points repeat make one zone, which the window lists.
-            Assert.Equal(new[] { "1F---3F" }, partition.Keys);
+            // The floors whose hydrants and pipe points repeat make one zone, which the window lists; the roof is one of its own.
+            Assert.Equal(new[] { "1F---3F", "屋面---屋面" }, partition.Keys);
             var save = Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"), doc, partition);
             save.GetType().GetField("typeCmd").SetValue(save, 1);
             ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
@@ -74,7 +78,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains("1: \n数据保存成功", TaskDialog.Shown.Skip(shown));
             var stored = new List<AutoPlaceFireHydrantEntity>();
             StoreDateInfoRepair.RevitDateGet(doc, stored);
-            Assert.Equal(new[] { "1F", "2F", "3F" }, stored.Select(s => doc.GetElement(s.LevelId).Name).OrderBy(n => n));
+            Assert.Equal(new[] { "1F", "2F", "3F", "屋面" }, stored.Select(s => doc.GetElement(s.LevelId).Name).OrderBy(n => n));
             Assert.All(stored, s => Assert.Single(s.XyzsAndType));
             // The drawn layout goes once its data is kept.
             Assert.Empty(Hydrants(doc));
@@ -115,7 +119,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var r = AddIn.Host.Run(AddIn.Model(Model), "FireHydrantRoomArrangementProgram2018.Command");
 
             Assert.Equal(Result.Succeeded, r.Result);
-            Assert.Equal(3, r.Added.Count(e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance"));
+            Assert.Equal(4, r.Added.Count(e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance"));
         }
     }
 }

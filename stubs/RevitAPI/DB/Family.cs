@@ -32,12 +32,28 @@ namespace Autodesk.Revit.DB
                 {
                     ["name"] = t["name"], ["category"] = family.CategoryValue.ToString(), ["family"] = family.Id.IntegerValue,
                     ["parameters"] = t["parameters"], ["connectors"] = t["connectors"] ?? o["connectors"], ["references"] = t["references"] ?? o["references"],
-                    ["instanceParameters"] = t["instanceParameters"] ?? o["instanceParameters"]
+                    ["instanceParameters"] = t["instanceParameters"] ?? o["instanceParameters"], ["lines"] = t["lines"] ?? o["lines"]
                 };
+                family.LoadLineStyles(def["lines"] as JArray);
                 symbol.Read(def);
                 doc.AddElement(symbol);
             }
             return family;
+        }
+
+        /// <summary>
+        /// The line styles the family's drawn lines name come into the document with it, as subcategories of the
+        /// family's category (graphics styles), unless the document already holds them.
+        /// </summary>
+        private void LoadLineStyles(JArray lines)
+        {
+            foreach (var name in (lines ?? new JArray()).Select(l => (string)l["style"]).Where(n => n != null).Distinct())
+            {
+                if (Document.Elements.OfType<GraphicsStyle>().Any(s => s.Name == name && s.CategoryValue == CategoryValue)) continue;
+                var style = Document.AddElement(new GraphicsStyle());
+                style.Name = name;
+                style.CategoryValue = CategoryValue;
+            }
         }
     }
 }

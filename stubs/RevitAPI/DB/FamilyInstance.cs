@@ -132,14 +132,14 @@ namespace Autodesk.Revit.DB
         }
     
         /// <summary>
-        /// The symbol's geometry placed by the instance's transform (the placeholder families hold no drawn
-        /// curves); the placed geometry also holds the box of the instance's extent, as a solid.
+        /// The symbol's geometry (the family's drawn lines, with their line styles) placed by the instance's
+        /// transform; the placed geometry also holds the box of the instance's extent, as a solid.
         /// </summary>
         protected internal override IEnumerable<GeometryObject> GetGeometry(Options options)
         {
             var box = GetBox();
             var placed = box == null ? new List<GeometryObject>() : new List<GeometryObject> { Solid.Box(box.Min, box.Max, this) };
-            yield return new GeometryInstance(new List<Curve>(), GetTransform(), placed);
+            yield return new GeometryInstance(Symbol?.GetDrawnLines() ?? new List<Curve>(), GetTransform(), placed);
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): FamilySymbol, plain, for running the add-in outside Revit.
+using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
@@ -27,6 +29,7 @@ namespace Autodesk.Revit.DB
             active = (bool?)o["active"] ?? false;
             ReferenceDefinitions = (JObject)(o["references"] as JObject)?.DeepClone() ?? new JObject();
             InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone() ?? new JObject();
+            LineDefinitions = (JArray)(o["lines"] as JArray)?.DeepClone() ?? new JArray();
         }
 
         protected internal override void Write(JObject o)
@@ -37,6 +40,7 @@ namespace Autodesk.Revit.DB
             if (active) o["active"] = true;
             if (ReferenceDefinitions.Count > 0) o["references"] = ReferenceDefinitions.DeepClone();
             if (InstanceParameters.Count > 0) o["instanceParameters"] = InstanceParameters.DeepClone();
+            if (LineDefinitions.Count > 0) o["lines"] = LineDefinitions.DeepClone();
         }
 
         /// <summary>The type's preview picture; the placeholder family files hold none.</summary>
@@ -47,6 +51,29 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The family's named reference planes: a point on each, in family coordinates ("references" in the family file).</summary>
         internal JObject ReferenceDefinitions { get; set; } = new JObject();
+
+        /// <summary>The family's drawn lines, in family coordinates: {"style": line style name, "line": [p0, p1]} ("lines" in the family file).</summary>
+        internal JArray LineDefinitions { get; set; } = new JArray();
+
+        /// <summary>
+        /// The drawn lines as curves, each carrying its line style: the graphics style of that name in the
+        /// family's category (loaded with the family), else any of that name; none when the document has none.
+        /// </summary>
+        internal List<Curve> GetDrawnLines()
+        {
+            var curves = new List<Curve>();
+            foreach (JObject d in LineDefinitions)
+            {
+                var ends = (JArray)d["line"];
+                var line = Line.CreateBound(ModelJson.Point(ends[0]), ModelJson.Point(ends[1]));
+                var name = (string)d["style"];
+                var styles = Document.Elements.OfType<GraphicsStyle>().Where(s => s.Name == name).ToList();
+                var style = styles.FirstOrDefault(s => s.CategoryValue == CategoryValue) ?? styles.FirstOrDefault();
+                line.GraphicsStyleId = style?.Id ?? ElementId.InvalidElementId;
+                curves.Add(line);
+            }
+            return curves;
+        }
     }
 }
 
