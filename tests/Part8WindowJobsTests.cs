@@ -265,6 +265,50 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new double[] { 980, 0, 1020 }, arrows["DF-右箭头"]);
         }
 
+        /// <summary>Runs the main window's panel button in the section; returns the panels' points and the links drawn, in mm.</summary>
+        private static (double[][] panels, string[] links) TempControl(string model)
+        {
+            var (cmd, uidoc) = Start(model, "TubeWellCmd");
+            var doc = uidoc.Document;
+            var shown = TaskDialog.Shown.Count;
+            Call(cmd, "LoadFamily");
+            Call(cmd, "TempControl");
+            Assert.Equal(new string[0], TaskDialog.Shown.Skip(shown));
+            var panels = All<FamilyInstance>(doc).Where(i => i.Symbol.FamilyName == "DF-温控面板").Select(i => Mm(((LocationPoint)i.Location).Point)).ToArray();
+            var links = All<DetailCurve>(doc).Select(l => string.Join(",", Mm(l.GeometryCurve.GetEndPoint(0))) + ">" + string.Join(",", Mm(l.GeometryCurve.GetEndPoint(1)))).ToArray();
+            return (panels, links);
+        }
+
+        [Fact]
+        public void TubeWellTempControlPutsAPanelForEachThermostaticValveAndLinksItFromTheValvesStem()
+        {
+            // Two 温控阀 (x 1000 mm z 1000, x 1200 z 800), their stems drawn 120 mm up in the family; the wall seen
+            // end-on at x 2000. The valve farther from the wall comes first: panels 250 mm apart beyond the wall
+            // at 1300 mm; each link rises from the stem's middle by its share of the 800 mm (less 100) and 50 mm,
+            // the last not at all.
+            var (panels, links) = TempControl("p8-shaft.json");
+            Assert.Equal(new[] { new double[] { 2250, 0, 1300 }, new double[] { 2500, 0, 1300 } }, panels);
+            Assert.Equal(new[] { "1000,0,1060>1000,0,1460", "1000,0,1460>2250,0,1460", "2250,0,1460>2250,0,1300",
+                "1200,0,860>2500,0,860", "2500,0,860>2500,0,1300" }, links);
+        }
+
+        [Fact]
+        public void TubeWellTempControlAboveThePanelsDropsNoFurtherThanTheGapToTheAccessoryBelow()
+        {
+            // The first valve at 1400 mm (100 above the panels), the sleeve 500 mm under its stem's base: the
+            // links share 500 - 100 mm, so the first drops 200 mm (and 50 back) from its stem's middle.
+            var model = AddIn.ModelWith("p8-shaft.json", m =>
+            {
+                AddIn.Element(m, 208)["point"][2] = 1400 / 304.8;
+                AddIn.Element(m, 209)["point"][2] = 1200 / 304.8;
+                AddIn.Element(m, 206)["point"][2] = 900 / 304.8;
+            });
+            var (panels, links) = TempControl(model);
+            Assert.Equal(new[] { new double[] { 2250, 0, 1300 }, new double[] { 2500, 0, 1300 } }, panels);
+            Assert.Equal(new[] { "1000,0,1460>1000,0,1310", "1000,0,1310>2250,0,1310", "2250,0,1310>2250,0,1300",
+                "1200,0,1260>2500,0,1260", "2500,0,1260>2500,0,1300" }, links);
+        }
+
         [Fact]
         public void TubeWellSleeveAndValveLeadersCarryTheWindowsTexts()
         {

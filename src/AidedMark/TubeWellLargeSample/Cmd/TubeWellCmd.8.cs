@@ -215,7 +215,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                             var valveZ = valve.Location.CastTo<LocationPoint>().Point.Z;
                             if (valveZ < pointMax)
                             {
-                                var chaMaxZ = valveZ - pointMax;
+                                var chaMaxZ = pointMax - valveZ;
                                 if (chaMaxZ < maxCha)
                                 {
                                     maxCha = chaMaxZ;
@@ -308,7 +308,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                             // line lies decides which horizontal direction the panels extend
                             // toward.
                             var vector = tempwalline.GetEvaluate()
-                                .GetVector(tempLine22.GetEvaluate());
+                                .GetVector(tempLine22.GetEvaluate()).GetNormal();
                             XYZ creatExtendPoint = null;
                             //相等则是起点
                             if (vector.IsEqual(verticals[0], 0.001))
