@@ -64,6 +64,5 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<Element> GetFilter(this Document document, Type[] types, ElementId viewId = null) =>
             (viewId == null ? new FilteredElementCollector(document) : new FilteredElementCollector(document, viewId))
                 .WhereElementIsNotElementType().Where(e => types.Any(t => t.IsInstanceOfType(e))).ToList();
-
     }
 }

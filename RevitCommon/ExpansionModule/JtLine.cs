@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -472,6 +472,9 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
         }
 
+        /// <summary>Whether the two lists hold the same lines (each line of one equals a line of the other).</summary>
+        public static bool IsEqual(this List<Line> lines, List<Line> others) =>
+            lines.Count == others.Count && lines.All(l => others.IsContains(l)) && others.All(l => lines.IsContains(l));
         /// <summary>
         /// The lines of the set of that connect type (FrameworkModule.JtRevit.ConnectType), each with its free ends: the
         /// ends that touch no other line of the set (within 1 mm). 递增: lines with one free end; 递减: both ends free.
@@ -535,9 +538,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 }
             return min;
         }
-        /// <summary>Whether the two groups hold the same lines (in any order and direction).</summary>
-        public static bool IsEqual(this List<Line> lines, List<Line> others) =>
-            lines.Count == others.Count && lines.All(l => others.Any(o => o.IsEqual(l))) && others.All(o => lines.Any(l => l.IsEqual(o)));
 
         /// <summary>
         /// The narrowest clear width (feet) of the outline, as the one-argument form, but never more than max (feet), and

@@ -394,6 +394,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             return result;
         }
 
+        /// <summary>The route through the rooms of the plan's level to the nearest of the targets, searched the Normal way (see the form with a SearchType).</summary>
+        public static List<AstirsLine> GetPath(this Document document, ViewPlan viewPlan, XYZ start, List<Curve> startCurves, List<Curve> targets, out XYZ end,
+            double clearWidth, double reach) => GetPath(document, viewPlan, start, startCurves, targets, out end, clearWidth, reach, SearchType.Normal);
         /// <summary>The grid over the area the curves enclose, kept clear for a DN100 pipe (100 mm).</summary>
         public static MapDataInfo GetMapData(this Document document, ViewPlan viewPlan, List<Curve> curves) =>
             GetMapData(document, viewPlan, curves, 100);
@@ -423,8 +426,5 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             if (t < 0 || t > 1) return null;
             return new XYZ(target.a.X + t * (target.b.X - target.a.X), target.a.Y + t * (target.b.Y - target.a.Y), last.Z);
         }
-        /// <summary>The route through the rooms of the plan's level to the nearest of the targets, searched the Normal way (see the form with a SearchType).</summary>
-        public static List<AstirsLine> GetPath(this Document document, ViewPlan viewPlan, XYZ start, List<Curve> startCurves, List<Curve> targets, out XYZ end,
-            double clearWidth, double reach) => GetPath(document, viewPlan, start, startCurves, targets, out end, clearWidth, reach, SearchType.Normal);
     }
 }

@@ -93,7 +93,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
             if (line.Length - hi > 0.001) result.Add(Line.CreateBound(o + d * hi, line.GetEndPoint(1)));
             return result;
         }
-
         /// <summary>Joins, in place, the straight curves that lie on one line and touch or overlap.</summary>
         public static void HandleCurves(this List<Curve> curves)
         {
