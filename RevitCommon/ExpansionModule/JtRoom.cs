@@ -225,5 +225,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
         /// <summary>Whether the point lies in the room (in plan, at the room's height range).</summary>
         public static bool IsPointInRoomZ(this XYZ point, Room room) => room.IsPointInRoomZ(point);
+        /// <summary>A plant room (机房).</summary>
+        public static bool IsEngineRoom(this Room room) => NameHas(room.Name, "机房");
     }
 }

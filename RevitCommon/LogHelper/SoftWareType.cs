@@ -57,5 +57,10 @@ namespace ObnoRex.RevitCommon.LogHelper
         public static SoftWareType RevitPlugIn { get; } = new SoftWareType("RevitPlugIn");
         public static SoftWareType Building { get; } = new SoftWareType("Building");
         public static SoftWareType 市政 { get; } = new SoftWareType("市政");
+
+        public static SoftWareType JT { get; } = new SoftWareType("JT");
+        public static SoftWareType RevitAR { get; } = new SoftWareType("RevitAR");
+        public static SoftWareType Casing2018 { get; } = new SoftWareType("Casing2018");
+        public static SoftWareType RevitToSketchUpProject { get; } = new SoftWareType("RevitToSketchUpProject");
     }
 }

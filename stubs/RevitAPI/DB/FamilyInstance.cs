@@ -1,4 +1,4 @@
-// Stand-in for the Revit API (Autodesk.Revit.DB): FamilyInstance, plain, for running the add-in outside Revit.
+﻿// Stand-in for the Revit API (Autodesk.Revit.DB): FamilyInstance, plain, for running the add-in outside Revit.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Architecture;
@@ -70,7 +70,7 @@ namespace Autodesk.Revit.DB
             for (int i = 0; i < definitions.Count; i++)
             {
                 var d = (JObject)definitions[i];
-                connectors.Add(new Connector(this, i)
+                connectors.Add(new Connector(this, (int?)d["id"] ?? i)
                 {
                     LocalOrigin = ModelJson.Point(d["origin"]) ?? XYZ.Zero,
                     LocalDirection = ModelJson.Point(d["direction"]) ?? XYZ.BasisZ,
@@ -85,6 +85,14 @@ namespace Autodesk.Revit.DB
         protected internal override BoundingBoxXYZ GetBox()
         {
             var s = (Symbol?.LookupParameter("尺寸")?.AsDouble() ?? 0.5) / 2;
+            // A type that gives its 宽度 (along its hand) and 深度 (along its facing) is that rectangle, turned as the instance is.
+            Parameter width = Symbol?.LookupParameter("宽度"), depth = Symbol?.LookupParameter("深度");
+            if (width != null && depth != null)
+            {
+                XYZ hand = HandOrientation * (width.AsDouble() / 2), facing = FacingOrientation * (depth.AsDouble() / 2);
+                var half = new XYZ(System.Math.Abs(hand.X) + System.Math.Abs(facing.X), System.Math.Abs(hand.Y) + System.Math.Abs(facing.Y), 0);
+                return new BoundingBoxXYZ { Min = Point - half, Max = Point + half + new XYZ(0, 0, 2 * s) };
+            }
             return new BoundingBoxXYZ { Min = Point - new XYZ(s, s, 0), Max = Point + new XYZ(s, s, 2 * s) };
         }
 
@@ -132,14 +140,14 @@ namespace Autodesk.Revit.DB
         }
     
         /// <summary>
-        /// The symbol's geometry placed by the instance's transform (the placeholder families hold no drawn
-        /// curves); the placed geometry also holds the box of the instance's extent, as a solid.
+        /// The symbol's geometry (the family's drawn lines, with their line styles) placed by the instance's
+        /// transform; the placed geometry also holds the box of the instance's extent, as a solid.
         /// </summary>
         protected internal override IEnumerable<GeometryObject> GetGeometry(Options options)
         {
             var box = GetBox();
             var placed = box == null ? new List<GeometryObject>() : new List<GeometryObject> { Solid.Box(box.Min, box.Max, this) };
-            yield return new GeometryInstance(new List<Curve>(), GetTransform(), placed);
+            yield return new GeometryInstance(Symbol?.GetDrawnLines() ?? new List<Curve>(), GetTransform(), placed);
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace Autodesk.Revit.DB
 
         internal object Value => getter != null ? getter() : value;
 
-        public double AsDouble() => Value == null || Value is string ? 0 : Convert.ToDouble(Value, CultureInfo.InvariantCulture);
+        public double AsDouble() => Value == null || Value is string || Value is ElementId ? 0 : Convert.ToDouble(Value, CultureInfo.InvariantCulture);
         public int AsInteger() => Value == null || Value is string || Value is ElementId ? (Value as ElementId)?.IntegerValue ?? 0 : Convert.ToInt32(Value, CultureInfo.InvariantCulture);
         public string AsString() => StorageType == StorageType.String ? (string)Value : null;
         public ElementId AsElementId() => Value as ElementId ?? ElementId.InvalidElementId;
@@ -51,6 +51,7 @@ namespace Autodesk.Revit.DB
                 case StorageType.Integer: return AsInteger().ToString(CultureInfo.InvariantCulture);
                 case StorageType.ElementId: return Element?.Document?.GetElement(AsElementId())?.Name;
                 case StorageType.Double:
+                    if (Display != null) return Display();
                     var d = AsDouble();
                     return (IsLength ? Math.Round(d * 304.8) : Math.Round(d, 3)).ToString(CultureInfo.InvariantCulture) + (IsLength ? " mm" : "");
             }
@@ -79,5 +80,8 @@ namespace Autodesk.Revit.DB
             if (setter != null) setter(v); else value = v;
             return true;
         }
+
+        /// <summary>How the value shows in the project's units (AsValueString), where that is not mm or the plain number.</summary>
+        internal Func<string> Display { get; set; }
     }
 }

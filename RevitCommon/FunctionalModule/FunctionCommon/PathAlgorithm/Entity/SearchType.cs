@@ -1,4 +1,4 @@
-namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity
+﻿namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Entity
 {
     /// <summary>
     /// How SafePath searches. Normal weighs each bend so the route keeps few elbows; Fast does not and lets
@@ -29,6 +29,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm.Enti
         Astar,
         Width,
         Walk,
+        Plumbing,
         Comprehensive
     }
 }
