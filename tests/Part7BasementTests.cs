@@ -12,9 +12,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     {
         private const string Model = "p7-basement.json";
         // Element ids of p7-basement.json: the basement level, the ground floor's two risers and the
-        // basement corridor's south and north walls (the inlet walls picked).
+        // basement corridor's west and east walls (the inlet walls picked).
         private const int B1 = 101, Riser1 = 119, Riser2 = 120;
-        private static readonly string[] InletWalls = { "122", "124" };
+        private static readonly string[] InletWalls = { "125", "123" };
 
         /// <summary>Runs the job (whole-building ring) with OBNOREX_REVITSTORE pointed at a new folder.</summary>
         private static RunResult Run(string model, string[] walls, out string store)
@@ -32,7 +32,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
-        public void WholeBuildingRingRebuildsTheStoredBasementLayoutAndItsInletRoutes()
+        public void WholeBuildingRingRebuildsTheStoredBasementLayoutAndJoinsTheInletsToTheRisers()
         {
             var r = Run(AddIn.Model(Model), InletWalls, out var store);
 
@@ -42,15 +42,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(2, r.Added.Count(e => (string)e["name"] == "消火栓箱" && (int)e["level"] == B1));
             var risers = r.Added.Where(e => (string)e["class"] == "Pipe" && (int)e["level"] == B1).ToList();
             Assert.Equal(new[] { 1, 2 }, risers.Select(e => (int)e["parameters"]["消火栓id"]["value"]).OrderBy(v => v));
-            // The ground floor's risers come down to the ring, 400 mm below the ground floor,
-            // where tees join them to the routes from the inlet walls.
+            // The ground floor's risers come down to the ring, 400 mm below the ground floor.
             foreach (var id in new[] { Riser1, Riser2 })
             {
                 var start = r.Changed.Single(e => (int)e["id"] == id)["curve"]["line"][0];
                 Assert.Equal(-400 / 304.8, (double)start[2], 6);
             }
-            Assert.Equal(2, r.Added.Count(e => (string)e["name"] == "三通"));
-            Assert.True(r.Added.Count(e => (string)e["name"] == "弯头") >= 4);
+            // Each inlet runs from outside its wall (900 mm down) to a riser, and a run along the
+            // south side closes the ring between the two risers: three tees join them.
+            var ring = r.Added.Where(e => (string)e["class"] == "Pipe" && (int)e["level"] != B1)
+                .Select(e => e["curve"]["line"].Select(p => p.Select(v => Math.Round((double)v * 304.8)).ToArray()).ToArray()).ToList();
+            Assert.Contains(ring, l => l.Any(p => p[0] < -100 && p[2] == -900));
+            Assert.Contains(ring, l => l.Any(p => p[0] > 12100 && p[2] == -900));
+            Assert.Contains(ring, l => l[0][1] == 140 && l[1][1] == 140 && Math.Abs(l[0][0] - l[1][0]) == 8000);
+            Assert.Equal(3, r.Added.Count(e => (string)e["name"] == "三通"));
+            Assert.DoesNotContain(r.Dialogs, d => d.Contains("失败"));
             // The route map is kept for the later routing jobs, in the RevitStore folder.
             var map = XElement.Load(Path.Combine(store, "baseMapDataInfo.xml"));
             Assert.Equal((int)map.Attribute("Row"), map.Elements("Row").Count());
