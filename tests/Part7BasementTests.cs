@@ -62,5 +62,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal((int)map.Attribute("Row"), map.Elements("Row").Count());
             Assert.Contains('1', map.Elements("Row").First(row => row.Value.Contains('1')).Value);
         }
+
+        [Fact]
+        public void AFailedInletRouteIsReportedAndTheRestOfTheBasementStays()
+        {
+            // South and north inlets: the two routes meet the risers on one line, so the run that
+            // would join them into a ring is not found.
+            var r = Run(AddIn.Model(Model), new[] { "122", "124" }, out _);
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains("进单体位置与地上立管之间的路由连接失败"));
+            Assert.Equal(2, r.Added.Count(e => (string)e["name"] == "消火栓箱"));
+            Assert.Equal(2, r.Added.Count(e => (string)e["class"] == "Pipe" && (int)e["level"] == B1));
+        }
     }
 }
