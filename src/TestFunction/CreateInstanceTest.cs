@@ -95,20 +95,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 var uu = UIDoc.Selection.PickPoint();
                 if (lstWarn != null && lstWarn.Count > 0)
                 {
-
-                    ExternalEventUtil exEventUtil = new ExternalEventUtil();
-                    exEventUtil = new ExternalEventUtil(UIDoc.Document);
-                    // The event is registered before the window opens, so the window can act on
-                    // the document through it.
-                    exEventUtil.RegisterEvent();
-                    ShowElement frm = new ShowElement(UIDoc, lstWarn);
-                    ParentWPFOwner.SetWinOwner(frm);
-                    frm.WindowStartupLocation = WindowStartupLocation.Manual;
-                    frm.Left = 250;
-                    frm.Top = 170;
-                    // Show is modeless and returns at once, so the dialogs below appear while the
-                    // window stays open.
-                    frm.Show();
+                    ShowWarnings(lstWarn);
                 }
                 if (sbWarn.Length > 0)
                 {
@@ -128,6 +115,24 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             // Succeeded is returned even after an exception, so work already committed is not
             // rolled back by Revit.
             return Result.Succeeded;
+        }
+
+        /// <summary>Lists the fixtures that got no tap in the modeless element window.</summary>
+        private void ShowWarnings(List<Elemente> lstWarn)
+        {
+            ExternalEventUtil exEventUtil = new ExternalEventUtil();
+            exEventUtil = new ExternalEventUtil(UIDoc.Document);
+            // The event is registered before the window opens, so the window can act on
+            // the document through it.
+            exEventUtil.RegisterEvent();
+            ShowElement frm = new ShowElement(UIDoc, lstWarn);
+            ParentWPFOwner.SetWinOwner(frm);
+            frm.WindowStartupLocation = WindowStartupLocation.Manual;
+            frm.Left = 250;
+            frm.Top = 170;
+            // Show is modeless and returns at once, so the dialogs below appear while the
+            // window stays open.
+            frm.Show();
         }
     }
 }

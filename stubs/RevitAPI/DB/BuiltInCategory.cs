@@ -7,7 +7,7 @@ namespace Autodesk.Revit.DB
         INVALID = -1,
         OST_DetailComponents = -2000100,
         OST_Doors = -2000101,
-        OST_ElectricalEquipment = -2000102,
+        OST_ElectricalEquipment = -2001040, // Revit's own value, which CreateInstanceTest compares with
         OST_FireAlarmDevices = -2000103,
         OST_FireProtection = -2000104,
         OST_Floors = -2000105,

@@ -1,0 +1,60 @@
+using System.Linq;
+using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class Part3InstanceTests
+    {
+        // The washing machine (401) and the balcony (301), then the point the command asks for.
+        private static readonly string[] Picks = { "401", "301", "|", "1,1,0" };
+
+        private static double[] Mm(JObject element) => ((JArray)element["point"]).Select(v => System.Math.Round((double)v * 304.8)).ToArray();
+
+        [Fact]
+        public void TheWashingMachineGetsItsTapOnTheWallBehindIt()
+        {
+            // p3-instance.json: a balcony 100-1900 x 100-2900 mm inside 200 mm walls; the washing machine at (600,2550)
+            // faces the north wall (106).
+            var r = AddIn.Host.Run(AddIn.Model("p3-instance.json"), "CreateInstanceTest", Picks);
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            var tap = Assert.Single(r.Added);
+            Assert.Equal("洗衣机水龙头", (string)tap["name"]);
+            // On the wall's room face, 1000 mm up (a washing machine's tap height), turned to face the room.
+            Assert.Equal(new double[] { 600, 2900, 1000 }, Mm(tap));
+            Assert.Equal(106, (int)tap["host"]);
+            Assert.Equal(System.Math.PI, (double)tap["rotation"], 6);
+            Assert.Contains("<MemberId>401</MemberId>", (string)((JProperty)tap["storage"].First).Value["Data"]);
+        }
+
+        [Fact]
+        public void AnOpeningBelowTheTapOnThatWallSendsItToTheNearerSideWall()
+        {
+            JObject Opening(int id, string category, int z) => new JObject(
+                new JProperty("id", id), new JProperty("class", "FamilyInstance"), new JProperty("category", category),
+                new JProperty("type", id + 1), new JProperty("level", 101), new JProperty("host", 106),
+                new JProperty("point", new JArray(600 / 304.8, 3000 / 304.8, z / 304.8)));
+            string With(string category, int z) => AddIn.ModelWith("p3-instance.json", m =>
+            {
+                var els = (JArray)m["elements"];
+                els.Add(new JObject(new JProperty("id", 500), new JProperty("class", "Family"), new JProperty("name", "洞口"), new JProperty("category", category)));
+                els.Add(new JObject(new JProperty("id", 502), new JProperty("class", "FamilySymbol"), new JProperty("name", "900"),
+                    new JProperty("category", category), new JProperty("family", 500),
+                    new JProperty("parameters", new JObject(new JProperty("宽度", 900 / 304.8), new JProperty("深度", 240 / 304.8)))));
+                els.Add(Opening(501, category, z));
+            });
+
+            // A door (sill 0) where the tap would go: the west wall (107), 600 mm off, is nearer than the east.
+            var tap = Assert.Single(AddIn.Host.Run(With("OST_Doors", 0), "CreateInstanceTest", Picks).Added);
+            Assert.Equal(new double[] { 100, 2550, 1000 }, Mm(tap));
+            Assert.Equal(107, (int)tap["host"]);
+            Assert.Equal(-System.Math.PI / 2, (double)tap["rotation"], 6);
+            // A window whose sill (1200 mm) is above the tap leaves it on the north wall.
+            tap = Assert.Single(AddIn.Host.Run(With("OST_Windows", 1200), "CreateInstanceTest", Picks).Added);
+            Assert.Equal(new double[] { 600, 2900, 1000 }, Mm(tap));
+        }
+    }
+}
