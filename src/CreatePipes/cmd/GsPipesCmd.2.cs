@@ -39,6 +39,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             coldRoutings = new List<RoutingPipesEntity>();
             cathMessage = new StringBuilder();
             userMessage = new StringBuilder();
+            kitchenRoomPipe = null;
+            kitchenroutingRout = null;
             try
             {
 

@@ -39,7 +39,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd
     {
         //外部事件
         private ExternalEventHandlerBase externalEventLayout = null;
-        private ApplyToApartmentForm form;//UI窗体
+        private dynamic form;//UI窗体 (dynamic: a field of a WPF type keeps the command from loading outside Revit)
         public List<UnitTypeSum> sumUnitTypes;
         public UnitType unitTypeReturn = null;
         public UnitTypeSum unit = null;

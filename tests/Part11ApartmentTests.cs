@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using ObnoRex.RevitCommon.ExpansionModule;
+using ObnoRex.RevitCommon.ExternalEventHelper;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.pojo;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    /// <summary>
+    /// Part 11: ApplyToApartmentCmd. Its DoWork builds its WPF window, so under Mono it stops there; the test does what
+    /// DoWork does before the window (loads the five tool families, lists the house types), then presses the window's
+    /// buttons: each hands one command method to the external event, which Revit runs once idle.
+    /// </summary>
+    public class Part11ApartmentTests
+    {
+        private sealed class Run
+        {
+            public object Cmd; public UIApplication App; public Document Doc; public ExternalEventHandlerBase Event;
+
+            /// <summary>A button: the click hands the command method to the external event, which then runs.</summary>
+            public string[] Press(string method)
+            {
+                var shown = TaskDialog.Shown.Count;
+                Event.ClearExecutedDelegate();
+                Event.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), Cmd, method);
+                Event.TriggerExecute();
+                ExternalEvent.RunPending(App);
+                return TaskDialog.Shown.Skip(shown).Select(d => d.Trim()).ToArray();
+            }
+
+            public object Field(string name) => Cmd.GetType().GetField(name).GetValue(Cmd);
+            public Type Util(string name) => Cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils." + name, true);
+            public T[] All<T>() where T : Element => new FilteredElementCollector(Doc).OfClass(typeof(T)).Cast<T>().ToArray();
+        }
+
+        private static Run Start(string model)
+        {
+            const string name = "ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd.ApplyToApartmentCmd";
+            Assert.Contains(name, AddIn.Host.Commands);
+            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
+            var type = asm.GetType(name, true);
+            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var doc = uiapp.OpenAndActivateDocument(AddIn.Model(model)).Document;
+            TaskDialog.Answers.Clear();
+            var cmd = (IExternalCommand)Activator.CreateInstance(type);
+            string message = "";
+            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            Assert.Contains("PresentationFramework", ex.Message);
+            // DoWork before its window: the tool families, then the house types, each one's dwellings by floor and door.
+            var program = (string)asm.GetType("ObnoRex.ResidentialWaterMonomer.BuildPath.BPath", true).GetProperty("ProgramPath").GetValue(null);
+            foreach (var f in new[] { ("分水器", "分水器-不带阀件"), ("角阀-冷水", "角阀-冷水"), ("角阀-热水", "角阀-热水"), ("截止阀", "截止阀"), ("洗衣机水龙头", "洗衣机水龙头") })
+                Assert.NotNull(doc.Load(f.Item1, program + @"\FamilyLib\2018\ApplyToApartmentFamily\" + f.Item2 + ".rfa", out _));
+            var sums = UseRoomInfoUtil.GetRoomInfo(doc);
+            foreach (var s in sums) s.unitTypes = s.unitTypes.OrderBy(x => x.floor).ThenBy(x => ((LocationPoint)x.door.Location).Point.X).ToList();
+            type.GetField("sumUnitTypes").SetValue(cmd, sums);
+            ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
+            handler.RegisterEvent();
+            type.GetField("externalEventLayout", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, handler);
+            return new Run { Cmd = cmd, App = uiapp, Doc = doc, Event = handler };
+        }
+
+        /// <summary>The list's selection: the house type's first dwelling becomes the command's, and the view jumps to it.</summary>
+        private static void Select(Run run, UnitTypeSum sum)
+        {
+            var t = run.Cmd.GetType();
+            t.GetField("unit").SetValue(run.Cmd, sum);
+            t.GetField("level").SetValue(run.Cmd, sum.unitTypes[0].level);
+            t.GetField("unitTypeReturn").SetValue(run.Cmd, sum.unitTypes[0]);
+            run.Press("Jump");
+        }
+
+        private static int[] Mm(XYZ p) => new[] { p.X, p.Y, p.Z }.Select(v => (int)Math.Round(v * 304.8)).ToArray();
+        private static int[] At(FamilyInstance i) => Mm(((LocationPoint)i.Location).Point);
+
+        [Fact]
+        public void TheWindowsButtonsPlaceTheDwellingsValveManifoldTapAndAngleValvesThenItsColdRunToTheManifold()
+        {
+            var run = Start("p11-apartment.json");
+            var sum = Assert.Single((List<UnitTypeSum>)run.Field("sumUnitTypes"));
+            Assert.Equal("1单元A", sum.unitTypeName);
+            Assert.Equal(122, sum.unitTypes.Single().door.Id.IntegerValue);
+            Select(run, sum);
+            Assert.Equal("1F-给排水建模平面", run.App.ActiveUIDocument.ActiveView.Name);
+            Assert.Equal(new[] { 118, 119, 135 }, ((List<Room>)run.Field("rooms")).Select(r => r.Id.IntegerValue));
+
+            // 全局阀门: the house type's stored data says 安装; the stop valve goes on the room line nearest the entrance door.
+            Assert.Equal(new[] { "提示: 截止阀创建成功!" }, run.Press("GlobeValueInstance"));
+            Assert.Equal(new[] { 3300, 100, 300 }, At(run.All<FamilyInstance>().Single(i => i.Symbol.FamilyName == "截止阀")));
+
+            // 分水器 and 角阀及水嘴 show their window of created elements in the method itself, so Mono cannot compile
+            // them: their work is run as they run it, without that window.
+            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("ManifoldInstance")).Message);
+            var rooms = (List<Room>)run.Field("rooms");
+            var manifold = Activator.CreateInstance(run.Util("CreateManifoldUtil"));
+            var args = new object[] { run.Doc, rooms, null, null, null };
+            manifold.GetType().GetMethod("CreateManifoldInstance").Invoke(manifold, args);
+            Assert.Equal("创建成功", args[3].ToString().Trim());
+            // In the bathroom (0-2400 x 4000-6400), 50 mm from its door wall and 45 mm from the side wall, 300 mm up.
+            var m = run.All<FamilyInstance>().Single(i => i.Symbol.FamilyName == "分水器");
+            Assert.Equal(new[] { 2355, 4050, 300 }, At(m));
+
+            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("AngleValveAndFaucet")).Message);
+            var washers = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.Contains("洗衣机")).ToList();
+            args = new object[] { run.Doc, washers, null, null, null };
+            run.Util("CreateWaterTapUtil").GetMethod("CreateWaterDrangesInstances").Invoke(null, args);
+            Assert.Equal("", args[3].ToString());
+            args = new object[] { run.Doc, rooms, null, null, null };
+            run.Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>)).Invoke(null, args);
+            Assert.Equal("", args[3].ToString());
+            // The washer's tap on the wall it faces, 1 m up; the toilet's cold valve on its wall beside its inlet; the sink's
+            // cold and hot valves on the kitchen wall it faces.
+            Assert.Equal(new[] { 1500, 6400, 1000 }, At(run.All<FamilyInstance>().Single(i => i.Symbol.FamilyName == "洗衣机水龙头")));
+            var valves = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.StartsWith("角阀")).ToList();
+            Assert.Equal(new[] { "750,6400,300 角阀-冷水", "7500,2000,400 角阀-冷水", "7500,2000,400 角阀-热水" },
+                valves.Select(v => string.Join(",", At(v)) + " " + v.Symbol.FamilyName).OrderBy(s => s));
+
+            // 给水管创建: from the entry pipe's end across the living room and up to the manifold, elbows at both bends.
+            Assert.Empty(run.Press("GsPipes"));
+            var pipes = run.All<Pipe>().Where(p => p.Id.IntegerValue != 127).Select(p => ((LocationCurve)p.Location).Curve)
+                .Select(c => Mm(c.GetEndPoint(0)).Concat(Mm(c.GetEndPoint(1))).ToArray()).ToArray();
+            Assert.Equal(new[] { new[] { 3000, 1000, 300, 1200, 1000, 300 }, new[] { 1200, 1000, 300, 1200, 4050, 300 } }, pipes);
+            Assert.Equal(2, run.All<FamilyInstance>().Count(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting));
+            // 热水管创建: no water heater in this flat.
+            Assert.Equal(new[] { "提示: 此户型没有热水器,无热水路由" }, run.Press("HotGsPipes"));
+        }
+    }
+}
