@@ -132,5 +132,48 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // 热水管创建: no water heater in this flat.
             Assert.Equal(new[] { "提示: 此户型没有热水器,无热水路由" }, run.Press("HotGsPipes"));
         }
+    
+        [Fact]
+        public void AHouseTypeWhoseStoredDataLeavesOutTheIndoorValveGetsNoStopValve()
+        {
+            var model = AddIn.ModelWith("p11-apartment.json", o =>
+            {
+                var storage = (Newtonsoft.Json.Linq.JObject)((Newtonsoft.Json.Linq.JArray)o["elements"]).First(e => (string)e["class"] == "ProjectInfo")["storage"];
+                var entity = (Newtonsoft.Json.Linq.JObject)((Newtonsoft.Json.Linq.JProperty)storage.First).Value;
+                entity["Data"] = ((string)entity["Data"]).Replace("<indoorValve>安装", "<indoorValve>不安装");
+            });
+            var run = Start(model);
+            Select(run, ((List<UnitTypeSum>)run.Field("sumUnitTypes")).Single());
+            Assert.Equal(new[] { "提示: 此户型无需创建截止阀" }, run.Press("GlobeValueInstance"));
+            Assert.DoesNotContain(run.All<FamilyInstance>(), i => i.Symbol.FamilyName == "截止阀");
+        }
+
+        [Fact]
+        public void TheKitchenRouteOfOneDwellingIsNotCarriedIntoTheNextDwellingsHotRun()
+        {
+            // GsPipes keeps the kitchen's route for HotPipes in a static: the next dwelling (p4-gspipes-hot, no kitchen)
+            // must not route hot water to this flat's kitchen.
+            var run = Start("p11-apartment.json");
+            Select(run, ((List<UnitTypeSum>)run.Field("sumUnitTypes")).Single());
+            var rooms = (List<Room>)run.Field("rooms");
+            var args = new object[] { run.Doc, rooms, null, null, null };
+            run.Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>)).Invoke(null, args);
+            run.Press("GsPipes");
+
+            var next = AddIn.Host.Run(AddIn.Model("p4-gspipes-hot.json"), "GsPipesCmd", new[] { "122", "118", "119", "135" });
+            var doc = next.Document;
+            var unit = new UnitType
+            {
+                door = (FamilyInstance)doc.GetElement(new ElementId(122)),
+                level = (Level)doc.GetElement(new ElementId(103)),
+                rooms = new[] { 118, 119, 135 }.Select(i => (Room)doc.GetElement(new ElementId(i))).ToList(),
+            };
+            var gs = run.Cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
+            gs.GetMethod("GsPipes").Invoke(null, new object[] { doc, unit });
+            var shown = TaskDialog.Shown.Count;
+            gs.GetMethod("HotPipes").Invoke(null, new object[] { doc });
+            Assert.Empty(TaskDialog.Shown.Skip(shown));
+            Assert.Equal(3, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Count(p => p.LookupParameter("系统类型").AsValueString() == "家用热水"));
+        }
     }
 }
