@@ -152,7 +152,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                 using (Transaction transaction = new Transaction(Doc, "更改分水器出口数量"))
                 {
                     transaction.Start();
-                    trap.GetParameter("出口管数量").Set(toiletCount + 1);
+                    trap.GetParameter("出口管数量").Set((int)toiletCount + 1);
                     transaction.Commit();
                 }
             }

@@ -9,7 +9,7 @@ namespace Autodesk.Revit.DB
 
         public Curve Curve
         {
-            get => curve;
+            get => curve?.Clone(); // Revit hands out a copy: changing it (MakeUnbound) leaves the element as it is
             set { Owner?.Touch(); curve = value; }
         }
 
