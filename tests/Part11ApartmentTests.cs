@@ -117,10 +117,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             run.Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>)).Invoke(null, args);
             Assert.Equal("", args[3].ToString());
             // The washer's tap on the wall it faces, 1 m up; the toilet's cold valve on its wall beside its inlet; the sink's
-            // cold and hot valves on the kitchen wall it faces.
+            // cold and hot valves on the kitchen wall it faces, each in line with its inlet.
             Assert.Equal(new[] { 1500, 6400, 1000 }, At(run.All<FamilyInstance>().Single(i => i.Symbol.FamilyName == "洗衣机水龙头")));
             var valves = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.StartsWith("角阀")).ToList();
-            Assert.Equal(new[] { "750,6400,300 角阀-冷水", "7500,2000,400 角阀-冷水", "7500,2000,400 角阀-热水" },
+            Assert.Equal(new[] { "750,6400,300 角阀-冷水", "7500,1900,400 角阀-热水", "7500,2100,400 角阀-冷水" },
                 valves.Select(v => string.Join(",", At(v)) + " " + v.Symbol.FamilyName).OrderBy(s => s));
 
             // 给水管创建: from the entry pipe's end across the living room and up to the manifold, elbows at both bends.
