@@ -123,7 +123,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "750,6400,300 角阀-冷水", "7500,1900,400 角阀-热水", "7500,2100,400 角阀-冷水" },
                 valves.Select(v => string.Join(",", At(v)) + " " + v.Symbol.FamilyName).OrderBy(s => s));
 
-            // 给水管创建: from the entry pipe's end across the living room and up to the manifold, elbows at both bends.
+            // 给水管创建: from the entry pipe's end across the living room and through the bathroom door to the manifold's line
+            // (y 4050), elbows at both bends.
             Assert.Empty(run.Press("GsPipes"));
             var pipes = run.All<Pipe>().Where(p => p.Id.IntegerValue != 127).Select(p => ((LocationCurve)p.Location).Curve)
                 .Select(c => Mm(c.GetEndPoint(0)).Concat(Mm(c.GetEndPoint(1))).ToArray()).ToArray();
