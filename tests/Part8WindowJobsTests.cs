@@ -13,7 +13,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// DoWork, which builds the window, does not run here; the test does what it does before the
     /// window, then calls the work the window raises with the values the window hands on.
     /// </summary>
-    public class Part8WindowJobsTests
+    public partial class Part8WindowJobsTests
     {
         /// <summary>Runs a command as the host does, up to its window; returns the command and its document.</summary>
         private static (object cmd, UIDocument uidoc) Start(string model, string shortName, params object[] picks)

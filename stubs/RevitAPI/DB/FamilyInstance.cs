@@ -147,6 +147,8 @@ namespace Autodesk.Revit.DB
         {
             var box = GetBox();
             var placed = box == null ? new List<GeometryObject>() : new List<GeometryObject> { Solid.Box(box.Min, box.Max, this) };
+            // A family that gives its faces is that solid, placed, in place of the box.
+            if (Symbol?.FaceDefinitions.Count > 0) placed = new List<GeometryObject> { Symbol.GetSolid(GetTransform(), this) };
             yield return new GeometryInstance(Symbol?.GetDrawnLines() ?? new List<Curve>(), GetTransform(), placed);
         }
 

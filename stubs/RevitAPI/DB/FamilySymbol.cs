@@ -30,6 +30,7 @@ namespace Autodesk.Revit.DB
             ReferenceDefinitions = (JObject)(o["references"] as JObject)?.DeepClone() ?? new JObject();
             InstanceParameters = (JObject)(o["instanceParameters"] as JObject)?.DeepClone() ?? new JObject();
             LineDefinitions = (JArray)(o["lines"] as JArray)?.DeepClone() ?? new JArray();
+            FaceDefinitions = (JArray)(o["faces"] as JArray)?.DeepClone() ?? new JArray();
         }
 
         protected internal override void Write(JObject o)
@@ -41,6 +42,7 @@ namespace Autodesk.Revit.DB
             if (ReferenceDefinitions.Count > 0) o["references"] = ReferenceDefinitions.DeepClone();
             if (InstanceParameters.Count > 0) o["instanceParameters"] = InstanceParameters.DeepClone();
             if (LineDefinitions.Count > 0) o["lines"] = LineDefinitions.DeepClone();
+            if (FaceDefinitions.Count > 0) o["faces"] = FaceDefinitions.DeepClone();
         }
 
         /// <summary>The type's preview picture; the placeholder family files hold none.</summary>
@@ -73,6 +75,24 @@ namespace Autodesk.Revit.DB
                 curves.Add(line);
             }
             return curves;
+        }
+
+        /// <summary>The family's solid, as its flat faces, in family coordinates: each a loop of corners, turning counter-clockwise seen from outside ("faces" in the family file).</summary>
+        internal JArray FaceDefinitions { get; set; } = new JArray();
+
+        /// <summary>The solid of the faces, placed by a transform, its faces referring to the instance.</summary>
+        internal Solid GetSolid(Transform transform, Element instance)
+        {
+            var solid = new Solid();
+            foreach (JArray loop in FaceDefinitions)
+            {
+                var corners = loop.Select(p => transform.OfPoint(ModelJson.Point(p))).ToList();
+                XYZ sum = XYZ.Zero, origin = XYZ.Zero;
+                for (int i = 0; i < corners.Count; i++) { sum += corners[i].CrossProduct(corners[(i + 1) % corners.Count]); origin += corners[i]; }
+                origin /= corners.Count;
+                solid.Faces.items.Add(new PlanarFace(origin, sum.Normalize(), new Reference(instance.Id, origin), sum.GetLength() / 2) { Corners = corners });
+            }
+            return solid;
         }
     }
 }

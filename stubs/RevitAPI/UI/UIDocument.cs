@@ -55,9 +55,33 @@ namespace Autodesk.Revit.UI
         /// <summary>Makes a view the active one once the add-in returns (here at once).</summary>
         public void RequestViewChange(View view) => ActiveView = view;
 
-        /// <summary>Lets the user place instances of a type once the add-in returns; here it writes which.</summary>
-        public void PostRequestForElementTypePlacement(ElementType elementType) =>
+        /// <summary>
+        /// Lets the user place instances of a type once the add-in returns: it writes which, and
+        /// queues the placement, which puts an annotation type in the active view at each point the
+        /// host queued, each in its own transaction (whose commit raises DocumentChanged), until no
+        /// point is left (the user pressing Esc).
+        /// </summary>
+        public void PostRequestForElementTypePlacement(ElementType elementType)
+        {
             Console.WriteLine("[PostRequestForElementTypePlacement] " + elementType.Id + " " + elementType.Name);
+            ExternalEvent.Create(new PostedRequest(() => PlaceInView((FamilySymbol)elementType))).Raise();
+        }
+
+        private void PlaceInView(FamilySymbol familySymbol)
+        {
+            while (Selection.Picks.Count > 0 && Selection.Picks.Peek() is XYZ)
+            {
+                var point = (XYZ)Selection.Picks.Dequeue();
+                FamilyInstance instance;
+                using (var t = new Transaction(Document, "放置 " + familySymbol.Name))
+                {
+                    t.Start();
+                    instance = Document.Create.NewFamilyInstance(point, familySymbol, ActiveView);
+                    t.Commit();
+                }
+                Document.Application.OnDocumentChanged(new DB.Events.DocumentChangedEventArgs(Document, new List<ElementId> { instance.Id }, new List<ElementId>(), new List<ElementId>()));
+            }
+        }
     }
 }
 
