@@ -16,7 +16,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// </summary>
     public class Part6PlaceTests
     {
-        private const string Place = "p6-place.json", WaterFire = "p6-waterfire.json";
+        private const string Place = "p6-place.json", WaterFire = "p6-waterfire.json", WaterFireRing = "p6-waterfire-ring.json";
         private const int PlaceF1 = 107;
         private const int F1 = 115, F2 = 117, F3 = 119, RF = 121, XHS = 102;
         private const double Ft = 304.8;
@@ -49,6 +49,45 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var valves = new FilteredElementCollector(r.Document).OfCategory(BuiltInCategory.OST_PipeAccessory).OfClass(typeof(FamilyInstance))
                 .Cast<FamilyInstance>().Select(i => i.Symbol.FamilyName).OrderBy(n => n).ToArray();
             Assert.Equal(new[] { "压力表", "排气阀 - 自动 - 螺纹", "泄水阀 - 螺纹", "蝶阀" }.OrderBy(n => n), valves);
+        }
+
+        /// <summary>
+        /// p6-waterfire-ring.json: a flat on every floor from 1F, walls round the corridors; riser 1 stands at
+        /// (3.3 m, 0.4 m) on 1F and at (5.3 m, 1.6 m) from 2F up, with the test hydrant's pipe over it on RF;
+        /// riser 2 at (15.3 m, 0.4 m).
+        /// </summary>
+        [Fact]
+        public void WithAFlatOn1FTheRisersCloseARingUnderRfAndRiser1TransfersAt2F()
+        {
+            var r = AddIn.Host.Run(AddIn.Model(WaterFireRing), "WaterFireHydrantCmd");
+
+            Assert.Empty(r.Dialogs);
+            var pipes = new FilteredElementCollector(r.Document).OfClass(typeof(Pipe)).Cast<Pipe>().ToList();
+            Curve CurveOf(Pipe p) => ((LocationCurve)p.Location).Curve;
+            double RunLength(double z) => pipes.Select(CurveOf).Where(c => System.Math.Abs(c.GetEndPoint(0).Z - z / Ft) < 1e-6 && System.Math.Abs(c.GetEndPoint(1).Z - z / Ft) < 1e-6).Sum(c => c.Length) * Ft;
+            var fittings = new FilteredElementCollector(r.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting || i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeAccessory)
+                .Select(i => (i.Symbol.FamilyName, p: ((LocationPoint)i.Location).Point * Ft)).ToList();
+            bool Has(string family, double x, double y, double z) => fittings.Any(f => f.FamilyName == family && f.p.DistanceTo(new XYZ(x, y, z)) < 30);
+            // (Runs start and end on the route grid's 50 mm cells, so their lengths are within a cell or so.)
+            // Vertical ring: a 100 mm run 500 mm under RF (10.0 m) from riser 1 to riser 2 (10 m + 1.2 m square),
+            // teed into riser 1 (it goes on up to the test hydrant) and turned down riser 2; a butterfly valve 150 mm under each top.
+            Assert.InRange(RunLength(10000), 11200 - 60, 11200 + 60);
+            Assert.True(Has("三通-常规", 5300, 1600, 10000) && Has("弯头-常规", 15300, 400, 10000));
+            Assert.True(Has("蝶阀", 5300, 1600, 9850) && Has("蝶阀", 15300, 400, 9850));
+            // Riser transfer at 2F: the 1F riser 1 rises to 2F + 2.5 m (7.0 m), runs over (2 m + 1.2 m) and tees into
+            // the riser above, whose foot is raised to 1100 mm over 2F.
+            var riser1 = pipes.Where(p => p.LookupParameter("消火栓id")?.AsInteger() == 1).Select(CurveOf).OrderBy(c => c.GetEndPoint(0).Z).ToArray();
+            Assert.Equal(new[] { 0.0, 7000 }, new[] { riser1[0].GetEndPoint(0).Z * Ft, riser1[0].GetEndPoint(1).Z * Ft }, new Tol());
+            Assert.Equal(5600, riser1[1].GetEndPoint(0).Z * Ft, 3);
+            Assert.InRange(RunLength(7000), 3200 - 60, 3200 + 60);
+            Assert.True(Has("三通-常规", 5300, 1600, 7000));
+        }
+
+        private class Tol : System.Collections.Generic.IEqualityComparer<double>
+        {
+            public bool Equals(double a, double b) => System.Math.Abs(a - b) < 1e-3;
+            public int GetHashCode(double d) => 0;
         }
 
         /// <summary>The records FireHydranPlaceCmd stored (FireControlPipingInformation), as name to value per DoorInfo.</summary>
