@@ -112,9 +112,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
             return line;
         }
 
-        /// <summary>The runs of a route as lines, at the route's height (z is not a height: callers give 0 or the 200 mm they trim the ends by).</summary>
+        /// <summary>The runs of a route as lines at height z.</summary>
         public static List<Line> GetAstirsLineLines(List<FunctionCommon.PathAlgorithm.Entity.AstirsLine> path, double z) =>
-            path.Where(l => l.Start.DistanceTo(l.End) > 1e-6).Select(l => Line.CreateBound(l.Start, l.End)).ToList();
+            path.Where(l => l.Start.UniteZ(z).DistanceTo(l.End.UniteZ(z)) > 1e-6).Select(l => Line.CreateBound(l.Start.UniteZ(z), l.End.UniteZ(z))).ToList();
 
         /// <summary>Where the line crosses the lines of the list, in plan.</summary>
         public static List<XYZ> GetLineIntersePoints(Line line, List<Line> lines) =>
