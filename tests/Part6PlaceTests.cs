@@ -90,6 +90,41 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             public int GetHashCode(double d) => 0;
         }
 
+        /// <summary>Scales every point of the model in plan (x by fx, y by fy).</summary>
+        private static void Stretch(JToken t, double fx, double fy)
+        {
+            if (t is JArray a && a.Count == 3 && a.All(v => v.Type == JTokenType.Float || v.Type == JTokenType.Integer))
+            {
+                a[0] = (double)a[0] * fx;
+                a[1] = (double)a[1] * fy;
+            }
+            else
+                foreach (var c in t.Children().ToList()) Stretch(c is JProperty p ? p.Value : c, fx, fy);
+        }
+
+        [Fact]
+        public void AShopOf300M2OrMoreWithWideShortSidesIsHalvedAlongItsLengthAndEachHalfGetsItsCabinets()
+        {
+            // p6-place stretched to 30 m x 16 m (480 m²): twice the short side (32 m) reaches 27 m, so the shop is
+            // split along the line joining its short sides' midpoints (y = 8 m) and each half is laid out.
+            var model = AddIn.ModelWith(Place, m =>
+            {
+                Stretch(m["elements"], 2.5, 1.6);
+                AddIn.Element(m, 119)["parameters"]["面积"] = "480";
+            });
+            var r = AddIn.Host.Run(model, "FireHydranPlaceCmd");
+
+            Assert.Empty(r.Dialogs);
+            var at = r.Added.Where(e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance")
+                .Select(e => e["point"].Select(v => (double)v * Ft).ToArray()).ToList();
+            // Two halves, not eight copies of one: the cabinets stand at one place in the south half and one in the
+            // north half (each half's two steps meet the same wall point).
+            var places = at.Select(p => (System.Math.Round(p[0]), System.Math.Round(p[1]))).Distinct().ToList();
+            Assert.Equal(2, places.Count);
+            Assert.Single(places, p => p.Item2 < 8000);
+            Assert.Single(places, p => p.Item2 > 8000);
+        }
+
         /// <summary>The records FireHydranPlaceCmd stored (FireControlPipingInformation), as name to value per DoorInfo.</summary>
         private static System.Collections.Generic.Dictionary<string, string>[] Stored(Example.RunResult r)
         {

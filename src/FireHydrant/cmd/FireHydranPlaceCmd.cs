@@ -1803,15 +1803,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 foreach (var curve in curves)
                 {
                     var line = curve.GetLine();
-                    if (line.IsEqual(lineParallel, 0.01) && line.IsEqual(sortLine, 0.01))
+                    if (line.IsEqual(lineParallel, 0.01) || line.IsEqual(sortLine, 0.01))
                     {
                         continue;
                     }
-                    // These two lines are added once for every curve that is not skipped. For a
-                    // four-sided rectangle this gives up to eight entries, and each becomes its
-                    // own half-region below.
-                    linesTwo_.Add(lineParallel);
-                    linesTwo_.Add(sortLine);
+                    // The two long sides: each bounds one half.
+                    linesTwo_.Add(line);
                 }
 
                 var linesTwo = new List<Line>();
@@ -1827,8 +1824,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     var end = line.GetEndPoint(0);
                     var end1 = line.GetEndPoint(1);
                     xyzList.Add(start);
-                    // Each short side is split at its midpoint into two half-segments. These are
-                    // collected but not used afterwards.
+                    // Each short side is split at its midpoint into two half-segments; a half
+                    // takes the two that meet its long side.
                     lineDivde.Add(Line.CreateBound(start, end));
                     lineDivde.Add(Line.CreateBound(start, end1));
                 }
@@ -1844,7 +1841,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                         middle.Add(line);
 
-                        foreach (var lineItem in linesTwo)
+                        foreach (var lineItem in lineDivde)
                         {
                             var inPoint = JtLine.GetInterPoint(line, lineItem);
                             if (inPoint != null)
