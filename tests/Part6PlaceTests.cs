@@ -12,7 +12,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// of p6-place.json (a 12 m x 10 m 商业 room, 120 m², one street door, one fire compartment).
     /// WaterFireHydrantCmd rebuilds hydrants and pipes from the layout SaveFireHydrantInfo
     /// stored in p6-waterfire.json (1F lobby, 2F~3F typical floors, RF with the test hydrant; two
-    /// hydrant risers 立管-1/立管-2 and the test hydrant's pipe point).
+    /// hydrant risers 立管-1/立管-2 and the test hydrant's pipe point). p6-waterfire-ring.json has a flat on 1F and
+    /// walls, so the vertical ring and riser-transfer stages run.
     /// </summary>
     public class Part6PlaceTests
     {
