@@ -119,7 +119,8 @@ namespace Autodesk.Revit.Creation
 
         /// <summary>
         /// Places a room at the point on the level, bounded by the smallest loop of the level's room
-        /// separation lines and wall lines around it (no boundary when nothing encloses the point).
+        /// separation lines and wall lines around it, past the islands standing free inside it (no
+        /// boundary when nothing encloses the point).
         /// </summary>
         public Room NewRoom(Level level, UV point)
         {
