@@ -134,6 +134,46 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "提示: 此户型没有热水器,无热水路由" }, run.Press("HotGsPipes"));
         }
     
+        /// <summary>The dwelling selected and furnished as the window's first five buttons leave it (see the first test).</summary>
+        private static Run Furnished()
+        {
+            var run = Start("p11-apartment.json");
+            Select(run, ((List<UnitTypeSum>)run.Field("sumUnitTypes")).Single());
+            run.Press("GlobeValueInstance");
+            var rooms = (List<Room>)run.Field("rooms");
+            var manifold = Activator.CreateInstance(run.Util("CreateManifoldUtil"));
+            manifold.GetType().GetMethod("CreateManifoldInstance").Invoke(manifold, new object[] { run.Doc, rooms, null, null, null });
+            var washers = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.Contains("洗衣机")).ToList();
+            run.Util("CreateWaterTapUtil").GetMethod("CreateWaterDrangesInstances").Invoke(null, new object[] { run.Doc, washers, null, null, null });
+            run.Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>))
+                .Invoke(null, new object[] { run.Doc, rooms, null, null, null });
+            run.Press("GsPipes");
+            return run;
+        }
+
+        private static string[] Lines(IEnumerable<Pipe> pipes) => pipes.Select(p => ((LocationCurve)p.Location).Curve)
+            .Select(c => string.Join(",", Mm(c.GetEndPoint(0))) + " " + string.Join(",", Mm(c.GetEndPoint(1)))).ToArray();
+
+        [Fact]
+        public void ConnectionJoinsTheManifoldsInletsDownToTheSupplyHeightAndItsColdInletToTheColdRun()
+        {
+            var run = Furnished();
+            var before = run.All<Element>().Select(e => e.Id.IntegerValue).ToList();
+            // 与卫浴连管: the bathroom has the manifold; the kitchen has no supply pipe in it yet.
+            Assert.Equal(new[] { "提示: 135有水房间内不存在管道，请检查" }, run.Press("Connection"));
+            var added = run.All<Element>().Where(e => !before.Contains(e.Id.IntegerValue)).ToList();
+            // Each inlet drops from the manifold (500 mm up) to the supply pipes' 300 mm; the cold one then runs along the
+            // manifold's line to the cold run's end, an elbow at each bend.
+            var pipes = added.OfType<Pipe>().ToList();
+            Assert.Equal(new[] { "2355,4050,500 2355,4050,300", "2295,4050,500 2295,4050,300", "2355,4050,300 1200,4050,300" }, Lines(pipes));
+            Assert.Equal(new[] { "家用冷水", "家用热水", "家用冷水" }, pipes.Select(p => p.LookupParameter("系统类型").AsValueString()));
+            var elbows = added.OfType<FamilyInstance>().Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting).ToList();
+            Assert.Equal(new[] { "2355,4050,300", "1200,4050,300" }, elbows.Select(e => string.Join(",", At(e))));
+            var coldRunEnd = run.All<Pipe>().Single(p => Lines(new[] { p })[0] == "1200,1000,300 1200,4050,300").ConnectorManager.Lookup(1);
+            Assert.Equal(elbows[1].Id, coldRunEnd.AllRefs.Cast<Connector>().Single().Owner.Id);
+            Assert.Equal(2, elbows[0].MEPModel.ConnectorManager.Connectors.Cast<Connector>().Count(c => c.IsConnected));
+        }
+
         [Fact]
         public void AHouseTypeWhoseStoredDataLeavesOutTheIndoorValveGetsNoStopValve()
         {

@@ -56,12 +56,15 @@ namespace Autodesk.Revit.Creation
         /// <summary>
         /// Joins two pipe ends with an elbow (a pipe-fitting type named 弯头). As in Revit, the elbow
         /// goes where the two pipes' lines meet and both ends are brought there (trimmed or
-        /// extended); ends that already meet stay where they are. A connector already in use fails,
-        /// as in Revit.
+        /// extended); ends that already meet stay where they are. Two connectors joined to each other
+        /// (a pipe drawn from the other's connector) are parted and joined through the elbow; a connector
+        /// joined to a third element fails, as in Revit.
         /// </summary>
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
         {
-            if (connector1.IsConnected || connector2.IsConnected) throw new Exceptions.InvalidOperationException("The elbow cannot be inserted: a connector is already connected.");
+            bool Third(Connector c, Connector mate) => c.AllRefs.Cast<Connector>().Any(r => r.Owner != mate.Owner || r.Id != mate.Id);
+            if (Third(connector1, connector2) || Third(connector2, connector1)) throw new Exceptions.InvalidOperationException("The elbow cannot be inserted: a connector is already connected.");
+            if (connector1.IsConnectedTo(connector2)) connector1.DisconnectFrom(connector2);
             if (connector1.Owner is MEPCurve a && connector2.Owner is MEPCurve b
                 && a.Location is LocationCurve la && b.Location is LocationCurve lb)
             {
