@@ -26,7 +26,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd
         public YjBaseCommand Command { get; private set; }
         public FamilyInstance Door { get; private set; }
         public List<Room> Rooms { get; private set; }
-        public DeviceInformation Form { get; private set; }
+        public dynamic Form { get; private set; }//DeviceInformation (dynamic: a member of a WPF type keeps the class from loading outside Revit)
 
         /// <summary>Keeps the dwelling (its entrance door and rooms) and opens the device window, whose closing raises the sizing.</summary>
         public void CreatePrerequisite(Document doc, YjBaseCommand command, FamilyInstance door, List<Room> rooms, ExternalCommandData commandData,
