@@ -135,9 +135,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
     
         /// <summary>The dwelling selected and furnished as the window's first five buttons leave it (see the first test).</summary>
-        private static Run Furnished()
+        private static Run Furnished(string model = "p11-apartment.json")
         {
-            var run = Start("p11-apartment.json");
+            var run = Start(model);
             Select(run, ((List<UnitTypeSum>)run.Field("sumUnitTypes")).Single());
             run.Press("GlobeValueInstance");
             var rooms = (List<Room>)run.Field("rooms");
@@ -172,6 +172,45 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var coldRunEnd = run.All<Pipe>().Single(p => Lines(new[] { p })[0] == "1200,1000,300 1200,4050,300").ConnectorManager.Lookup(1);
             Assert.Equal(elbows[1].Id, coldRunEnd.AllRefs.Cast<Connector>().Single().Owner.Id);
             Assert.Equal(2, elbows[0].MEPModel.ConnectorManager.Connectors.Cast<Connector>().Count(c => c.IsConnected));
+            // The toilet's angle valve (on the wall behind it) gets a hose from its outlet to the toilet's inlet.
+            var hose = Assert.Single(added.OfType<FlexPipe>());
+            Assert.Equal(new[] { "750,6400,300 角阀-冷水", "350,6250,200 坐便器" }, hose.ConnectorManager.Connectors.Cast<Connector>()
+                .Select(c => string.Join(",", Mm(c.Origin)) + " " + ((FamilyInstance)c.AllRefs.Cast<Connector>().Single().Owner).Symbol.FamilyName));
+        }
+
+        [Fact]
+        public void TubeCalculationFollowsTheColdRunFromTheEntryPipeToTheManifold()
+        {
+            var run = Furnished();
+            run.Press("Connection");
+            // 管径计算 opens the device window (DeviceInformation) in IndoorPipeDiameterCmd.CreatePrerequisite, which Mono cannot
+            // compile; closing it runs CalculateDiameters with the window's rows: the dwelling's fixtures at their defaults.
+            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("TubeCalculation")).Message);
+            var type = run.Cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd.IndoorPipeDiameterCmd", true);
+            var sizing = Activator.CreateInstance(type);
+            type.GetProperty("Doc").SetValue(sizing, run.Doc);
+            type.GetProperty("Door").SetValue(sizing, ((UnitType)run.Field("unitTypeReturn")).door);
+            type.GetProperty("Rooms").SetValue(sizing, run.Field("rooms"));
+            var entity = type.Assembly.GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.entity.PreInfoEntity", true);
+            var rows = new[] { ("坐便器", 0.5), ("厨房水槽", 1.0), ("洗衣机水龙头", 1.0), ("洗衣机", 1.0) };
+            var devices = Array.CreateInstance(entity, rows.Length);
+            for (int i = 0; i < rows.Length; i++)
+            {
+                var d = Activator.CreateInstance(entity);
+                entity.GetProperty("EquipmentName").SetValue(d, rows[i].Item1);
+                entity.GetProperty("Gsequivalent").SetValue(d, rows[i].Item2);
+                devices.SetValue(d, i);
+            }
+            var args = new object[] { devices, null, null };
+            var loads = (System.Collections.IDictionary)type.GetMethod("CalculateDiameters").Invoke(sizing, args);
+            // From the entry pipe (nearest the entrance door) through the three elbows to the manifold's cold drop. The
+            // manifold's outlets are not piped yet (this flat has no hot run, which CreateTrap needs beside the cold one), so
+            // no fixture lies beyond: every load is 0 and no pipe is resized from its 20 mm.
+            Assert.Equal(new[] { "2355,4050,500 2355,4050,300", "2355,4050,300 1200,4050,300", "1200,1000,300 1200,4050,300", "3000,1000,300 1200,1000,300", "3000,-1000,300 3000,1000,300" },
+                Lines(loads.Keys.Cast<Pipe>()));
+            Assert.All(loads.Values.Cast<double>(), v => Assert.Equal(0, v));
+            Assert.All(loads.Keys.Cast<Pipe>(), p => Assert.Equal(20, Math.Round(p.Diameter * 304.8)));
+            Assert.Equal("", args[1].ToString() + args[2]);
         }
 
         [Fact]
