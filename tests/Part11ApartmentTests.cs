@@ -213,6 +213,111 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("", args[1].ToString() + args[2]);
         }
 
+        /// <summary>
+        /// From the connector on, through pipes, fittings and inline valves, to the next other element: the pipes' lines and that end
+        /// ("owner:connector", or "open" at a pipe's free end).
+        /// </summary>
+        private static (List<Pipe> pipes, string end) Follow(Connector from)
+        {
+            var pipes = new List<Pipe>();
+            var at = from;
+            while (true)
+            {
+                var next = at.AllRefs.Cast<Connector>().SingleOrDefault(c => c.Owner.Id != at.Owner.Id);
+                if (next == null) return (pipes, "open");
+                var owner = next.Owner;
+                var fitting = owner is FamilyInstance f && (f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting || f.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeAccessory);
+                if (!(owner is Pipe) && !fitting) return (pipes, owner.Id.IntegerValue + ":" + next.Id);
+                if (owner is Pipe p) pipes.Add(p);
+                var cs = owner is Pipe pp ? pp.ConnectorManager.Connectors : ((FamilyInstance)owner).MEPModel.ConnectorManager.Connectors;
+                at = cs.Cast<Connector>().Single(c => c.Id != next.Id);
+            }
+        }
+
+        [Fact]
+        public void WithAWaterHeaterConnectionPipesTheToiletAndTheHeatersValvesToTheManifoldAndTheSizingLoadsThem()
+        {
+            // p11-apartment-heater: the flat of p11-apartment with a vertical water heater (集热器水箱-立式, 149) hung on the
+            // bathroom's back wall, its cold (1) and hot (2) connectors on its underside 1500 mm up, above the angle
+            // valves 1200 mm up that 角阀及水嘴 gives it; the entry pipe (127) lies at the level, as the supply runs do.
+            var run = Furnished("p11-apartment-heater.json");
+            var valves = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.StartsWith("角阀")).ToDictionary(v => string.Join(",", At(v)), v => v);
+            Assert.Equal(new[] { "2000,6400,1200", "2100,6400,1200", "750,6400,300", "7500,1900,400", "7500,2100,400" }, valves.Keys.OrderBy(k => k));
+            // 热水管创建: the heater's hot run; its leg in the bathroom ends on the manifold's line (its joints are not made
+            // here: PublicPipesCons's tee meets a pipe end).
+            run.Press("HotGsPipes");
+            var hotLeg = run.All<Pipe>().Single(p => Lines(new[] { p })[0] == "1100,3550,0 1100,4050,0");
+
+            // 与卫浴连管: the bathroom now holds a cold and a hot supply pipe, so each fixture takes a pair of the manifold's
+            // outlets (出口管数量 raised to 4 for its 3 fixtures: toilet, heater, shower). The kitchen's valves find no cold
+            // supply pipe in the kitchen.
+            Assert.Equal(new[] { "提示: 167未连接成功，请检查" }, run.Press("Connection"));
+            var manifold = run.All<FamilyInstance>().Single(i => i.Symbol.FamilyName == "分水器");
+            Assert.Equal(4, manifold.LookupParameter("出口管数量").AsInteger());
+            Connector In(FamilyInstance valve) => valve.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Direction == FlowDirectionType.In);
+            // Each valve's inlet: 80 mm into the wall, down to the supply height (0), back out, then straight across the
+            // floor to the outlet's run, which drops from the outlet and runs off the manifold's wall.
+            var toilet = Follow(In(valves["750,6400,300"]));
+            Assert.Equal(new[] { "750,6400,300 750,6480,300", "750,6480,300 750,6480,0", "750,6480,0 750,6400,0", "750,6400,0 750,4250,0",
+                "2355,4250,0 750,4250,0", "2355,4250,500 2355,4250,0" }, Lines(toilet.pipes));
+            Assert.Equal(manifold.Id.IntegerValue + ":4", toilet.end);
+            var heaterCold = Follow(In(valves["2000,6400,1200"]));
+            Assert.Equal(new[] { "2000,6400,1200 2000,6480,1200", "2000,6480,1200 2000,6480,0", "2000,6480,0 2000,6400,0", "2000,6400,0 2000,4350,0",
+                "2355,4350,0 2000,4350,0", "2355,4350,500 2355,4350,0" }, Lines(heaterCold.pipes));
+            Assert.Equal(manifold.Id.IntegerValue + ":6", heaterCold.end);
+            var heaterHot = Follow(In(valves["2100,6400,1200"]));
+            Assert.Equal(new[] { "2100,6400,1200 2100,6480,1200", "2100,6480,1200 2100,6480,0", "2100,6480,0 2100,6400,0", "2100,6400,0 2100,4300,0",
+                "2355,4300,0 2100,4300,0", "2355,4300,500 2355,4300,0" }, Lines(heaterHot.pipes));
+            Assert.Equal(manifold.Id.IntegerValue + ":5", heaterHot.end);
+            Assert.All(heaterHot.pipes, p => Assert.Equal("家用热水", p.LookupParameter("系统类型").AsValueString()));
+            // The heater's cold valve feeds the heater (its riser, with check and stop valves, up to connector 1).
+            var feed = Follow(valves["2000,6400,1200"].MEPModel.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Direction == FlowDirectionType.Out));
+            Assert.Equal("149:1", feed.end);
+            // The manifold's inlets: the cold one down and along to the cold run and on to the entry pipe, the hot one to the
+            // hot run's leg.
+            Connector Inlet(int id) => manifold.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Id == id);
+            var cold = Follow(Inlet(0));
+            Assert.Equal(new[] { "2355,4050,500 2355,4050,0", "2355,4050,0 1200,4050,0", "1200,1000,0 1200,4050,0", "3000,1000,0 1200,1000,0", "3000,-1000,0 3000,1000,0" },
+                Lines(cold.pipes));
+            Assert.Equal("open", cold.end);
+            var hot = Follow(Inlet(1));
+            Assert.Equal(new[] { "2295,4050,500 2295,4050,0", "2295,4050,0 1100,4050,0", "1100,3550,0 1100,4050,0" }, Lines(hot.pipes));
+            Assert.Equal(hotLeg.Id, hot.pipes.Last().Id);
+
+            // 管径计算 (see TubeCalculationFollowsTheColdRunFromTheEntryPipeToTheManifold), with the heater's row: the load
+            // passes the manifold to the fixtures beyond its cold outlets: the toilet 0.5 (DN15), the heater 1 (DN20), the
+            // run from the entry pipe 1.5 (DN20).
+            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("TubeCalculation")).Message);
+            var type = run.Cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd.IndoorPipeDiameterCmd", true);
+            var sizing = Activator.CreateInstance(type);
+            type.GetProperty("Doc").SetValue(sizing, run.Doc);
+            type.GetProperty("Door").SetValue(sizing, ((UnitType)run.Field("unitTypeReturn")).door);
+            type.GetProperty("Rooms").SetValue(sizing, run.Field("rooms"));
+            var entity = type.Assembly.GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.entity.PreInfoEntity", true);
+            var rows = new[] { ("坐便器", 0.5), ("集热器水箱-立式", 1.0), ("厨房水槽", 1.0), ("洗衣机水龙头", 1.0), ("洗衣机", 1.0) };
+            var devices = Array.CreateInstance(entity, rows.Length);
+            for (int i = 0; i < rows.Length; i++)
+            {
+                var d = Activator.CreateInstance(entity);
+                entity.GetProperty("EquipmentName").SetValue(d, rows[i].Item1);
+                entity.GetProperty("Gsequivalent").SetValue(d, rows[i].Item2);
+                devices.SetValue(d, i);
+            }
+            var args = new object[] { devices, null, null };
+            var computed = (System.Collections.IDictionary)type.GetMethod("CalculateDiameters").Invoke(sizing, args);
+            var loads = computed.Keys.Cast<Pipe>().ToDictionary(p => p.Id.IntegerValue, p => (double)computed[p]);
+            Assert.Equal("", args[2].ToString());
+            var expected = new Dictionary<int, double>();
+            foreach (var p in toilet.pipes) expected[p.Id.IntegerValue] = 0.5;
+            foreach (var p in heaterCold.pipes.Concat(feed.pipes)) expected[p.Id.IntegerValue] = 1;
+            foreach (var p in cold.pipes) expected[p.Id.IntegerValue] = 1.5;
+            Assert.Equal(expected.OrderBy(e => e.Key), loads.OrderBy(e => e.Key));
+            int Dn(Pipe p) => (int)Math.Round(p.Diameter * 304.8);
+            Assert.All(toilet.pipes, p => Assert.Equal(15, Dn(p)));
+            Assert.All(heaterCold.pipes.Concat(feed.pipes).Concat(cold.pipes), p => Assert.Equal(20, Dn(p)));
+            Assert.Contains("当量1.5, DN20", args[1].ToString());
+        }
+
         [Fact]
         public void AHouseTypeWhoseStoredDataLeavesOutTheIndoorValveGetsNoStopValve()
         {

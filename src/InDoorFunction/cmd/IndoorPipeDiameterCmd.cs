@@ -89,16 +89,17 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd
             return loads;
         }
 
-        /// <summary>The load beyond the element entered through the connector (a fixture's own equivalent; a pipe's or fitting's, the sum of what lies beyond its other connectors).</summary>
+        /// <summary>The load beyond the element entered through the connector (a fixture's own equivalent; a pipe's or fitting's, the sum of what lies beyond its other connectors; other equipment's, as a manifold's, the sum beyond its other connectors of that system).</summary>
         private double Load(Element element, Connector entered, Dictionary<string, double> table, Dictionary<Pipe, double> loads, HashSet<int> seen)
         {
             if (!seen.Add(element.Id.IntegerValue)) return 0;
             var instance = element as FamilyInstance;
-            if (instance != null && instance.Category?.Id.IntegerValue != (int)BuiltInCategory.OST_PipeFitting
-                && instance.Category?.Id.IntegerValue != (int)BuiltInCategory.OST_PipeAccessory)
-                return table.TryGetValue(instance.Symbol.FamilyName, out var equivalent) ? equivalent : 0;
+            var equipment = instance != null && instance.Category?.Id.IntegerValue != (int)BuiltInCategory.OST_PipeFitting
+                && instance.Category?.Id.IntegerValue != (int)BuiltInCategory.OST_PipeAccessory;
+            if (equipment && table.TryGetValue(instance.Symbol.FamilyName, out var equivalent)) return equivalent;
+            // Equipment that is no fixture of the table (the manifold) hands the water on to its connectors of the system it is fed by.
             var connectors = element is MEPCurve curve ? curve.ConnectorManager.Connectors.Cast<Connector>()
-                : instance?.MEPModel?.ConnectorManager.Connectors.Cast<Connector>() ?? Enumerable.Empty<Connector>();
+                : instance?.MEPModel?.ConnectorManager.Connectors.Cast<Connector>().Where(c => !equipment || c.PipeSystemType == entered?.PipeSystemType) ?? Enumerable.Empty<Connector>();
             var sum = 0.0;
             foreach (var connector in connectors.Where(c => entered == null || c.Id != entered.Id || c.Owner.Id != entered.Owner.Id))
                 foreach (Connector other in connector.AllRefs)

@@ -27,6 +27,8 @@ namespace Autodesk.Revit.DB
         internal XYZ LocalDirection { get; set; } = XYZ.BasisZ;
         internal double LocalRadius { get; set; } = 20 / 304.8 / 2;
         internal PipeSystemType LocalSystemType { get; set; } = PipeSystemType.UndefinedSystemType;
+        /// <summary>For a connector of a family's array: the integer parameter that counts the array and the count from which this connector is there.</summary>
+        internal (string parameter, int count)? ShownFrom { get; set; }
         public FlowDirectionType Direction { get; internal set; } = FlowDirectionType.Bidirectional;
 
         public XYZ Origin

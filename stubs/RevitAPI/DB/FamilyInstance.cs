@@ -27,7 +27,10 @@ namespace Autodesk.Revit.DB
         public Element Host => Document.GetElement(HostId);
         internal ElementId HostId { get; set; } = ElementId.InvalidElementId;
 
-        public MEPModel MEPModel => connectors.Count == 0 ? null : new MEPModel(new ConnectorManager(this, connectors));
+        public MEPModel MEPModel => connectors.Count == 0 ? null : new MEPModel(new ConnectorManager(this, connectors.Where(Shown).ToList()));
+
+        /// <summary>A connector of an array (as a manifold's outlets) is there while the instance's count parameter reaches its place.</summary>
+        private bool Shown(Connector c) => c.ShownFrom == null || (LookupParameter(c.ShownFrom.Value.parameter)?.AsInteger() ?? 0) >= c.ShownFrom.Value.count;
 
         private double Rotation => (Location as LocationPoint)?.Rotation ?? 0;
         internal XYZ Point => (Location as LocationPoint)?.Point ?? XYZ.Zero;
@@ -76,7 +79,8 @@ namespace Autodesk.Revit.DB
                     LocalDirection = ModelJson.Point(d["direction"]) ?? XYZ.BasisZ,
                     LocalRadius = (double?)d["radius"] ?? 20 / 304.8 / 2,
                     LocalSystemType = ModelJson.Enum(d["systemType"], PipeSystemType.UndefinedSystemType),
-                    Direction = ModelJson.Enum(d["flow"], FlowDirectionType.Bidirectional)
+                    Direction = ModelJson.Enum(d["flow"], FlowDirectionType.Bidirectional),
+                    ShownFrom = d["shownFrom"] is JObject f && f.Properties().FirstOrDefault() is JProperty p ? (p.Name, (int)p.Value) : ((string, int)?)null
                 });
                 connectors[i].ReadLinks(d["links"]);
             }
@@ -126,10 +130,15 @@ namespace Autodesk.Revit.DB
             if (facingFlipped) o["facingFlipped"] = true;
             if (handFlipped) o["handFlipped"] = true;
             if (connectors.Count > 0)
-                o["connectors"] = new JArray(connectors.Select(c => new JObject
+                o["connectors"] = new JArray(connectors.Select(c =>
                 {
-                    ["origin"] = ModelJson.Write(c.LocalOrigin), ["direction"] = ModelJson.Write(c.LocalDirection), ["radius"] = c.LocalRadius,
-                    ["systemType"] = c.LocalSystemType.ToString(), ["flow"] = c.Direction.ToString(), ["links"] = c.WriteLinks()
+                    var d = new JObject
+                    {
+                        ["origin"] = ModelJson.Write(c.LocalOrigin), ["direction"] = ModelJson.Write(c.LocalDirection), ["radius"] = c.LocalRadius,
+                        ["systemType"] = c.LocalSystemType.ToString(), ["flow"] = c.Direction.ToString(), ["links"] = c.WriteLinks()
+                    };
+                    if (c.ShownFrom != null) d["shownFrom"] = new JObject { [c.ShownFrom.Value.parameter] = c.ShownFrom.Value.count };
+                    return d;
                 }));
         }
 
