@@ -188,5 +188,56 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("弯头", fittings["1200,1000"]);
             Assert.Equal("弯头", fittings["3000,2000"]);
         }
+            [Fact]
+        public void ABalconyTapOnTheWallOppositeTheDoorIsReachedThroughTheDoorAndAlongThatWall()
+        {
+            // p4-gspipes-balcony-far.json: p4-gspipes-balcony with the washing machine tap on the balcony's far wall
+            // (x=7500), at (7350,3000), across from the door at (6000,2000). The path map is the rooms' walls with the
+            // doors between them open: the balcony is reached through its door, not through the wall beside it.
+            var (doc, dialogs) = RunGsPipes("p4-gspipes-balcony-far.json", 118, 119, 135);
+
+            Assert.Empty(dialogs);
+            var lines = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127)
+                .Select(p => ((LocationCurve)p.Location).Curve).Select(c => string.Join(",", new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
+                .SelectMany(q => new[] { q.X, q.Y }).Select(v => (int)Math.Round(v * 304.8)))).OrderBy(x => x).ToArray();
+            // The bathroom's route as before; the public route carries the entry pipe's line on through the balcony
+            // door to the far wall's line, which runs along it to the tap.
+            Assert.Equal(new[] { "1200,1000,1200,5600", "3000,1000,1200,1000", "3000,1000,3000,2000", "3000,2000,7350,2000", "7350,2000,7350,3000" }, lines);
+            var fittings = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
+                .ToDictionary(i => { var q = ((LocationPoint)i.Location).Point; return (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8); }, i => i.Symbol.FamilyName);
+            Assert.Equal("三通", fittings["3000,1000"]);
+            Assert.Equal("弯头", fittings["7350,2000"]);
+            Assert.Equal(4, fittings.Count);
+        }
+
+        [Fact]
+        public void TheSecondUnitRoutedInASessionIsRoutedOnItsOwnPathMap()
+        {
+            // p4-gspipes-two-units.json: p4-gspipes-balcony-far's unit, and a copy of it 10000 mm to the right (ids +100).
+            // ApplyToApartmentCmd runs GsPipes once a unit; the second unit gets the first one's routes, moved over.
+            var (doc, _) = RunGsPipes("p4-gspipes-two-units.json", 118, 119, 135);
+            string[] Lines(Func<double, bool> inUnit) => new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>()
+                .Where(p => p.Id.IntegerValue != 127 && p.Id.IntegerValue != 227)
+                .Select(p => ((LocationCurve)p.Location).Curve).Where(c => inUnit(c.GetEndPoint(0).X * 304.8))
+                .Select(c => string.Join(",", new[] { c.GetEndPoint(0), c.GetEndPoint(1) }.SelectMany(q => new[] { q.X * 304.8 % 10000, q.Y * 304.8 })
+                .Select(v => (int)Math.Round(v)))).OrderBy(x => x).ToArray();
+            var first = Lines(x => x < 9000);
+            Assert.Equal(5, first.Length);
+            var shown = TaskDialog.Shown.Count;
+            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
+                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
+            var unit = new UnitType
+            {
+                door = (FamilyInstance)doc.GetElement(new ElementId(222)),
+                level = (Level)doc.GetElement(new ElementId(103)),
+                rooms = new[] { 218, 219, 235 }.Select(i => (Room)doc.GetElement(new ElementId(i))).ToList(),
+            };
+            type.GetMethod("GsPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc, unit });
+
+            Assert.Empty(TaskDialog.Shown.Skip(shown));
+            Assert.Equal(first, Lines(x => x > 9000));
+        }
+
     }
 }

@@ -41,6 +41,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             userMessage = new StringBuilder();
             kitchenRoomPipe = null;
             kitchenroutingRout = null;
+            gsPipesUtil = new GsPipesUtil(); // its path map is this unit's
             try
             {
 

@@ -35,9 +35,22 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             return run1.Document.Create.NewTeeFitting(meet.a, meet.b, third);
         }
 
-        /// <summary>A tee from a branch to the middle of the main (see NewTeeFitting); count is set to the number of fittings made.</summary>
+        /// <summary>
+        /// A tee from a branch to the middle of the main (see NewTeeFitting); count is set to the number of fittings made.
+        /// Where the branch meets the main at one of its ends there is no middle to cut: two free ends there are joined
+        /// by an elbow, an end already joined is left as it is (null).
+        /// </summary>
         public static FamilyInstance NewTeeFittingAuto(MEPCurve mainCurve, MEPCurve branchCurve, ref MEPCurve newCurve, ref int count)
         {
+            var mainLine = mainCurve.GetCurve().GetLine();
+            var branchEnd = branchCurve.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.GetProject(mainLine).DistanceTo(c.Origin)).First();
+            var point = branchEnd.Origin.GetProject(mainLine);
+            var mainEnd = mainCurve.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(point)).First();
+            if (newCurve == null && mainEnd.Origin.DistanceTo(point) < 1 / 304.8)
+            {
+                count = mainEnd.IsConnected || branchEnd.IsConnected ? 0 : 1;
+                return count == 0 ? null : mainCurve.Document.Create.NewElbowFitting(mainEnd, branchEnd);
+            }
             var tee = NewTeeFitting(mainCurve.Document, ref mainCurve, branchCurve, ref newCurve);
             count = tee == null ? 0 : 1;
             return tee;
@@ -59,6 +72,10 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
         {
             var ends = NearestEnds(curve1, curve2);
             Connector a = connector1 ?? ends.Item1, b = connector2 ?? ends.Item2;
+            // Ends already joined there (directly or through a fitting) stay as they are: the joining element is returned.
+            var joint = a.AllRefs.Cast<Connector>().Select(c => c.Owner).FirstOrDefault(o => o.Id == curve2.Id || o is FamilyInstance f
+                && f.MEPModel?.ConnectorManager?.Connectors.Cast<Connector>().Any(c => c.AllRefs.Cast<Connector>().Any(r => r.Owner.Id == curve2.Id)) == true);
+            if (joint != null) return joint;
             Line l1 = curve1.GetCurve().GetLine(), l2 = curve2.GetCurve().GetLine();
             if (l1.IsCollinear(l2, 1e-6))
             {
