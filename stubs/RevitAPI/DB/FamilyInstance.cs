@@ -1,4 +1,4 @@
-﻿// Stand-in for the Revit API (Autodesk.Revit.DB): FamilyInstance, plain, for running the add-in outside Revit.
+// Stand-in for the Revit API (Autodesk.Revit.DB): FamilyInstance, plain, for running the add-in outside Revit.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Architecture;
