@@ -273,6 +273,15 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // The heater's cold valve feeds the heater (its riser, with check and stop valves, up to connector 1).
             var feed = Follow(valves["2000,6400,1200"].MEPModel.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Direction == FlowDirectionType.Out));
             Assert.Equal("149:1", feed.end);
+            // Up the wall from the angle valve (1200 mm), back under the heater and up its riser, through the stop valve
+            // (140 mm below the heater's inlet) and the check valve (50 mm below it), which stand upright on the riser
+            // and cut it at their connectors (the placeholder valves are 60 mm long).
+            Assert.Equal(new[] { "2000,6400,1200 2000,6400,1250", "2000,6000,1250 2000,6400,1250", "2000,6000,1350 2000,6000,1250",
+                "2000,6000,1420 2000,6000,1410", "2000,6000,1500 2000,6000,1480" }, Lines(feed.pipes));
+            string Ends(FamilyInstance v) => string.Join(" ", v.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Select(c => string.Join(",", Mm(c.Origin))));
+            var heaterValves = run.All<FamilyInstance>().Where(i => (i.Symbol.FamilyName == "止回阀" || i.Symbol.FamilyName == "截止阀") && At(i)[1] == 6000)
+                .OrderBy(v => At(v)[0]).ThenByDescending(v => At(v)[2]).Select(v => v.Symbol.FamilyName + " " + Ends(v));
+            Assert.Equal(new[] { "止回阀 2000,6000,1480 2000,6000,1420", "截止阀 2000,6000,1410 2000,6000,1350", "截止阀 2100,6000,1480 2100,6000,1420" }, heaterValves);
             // The manifold's inlets: the cold one down and along to the cold run and on to the entry pipe, the hot one to the
             // hot run's leg.
             Connector Inlet(int id) => manifold.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Id == id);

@@ -119,7 +119,14 @@ namespace Autodesk.Revit.DB
             levelId = ModelJson.Id(o["level"]);
             TypeId = ModelJson.Id(o["type"]);
             OwnerViewId = ModelJson.Id(o["ownerView"]);
-            if (o["point"] != null) Location = new LocationPoint(this, ModelJson.Point(o["point"]), (double?)o["rotation"] ?? 0);
+            if (o["point"] != null)
+            {
+                var lp = new LocationPoint(this, ModelJson.Point(o["point"]), (double?)o["rotation"] ?? 0);
+                // An element turned about a horizontal axis keeps its axes as "basis" (X, Y, Z).
+                if (o["basis"] is JArray basis && basis.Count == 3)
+                    lp.SetBasis(ModelJson.Point(basis[0]), ModelJson.Point(basis[1]), ModelJson.Point(basis[2]));
+                Location = lp;
+            }
             else if (o["curve"] != null) Location = new LocationCurve(this, ModelJson.Curve(o["curve"]));
             stored.Clear();
             if (o["parameters"] is JObject ps)
@@ -165,6 +172,7 @@ namespace Autodesk.Revit.DB
             {
                 o["point"] = ModelJson.Write(lp.Point);
                 if (lp.Rotation != 0) o["rotation"] = lp.Rotation;
+                if (lp.TiltedBasis is XYZ[] basis) o["basis"] = new JArray(basis.Select(b => (object)ModelJson.Write(b)));
             }
             else if (Location is LocationCurve lc) o["curve"] = ModelJson.Write(lc.Curve);
             if (stored.Count > 0)

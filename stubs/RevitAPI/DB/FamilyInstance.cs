@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 namespace Autodesk.Revit.DB
 {
     /// <summary>
-    /// A placed family type: a point, a rotation about Z, flips, an optional host, and the
+    /// A placed family type: a point, a turn (about Z, or any axis), flips, an optional host, and the
     /// connectors of its family moved by that placement.
     /// </summary>
     public class FamilyInstance : Element, IConnectorOwner
@@ -32,7 +32,8 @@ namespace Autodesk.Revit.DB
         /// <summary>A connector of an array (as a manifold's outlets) is there while the instance's count parameter reaches its place.</summary>
         private bool Shown(Connector c) => c.ShownFrom == null || (LookupParameter(c.ShownFrom.Value.parameter)?.AsInteger() ?? 0) >= c.ShownFrom.Value.count;
 
-        private double Rotation => (Location as LocationPoint)?.Rotation ?? 0;
+        /// <summary>From the family's axes to the model's: the instance's turn (about any axis), before its flips.</summary>
+        private Transform Orientation => (Location as LocationPoint)?.Orientation ?? Transform.Identity;
         internal XYZ Point => (Location as LocationPoint)?.Point ?? XYZ.Zero;
 
         public bool FacingFlipped => facingFlipped;
@@ -42,17 +43,17 @@ namespace Autodesk.Revit.DB
         public bool CanFlipFacing => true;
         public bool CanFlipHand => true;
 
-        public XYZ HandOrientation => Transform.CreateRotation(XYZ.BasisZ, Rotation).OfVector(handFlipped ? XYZ.BasisX.Negate() : XYZ.BasisX);
-        public XYZ FacingOrientation => Transform.CreateRotation(XYZ.BasisZ, Rotation).OfVector(facingFlipped ? XYZ.BasisY.Negate() : XYZ.BasisY);
+        public XYZ HandOrientation => Orientation.OfVector(handFlipped ? XYZ.BasisX.Negate() : XYZ.BasisX);
+        public XYZ FacingOrientation => Orientation.OfVector(facingFlipped ? XYZ.BasisY.Negate() : XYZ.BasisY);
 
-        /// <summary>From family coordinates to the model: rotation about Z, flips, then the point.</summary>
+        /// <summary>From family coordinates to the model: flips, the turn (about any axis), then the point.</summary>
         public Transform GetTransform()
         {
             var t = Transform.Identity;
             t.Origin = Point;
             t.BasisX = HandOrientation;
             t.BasisY = FacingOrientation;
-            t.BasisZ = XYZ.BasisZ;
+            t.BasisZ = Orientation.BasisZ;
             return t;
         }
 

@@ -9,7 +9,7 @@ namespace Autodesk.Revit.DB
 
         public abstract bool Move(XYZ translation);
 
-        /// <summary>Rotates about a vertical axis (the only kind elements here are rotated about).</summary>
+        /// <summary>Rotates about the axis (a point-located element turns its orientation too, about any axis).</summary>
         public abstract bool Rotate(Line axis, double angle);
 
         internal static XYZ RotatePoint(XYZ p, Line axis, double angle) =>
