@@ -116,11 +116,12 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             args = new object[] { run.Doc, rooms, null, null, null };
             run.Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>)).Invoke(null, args);
             Assert.Equal("", args[3].ToString());
-            // The washer's tap on the wall it faces, 1 m up; the toilet's cold valve on its wall beside its inlet; the sink's
-            // cold and hot valves on the kitchen wall it faces, each in line with its inlet.
+            // The washer's tap on the wall it faces, 1 m up; the toilet's cold valve on its wall beside its inlet (100 mm past it,
+            // away from the toilet's centre: that trial point, on the wall face, is in the room); the sink's cold and hot valves
+            // on the kitchen wall it faces, each in line with its inlet.
             Assert.Equal(new[] { 1500, 6400, 1000 }, At(run.All<FamilyInstance>().Single(i => i.Symbol.FamilyName == "洗衣机水龙头")));
             var valves = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.StartsWith("角阀")).ToList();
-            Assert.Equal(new[] { "750,6400,300 角阀-冷水", "7500,1900,400 角阀-热水", "7500,2100,400 角阀-冷水" },
+            Assert.Equal(new[] { "250,6400,300 角阀-冷水", "7500,1900,400 角阀-热水", "7500,2100,400 角阀-冷水" },
                 valves.Select(v => string.Join(",", At(v)) + " " + v.Symbol.FamilyName).OrderBy(s => s));
 
             // 给水管创建: from the entry pipe's end across the living room and through the bathroom door to the manifold's line
@@ -174,7 +175,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(2, elbows[0].MEPModel.ConnectorManager.Connectors.Cast<Connector>().Count(c => c.IsConnected));
             // The toilet's angle valve (on the wall behind it) gets a hose from its outlet to the toilet's inlet.
             var hose = Assert.Single(added.OfType<FlexPipe>());
-            Assert.Equal(new[] { "750,6400,300 角阀-冷水", "350,6250,200 坐便器" }, hose.ConnectorManager.Connectors.Cast<Connector>()
+            Assert.Equal(new[] { "250,6400,300 角阀-冷水", "350,6250,200 坐便器" }, hose.ConnectorManager.Connectors.Cast<Connector>()
                 .Select(c => string.Join(",", Mm(c.Origin)) + " " + ((FamilyInstance)c.AllRefs.Cast<Connector>().Single().Owner).Symbol.FamilyName));
         }
 
@@ -242,11 +243,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // valves 1200 mm up that 角阀及水嘴 gives it; the entry pipe (127) lies at the level, as the supply runs do.
             var run = Furnished("p11-apartment-heater.json");
             var valves = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.StartsWith("角阀")).ToDictionary(v => string.Join(",", At(v)), v => v);
-            Assert.Equal(new[] { "2000,6400,1200", "2100,6400,1200", "750,6400,300", "7500,1900,400", "7500,2100,400" }, valves.Keys.OrderBy(k => k));
-            // 热水管创建: the heater's hot run; its leg in the bathroom ends on the manifold's line (its joints are not made
-            // here: PublicPipesCons's tee meets a pipe end).
-            run.Press("HotGsPipes");
-            var hotLeg = run.All<Pipe>().Single(p => Lines(new[] { p })[0] == "1100,3550,0 1100,4050,0");
+            Assert.Equal(new[] { "2000,6400,1200", "2100,6400,1200", "250,6400,300", "7500,1900,400", "7500,2100,400" }, valves.Keys.OrderBy(k => k));
+            // 热水管创建: the heater's hot run, joined: its leg in the bathroom, from the manifold's line (y 4050) down to
+            // y 1900, turns through an elbow along to the kitchen's hot valve on its wall (7500,1900), whose end is in the
+            // kitchen (a room's boundary is in the room) and so is left to the room piping.
+            Assert.Empty(run.Press("HotGsPipes"));
+            var hotLeg = run.All<Pipe>().Single(p => Lines(new[] { p })[0] == "1100,1900,0 1100,4050,0");
+            var hotRun = Follow(hotLeg.ConnectorManager.Connectors.Cast<Connector>().Single(c => Mm(c.Origin)[1] == 1900));
+            Assert.Equal(new[] { "1100,1900,0 7500,1900,0" }, Lines(hotRun.pipes));
+            Assert.Equal("open", hotRun.end);
+            var hotFittings = run.All<FamilyInstance>().Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting
+                && i.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Any(c => c.AllRefs.Cast<Connector>().Any(r => r.Owner.Id == hotLeg.Id))).ToList();
+            Assert.Equal(new[] { "弯头 1100,1900,0" }, hotFittings.Select(f => f.Symbol.FamilyName + " " + string.Join(",", At(f))));
 
             // 与卫浴连管: the bathroom now holds a cold and a hot supply pipe, so each fixture takes a pair of the manifold's
             // outlets (出口管数量 raised to 4 for its 3 fixtures: toilet, heater, shower). The kitchen's valves find no cold
@@ -257,9 +265,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Connector In(FamilyInstance valve) => valve.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Direction == FlowDirectionType.In);
             // Each valve's inlet: 80 mm into the wall, down to the supply height (0), back out, then straight across the
             // floor to the outlet's run, which drops from the outlet and runs off the manifold's wall.
-            var toilet = Follow(In(valves["750,6400,300"]));
-            Assert.Equal(new[] { "750,6400,300 750,6480,300", "750,6480,300 750,6480,0", "750,6480,0 750,6400,0", "750,6400,0 750,4250,0",
-                "2355,4250,0 750,4250,0", "2355,4250,500 2355,4250,0" }, Lines(toilet.pipes));
+            var toilet = Follow(In(valves["250,6400,300"]));
+            Assert.Equal(new[] { "250,6400,300 250,6480,300", "250,6480,300 250,6480,0", "250,6480,0 250,6400,0", "250,6400,0 250,4250,0",
+                "2355,4250,0 250,4250,0", "2355,4250,500 2355,4250,0" }, Lines(toilet.pipes));
             Assert.Equal(manifold.Id.IntegerValue + ":4", toilet.end);
             var heaterCold = Follow(In(valves["2000,6400,1200"]));
             Assert.Equal(new[] { "2000,6400,1200 2000,6480,1200", "2000,6480,1200 2000,6480,0", "2000,6480,0 2000,6400,0", "2000,6400,0 2000,4350,0",
@@ -290,8 +298,14 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 Lines(cold.pipes));
             Assert.Equal("open", cold.end);
             var hot = Follow(Inlet(1));
-            Assert.Equal(new[] { "2295,4050,500 2295,4050,0", "2295,4050,0 1100,4050,0", "1100,3550,0 1100,4050,0" }, Lines(hot.pipes));
-            Assert.Equal(hotLeg.Id, hot.pipes.Last().Id);
+            // ... and on through the elbow along the run to the kitchen, where 与卫浴连管 has joined the sink's hot valve
+            // (80 mm into the wall and up to it), through the valve to its hose to the sink's hot inlet.
+            Assert.Equal(new[] { "2295,4050,500 2295,4050,0", "2295,4050,0 1100,4050,0", "1100,1900,0 1100,4050,0", "1100,1900,0 7580,1900,0",
+                "7580,1900,400 7580,1900,0", "7500,1900,400 7580,1900,400" }, Lines(hot.pipes));
+            Assert.Equal(hotLeg.Id, hot.pipes[2].Id);
+            var sinkHose = (FlexPipe)run.Doc.GetElement(new ElementId(int.Parse(hot.end.Split(':')[0])));
+            Assert.Equal(new[] { "7500,1900,400 角阀-热水", "7200,1900,450 厨房水槽" }, sinkHose.ConnectorManager.Connectors.Cast<Connector>()
+                .Select(c => string.Join(",", Mm(c.Origin)) + " " + ((FamilyInstance)c.AllRefs.Cast<Connector>().Single().Owner).Symbol.FamilyName));
 
             // 管径计算 (see TubeCalculationFollowsTheColdRunFromTheEntryPipeToTheManifold), with the heater's row: the load
             // passes the manifold to the fixtures beyond its cold outlets: the toilet 0.5 (DN15), the heater 1 (DN20), the

@@ -40,11 +40,21 @@ namespace Autodesk.Revit.DB
                 bool inLoop = false;
                 var pts = Loops[k].SelectMany(s => s.GetCurve().Tessellate().Take(s.GetCurve().Tessellate().Count - 1)).ToList();
                 for (int i = 0, j = pts.Count - 1; i < pts.Count; j = i++)
-                    if ((pts[i].Y > p.Y) != (pts[j].Y > p.Y) && p.X < (pts[j].X - pts[i].X) * (p.Y - pts[i].Y) / (pts[j].Y - pts[i].Y) + pts[i].X)
+                    if (OnEdge(p, pts[j], pts[i])) return true;
+                    else if ((pts[i].Y > p.Y) != (pts[j].Y > p.Y) && p.X < (pts[j].X - pts[i].X) * (p.Y - pts[i].Y) / (pts[j].Y - pts[i].Y) + pts[i].X)
                         inLoop = !inLoop;
                 if (k == 0) inside = inLoop; else if (inLoop) inside = false;
             }
             return inside;
+        }
+
+        /// <summary>Whether a point lies on an edge in plan, within Revit's vertex tolerance: the boundary belongs to the area.</summary>
+        private static bool OnEdge(XYZ p, XYZ a, XYZ b)
+        {
+            double dx = b.X - a.X, dy = b.Y - a.Y, len2 = dx * dx + dy * dy;
+            double t = len2 == 0 ? 0 : System.Math.Max(0, System.Math.Min(1, ((p.X - a.X) * dx + (p.Y - a.Y) * dy) / len2));
+            double ex = a.X + t * dx - p.X, ey = a.Y + t * dy - p.Y;
+            return ex * ex + ey * ey <= Curve.VertexTolerance * Curve.VertexTolerance;
         }
 
         protected internal override void Read(JObject o)
