@@ -60,13 +60,20 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         public static List<AstirsLine> GetPath(this Document document, XYZ start, XYZ end, MapDataInfo mapData, double clearWidth, SearchType searchType = SearchType.Normal)
         {
             if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return null;
-            var cells = AStar(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            var cells = Search(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, searchType);
             if (cells == null) return null;
             return Route(mapData, cells, start, end);
         }
 
-        /// <summary>The runs of a found route of cells from start to end.</summary>
-        private static List<AstirsLine> Route(MapDataInfo mapData, List<(int c, int r)> cells, XYZ start, XYZ end)
+        /// <summary>The A* search for the route's cells, weighted by the search type (Fast: no turn cost, a greedier heuristic).</summary>
+        private static List<(int c, int r)> Search(MapDataInfo map, int sc, int sr, HashSet<(int, int)> goals, SearchType searchType) =>
+            AStar(map, sc, sr, goals, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+
+        /// <summary>
+        /// The cells where a found route turns, with its first and last cell; the first and last runs are shifted (by
+        /// less than a cell) onto the line of the given point, so that the joining runs keep the route square.
+        /// </summary>
+        private static List<XYZ> Corners(MapDataInfo mapData, List<(int c, int r)> cells, XYZ start, XYZ end)
         {
             var mid = new List<XYZ> { mapData.GetPoint(cells[0].c, cells[0].r) };
             for (int k = 1; k < cells.Count - 1; k++)
@@ -76,14 +83,19 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 var (c2, r2) = cells[k + 1];
                 if (c1 - c0 != c2 - c1 || r1 - r0 != r2 - r1) mid.Add(mapData.GetPoint(c1, r1));
             }
-            if (cells.Count > 1) mid.Add(mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r));
-            // The first and last runs are shifted (by less than a cell) onto the line of the given point, so
-            // that the joining runs keep the route square.
-            if (mid.Count > 1)
+            if (cells.Count > 1)
             {
+                mid.Add(mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r));
                 AlignRun(mid, 0, 1, start, mapData.Step);
                 AlignRun(mid, mid.Count - 1, mid.Count - 2, end, mapData.Step);
             }
+            return mid;
+        }
+
+        /// <summary>The runs of a found route of cells from start to end.</summary>
+        private static List<AstirsLine> Route(MapDataInfo mapData, List<(int c, int r)> cells, XYZ start, XYZ end)
+        {
+            var mid = Corners(mapData, cells, start, end);
             var corners = new List<XYZ> { start };
             corners.AddRange(mid);
             corners.Add(end);
@@ -132,7 +144,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 for (int j = 0; j < mapData.Row; j++)
                     if (mapData.PointGroups[i, j] && segments.Any(s => DistanceToSegment(mapData.GetPoint(i, j), s.a, s.b) <= reach / 304.8)) goals.Add((i, j));
             if (goals.Count == 0 || !NearestFree(mapData, start, out var sc, out var sr)) return null;
-            var cells = AStar(mapData, sc, sr, goals, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            var cells = Search(mapData, sc, sr, goals, searchType);
             if (cells == null) return null;
             var last = mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r);
             var onTarget = segments.Select(s => Nearest(last, s.a, s.b)).OrderBy(p => p.DistanceTo(last)).First();
@@ -359,7 +371,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         {
             var result = new Dictionary<PointGroupType, List<PointGroupResultData>>();
             if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return result;
-            var cells = AStar(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, 4.0, 1.0);
+            var cells = Search(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, SearchType.Normal);
             if (cells == null || cells.Count < 2) return result;
             XYZ first = mapData.GetPoint(sc, sr), last = mapData.GetPoint(ec, er);
             first = new XYZ(first.X, first.Y, start.Z);
@@ -424,19 +436,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
         {
             var result = new Dictionary<PointGroupType, List<PointGroupResultData>>();
             if (!NearestFree(mapData, start, out var sc, out var sr) || !NearestFree(mapData, end, out var ec, out var er)) return result;
-            var cells = AStar(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            var cells = Search(mapData, sc, sr, new HashSet<(int, int)> { (ec, er) }, searchType);
             if (cells == null || cells.Count < 2) return result;
-            var mid = new List<XYZ> { mapData.GetPoint(cells[0].c, cells[0].r) };
-            for (int k = 1; k < cells.Count - 1; k++)
-            {
-                var (c0, r0) = cells[k - 1];
-                var (c1, r1) = cells[k];
-                var (c2, r2) = cells[k + 1];
-                if (c1 - c0 != c2 - c1 || r1 - r0 != r2 - r1) mid.Add(mapData.GetPoint(c1, r1));
-            }
-            mid.Add(mapData.GetPoint(cells[cells.Count - 1].c, cells[cells.Count - 1].r));
-            AlignRun(mid, 0, 1, start, mapData.Step);
-            AlignRun(mid, mid.Count - 1, mid.Count - 2, end, mapData.Step);
+            var mid = Corners(mapData, cells, start, end);
             var path = new List<AstirsLine>();
             for (int k = 1; k < mid.Count; k++)
                 if (mid[k - 1].DistanceTo(mid[k]) > 1 / 304.8) path.Add(new AstirsLine(new XYZ(mid[k - 1].X, mid[k - 1].Y, start.Z), new XYZ(mid[k].X, mid[k].Y, start.Z)));
