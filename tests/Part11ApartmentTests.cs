@@ -186,24 +186,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             run.Press("Connection");
             // 管径计算 opens the device window (DeviceInformation) in IndoorPipeDiameterCmd.CreatePrerequisite, which Mono cannot
             // compile; closing it runs CalculateDiameters with the window's rows: the dwelling's fixtures at their defaults.
-            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("TubeCalculation")).Message);
-            var type = run.Cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd.IndoorPipeDiameterCmd", true);
-            var sizing = Activator.CreateInstance(type);
-            type.GetProperty("Doc").SetValue(sizing, run.Doc);
-            type.GetProperty("Door").SetValue(sizing, ((UnitType)run.Field("unitTypeReturn")).door);
-            type.GetProperty("Rooms").SetValue(sizing, run.Field("rooms"));
-            var entity = type.Assembly.GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.entity.PreInfoEntity", true);
-            var rows = new[] { ("坐便器", 0.5), ("厨房水槽", 1.0), ("洗衣机水龙头", 1.0), ("洗衣机", 1.0) };
-            var devices = Array.CreateInstance(entity, rows.Length);
-            for (int i = 0; i < rows.Length; i++)
-            {
-                var d = Activator.CreateInstance(entity);
-                entity.GetProperty("EquipmentName").SetValue(d, rows[i].Item1);
-                entity.GetProperty("Gsequivalent").SetValue(d, rows[i].Item2);
-                devices.SetValue(d, i);
-            }
-            var args = new object[] { devices, null, null };
-            var loads = (System.Collections.IDictionary)type.GetMethod("CalculateDiameters").Invoke(sizing, args);
+            var args = new object[3];
+            var loads = TubeCalculation(run, args, ("坐便器", 0.5), ("厨房水槽", 1.0), ("洗衣机水龙头", 1.0), ("洗衣机", 1.0));
             // From the entry pipe (nearest the entrance door) through the three elbows to the manifold's cold drop. The
             // manifold's outlets are not piped yet (this flat has no hot run, which CreateTrap needs beside the cold one), so
             // no fixture lies beyond: every load is 0 and no pipe is resized from its 20 mm.
@@ -218,6 +202,31 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         /// From the connector on, through pipes, fittings and inline valves, to the next other element: the pipes' lines and that end
         /// ("owner:connector", or "open" at a pipe's free end).
         /// </summary>
+        /// <summary>
+        /// 管径计算: pressing it fails at the device window (DeviceInformation, which Mono cannot compile); closing the window
+        /// runs IndoorPipeDiameterCmd.CalculateDiameters with its rows (fixture, equivalent). args gets the call's arguments.
+        /// </summary>
+        private static System.Collections.IDictionary TubeCalculation(Run run, object[] args, params (string name, double equivalent)[] rows)
+        {
+            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("TubeCalculation")).Message);
+            var type = run.Cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd.IndoorPipeDiameterCmd", true);
+            var sizing = Activator.CreateInstance(type);
+            type.GetProperty("Doc").SetValue(sizing, run.Doc);
+            type.GetProperty("Door").SetValue(sizing, ((UnitType)run.Field("unitTypeReturn")).door);
+            type.GetProperty("Rooms").SetValue(sizing, run.Field("rooms"));
+            var entity = type.Assembly.GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.entity.PreInfoEntity", true);
+            var devices = Array.CreateInstance(entity, rows.Length);
+            for (int i = 0; i < rows.Length; i++)
+            {
+                var d = Activator.CreateInstance(entity);
+                entity.GetProperty("EquipmentName").SetValue(d, rows[i].name);
+                entity.GetProperty("Gsequivalent").SetValue(d, rows[i].equivalent);
+                devices.SetValue(d, i);
+            }
+            args[0] = devices;
+            return (System.Collections.IDictionary)type.GetMethod("CalculateDiameters").Invoke(sizing, args);
+        }
+
         private static (List<Pipe> pipes, string end) Follow(Connector from)
         {
             var pipes = new List<Pipe>();
@@ -310,24 +319,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // 管径计算 (see TubeCalculationFollowsTheColdRunFromTheEntryPipeToTheManifold), with the heater's row: the load
             // passes the manifold to the fixtures beyond its cold outlets: the toilet 0.5 (DN15), the heater 1 (DN20), the
             // run from the entry pipe 1.5 (DN20).
-            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("TubeCalculation")).Message);
-            var type = run.Cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd.IndoorPipeDiameterCmd", true);
-            var sizing = Activator.CreateInstance(type);
-            type.GetProperty("Doc").SetValue(sizing, run.Doc);
-            type.GetProperty("Door").SetValue(sizing, ((UnitType)run.Field("unitTypeReturn")).door);
-            type.GetProperty("Rooms").SetValue(sizing, run.Field("rooms"));
-            var entity = type.Assembly.GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.entity.PreInfoEntity", true);
-            var rows = new[] { ("坐便器", 0.5), ("集热器水箱-立式", 1.0), ("厨房水槽", 1.0), ("洗衣机水龙头", 1.0), ("洗衣机", 1.0) };
-            var devices = Array.CreateInstance(entity, rows.Length);
-            for (int i = 0; i < rows.Length; i++)
-            {
-                var d = Activator.CreateInstance(entity);
-                entity.GetProperty("EquipmentName").SetValue(d, rows[i].Item1);
-                entity.GetProperty("Gsequivalent").SetValue(d, rows[i].Item2);
-                devices.SetValue(d, i);
-            }
-            var args = new object[] { devices, null, null };
-            var computed = (System.Collections.IDictionary)type.GetMethod("CalculateDiameters").Invoke(sizing, args);
+            var args = new object[3];
+            var computed = TubeCalculation(run, args, ("坐便器", 0.5), ("集热器水箱-立式", 1.0), ("厨房水槽", 1.0), ("洗衣机水龙头", 1.0), ("洗衣机", 1.0));
             var loads = computed.Keys.Cast<Pipe>().ToDictionary(p => p.Id.IntegerValue, p => (double)computed[p]);
             Assert.Equal("", args[2].ToString());
             var expected = new Dictionary<int, double>();
