@@ -58,7 +58,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>The room this instance stands in.</summary>
-        public Room Room => RoomAt(Point) ?? RoomAtFace(Point);
+        public Room Room => RoomAt(Point);
         /// <summary>For a door: the room on the side it faces away from, and the room it faces.</summary>
         public Room FromRoom => RoomAt(Point - FacingOrientation);
         public Room ToRoom => RoomAt(Point + FacingOrientation);
@@ -186,9 +186,6 @@ namespace Autodesk.Revit.DB
             var r = names.TryGetValue(referenceType, out var n) ? GetReferenceByName(n) : null;
             return r == null ? new List<Reference>() : new List<Reference> { r };
         }
-        /// <summary>For a point on a room's boundary (a fitting placed at a wall's face): the room within 1 mm of it.</summary>
-        private Room RoomAtFace(XYZ p) =>
-            new[] { XYZ.BasisX, XYZ.BasisY, XYZ.BasisX.Negate(), XYZ.BasisY.Negate() }.Select(d => RoomAt(p + d * (1 / 304.8))).FirstOrDefault(r => r != null);
     }
 }
 
