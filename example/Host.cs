@@ -72,7 +72,15 @@ namespace Example
             var cmd = (IExternalCommand)Activator.CreateInstance(addIn.GetType(name, true));
             var result = new RunResult { Document = uidoc.Document };
             string message = "";
-            result.Result = cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
+            try { result.Result = cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()); }
+            catch (Exception e)
+            {
+                // Revit ends a command that throws: cancelled where the user pressed Esc, else failed with the
+                // exception shown. What it committed stays; a transaction it left open is rolled back.
+                uidoc.Document.RollBackOpenTransaction();
+                result.Result = e is Autodesk.Revit.Exceptions.OperationCanceledException ? Result.Cancelled : Result.Failed;
+                if (result.Result == Result.Failed) TaskDialog.Show(command, message = e.GetType().Name + ": " + e.Message);
+            }
             result.Message = message;
             // Revit runs the external events a modeless window raised once the command has returned.
             ExternalEvent.RunPending(uiapp);

@@ -8,7 +8,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
     /// LargeApartmentCmd draws the drainage detail of each unit, then the water-supply detail, whose
-    /// step may ask a WPF question (MessageBox): that step cannot load under Mono, so the command stops
+    /// step may ask a WPF question (MessageBox): that step cannot load under Mono, so the command fails
     /// there: the first test reads the drainage detail drawn before it, the second runs the water-supply step's work.
     /// </summary>
     public class Part11LargeDrawingTests
@@ -18,21 +18,14 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             // p11-large.json: the 2F drawing plan with unit 1单元 (a bathroom and a kitchen between
             // grids 1–2 / A–B), a toilet, a sewage riser under a vent cap and a supply riser.
-            var name = AddIn.Host.Commands.First(c => c.EndsWith(".LargeApartmentCmd"));
-            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var uidoc = uiapp.OpenAndActivateDocument(AddIn.Model("p11-large.json"));
-            TaskDialog.Answers.Clear();
-            var shown = TaskDialog.Shown.Count;
-            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(name, true));
-            string message = "";
-            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            Assert.Contains("PresentationFramework", ex.Message);
+            // The host ends the command as Revit does: failed, the missing assembly shown, the detail kept.
+            var r = AddIn.Host.Run(AddIn.Model("p11-large.json"), "LargeApartmentCmd");
+            Assert.Equal(Result.Failed, r.Result);
+            Assert.Contains("PresentationFramework", Assert.Single(r.Dialogs));
 
-            var doc = uidoc.Document;
-            Assert.Empty(TaskDialog.Shown.Skip(shown));
+            var doc = r.Document;
             var view = new FilteredElementCollector(doc).OfClass(typeof(ViewPlan)).Cast<ViewPlan>().Single(v => v.Name == "标准层2F1单元排水大样图");
-            Assert.Equal(view.Id, uidoc.ActiveView.Id);
+            Assert.Equal(view.Id, doc.ActiveView.Id);
             Assert.Equal(50, view.Scale);
             Assert.Equal("03给排水设计", view.LookupParameter("视图-父").AsString());
             Assert.True(view.CropBoxActive);

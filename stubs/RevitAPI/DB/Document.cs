@@ -115,6 +115,7 @@ namespace Autodesk.Revit.DB
         // ---- transactions (called by Transaction, SubTransaction and TransactionGroup) ----
 
         internal bool InTransaction { get; private set; }
+        private int transactionMark;
 
         internal int BeginScope(bool isTransaction)
         {
@@ -122,6 +123,7 @@ namespace Autodesk.Revit.DB
             {
                 if (InTransaction) throw new Exceptions.InvalidOperationException("Starting a new transaction is not permitted. Another transaction already started and has not been completed.");
                 InTransaction = true;
+                transactionMark = undoLog.Count;
             }
             scopes.Push(new HashSet<Element>());
             return undoLog.Count;
@@ -143,6 +145,15 @@ namespace Autodesk.Revit.DB
         }
 
         internal int LogMark => undoLog.Count;
+
+        /// <summary>Rolls back a transaction left open, with its sub-transactions, as Revit does when a command ends by an exception.</summary>
+        internal void RollBackOpenTransaction()
+        {
+            if (!InTransaction) return;
+            scopes.Clear();
+            UndoTo(transactionMark);
+            InTransaction = false;
+        }
 
         // ---- families ----
 
