@@ -12,24 +12,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     public class Part4GsPipesTests
     {
-        /// <summary>Runs GsPipesCmd (its DoWork sets the command's document), then the unit's cold-water routing GsPipes.</summary>
+        /// <summary>Runs GsPipesCmd: the entry door (122) and the unit's rooms picked, it routes and lays the unit's cold pipes
+        /// (GsPipes); OBNOREX_REVITSTORE names the folder of the map it reads (baseMapDataInfo.xml).</summary>
         private static (Document doc, string[] dialogs) RunGsPipes(string model, params int[] roomIds)
         {
             roomIds = roomIds.Length == 0 ? new[] { 118, 119 } : roomIds;
-            var r = AddIn.Host.Run(AddIn.Model(model), "GsPipesCmd", new[] { "122" }.Concat(roomIds.Select(i => i.ToString())).ToArray());
-            Assert.Equal(Result.Succeeded, r.Result);
-            var doc = r.Document;
-            var unit = new UnitType
+            Environment.SetEnvironmentVariable("OBNOREX_REVITSTORE", AddIn.Model("p4-gspipes-store"));
+            try
             {
-                door = (FamilyInstance)doc.GetElement(new ElementId(122)),
-                level = (Level)doc.GetElement(new ElementId(103)),
-                rooms = roomIds.Select(i => (Room)doc.GetElement(new ElementId(i))).ToList(),
-            };
-            var shown = TaskDialog.Shown.Count;
-            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
-                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
-            type.GetMethod("GsPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc, unit });
-            return (doc, TaskDialog.Shown.Skip(shown).ToArray());
+                var r = AddIn.Host.Run(AddIn.Model(model), "GsPipesCmd", new[] { "122" }.Concat(roomIds.Select(i => i.ToString())).ToArray());
+                Assert.Equal(Result.Succeeded, r.Result);
+                return (r.Document, r.Dialogs.ToArray());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("OBNOREX_REVITSTORE", null);
+            }
         }
 
         [Fact]

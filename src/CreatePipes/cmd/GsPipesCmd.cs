@@ -14,6 +14,7 @@ using ObnoRex.ResidentialWaterMonomer.CreatePipes.entity;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm;
 using ObnoRex.RevitCommon.Entity.RevitEnum;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.pojo;
 
 namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 {
@@ -50,6 +51,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                 var resultDataAll = JtCurve.CopyCurves(selectedRoomLines);
                 #endregion
+                // The picked door and rooms are the unit that GsPipes routes and lays the cold pipes of.
+                GsPipes(Doc, new UnitType { door = eq2, rooms = rooms });
+                return Result.Succeeded;
 
                 var bulidingRooms = new List<RoutingPipesEntity>();
                 var toilets = new List<RoutingPipesEntity>();
