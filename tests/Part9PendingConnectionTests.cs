@@ -32,6 +32,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ComponentConnectionTeesTheTapInFrontOfTheDoorIntoAMainRunningOnPastIt()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p9-component-v.json"), "ComponentConCmd", new[] { "115" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // Three taps on one main, the middle one (2200) in front of the door: the two nearer the
+            // supply end are teed in, the farthest takes the main's free end; the main's pieces meet end to end.
+            Assert.EndsWith("3600,1400,300/3 2200,1400,300/3 800,1400,300/2", Points(r));
+            var main = r.Added.Concat(r.Changed).Where(e => (string)e["class"] == "Pipe" && e["curve"]["line"].All(p => System.Math.Round((double)p[1] * F) == 1400))
+                .Select(e => string.Join("-", e["curve"]["line"].Select(p => System.Math.Round((double)p[0] * F))));
+            Assert.Equal("2200-3600 3600-4100 800-2200", string.Join(" ", main.OrderBy(s => s)));
+        }
+
+        [Fact]
         public void HydrantsAreTeedIntoTheirZonesRiserOrElbowedOntoItsFreeEnd()
         {
             var r = AddIn.Host.Run(AddIn.Model("p9-hydrant.json"), "FireHydrantConnectionCmd");

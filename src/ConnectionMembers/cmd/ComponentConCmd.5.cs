@@ -182,7 +182,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                     // If the door-line projection coincides with either end of the
                                     // main, a pipe is created ending at the riser's own end point,
                                     // and the main is not split. Otherwise the main is adjusted at
-                                    // the projection point before the branch reaches it.
+                                    // the projection point before the branch reaches it, and elbowed there.
                                     if (mainPoint.IsEqual(oringinPoint, 0.001) || mainPoint.IsEqual(endPoint, 0.001))
                                     {
 
@@ -192,6 +192,14 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                     {
                                         isMovePipemain(projectPoint, minePipe);
                                         pipe4 = Pipe.Create(Doc, pipeType.Id, level.Id, pipe4Con, projectPoint);
+                                    }
+                                    // A main running on past the drop cannot end there (the elbow would cut it
+                                    // back to the drop): the drop is teed in by the tee loop, as the others are.
+                                    if (projectPoint.IsInLine(line2) && !projectPoint.IsEqual(oringinPoint, 0.001) && !projectPoint.IsEqual(endPoint, 0.001))
+                                    {
+                                        explorInSidePoint.Add(projectPoint, minePipe);
+                                        pipes.Add(pipe4);
+                                        continue;
                                     }
 
                                     FamilyInstance fitting1 = WaterPipe.CreateElbowInstance(Doc, pipe4, minePipe, out StringBuilder error1, out StringBuilder message1);
