@@ -125,6 +125,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void BasementCoveredOnlyOnceIsFilledUpPerUnitSoAGarageWithoutAUnitGetsNoneAddedNorCopied()
+        {
+            // p6-basement-long.json: the garage made 32 m long, its rooms' 单元信息 empty. The two boxes reach all of it but
+            // not all of it twice, so GetFillUpPoint fills up per unit (单元信息): with no unit, it keeps and adds none.
+            var r = AddIn.Host.Run(AddIn.Model("p6-basement-long.json"), "BasemenFireHydrantCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.DoesNotContain(r.Dialogs, d => d.Contains("补充点位失败"));
+            var boxes = r.Added.Where(e => (string)e["category"] == "OST_FireAlarmDevices").ToList();
+            Assert.Equal(2, boxes.Count);
+            Assert.All(boxes, b => Assert.Equal(102, (int)b["level"]));
+        }
+
+        [Fact]
         public void BasementWithoutAFireCompartmentPlanPlacesNothing()
         {
             // The coverage is checked per fire compartment, read from the level's area plan named 防火: without it the
