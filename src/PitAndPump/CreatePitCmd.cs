@@ -611,7 +611,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                     // The public room's boundary is offset by 300 mm. The corner
                                     // of that offset loop nearest the pit becomes the floor-drain
                                     // point.
-                                    var cc = CurveLoop.CreateViaOffset(cl, JtUnitConversion.MmToFoot(300), XYZ.BasisZ).ToList();
+                                    var cc = CurveLoop.CreateViaOffset(cl, JtUnitConversion.MmToFoot(300), XYZ.BasisZ.Negate()).ToList();
                                     var degreeCurves = new List<XYZ>();
                                     var getDegreeLines = GetDegreeLines(cc);
                                     foreach (var item1 in getDegreeLines.Values)
@@ -1378,7 +1378,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                             //获取参考线的数量
                             CurveLoop cl = new CurveLoop();
                             curves.ForEach(x => cl.Append(x));
-                            var cc = CurveLoop.CreateViaOffset(cl, JtUnitConversion.MmToFoot(300), XYZ.BasisZ).ToList();
+                            var cc = CurveLoop.CreateViaOffset(cl, JtUnitConversion.MmToFoot(300), XYZ.BasisZ.Negate()).ToList();
                             //获取平面视图、
                             if (blevel.Elevation < -JtUnitConversion.MmToFoot(400))
                             {
@@ -1409,7 +1409,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                             //下层房间的夹角点与本房间夹角点重合时为转换点
                                             CurveLoop lowerLoop = new CurveLoop();
                                             curves111.ForEach(x => lowerLoop.Append(x));
-                                            var lowerCurves = CurveLoop.CreateViaOffset(lowerLoop, JtUnitConversion.MmToFoot(300), XYZ.BasisZ).ToList();
+                                            var lowerCurves = CurveLoop.CreateViaOffset(lowerLoop, JtUnitConversion.MmToFoot(300), XYZ.BasisZ.Negate()).ToList();
                                             var lowerDegree = GetDegreeLines(lowerCurves);
                                             XYZ transferPoint = null;
                                             foreach (var item2 in linesdegree.Values)
