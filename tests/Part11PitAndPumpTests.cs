@@ -35,8 +35,11 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(ends, e => System.Math.Abs(e.Item1 - 2000) < 1 && System.Math.Abs(e.Item2 - 5100) < 1);
             Assert.Single(r.Added, e => (string)e["name"] == "弯头" && (string)e["class"] == "FamilyInstance");
 
-            // The heat-meter pit gets a floor drain whose flexible pipe runs into it.
+            // The heat-meter pit gets a floor drain whose flexible pipe runs into it; the drain
+            // stands 300 mm inside the corner of the fire-lift lobby (x 9100..12000, y 0..2900) nearest the pit.
             var drain = Assert.Single(r.Added, e => (string)e["name"] == "地漏" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(11700, Mm(drain["point"][0]), 0);
+            Assert.Equal(2600, Mm(drain["point"][1]), 0);
             var hose = Assert.Single(r.Added, e => (string)e["class"] == "FlexPipe");
             Assert.Equal((int)drain["id"], (int)hose["connectors"][0]["links"][0][0]);
 
@@ -45,6 +48,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains("<DateToStore>" + (int)stairPit["id"] + "</DateToStore>", stored);
             Assert.Contains("<DateToStore>117</DateToStore>", stored);
             Assert.Contains("<DateToStore>122</DateToStore>", stored);
+            // The heat-meter pit's connection point is the room's corner 300 mm in, (11700, 3400), inside the pit.
+            Assert.Contains("<DateToStore>(38.385826771, 11.154855644, 0.000000000)</DateToStore>", stored);
         }
         [Fact]
         public void TwoPumpsGoIntoTheStoredStairPitWithTheirValvesAndTheDischargeLeavesThroughTheOuterWall()
@@ -74,6 +79,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
             Assert.All(pipes, p => Assert.Equal(106, (int)p["system"]));
             Assert.Contains(pipes, p => p["curve"]["line"].Any(q => Mm(q[1]) > 6200 && System.Math.Abs(Mm(q[2]) + 800) < 1));
+        }
+        [Fact]
+        public void EveryStoredPitGetsBothPumps()
+        {
+            // p11-pump-v.json is p11-pit-v.json after CreatePitCmd: the stair, heat-meter and 热力小室 pits stored.
+            var model = AddIn.Model("p11-pump-v.json");
+            var r = AddIn.Host.Run(model, "CreatePumpCmd");
+
+            Assert.Empty(r.Dialogs);
+            var pits = JObject.Parse(System.IO.File.ReadAllText(model))["elements"].Where(e => (string)e["name"] == "集水坑" && (string)e["class"] == "FamilyInstance").ToList();
+            var pumps = r.Added.Where(e => (string)e["name"] == "潜污泵" && (string)e["class"] == "FamilyInstance").ToList();
+            Assert.Equal(3, pits.Count);
+            Assert.Equal(6, pumps.Count);
+            // Two pumps in each 1800 x 1800 mm pit.
+            Assert.All(pits, pit => Assert.Equal(2, pumps.Count(p => System.Math.Abs(Mm(p["point"][0]) - Mm(pit["point"][0])) <= 900 && System.Math.Abs(Mm(p["point"][1]) - Mm(pit["point"][1])) <= 900)));
         }
     }
 }
