@@ -77,6 +77,16 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(2, mm.Count(d => d.SequenceEqual(new[] { 9200.0 })));
             Assert.Equal(2, mm.Count(d => d.SequenceEqual(new[] { 100.0, 9000, 100 })));
         }
+
+        [Fact]
+        public void WaterSupplyAndDrainageFindsAnOuterWallDrawnAgainstItsGrid()
+        {
+            // p8-grids-v.json: 240 mm walls drawn as a loop, so the north and west walls run against grids C and 1.
+            var mm = OfClass(AddIn.Host.Run(AddIn.Model("p8-grids-v.json"), "WaterSupplyAndDrainage"), "Dimension").Select(Mm).ToList();
+
+            Assert.Equal(4, mm.Count(d => d.SequenceEqual(new[] { 120.0, 3600, 4200, 3600, 120 })));
+            Assert.Equal(4, mm.Count(d => d.SequenceEqual(new[] { 120.0, 4500, 4500, 120 })));
+        }
             [Fact]
         public void RiserMarkNamesTheStackUnderItsVentCapOnEveryPlanAndLabelsTheCap()
         {

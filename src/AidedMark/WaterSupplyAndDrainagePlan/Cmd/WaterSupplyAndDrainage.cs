@@ -566,7 +566,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
                 XYZ wallLineDirection = JtCurve.GetLine(JtElement.GetCurve(wall)).Direction;
 
-                if (!JtXYZ.IsVectorsEqual(wallLineDirection, girdLine.Direction, false, 0.01)) continue;
+                if (!JtXYZ.IsVectorsEqual(wallLineDirection, girdLine.Direction, true, 0.01)) continue;
 
                 List<Line> wallRanges = JtBoundingBoxXYZ.GetBoxBounds(wall.get_BoundingBox(Doc.ActiveView), 0);
 
