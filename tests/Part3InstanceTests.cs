@@ -31,6 +31,16 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TwoMachinesInOneRoomEachGetTheirTapBehindThem()
+        {
+            // p3-instance-v.json: the second balcony (302), 3000-5600 x 0-2100 mm, with two machines facing its north wall (116).
+            var r = AddIn.Host.Run(AddIn.Model("p3-instance-v.json"), "CreateInstanceTest", new[] { "403", "404", "302", "|", "1,1,0" });
+
+            Assert.Equal(new[] { new double[] { 3500, 2000, 1000 }, new double[] { 4900, 2000, 1000 } }, r.Added.Select(Mm));
+            Assert.All(r.Added, tap => Assert.Equal(116, (int)tap["host"]));
+        }
+
+        [Fact]
         public void AnOpeningBelowTheTapOnThatWallSendsItToTheNearerSideWall()
         {
             JObject Opening(int id, string category, int z) => new JObject(

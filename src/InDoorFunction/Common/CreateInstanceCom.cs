@@ -58,6 +58,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
 
                 List<Dictionary<Wall, Curve>> outWallsCurves = room.GetWallAndCurve(Doc);
 
+                bool ownPoint = referPoint == null;
                 foreach (FamilyInstance basSink in baseInstances)
                 {
                     var offset = CreateAngleValueUtil.GetAngleValueOffet(basSink);
@@ -66,10 +67,8 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
 
                     Wall wall = null;
 
-                    // referPoint is filled from the first fixture only while it is still null.
-                    // After that it stays set, so later fixtures in the same call reuse the first
-                    // one's point.
-                    if (referPoint == null)
+                    // With no point passed in, each fixture probes from its own point.
+                    if (ownPoint)
                     {
                         referPoint = basSink.GetPoint();
                     }
