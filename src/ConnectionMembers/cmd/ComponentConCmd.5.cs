@@ -182,7 +182,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                     // If the door-line projection coincides with either end of the
                                     // main, a pipe is created ending at the riser's own end point,
                                     // and the main is not split. Otherwise the main is adjusted at
-                                    // the projection point before the branch reaches it, and elbowed there.
+                                    // the projection point before the branch reaches it.
                                     if (mainPoint.IsEqual(oringinPoint, 0.001) || mainPoint.IsEqual(endPoint, 0.001))
                                     {
 
