@@ -17,8 +17,10 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
 
         /// <summary>
         /// The grid over the area the curves enclose (a point is inside when a ray from it crosses the curves
-        /// an odd number of times). A cell is free when its centre is inside and at least half of
-        /// clearWidth (mm) from every curve. With a seed point only the free cells joined to the seed's cell
+        /// an odd number of times, or when it lies inside one of the closed loops the curves make: where two
+        /// areas overlap, as a search area laid over a room, the overlap stays open). A cell is free when its
+        /// centre is inside and at least half of clearWidth (mm) from every curve, so that every curve, loop
+        /// or open run, stands as a wall. With a seed point only the free cells joined to the seed's cell
         /// stay free.
         /// </summary>
         public static MapDataInfo GetMapData(this Document document, ViewPlan viewPlan, List<Curve> curves, double clearWidth, XYZ seed = null)
@@ -42,11 +44,12 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 return Enumerable.Range(0, t.Count - 1).Select(i => (a: t[i], b: t[i + 1]));
             }).ToList();
             var half = clearWidth / 2 / 304.8;
+            var loops = ClosedLoops(segments);
             for (int i = 0; i < map.Column; i++)
                 for (int j = 0; j < map.Row; j++)
                 {
                     var p = map.GetPoint(i, j);
-                    map.SetFree(i, j, IsInside(p, segments) && segments.All(s => DistanceToSegment(p, s.a, s.b) >= half));
+                    map.SetFree(i, j, (IsInside(p, segments) || loops.Any(l => IsInside(p, l))) && segments.All(s => DistanceToSegment(p, s.a, s.b) >= half));
                 }
             if (seed != null) KeepRegionOf(map, seed);
             return map;
@@ -298,6 +301,29 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             for (int i = 0; i < map.Column; i++)
                 for (int j = 0; j < map.Row; j++)
                     if (!keep[i, j]) map.SetFree(i, j, false);
+        }
+
+        /// <summary>The closed loops among the segments: chains of segments joined end to end (in plan) that come back to their start.</summary>
+        private static List<List<(XYZ a, XYZ b)>> ClosedLoops(List<(XYZ a, XYZ b)> segments)
+        {
+            bool Same(XYZ u, XYZ v) => Math.Abs(u.X - v.X) < 1e-6 && Math.Abs(u.Y - v.Y) < 1e-6;
+            var loops = new List<List<(XYZ a, XYZ b)>>();
+            var left = new List<(XYZ a, XYZ b)>(segments);
+            while (left.Count > 0)
+            {
+                var loop = new List<(XYZ a, XYZ b)> { left[0] };
+                left.RemoveAt(0);
+                var end = loop[0].b;
+                int k;
+                while (!Same(end, loop[0].a) && (k = left.FindIndex(s => Same(s.a, end) || Same(s.b, end))) >= 0)
+                {
+                    end = Same(left[k].a, end) ? left[k].b : left[k].a;
+                    loop.Add(left[k]);
+                    left.RemoveAt(k);
+                }
+                if (loop.Count > 2 && Same(end, loop[0].a)) loops.Add(loop);
+            }
+            return loops;
         }
 
         private static bool IsInside(XYZ p, List<(XYZ a, XYZ b)> segments)

@@ -73,11 +73,16 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water
         public static PipingSystemType GetMepSystemTypeByName(Document document, string name) =>
             new FilteredElementCollector(document).OfClass(typeof(PipingSystemType)).Cast<PipingSystemType>().FirstOrDefault(t => t.Name.Contains(name));
 
-        /// <summary>Moves the pipe's end that lies at (or nearest) the point from to the point to.</summary>
+        /// <summary>
+        /// Moves the pipe's end that lies at (or nearest) the point from to the point to; the end leaves what
+        /// it was joined to (as a riser's top leaves its air valve), so that it can be joined at its new place.
+        /// </summary>
         public static void MovePipeCon(this MEPCurve pipe, XYZ from, XYZ to)
         {
             var location = (LocationCurve)pipe.Location;
             var curve = location.Curve;
+            var end = pipe.ConnectorManager.Connectors.Cast<Connector>().OrderBy(c => c.Origin.DistanceTo(from)).First();
+            if (!end.Origin.IsAlmostEqualTo(to)) foreach (var other in end.AllRefs.Cast<Connector>().ToList()) end.DisconnectFrom(other);
             location.Curve = curve.GetEndPoint(0).DistanceTo(from) <= curve.GetEndPoint(1).DistanceTo(from)
                 ? Line.CreateBound(to, curve.GetEndPoint(1)) : Line.CreateBound(curve.GetEndPoint(0), to);
         }
