@@ -406,10 +406,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 // known triggers the check.
                                 break;
                             }
-                            else if (curLevelFloor == null || curLevelFloor.Id != ElementId.InvalidElementId)
+                            else if (curLevelFloor == null || curLevelFloor.Id == ElementId.InvalidElementId)
                             {
                                 // This message can be added once for each element visited before
-                                // the loop breaks.
+                                // the level's floor.
                                 JtString.AddLine(catchMessage, "该房间没有楼板，请检查" + roomUp.Id);
                             }
                         }
@@ -1248,7 +1248,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                 //放置的个数
                 //生成水箱基础的长度值）
-                int width = (int)line.Length.FootToMm();
+                int width = (int)Math.Round(line.Length.FootToMm());
                 // Integer division is used throughout: a 4000 mm span gives num 4 and widthNew
                 // 1000, then 3 base strips at 1000, 2000 and 3000 mm.
                 int num = width / 1000;
