@@ -98,21 +98,32 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
-        public void TheFireTankStandsInTheTankRoomOnThreeBaseStripsWithItsDrainAndSupplyValves()
+        public void TheFireTankStandsInTheTankRoomOnThreeBaseStripsWithItsDrainAndSupplyValvesAndItsRunsJoinTheRisers()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p5-tank.json"), "HighLevelFireWaterTankCmd");
+            var r = AddIn.Host.Run(AddIn.Model("p5-tank-v.json"), "HighLevelFireWaterTankCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
-            // The tank goes to the room's centre, 500 mm above the top level (30 m).
+            // The tank goes to the room's centre, 500 mm above the top level (45 m).
             var tank = Assert.Single(r.Added, e => (string)e["name"] == "消防水箱" && (string)e["class"] == "FamilyInstance");
-            Assert.Equal(new double[] { 4000, 3500, 30500 }, Mm(tank));
-            // A 4000 mm tank gets base strips at 1000, 2000 and 3000 mm across it.
+            Assert.Equal(new double[] { 4500, 4000, 45500 }, Mm(tank));
+            // A 4000 mm tank (turned: its span measures 3999.99... mm) gets base strips at 1000, 2000 and 3000 mm across it.
             Assert.Equal(3, r.Added.Count(e => (string)e["name"] == "水箱基础" && (string)e["class"] == "FamilyInstance"));
             // The drain: 80 mm, 400 mm straight down from the tank's bottom connector.
             Assert.Contains(r.Added, e => (string)e["class"] == "Pipe" && System.Math.Round((double)e["diameter"] * 304.8) == 80
                 && System.Math.Round(((double)e["curve"]["line"][0][2] - (double)e["curve"]["line"][1][2]) * 304.8) == 400);
             foreach (var valve in new[] { "球阀", "Y型过滤器", "倒流防止器", "水表", "自动记录流量计", "闸阀" })
                 Assert.Contains(r.Added, e => (string)e["name"] == valve && (string)e["class"] == "FamilyInstance");
+            // The room's floor (drawn before the room) is found, so no dialog says it has none. The supply run finds its
+            // way from the supply riser (502) to the valve run, and the hydrant run reaches its riser (500): each riser's
+            // top, brought to its run's height, is joined by an elbow to a new pipe of its system.
+            Assert.DoesNotContain(r.Dialogs, d => d.Contains("没有楼板") || d.Contains("走不出去") || d.Contains("Exception"));
+            foreach (var riser in new[] { 500, 502 })
+            {
+                var top = Assert.Single(r.Changed, e => (int)e["id"] == riser)["connectors"][1]["links"].Single();
+                var elbow = Assert.Single(r.Added, e => (int)e["id"] == (int)top[0] && (string)e["name"] == "弯头");
+                var run = elbow["connectors"].Select(c => (int)c["links"][0][0]).Single(id => id != riser);
+                Assert.Contains(r.Added, e => (int)e["id"] == run && (string)e["class"] == "Pipe" && (int)e["system"] == (riser == 500 ? 103 : 112));
+            }
         }
 
         [Fact]
