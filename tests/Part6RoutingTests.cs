@@ -56,6 +56,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void RoutingOnAWiderShopJoinsEveryEndOfTheLoop()
+        {
+            // p6-routing-v.json: the shop 30 m x 9 m, each cabinet and its riser moved with it. The third riser's route
+            // is shorter to the front riser 125, so the loop branches to it: a 110 mm run joins that branch to the riser
+            // (the route's lines are split before the pipes are drawn, at the lines' height, which is not a length).
+            var r = AddIn.Host.Run(AddIn.Model("p6-routing-v.json"), "FireHydrantRoutingCmd");
+
+            Assert.Contains("共用时长", Assert.Single(r.Dialogs));
+            var loop = r.Added.Where(e => (string)e["class"] == "Pipe" && (double)e["curve"]["line"][0][2] == (double)e["curve"]["line"][1][2]).ToList();
+            Assert.All(loop, p => Assert.All((JArray)p["connectors"], c => Assert.Single((JArray)c["links"])));
+            var tees = r.Added.Where(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "三通").ToList();
+            Assert.Contains(tees, t => t["connectors"].Any(c => (int)c["links"][0][0] == Riser2));
+        }
+
+        [Fact]
         public void RoutingWithoutAMainRiserStopsAndLeavesTheModelAsItWas()
         {
             // With no hydrant pipe in the plan other than the stored shop risers, there is nothing to route from.

@@ -128,10 +128,11 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         }
 
         /// <summary>
-        /// Splits the curves (lines), in place, wherever another one crosses or ends on them (within
-        /// tolerance); with removeRepeats, pieces that repeat another are dropped.
+        /// Splits the curves (lines), in place, wherever another one crosses or ends on them; with
+        /// removeRepeats, pieces that repeat another are dropped. z is the height the curves lie at (the
+        /// callers pass their first curve's height, or 0), not a length: only pieces shorter than 0.001 ft are left out.
         /// </summary>
-        public static void SplitCurves<T>(ref List<T> curves, double tolerance, bool removeRepeats) where T : Curve
+        public static void SplitCurves<T>(ref List<T> curves, double z, bool removeRepeats) where T : Curve
         {
             var lines = curves.Select(c => c.GetLine()).ToList();
             var result = new List<T>();
@@ -147,7 +148,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 cuts = cuts.OrderBy(t => t).ToList();
                 for (int i = 0; i < cuts.Count - 1; i++)
                 {
-                    if (cuts[i + 1] - cuts[i] <= System.Math.Max(tolerance, 0.001)) continue;
+                    if (cuts[i + 1] - cuts[i] <= 0.001) continue;
                     var piece = Line.CreateBound(line.GetEndPoint(0) + line.Direction * cuts[i], line.GetEndPoint(0) + line.Direction * cuts[i + 1]);
                     if (removeRepeats && result.Any(r => r.IsEqual(piece))) continue;
                     result.Add((T)(Curve)piece);
