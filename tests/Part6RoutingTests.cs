@@ -71,6 +71,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void RoutingOnADeeperShopClosesTheLoopThroughTheFrontRisers()
+        {
+            // p6-routing-y.json: the shop 1 m deeper. The first route, riser 125 to riser 123, has two L shapes of one length;
+            // it runs along the front first, so riser 127's route meets riser 123 and not a corner between them.
+            var r = AddIn.Host.Run(AddIn.Model("p6-routing-y.json"), "FireHydrantRoutingCmd");
+
+            Assert.Contains("共用时长", Assert.Single(r.Dialogs));
+            var loop = r.Added.Where(e => (string)e["class"] == "Pipe" && (double)e["curve"]["line"][0][2] == (double)e["curve"]["line"][1][2]).ToList();
+            Assert.NotEmpty(loop);
+            Assert.All(loop, p => Assert.All((JArray)p["connectors"], c => Assert.Single((JArray)c["links"])));
+            var tees = r.Added.Where(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "三通").ToList();
+            Assert.Equal(2, tees.Count);
+            foreach (var id in new[] { Riser2, Riser4 })
+                Assert.Contains(tees, t => t["connectors"].Any(c => (int)c["links"][0][0] == id));
+        }
+
+        [Fact]
         public void RoutingWithoutAMainRiserStopsAndLeavesTheModelAsItWas()
         {
             // With no hydrant pipe in the plan other than the stored shop risers, there is nothing to route from.

@@ -68,9 +68,14 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             return Route(mapData, cells, start, end);
         }
 
-        /// <summary>The A* search for the route's cells, weighted by the search type (Fast: no turn cost, a greedier heuristic).</summary>
+        /// <summary>
+        /// The A* search for the route's cells, weighted by the search type (Fast: no turn cost, a greedier heuristic). Among
+        /// states of one cost the oldest is taken first, but for Vertical the newest: where two L shapes of one length tie,
+        /// a Vertical route runs along X first and ends on its vertical (Y) run, whichever run is longer.
+        /// </summary>
         private static List<(int c, int r)> Search(MapDataInfo map, int sc, int sr, HashSet<(int, int)> goals, SearchType searchType) =>
-            AStar(map, sc, sr, goals, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0);
+            AStar(map, sc, sr, goals, searchType != SearchType.Fast ? 4.0 : 0.0, searchType == SearchType.Fast ? 2.0 : 1.0,
+                searchType == SearchType.Vertical ? -1 : 1);
 
         /// <summary>
         /// The cells where a found route turns, with its first and last cell; the first and last runs are shifted (by
@@ -217,7 +222,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             }
         }
 
-        private static List<(int c, int r)> AStar(MapDataInfo map, int sc, int sr, HashSet<(int, int)> goals, double turnCost, double heuristicWeight)
+        private static List<(int c, int r)> AStar(MapDataInfo map, int sc, int sr, HashSet<(int, int)> goals, double turnCost, double heuristicWeight, int order)
         {
             int[] dc = { 1, -1, 0, 0 }, dr = { 0, 0, 1, -1 };
             // A state is a cell and the direction the route entered it by (4 = start), so bends can be charged.
@@ -258,7 +263,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                     if (g.TryGetValue(nk, out var old) && old <= cost) continue;
                     g[nk] = cost;
                     parent[nk] = key;
-                    open.Add((cost + Heuristic(nc, nr, goals) * heuristicWeight, counter++, nk));
+                    open.Add((cost + Heuristic(nc, nr, goals) * heuristicWeight, counter += order, nk));
                 }
             }
             return null;
