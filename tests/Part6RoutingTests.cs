@@ -140,17 +140,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
-        public void BasementCoveredOnlyOnceIsFilledUpPerUnitSoAGarageWithoutAUnitGetsNoneAddedNorCopied()
+        public void BasementCoveredOnlyOnceKeepsTheBoxesOfAGarageWithoutAUnitAndCopiesThemToTheLowerBasement()
         {
             // p6-basement-long.json: the garage made 32 m long, its rooms' 单元信息 empty. The two boxes reach all of it but
-            // not all of it twice, so GetFillUpPoint fills up per unit (单元信息): with no unit, it keeps and adds none.
+            // not all of it twice, so GetFillUpPoint fills up per unit (单元信息): with no unit it adds none, and the two
+            // boxes, which stay on B1, are handed on, so B2 gets its two cabinets under them.
             var r = AddIn.Host.Run(AddIn.Model("p6-basement-long.json"), "BasemenFireHydrantCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
-            Assert.DoesNotContain(r.Dialogs, d => d.Contains("补充点位失败"));
-            var boxes = r.Added.Where(e => (string)e["category"] == "OST_FireAlarmDevices").ToList();
-            Assert.Equal(2, boxes.Count);
-            Assert.All(boxes, b => Assert.Equal(102, (int)b["level"]));
+            Assert.DoesNotContain(r.Dialogs, d => d.Contains("补充点位失败") || d.Contains("映射到其余楼层失败"));
+            string At(JObject e) => (string)e["name"] + "@" + e["level"] + ":" + Math.Round((double)e["point"][0] * Ft) + "," + Math.Round((double)e["point"][1] * Ft);
+            Assert.Equal(new[] { "700x1800x240@101:14000,11980", "700x1800x240@101:6000,220", "消火栓箱@102:14000,11980", "消火栓箱@102:6000,220" },
+                r.Added.Where(e => Category(e) == "OST_FireAlarmDevices").Select(At).OrderBy(h => h, StringComparer.Ordinal));
         }
 
         [Fact]

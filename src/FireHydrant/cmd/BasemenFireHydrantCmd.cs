@@ -986,6 +986,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     }
                     allInstance.Add(keyValuePair.Key, baseMenFireEntities1);
                 }
+                // Cabinets in no unit's rooms are neither kept nor deleted by the per-unit fill-up
+                // below: they stay where they are and are handed on with the zone.
+                copyBaseMenFireEntitys.AddRange(partitionFireEntity.BaseMenFireEntities.Where(x => !allInstance.Values.Any(v => v.Contains(x))));
                 Dictionary<string, NearPathSearchRooms> keyValuePairLevelId = new Dictionary<string, NearPathSearchRooms>();
                 Dictionary<string, List<Room>> keyValuePairs = FireHydrantUtil.GetUnitRooms(publicRooms);
                 foreach (var keyValuePair in keyValuePairs)
