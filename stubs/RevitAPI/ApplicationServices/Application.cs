@@ -30,7 +30,6 @@ namespace Autodesk.Revit.ApplicationServices
             string.IsNullOrEmpty(SharedParametersFilename) || !System.IO.File.Exists(SharedParametersFilename) ? null : new DefinitionFile(SharedParametersFilename);
 
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
-        private DefinitionFile sharedParameters;
     }
 }
 

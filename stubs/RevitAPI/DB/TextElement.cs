@@ -10,7 +10,7 @@ namespace Autodesk.Revit.DB
 
         protected internal TextElement() { CategoryValue = BuiltInCategory.OST_TextNotes; }
 
-        public string Text { get => text; set { Touch(); text = value; } }
+        public string Text { get => text; set { Touch(); text = value ?? ""; } }
 
         public XYZ Coord
         {
