@@ -30,26 +30,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// Whether the point lies inside the closed outline, in plan (Z ignored). A point on an edge
         /// counts as inside when onEdgeIsIn is true.
         /// </summary>
-        public static bool IsInPolygon<T>(this XYZ point, List<T> polygon, bool onEdgeIsIn = true) where T : Curve
-        {
-            XYZ p = point.UniteZ(0);
-            foreach (var c in polygon)
-            {
-                var flat = c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z)));
-                if (flat.Distance(p) <= 0.001) return onEdgeIsIn;
-            }
-            bool inside = false;
-            foreach (var c in polygon)
-            {
-                var pts = c.Tessellate();
-                for (int i = 0; i < pts.Count - 1; i++)
-                {
-                    XYZ a = pts[i], b = pts[i + 1];
-                    if ((a.Y > p.Y) != (b.Y > p.Y) && p.X < (b.X - a.X) * (p.Y - a.Y) / (b.Y - a.Y) + a.X) inside = !inside;
-                }
-            }
-            return inside;
-        }
+        public static bool IsInPolygon<T>(this XYZ point, List<T> polygon, bool onEdgeIsIn = true) where T : Curve =>
+            InPolygon(point, polygon, onEdgeIsIn, 0.001);
 
         /// <summary>The two horizontal directions perpendicular to this one.</summary>
         public static List<XYZ> GetVertical(this XYZ direction)
@@ -113,10 +95,14 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// Whether the point lies inside the closed outline in plan (heights ignored); a point on
         /// the outline counts as inside unless onEdge is false.
         /// </summary>
-        public static bool IsInPolygon(this XYZ point, List<Curve> curves, bool onEdge = true)
+        public static bool IsInPolygon(this XYZ point, List<Curve> curves, bool onEdge = true) =>
+            InPolygon(point, curves, onEdge, 0.1 / 304.8);
+
+        /// <summary>The crossing test of both IsInPolygon: on an edge (within tolerance, feet) gives onEdge.</summary>
+        private static bool InPolygon(XYZ point, IEnumerable<Curve> curves, bool onEdge, double tolerance)
         {
             var flat = point.UniteZ(0);
-            if (curves.Any(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z))).Distance(flat) <= 0.1 / 304.8)) return onEdge;
+            if (curves.Any(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z))).Distance(flat) <= tolerance)) return onEdge;
             var inside = false;
             foreach (var curve in curves)
             {
