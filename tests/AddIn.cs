@@ -32,6 +32,13 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
         public static string Model(string name) => Path.Combine(Folder, "models", name);
 
+        /// <summary>The add-in's type of that full name (the host loads the add-in).</summary>
+        public static Type Type(string fullName)
+        {
+            _ = Host;
+            return AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer").GetType(fullName, true);
+        }
+
         /// <summary>A copy of a model with a change made to its JSON, in a temporary file.</summary>
         public static string ModelWith(string name, Action<JObject> change)
         {

@@ -30,6 +30,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             }
         }
 
+        private static Type GsPipesCmd => AddIn.Type("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd");
+
         [Fact]
         public void GsPipesLaysTheWholeColdRunFromTheEntryPipeThroughTheLivingRoomToTheBathroomShower()
         {
@@ -77,9 +79,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // a WPF field, so Mono cannot load it: the statics are run here as its buttons run them).
             var (doc, _) = RunGsPipes("p4-gspipes.json");
             var shown = TaskDialog.Shown.Count;
-            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
-                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
-            type.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
+            GsPipesCmd.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
 
             Assert.Equal(3, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Count());
             Assert.Equal(new[] { "提示: 此户型没有热水器,无热水路由" }, TaskDialog.Shown.Skip(shown).Select(d => d.Trim()).ToArray());
@@ -119,9 +119,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // p4-gspipes-hot.json: p4-gspipes-two with a collector tank (集热器水箱-立式) in the first bathroom.
             var (doc, _) = RunGsPipes("p4-gspipes-hot.json", 118, 119, 135);
             var shown = TaskDialog.Shown.Count;
-            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
-                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
-            type.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
+            GsPipesCmd.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
 
             Assert.Empty(TaskDialog.Shown.Skip(shown));
             var hot = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.LookupParameter("系统类型").AsValueString() == "家用热水")
@@ -148,19 +146,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // 10 mm (a while(true) that ends only when none is): with none alongside there must be no near line and no
             // small distance, else every segment counts as overlapping and the shifting never ends.
             Assert.NotNull(AddIn.Host);
-            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
-                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
             Line L(double x0, double y0, double x1, double y1) => Line.CreateBound(new XYZ(x0 / 304.8, y0 / 304.8, 0), new XYZ(x1 / 304.8, y1 / 304.8, 0));
             var segment = L(1200, 3700, 4800, 3700);
             var cold = new System.Collections.Generic.List<Line> { L(3000, -1000, 3000, 1000), L(0, 1000, 1000, 1000) };
-            var alongside = (System.Collections.Generic.List<Line>)type.GetMethod("GetParLines").Invoke(null, new object[] { segment, cold });
+            var alongside = (System.Collections.Generic.List<Line>)GsPipesCmd.GetMethod("GetParLines").Invoke(null, new object[] { segment, cold });
             Assert.Empty(alongside);
             double d = 0;
             Assert.Null(ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetNearLineByLine(segment, alongside, ref d));
             Assert.True(d > 10 / 304.8);
             // A cold pipe 5 mm beside it over most of its length is one.
             cold.Add(L(1500, 3705, 4500, 3705));
-            alongside = (System.Collections.Generic.List<Line>)type.GetMethod("GetParLines").Invoke(null, new object[] { segment, cold });
+            alongside = (System.Collections.Generic.List<Line>)GsPipesCmd.GetMethod("GetParLines").Invoke(null, new object[] { segment, cold });
             Assert.Equal(cold[2], ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetNearLineByLine(segment, alongside, ref d));
             Assert.Equal(5, d * 304.8, 3);
         }
@@ -223,15 +219,13 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var first = Lines(x => x < 9000);
             Assert.Equal(5, first.Length);
             var shown = TaskDialog.Shown.Count;
-            var type = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
-                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd", true);
             var unit = new UnitType
             {
                 door = (FamilyInstance)doc.GetElement(new ElementId(222)),
                 level = (Level)doc.GetElement(new ElementId(103)),
                 rooms = new[] { 218, 219, 235 }.Select(i => (Room)doc.GetElement(new ElementId(i))).ToList(),
             };
-            type.GetMethod("GsPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc, unit });
+            GsPipesCmd.GetMethod("GsPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc, unit });
 
             Assert.Empty(TaskDialog.Shown.Skip(shown));
             Assert.Equal(first, Lines(x => x > 9000));

@@ -131,9 +131,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             var doc = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(AddIn.Model("p5-riser.json")).Document;
             var rooms = new[] { 301, 302, 303 }.Select(id => (Room)doc.GetElement(new ElementId(id))).ToList();
-            _ = AddIn.Host; // loads the add-in
-            var type = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
-                .GetType("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.SewageVentRiserCmd", true);
+            var type = AddIn.Type("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.SewageVentRiserCmd");
 
             // What MakeUpOfSewageRiserForm hands on when closed with "增大管径" and a vent riser wanted.
             var args = new object[] { rooms, true, true, null, null, null, true };

@@ -20,9 +20,6 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     {
         private const string Model = "p6-autoplace.json";
 
-        private static Type AddInType(string name) =>
-            AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer").GetType(name, true);
-
         private static FamilyInstance[] Hydrants(Document doc) =>
             new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_FireAlarmDevices).OfClass(typeof(FamilyInstance))
                 .Cast<FamilyInstance>().OrderBy(h => ((LocationPoint)h.Location).Point.Z).ToArray();
@@ -35,7 +32,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var doc = uiapp.OpenAndActivateDocument(AddIn.Model(Model)).Document;
             TaskDialog.Answers.Clear();
             var shown = TaskDialog.Shown.Count;
-            var cmd = (IExternalCommand)Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.AutoPlaceFireHydrantCmd"));
+            var cmd = (IExternalCommand)Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.AutoPlaceFireHydrantCmd"));
             string message = "";
             Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
             // No unit was left without a place (that would be a dialog, and stop the copying).
@@ -66,7 +63,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var partition = (Dictionary<string, List<Level>>)cmd.GetType().GetField("levelPartition").GetValue(cmd);
             // The floors whose hydrants and pipe points repeat make one zone, which the window lists; the roof is one of its own.
             Assert.Equal(new[] { "1F---3F", "屋面---屋面" }, partition.Keys);
-            var save = Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"), doc, partition);
+            var save = Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"), doc, partition);
             save.GetType().GetField("typeCmd").SetValue(save, 1);
             ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
             handler.RegisterEvent();

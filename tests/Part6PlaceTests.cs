@@ -178,11 +178,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         /// <summary>FireHydrantUtil.BusinessRoom(doc, true) on the model: its shop groups, as room names to unit-door ids.</summary>
         private static string[] ShopGroups(string model)
         {
-            var host = AddIn.Host;
             var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
             var doc = uiapp.OpenAndActivateDocument(model).Document;
-            var util = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer")
-                .GetType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.FireHydrantUtil", true);
+            var util = AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.FireHydrantUtil");
             var venue = util.GetMethod("BusinessRoom").Invoke(null, new object[] { doc, true });
             var groups = (System.Collections.IDictionary)venue.GetType().GetProperty("doorRoom").GetValue(venue);
             return groups.Keys.Cast<System.Collections.Generic.List<ElementId>>().Select(k =>

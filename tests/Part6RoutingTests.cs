@@ -105,9 +105,6 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         // the typical floor's stored layout: two hydrant boxes, at the south wall (x 6000) and the north wall (x 14000).
         private const string Basement = "p6-basement.json";
 
-        private static Type AddInType(string name) =>
-            AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer").GetType(name, true);
-
         private static string[] Hydrants(Document doc, string level) =>
             new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_FireAlarmDevices).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .Where(h => doc.GetElement(h.LevelId).Name == level)
@@ -121,7 +118,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
             var doc = uiapp.OpenAndActivateDocument(AddIn.Model(Basement)).Document;
             TaskDialog.Answers.Clear();
-            var cmd = (IExternalCommand)Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.BasemenFireHydrantCmd"));
+            var cmd = (IExternalCommand)Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.BasemenFireHydrantCmd"));
             string message = "";
             Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
 
@@ -137,7 +134,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
             // The window's confirm (typeCmd 2): the handler runs SaveFireHydrantInfo.IsOk, which keeps the basements'
             // layout with the stored one and removes the drawing.
-            var save = Activator.CreateInstance(AddInType("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"));
+            var save = Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.SaveFireHydrantInfo"));
             save.GetType().GetField("Doc").SetValue(save, doc);
             save.GetType().GetField("typeCmd").SetValue(save, 2);
             ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
