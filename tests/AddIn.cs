@@ -3,6 +3,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using Example;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -47,6 +49,38 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "-" + name);
             File.WriteAllText(path, o.ToString());
             return path;
+        }
+
+        /// <summary>A command as the host makes it, on the model (a name, or the path of a changed copy) opened and made active, the picks queued and no answers left.</summary>
+        private static (IExternalCommand cmd, UIDocument uidoc) Open(string model, string shortName, object[] picks)
+        {
+            var type = Type(Host.Commands.First(c => c.EndsWith("." + shortName)));
+            var uidoc = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(Model(model));
+            foreach (var p in picks) uidoc.Selection.Picks.Enqueue(p);
+            TaskDialog.Answers.Clear();
+            return ((IExternalCommand)Activator.CreateInstance(type), uidoc);
+        }
+
+        /// <summary>Runs a command as the host does, keeping the command object for the work its window raises.</summary>
+        public static (object cmd, UIDocument uidoc) Start(string model, string shortName, params object[] picks)
+        {
+            var (cmd, uidoc) = Open(model, shortName, picks);
+            string message = "";
+            Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uidoc.Application), ref message, new ElementSet()));
+            return (cmd, uidoc);
+        }
+
+        /// <summary>
+        /// Runs a command as the host does, up to its window: WPF cannot load under Mono, so the DoWork that builds the
+        /// window does not run. Returns the command and its document.
+        /// </summary>
+        public static (object cmd, UIDocument uidoc) StartUpToWindow(string model, string shortName, params object[] picks)
+        {
+            var (cmd, uidoc) = Open(model, shortName, picks);
+            string message = "";
+            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uidoc.Application), ref message, new ElementSet()));
+            Assert.Contains("PresentationFramework", ex.Message);
+            return (cmd, uidoc);
         }
 
         public static JObject Element(JObject model, int id) => ((JArray)model["elements"]).Cast<JObject>().First(e => (int)e["id"] == id);

@@ -124,17 +124,11 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         /// here), so it stops there; then the work DoWork runs before the window, with what it hands
         /// on: the rooms of the F2 plan and the basement plan (B1).
         /// </summary>
-        private static (IExternalCommand cmd, Document doc, IList entities, object[] args) RunArc(string model)
+        private static (object cmd, Document doc, IList entities, object[] args) RunArc(string model)
         {
             Assert.NotNull(AddIn.Host);  // the host loads the add-in
-            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var doc = uiapp.OpenAndActivateDocument(model).Document;
-            TaskDialog.Answers.Clear();
-            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType("ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd.ArcSewageTreatmentCmd", true));
-            string message = "";
-            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            Assert.Contains("PresentationFramework", ex.Message);
+            var (cmd, uidoc) = AddIn.StartUpToWindow(model, "ArcSewageTreatmentCmd");
+            var doc = uidoc.Document;
             var rooms2 = new FilteredElementCollector(doc, new ElementId(117)).WherePasses(new RoomFilter()).Cast<Room>().ToList();
             var args = new object[] { doc, rooms2, doc.GetElement(new ElementId(113)), null, null, null };
             var list = (IList)cmd.GetType().GetMethod("ArcSewageTreatmentMethod").Invoke(cmd, args);

@@ -46,17 +46,11 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             const string name = "ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd.ApplyToApartmentCmd";
             Assert.Contains(name, AddIn.Host.Commands);
-            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
-            var type = asm.GetType(name, true);
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var doc = uiapp.OpenAndActivateDocument(AddIn.Model(model)).Document;
-            TaskDialog.Answers.Clear();
-            var cmd = (IExternalCommand)Activator.CreateInstance(type);
-            string message = "";
-            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            Assert.Contains("PresentationFramework", ex.Message);
+            var (cmd, uidoc) = AddIn.StartUpToWindow(model, "ApplyToApartmentCmd");
+            var doc = uidoc.Document;
+            var type = cmd.GetType();
             // DoWork before its window: the tool families, then the house types, each one's dwellings by floor and door.
-            var program = (string)asm.GetType("ObnoRex.ResidentialWaterMonomer.BuildPath.BPath", true).GetProperty("ProgramPath").GetValue(null);
+            var program = (string)AddIn.Type("ObnoRex.ResidentialWaterMonomer.BuildPath.BPath").GetProperty("ProgramPath").GetValue(null);
             foreach (var f in new[] { ("分水器", "分水器-不带阀件"), ("角阀-冷水", "角阀-冷水"), ("角阀-热水", "角阀-热水"), ("截止阀", "截止阀"), ("洗衣机水龙头", "洗衣机水龙头") })
                 Assert.NotNull(doc.Load(f.Item1, program + @"\FamilyLib\2018\ApplyToApartmentFamily\" + f.Item2 + ".rfa", out _));
             var sums = UseRoomInfoUtil.GetRoomInfo(doc);
@@ -65,7 +59,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
             handler.RegisterEvent();
             type.GetField("externalEventLayout", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, handler);
-            return new Run { Cmd = cmd, App = uiapp, Doc = doc, Event = handler };
+            return new Run { Cmd = cmd, App = uidoc.Application, Doc = doc, Event = handler };
         }
 
         /// <summary>The list's selection: the house type's first dwelling becomes the command's, and the view jumps to it.</summary>

@@ -51,16 +51,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // The command runs up to the water-supply step (WaterSupplyLargeDrawing.CreateLargeDrawing), whose WPF
             // question (delete the existing 给水大样图?) cannot load under Mono. With no such view in the model the
             // question is not asked: the step's work for the unit 1单元 on the 2F drawing plan is run here, in its order.
-            var name = AddIn.Host.Commands.First(c => c.EndsWith(".LargeApartmentCmd"));
-            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var uidoc = uiapp.OpenAndActivateDocument(AddIn.Model("p11-large.json"));
-            TaskDialog.Answers.Clear();
-            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(name, true));
-            string message = "";
-            Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet())).Message);
+            var (_, uidoc) = AddIn.StartUpToWindow("p11-large.json", "LargeApartmentCmd");
             var doc = uidoc.Document;
-            var step = asm.GetType("ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd.WaterSupplyLargeDrawing", true);
+            var step = AddIn.Type("ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd.WaterSupplyLargeDrawing");
             object[] Call(string method, params object[] args) { step.GetMethod(method).Invoke(null, args); return args; }
             string Messages(object[] args) => string.Concat(args.OfType<System.Text.StringBuilder>()).Trim();
 
@@ -81,7 +74,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("", Messages(Call("FigureNameAnnotation", doc, crop, view, null, null)));
             Assert.Equal("", Messages(Call("SolarEnergyAndCasing", doc, view, null, null)));
             Call("CreateLabel", doc, view, crop);
-            Assert.Equal("", Messages(Call("PositioningAndSize", doc, new ExternalCommandData(uiapp), rooms, view, null)));
+            Assert.Equal("", Messages(Call("PositioningAndSize", doc, new ExternalCommandData(uidoc.Application), rooms, view, null)));
 
             // A 1:50 copy of the drawing plan, filed under 03给排水设计 / 02出图, made active and cropped.
             Assert.Equal(view.Id, uidoc.ActiveView.Id);

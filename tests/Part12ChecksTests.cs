@@ -21,21 +21,6 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         private const string Checks = "p12-checks.json";
         private const string Place = "p12-place.json";
 
-        /// <summary>Runs a command as the host does, keeping the command object for the window's work.</summary>
-        private static (object cmd, UIDocument uidoc) Start(string model, string shortName, params object[] picks)
-        {
-            var name = AddIn.Host.Commands.First(c => c.EndsWith("." + shortName));
-            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var uidoc = uiapp.OpenAndActivateDocument(model);
-            foreach (var p in picks) uidoc.Selection.Picks.Enqueue(p);
-            TaskDialog.Answers.Clear();
-            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(name, true));
-            string message = "";
-            Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            return (cmd, uidoc);
-        }
-
         private static object Call(object o, string method, params object[] args) =>
             o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 
@@ -84,7 +69,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void CheckInfoRoomCheckFindsRoomAndFloorDrainProblems()
         {
-            var (cmd, _) = Start(AddIn.Model(Checks), "CheckInfoCmd");
+            var (cmd, _) = AddIn.Start(AddIn.Model(Checks), "CheckInfoCmd");
             Call(cmd, "CheckRoomInfo");
             var infos = Infos(cmd);
             Assert.Equal(new[] { "RoomArea", "RoomInfoCheck", "FloorDrainCheck", "FloorDrainCheckDrainageService", "DrainArea", "ReVent" }, infos.Keys);
@@ -105,7 +90,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 AddIn.Element(m, 112).Remove();
                 AddIn.Element(m, 103)["name"] = "3F";
             });
-            var (cmd, _) = Start(model, "CheckInfoCmd");
+            var (cmd, _) = AddIn.Start(model, "CheckInfoCmd");
             Call(cmd, "CheckRoomInfo");
             var infos = Infos(cmd);
             Assert.Equal(new[] { 113 }, infos["DrainArea"].Select(x => x.id));
@@ -115,7 +100,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ArchitectureReviewFindsShaftDoorNamingAndSlabProblems()
         {
-            var (cmd, _) = Start(AddIn.Model(Checks), "ReviewRAchInfoCmd");
+            var (cmd, _) = AddIn.Start(AddIn.Model(Checks), "ReviewRAchInfoCmd");
             var infos = Infos(cmd);
             Assert.Equal(new[] { 114 }, infos["CHECKROOMINFO"].Select(x => x.id));
             Assert.Empty(infos["CHECKMUIDINGINFO"]);
@@ -132,7 +117,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void HouseTypesWithSeveralIdsOnALevelAreSplitByIdAndRoomsWithoutIdLeftOut()
         {
-            var (cmd, uidoc) = Start(AddIn.Model(Checks), "CheckInfoCmd");
+            var (cmd, uidoc) = AddIn.Start(AddIn.Model(Checks), "CheckInfoCmd");
             var result = (Dictionary<string, Dictionary<string, List<int>>>)Call(cmd, "GetEntranceAndHouseType", uidoc.Document);
             var unit = Assert.Single(result);
             Assert.Equal("1单元", unit.Key);
@@ -152,7 +137,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 AddIn.Element(m, 101)["elevation"] = 4500 / 304.8;
                 AddIn.Element(m, 102)["elevation"] = 0.0;
             });
-            var (cmd, uidoc) = Start(model, "CheckInfoCmd");
+            var (cmd, uidoc) = AddIn.Start(model, "CheckInfoCmd");
             var roots = ((IEnumerable)Call(cmd, "GetLevelPropertyNodeItems", uidoc.Document)).Cast<object>().ToList();
             var root = Assert.Single(roots);
             Assert.Equal("全楼", Get(root, "Name"));
@@ -164,7 +149,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void KeepInfoStoresThePartitionsTheWindowHandsOnAndEmptiesTheList()
         {
-            var (cmd, uidoc) = Start(AddIn.Model(Checks), "CheckInfoCmd");
+            var (cmd, uidoc) = AddIn.Start(AddIn.Model(Checks), "CheckInfoCmd");
             var list = (IList)Get(cmd, "selectWaterRoomPartitionInfos");
             var record = Activator.CreateInstance(list.GetType().GetGenericArguments()[0]);
             record.GetType().GetProperty("waterRoomId").SetValue(record, 107);
@@ -194,7 +179,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void PlacingDeletesTheClashingFixtureOnRequestAndRaisesTheOthersByTheOffset()
         {
-            var (cmd, uidoc) = Start(AddIn.Model(Place), "PlaceComPonentsCmd", new XYZ(2500 / 304.8, 0, 0), new XYZ(2500 / 304.8, 2000 / 304.8, 0));
+            var (cmd, uidoc) = AddIn.Start(AddIn.Model(Place), "PlaceComPonentsCmd", new XYZ(2500 / 304.8, 0, 0), new XYZ(2500 / 304.8, 2000 / 304.8, 0));
             var doc = uidoc.Document;
             // What the window hands on: the fixture type chosen in its tree and the offset typed (mm).
             var method = Activator.CreateInstance(cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.HandMembers.common.PlaceComponentsMethod"));

@@ -27,14 +27,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AutoPlaceLaysOneHydrantPerFloorAndTheWindowsConfirmStoresTheLayout()
         {
-            _ = AddIn.Host;
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var doc = uiapp.OpenAndActivateDocument(AddIn.Model(Model)).Document;
-            TaskDialog.Answers.Clear();
             var shown = TaskDialog.Shown.Count;
-            var cmd = (IExternalCommand)Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.AutoPlaceFireHydrantCmd"));
-            string message = "";
-            Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            var (cmd, uidoc) = AddIn.Start(Model, "AutoPlaceFireHydrantCmd");
+            var doc = uidoc.Document;
             // No unit was left without a place (that would be a dialog, and stop the copying).
             Assert.Equal(shown, TaskDialog.Shown.Count);
 
@@ -70,7 +65,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             handler.ClearExecutedDelegate();
             handler.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), save, "IsOk");
             handler.TriggerExecute();
-            ExternalEvent.RunPending(uiapp);
+            ExternalEvent.RunPending(uidoc.Application);
 
             Assert.Contains("1: \n数据保存成功", TaskDialog.Shown.Skip(shown));
             var stored = new List<AutoPlaceFireHydrantEntity>();

@@ -114,13 +114,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void BasementTakesTheStoredLayoutOverBothBasementsAndTheWindowsConfirmStoresIt()
         {
-            _ = AddIn.Host;
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var doc = uiapp.OpenAndActivateDocument(AddIn.Model(Basement)).Document;
-            TaskDialog.Answers.Clear();
-            var cmd = (IExternalCommand)Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.BasemenFireHydrantCmd"));
-            string message = "";
-            Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            var (_, uidoc) = AddIn.Start(Basement, "BasemenFireHydrantCmd");
+            var doc = uidoc.Document;
 
             // The top basement takes the boxes where they stand on the typical floor (both on a wall of the garage);
             // the two of them cover the whole compartment twice over, so none is added, and B2 gets cabinets there.
@@ -143,7 +138,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             handler.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), save, "IsOk");
             var shown = TaskDialog.Shown.Count;
             handler.TriggerExecute();
-            ExternalEvent.RunPending(uiapp);
+            ExternalEvent.RunPending(uidoc.Application);
 
             Assert.Contains("1: \n数据保存成功", TaskDialog.Shown.Skip(shown));
             var stored = new List<AutoPlaceFireHydrantEntity>();

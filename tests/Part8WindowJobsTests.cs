@@ -15,22 +15,6 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// </summary>
     public partial class Part8WindowJobsTests
     {
-        /// <summary>Runs a command as the host does, up to its window; returns the command and its document.</summary>
-        private static (object cmd, UIDocument uidoc) Start(string model, string shortName, params object[] picks)
-        {
-            var name = AddIn.Host.Commands.First(c => c.EndsWith("." + shortName));
-            var asm = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var uidoc = uiapp.OpenAndActivateDocument(AddIn.Model(model));
-            foreach (var p in picks) uidoc.Selection.Picks.Enqueue(p);
-            TaskDialog.Answers.Clear();
-            var cmd = (IExternalCommand)Activator.CreateInstance(asm.GetType(name, true));
-            string message = "";
-            var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            Assert.Contains("PresentationFramework", ex.Message);
-            return (cmd, uidoc);
-        }
-
         private static object Call(object o, string method, params object[] args) =>
             o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 
@@ -42,7 +26,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WaterDistributionDrawsTheDiagramInACroppedCopyWithTitleAndLeader()
         {
-            var (cmd, uidoc) = Start("p8-details.json", "WaterDistributionCmd", new XYZ(0, 90, 0), new XYZ(5, 95, 0));
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-details.json", "WaterDistributionCmd", new XYZ(0, 90, 0), new XYZ(5, 95, 0));
             var doc = uidoc.Document;
             var shown = TaskDialog.Shown.Count;
             // DoWork loads the diagram family (already in this model), then copies the plan.
@@ -77,7 +61,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [InlineData("SolarDrainageCmd", 157, "太阳能给水原理图")]
         public void DetailDiagramCommandsPlaceTheirDiagramInTheirOwnViewWithALeader(string command, int symbol, string viewName)
         {
-            var (cmd, uidoc) = Start("p8-details.json", command, new XYZ(490, 495, 0), new XYZ(495, 500, 0));
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-details.json", command, new XYZ(490, 495, 0), new XYZ(495, 500, 0));
             var doc = uidoc.Document;
             Set(cmd, "familySymbol", doc.GetElement(new ElementId(symbol)));
             var shown = TaskDialog.Shown.Count;
@@ -99,7 +83,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellPipeNamesLabelEachSupplyRiserAboveDn32AtItsWall()
         {
-            var (cmd, uidoc) = Start("p8-tubewell.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-tubewell.json", "TubeWellCmd");
             var doc = uidoc.Document;
             // DoWork loads the arrow and panel families and lists the valves before the window.
             Call(cmd, "LoadFamily");
@@ -117,7 +101,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TotalValveLeaderNamesThePipeTypeAndTheSlabLayers()
         {
-            var (cmd, uidoc) = Start("p8-valve.json", "TotalValveCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-valve.json", "TotalValveCmd");
             var doc = uidoc.Document;
             var shown = TaskDialog.Shown.Count;
             // The window's leader button, in the section.
@@ -132,7 +116,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void FireElevatorSetsThePumpLevelsFromTheSumpAndLabelsThePipesInTheSection()
         {
-            var (cmd, uidoc) = Start("p8-elevator.json", "FireElevatorCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-elevator.json", "FireElevatorCmd");
             var doc = uidoc.Document;
             var section = uidoc.ActiveView;
             // DoWork opens the lowest output plan and reads the sump before the window.
@@ -151,7 +135,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellInASectionRefusesPipeNamesButLabelsDiameters()
         {
-            var (cmd, uidoc) = Start("p8-valve.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-valve.json", "TubeWellCmd");
             var shown = TaskDialog.Shown.Count;
             Call(cmd, "FigureAnnotation");
 
@@ -168,7 +152,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WaterHeaterDimensionsTheRisersToTheWallAndTheTankBetweenTheSlabs()
         {
-            var (cmd, uidoc) = Start("p8-heater.json", "WaterHeaterCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-heater.json", "WaterHeaterCmd");
             var doc = uidoc.Document;
             // DoWork keeps the plan it starts in; the window's dimension button then works in the section.
             Set(cmd, "view", doc.GetElement(new ElementId(103)));
@@ -206,7 +190,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void IndexLeaderLabelsEachWaterMeterNotYetLabelledWithItsAtlasIndexAtThePickedPoint()
         {
-            var (cmd, uidoc) = Start("p8-index.json", "IndexLeaderLabel");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-index.json", "IndexLeaderLabel");
             var doc = uidoc.Document;
             // DoWork loads the two families and lists the kinds found in the view before the window.
             Call(cmd, "LoadFamily", new System.Collections.Generic.List<string> { "引线族", "索引族" });
@@ -231,7 +215,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void IndexLeaderFreeLeaderTakesTwoPicksAndMarksNoElement()
         {
-            var (cmd, uidoc) = Start("p8-index.json", "IndexLeaderLabel");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-index.json", "IndexLeaderLabel");
             Call(cmd, "LoadFamily", new System.Collections.Generic.List<string> { "引线族", "索引族" });
             var meters = ((System.Collections.IList)Call(cmd, "DataInput", uidoc.ActiveView, null))[0];
             Set(cmd, "indexLeaderEntity", meters);
@@ -253,7 +237,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellFlowArrowsPointTheReturnBranchToItsRiserAndTheSupplyBranchAway()
         {
-            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-shaft.json", "TubeWellCmd");
             Call(cmd, "LoadFamily");
             // The main window's flow button, in the section: the low-zone risers stand left of their branches.
             Call(cmd, "FlowDirection");
@@ -268,7 +252,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         /// <summary>Runs the main window's panel button in the section; returns the panels' points and the links drawn, in mm.</summary>
         private static (double[][] panels, string[] links) TempControl(string model)
         {
-            var (cmd, uidoc) = Start(model, "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow(model, "TubeWellCmd");
             var doc = uidoc.Document;
             var shown = TaskDialog.Shown.Count;
             Call(cmd, "LoadFamily");
@@ -312,7 +296,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellSleeveAndValveLeadersCarryTheWindowsTexts()
         {
-            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-shaft.json", "TubeWellCmd");
             var doc = uidoc.Document;
             // The sleeve button with the texts the main window hands on: a leader from the sleeve on the supply riser.
             Set(cmd, "casingTextUp", "DN50刚性防水套管");
@@ -337,7 +321,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellPositioningDimensionsTheBranchesToTheSlabInTheSectionAndTheRisersToTheWallsInThePlan()
         {
-            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-shaft.json", "TubeWellCmd");
             var doc = uidoc.Document;
             // "套管上放置" in the section: the two branch heights and the slab, on a line 250 mm right of the supply riser.
             Set(cmd, "isok", false);
@@ -362,7 +346,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellTitleGoesUnderTheShaftInItsDetailPlanWithTheNotes()
         {
-            var (cmd, uidoc) = Start("p8-shaft.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-shaft.json", "TubeWellCmd");
             var doc = uidoc.Document;
             uidoc.ActiveView = (View)doc.GetElement(new ElementId(150));
             // The title window's values.
@@ -380,7 +364,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void SystemAnnotationWritesTheSystemAbbreviationAlongThePickedRunAtTheWindowsSpacing()
         {
-            var (cmd, uidoc) = Start("p8-system.json", "SystemAnnotation");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-system.json", "SystemAnnotation");
             // The window's confirm button with a spacing of 1000 mm; then the pick of pipe 201.
             dynamic form = new System.Dynamic.ExpandoObject();
             dynamic size = new System.Dynamic.ExpandoObject();
@@ -399,7 +383,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void FireWaterTankMarksItsWaterLevelsAboveTheSlabAndNamesItsOverflow()
         {
-            var (cmd, uidoc) = Start("p8-tank.json", "FireWaterTankCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-tank.json", "FireWaterTankCmd");
             var doc = uidoc.Document;
             // The window's leader button in the tank's section (it places the title first).
             Call(cmd, "LeadLabel");
@@ -417,7 +401,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void FireElevatorMarksTheSumpLevelsAndLeadsToThePipeAndTheOpeningInTheSection()
         {
-            var (cmd, uidoc) = Start("p8-elevator.json", "FireElevatorCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-elevator.json", "FireElevatorCmd");
             var doc = uidoc.Document;
             var section = uidoc.ActiveView;
             Call(cmd, "Initialization");
@@ -441,7 +425,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void TotalValveDimensionsTheBranchToTheSlabAndTheRisersAndTitlesTheSection()
         {
-            var (cmd, uidoc) = Start("p8-valve.json", "TotalValveCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-valve.json", "TotalValveCmd");
             var doc = uidoc.Document;
             // The window's dimension button: the branch through the valve 80 mm under the slab top, the risers 600 mm apart.
             Call(cmd, "Dimensioning");
