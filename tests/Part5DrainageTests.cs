@@ -153,25 +153,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheRiserButtonOfTheDrainageWindowGivesTheSelectedHouseTypeARiserOnEveryFloorAboveGround()
         {
-            var name = AddIn.Host.Commands.First(c => c.EndsWith(".DrainageApplicationCmd"));
-            var asm = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var doc = uiapp.OpenAndActivateDocument(AddIn.Model("p5-drainage.json")).Document;
-            var cmd = (IExternalCommand)System.Activator.CreateInstance(asm.GetType(name, true));
-            string message = "";
-            var ex = Assert.ThrowsAny<System.Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
-            Assert.Contains("PresentationFramework", ex.Message);
-
-            // The window lists the house types above ground and hands on the first dwelling of the one selected.
-            var sums = ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.UseRoomInfoUtil.GetRoomInfo(doc);
-            sums.ForEach(s => s.unitTypes = s.unitTypes.Where(u => u.level.Elevation > 0).OrderBy(u => u.floor).ToList());
-            var type = cmd.GetType();
-            type.GetField("trueSumUnitTypes").SetValue(cmd, sums);
-            type.GetField("unit").SetValue(cmd, sums[0]);
-            type.GetField("level").SetValue(cmd, sums[0].unitTypes[0].level);
-            type.GetField("unitTypeReturn").SetValue(cmd, sums[0].unitTypes[0]);
-            type.GetMethod("Jump").Invoke(cmd, null);
-            type.GetMethod("SewageRiser").Invoke(cmd, null);
+            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "SewageRiser");
 
             // Bathroom and kitchen on 2F and 3F (not 1F, at ground level): four risers, stored on their rooms
             // (the model's two stacks from B1 stand below ground).
@@ -180,20 +162,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new double[] { 3300, 3300, 6600, 6600 }, risers.Select(p => System.Math.Round(((LocationCurve)p.Location).Curve.GetEndPoint(0).Z * 304.8)).OrderBy(z => z));
             Assert.All(risers, p => Assert.Equal(110, System.Math.Round(p.Diameter * 304.8)));
         }
-            /// <summary>
+
+        /// <summary>
         /// The drainage window's command on a model with the first house type selected (2F), as the
         /// window hands it on; then the steps named, in the order of the window's buttons.
         /// </summary>
         private static Document DrainageSteps(string model, params string[] steps)
         {
-            var name = AddIn.Host.Commands.First(c => c.EndsWith(".DrainageApplicationCmd"));
-            var asm = System.AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "ObnoRex.ResidentialWaterMonomer");
-            var uiapp = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
-            var doc = uiapp.OpenAndActivateDocument(model).Document;
-            var cmd = (IExternalCommand)System.Activator.CreateInstance(asm.GetType(name, true));
-            string message = "";
-            Assert.ThrowsAny<System.Exception>(() => cmd.Execute(new ExternalCommandData(uiapp), ref message, new ElementSet()));
+            var (cmd, uidoc) = AddIn.StartUpToWindow(model, "DrainageApplicationCmd");
+            var doc = uidoc.Document;
             var type = cmd.GetType();
+            // The window lists the house types above ground and hands on the first dwelling of the one selected.
             var sums = ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.UseRoomInfoUtil.GetRoomInfo(doc);
             sums.ForEach(s => s.unitTypes = s.unitTypes.Where(u => u.level.Elevation > 0).OrderBy(u => u.floor).ToList());
             type.GetField("trueSumUnitTypes").SetValue(cmd, sums);
