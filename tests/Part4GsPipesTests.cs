@@ -32,16 +32,31 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
         private static Type GsPipesCmd => AddIn.Type("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.GsPipesCmd");
 
+        /// <summary>The pipes laid: all but the entry pipe (127).</summary>
+        private static Pipe[] Laid(Document doc) => new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127).ToArray();
+
+        /// <summary>A pipe's two ends in mm: x, y, z of each (x, y in plan).</summary>
+        private static int[] Ends(Pipe p, bool plan = false)
+        {
+            var c = ((LocationCurve)p.Location).Curve;
+            return new[] { c.GetEndPoint(0), c.GetEndPoint(1) }.SelectMany(q => plan ? new[] { q.X, q.Y } : new[] { q.X, q.Y, q.Z }).Select(v => (int)Math.Round(v * 304.8)).ToArray();
+        }
+
+        /// <summary>The pipe fittings' families, by their point in plan ("x,y" in mm).</summary>
+        private static System.Collections.Generic.Dictionary<string, string> Fittings(Document doc) =>
+            new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
+                .ToDictionary(i => { var q = ((LocationPoint)i.Location).Point; return (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8); }, i => i.Symbol.FamilyName);
+
         [Fact]
         public void GsPipesLaysTheWholeColdRunFromTheEntryPipeThroughTheLivingRoomToTheBathroomShower()
         {
             var (doc, dialogs) = RunGsPipes("p4-gspipes.json");
-            var pipes = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127).ToList();
+            var pipes = Laid(doc);
             // The public route leaves the entry pipe's end (3000,1000) square across the living room to the bathroom's
             // line (x=1200), which runs on through its door to the shower's height: 20 mm, at the entry pipe's offset,
             // type and system. It keeps clear of the entry pipe's own line (no fold onto it) and nothing is reported.
-            var lines = pipes.Select(p => ((LocationCurve)p.Location).Curve).Select(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
-                .SelectMany(q => new[] { q.X, q.Y, q.Z }).Select(v => (int)Math.Round(v * 304.8)).ToArray()).ToArray();
+            var lines = pipes.Select(p => Ends(p)).ToArray();
             Assert.Equal(new[] { new[] { 3000, 1000, 300, 1200, 1000, 300 }, new[] { 1200, 1000, 300, 1200, 5600, 300 } }, lines);
             Assert.All(pipes, p => Assert.Equal(20, (int)Math.Round(p.Diameter * 304.8)));
             Assert.All(pipes, p => Assert.Equal("家用冷水", p.LookupParameter("系统类型").AsValueString()));
@@ -92,9 +107,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var (doc, dialogs) = RunGsPipes("p4-gspipes-two.json", 118, 119, 135);
 
             Assert.Empty(dialogs);
-            var lines = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127)
-                .Select(p => ((LocationCurve)p.Location).Curve).Select(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
-                .SelectMany(q => new[] { q.X, q.Y }).Select(v => (int)Math.Round(v * 304.8)).ToArray()).ToArray();
+            var lines = Laid(doc).Select(p => Ends(p, plan: true)).ToArray();
             // The second bathroom's route leaves the first bathroom's line at 300 mm inside the living room, level
             // (not drifting by the path grid's half cell), to its own line through its door.
             Assert.Equal(new[]
@@ -104,9 +117,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             }, lines);
             // Where the two bathroom lines meet the first one's run, which is already in two pieces: a tee joins the
             // three (the run is not cut again); elbows at the three bends.
-            var fittings = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
-                .ToDictionary(i => { var q = ((LocationPoint)i.Location).Point; return (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8); }, i => i.Symbol.FamilyName);
+            var fittings = Fittings(doc);
             Assert.Equal("三通", fittings["1200,3700"]);
             Assert.Equal(new[] { "1200,1000", "3000,1000", "4800,3700" }, fittings.Where(f => f.Value == "弯头").Select(f => f.Key).OrderBy(k => k));
             Assert.All(new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>(),
@@ -123,8 +134,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
             Assert.Empty(TaskDialog.Shown.Skip(shown));
             var hot = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.LookupParameter("系统类型").AsValueString() == "家用热水")
-                .Select(p => ((LocationCurve)p.Location).Curve).Select(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
-                .SelectMany(q => new[] { q.X, q.Y, q.Z }).Select(v => (int)Math.Round(v * 304.8)).ToArray()).ToArray();
+                .Select(p => Ends(p)).ToArray();
             // Each bathroom's hot line 100 mm to the left of its cold line, pulled back 150 mm more at the door; the
             // public hot line joins them from the tank's bathroom, 150 mm short of the cold one, at the same height.
             Assert.Equal(new[]
@@ -169,15 +179,11 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var (doc, dialogs) = RunGsPipes("p4-gspipes-balcony.json", 118, 119, 135);
 
             Assert.Empty(dialogs);
-            var lines = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127)
-                .Select(p => ((LocationCurve)p.Location).Curve).Select(c => string.Join(",", new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
-                .SelectMany(q => new[] { q.X, q.Y }).Select(v => (int)Math.Round(v * 304.8)))).OrderBy(x => x).ToArray();
+            var lines = Laid(doc).Select(p => string.Join(",", Ends(p, plan: true))).OrderBy(x => x).ToArray();
             // The bathroom's route as before; the balcony's runs straight through its door to the tap's depth, and the
             // public route carries the entry pipe's line on to it.
             Assert.Equal(new[] { "1200,1000,1200,5600", "3000,1000,1200,1000", "3000,1000,3000,2000", "3000,2000,7000,2000" }, lines);
-            var fittings = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
-                .ToDictionary(i => { var q = ((LocationPoint)i.Location).Point; return (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8); }, i => i.Symbol.FamilyName);
+            var fittings = Fittings(doc);
             Assert.Equal("三通", fittings["3000,1000"]);
             Assert.Equal("弯头", fittings["1200,1000"]);
             Assert.Equal("弯头", fittings["3000,2000"]);
@@ -191,15 +197,11 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var (doc, dialogs) = RunGsPipes("p4-gspipes-balcony-far.json", 118, 119, 135);
 
             Assert.Empty(dialogs);
-            var lines = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.Id.IntegerValue != 127)
-                .Select(p => ((LocationCurve)p.Location).Curve).Select(c => string.Join(",", new[] { c.GetEndPoint(0), c.GetEndPoint(1) }
-                .SelectMany(q => new[] { q.X, q.Y }).Select(v => (int)Math.Round(v * 304.8)))).OrderBy(x => x).ToArray();
+            var lines = Laid(doc).Select(p => string.Join(",", Ends(p, plan: true))).OrderBy(x => x).ToArray();
             // The bathroom's route as before; the public route carries the entry pipe's line on through the balcony
             // door to the far wall's line, which runs along it to the tap.
             Assert.Equal(new[] { "1200,1000,1200,5600", "3000,1000,1200,1000", "3000,1000,3000,2000", "3000,2000,7350,2000", "7350,2000,7350,3000" }, lines);
-            var fittings = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-                .Where(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
-                .ToDictionary(i => { var q = ((LocationPoint)i.Location).Point; return (int)Math.Round(q.X * 304.8) + "," + (int)Math.Round(q.Y * 304.8); }, i => i.Symbol.FamilyName);
+            var fittings = Fittings(doc);
             Assert.Equal("三通", fittings["3000,1000"]);
             Assert.Equal("弯头", fittings["7350,2000"]);
             Assert.Equal(4, fittings.Count);
