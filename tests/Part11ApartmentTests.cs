@@ -40,6 +40,34 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             public object Field(string name) => Cmd.GetType().GetField(name).GetValue(Cmd);
             public Type Util(string name) => Cmd.GetType().Assembly.GetType("ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils." + name, true);
             public T[] All<T>() where T : Element => new FilteredElementCollector(Doc).OfClass(typeof(T)).Cast<T>().ToArray();
+
+            // 分水器 and 角阀及水嘴 run their work as below, then show a window of what they made (which Mono cannot compile).
+            // Each returns the call's arguments after it.
+
+            /// <summary>分水器's work: the manifold in the dwelling's rooms.</summary>
+            public object[] Manifold()
+            {
+                var args = new object[] { Doc, Field("rooms"), null, null, null };
+                var util = Activator.CreateInstance(Util("CreateManifoldUtil"));
+                util.GetType().GetMethod("CreateManifoldInstance").Invoke(util, args);
+                return args;
+            }
+
+            /// <summary>角阀及水嘴's first call: the washing machines' taps.</summary>
+            public object[] Taps()
+            {
+                var args = new object[] { Doc, All<FamilyInstance>().Where(i => i.Symbol.FamilyName.Contains("洗衣机")).ToList(), null, null, null };
+                Util("CreateWaterTapUtil").GetMethod("CreateWaterDrangesInstances").Invoke(null, args);
+                return args;
+            }
+
+            /// <summary>角阀及水嘴's second call: the angle valves in the dwelling's rooms.</summary>
+            public object[] AngleValves()
+            {
+                var args = new object[] { Doc, Field("rooms"), null, null, null };
+                Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>)).Invoke(null, args);
+                return args;
+            }
         }
 
         private static Run Start(string model)
@@ -93,23 +121,14 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // 分水器 and 角阀及水嘴 show their window of created elements in the method itself, so Mono cannot compile
             // them: their work is run as they run it, without that window.
             Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("ManifoldInstance")).Message);
-            var rooms = (List<Room>)run.Field("rooms");
-            var manifold = Activator.CreateInstance(run.Util("CreateManifoldUtil"));
-            var args = new object[] { run.Doc, rooms, null, null, null };
-            manifold.GetType().GetMethod("CreateManifoldInstance").Invoke(manifold, args);
-            Assert.Equal("创建成功", args[3].ToString().Trim());
+            Assert.Equal("创建成功", run.Manifold()[3].ToString().Trim());
             // In the bathroom (0-2400 x 4000-6400), 50 mm from its door wall and 45 mm from the side wall, 300 mm up.
             var m = run.All<FamilyInstance>().Single(i => i.Symbol.FamilyName == "分水器");
             Assert.Equal(new[] { 2355, 4050, 300 }, At(m));
 
             Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => run.Press("AngleValveAndFaucet")).Message);
-            var washers = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.Contains("洗衣机")).ToList();
-            args = new object[] { run.Doc, washers, null, null, null };
-            run.Util("CreateWaterTapUtil").GetMethod("CreateWaterDrangesInstances").Invoke(null, args);
-            Assert.Equal("", args[3].ToString());
-            args = new object[] { run.Doc, rooms, null, null, null };
-            run.Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>)).Invoke(null, args);
-            Assert.Equal("", args[3].ToString());
+            Assert.Equal("", run.Taps()[3].ToString());
+            Assert.Equal("", run.AngleValves()[3].ToString());
             // The washer's tap on the wall it faces, 1 m up; the toilet's cold valve on its wall beside its inlet (100 mm past it,
             // away from the toilet's centre: that trial point, on the wall face, is in the room); the sink's cold and hot valves
             // on the kitchen wall it faces, each in line with its inlet.
@@ -121,9 +140,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // 给水管创建: from the entry pipe's end across the living room and through the bathroom door to the manifold's line
             // (y 4050), elbows at both bends.
             Assert.Empty(run.Press("GsPipes"));
-            var pipes = run.All<Pipe>().Where(p => p.Id.IntegerValue != 127).Select(p => ((LocationCurve)p.Location).Curve)
-                .Select(c => Mm(c.GetEndPoint(0)).Concat(Mm(c.GetEndPoint(1))).ToArray()).ToArray();
-            Assert.Equal(new[] { new[] { 3000, 1000, 300, 1200, 1000, 300 }, new[] { 1200, 1000, 300, 1200, 4050, 300 } }, pipes);
+            Assert.Equal(new[] { "3000,1000,300 1200,1000,300", "1200,1000,300 1200,4050,300" }, Lines(run.All<Pipe>().Where(p => p.Id.IntegerValue != 127)));
             Assert.Equal(2, run.All<FamilyInstance>().Count(i => i.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting));
             // 热水管创建: no water heater in this flat.
             Assert.Equal(new[] { "提示: 此户型没有热水器,无热水路由" }, run.Press("HotGsPipes"));
@@ -135,13 +152,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var run = Start(model);
             Select(run, ((List<UnitTypeSum>)run.Field("sumUnitTypes")).Single());
             run.Press("GlobeValueInstance");
-            var rooms = (List<Room>)run.Field("rooms");
-            var manifold = Activator.CreateInstance(run.Util("CreateManifoldUtil"));
-            manifold.GetType().GetMethod("CreateManifoldInstance").Invoke(manifold, new object[] { run.Doc, rooms, null, null, null });
-            var washers = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.Contains("洗衣机")).ToList();
-            run.Util("CreateWaterTapUtil").GetMethod("CreateWaterDrangesInstances").Invoke(null, new object[] { run.Doc, washers, null, null, null });
-            run.Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>))
-                .Invoke(null, new object[] { run.Doc, rooms, null, null, null });
+            run.Manifold();
+            run.Taps();
+            run.AngleValves();
             run.Press("GsPipes");
             return run;
         }
@@ -193,10 +206,6 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         /// <summary>
-        /// From the connector on, through pipes, fittings and inline valves, to the next other element: the pipes' lines and that end
-        /// ("owner:connector", or "open" at a pipe's free end).
-        /// </summary>
-        /// <summary>
         /// 管径计算: pressing it fails at the device window (DeviceInformation, which Mono cannot compile); closing the window
         /// runs IndoorPipeDiameterCmd.CalculateDiameters with its rows (fixture, equivalent). args gets the call's arguments.
         /// </summary>
@@ -221,6 +230,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             return (System.Collections.IDictionary)type.GetMethod("CalculateDiameters").Invoke(sizing, args);
         }
 
+        /// <summary>
+        /// From the connector on, through pipes, fittings and inline valves, to the next other element: the pipes' lines and that end
+        /// ("owner:connector", or "open" at a pipe's free end).
+        /// </summary>
         private static (List<Pipe> pipes, string end) Follow(Connector from)
         {
             var pipes = new List<Pipe>();
@@ -350,9 +363,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // must not route hot water to this flat's kitchen.
             var run = Start("p11-apartment.json");
             Select(run, ((List<UnitTypeSum>)run.Field("sumUnitTypes")).Single());
-            var rooms = (List<Room>)run.Field("rooms");
-            var args = new object[] { run.Doc, rooms, null, null, null };
-            run.Util("CreateAngleValueUtil").GetMethods().Single(x => x.Name == "CreateAngleValuesInstance" && x.GetParameters()[1].ParameterType == typeof(List<Room>)).Invoke(null, args);
+            run.AngleValves();
             run.Press("GsPipes");
 
             var next = AddIn.Host.Run(AddIn.Model("p4-gspipes-hot.json"), "GsPipesCmd", new[] { "122", "118", "119", "135" });
