@@ -21,6 +21,12 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
         private static string Category(JObject e) => (string)e["category"];
 
+        /// <summary>The loop: the level pipes the run added.</summary>
+        private static List<JObject> Loop(Example.RunResult r) =>
+            r.Added.Where(e => (string)e["class"] == "Pipe" && (double)e["curve"]["line"][0][2] == (double)e["curve"]["line"][1][2]).ToList();
+
+        private static List<JObject> Tees(Example.RunResult r) => r.Added.Where(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "三通").ToList();
+
         [Fact]
         public void RoutingLaysTheHydrantLoopAtTheCeilingAndTeesItIntoTheFrontRisers()
         {
@@ -29,7 +35,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Contains(r.Dialogs, d => d.Contains("共用时长"));
             // The loop: 100 mm pipes of the risers' type and system, level, 3550 mm above the floor.
-            var loop = r.Added.Where(e => (string)e["class"] == "Pipe" && (double)e["curve"]["line"][0][2] == (double)e["curve"]["line"][1][2]).ToList();
+            var loop = Loop(r);
             Assert.Equal(5, loop.Count);
             Assert.All(loop, p =>
             {
@@ -42,7 +48,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(4, r.Added.Count(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "弯头"));
             Assert.All(loop, p => Assert.All((JArray)p["connectors"], c => Assert.Single((JArray)c["links"])));
             // The two front-wall risers the loop passes over are cut at it and teed in; the cut-off tops are new pipes.
-            var tees = r.Added.Where(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "三通").ToList();
+            var tees = Tees(r);
             Assert.Equal(2, tees.Count);
             foreach (var id in new[] { Riser2, Riser4 })
             {
@@ -64,9 +70,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var r = AddIn.Host.Run(AddIn.Model("p6-routing-v.json"), "FireHydrantRoutingCmd");
 
             Assert.Contains("共用时长", Assert.Single(r.Dialogs));
-            var loop = r.Added.Where(e => (string)e["class"] == "Pipe" && (double)e["curve"]["line"][0][2] == (double)e["curve"]["line"][1][2]).ToList();
+            var loop = Loop(r);
             Assert.All(loop, p => Assert.All((JArray)p["connectors"], c => Assert.Single((JArray)c["links"])));
-            var tees = r.Added.Where(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "三通").ToList();
+            var tees = Tees(r);
             Assert.Contains(tees, t => t["connectors"].Any(c => (int)c["links"][0][0] == Riser2));
         }
 
@@ -78,10 +84,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var r = AddIn.Host.Run(AddIn.Model("p6-routing-y.json"), "FireHydrantRoutingCmd");
 
             Assert.Contains("共用时长", Assert.Single(r.Dialogs));
-            var loop = r.Added.Where(e => (string)e["class"] == "Pipe" && (double)e["curve"]["line"][0][2] == (double)e["curve"]["line"][1][2]).ToList();
+            var loop = Loop(r);
             Assert.NotEmpty(loop);
             Assert.All(loop, p => Assert.All((JArray)p["connectors"], c => Assert.Single((JArray)c["links"])));
-            var tees = r.Added.Where(e => Category(e) == "OST_PipeFitting" && (string)e["name"] == "三通").ToList();
+            var tees = Tees(r);
             Assert.Equal(2, tees.Count);
             foreach (var id in new[] { Riser2, Riser4 })
                 Assert.Contains(tees, t => t["connectors"].Any(c => (int)c["links"][0][0] == id));
