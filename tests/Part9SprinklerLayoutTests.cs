@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.UI;
 using Xunit;
@@ -8,6 +9,11 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     {
         private const double F = 304.8;
 
+        /// <summary>The sprinkler heads the run added, by their point in mm ("x,y,z"), in order.</summary>
+        private static IEnumerable<string> Heads(Example.RunResult r) =>
+            r.Added.Where(e => (string)e["category"] == "OST_Sprinklers" && (string)e["class"] == "FamilyInstance")
+                .Select(e => string.Join(",", e["point"].Select(v => System.Math.Round((double)v * F)))).OrderBy(s => s);
+
         [Fact]
         public void RectangularBasementRoomGetsAGridOfHeadsUnderTheSlabAbove()
         {
@@ -16,8 +22,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(Result.Succeeded, r.Result);
             // A 6000 x 4000 mm garage on B1 (-3600): a 2 x 2 grid; the heads hang at 1F (0) less the
             // 150 mm slab and 100 mm cover, i.e. 3350 mm above B1.
-            var heads = r.Added.Where(e => (string)e["category"] == "OST_Sprinklers" && (string)e["class"] == "FamilyInstance")
-                .Select(e => string.Join(",", e["point"].Select(v => System.Math.Round((double)v * F)))).OrderBy(s => s);
+            var heads = Heads(r);
             Assert.Equal(new[] { "1800,1000,-250", "1800,2950,-250", "4200,1000,-250", "4200,2950,-250" }, heads);
         }
 
@@ -31,8 +36,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-l.json"), "FireSprinklerLayoutCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
-            var heads = r.Added.Where(e => (string)e["category"] == "OST_Sprinklers" && (string)e["class"] == "FamilyInstance")
-                .Select(e => string.Join(",", e["point"].Select(v => System.Math.Round((double)v * F)))).OrderBy(s => s);
+            var heads = Heads(r);
             Assert.Equal(new[] { "1500,5800,-250", "1500,7700,-250", "1800,1100,-250", "1800,2900,-250",
                 "3750,1100,-250", "3750,2900,-250", "5700,1100,-250", "5700,2900,-250" }, heads);
         }
