@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Example;
 using Newtonsoft.Json.Linq;
+using ObnoRex.RevitCommon.ExternalEventHelper;
 using Xunit;
 
 // The host's dialogs and the desktop are shared by all tests: run them one at a time.
@@ -81,6 +82,15 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var ex = Assert.ThrowsAny<Exception>(() => cmd.Execute(new ExternalCommandData(uidoc.Application), ref message, new ElementSet()));
             Assert.Contains("PresentationFramework", ex.Message);
             return (cmd, uidoc);
+        }
+
+        /// <summary>A window's button: the registered handler is given the target's method and raised, and Revit, once idle, runs it.</summary>
+        public static void Press(UIApplication app, ExternalEventHandlerBase handler, object target, string method)
+        {
+            handler.ClearExecutedDelegate();
+            handler.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), target, method);
+            handler.TriggerExecute();
+            ExternalEvent.RunPending(app);
         }
 
         public static JObject Element(JObject model, int id) => ((JArray)model["elements"]).Cast<JObject>().First(e => (int)e["id"] == id);

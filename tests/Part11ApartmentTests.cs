@@ -30,10 +30,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             public string[] Press(string method)
             {
                 var shown = TaskDialog.Shown.Count;
-                Event.ClearExecutedDelegate();
-                Event.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), Cmd, method);
-                Event.TriggerExecute();
-                ExternalEvent.RunPending(App);
+                AddIn.Press(App, Event, Cmd, method);
                 return TaskDialog.Shown.Skip(shown).Select(d => d.Trim()).ToArray();
             }
 

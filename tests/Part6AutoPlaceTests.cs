@@ -62,10 +62,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             save.GetType().GetField("typeCmd").SetValue(save, 1);
             ExternalEventHandlerBase handler = new ExternalEventUtil(doc);
             handler.RegisterEvent();
-            handler.ClearExecutedDelegate();
-            handler.ExecutedDelegate = (ExecutedDelegate)Delegate.CreateDelegate(typeof(ExecutedDelegate), save, "IsOk");
-            handler.TriggerExecute();
-            ExternalEvent.RunPending(uidoc.Application);
+            AddIn.Press(uidoc.Application, handler, save, "IsOk");
 
             Assert.Contains("1: \n数据保存成功", TaskDialog.Shown.Skip(shown));
             var stored = new List<AutoPlaceFireHydrantEntity>();
