@@ -91,9 +91,12 @@ namespace ObnoRex.RevitCommon.ExpansionModule
                 .Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
 
         /// <summary>The ids of the family instances that stand in the room (their point inside it in plan or on its boundary, as a valve on a wall's face, on its level).</summary>
-        public static List<ElementId> GetAllElements(this Room room, Document document) =>
-            new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-                .Where(f => f.LevelId == room.LevelId && f.Location is LocationPoint lp && (room.IsPointInRoomZ(lp.Point) || room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Any(s => s.GetCurve().Distance(lp.Point.UniteZ(s.GetCurve().GetEndPoint(0).Z)) < 1 / 304.8))).Select(f => f.Id).ToList();
+        public static List<ElementId> GetAllElements(this Room room, Document document)
+        {
+            var boundary = room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(l => l).Select(s => s.GetCurve()).ToList();
+            return new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(f => f.LevelId == room.LevelId && f.Location is LocationPoint lp && (room.IsPointInRoomZ(lp.Point) || boundary.Any(c => c.Distance(lp.Point.UniteZ(c.GetEndPoint(0).Z)) < 1 / 304.8))).Select(f => f.Id).ToList();
+        }
 
         /// <summary>The rooms of the list (ids) that share one of the bounding elements (ids) with the room.</summary>
         public static List<ElementId> GetNearRoom(this Room room, Document document, List<ElementId> roomIds, List<ElementId> boundIds) =>
