@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+using ObnoRex.RevitCommon.ExpansionModule;
 
 namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.NearestRoute.Core
 {
@@ -9,8 +10,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.NearestRoute.Core
     {
         /// <summary>The walls that bound the room (each once, in the order of its boundary).</summary>
         public static List<Wall> GetRoomWalls(Room room, Document document) =>
-            room.GetBoundarySegments(new SpatialElementBoundaryOptions()).SelectMany(loop => loop)
-                .Select(s => document.GetElement(s.ElementId) as Wall).Where(w => w != null)
-                .GroupBy(w => w.Id.IntegerValue).Select(g => g.First()).ToList();
+            room.GetBoundsIsWall(document).MergeCollection().GroupBy(w => w.Id.IntegerValue).Select(g => g.First()).ToList();
     }
 }
