@@ -332,8 +332,8 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether the list holds a curve equal to this one.</summary>
         public static bool IsContains(this List<Curve> curves, Curve curve) => curves.Any(c => c.IsEqual(curve));
 
-        /// <summary>The part two (line) curves share, or null.</summary>
-        public static Curve GetOverlappingCurve(Curve curve, Curve other) => GetLine(curve).GetOverlappingLine(GetLine(other));
+        /// <summary>The part two (line) curves share, or null (JtLine.GetOverlappingCurve, called as JtCurve's).</summary>
+        public static Curve GetOverlappingCurve(Curve curve, Curve other) => JtLine.GetOverlappingCurve(curve, other);
         /// <summary>Splits the curves into groups joined end to end (ends within gap).</summary>
         public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap = 0.001) =>
             curves.Select(c => c.GetLine()).ToList().CombinationGrouping(gap).Select(g => g.Cast<Curve>().ToList()).ToList();
