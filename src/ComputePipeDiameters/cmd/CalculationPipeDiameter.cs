@@ -181,7 +181,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                             // Collects the network reachable from the connector into ParentPipe
                             // entries. The door-crossing pipes are passed along so the trace can
                             // use them.
-                            parentList = TestFunction.TestClass1.MainGetConnectorPipe(con, parentList,listPipe);
+                            parentList = CommonUtil.MainGetConnectorPipe(con, parentList,listPipe);
 
                             ParentPipe parent = null;
                             // The first entry of pipe type supplies the element used to check for
