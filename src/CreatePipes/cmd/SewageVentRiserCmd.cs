@@ -7,6 +7,7 @@ using Autodesk.Revit.DB.Plumbing;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo.pojo;
 using ObnoRex.RevitCommon.Entity.RevitProjectInfo;
 using ObnoRex.RevitCommon.ExpansionModule;
+using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 
 namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 {
@@ -65,11 +66,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             elements = new List<Element>();
             if (rooms == null || rooms.Count == 0) return;
             Document doc = rooms[0].Document;
-            var pipeTypes = new FilteredElementCollector(doc).OfClass(typeof(PipeType)).Cast<PipeType>().ToList();
-            var pipeType = pipeTypes.FirstOrDefault(t => t.Name.Contains("PVC-U")) ?? pipeTypes.FirstOrDefault();
-            var systems = new FilteredElementCollector(doc).OfClass(typeof(PipingSystemType)).Cast<PipingSystemType>().ToList();
-            var sewage = systems.FirstOrDefault(t => t.Name.Contains("污水"));
-            var vent = systems.FirstOrDefault(t => t.Name.Contains("通气"));
+            var pipeType = WaterPipe.GetMEPCurveTypeByName(doc, "管道类型", "PVC-U") ?? WaterPipe.GetMEPCurveTypeByName(doc, "管道类型");
+            var sewage = WaterPipe.GetMepSystemTypeByName(doc, "污水");
+            var vent = WaterPipe.GetMepSystemTypeByName(doc, "通气");
             if (pipeType == null || sewage == null || (isNeed && vent == null))
             {
                 catchMessage.AppendLine("没有找到污水立管的管道类型或系统类型(PVC-U, 污水, 通气)");
@@ -90,15 +89,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         continue;
                     }
                     double inset = 300 / 304.8, bottom = level.Elevation, top = level.Elevation + room.UnboundedHeight;
-                    var riser = Pipe.Create(doc, sewage.Id, pipeType.Id, level.Id, new XYZ(box.Max.X - inset, box.Max.Y - inset, bottom), new XYZ(box.Max.X - inset, box.Max.Y - inset, top));
-                    riser.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set((isIncreaseDiameter ? 160 : 110) / 304.8);
+                    var riser = WaterPipe.CreatePipe(doc, sewage, pipeType, level, new XYZ(box.Max.X - inset, box.Max.Y - inset, bottom), new XYZ(box.Max.X - inset, box.Max.Y - inset, top), (isIncreaseDiameter ? 160 : 110) / 304.8);
                     elements.Add(riser);
                     Pipe ventPipe = null;
                     if (isNeed)
                     {
                         double x = box.Max.X - inset - 200 / 304.8;
-                        ventPipe = Pipe.Create(doc, vent.Id, pipeType.Id, level.Id, new XYZ(x, box.Max.Y - inset, bottom), new XYZ(x, box.Max.Y - inset, top));
-                        ventPipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(75 / 304.8);
+                        ventPipe = WaterPipe.CreatePipe(doc, vent, pipeType, level, new XYZ(x, box.Max.Y - inset, bottom), new XYZ(x, box.Max.Y - inset, top), 75 / 304.8);
                         elements.Add(ventPipe);
                     }
                     if (isStore)
