@@ -338,7 +338,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap = 0.001) =>
             curves.Select(c => c.GetLine()).ToList().CombinationGrouping(gap).Select(g => g.Cast<Curve>().ToList()).ToList();
 
-        /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
+        /// <summary>Joins, in place, the outlines that overlap or touch into the outline of their union (as the generic form).</summary>
         public static void MergeGroups(ref List<List<Line>> groups) => MergeGroups(ref groups, 0.001, null);
 
         /// <summary>A copy of each curve, as the list's type.</summary>

@@ -510,7 +510,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             allCollinearLines = all.Skip(1).ToList();
         }
 
-        /// <summary>Splits the lines into groups joined end to end (as the extension JtCurve.CombinationLine).</summary>
         /// <summary>The lines in groups of lines joined end to end (each group one chain or outline).</summary>
         public static List<List<Line>> CombinationLine(List<Line> lines) => JtCurve.CombinationLine(lines);
 

@@ -75,10 +75,6 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
         }
 
         /// <summary>
-        /// Puts the routes in order, shortest first, and keeps them apart: a run of a route that lies on a run of a
-        /// route before it is moved aside (square to itself, to its left) by gap (feet), again and again until it
-        /// lies on none; the runs before and after it are stretched to meet it again (a first run's start and a last
-        /// run's end move with it). message receives the routes that could not be kept apart.
         /// The parts of the line that the other line, brought onto it (its ends projected), does
         /// not cover: none, one or two pieces; the whole line when they do not overlap.
         /// </summary>
