@@ -38,11 +38,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
                 Row = Math.Max(1, (int)Math.Ceiling((maxY - minY) / step)),
             };
             map.PointGroups = new PointGroup[map.Column, map.Row];
-            var segments = curves.SelectMany(c =>
-            {
-                var t = c.Tessellate();
-                return Enumerable.Range(0, t.Count - 1).Select(i => (a: t[i], b: t[i + 1]));
-            }).ToList();
+            var segments = Segments(curves);
             var half = clearWidth / 2 / 304.8;
             var loops = ClosedLoops(segments);
             for (int i = 0; i < map.Column; i++)
