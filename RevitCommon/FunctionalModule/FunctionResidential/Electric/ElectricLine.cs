@@ -127,7 +127,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
                     var line = lines[i];
                     var left = XYZ.BasisZ.CrossProduct(line.Direction).Normalize();
                     int k = 0;
-                    while (placed.Any(p => p.IsCollinear(line) && p.GetOverlappingLine(line) != null) && k <= routes.Count)
+                    while (placed.Any(p => p.GetOverlappingLine(line) != null) && k <= routes.Count)
                     {
                         k++;
                         line = lines[i].Move(left, gap * k);
