@@ -32,9 +32,8 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             if (!(curve1 is Line) || !(curve2 is Line))
             {
                 // An arc (a pipe's circle) meets the other curve where the curves themselves cross.
-                var crossed = curve1.Intersect(curve2, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0;
-                point = crossed ? results[0].XYZPoint : null;
-                return crossed;
+                point = curve1.GetInsterPoint(curve2, false).FirstOrDefault();
+                return point != null;
             }
             Line a = curve1.GetLine(), b = curve2.GetLine();
             var z = a.GetEndPoint(0).Z;
