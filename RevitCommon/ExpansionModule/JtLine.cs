@@ -469,7 +469,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         public static XYZ GetIntersectionPoint(this Line line, Curve curve)
         {
             if (curve is Line other) return line.GetIntersectionPoint(other);
-            return line.Intersect(curve, out IntersectionResultArray results) == SetComparisonResult.Overlap && results != null && results.Size > 0 ? results[0].XYZPoint : null;
+            return line.GetInsterPoint(curve, false).FirstOrDefault();
         }
 
         /// <summary>Whether the two lists hold the same lines (each line of one equals a line of the other).</summary>
