@@ -332,13 +332,13 @@ namespace ObnoRex.RevitCommon.ExpansionModule
         /// <summary>Whether the list holds a curve equal to this one.</summary>
         public static bool IsContains(this List<Curve> curves, Curve curve) => curves.Any(c => c.IsEqual(curve));
 
-        /// <summary>The part two (line) curves share, or null.</summary>
-        public static Curve GetOverlappingCurve(Curve curve, Curve other) => GetLine(curve).GetOverlappingLine(GetLine(other));
+        /// <summary>The part two (line) curves share, or null (JtLine.GetOverlappingCurve, called as JtCurve's).</summary>
+        public static Curve GetOverlappingCurve(Curve curve, Curve other) => JtLine.GetOverlappingCurve(curve, other);
         /// <summary>Splits the curves into groups joined end to end (ends within gap).</summary>
         public static List<List<Curve>> CombinationGrouping(this List<Curve> curves, double gap = 0.001) =>
             curves.Select(c => c.GetLine()).ToList().CombinationGrouping(gap).Select(g => g.Cast<Curve>().ToList()).ToList();
 
-        /// <summary>Joins, in place, the collinear lines that touch or overlap within each group.</summary>
+        /// <summary>Joins, in place, the outlines that overlap or touch into the outline of their union (as the generic form).</summary>
         public static void MergeGroups(ref List<List<Line>> groups) => MergeGroups(ref groups, 0.001, null);
 
         /// <summary>A copy of each curve, as the list's type.</summary>
