@@ -83,6 +83,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.BranchDark.Cmd
         public void AddView()
         {
             Autodesk.Revit.DB.View view = CopyViewSetValue();
+            if (view == null)
+            {
+                return;
+            }
 
             this.viewScale = view.GetParameter("视图比例").AsValueString();
 
@@ -91,15 +95,16 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.BranchDark.Cmd
 
             //显示以外构件
             List<Element> elements = new FilteredElementCollector(Doc, view.Id)
+              .WhereElementIsNotElementType()
               .Where(x => x.Category != null && !x.Name.Contains("详图") && !x.Name.Contains("剖面"))
            .ToList();
 
             List<ElementId> ids = new List<ElementId>();
             foreach (Element element in elements)
             {
-                // Integer ids are compared so the placed diagram symbol stays visible. This relies
-                // on ObtainLine having set familyInstance.
-                if (!element.Id.IntegerValue.Equals(this.familyInstance.Id.IntegerValue))
+                // Integer ids are compared so the placed diagram symbol stays visible. If
+                // ObtainLine did not set familyInstance, every element is hidden.
+                if (this.familyInstance == null || !element.Id.IntegerValue.Equals(this.familyInstance.Id.IntegerValue))
                 {
                     ids.Add(element.Id);
                 }
