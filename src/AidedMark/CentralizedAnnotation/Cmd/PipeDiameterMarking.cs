@@ -140,6 +140,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.CentralizedAnnotation.Cmd
                                     ts.Commit();
                                 }
                             }
+                            if (referenceArray.Size > 1)
                             using (Transaction r2 = new Transaction(Doc, "创建标注"))
                             {
                                 r2.Start();
