@@ -59,7 +59,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Form
                     // PostCommand runs only after this delegate returns. The DocumentChanged
                     // handler is therefore hooked here, so it can catch the view that the posted
                     // command creates.
-                    fireElevatorCmd.CmdData.Application.PostCommand(RevitCommandId.LookupPostableCommandId(PostableCommand.FloorPlan));
+                    fireElevatorCmd.CmdData.Application.PostCommand(RevitCommandId.LookupPostableCommandId(PostableCommand.Section));
+                    fireElevatorCmd.CmdData.Application.Application.DocumentChanged -= new
+                     EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs>(Application_DocumentChanged);
                     fireElevatorCmd.CmdData.Application.Application.DocumentChanged += new
                      EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs>(Application_DocumentChanged);
                 };
@@ -240,6 +242,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Form
                 // This works the same way as the plan button, but posts the Section command. The
                 // handler then applies the detail settings because IsSectionDetail is true.
                 fireElevatorCmd.CmdData.Application.PostCommand(RevitCommandId.LookupPostableCommandId(PostableCommand.Section));
+                fireElevatorCmd.CmdData.Application.Application.DocumentChanged -= new
+                EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs>(Application_DocumentChanged);
                 fireElevatorCmd.CmdData.Application.Application.DocumentChanged += new
                 EventHandler<Autodesk.Revit.DB.Events.DocumentChangedEventArgs>(Application_DocumentChanged);
             };
