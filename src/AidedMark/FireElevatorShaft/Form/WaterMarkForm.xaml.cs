@@ -36,13 +36,19 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Form
         }
         private void Button_Click( object sender, RoutedEventArgs e )
         {
-            // Values go back in millimetres, so "1.5" becomes 1500. double.Parse uses the current
-            // culture and throws on empty or non-numeric text; any fields assigned above the
-            // failing one keep their new values.
-            fireElevatorCmd.doubleStartHeight = double.Parse(tb_DoublePump.Text) * 1000;
-            fireElevatorCmd.stopPumpHeight = double.Parse(tb_stop.Text) * 1000;
-            fireElevatorCmd.startPumpHeight = double.Parse(tb_open.Text) * 1000;
-            fireElevatorCmd.policePumpHeight = double.Parse(tb_police.Text) * 1000;
+            // Values go back in millimetres, so "1.5" becomes 1500. Parsing uses the current
+            // culture; if any field is empty or non-numeric, nothing is changed and the form
+            // stays open.
+            double doublePump, stop, open, police;
+            if (!double.TryParse(tb_DoublePump.Text, out doublePump)
+                || !double.TryParse(tb_stop.Text, out stop)
+                || !double.TryParse(tb_open.Text, out open)
+                || !double.TryParse(tb_police.Text, out police))
+                return;
+            fireElevatorCmd.doubleStartHeight = doublePump * 1000;
+            fireElevatorCmd.stopPumpHeight = stop * 1000;
+            fireElevatorCmd.startPumpHeight = open * 1000;
+            fireElevatorCmd.policePumpHeight = police * 1000;
             //设置当前任务执行delegate   
             eventLayoutFurniture.ClearExecutedDelegate();
             eventLayoutFurniture.ExecutedDelegate = fireElevatorCmd.WaterLevel;
