@@ -500,10 +500,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireWaterTank.Cmd
             if (errorMessage.Length > 0)
             {
                 errorLog.Error(errorMessage.ToString());
+                errorMessage.Clear();
             }
             if (userMessage.Length > 0)
             {
                 JtTaskDialog.Show(TaskDialog, userMessage.ToString());
+                userMessage.Clear();
             }
         }
 
