@@ -163,7 +163,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.RiserMark.Cmd
                 if (panel.Symbol.FamilyName.Contains("消防水箱"))
                 {
                     // For a fire tank, the wet fire-protection connector that reaches the most
-                    // elements is chosen. If the tank has no such connector, First() throws.
+                    // elements is chosen. A tank with no such connector is skipped.
                     var dic = new Dictionary<Connector, int>();
                     var connectors = panel.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Where(x=>x.PipeSystemType==PipeSystemType.FireProtectWet).ToList();
                     foreach (var item in connectors)
@@ -171,6 +171,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.RiserMark.Cmd
                         var getPipes = ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.util.CommonUtil.MainGetConnectorPipe(item, new List<ParentPipe>());
                         dic.Add(item, getPipes.Count);
                     }
+                    if (dic.Count == 0) continue;
                     connector = dic.OrderByDescending(x => x.Value).ToDictionary(k => k.Key, v => v.Value).First().Key;
                 }
                 else
@@ -343,9 +344,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.RiserMark.Cmd
                     bool isb = false;
                     foreach (var item1 in allpipes)
                     {
-                        // This compares the current element's own position, not item's, against
-                        // the positions already taken.
-                        XYZ eleP = element.GetCurve().GetEvaluate().UniteZ(0);
+                        // This compares item's position against the positions already taken.
+                        XYZ eleP = item.GetCurve().GetEvaluate().UniteZ(0);
                         XYZ eleP1 = item1.UniteZ(0);
                         if (eleP1.IsEqual(eleP, 0.001))
                         {
