@@ -93,22 +93,30 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarSupply.Cmd
         /// </summary>
         public void AddView()
         {
-            // If CopyViewSetValue fails it returns null after reporting, and the calls that follow
-            // then fail on the null view.
+            // If CopyViewSetValue fails it returns null after reporting, and the view setup stops
+            // here.
             View tagViewPlan = CopyViewSetValue();
+            if (tagViewPlan == null)
+            {
+                return;
+            }
             viewScale = JtElement.GetParameter(tagViewPlan, "视图比例").AsValueString();
             List<Curve> curves = ObtainLine(tagViewPlan);
+            if (familyInstance == null)
+            {
+                return;
+            }
             // Every element the view can show is gathered here, except ones whose name contains
             // "详图" or "剖面" and ones with no category. Everything gathered, apart from the placed
             // schematic, is hidden below, so the copied plan shows only the schematic and the
             // excluded detail and section items.
-            List<Element> allContainer = new FilteredElementCollector(Doc, tagViewPlan.Id).Where(x => x.Category != null && !x.Name.Contains("详图") && !x.Name.Contains("剖面")).ToList();
+            List<Element> allContainer = new FilteredElementCollector(Doc, tagViewPlan.Id).WhereElementIsNotElementType().Where(x => x.Category != null && !x.Name.Contains("详图") && !x.Name.Contains("剖面")).ToList();
             List<ElementId> hideEle = new List<ElementId>();
             foreach (Element element in allContainer)
             {
                 // This compares integer ids, so the schematic instance placed by ObtainLine is the
-                // one element left visible. ObtainLine must run before this loop, or
-                // familyInstance is null and this throws.
+                // one element left visible. ObtainLine must run before this loop so that
+                // familyInstance is set.
                 if (!element.Id.IntegerValue.Equals(familyInstance.Id.IntegerValue))
                 {
                     hideEle.Add(element.Id);
