@@ -32,6 +32,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
         StringBuilder errorMessage = new StringBuilder();
         //用户
         StringBuilder userMessage = new StringBuilder();
+        ViewPlan markView;
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             //设置标注类型 文字大小
@@ -48,6 +49,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
             var levels = Doc.GetElementsByClassAndCategory<ViewPlan>(BuiltInCategory.OST_Views).Where(x => x.Name.Contains("消防建模") && x.GenLevel.Elevation < 0).ToList();
             foreach (var level in levels)
             {
+                markView = level;
                 //获取位置视图下的房间
                 var rooms = Doc.GetElementsByClassAndCategory<SpatialElement>(BuiltInCategory.OST_Rooms, level.Id).Cast<Room>().ToList();
                 //获取位置视图下的所有喷头
@@ -130,7 +132,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
                                 catch (Exception e)
                                 {
                                     JtTaskDialog.Show(YjBaseCommand.TaskDialog,spr2.Id.ToString());
-                                   return Result.Succeeded;
+                                   continue;
                                 }
                             }
                             dictTemp.Add(dictTemp2);
@@ -196,7 +198,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
                     var wall1 = GetWall(walls, Yline).Key;
                     var wall2 = GetWall(walls, NYLine).Key;
                     //处理增加喷头参考
-                    ra = reartreatment(ra, line, Doc.ActiveView as ViewPlan);
+                    ra = reartreatment(ra, line, markView ?? (Doc.ActiveView as ViewPlan));
                     // Only the forward wall's face is added, so the chain ends at that wall on one
                     // side.
                     if (wall1 != null) ra.Append(wall1.GetInOutFace(commandData, room, InOutType.外侧面).Reference);
@@ -208,7 +210,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
                         if (name.Equals("中心(前/后)")) temp = SprayGroup[0].HandOrientation.GetNormal();
                         else temp = SprayGroup[0].FacingOrientation.GetNormal().Negate();
                         var wall4 = GetWall(walls, Line.CreateBound(spray.GetPoint(), spray.GetPoint().GetExtendPoint(temp, 99999)));
-                        if (!wallDic.ContainsKey(wall4.Key))wallDic.Add(wall4.Key, wall4.Value);
+                        if (wall4.Key != null && !wallDic.ContainsKey(wall4.Key))wallDic.Add(wall4.Key, wall4.Value);
                     }
 
                     // Ascending distance, so First() is the wall closest to the heads.
@@ -219,7 +221,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
                     using (Transaction t = new Transaction(Doc, "创建标注"))
                     {
                         t.Start();
-                        Doc.Create.NewDimension(Doc.ActiveView, line, ra, dimensionType);
+                        Doc.Create.NewDimension(markView ?? Doc.ActiveView, line, ra, dimensionType);
                         t.Commit();
                     }
                 }
@@ -269,8 +271,18 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
                                 // Each pair of references gets a temporary dimension to read their
                                 // distance. A value of 0 means the two heads sit on the same
                                 // dimension line position, so the later one is dropped and only
-                                // one of them is kept.
-                                var s = double.Parse(Doc.Create.NewDimension(vp, l, r).ValueString);
+                                // one of them is kept. When the text has units or a prefix the
+                                // numeric Value is used, and a pair that cannot be dimensioned is kept.
+                                double s;
+                                try
+                                {
+                                    Dimension pairDim = Doc.Create.NewDimension(vp, l, r);
+                                    if (!double.TryParse(pairDim.ValueString, out s)) s = pairDim.Value ?? 1;
+                                }
+                                catch (Exception)
+                                {
+                                    continue;
+                                }
                                 if (s == 0) references.RemoveAt(j);
                             }
                         }
