@@ -99,13 +99,17 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprinklerSystem.Cmd
         {
             //视图比例
             Autodesk.Revit.DB.View view = CopyViewSetValue();
+            if (view == null)
+            {
+                return;
+            }
             // Stored for the form; read after CopyViewSetValue, whose parameter edits are already
             // committed.
             viewScale = view.GetParameter("视图比例").AsValueString();
             //剖切
             List<Autodesk.Revit.DB.Curve> curves = ObtainLine(view);
             //要隐藏的对象
-            List<Element> elements = new FilteredElementCollector(Doc, view.Id).Where(x => x.Category != null && !x.Name.Contains("详图")
+            List<Element> elements = new FilteredElementCollector(Doc, view.Id).WhereElementIsNotElementType().Where(x => x.Category != null && !x.Name.Contains("详图")
                     && !x.Name.Contains("剖面")).ToList();
 
             List<ElementId> hideIds = new List<ElementId>();
@@ -113,7 +117,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprinklerSystem.Cmd
             {
                 // The placed detail instance is the one element that must stay visible, so it is
                 // compared by id.
-                if (!eles.Id.IntegerValue.Equals(familyInstance.Id.IntegerValue))
+                if (familyInstance == null || !eles.Id.IntegerValue.Equals(familyInstance.Id.IntegerValue))
                 {
                     hideIds.Add(eles.Id);
                 }
