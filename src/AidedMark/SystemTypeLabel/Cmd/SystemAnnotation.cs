@@ -49,6 +49,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SystemTypeLabel.Cmd
         /// </summary>
         public void Label()
         {
+            UserMessage.Clear();
             try
             {
                 using (TransactionGroup group = new TransactionGroup(Doc, "创建"))
@@ -62,11 +63,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SystemTypeLabel.Cmd
                     Pipe Pipe = Doc.GetElement(UIDoc.Selection.PickObject(ObjectType.Element)) as Pipe;
                     string SystemAbbreviation = Pipe.GetParameter("系统缩写").AsString();
                     // Keeps the ids of horizontal pipes in the active view with the same system
-                    // abbreviation; a pipe with no value for the parameter would make Equals
-                    // throw.
+                    // abbreviation; a pipe with no value for the parameter is skipped.
                     List<int> elements = Doc.GetElementsByClassAndCategory<Pipe>(BuiltInCategory.OST_PipeCurves, Doc.ActiveView.Id)
                         .Where(x => x.GetParameter("系统缩写") != null)
-                        .Where(x => x.GetParameter("系统缩写").AsString().Equals(SystemAbbreviation) &&
+                        .Where(x => x.GetParameter("系统缩写").AsString() != null &&
+                                    x.GetParameter("系统缩写").AsString().Equals(SystemAbbreviation) &&
                                     x.GetCurve().GetLine().Direction.GetNormal().Z == 0)
                         .Select(x => x.Id.IntegerValue).ToList();
                     List<Connector> Connectors = Pipe.ConnectorManager.Connectors.Cast<Connector>().ToList();
