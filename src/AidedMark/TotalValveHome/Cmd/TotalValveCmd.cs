@@ -399,7 +399,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Cmd
                     //引用
                     ReferenceArray references = new ReferenceArray();
                     //引用管道与楼板顶面
-                    references.Append(new Reference(dimentPipe));
+                    if (dimentPipe != null)
+                        references.Append(new Reference(dimentPipe));
                     // The floor's top face supplies the second reference, so the dimension reads
                     // pipe to floor top.
                     IList<Reference> faceRefs = HostObjectUtils.GetTopFaces(floor);
@@ -427,7 +428,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Cmd
                     //引用
                     references2.Append(new Reference(vaildPipe.First()));
                     references2.Append(new Reference(vaildPipe.Last()));
-                    if (references.Size >= 2)
+                    if (references2.Size >= 2)
                     {
                         using (Transaction transaction = new Transaction(Doc, "尺寸标注"))
                         {
@@ -457,7 +458,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Cmd
         public void PlaceTextAnnotation()
         {
             //找到任意属于管道支路的阀门
-            FamilyInstance firstValve = Doc.GetElementsByClassAndCategory<FamilyInstance>(BuiltInCategory.OST_PipeAccessory, Doc.ActiveView.Id).First();
+            FamilyInstance firstValve = Doc.GetElementsByClassAndCategory<FamilyInstance>(BuiltInCategory.OST_PipeAccessory, Doc.ActiveView.Id).FirstOrDefault();
+            if (firstValve == null)
+            {
+                TaskDialog.Show("温馨提示", "没有阀门无法放置图名标注");
+                return;
+            }
             //找点位,找到阀门的中心点
             XYZ valveCenterPoint = (firstValve.Location as LocationPoint).Point;
             // VIEW_SCALE as a string is the scale denominator, so a view at 50 gives "1:50".
