@@ -99,6 +99,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Form
                 // PostCommand runs only after this external event returns. The subscription made
                 // next is therefore in place before the user places the section.
                 totalValveCmd.CmdData.Application.PostCommand(RevitCommandId.LookupPostableCommandId((PostableCommand)32955));
+                this.totalValveCmd.CmdData.Application.Application.DocumentChanged -= Application_DocumentChanged;
                 this.totalValveCmd.CmdData.Application.Application.DocumentChanged += Application_DocumentChanged;
             };
             eventLayoutFurniture.TriggerExecute();
@@ -191,7 +192,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Form
                                                     var farCropRegionVisibility = viewSection.get_Parameter(BuiltInParameter.VIEWER_CROP_REGION_FAR_CLIP_OFFSET_VISIBILITY);
                                                     farCropRegionVisibility.Set(0);
                                                     var farCropRegion = viewSection.get_Parameter(BuiltInParameter.VIEWER_CROP_REGION_FAR_CLIP_OFFSET);
-                                                    farCropRegion.Set(newValue1);
+                                                    if (newValue1 > 0)
+                                                    {
+                                                        farCropRegion.Set(newValue1);
+                                                    }
                                                     // Far clipping and the crop box are switched on, so
                                                     // the new offset actually limits what the view
                                                     // shows.
@@ -269,6 +273,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Form
             eventLayoutFurniture.ExecutedDelegate = () =>
             {
                 totalValveCmd.CmdData.Application.PostCommand(RevitCommandId.LookupPostableCommandId((PostableCommand)33298));
+                this.totalValveCmd.CmdData.Application.Application.DocumentChanged -= Application_DocumentChanged;
                 this.totalValveCmd.CmdData.Application.Application.DocumentChanged += Application_DocumentChanged;
             };
             eventLayoutFurniture.TriggerExecute();
