@@ -46,9 +46,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubWellMarkingCmd.Cmd
                     List<FamilyInstance> valveInstances = Doc.GetElementsByClassAndCategory<FamilyInstance>(BuiltInCategory.OST_GenericAnnotation).Where(x => x.Name.Equals("管井索引")).ToList();
                     foreach (var valveFamily in valveInstances)
                     {
-                        // Tag numbers are read as "letter + integer", e.g. "W12" gives 12; a tag
-                        // whose number does not parse ends the whole command through the catch.
-                        int jishu = int.Parse(valveFamily.GetParameter("图集编号").AsString().Substring(1));
+                        // Tag numbers are read as "letter + integer", e.g. "W12" gives 12; a tag of
+                        // neither series is skipped, and a W/Y tag whose number does not parse ends
+                        // the whole command through the catch.
+                        string tagText = valveFamily.GetParameter("图集编号").AsString();
+                        if (!tagText.Contains("W") && !tagText.Contains("Y")) continue;
+                        int jishu = int.Parse(tagText.Substring(1));
                         if (valveFamily.GetParameter("图集编号").AsString().Contains("W")) 
                         {
                             if (keyValuePairs.ContainsKey("W"))
