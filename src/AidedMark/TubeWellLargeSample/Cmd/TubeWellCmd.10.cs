@@ -330,13 +330,19 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                 foreach (var room in roomPostionPlane)
                 {
                     // If several rooms are plumbing shafts, the last one in the list is used. If
-                    // none is, qsspRoom stays null and the next line throws, outside any catch.
+                    // none is, qsspRoom stays null and the title is not placed.
                     if (room.IsPlumbingWell())
                     {
                         qsspRoom = room;
                     }
                 }
 
+                if (qsspRoom == null)
+                {
+                    userMessage.AddLine("未找到管井房间");
+                    ExportMessage();
+                    return;
+                }
                 List<Curve> curves = qsspRoom.GetCurve().MergeCollection();
                 List<Curve> curves_Matchs = new List<Curve>();
                 foreach (var item in curves)
@@ -359,6 +365,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         minY = item.GetEvaluate().Y;
                         headLine = item;
                     }
+                }
+                if (headLine == null)
+                {
+                    userMessage.AddLine("获取放置点失败");
+                    ExportMessage();
+                    return;
                 }
                 //图名标注标题位置
                 XYZ headMaker = headLine.GetEvaluate() + -XYZ.BasisY * 1.5;
