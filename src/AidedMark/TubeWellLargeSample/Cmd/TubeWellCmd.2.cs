@@ -387,13 +387,17 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         ReferenceArray ra = new ReferenceArray();
                         foreach (Pipe c in SelectPipe)
                         {
-                            // The first curve of each pipe's view geometry provides its reference;
-                            // the cast assumes that element is a Line.
-                            foreach (Line line in c.get_Geometry(JtOptions.SetOptions(true, true, ViewDetailLevel.Undefined, Doc.ActiveView)))
+                            // The first line in each pipe's view geometry provides its reference;
+                            // a pipe shown only as solid geometry uses a reference to the pipe itself.
+                            Reference pipeReference = null;
+                            foreach (GeometryObject g in c.get_Geometry(JtOptions.SetOptions(true, true, ViewDetailLevel.Undefined, Doc.ActiveView)))
                             {
-                                ra.Append(line.Reference);
+                                Line line = g as Line;
+                                if (line == null) continue;
+                                pipeReference = line.Reference;
                                 break;
                             }
+                            ra.Append(pipeReference ?? new Reference(c));
                         }
                         // The floor reference is appended last, after the pipe references.
                         ra.Append(floorReference);
