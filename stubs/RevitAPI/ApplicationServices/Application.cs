@@ -12,6 +12,9 @@ namespace Autodesk.Revit.ApplicationServices
         public string Username => Environment.UserName;
         public string Language => "Chinese_Simplified";
 
+        /// <summary>The length below which Revit refuses a curve, in feet.</summary>
+        public double ShortCurveTolerance => Curve.ShortCurveTolerance;
+
         public Document OpenDocumentFile(string modelPath) => Document.Open(this, modelPath);
 
         /// <summary>Raised after each transaction that changed a document is committed.</summary>

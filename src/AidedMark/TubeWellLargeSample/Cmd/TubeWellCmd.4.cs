@@ -145,15 +145,16 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                 {
                     XYZ famsPoint = (fams1.Location as LocationPoint).Point;
                     XYZ projectionPoint = sLine.Project(famsPoint).XYZPoint;
-                    Line sLine3 = Line.CreateBound(JtCurve.GetEvaluate(sectionLineExtend), projectionPoint);
-                    // An instance lying on the reference point within 1/1000 ft goes to the left
-                    // list. The direction from the point to itself gives no side.
-                    if (JtCurve.GetEvaluate(sectionLineExtend).IsEqual(
-                        (fams1.Location as LocationPoint).Point, 1 / 1000.0))
+                    // An instance whose projection lies on the reference point within the short
+                    // curve tolerance goes to the left list. The direction from the point to
+                    // itself gives no side.
+                    if (projectionPoint.DistanceTo(JtCurve.GetEvaluate(sectionLineExtend)) <
+                        Doc.Application.ShortCurveTolerance)
                     {
                         ltfams.Add(fams1);
                         continue;
                     }
+                    Line sLine3 = Line.CreateBound(JtCurve.GetEvaluate(sectionLineExtend), projectionPoint);
                     // The side is decided by which perpendicular the point-to-projection direction
                     // matches, within 1/1000. An instance that matches neither direction is placed
                     // in neither list and gets no label.
