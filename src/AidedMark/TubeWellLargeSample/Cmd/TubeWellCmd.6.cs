@@ -90,10 +90,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                 supplyPipes.Add(tempPipeList.First());
             }
             //找到低区立管
-            Pipe referencePipe1 = JtFilter.GetElementsByClassAndCategory<Pipe>(Doc, BuiltInCategory.OST_PipeCurves, Doc.ActiveView.Id).Where(x => JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(x)).Direction), new XYZ(0, 0, 1), false, 0.01) && JtElement.GetParameter(x, "系统类型").AsValueString().Contains("回水")&&JtElement.GetParameter(x, "系统类型").AsValueString().Contains("低区")).First();
-            // Both riser lookups call First(), so the command throws if the view has no vertical
-            // low-zone return or supply pipe.
-            Pipe referencePipe2 = JtFilter.GetElementsByClassAndCategory<Pipe>(Doc, BuiltInCategory.OST_PipeCurves, Doc.ActiveView.Id).Where(x => JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(x)).Direction), new XYZ(0, 0, 1), false, 0.01) && JtElement.GetParameter(x, "系统类型").AsValueString().Contains("供水")&&JtElement.GetParameter(x, "系统类型").AsValueString().Contains("低区")).First();
+            Pipe referencePipe1 = JtFilter.GetElementsByClassAndCategory<Pipe>(Doc, BuiltInCategory.OST_PipeCurves, Doc.ActiveView.Id).Where(x => JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(x)).Direction), new XYZ(0, 0, 1), false, 0.01) && JtElement.GetParameter(x, "系统类型").AsValueString().Contains("回水")&&JtElement.GetParameter(x, "系统类型").AsValueString().Contains("低区")).FirstOrDefault();
+            // Both riser lookups use FirstOrDefault(); a system whose vertical low-zone riser is
+            // not in the view gets no arrows.
+            Pipe referencePipe2 = JtFilter.GetElementsByClassAndCategory<Pipe>(Doc, BuiltInCategory.OST_PipeCurves, Doc.ActiveView.Id).Where(x => JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(x)).Direction), new XYZ(0, 0, 1), false, 0.01) && JtElement.GetParameter(x, "系统类型").AsValueString().Contains("供水")&&JtElement.GetParameter(x, "系统类型").AsValueString().Contains("低区")).FirstOrDefault();
+            if (referencePipe1 == null) returnPipes.Clear();
+            if (referencePipe2 == null) supplyPipes.Clear();
             // The group merges every per-pipe transaction and the colour transaction into a single
             // undo step.
             using (TransactionGroup transactionGroup = new TransactionGroup(Doc, "流向标注"))
