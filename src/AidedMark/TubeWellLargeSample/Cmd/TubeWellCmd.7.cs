@@ -107,9 +107,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                                     if (JtXYZ.IsVectorsEqual(XYZ.BasisX, JtXYZ.GetNormal(l.Direction)))
                                     {
                                         // When reference j belongs to an element in the keep-list,
-                                        // j is simply dropped; otherwise j overwrites slot i and
-                                        // is dropped, so the later reference takes the place of
-                                        // the earlier one.
+                                        // j overwrites slot i and is dropped, so the kept reference
+                                        // takes the place of the earlier one; otherwise j is
+                                        // simply dropped.
                                         if (SurvivalReference != null && SurvivalReference.Count > 0)
                                         {
                                             bool JudgeContain = true;
@@ -121,7 +121,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                                                     JudgeContain = false;
                                                 }
                                             }
-                                            if (!JudgeContain)
+                                            if (JudgeContain)
                                             {
                                                 Listreference.RemoveAt(j);
                                             }
@@ -152,7 +152,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                                                     JudgeContain = false;
                                                 }
                                             }
-                                            if (!JudgeContain)
+                                            if (JudgeContain)
                                             {
                                                 Listreference.RemoveAt(j);
                                             }
