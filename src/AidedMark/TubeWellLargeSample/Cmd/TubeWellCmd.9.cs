@@ -89,7 +89,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd {
 
                             if (direction != null) {
 
-                                foreach (var casingPipe in casingInstances) {
+                                foreach (var casingPipe in instances) {
                                     var instance = (casingPipe.Location as LocationPoint).Point.UniteZ();
                                     // A sleeve matches a pipe when the two points agree within
                                     // 0.001. A sleeve matched by several pipes is added once per
@@ -149,7 +149,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd {
                             if (direction != null)
                             {
 
-                                foreach (var casingPipe in casingInstances)
+                                foreach (var casingPipe in instances)
                                 {
                                     var instance = (casingPipe.Location as LocationPoint).Point.UniteZ();
                                     if (instance.IsEqual(direction, 0.001)) {
