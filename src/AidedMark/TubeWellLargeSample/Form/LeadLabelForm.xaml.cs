@@ -69,8 +69,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Form
         }
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // uIs is not cleared, so pressing confirm again re-adds every box and repeats the
-            // checked names.
+            // uIs is rebuilt on every press so each box is listed once.
+            uIs.Clear();
             foreach (var item in sp_name.Children)
             {
                 if (item is CheckBox cb)
