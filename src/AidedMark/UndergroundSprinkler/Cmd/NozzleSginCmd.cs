@@ -91,10 +91,14 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.UndergroundSprinkler.Cmd
         public void AddView()
         {
             View view = CopyViewSetValue();
+            if (view == null)
+                return;
             viewScale = view.GetParameter("视图比例").AsValueString();
             List<Curve> curves = ObtainLine(view);
+            if (familyInstance == null)
+                return;
             //隔离地下直立型标准喷头安装示意图图元
-            List<Element> deleteElements = new FilteredElementCollector(Doc, view.Id).Where(x => x.Category != null && !x.Name.Contains("详图") && !x.Name.Contains("剖面")).ToList();
+            List<Element> deleteElements = new FilteredElementCollector(Doc, view.Id).WhereElementIsNotElementType().Where(x => x.Category != null && !x.Name.Contains("详图") && !x.Name.Contains("剖面")).ToList();
             List<ElementId> deleteIds = new List<ElementId>();
             foreach (var item in deleteElements)
             {
