@@ -64,10 +64,14 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
             foreach (var item in ViewPlanDic)
             {
-                // The error builder is passed as an out argument and replaced on each call, so
-                // after the loop it holds only the messages from the last view.
-                GridMark(item.Value,type,out ErrorMessage);
+                // Each view's error builder is appended to ErrorMessage, so after the loop it
+                // holds the messages from every view.
+                StringBuilder viewError;
+                GridMark(item.Value,type,out viewError);
+                ErrorMessage.Append(viewError);
             }
+            if (ErrorMessage.Length > 0) debugLog.Error(ErrorMessage.ToString());
+            if (UserMessage.Length > 0) JtTaskDialog.Show(TaskDialog, UserMessage.ToString());
             return Result.Succeeded;
         }
 
@@ -519,10 +523,18 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
                                 double value = 0; 
 
-                                // ValueString is parsed as a number, so a dimension type whose
-                                // text has units or a prefix makes Parse throw, which leads to the
-                                // null result.
-                                value = double.Parse(Doc.Create.NewDimension(vp, l, referenceArray).ValueString);
+                                // ValueString is parsed as a number; when its text has units or a
+                                // prefix the numeric Value is used, and a pair that cannot be
+                                // dimensioned is kept.
+                                try
+                                {
+                                    Dimension pairDim = Doc.Create.NewDimension(vp, l, referenceArray);
+                                    if (!double.TryParse(pairDim.ValueString, out value)) value = pairDim.Value ?? 1;
+                                }
+                                catch (Exception)
+                                {
+                                    continue;
+                                }
 
                                 if (value == 0)
                                 {
@@ -568,7 +580,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
                 if (!JtXYZ.IsVectorsEqual(wallLineDirection, girdLine.Direction, true, 0.01)) continue;
 
-                List<Line> wallRanges = JtBoundingBoxXYZ.GetBoxBounds(wall.get_BoundingBox(Doc.ActiveView), 0);
+                List<Line> wallRanges = JtBoundingBoxXYZ.GetBoxBounds(wall.get_BoundingBox(null), 0);
 
                 foreach (var item1 in wallRanges)
                 {
