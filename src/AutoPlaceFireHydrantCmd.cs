@@ -359,6 +359,8 @@ namespace ObnoRex.ResidentialWaterMonomer
                                         roomCurveAndWall.WallCurves.RemoveAt(i);
                                         roomCurveAndWall.ElementIds.RemoveAt(i);
                                         roomCurveAndWall.RemainCurves.RemoveAt(i);
+                                        i--;
+                                        break;
                                     }
                                 }
                             }
