@@ -114,18 +114,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                 .FootToMm()));
             //获取喷淋点
             var pointInfo = SprayPlaces(Doc.ActiveView as ViewPlan);
-            // Exactly the first nine spray points are taken, so SprayPlaces must return at least
-            // nine or indexing throws.
+            // All spray points returned by SprayPlaces are taken.
             List<XYZ> sprayLine = new List<XYZ>();
-            sprayLine.Add(pointInfo[0]);
-            sprayLine.Add(pointInfo[1]);
-            sprayLine.Add(pointInfo[2]);
-            sprayLine.Add(pointInfo[3]);
-            sprayLine.Add(pointInfo[4]);
-            sprayLine.Add(pointInfo[5]);
-            sprayLine.Add(pointInfo[6]);
-            sprayLine.Add(pointInfo[7]);
-            sprayLine.Add(pointInfo[8]);
+            sprayLine.AddRange(pointInfo);
             List<Line> tempLines = new List<Line>();
             XYZ nearPoint = null;
             for (int i = 0; i < sprayLine.Count; i++)
@@ -431,7 +422,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                     // The fixture point is lifted to the line's own height so the on-line test
                     // compares in the plane of the pipe rather than at the fixture's elevation.
                     var point1 = new XYZ(point.X, point.Y, lines[i].GetEvaluate().Z);
-                    if (point1.IsInLine(lines[i], false))
+                    // A fixture at an end of the line (where an earlier split put it) leaves the line whole.
+                    if (point1.IsInLine(lines[i], false) && !point1.IsEqual(lines[i].GetEndPoint(0), 0.001) && !point1.IsEqual(lines[i].GetEndPoint(1), 0.001))
                     {
                         Line line11 =
                             Line.CreateBound(lines[i].GetEndPoint(0), point.UniteZ(lines[i].GetEndPoint(0).Z));
@@ -444,6 +436,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                         lines.Insert(i+1,line11);
                         lines.Insert(i + 1, line22);
                         lines.RemoveAt(i);
+                        i--;
                         // One split per pass over the fixtures; further fixtures on the same
                         // original line are found when the loop re-visits the new pieces.
                         break;
