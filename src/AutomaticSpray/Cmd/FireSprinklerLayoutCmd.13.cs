@@ -222,7 +222,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
             if (judgeEndLine != null)
             {
                 getLines.Remove(judgeEndLine);
-                if (judgeEndLine.GetEndPoint(1).IsEqual(startPoint, 0.01))
+                if (!judgeEndLine.GetEndPoint(0).IsEqual(endPoint, 0.01))
                 {
                     var resultLine = Line.CreateBound(judgeEndLine.GetEndPoint(0), endPoint);
                     getLines.Insert(index, resultLine);
@@ -249,11 +249,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                     continue;
                 }
 
-                // When the pair intersects, the first line is rebuilt from its old end point to
+                // When the pair intersects, the first line is rebuilt from its start point to
                 // the second line's start.
                 if (lines[i].GetInterPoint(lines[i + 1], false) != null)
                 {
-                    lines[i] = Line.CreateBound(lines[i].GetEndPoint(1), lines[i + 1].GetEndPoint(0));   //将第一线的终点赋值为第二线的起点
+                    lines[i] = Line.CreateBound(lines[i].GetEndPoint(0), lines[i + 1].GetEndPoint(0));   //将第一线的终点赋值为第二线的起点
                     continue;
                 }
 
