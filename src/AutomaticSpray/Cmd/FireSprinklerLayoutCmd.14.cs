@@ -58,11 +58,15 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
             }
 
             // If the point is in no allowed room, the room whose reference point is nearest is
-            // used. If no room passes the filter, InRoom stays null and the next call fails.
+            // used. If no room passes the filter, no point can be picked and null is returned.
             if (InRoom == null)
             {
                 rooms = rooms.OrderBy(x => x.GetPoint().DistanceTo(newPoint)).ToList();
                 InRoom = rooms.FirstOrDefault();
+            }
+            if (InRoom == null)
+            {
+                return null;
             }
             List<Dictionary<Wall, Curve>> dictionaries = InRoom.GetWallAndCurve(Doc);
 
@@ -168,8 +172,13 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
             }
 
             // The nearest candidate to the clicked point wins. If every corner was rejected, the
-            // list is empty and FirstOrDefault gives null, which Line.CreateBound cannot take.
+            // list is empty and null is returned with no marker drawn.
             xYZs = xYZs.OrderBy(x => x.DistanceTo(newPoint)).ToList();
+
+            if (xYZs.Count == 0)
+            {
+                return null;
+            }
 
             using (Transaction transaction = new Transaction(Doc, "点位标识线"))
             {
