@@ -172,7 +172,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                     }
                     xyzDis = xyzDis.OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
                     //存入字典
-                    lineDis.Add(xyzDis.First().Key, ls);
+                    if (!lineDis.ContainsKey(xyzDis.First().Key))
+                    {
+                        lineDis.Add(xyzDis.First().Key, ls);
+                    }
                 }
                 // After sorting, the first entry is the group closest to this free endpoint.
                 lineDis = lineDis.OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
