@@ -164,9 +164,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                         break;
                                     }
 
-                                    // Keyed by distance. Two heads at exactly the same distance
-                                    // make Add throw.
-                                    movePoints.Add(line2.Length, powantData.Point);
+                                    // Keyed by distance. Of two heads at exactly the same
+                                    // distance, only the first is kept.
+                                    if (!movePoints.ContainsKey(line2.Length))
+                                    {
+                                        movePoints.Add(line2.Length, powantData.Point);
+                                    }
 
                                 }
 
@@ -325,7 +328,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
 
                                                 foreach (SprayPointProgramData item in sonSprayRegionBlock.GroupBounds[k].PointDatas)
                                                 {
-                                                    pointDatas2.Add(item.Point);
+                                                    if (item.Point != null)
+                                                    {
+                                                        pointDatas2.Add(item.Point);
+                                                    }
                                                 }
 
                                                 Line startLine = null;
@@ -743,7 +749,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                                           break;
                                                       }
 
-                                                      movePoints.Add(line2.Length, powantData.Point);
+                                                      if (!movePoints.ContainsKey(line2.Length))
+                                                      {
+                                                          movePoints.Add(line2.Length, powantData.Point);
+                                                      }
 
                                                   }
 
@@ -1066,7 +1075,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
 
                                                                   foreach (SprayPointProgramData pointData in sonSprayRegionBlock.GroupBounds[k].PointDatas)
                                                                   {
-                                                                      pointDatas2.Add(pointData.Point);
+                                                                      if (pointData.Point != null)
+                                                                      {
+                                                                          pointDatas2.Add(pointData.Point);
+                                                                      }
                                                                   }
 
                                                                   Line startLine = null;
