@@ -137,8 +137,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                     if (info.Curve.GetLine().GetInterPoint(parentInfo.Curve.GetLine(), true, null) == null && !info.Curve.GetLine().IsCollinear(parentInfo.Curve.GetLine()))
                     {
                         var dis = info.Curve.GetLine().GetDistance(parentInfo.Curve.GetLine());
-                        dic.Add(dis, info.Curve);
-                        dicParent.Add(dis, parentInfo.Curve);
+                        if (!dic.ContainsKey(dis))
+                        {
+                            dic.Add(dis, info.Curve);
+                            dicParent.Add(dis, parentInfo.Curve);
+                        }
                     }
                 }
             }
@@ -180,7 +183,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                 return;
             }
             var pointDatas = new List<SprayPointProgramData>();
-            if (groupBoundInfo.PointDatas == null)
+            if (groupBoundInfo.PointDatas == null || parentRegionBlockInfo.PointDatas == null)
             {
                 return;
             }
@@ -214,7 +217,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                 break;
                             }
                         }
-                        if (isValid)
+                        if (isValid && !movePoints.ContainsKey(line.Length))
                         {
                             movePoints.Add(line.Length, item2.Point);
                         }
@@ -346,9 +349,13 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                 // keeps later stages on the same coordinates.
                 foreach (var item in moveDatas)
                 {
+                    if (item.MovedPoint == null)
+                    {
+                        continue;
+                    }
                     for (int i = 0; i < parentRegionBlock.GroupBounds.Count; i++)
                     {
-                        for (int j = 0; j < parentRegionBlock.GroupBounds[i].PointDatas.Count; j++)
+                        for (int j = 0; parentRegionBlock.GroupBounds[i].PointDatas != null && j < parentRegionBlock.GroupBounds[i].PointDatas.Count; j++)
                         {
                             if (parentRegionBlock.GroupBounds[i].PointDatas[j].Point.IsEqual(item.Fapoint, 0.001))
                             {
