@@ -228,9 +228,14 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                 foreach (var item in dict)
                 {
                     // Both lookups run once per pipe and return the same type each time; a null
-                    // type would make Pipe.Create fail here.
+                    // type stops pipe creation here.
                     var pipeSystemType = GetPipingSystemType(); //systemtype
                     var pipeType = GetPipeType(); // pipetype
+                    if (pipeSystemType == null || pipeType == null)
+                    {
+                        trans.RollBack();
+                        return;
+                    }
                     var pipe = Pipe.Create(Doc, pipeSystemType.Id, pipeType.Id, genlevelid, item.Key.GetEndPoint(0),
                         item.Key.GetEndPoint(1)); //创建管道
                     PipeUtils.SetPipeDiameter(pipe, item.Value); //设置管道管径
