@@ -80,13 +80,16 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
 
                         }
                         // The vertical pipes are sorted by the Z of their curve evaluation and the
-                        // lowest one is taken. First() throws if no vertical pipe was found on
+                        // lowest one is taken. Nothing is taken if no vertical pipe was found on
                         // this connector, which can happen even when allparent is not empty.
                         par = par.OrderBy(x => x.GetCurve().GetEvaluate().Z).ToList();
-                        var parrr = par.First();
+                        var parrr = par.FirstOrDefault();
                         // One pipe is added per connector with a vertical run, so a cap with
                         // several connected connectors can add more than one row.
-                        pipelist.Add(parrr);
+                        if (parrr != null)
+                        {
+                            pipelist.Add(parrr);
+                        }
                     }
 
 
