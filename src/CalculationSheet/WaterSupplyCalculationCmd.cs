@@ -88,9 +88,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
             {
                 string name = "";
 
-                // The project info is fetched by a fixed element id. If that id is not a
-                // ProjectInfo, the cast yields null and the next line throws into the catch below.
-                ProjectInfo projec = Doc.GetElement(new ElementId(49504)) as ProjectInfo;
+                // The project info is taken from the document's own project information element.
+                ProjectInfo projec = Doc.ProjectInformation;
                 var pc = projec.get_Parameter(BuiltInParameter.PROJECT_NUMBER);
                 // The project number is read only when stored as text; otherwise the name stays
                 // empty in every row label.
@@ -171,7 +170,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                                 }
                             }
                         }
-                        var curveDic = new Dictionary<XYZ, List<Plumbing.Pipe>>();
+                        var curveDic = new Dictionary<Tuple<double, double>, List<Plumbing.Pipe>>();
                         foreach (var pset in pipess)
                         {
 
@@ -180,7 +179,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                             // positions share one key.
                             XYZ p = JtCurve.GetEvaluate(JtElement.GetCurve(pset));
                             p = JtXYZ.UniteZ(p, 0);
-                            XYZ p1 = new XYZ(Math.Round(p.X, 0), Math.Round(p.Y, 0), 0);
+                            var p1 = Tuple.Create(Math.Round(p.X, 0), Math.Round(p.Y, 0));
 
                             if (curveDic.ContainsKey(p1))
                             {
