@@ -146,9 +146,10 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
 
                 }
 
-                // If no fitting matched, familyMI is still null here and this throws. The
+                // If no fitting matched, familyMI is still null here and no connectors are added. The
                 // connectors that do not face the riser pipe become the starting points for the
                 // counting.
+                if (familyMI != null)
                 foreach (Connector connector in familyMI.MEPModel.ConnectorManager.Connectors)
                 {
                     if (!connector.Origin.IsEqual(threeXYZ.UniteZ(connector.Origin.Z), 0.001))
