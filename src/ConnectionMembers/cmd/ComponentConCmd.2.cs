@@ -205,8 +205,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                             continue;
                         }
                         // The pipe type of the first matching reference pipe is used for every new
-                        // pipe in this room. If no pipe matched the level, First() throws and the
-                        // outer catch ends the whole run.
+                        // pipe in this room. If no pipe matched the level, the room is skipped.
+                        if (refPipeList.Count == 0) continue;
                         type = refPipeList.First().PipeType;
                         var roomListCopy = new List<RevitRoom>();
                         //初始化该匹配间内的相关元素ID
@@ -345,15 +345,15 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         {
                             var temp = (RevitRoom)null;
 
-                            var entity = room.GetDoors(Doc).First();
+                            var entity = room.GetDoors(Doc).FirstOrDefault();
 
 
-                            if (entity.ToRoom != null && entity.ToRoom.Id != null)
+                            if (entity != null && entity.ToRoom != null && entity.ToRoom.Id != null)
                             {
                                 if (entity.ToRoom.IsWashRoom())
                                     temp = entity.ToRoom;
                             }
-                            if (entity.FromRoom != null && entity.FromRoom.Id != null)
+                            if (entity != null && entity.FromRoom != null && entity.FromRoom.Id != null)
                                 if (entity.FromRoom.IsWashRoom())
                                     temp = entity.FromRoom;
                             if (temp != null && temp.Id != null)
@@ -396,9 +396,9 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                         if (c.PipeSystemType == PipeSystemType.DomesticColdWater)
                                         {
                                             // Open inlet connectors are keyed by their BasisZ
-                                            // direction vector, not by their position. Two
-                                            // fixtures whose inlets point the same way give equal
-                                            // keys, and Add throws on the duplicate.
+                                            // direction vector, a new object each time (XYZ keys
+                                            // compare by reference), so no two keys are equal;
+                                            // CreatePipeAndBranch reads only the connectors.
                                             var point = c.CoordinateSystem.BasisZ;
                                             dictionaryEqualCold.Add(point, c);
                                         }
@@ -416,14 +416,14 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                             foreach (var fi in dictionaryEqualCold)
                             {
                                 var fi1 = fi.Value.Owner as FamilyInstance;
-                                // Keyed by the owning fixture, so a fixture with both a cold and a
-                                // hot inlet makes the second Add throw.
-                                dictionaryPipe.Add(fi1, fi.Value);
+                                // Keyed by the owning fixture, so for a fixture with both a cold and a
+                                // hot inlet the hot inlet is kept.
+                                dictionaryPipe[fi1] = fi.Value;
                             }
                             foreach (var fi in dictionaryEqualHot)
                             {
                                 var fi1 = fi.Value.Owner as FamilyInstance;
-                                dictionaryPipe.Add(fi1, fi.Value);
+                                dictionaryPipe[fi1] = fi.Value;
                             }
 
 
@@ -777,11 +777,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                     }
                                                 }
                                                 // valve stays null when the pipe touches no family
-                                                // instance, and valve.Id then throws.
+                                                // instance, and nothing is deleted then.
                                                 using (SubTransaction subTransaction = new SubTransaction(Doc))//创建子事务先删除
                                                 {
                                                     subTransaction.Start();
-                                                    Doc.Delete(valve.Id);
+                                                    if (valve != null) Doc.Delete(valve.Id);
                                                     subTransaction.Commit();
                                                 }
 
