@@ -39,10 +39,15 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
             errorMessage = new StringBuilder();
             userMessage = new StringBuilder();
             var doors = room.GetDoors(Doc);
-            // Only the first door of the room is used. A room without doors throws here, before
-            // any pipe is created.
-            Line doorLine = doors.First().GetWinDoorLine();
             Dictionary<XYZ, Pipe> explorInSidePoint = new Dictionary<XYZ, Pipe>();
+            // Only the first door of the room is used. A room without doors is reported and no
+            // pipe is created in it.
+            if (doors.Count == 0)
+            {
+                userMessage.AddLine(room.Id + "房间内没有门，未连接，请检查");
+                return explorInSidePoint;
+            }
+            Line doorLine = doors.First().GetWinDoorLine();
 
             // All mains are assumed to share the elevation of the first pipe in allPipes. Every
             // riser is dropped to that Z. An empty allPipes throws here, before the transaction
@@ -180,13 +185,13 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                     }
                                     Pipe pipe4 = null;
                                     // If the door-line projection coincides with either end of the
-                                    // main, a pipe is created ending at the riser's own end point,
-                                    // and the main is not split. Otherwise the main is adjusted at
+                                    // main, a pipe is created ending at the riser's projection on
+                                    // the main, and the main is not adjusted. Otherwise the main is adjusted at
                                     // the projection point before the branch reaches it.
                                     if (mainPoint.IsEqual(oringinPoint, 0.001) || mainPoint.IsEqual(endPoint, 0.001))
                                     {
 
-                                        pipe4 = Pipe.Create(Doc, pipeType.Id, level.Id, pipe4Con, newpoint);
+                                        pipe4 = Pipe.Create(Doc, pipeType.Id, level.Id, pipe4Con, projectPoint);
                                     }
                                     else
                                     {
