@@ -144,10 +144,10 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                 var lastPipeLine = pipes.Last().GetCurve().GetLine();
                 traMid = traMid.UniteZ(firstPipeLine.GetEvaluate().Z);
                 var roomTrap = trap.Room;
-                var doorInRoom = roomTrap.GetDoors(Doc).First();
+                var doorInRoom = roomTrap?.GetDoors(Doc).FirstOrDefault();
                 //门距离
-                var doorFirstDistance = firstPipeLine.Distance(doorInRoom.GetPoint());
-                var doorEndDistance = lastPipeLine.Distance(doorInRoom.GetPoint());
+                var doorFirstDistance = doorInRoom == null ? 0.0 : firstPipeLine.Distance(doorInRoom.GetPoint());
+                var doorEndDistance = doorInRoom == null ? 0.0 : lastPipeLine.Distance(doorInRoom.GetPoint());
                 // When both pipes are the same distance from the door, the 450 mm default stays.
                 // Otherwise the larger distance plus 30 mm is used, so the runs clear the farther
                 // pipe's door gap.
@@ -163,7 +163,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                 var orginTrapeConnection = maxDnTrap.Origin;
                 orginTrapeConnection = orginTrapeConnection.UniteZ(wallLine.GetEvaluate().Z);
 
-                var reTrapeConnection = gett.Origin;
+                var reTrapeConnection = (gett ?? maxDnTrap).Origin;
                 reTrapeConnection = reTrapeConnection.UniteZ(wallLine.GetEvaluate().Z);
                 if (wallLine.Distance(orginTrapeConnection) > wallLine.Distance(reTrapeConnection))
                 {
