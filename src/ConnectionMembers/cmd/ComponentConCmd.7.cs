@@ -184,7 +184,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                             {
                                 lastPipe = Pipe.Create(Doc, pipeType.Id, level.Id, componentConn.Key, guessPoint);
                             }
-                            else
+                            else if (secondPipe != null)
                             {
                                 XYZ componentPoint = componentConn.Key.Origin;
                                 XYZ unitePoint = guessPoint;
@@ -235,7 +235,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                         unitePoint = curPipe.GetCurve().GetEndPoint(1);
                                         if (Math.Round(componentPoint.Z, 5) == Math.Round(unitePoint.Z, 5))
                                         {
-                                            if (Math.Round(unitePoint.Y, 2) != Math.Round(unitePoint.Y, 5))//弯头
+                                            if (Math.Round(componentPoint.Y, 5) != Math.Round(unitePoint.Y, 5))//弯头
                                             {
                                                 var projectComponentPoint = new XYZ(unitePoint.X, componentPoint.Y, unitePoint.Z);
                                                 secondPipe.MovePipeCon(componentPoint, projectComponentPoint);
