@@ -161,6 +161,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                             {
                                 Element element = Doc.GetElement(elementId);//该图元
                                 FamilyInstance familyInstance = element as FamilyInstance;//该图元为实例
+                                if (familyInstance == null) continue;
                                 // Fixtures are recognised by a substring of the family name, so
                                 // any family whose name contains one of these words counts as a
                                 // sanitary fixture.
@@ -177,7 +178,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                 }
                             }
                             //房间内的污水横管
-                            List<Element> pipesInsideRoom = PipeInsideTheRoomBoundary(room, Doc, view);
+                            List<Element> pipesInsideRoom = PipeInsideTheRoomBoundary(commonRoom, Doc, view);
                             foreach (Element element in pipesInsideRoom)//筛选污水横管
                             {
                                 Autodesk.Revit.DB.Plumbing.Pipe pipe = element as Autodesk.Revit.DB.Plumbing.Pipe;
@@ -492,9 +493,9 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                         using (Transaction transaction = new Transaction(Doc, "延长管道"))
                                                         {
                                                             transaction.Start();
-                                                            // Projection beyond the pipe: the first end of the
+                                                            // Projection beyond the pipe: the nearer end of the
                                                             // pipe is stretched to the projection point.
-                                                            WaterPipe.MovePipeCon(pipeBelow, firstpoint, proPoint);
+                                                            WaterPipe.MovePipeCon(pipeBelow, proPoint.DistanceTo(firstpoint) < proPoint.DistanceTo(secondpoint) ? firstpoint : secondpoint, proPoint);
                                                             transaction.Commit();
                                                         }
                                                     }
@@ -853,11 +854,12 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                         pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(equiment_connector.Radius * 2);
                                                         pipes.Add(pipe);
                                                         // Floor drains in balconies and in kitchens other
-                                                        // than "西厨" pull the pipe's first end to the outlet
+                                                        // than "西厨" pull the pipe's nearer end to the outlet
                                                         // drop and join with an elbow instead of a tee.
                                                         if (familyName.Contains("地漏") && (JtRoom.IsBalcony(room) || (JtRoom.IsKitchen(room) && !room.Name.Contains("西厨"))))
                                                         {
                                                             XYZ originPoint = JtElement.GetCurve(pipeBelow).GetEndPoint(0);
+                                                            if (createPoint.DistanceTo(JtElement.GetCurve(pipeBelow).GetEndPoint(1)) < createPoint.DistanceTo(originPoint)) originPoint = JtElement.GetCurve(pipeBelow).GetEndPoint(1);
                                                             if (!JtXYZ.IsEqual(originPoint, createPoint, 0.001))
                                                             {
                                                                 WaterPipe.MovePipeCon(pipeBelow, originPoint, createPoint);
@@ -1345,7 +1347,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                 // the pipe and more than 150 mm from both ends.
                                                 if (JtXYZ.IsInLine(projectPoint, prittyPipeLevelCurve) && (projectPoint.DistanceTo(firstpoint) > JtUnitConversion.MmToFoot(150) && projectPoint.DistanceTo(secondpoint) > JtUnitConversion.MmToFoot(150)))
                                                 {
-                                                    Autodesk.Revit.DB.Plumbing.Pipe engagedPipe1 = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, pipeLevel, pipeType, level.Id, equiment_connector1Origin, originPointLevel);
+                                                    Autodesk.Revit.DB.Plumbing.Pipe engagedPipe1 = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, pipeType, level.Id, equiment_connector1, originPointLevel);
                                                     engagedPipe1.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).Set(pipeLevel);
                                                     pipes.Add(engagedPipe1);
                                                     Autodesk.Revit.DB.Plumbing.Pipe engagedPipe = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, pipeLevel, pipeType, level.Id, originPointLevel, projectPoint);
@@ -1379,7 +1381,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                     // and this transaction is undone.
                                                     if (!conn1.IsConnected || !conn2.IsConnected)
                                                     {//两端至少存在一个未连接的管段
-                                                        Autodesk.Revit.DB.Plumbing.Pipe engagedPipe1 = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, pipeLevel, pipeType, level.Id, equiment_connector1Origin, originPointLevel);
+                                                        Autodesk.Revit.DB.Plumbing.Pipe engagedPipe1 = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, pipeType, level.Id, equiment_connector1, originPointLevel);
                                                         engagedPipe1.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).Set(pipeLevel);
                                                         pipes.Add(engagedPipe1);
                                                         Autodesk.Revit.DB.Plumbing.Pipe engagedPipe = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, pipeLevel, pipeType, level.Id, originPointLevel, projectPoint);
@@ -1555,7 +1557,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                     {
                                                         // Projection more than 160 mm from both ends: drop,
                                                         // branch and tee are built on this pipe. The loop
-                                                        // then goes on to other pipes.
+                                                        // then stops.
                                                         if (mainCurveinspect.DistanceTo(firstpoint) > JtUnitConversion.MmToFoot(160) && mainCurveinspect.DistanceTo(secondpoint) > JtUnitConversion.MmToFoot(160))//投影点在起点和终点160mm范围外
                                                         {
                                                             isadd = true;
@@ -1584,6 +1586,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                             MEPCurve outpipeName = newpipe;
                                                             TestClass1.NewTeeFitting(Doc, ref inPipe, outpipeName, ref pipecurveold, mainCurveinspect);
                                                             pipes.Add(pipecurveold as Autodesk.Revit.DB.Plumbing.Pipe);
+                                                            break;
                                                         }
                                                         //当投影点在起点和终点160mm范围内
                                                         else
@@ -1681,8 +1684,15 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                 MEPCurve mainCurve = gndPipe;
                                                 MEPCurve branchCurve = newpipe3;
                                                 MEPCurveLinkUtils.NewTeeFittingAuto(Doc, ref mainCurve, ref branchCurve, ref newMepcurve, ref factorAdjustment);
-                                                MEPCurveLinkUtils.NewTeeFitting(Doc, ref mainCurve, branchCurve, ref newMepcurve);
+                                                if (!branchCurve.ConnectorManager.Connectors.Cast<Connector>().All(con => con.IsConnected))
+                                                {
+                                                    MEPCurveLinkUtils.NewTeeFitting(Doc, ref mainCurve, branchCurve, ref newMepcurve);
+                                                }
                                                 pipes.Add(newMepcurve as Autodesk.Revit.DB.Plumbing.Pipe);
+                                                if (branchCurve.ConnectorManager.Connectors.Cast<Connector>().All(con => con.IsConnected))
+                                                {
+                                                    continue;
+                                                }
                                                 // BreakCurve splits the nearest pipe at the joint
                                                 // and returns the id of the new piece, so three
                                                 // curves meet there.
