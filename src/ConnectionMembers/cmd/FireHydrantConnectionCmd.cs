@@ -120,6 +120,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         }
                         return false;
                     }).ToList();
+                pipeList = pipeList2;
             }
 
             // Hydrants are handled from lowest to highest, so a pipe piece split off by a tee on a
