@@ -81,6 +81,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
         /// <param name="families"></param>
         public void connection(List<Pipe> pipes, List<FamilyInstance> families)
         {
+            bool noPipeReported = false;
             try
             {
                 foreach (FamilyInstance family in families)
@@ -110,6 +111,17 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         StringBuilder catchMessage, userMessage;
                         mostClosePipe = TheNearestPipe(connector, pipes, out catchMessage, out userMessage);
                         errorMessage.Append(catchMessage); this.userMessage.Append(userMessage);
+                        // A head with no branch to join stays unconnected; the user is told once and
+                        // the other heads are still handled.
+                        if (mostClosePipe == null)
+                        {
+                            if (!noPipeReported)
+                            {
+                                this.userMessage.AddLine("循环喷头出错");
+                                noPipeReported = true;
+                            }
+                            continue;
+                        }
                         pipeLine = mostClosePipe.GetCurve().GetLine();
                         // The projection uses the real 3D line, so mappingXYZ keeps the pipe's
                         // elevation, unlike the z=0 search.
