@@ -1200,6 +1200,14 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 StringBuilder catchMess, userMess;
                                 OuseTypeReproductionMethod(system, angle, temp_lvl, fromView3, item.PipeEela, item.EthnicEela,
                                     item.flexPipeClassList, temp, out catchMess, out userMess);
+                                if (catchMess.Length > 0)
+                                {
+                                    catchMessage.AddLine(catchMess);
+                                }
+                                if (userMess.Length > 0)
+                                {
+                                    userMessage.AddLine(userMess);
+                                }
                             }
                             catch (Exception e1)
                             {
@@ -2011,7 +2019,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         }
                         List<XYZ> ptsList = new List<XYZ>() { flexPipeSp, flexPipeSe };
                         var flexpipe1 = Doc.Create.NewFlexPipe(ptsList, flexType as FlexPipeType);
-                        flexpipe1.GetParameter("参照标高").Set(flexPipeClass.door.LevelId);
+                        flexpipe1.GetParameter("参照标高").Set(doorLvl);
                         ConnectorSet ConnMgrMEP = flexpipe1.ConnectorManager.Connectors;
                         List<Connector> connectors = ConnMgrMEP.Cast<Connector>().ToList();
                         ctreatePipeConList.AddRange(connectors);
@@ -2596,25 +2604,26 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                             if (mergedElement is Pipe)
                                             {
                                                 Doc.Regenerate();
+                                                Pipe currentPipe = runPipes[i];
                                                 if (WaterPipe.IsValid(mergePipe, Doc))
                                                 {
                                                     runPipes.Remove(mergePipe);
                                                 }
-                                                if (WaterPipe.IsValid(runPipes[i], Doc))
+                                                if (WaterPipe.IsValid(currentPipe, Doc))
                                                 {
-                                                    runPipes.Remove(runPipes[i]);
+                                                    runPipes.Remove(currentPipe);
                                                 }
                                                 runPipes.Add(mergedElement as Pipe);
                                                 if (WaterPipe.IsValid(mergePipe, Doc))
                                                 {
                                                     branchPipes.Remove(mergePipe);
                                                 }
-                                                if (WaterPipe.IsValid(runPipes[i], Doc))
+                                                if (WaterPipe.IsValid(currentPipe, Doc))
                                                 {
-                                                    branchPipes.Remove(runPipes[i]);
+                                                    branchPipes.Remove(currentPipe);
                                                 }
                                                 branchPipes.Add(mergedElement as Pipe);
-                                                runPipes.Remove(runPipes[i]);
+                                                runPipes.Remove(currentPipe);
                                                 i = -1;
                                             }
                                         }
