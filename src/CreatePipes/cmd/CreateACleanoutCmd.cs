@@ -632,33 +632,36 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                                 {
                                                                     strResult.AddLine(errorMessage);
                                                                 }
-                                                                var curve = JtCurve.GetLine(JtElement.GetCurve(wallTemp));
-                                                                var vDir = curve.Direction;
-
-
-                                                                // Two candidates lie 300 mm either side of the
-                                                                // basin's drain connector, along the direction of
-                                                                // the wall nearest the basin. Each must be more than
-                                                                // 300 mm from the riser start and inside the
-                                                                // combined room outlines, and 'p0' is checked first.
-                                                                var p0 = connect1.Origin + JtUnitConversion.MmToFoot(300) * (vDir.GetNormal().Negate());
-                                                                p0 = p0.UniteZ(0);
-                                                                var p01 = connect1.Origin + JtUnitConversion.MmToFoot(300) * (vDir.GetNormal());
-                                                                p01 = p01.UniteZ(0);
-                                                                //查找将所有cuvver投影到某一固定的z值
-                                                                var curves1 = WaterLine.GetCurvesByLines(JtElementId.MergeCollection(boundingBox));
-                                                                // The combined outlines are flattened to the
-                                                                // candidate's Z so that the point-in-polygon test
-                                                                // compares plan positions only.
-                                                                WaterLine.SetCurvesZ(curves1, p0.Z);
                                                                 Autodesk.Revit.DB.XYZ point5 = null;
-                                                                if (p0.DistanceTo(sP) > JtUnitConversion.MmToFoot(300) && JtXYZ.IsInPolygon(p0, curves1, false))
+                                                                if (connect1 != null && wallTemp != null)
                                                                 {
-                                                                    point5 = p0;
-                                                                }
-                                                                else if (p01.DistanceTo(sP) > JtUnitConversion.MmToFoot(300) && JtXYZ.IsInPolygon(p01, curves1, false))
-                                                                {
-                                                                    point5 = p01;
+                                                                    var curve = JtCurve.GetLine(JtElement.GetCurve(wallTemp));
+                                                                    var vDir = curve.Direction;
+
+
+                                                                    // Two candidates lie 300 mm either side of the
+                                                                    // basin's drain connector, along the direction of
+                                                                    // the wall nearest the basin. Each must be more than
+                                                                    // 300 mm from the riser start and inside the
+                                                                    // combined room outlines, and 'p0' is checked first.
+                                                                    var p0 = connect1.Origin + JtUnitConversion.MmToFoot(300) * (vDir.GetNormal().Negate());
+                                                                    p0 = p0.UniteZ(0);
+                                                                    var p01 = connect1.Origin + JtUnitConversion.MmToFoot(300) * (vDir.GetNormal());
+                                                                    p01 = p01.UniteZ(0);
+                                                                    //查找将所有cuvver投影到某一固定的z值
+                                                                    var curves1 = WaterLine.GetCurvesByLines(JtElementId.MergeCollection(boundingBox));
+                                                                    // The combined outlines are flattened to the
+                                                                    // candidate's Z so that the point-in-polygon test
+                                                                    // compares plan positions only.
+                                                                    WaterLine.SetCurvesZ(curves1, p0.Z);
+                                                                    if (p0.DistanceTo(sP) > JtUnitConversion.MmToFoot(300) && JtXYZ.IsInPolygon(p0, curves1, false))
+                                                                    {
+                                                                        point5 = p0;
+                                                                    }
+                                                                    else if (p01.DistanceTo(sP) > JtUnitConversion.MmToFoot(300) && JtXYZ.IsInPolygon(p01, curves1, false))
+                                                                    {
+                                                                        point5 = p01;
+                                                                    }
                                                                 }
                                                                 if (point5 != null)
                                                                 {
@@ -777,7 +780,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                         var boundingBoxCurves = new List<Autodesk.Revit.DB.Line>();
                                                         boundingBoxCurves.AddRange(boundingBoxS);
                                                         WaterLine.SetCurvesZ(boundingBoxCurves, 0);
-                                                        if (JtXYZ.IsInPolygon(v3, WaterLine.GetCurvesByLines(boundingBoxS), false))
+                                                        if (JtXYZ.IsInPolygon(v3, WaterLine.GetCurvesByLines(boundingBoxCurves), false))
                                                         {
                                                             falgYY = true;
                                                             break;
