@@ -72,8 +72,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // 外墙是线
             // 根据线算法分析端点
             double vool = double.MaxValue;
-            // This stays null when no corner survives the filtering in GetAuglePointOrder. The
-            // drain is then created with a null location.
+            // This stays null when no corner survives the filtering in GetAuglePointOrder. No
+            // drain is then created.
             XYZ doorWindowsPoints = null;
             //  获取拉链的平行点，如果平行点在外墙线的垂直处的话选择该支路为拉链道
             foreach (var rooL in routersAndLines)
@@ -105,6 +105,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     vool = asPoint.DistanceTo(JtXYZ.UniteZ(wz, asPoint.Z));
                     doorWindowsPoints = asPoint;
                 }
+            }
+
+            if (doorWindowsPoints == null)
+            {
+                return;
             }
 
             FamilyInstance instance = null;
@@ -408,12 +413,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // Fixtures are gathered from the plan view named 给排水建模. A room without that view
             // yields whatever the helper returns for a null view.
             ViewPlan viewPlan = room.GetViewPlan(YjBaseCommand.Doc, null, "给排水建模"); // 找到创建的平面视图
-            // Elements are collected within a 2000 mm height band from the room floor.
-            List<Element> viewAllElements = TestClass1.GetRoomElems(room, YjBaseCommand.Doc,
-                viewPlan, JtUnitConversion.MmToFoot(2000), 0);
             List<FamilyInstance> instances = new List<FamilyInstance>();
             // 删除原有的地漏
             DeleteFlooDain(room, ref instances);
+            // Elements are collected within a 2000 mm height band from the room floor.
+            List<Element> viewAllElements = TestClass1.GetRoomElems(room, YjBaseCommand.Doc,
+                viewPlan, JtUnitConversion.MmToFoot(2000), 0);
             var eat = new List<FamilyInstance>();
             foreach (var item in viewAllElements)
             {
@@ -474,14 +479,14 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                 // The riser is looked up when a stored riser id other than 1 exists, when a pipe
                 // is passed in, or when the room is an open balcony. An open balcony with no
-                // stored id makes int.Parse throw here.
+                // stored id is left without a riser.
                 if (!((pipingInformation == null || pipingInformation.pipeId == null || int.Parse(pipingInformation.pipeId) == 1) && truePipe == null) || room.Name.Contains("开敞阳台"))
                 {
                     if (truePipe != null)
                     {
                         pipe = truePipe;
                     }
-                    else
+                    else if (pipingInformation.pipeId != null)
                     {
                         // 取出存放的立管信息
                         pipe = Doc.GetElement(new ElementId(int.Parse(pipingInformation.pipeId))) as Autodesk.Revit.DB.Plumbing.Pipe;
@@ -564,7 +569,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     {
                         pipe = truePipe;
                     }
-                    else
+                    else if (pipingInformation.pipeId != null)
                     {
                         pipe = Doc.GetElement(new ElementId(int.Parse(pipingInformation.pipeId))) as Autodesk.Revit.DB.Plumbing.Pipe;
                     }
@@ -576,7 +581,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         Line line = pipe.GetCurve().GetLine();
                         BalconyFloorDrain(room, cleanoutSymbol, line.GetEvaluate());
                     }
-                    else
+                    else if (pipe != null)
                     {
                         // 判断点位在外墙墙线之内的情况
                         List<Wall> walls = JtElementId.MergeCollection(room.GetBoundsIsWall(Doc));
