@@ -403,7 +403,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     using (Transaction t = new Transaction(Doc, "创建横管"))
                                     {
                                         t.Start();
-                                        double n2 = JtUnitConversion.MmToFoot(240) - ptIn.DistanceTo(end1);
+                                        double n2 = JtUnitConversion.MmToFoot(240) - ptIn.DistanceTo(e2);
                                         ElementTransformUtils.MoveElement(Doc, endFamily.Id, n2 * l3.Direction.Negate());
                                         t.Commit();
                                     }
@@ -451,8 +451,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                             // Fallback when the branch would be too short. The
                                             // drain and a new run are carried twice the main
                                             // length past the riser, then joined back with an
-                                            // elbow and a tee. In this path pipe2 is still null
-                                            // when passed to NewTeeFitting.
+                                            // elbow. The new run continues the main run past the
+                                            // riser, so the two are merged into one.
                                             XYZ n2 = l3.Direction;
                                             double dis = l3.Length * 2;
                                             XYZ ptIn2 = start2 + dis * n2;
@@ -488,11 +488,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                                                 FamilyInstance e1 = WaterPipe.CreateElbowInstance(Doc,
                                                    pipe3, pipe4, out StringBuilder cs, out StringBuilder cs1);
-                                                MEPCurve n4 = null;
-                                                MEPCurve pipe6 = pipe1;
-                                                MEPCurve pipe7 = pipe2;
-                                                TestClass1.NewTeeFitting(Doc, ref pipe6, pipe7, ref n4, null);
-                                                pipes.Add(n4 as Pipe);
+                                                MEPCurveLinkUtils.ElowOrMerge(pipe1, pipe3);
                                             }
                                         }
                                     }
@@ -602,9 +598,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     }
                                     else if (ptPipe5.DistanceTo(end2Line) > JtUnitConversion.MmToFoot(140) && ptPipe5.DistanceTo(endEnd2) < JtUnitConversion.MmToFoot(140))
                                     {
-                                        // When too close to the riser end, the drain moves back by
-                                        // its full distance from the fixture end, toward end2Line.
-                                        double n5 = ptPipe5.DistanceTo(end2Line);
+                                        // When too close to the riser end, the drain moves back
+                                        // toward end2Line until it is 140 mm from the riser end.
+                                        double n5 = JtUnitConversion.MmToFoot(140) - ptPipe5.DistanceTo(endEnd2);
                                         using (Transaction t = new Transaction(Doc, "移动元素"))
                                         {
                                             t.Start();
@@ -651,6 +647,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         Pipe pipe5 = Pipe.Create(Doc, pipeSystemTypeId, mepCurveTypeId,
                                             levelId, end2Line, endEnd2);
                                         WaterPipe.UpdateMepCurveDiameter(pipe5, JtUnitConversion.MmToFoot(100));
+                                        Pipe pipe4 = Pipe.Create(Doc, pipeSystemTypeId, mepCurveTypeId,
+                                            levelId, end1, end2Line);
+                                        WaterPipe.UpdateMepCurveDiameter(pipe4, JtUnitConversion.MmToFoot(100));
+                                        WaterPipe.CreateElbowInstance(Doc, pipe4, pipe5, out StringBuilder cs8, out StringBuilder cs9);
 
                                         Pipe pipe6 = Pipe.Create(Doc, pipeSystemTypeId, mepCurveTypeId,
                                             levelId, n0, ptPipe5);
@@ -709,7 +709,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                 else
                                                 { continue; }
                                             }
-                                            line3 = Line.CreateBound(end3, start2);
+                                            line3 = Line.CreateBound(end3.GetProject(line3), start2);
                                             // The line is trimmed 100 mm at the riser end to leave
                                             // room for the fitting. The near end becomes the elbow
                                             // point, xyz6.
