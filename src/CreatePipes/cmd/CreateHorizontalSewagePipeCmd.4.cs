@@ -124,10 +124,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         transaction.Start();
                         Line myMainPipeLine = myPipe.GetCurve().GetLine();
                         XYZ myMainPipeEndPoint = myMainPipeLine.GetEndPoint(1);
-                        // No bridge is needed when the main run's own end point already lies on
-                        // its line or within 20 mm of it; otherwise a connecting pipe is drawn to
-                        // the main pipe's start point.
-                        if (myMainPipeEndPoint.IsInLine(myMainPipeLine, false) || myMainPipeLine.Distance(myMainPipeEndPoint) < JtUnitConversion.MmToFoot(20))
+                        // No bridge is needed when the main run's end point already lies on the
+                        // main drain pipe's line or within 20 mm of it; otherwise a connecting pipe
+                        // is drawn to the main pipe's start point.
+                        if (myMainPipeEndPoint.IsInLine(cureLine, false) || cureLine.Distance(myMainPipeEndPoint) < JtUnitConversion.MmToFoot(20))
                         {
 
                         }
