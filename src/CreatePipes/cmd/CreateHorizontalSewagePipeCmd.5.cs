@@ -41,7 +41,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
 
 
-            if (C != null)
+            if (C != null && C.Count > 0)
             {
                 // Only a final segment carrying exactly one floor drain or cleanout is treated as
                 // a bare drain entry. All segments on that wall are dropped so the route can be
@@ -57,10 +57,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         string fanName = fam.GetParameter("族").AsValueString();
                         if (fanName.Contains("清扫口") || fanName.Contains("地漏"))
                         {
-                            for (int m = 0; m < C.Count; m++)
+                            for (int m = C.Count - 1; m >= 0; m--)
                             {
-                                // Removing inside an ascending index loop shifts the next item
-                                // into slot m, so it is never tested against the wall id.
+                                // Removing inside a descending index loop leaves the items still
+                                // to be tested in place.
                                 if (C[m].wall.Id == lastElement.wall.Id)
                                 {
                                     C.Remove(C[m]);
@@ -156,11 +156,14 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     break;
                                 }
                             }
-                            // This assumes the fixture has a sanitary connector. A null here
-                            // throws.
-                            XYZ connPoint = sanitaryConn.Origin;
-                            connPoint = connPoint.UniteZ(pipePoint.Z);
-                            offset = connPoint.DistanceTo(connPoint.GetProject(fLine));
+                            // Without a sanitary connector the default offset is used.
+                            offset = 200.MmToFoot();
+                            if (sanitaryConn != null)
+                            {
+                                XYZ connPoint = sanitaryConn.Origin;
+                                connPoint = connPoint.UniteZ(pipePoint.Z);
+                                offset = connPoint.DistanceTo(connPoint.GetProject(fLine));
+                            }
                         }
 
                         XYZ newStart = fLine.GetEndPoint(0) + offset * direction;
@@ -260,8 +263,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     XYZ startPoint1 = fLine.GetEndPoint(0);
                     XYZ endPoint2 = fLine.GetEndPoint(1);
 
-                    List<FamilyInstance> familyInstanceList = C[i].familyInstanceList;
-                    // This needs a non-null familyInstanceList on every remaining entry.
+                    List<FamilyInstance> familyInstanceList = C[i].familyInstanceList ?? new List<FamilyInstance>();
+                    // A null familyInstanceList is treated as empty.
                     familyInstanceList = familyInstanceList.OrderBy(x => x.GetPoint().DistanceTo(startPoint1)).ToList();
                     foreach (FamilyInstance familyInstance in familyInstanceList)
                     {
