@@ -33,10 +33,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             try
             {
                 Room rooms = Doc.GetElement(UIDoc.Selection.PickObject(ObjectType.Element, "房间")) as Room;
-                // The riser is fetched by a fixed element id; if that id is not a Pipe in this
-                // document, pipe is null and kitchens look the riser up from stored room data
-                // instead.
-                Pipe pipe = Doc.GetElement(new ElementId(3747406)) as Pipe;
+                // No riser is passed in: each room looks its own riser up from stored room data.
+                Pipe pipe = null;
                 StringBuilder cathMessage, userMessage;
 
                 HorizontalPipeMethod(Doc, new List<Room>() { rooms }, Doc.ActiveView.GenLevel, out cathMessage, out userMessage, pipe);
@@ -69,8 +67,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // baseHeight must sit farther below the level than the riser's radius; with a level at
             // 0 ft, baseHeight is −400 mm ≈ −1.312 ft.
             double baseHeight = height - JtUnitConversion.MmToFoot(400);//切记毫米和英尺的转换，标高是英尺哦，baseHeight一定是要比height减去大于立管半径的
-            // oneselfPipe is static, so a riser found for one kitchen carries over to later
-            // kitchens in the same list and to later runs of the command.
+            // oneselfPipe is static; each kitchen sets it back to truePipe before looking up its
+            // own riser.
             oneselfPipe = truePipe;   //排水立管获取
             try
             {
@@ -117,8 +115,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         //厨房--------------------------------------------------
                         else if (JtRoom.IsKitchen(room) && !roomName.Contains("西厨"))
                         {
-                            // Only looks up the room's own stored riser when none was passed in or
-                            // found earlier.
+                            // Only looks up the room's own stored riser when none was passed in.
+                            oneselfPipe = truePipe;
                             if(oneselfPipe == null || oneselfPipe.Id == null)
                             {
                                 SewageVentRiserCmd.RoomPipingInformation roomPipingInformation = new SewageVentRiserCmd.RoomPipingInformation();
@@ -217,8 +215,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                 // riser's vertical line in plan.
                                                 XYZ pointStart1 = JtCurve.GetLine(JtElement.GetCurve(oneselfPipe)).GetEndPoint(0);
                                                 // connectorNowHorizantal stays null if the fixture
-                                                // has no SanitaryWaste connector, and reading Origin
-                                                // then throws.
+                                                // has no SanitaryWaste connector; no sink pipe is
+                                                // created then.
+                                                if (connectorNowHorizantal != null)
+                                                {
                                                 XYZ pointStartNew = new XYZ(connectorNowHorizantal.Origin.X, connectorNowHorizantal.Origin.Y, heightNow);
                                                 XYZ pointEndNew = new XYZ(pointStart1.X, pointStart1.Y, heightNow);
                                                 // The new pipe reuses the riser's pipe type and
@@ -228,6 +228,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                 ElementId sysId = oneselfPipe.GetMepSystemType(Doc).Id;
                                                 Pipe hpipe = Pipe.Create(Doc, sysId, typeId, level.Id, pointStartNew, pointEndNew);
                                                 hpipe.UpdateMepCurveDiameter(JtUnitConversion.MmToFoot(75));
+                                                }
                                             }
                                             if (drain != null)
                                             {
