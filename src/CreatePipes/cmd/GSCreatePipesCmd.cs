@@ -153,6 +153,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             double h = -1;
             List<Line> publicWaterRouts = new List<Line>();
             waterRooms = new List<Room>();
+            hotLines = new List<Line>();
+            roomHotLines = new List<Line>();
+            hotRoutings = new List<RoutingPipesEntity>();
+            kitchenroutingRout = null;
+            waterHeadterInstance = null;
             List<RoutingPipesEntity> coldRoutings = new List<RoutingPipesEntity>();
             // 初始化工具类
             GsPipesUtil gsPipesUtil = new GsPipesUtil();
@@ -211,11 +216,14 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             Room FromRoom = entryDoor.FromRoom;
             // Of the door's two sides, the one not among the unit's rooms is the public side. It
             // is added to waterRooms so connector ends there are skipped by the public-area join.
-            if (roomIds.Contains(ToRoom.Id))
+            if (ToRoom != null && roomIds.Contains(ToRoom.Id))
             {
-                waterRooms.Add(FromRoom);
+                if (FromRoom != null)
+                {
+                    waterRooms.Add(FromRoom);
+                }
             }
-            else
+            else if (ToRoom != null)
             {
                 waterRooms.Add(ToRoom);
             }
@@ -244,6 +252,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             if (entryDoorPipe == null)
             {
                 userMessage.AddLine("查看入户门处是否存在管道");
+                return;
             }
 
             //和出户门相连的管道
@@ -738,7 +747,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     XYZ key2 = vpp.End.GetExtendPoint(normal1, an1).UniteZ(h);
                                     Line newLine = Line.CreateBound(key1, key2);
                                     pipePoints.Add(new PipePointEntity(key1, key2, vpp.Direction, newLine, vpp.IsNeedLine));
-                                    if (room.Id == waterHeadterRoom.Id)
+                                    if (waterHeadterRoom != null && room.Id == waterHeadterRoom.Id)
                                     {
                                         waterHeadterRoomLine = newLine;
                                     }
@@ -749,7 +758,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     start = start.GetExtendPoint(normal.Negate(), 150.MmToFoot());
                                     Line newLine = Line.CreateBound(start, end);
                                     pipePoints.Add(new PipePointEntity(start, end, vpp.Direction, newLine, vpp.IsNeedLine));
-                                    if (room.Id == waterHeadterRoom.Id)
+                                    if (waterHeadterRoom != null && room.Id == waterHeadterRoom.Id)
                                     {
                                         waterHeadterRoomLine = newLine;
                                     }
@@ -782,7 +791,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         {
                             start = start.GetExtendPoint(normal.Negate(), 150.MmToFoot());
                             newLine = Line.CreateBound(start, end);
-                            if (room.Id == waterHeadterRoom.Id)
+                            if (waterHeadterRoom != null && room.Id == waterHeadterRoom.Id)
                             {
                                 waterHeadterRoomLine = newLine;
                             }
@@ -800,14 +809,14 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 hotRoutings.Add(kitchenroutingRout);
             }
 
-            if (cathMessage.Length == 0 && userMessage.Length == 0)
+            if (cathMessage.Length == 0 && userMessage.Length == 0 && waterHeadterRoomLine != null)
             {
                 List<PipePointEntity> ppp222 = new List<PipePointEntity>();
                 List<Curve> linesss = new List<Curve>();
                 linesss.Add(waterHeadterRoomLine);
                 // Hot routings are ordered by the distance from each door line's midpoint to the
-                // heater room line. This happens only when no message has been raised, since the
-                // heater room line may otherwise be unset.
+                // heater room line. This happens only when no message has been raised and the
+                // heater room line is set.
                 hotRoutings = hotRoutings.OrderBy(x =>
                                 x.DoorLine.GetEvaluate().DistanceTo(waterHeadterRoomLine.GetEndPoint(0))).ToList();
             }
@@ -844,7 +853,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 }
             }
 
-            List<Curve> kitchenRoomCurve = kituchenRoom.GetCurve().MergeCollection();
+            List<Curve> kitchenRoomCurve = kituchenRoom != null ? kituchenRoom.GetCurve().MergeCollection() : new List<Curve>();
             List<RoutingPipesEntity> publicRoutings = new List<RoutingPipesEntity>(); //公区线
 
             List<RoutingPipesEntity> hotwaterwRoutings = new List<RoutingPipesEntity>();
@@ -861,8 +870,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     {
                         // Connecting lines whose end lies outside the kitchen are collected as
                         // route lines; kitchen ones are not.
-                        XYZ ZGetEndPoint = (ppd.Line as Curve).GetEndPoint(1).UniteZ(kitchenRoomCurve[0].GetEvaluate().Z);
-                        if (!ZGetEndPoint.IsInPolygon(kitchenRoomCurve))
+                        XYZ ZGetEndPoint = (ppd.Line as Curve).GetEndPoint(1);
+                        if (kitchenRoomCurve.Count == 0 || !ZGetEndPoint.UniteZ(kitchenRoomCurve[0].GetEvaluate().Z).IsInPolygon(kitchenRoomCurve))
                         {
                             afterRemovepipeLines.Add(ppd.Line);
                         }
@@ -1080,7 +1089,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             }
 
             // The kitchen pipe joins the room pipes so it is connected with them.
-            coldRoomcPipes.Add(kitchenPipe);
+            if (kitchenPipe != null)
+            {
+                coldRoomcPipes.Add(kitchenPipe);
+            }
             foreach (Room vRoom in rooms)
             {
                 //房间线
