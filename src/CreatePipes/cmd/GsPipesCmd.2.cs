@@ -79,7 +79,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         userMessage.AddLine("请检查此户型是否包含角阀");
                         // This return happens before the transaction group starts, so nothing is
                         // written to the model, and the message is still shown by the reporting
-                        // code after the try block.
+                        // code in the finally block.
                         return;
                     }
                 }
@@ -99,12 +99,15 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     Room fromRoom = door.FromRoom;
                     // The entrance door joins a unit room to an outside room; whichever side is
                     // not in the unit is added first to the water rooms, so that outside room is
-                    // kept out of the boundary built in step 4.
-                    if (roomIds.Contains(toRoom.Id))
+                    // kept out of the boundary built in step 4. A side with no room adds none.
+                    if (toRoom != null && roomIds.Contains(toRoom.Id))
                     {
-                        waterRooms.Add(fromRoom);
+                        if (fromRoom != null)
+                        {
+                            waterRooms.Add(fromRoom);
+                        }
                     }
-                    else
+                    else if (toRoom != null)
                     {
                         waterRooms.Add(toRoom);
                     }
@@ -136,6 +139,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     if (entryDoorPipe == null)
                     {
                         userMessage.AddLine("查看入户门处是否存在管道");
+                        return;
                     }
 
                     List<PipeAndLineEntity> coldPipes = new List<PipeAndLineEntity>();
@@ -351,7 +355,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                                 // The kitchen's first door is used, together with its host wall,
                                 // as the reference for the route points.
-                                FamilyInstance door_ = room.GetDoors(Doc).First();
+                                FamilyInstance door_ = room.GetDoors(Doc).FirstOrDefault();
+                                if (door_ == null)
+                                {
+                                    userMessage.AddLine("请查看厨房是否存在门");
+                                    continue;
+                                }
                                 Wall wall = door_.Host as Wall;
                                 Line angleWallLine = wall.GetCurve().GetLine();
                                 Line doorline_ = door_.GetDoorLine();
@@ -445,11 +454,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                     if (errorCMD_.Length > 0)
                     {
-                        erroCMDs.AddLine(errorCMD_);
+                        cathMessage.AddLine(errorCMD_);
                     }
                     if (errorUser_.Length > 0)
                     {
-                        erroUsers.AddLine(errorUser_);
+                        userMessage.AddLine(errorUser_);
                     }
                     // Grid of free points inside the public outline, used by the path search to
                     // join the rooms.
@@ -717,15 +726,18 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 cathMessage.AddLine(E.ExceptionMessage());
 
             }
-            // Technical details go to the log, and messages for the user are shown in a dialog;
-            // both also come out after an early return or an exception.
-            if (cathMessage.Length > 0)
+            finally
             {
-                GsPipesCmd.debugLog.Error(cathMessage.ToString());
-            }
-            if (userMessage.Length > 0)
-            {
-                JtTaskDialog.Show(YjBaseCommand.TaskDialog, userMessage.ToString());
+                // Technical details go to the log, and messages for the user are shown in a dialog;
+                // both also come out after an early return or an exception.
+                if (cathMessage.Length > 0)
+                {
+                    GsPipesCmd.debugLog.Error(cathMessage.ToString());
+                }
+                if (userMessage.Length > 0)
+                {
+                    JtTaskDialog.Show(YjBaseCommand.TaskDialog, userMessage.ToString());
+                }
             }
 
 
