@@ -415,6 +415,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                         //创建公区
 
+                        if (waterHeadterRoomLine == null)
+                        {
+                            userMessage.AddLine("公区热水处理线失败");
+                        }
+
                         //所有基本管线执行错误捕获
                         if (cathMessage.Length == 0 && userMessage.Length == 0)
                         {
