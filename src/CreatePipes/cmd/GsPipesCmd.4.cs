@@ -329,9 +329,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 continue;
                             }
                             Line pipeLine = iiii.GetCurve().GetLine();
-                            // The test uses the pipe's end points taken before the connector loop,
-                            // not conPoint, so it does not depend on which end is open.
-                            if (hasPoint2.IsInLine(pipeLine) || hasPoint.IsInLine(pipeLine) || pipeLine.Distance(hasPoint2) < JtUnitConversion.MmToFoot(202) || pipeLine.Distance(hasPoint) < JtUnitConversion.MmToFoot(202))
+                            // The test uses only the open end, conPoint, so a pipe joined at the
+                            // other end is not picked.
+                            if (conPoint.IsInLine(pipeLine) || pipeLine.Distance(conPoint) < JtUnitConversion.MmToFoot(202))
                             {
                                 connectPipe = iiii;
                                 break;
