@@ -213,11 +213,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         }
                     // This loop repeats until no segment of newCurves lies within 10 mm of a
                     // parallel cold pipe. Each pass shifts one such segment 100 mm to the side.
-                    // Nothing in the loop caps the number of passes.
+                    // A segment that was already shifted once is not shifted again; the loop
+                    // stops instead.
                     if (coldPipeLines != null)
                         if (coldPipeLines.Count > 0)
                         {
                             // (2)、炊事间分户出来的支管与平面上通向水井口立管的给水横管重叠6次。
+                            List<Line> shiftedLines = new List<Line>();
                             while (true)
                             {
                                 Line deleteLine = null;
@@ -240,6 +242,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 }
                                 if (deleteLine != null)
                                 {
+                                    if (shiftedLines.Any(x => ((Curve)x).IsEqual(deleteLine, 0.01)))
+                                        break;
+                                    shiftedLines.Add(deleteLine);
                                     XYZ firstPoint1 = deleteLine.GetEndPoint(0);
                                     XYZ firstPoint2 = deleteLine.GetEndPoint(1);
 
@@ -342,9 +347,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         }
                                     }
 
-                                    // If neither side fits inside the room, newCurves ends up
-                                    // empty. The loop then exits on the next pass, and the code
-                                    // below calls First() on an empty list.
+                                    // If neither side fits inside the room, the segment is left
+                                    // where it is and the loop stops.
+                                    if (region1Curves.Count == 0 && region2Curves.Count == 0)
+                                        break;
                                     newCurves.Clear();
                                     if (region1Curves.Count > 0 && region2Curves.Count > 0)
                                     {
