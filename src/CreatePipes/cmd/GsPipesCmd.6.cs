@@ -292,7 +292,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             }
                         }
                         // nearPipe and nearline stay null when the list holds no other valid pipe,
-                        // and the code below assumes they were found.
+                        // and then this connector is left unjoined.
+                        if (nearline == null || nearPipe == null)
+                        {
+                            continue;
+                        }
                         XYZ newPoint = point.GetProject(nearline);
                         Connector closstConnector = null;
                         double mindis = double.MaxValue;
@@ -325,10 +329,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 coldAllPublicPipes.Add(newPipe.Id);
                             if (!coldAllPublicPipes.Contains(oldPipe.Id))
                                 coldAllPublicPipes.Add(oldPipe.Id);
-                            // Unlike the room-pipe path, newcpipe is used here without a null
-                            // check, so a tee that does not split the pipe would stop on this
-                            // line.
-                            if (!coldAllPublicPipes.Contains(newcpipe.Id))
+                            // As in the room-pipe path, newcpipe is added only when the tee split
+                            // the pipe.
+                            if (newcpipe != null && !coldAllPublicPipes.Contains(newcpipe.Id))
                                 coldAllPublicPipes.Add(newcpipe.Id);
                         }
                         #endregion
