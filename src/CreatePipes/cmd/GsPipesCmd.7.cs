@@ -224,6 +224,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 var linesstart = pathLine.GetEndPoint(0);
                 var lineend = pathLine.GetEndPoint(1);
                 Line newLine = null;
+                List<Curve> connectLines = new List<Curve>();
                 for (int i = 0; i < theCurves.Count; i++)
                 {
                     Line line = theCurves[i] as Line;
@@ -248,9 +249,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         {
                             if (pointC2.IsEqual(en, 0.1))
                             {
-                                // A neighbour that would shrink to zero length is dropped.
-                                // Removing inside the index loop skips the next element.
+                                // A neighbour that would shrink to zero length is dropped, and
+                                // the index steps back so the next element is still visited.
                                 theCurves.Remove(line);
+                                i--;
                             }
                             else
                             {
@@ -263,6 +265,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             if (pointC2.IsEqual(st, 0.1))
                             {
                                 theCurves.Remove(line);
+                                i--;
                             }
                             else
                             {
@@ -274,6 +277,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     {
                         XYZ movestart = pathMove.GetEndPoint(0);
                         XYZ moveend = pathMove.GetEndPoint(1);
+                        newLine = null;
                         if (st.IsEqual(linesstart, 0.1))
                         {
                             newLine = Line.CreateBound(st, movestart);
@@ -290,12 +294,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         {
                             newLine = Line.CreateBound(en, moveend);
                         }
+                        if (newLine != null)
+                        {
+                            connectLines.Add(newLine);
+                        }
                     }
                 }
-                if (newLine != null)
-                {
-                    theCurves.Add(newLine);
-                }
+                theCurves.AddRange(connectLines);
                 // Only the first match is swapped, so one segment is moved even if duplicates
                 // exist.
                 for (int i = 0; i < theCurves.Count; i++)
