@@ -134,8 +134,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             var allPathUpDate = new List<PathsUpDate>();
 
 
-            // One room is taken from the front of searchData for every route in baseRout, so a
-            // pass consumes as many rooms as there are routes.
+            // Every route in baseRout is extended to the same room at the front of searchData, so
+            // a pass consumes one room.
             for (int i = 0; i < baseRout.Count; i++)
             {
                 var baseCurves = WaterLine.GetCurvesByLines(baseRout[i].Path);
@@ -144,7 +144,6 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 // searchData is expected to be ordered with toilets first and then balconies, each
                 // nearest to the entry door first, matching how bulidingRooms is built.
                 var searchPoint = searchData[0].BasePoint;
-                searchData.RemoveAt(0);
                 GetLines(searchPoint, baseCurves, baseMapDataInfo, out List<Line> lines1, out List<Line> lines2);
                 var addPaths = new List<List<Line>>();
                 addPaths.Add(lines1);
@@ -154,7 +153,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
 
             }
-            foreach (var baseMap in allPathUpDate)
+            if (allPathUpDate.Count != 0)
+            {
+                searchData.RemoveAt(0);
+            }
+            foreach (var baseMap in allPathUpDate.OrderByDescending(x => x.Index))
             {
                 // Each update removes the route it was built from and appends its two extended
                 // copies, so the route count doubles on every pass.
