@@ -485,7 +485,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 ElementTransformUtils.RotateElement(Doc, waterTankFamilyInstance.Id,
                                     Line.CreateBound(boxPoint,
                                         new XYZ(boxPoint.X, boxPoint.Y, boxPoint.Z + 1)),
-                                    JtUnitConversion.AngleToRadian(angleIndex));
+                                    JtUnitConversion.AngleToRadian(i == 0 ? 0 : 90));
                                 // Connector positions only update after regeneration; without it
                                 // the distances would be measured on the old orientation.
                                 Doc.Regenerate();
@@ -1155,6 +1155,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     }
 
                                     transaction.Commit();
+                                    boxLine = waterTankInstance.GetBoxLines(Doc); //水箱的包围盒边界
+                                    WaterLine.SetCurvesZ(boxLine, zIndex);
                                 }
                             }
                         }
@@ -1193,6 +1195,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     }
 
                                     transaction.Commit();
+                                    boxLine = waterTankInstance.GetBoxLines(Doc); //水箱的包围盒边界
+                                    WaterLine.SetCurvesZ(boxLine, zIndex);
                                 }
                             }
                         }
