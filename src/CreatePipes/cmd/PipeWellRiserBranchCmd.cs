@@ -330,6 +330,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 			if (nearLine == null)
 			{
 				JtString.AddLine(problem, "该管井对应的管井先和管井门有问题，请检查");
+				return points;
 			}
 			XYZ nearLineStart = nearLine.GetEndPoint(0);
 			XYZ nearLineEnd = nearLine.GetEndPoint(1);
@@ -1096,7 +1097,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 									Autodesk.Revit.DB.Plumbing.Pipe fsPipe = null;
 
 									//立管顶部连接楼层
-									FamilyInstance door1 = JtRoom.GetDoors(room, YjBaseCommand.Doc).First();
+									FamilyInstance door1 = JtRoom.GetDoors(room, YjBaseCommand.Doc).FirstOrDefault();
 									int num2 = 0;
 									string nnn = JtElement.GetParameter(room, "单元信息").AsString();
 									View viewPlan = JtElement.GetViewPlan(room, YjBaseCommand.Doc, null, "给排水建模平面", null);
@@ -1226,7 +1227,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 													// Between 500 and 650 mm, the axis is built 500 mm
 													// off the opposite wall. Anything less is reported
 													// as too tight.
-													if (lastParallelLine.Distance(firstWinDoorLinePoint) > UnitConversion.ToFoot(650))
+													if (pointsList.Count > 0 && lastParallelLine.Distance(firstWinDoorLinePoint) > UnitConversion.ToFoot(650))
 													{
 														XYZ lastPointKeyValue = pointsList.First().Value + UnitConversion.ToFoot(700) * directionPoint;
 														newAxisDirectionLine = Line.CreateBound(pointsList.First().Value, lastPointKeyValue);
@@ -1255,7 +1256,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 											if (lastParallelLine != null)
 											{
 												lastParallelLine.MakeUnbound();
-												if (lastParallelLine.Distance(firstWinDoorLinePoint) > UnitConversion.ToFoot(650))
+												if (pointsList.Count > 0 && lastParallelLine.Distance(firstWinDoorLinePoint) > UnitConversion.ToFoot(650))
 												{
 													XYZ lastPointKeyValue = pointsList.First().Value + UnitConversion.ToFoot(700) * directionPoint;
 													newAxisDirectionLine = Line.CreateBound(pointsList.First().Value, lastPointKeyValue);
@@ -1334,8 +1335,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 															}
 															dfproot = dfproot.OrderBy(x => JtElement.GetParameter(x, "立面").AsDouble()).ToList();
 															MEPSystemType messType = null;
-															// Keys beyond 第4分区 match no system type, which
-															// leaves messType null.
+															// Keys beyond 第4分区 match no system type; such a
+															// zone is reported and gets no riser.
 															if (key.Contains("市政"))
 															{
 																messType = messType1;
@@ -1351,6 +1352,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 															else if (key.Contains("第4分区"))
 															{
 																messType = messType4;
+															}
+															if (messType == null)
+															{
+																problemMessage.Append(">" + room.Id?.ToString() + "没有找到" + key + "对应的给水系统类型，请检查");
+																break;
 															}
 
 
@@ -1793,7 +1799,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 		///<param name="pitRelatedDatas">所有管线信息</param>
 		public static void RevitDateSet(Document Doc, List<PipelineData> pitRelatedDatas)
 		{
-			ProjectInfo info = Doc.GetElement(new ElementId(49504)) as ProjectInfo;
+			ProjectInfo info = Doc.ProjectInformation;
 			StoreDataSetting setting = new StoreDataSetting();
 			setting.SetDocumentation = "pitRelatedDatas";
 			setting.EntityName = "PipelineData";
