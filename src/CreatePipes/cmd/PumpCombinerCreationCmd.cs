@@ -333,6 +333,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         {
                             JtString.AddLine(userMessage, userMessage1);
                         }
+                        if (tempPipe == null)
+                        {
+                            JtString.AddLine(catchMessage, "没有找到横管附近房间的墙体，无法连接，请检查" + xyz1);
+                            JtString.AddLine(userMessage, "没有找到横管附近房间的墙体，无法连接，请检查" + xyz1);
+                        }
+                        else
+                        {
                         XYZ destination1 = JtCurve.GetLine(JtElement.GetCurve(tempPipe)).Direction;
                         FamilyInstance waterPumpInstance = ConnectorCreationAndConnection(xyz1, destination1,
                             waterPumpSymbol, checkValveSymbol, gateValveSymbol, level, ref tempPipe, out StringBuilder catchMessage2, system);
@@ -348,6 +355,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             XYZ p2 = xyz1 + JtUnitConversion.MmToFoot(750) * dir;
                             PrayAnotherAdapter(tempPipe, waterPumpSymbol, checkValveSymbol, gateValveSymbol,
                                 waterPumpInstance, level, true, out StringBuilder catchMessage3, out StringBuilder catchMessage4, system);
+                        }
                         }
                     }
                     else
@@ -389,7 +397,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             // If the pick lies within 260 mm of the main's axis, the inlet snaps
                             // onto the axis at the drop height and a single straight pipe joins
                             // it. Otherwise a 1500 mm dog-leg is built.
-                            if (endPoint.DistanceTo(xyz1) < distance)
+                            if (tempPipe == null)
+                            {
+                                JtString.AddLine(catchMessage, "转折点位于房间内，无法创建立管，请检查" + xyz1);
+                                JtString.AddLine(userMessage, "转折点位于房间内，无法创建立管，请检查" + xyz1);
+                            }
+                            else if (endPoint.DistanceTo(xyz1) < distance)
                             {
                                 xyz1 = endPoint;
                                 endPoint = JtXYZ.UniteZ(endPoint, turnDownPoint.Z);
@@ -602,7 +615,15 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             JtString.AddLine(userMessage, catchMessage2);
                         }
                         tempDestination = tempPipe;
-                        destination = JtCurve.GetLine(JtElement.GetCurve(tempPipe)).Direction;
+                        if (tempPipe != null)
+                        {
+                            destination = JtCurve.GetLine(JtElement.GetCurve(tempPipe)).Direction;
+                        }
+                        else
+                        {
+                            JtString.AddLine(catchMessage, "没有找到横管附近房间的墙体，无法连接，请检查" + xyz1);
+                            JtString.AddLine(userMessage, "没有找到横管附近房间的墙体，无法连接，请检查" + xyz1);
+                        }
 
                     }
                     else
@@ -627,7 +648,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         // A pick within 260 mm of the main's axis snaps onto it, and one straight
                         // pipe from the drop is enough. Farther picks get a 1200 mm dog-leg of
                         // three pipes joined by three elbows.
-                        if (temp.DistanceTo(tempXYZProj) < distance)
+                        if (tempPipe == null)
+                        {
+                            JtString.AddLine(catchMessage, "转折点位于房间内，无法创建立管，请检查" + xyz1);
+                            JtString.AddLine(userMessage, "转折点位于房间内，无法创建立管，请检查" + xyz1);
+                        }
+                        else if (temp.DistanceTo(tempXYZProj) < distance)
                         {
                             temp = tempXYZProj;
                             xyz1 = temp;
@@ -691,8 +717,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     }
                     //就是消火栓这里要连接
                     //创建水泵接合器和止回阀和闸阀、先创建水泵接合器，再创建止回阀，最后创建闸阀
-                    ConnectorCreationAndConnection(xyz1, destination,
-                        waterPumpSymbol, checkValveSymbol, gateValveSymbol, level, ref tempDestination, out StringBuilder catchMessage3, system);
+                    if (tempDestination != null)
+                        ConnectorCreationAndConnection(xyz1, destination,
+                            waterPumpSymbol, checkValveSymbol, gateValveSymbol, level, ref tempDestination, out StringBuilder catchMessage3, system);
                 }
                 else
                 {
@@ -707,11 +734,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 //消火栓类型不为空
                 //横管个数是2，第一个横管是消火栓的，第二个横管是给消火栓
                 Pipe connectorPipe = null;
-                // The second inlet copies its type, system and level from the primary main, not
-                // from referGxhs.
-                Level pipeLevel = Doc.GetElement(JtElement.GetParameter(referXhs, "参照标高").AsElementId()) as Level;
-                ElementId pipeTypeId = WaterPipe.GetMEPCurveType(referXhs, Doc).Id;
-                ElementId systemTypeId = WaterPipe.GetMepSystemType(referXhs, Doc).Id;
+                // The second inlet takes its type, system and level from the second main,
+                // referGxhs.
+                Level pipeLevel = Doc.GetElement(JtElement.GetParameter(referGxhs, "参照标高").AsElementId()) as Level;
+                ElementId pipeTypeId = WaterPipe.GetMEPCurveType(referGxhs, Doc).Id;
+                ElementId systemTypeId = WaterPipe.GetMepSystemType(referGxhs, Doc).Id;
                 List<Connector> connectors = referGxhs.ConnectorManager.Connectors.Cast<Connector>().ToList();
                 Pipe tempPipe1 = null;
                 if (connectors.First().IsConnected && connectors.Last().IsConnected)
@@ -849,7 +876,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             {
                                 // On the opposite side the pipe is moved away, and its free end
                                 // becomes the start point for the path search.
-                                double distanceA = (JtUnitConversion.MmToFoot(200)) - direction.DistanceTo(pipePoint);
+                                double distanceA = (JtUnitConversion.MmToFoot(200)) - localPoint.DistanceTo(pipePoint);
                                 ElementTransformUtils.MoveElement(Doc, connectorPipe.Id, distanceA * currentNormal.Negate());
                                 Doc.Regenerate();
                                 Connector connectorA1 = null;
@@ -1353,6 +1380,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 }
                 // The inlet leg rises or drops from the branch end to the pick height, then runs
                 // horizontally to the pick. The returned pipe ends at xyz1.
+                if (endPoint != null)
+                {
                 XYZ riserEnd = endPoint;
                 riserEnd = JtXYZ.UniteZ(riserEnd, xyz1.Z);
                 Pipe tempPipe1 = Pipe.Create(Doc, systemTypeId, pipeTypeId, level.Id, endPoint, riserEnd);
@@ -1376,6 +1405,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 if (catchMessage222.Length > 0)
                 {
                     JtString.AddLine(userMessage, catchMessage222);
+                }
                 }
             }
             return connectorPipe;
@@ -1503,7 +1533,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             double angle1 = JtXYZ.GetAngle(dir, closeHandle1, true);
             //开始旋转
             ElementTransformUtils.RotateElement(Doc, checkValve.Id,
-                   Line.CreateBound(xyz2, new XYZ(xyz2.X, xyz2.Y, xyz2.Z + 1)), JtUnitConversion.AngleToRadian(angle));
+                   Line.CreateBound(xyz2, new XYZ(xyz2.X, xyz2.Y, xyz2.Z + 1)), JtUnitConversion.AngleToRadian(angle1));
             // Inserting a valve splits the pipe. pipes tracks every piece so later positions can
             // find which piece contains them.
             MEPCurve tempPipe = PipeUtils.InsertHPipeValve(connectorPipe, Doc, checkValve, true);
