@@ -87,10 +87,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 #region 找到支线
                 Pipe chargeSidePipe = tubeWellPointAndPipe.First().Value;
                 // When no plan view with this name is found, no branch pipes are collected and
-                // myLevel stays null.
+                // myLevel stays the riser's reference level.
                 View view = chargeSidePipe.GetViewPlan(Doc, null, "给排水建模平面");
                 List<Element> boundaryOfThePipeInTheRoom = null;
-                Level myLevel = null; // 水表所在的楼层对象
+                Level myLevel = chargeSidePipe.ReferenceLevel; // 水表所在的楼层对象
                 if (view != null)
                 {
                     boundaryOfThePipeInTheRoom = PipeInsideTheRoomBoundary(tubeWell, Doc, view); // 房间边界内的所有管段
@@ -511,7 +511,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     WaterPipe.MovePipeCon(branchPipe, nearPoint, orientation);
                                     Pipe s = Pipe.Create(Doc, pipeSysTypeId, pipeTypeId,
                                         new ElementId(lowLevelId),
-                                        verticalEnd, nearPoint);
+                                        verticalEnd, orientation);
                                     s.UpdateMepCurveDiameter(UnitConversion.ToFoot(25));
                                     WaterPipe.CreateElbowInstance(Doc, verticalPipe, s, out StringBuilder errorMessage2, out StringBuilder userMessage2);
                                     WaterPipe.CreateElbowInstance(Doc, branchPipe, s, out StringBuilder errorMessage3, out StringBuilder userMessage3);
@@ -673,8 +673,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 else
                                 {
                                     // At 40 mm or less, no new piece is drawn. The branch end is
-                                    // stretched to the projected point and only the riser run and
-                                    // the rising leg are joined.
+                                    // stretched to the projected point and only the rising leg and
+                                    // the branch are joined.
                                     var branchCurve = branchPipe.GetCurve();
                                     var branchStart = branchCurve.GetEndPoint(0);
                                     var branchEnd = branchCurve.GetEndPoint(1);
@@ -687,7 +687,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         WaterPipe.MovePipeCon(branchPipe, branchEnd, getTheLine4_2);
                                     }
 
-                                    WaterPipe.CreateElbowInstance(Doc, doorlinePipe1, verticalPipe, out StringBuilder errorMessage3, out StringBuilder userMessage3);
+                                    WaterPipe.CreateElbowInstance(Doc, verticalPipe, branchPipe, out StringBuilder errorMessage3, out StringBuilder userMessage3);
                                     if (errorMessage3.Length > 0)
                                     {
                                         errorMessage.AddLine(errorMessage3);
