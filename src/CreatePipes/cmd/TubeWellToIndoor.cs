@@ -49,11 +49,18 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     }
                     else
                     {
-                        var lev = Doc.ActiveView.GenLevel;
-                        var viewPlan =lev.GetViewPlan(Doc, null, "给排水建模平面");
-                        // Switches to the plumbing modelling plan of the same level so the new
-                        // pipes can be seen.
-                        UIDoc.ActiveView = viewPlan;
+                        try
+                        {
+                            var lev = Doc.ActiveView.GenLevel;
+                            var viewPlan =lev.GetViewPlan(Doc, null, "给排水建模平面");
+                            // Switches to the plumbing modelling plan of the same level so the new
+                            // pipes can be seen.
+                            UIDoc.ActiveView = viewPlan;
+                        }
+                        catch (Exception ex)
+                        {
+                            msb.AddLine(ex.ExceptionMessage());
+                        }
                     }
                 }
                 catch (Exception e)
