@@ -143,7 +143,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 }
                 else
                 {
-                    ProjectInfo pri = document.GetElement(new ElementId(49504)) as ProjectInfo;
+                    ProjectInfo pri = document.ProjectInformation;
 
                     if (allLevelHelps == null)
                     {
@@ -490,7 +490,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
         public static void SetWarmPartitionData(Document document, List<HeatingAutoDesignEntity> heatingZones)
         {
             // Zones are stored on the same project element that GetWarmPartitionData reads from.
-            ProjectInfo pri = document.GetElement(new ElementId(49504)) as ProjectInfo;
+            ProjectInfo pri = document.ProjectInformation;
 
 
 
@@ -586,9 +586,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     levelidsData.DateToStore += levelId + ",";
                     var level = document.GetElement(new ElementId(levelId)) as Level;
 
-                    // Every level id in the zone needs a LevelHelp with that id. The record is
+                    // A level id with no matching LevelHelp gets an empty marker. The record is
                     // written as "name,state,marker,id|", and every level starts as 未布置.
-                    var marker = levelHelps.Find(x => x.ElementId.IntegerValue == levelId).MarkerBed;
+                    var marker = levelHelps.Find(x => x.ElementId != null && x.ElementId.IntegerValue == levelId)?.MarkerBed;
                     levelEntitysData.DateToStore += level.Name + ",未布置," + marker + "," + levelId + "|";
                 }
                 if (!string.IsNullOrEmpty(levelidsData.DateToStore) && levelidsData.DateToStore.Contains(","))
