@@ -385,8 +385,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             //先找每个洁具的傍墙族在哪
             foreach (var item in familyInstancesNotInOneSideList)
             {
-                // Each fixture is mapped to its back wall. A null result is stored as is, and the
-                // grouping loops below read it without a check.
+                // Each fixture is mapped to its back wall. A fixture with no back wall is left out
+                // of the map, so it joins no group and is returned as unused.
                 Wall rely = WallToRelyOn(room, item, out StringBuilder wallErrorMessage);
                 
                
@@ -395,7 +395,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 {
                     JtString.AddLine(catchMessage, wallErrorMessage.ToString());
                 }
-                familyInstanceAndParentWall.Add(item, rely);
+                if (rely != null)
+                {
+                    familyInstanceAndParentWall.Add(item, rely);
+                }
             }
 
             List<FamilyInstance> walljijuFig = new List<FamilyInstance>();
