@@ -208,7 +208,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.form
                 {
                     // The zone count is rounded up so that no zone exceeds 35 m. For example, 80 m
                     // gives 80 / 35 ≈ 2.29, which becomes 3 zones of about 26.67 m each.
-                    int ceilNum = Convert.ToInt32(updownPar / 35);
+                    int ceilNum = (int)Math.Floor(updownPar / 35);
                     if (updownPar % 35 != 0)
                     {
                         ceilNum += 1;
@@ -417,6 +417,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.form
                 // Picker elevations are in metres, while Level.Elevation is in feet. The bounds
                 // are therefore divided by 0.3048 before comparing.
                 List<Level> lvs = levels.Where(l => (l as Level).Elevation <= (bigVal / 0.3048) && (l as Level).Elevation >= smallVal / 0.3048).OrderBy(l => (l as Level).Elevation).Select(l => l as Level).ToList();
+                if (lvs.Any(l => this.levelHelps.Any(h => h.LevelIds != null && h.LevelIds.Contains(l.Id.IntegerValue))))
+                {
+                    MessageBox.Show("请选中分段的层", "提示");
+                    return;
+                }
                 Level lw1 = lvs.FirstOrDefault();
                 df.SLevelId = lw1.Id.IntegerValue;
                 df.SLevelName = lw1.Name;
@@ -659,7 +664,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.form
                         //获取到后一个楼层
 
                         Level belowLev = this.doc.GetElement(new ElementId(item.ELevelId)) as Level;
-                        item.RegionHight = JtLevel.GetTopLevel(belowLev, doc).Elevation;
+                        item.RegionHight = JtLevel.GetTopLevel(belowLev, doc).Elevation * 0.3048;
                     }
                 }
 
