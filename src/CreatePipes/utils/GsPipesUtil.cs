@@ -300,8 +300,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
                                             // A door qualifies when exactly one of its two sides
                                             // is the target room or the bathroom, so a door
                                             // between these two rooms is skipped.
-                                            if (doorEleIds.IsContains(ints.FromRoom.Id) && !doorEleIds.IsContains(ints.ToRoom.Id) ||
-                                                doorEleIds.IsContains(ints.ToRoom.Id) && !doorEleIds.IsContains(ints.FromRoom.Id))
+                                            if (ints.FromRoom != null && doorEleIds.IsContains(ints.FromRoom.Id) && (ints.ToRoom == null || !doorEleIds.IsContains(ints.ToRoom.Id)) ||
+                                                ints.ToRoom != null && doorEleIds.IsContains(ints.ToRoom.Id) && (ints.FromRoom == null || !doorEleIds.IsContains(ints.FromRoom.Id)))
                                             {
                                                 doorLine = (element as FamilyInstance).GetDoorLine();
                                                 break;
@@ -751,21 +751,25 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
                         }
 
                         //热水角阀作为障碍
-                        List<Connector> hotValveConnectors = hotValve.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
-                        Connector hotValveInConnector = null;
-                        foreach (Connector connector in hotValveConnectors)
+                        List<Curve> hotValveBounds = new List<Curve>();
+                        if (hotValve != null)
                         {
-                            if (connector.Direction == FlowDirectionType.In)
+                            List<Connector> hotValveConnectors = hotValve.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
+                            Connector hotValveInConnector = null;
+                            foreach (Connector connector in hotValveConnectors)
                             {
-                                hotValveInConnector = connector;
-                                break;
+                                if (connector.Direction == FlowDirectionType.In)
+                                {
+                                    hotValveInConnector = connector;
+                                    break;
+                                }
                             }
+                            XYZ hotValveDir = hotValveInConnector.CoordinateSystem.BasisZ.GetNormal().Negate().GetNormal();
+                            XYZ hotValveStart = hotValveInConnector.Origin.UniteZ(levelElevation);
+                            XYZ hotValveEnd = hotValveStart + 300.MmToFoot() * hotValveDir.UniteZ(levelElevation);
+                            Line hotValveLine = Line.CreateBound(hotValveStart, hotValveEnd);
+                            hotValveBounds = SafePath.SetObstacleBounds(new List<Line>() { hotValveLine }, 150);
                         }
-                        XYZ hotValveDir = hotValveInConnector.CoordinateSystem.BasisZ.GetNormal().Negate().GetNormal();
-                        XYZ hotValveStart = hotValveInConnector.Origin.UniteZ(levelElevation);
-                        XYZ hotValveEnd = hotValveStart + 300.MmToFoot() * hotValveDir.UniteZ(levelElevation);
-                        Line hotValveLine = Line.CreateBound(hotValveStart, hotValveEnd);
-                        List<Curve> hotValveBounds = SafePath.SetObstacleBounds(new List<Line>() { hotValveLine }, 150);
                         List<Curve> parentPipeBounds = SafePath.SetObstacleBounds(WaterLine.GetLinesByCurves(parentPipeCurves), 240);
                         // obstaclesCurves takes the room bounds before the valve and main bounds
                         // are added, so the caller gets only the kitchen bounds and the pipes
@@ -851,9 +855,16 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
                                 createdLines.Add(pathPipeCurve.GetLine());
                                 if (hasPrevious)
                                 {
-                                    // Elbow errors here overwrite the out messages instead of
-                                    // stopping, and the transaction still commits.
-                                    WaterPipe.CreateElbowInstance(Doc, pathPipe, previousPipe, out cathMessage, out userMessage);
+                                    // Elbow errors here stop the creation, and the transaction is
+                                    // not committed.
+                                    StringBuilder pathElbowCath, pathElbowUser;
+                                    WaterPipe.CreateElbowInstance(Doc, pathPipe, previousPipe, out pathElbowCath, out pathElbowUser);
+                                    if (pathElbowCath.Length > 0)
+                                    {
+                                        userMessage.AddLine(pathElbowUser);
+                                        cathMessage.AddLine(pathElbowCath);
+                                        return resultPipe;
+                                    }
                                 }
                                 else
                                 {
@@ -1096,12 +1107,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
                                 {
                                     Connector connector = familyInstance.GetInstanceConnector(1);
                                     XYZ point = connector.Origin;
-                                    insPoint = point;
                                     double newDis = point.UniteZ().DistanceTo(roomDoorPoint.UniteZ());
                                     if (newDis > dis)
                                     {
                                         dis = newDis;
                                         instance = familyInstance;
+                                        insPoint = point;
                                         XYZ projectPoint = point.GetProject(Doc.GetElement(lineAndMembersClass.Walls.FirstOrDefault()).GetCurve().GetLine());
                                         insDir = Line.CreateBound(projectPoint.UniteZ(point.Z), point).Direction;
                                     }
@@ -1673,7 +1684,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
                 XYZ projectPoint = proFirstLineStPoint.GetProject(tg).UniteZ(proFirstLineStPoint.Z);
                 newCurves.Remove(proFirstLine);
                 Line nFirstLine = Line.CreateBound(projectPoint, proFirstLine.GetEndPoint(1));
-                newCurves.Add(nFirstLine);
+                newCurves.Insert(0, nFirstLine);
                 XYZ trueEnPoint = tg.GetEndPoint(1);
                 // When isExit is 1 the pipes already laid are not edited; any other value lets the
                 // branch start move the end of an existing pipe.
@@ -1965,7 +1976,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.utils
                                 firstPoint += pLine.Direction * pLine.Length;
                             }
                             pipe.Start = firstPoint;
-                            pipe.Line = Line.CreateBound(stPoint, pipe.End);
+                            pipe.Line = Line.CreateBound(firstPoint, pipe.End);
                         }
                         else
                         {
