@@ -82,6 +82,22 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 ViewPlan basicViewPlan= level.GetViewPlan(document, null, "建筑建模平面");
                 foreach (var t in totalFireHydrantClasses)
                 {
+                    Room copyRoom = null;
+
+                    // The target room is the first of the source hydrant's vertically stacked
+                    // rooms whose level matches the target level. If none matches, this hydrant
+                    // is skipped and the loop moves on to the next one.
+                    foreach (Room room in t.VerticalRooms)
+                    {
+                        if (room.Level.Id == level.Id)
+                        {
+                            copyRoom = room;
+                            break;
+                        }
+                    }
+
+                    if (copyRoom == null) continue;
+
                     // Each hydrant is copied on its own so that the new id can be matched to its
                     // source entry through dd.First().
                     List<ElementId> li = new List<ElementId> { t.familyInstance.Id };
@@ -97,19 +113,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             .ToList();
                         familyInstance = document.GetElement(dd.First()) as FamilyInstance;
                         transaction.Commit();
-                    }
-                    Room copyRoom = null;
-
-                    // The target room is the first of the source hydrant's vertically stacked
-                    // rooms whose level matches the target level. If none matches, copyRoom stays
-                    // null and GetCurve throws, which ends the whole loop through the catch below.
-                    foreach (Room room in t.VerticalRooms)
-                    {
-                        if (room.Level.Id == level.Id)
-                        {
-                            copyRoom = room;
-                            break;
-                        }
                     }
 
                     // The same list object as t.InstanceLines is used, so SetCurvesZ also moves
@@ -140,9 +143,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         List<Wall> sh = new List<Wall>();
                         foreach (var wall in walls)
                         {
-                            // Only walls whose WALL_KEY_REF_PARAM value is 1 are collected into
-                            // sh, which is then handed to DarkInstance.
-                            if (wall.get_Parameter(BuiltInParameter.WALL_KEY_REF_PARAM).AsInteger() == 1)
+                            // Only walls whose FUNCTION_PARAM value is 1 (exterior) are collected
+                            // into sh, which is then handed to DarkInstance.
+                            if (wall.get_Parameter(BuiltInParameter.FUNCTION_PARAM).AsInteger() == 1)
                             {
                                 sh.Add(wall);
                             }
@@ -188,6 +191,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             // Only the host ids of the elevator family instances are collected, so
                             // the placement helpers can check against the walls or hosts that
                             // carry elevators.
+                            if (instance.Host == null) continue;
                             hostIds.Add(instance.Host.Id);
                         }
 
