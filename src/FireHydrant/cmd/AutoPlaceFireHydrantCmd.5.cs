@@ -611,7 +611,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 familyInstance = null;
                 cathMessage.AddLine(ex.ExceptionMessage());
             }
-            return fireObj;
+            return fireObj != null && fireObj.familyInstance != null ? fireObj : null;
         }
     }
 }
