@@ -116,7 +116,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 // treated like the in-range case, so the same 700 mm clearance is required.
                 if (PointOfProject2.DistanceTo(pointOfProject) < 60.MmToFoot())
                 {
-                    if (Line.CreateBound(xYZ, pointOfProject).Length > 700.MmToFoot())
+                    if (xYZ.DistanceTo(pointOfProject) > 700.MmToFoot())
                     {
                         IsPipe = true;
                     }
