@@ -318,9 +318,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
                     }
 
 
-                    XYZ lineLon = line.GetEndPoint(1);
+                    XYZ lineLon = line.GetEndPoint(0);
 
-                    Line radius2 = Line.CreateBound(line.GetEndPoint(1),lineLon);
+                    Line radius2 = Line.CreateBound(radius.GetEndPoint(0),lineLon);
 
                     XYZ xYZ2 = radius2.GetEvaluate();
                     XYZ xYZ1 = Line.CreateBound(point2,xYZ2).Direction.GetNormal();
