@@ -105,17 +105,25 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     // The path curves are cast to Line, so a curved stair path would throw here.
                     // The first path line sets both the reference direction and the height.
                     var curveLines = GetStairsCurve(stair).Cast<Autodesk.Revit.DB.Line>().ToList();//楼梯梯段的路径线
+                    if (curveLines.Count == 0)
+                    {
+                        continue;
+                    }
                     var points = new List<Autodesk.Revit.DB.Line>();
                     var spoints = new List<Autodesk.Revit.DB.Line>();
                     var curves = room.GetCurve().FirstOrDefault();//房间的所有墙的边缘Line
                     JtCurve.Merge(ref curves, 0.001);
                     curves.SetCurvesZ(curveLines.FirstOrDefault().GetEndPoint(0).Z);
                     List<Autodesk.Revit.DB.Line> opaPoints = new List<Autodesk.Revit.DB.Line>();
-                    // Boundary edges are split by whether they pass IsVertical against the stair
+                    // Straight boundary edges are split by whether they pass IsVertical against the stair
                     // path. Only the edges that do not pass are projected afterwards.
                     foreach (var curve in curves)
                     {
                         var line = curve as Autodesk.Revit.DB.Line;
+                        if (line == null)
+                        {
+                            continue;
+                        }
                         if (!line.IsVertical(curveLines.FirstOrDefault()))
                         {
                             spoints.Add(line);
@@ -162,9 +170,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         public static List<Curve> GetStairsCurve(Autodesk.Revit.DB.Architecture.Stairs stair1)
         {
             var post = new List<Curve>();
-            // A failure on any run is swallowed. The caller then gets whatever paths were
-            // collected before it, possibly an empty list, which the caller indexes without
-            // checking.
+            // A failure on any run is recorded in cathMessage. The caller then gets whatever paths were
+            // collected before it, possibly an empty list, which the caller skips.
             try
             {
                 var stairsRuns = stair1.GetStairsRuns().ToList();
@@ -180,8 +187,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     post.AddRange(curveLines);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                cathMessage.AppendLine(ex.Message);
             }
             return post;
         }
