@@ -147,6 +147,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     List<ElementId> doorElementIds = new List<ElementId>();
                     foreach (var item in doors)
                     {
+                        if (item.Host == null) continue;
                         doorElementIds.Add(item.Host.Id);
                     }
                     FamilySymbol getSymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_FireAlarmDevices, "消火栓箱");
@@ -328,6 +329,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             {
                                 Level level = allLsLevels[i];
                                 ViewPlan viewPlan2 = level.GetViewPlan(Doc, null, "给排水建模平面", null);
+                                List<Room> levelRooms = JtFilter.GetElementsByClassAndCategory<SpatialElement>(Doc, BuiltInCategory.OST_Rooms, viewPlan2.Id).Cast<Room>().ToList();
                                 List<PartitionFireEntity> copyPartitionFireEntities1 = new List<PartitionFireEntity>();
                                 foreach (PartitionFireEntity partitionFireEntity in allPartitionFireEntities)
                                 {
@@ -337,7 +339,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                     foreach (BaseMenFireEntity baseMenFireEntity in partitionFireEntity.BaseMenFireEntities)
                                     {
                                         Room room = null;
-                                        foreach (var r in liftWalls)
+                                        foreach (var r in levelRooms)
                                         {
                                             if (r.IsPointInRoom(baseMenFireEntity.InstancePoint.UniteZ(r.GetPoint().Z)))
                                             {
@@ -396,7 +398,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         allFireHydrantCurve_1 = FireHydrantLayout.GetFireCoverage(fireHydrantInfo_1, out usreMessage);
                                         baseMenFireEntity.InstanceBounds = allFireHydrantCurve_1;
                                     }
-                                    JudgeCover(item, publicRooms1, runLines, maxLevel, liftWalls, ref allPartitionFireEntities);
+                                    JudgeCover(item, publicRooms1, runLines, level, liftWalls, ref allPartitionFireEntities);
                                 }
                             }
                         }
@@ -599,7 +601,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             List<Wall> outWalls = new List<Wall>();
             foreach (Wall wall in allWalls)
             {
-                if (wall.get_Parameter(BuiltInParameter.WALL_KEY_REF_PARAM).AsInteger() == 1)
+                if (wall.get_Parameter(BuiltInParameter.FUNCTION_PARAM).AsInteger() == 1)
                 {
                     outWalls.Add(wall);
                 }
@@ -663,7 +665,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             fireHydrantClasse.InstanceRoom = getRoom;
                             fireHydrantClasse.symbolType = symbolType;
                             fireHydrantClasse.IsFireFront = false;
-                            fireHydrantClasse.InstanceLines = insanceLines;
+                            fireHydrantClasse.InstanceLines = insanceLines ?? (symbolType ? FireHydrantUtil.GetFamilySymbolSideLineByLineStyleName(Doc, fireHydrantClasse.familyInstance, new List<string> { "大风_单双栓专用线" }, "辅助线") : fireHydrantClasse.familyInstance.GetBoxLines(Doc));
                             fireHydrantClasse.FamilySymbol = getSymbol;
                             fireHydrantClasse.SingleOrDoube = 2;
                             fireHydrantClasse.IsWellPlacePipe = IsFirstRoom;
@@ -717,7 +719,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         fireHydrantClasse.InstanceRoom = getRoom;
                         fireHydrantClasse.symbolType = symbolType;
                         fireHydrantClasse.IsFireFront = IsFireFront;
-                        fireHydrantClasse.InstanceLines = insanceLines;
+                        fireHydrantClasse.InstanceLines = insanceLines ?? (symbolType ? FireHydrantUtil.GetFamilySymbolSideLineByLineStyleName(Doc, fireHydrantClasse.familyInstance, new List<string> { "大风_单双栓专用线" }, "辅助线") : fireHydrantClasse.familyInstance.GetBoxLines(Doc));
                         fireHydrantClasse.FamilySymbol = getSymbol;
                         fireHydrantClasse.SingleOrDoube = 2;
                         fireHydrantClasse.IsWellPlacePipe = IsFirstRoom;
@@ -845,6 +847,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             List<ElementId> doorElementIds = new List<ElementId>();
             foreach (var item in doorsOr)
             {
+                if (item.Host == null) continue;
                 doorElementIds.Add(item.Host.Id);
             }
             roomCurveAndWallEntities = FireHydrantUtil.FillRoomCurveAndWallEntity(Doc, room, doorWindows, doorElementIds, Z);
@@ -903,8 +906,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             instanceLines.Add(Line.CreateBound(point6, point7));
                             instanceLines.Add(Line.CreateBound(crezyPointOne, point6));
                             instanceLines.Add(Line.CreateBound(crezyPointTwo, point7));
-                            // doorLines.First() throws when the room has no doors.
-                            instanceLines.SetCurvesZ(doorLines.First().GetEndPoint(0).Z);
+                            // Without doors, the level elevation is used.
+                            instanceLines.SetCurvesZ(doorLines.Count > 0 ? doorLines.First().GetEndPoint(0).Z : Z);
                             bool IsIntersect = instanceLines.IsIntersetLines(doorLines);
                             if (!IsIntersect)
                             {
@@ -1008,6 +1011,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         }
                     }
                     List<BaseMenFireEntity> baseMenFireEntities1 = keyValuePair.Value;
+                    if (baseMenFireEntities1.Count == 0)
+                        continue;
                     BaseMenFireEntity copyBaseMenFireEntity = baseMenFireEntities1.First();
                     // When a unit has exactly two cabinets, only one is kept. The order of
                     // preference is a cabinet with IsCancle set, then one in a front room or lift
@@ -1081,6 +1086,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         }
                     }
                     XYZ baseInstancePoint = copyBaseMenFireEntity.InstancePoint;
+                    useInstancePoint = null;
                     // Route lines are tried from the one whose end point is nearest the kept
                     // cabinet. Within a unit, a front room is preferred over the room under the
                     // route start.
@@ -1441,7 +1447,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         List<Line> runLines = BreadthPath.GetNearPathByPath(paths.GetCurvesByLines(), nearPoint, enPoint, out double disOut);
                         double dis = point.DistanceTo(nearPoint);
                         GetNextPoint(runLines, dis, out XYZ getNextPoint, out Line getNextPointInLine);
-                        if (!(nearPoint is null))
+                        if (!(getNextPoint is null))
                         {
                             Room getNextPointRoom = GetRoomByPoint(publicRooms, getNextPoint);
                             Dictionary<XYZ, XYZ> getNextPointRoomPoints = GetRealPoints(getRoomPlacePoints, getNextPointRoom, getNextPoint);
@@ -1451,6 +1457,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             {
                                 BaseMenFireEntity getNextBaseMenEntity = GetRealPoint(getNextPointRoomPoints, getNextPoint,
                                     getNextPointRoom, level, partitionFireEntity1.FilledCurves, getNextPointInLine);
+                                if (getNextBaseMenEntity is null || getNextBaseMenEntity.FamilyInstance is null)
+                                    break;
                                 // Coverage is merged with the accepted cabinet before the next
                                 // step. previouseBounds keeps only the new regions that touch this
                                 // cabinet's coverage.
@@ -1511,13 +1519,18 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         {
                             Room getNextPointRoom = GetRoomByPoint(publicRooms, getNextPoint);
                             Dictionary<XYZ, XYZ> getNextPointRoomPoints = GetRealPoints(getRoomPlacePoints, getNextPointRoom, getNextPoint);
-                            // This inner loop ends only when a candidate overlaps the existing
-                            // coverage. GetRealPoint returns an empty entity once every point in
-                            // the room has been used.
+                            // This inner loop ends when a candidate overlaps the existing
+                            // coverage, or when GetRealPoint returns an empty entity because every
+                            // point in the room has been used.
                             while (true)
                             {
                                 BaseMenFireEntity getNextBaseMenEntity = GetRealPoint(getNextPointRoomPoints, getNextPoint,
                                     getNextPointRoom, level, partitionFireEntity1.FilledCurves, getNextPointInLine);
+                                if (getNextBaseMenEntity is null || getNextBaseMenEntity.FamilyInstance is null)
+                                {
+                                    getNextPoint = null;
+                                    break;
+                                }
                                 if (FireHydrantLayout.IsDoubleBoltCover(allInstanceCurves, getNextBaseMenEntity.InstanceBounds))
                                 {
                                     FillList2(ref allInstanceCurves, previouseBounds, getNextBaseMenEntity.InstanceBounds);
@@ -1547,7 +1560,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                     transaction.Commit();
                                 }
                             }
-                            continue;
+                            if (!(getNextPoint is null))
+                                continue;
                         }
                         FillEntity(ref copyBaseMenFireEntitys, enPoint, publicRooms, level, partitionFireEntity1.FilledCurves, getRoomPlacePoints);
                     }
@@ -1779,7 +1793,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 Line getWallLine = Line.CreateBound(projectPoint, doorLocation);
                 // The door point is pushed 20 mm beyond the outer boundary so that it falls inside
                 // the public room on the other side.
-                doorLocation = doorLocation.GetExtendPoint(getWallLine.Direction, 
+                doorLocation = doorLocation.GetExtendPoint(getWallLine.Direction.Negate(), 
                     getWallLine.Length + JtUnitConversion.MmToFoot(20));
                 Room getDoorLocationRoom = GetRoomByPoint(publicRooms, doorLocation);
                 List<Line> userunLines = NearPath.GetNearPathOfLines(Doc, getDoorLocationRoom, getStPointRoom, doorLocation, stPoint, nearPathSearchRooms);
@@ -2153,7 +2167,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             }
             // Candidate points are cached per room. New rooms are sampled with a 750 mm step, and
             // cached ones are re-sorted by distance to the new point.
-            if (getReturnPoints.Count == 0)
+            if (!getRoomPlacePoints.ContainsKey(is01))
             {
                 getReturnPoints = GetFirePlacePoints(Doc, nextPointRoom, getNextPoint, JtUnitConversion.MmToFoot(750),
                     out List<RoomCurveAndWallEntity> nouse);
