@@ -74,6 +74,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             // 30 mm.
             for (int i = 0; i < pipes.Count; i++)
             {
+                if (curves.Count == 0)
+                {
+                    break;
+                }
                 var pipe = pipes[i];
                 var p2 = pipe.GetCurve().GetEvaluate();
                 p2 = p2.UniteZ(curves.First().GetEvaluate().Z);
