@@ -110,7 +110,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         if (i == boundaryLines1.Count - 1 && p1.IsInPolygon(strokeCurves, false) && p2.IsInPolygon(strokeCurves, false))
                         {
                             boundaryLines1.RemoveAt(i);
-                            i = boundaryLines1.Count - 2;
+                            i = Math.Max(boundaryLines1.Count - 2, -1);
                         }
                     }
                     foreach (var item in boundaryLines1)
@@ -452,9 +452,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         public static void RevitDateGet(Document Doc, List<FireControlPipingInformation> levelMsgsRe)
         {
             ProjectInfo project;
-            // Project data is read from the element with the fixed id 49504; a null cast there
-            // throws.
-            project = Doc.GetElement(new ElementId(49504)) as ProjectInfo;
+            // Project data is read from the document's project information element.
+            project = Doc.ProjectInformation;
             var v = "FireControlPipingInformation";
             // Each stored entity becomes one record. Fields with unrecognised names are ignored,
             // and fields that are missing stay at their default value.
