@@ -48,10 +48,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 }
 
                 Connector conZMin = GetZMinCon(pipe);
+                if (pipeVer != null)
                 using ( Transaction transaction = new Transaction(Doc, "Transaction"))
                 {
                     XYZ startPoint = conZMin.Origin;
-                    // Moves the lowest connector to the height of the last projected point;
+                    // Moves the lowest connector to the height of the matched pipe's projected point;
                     // zIntersectionPoint is only assigned inside the loop over toHavePipes.
                     XYZ EndPoint = new XYZ(startPoint.X, startPoint.Y, zIntersectionPoint.Z);
 
