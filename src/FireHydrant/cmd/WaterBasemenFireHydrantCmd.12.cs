@@ -85,7 +85,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 // Segments shorter than 240 mm are reshaped so the bend sits 250 mm away. For
                 // example, a 100 mm first leg becomes a 250 mm leg measured along line2Obs from
                 // its start.
-                if (line1Obs.Length < JtUnitConversion.MmToFoot(240))
+                if (line2Obs != null && line1Obs.Length < JtUnitConversion.MmToFoot(240))
                 {
                     XYZ newPoint = JtXYZ.GetExtendPoint(line2Obs.GetEndPoint(0), line2Obs.Direction, JtUnitConversion.MmToFoot(250));
                     line1Obs = Line.CreateBound(startPoint, newPoint);
@@ -233,11 +233,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                 XYZ exitDir = lastLine2.Direction;
                                 XYZ extendPoint1 = JtXYZ.GetExtendPoint(lastLine1.GetEndPoint(1), exitDir, safeWidth);
                                 XYZ extendPoint2 = JtXYZ.GetExtendPoint(lastLine2.GetEndPoint(0), exitDir, safeWidth);
-                                getLines[exitIndex] = Line.CreateBound(extendPoint1, point2);
-                                getLines[exitIndex + 1] = Line.CreateBound(extendPoint2, lastLine2.GetEndPoint(1));
-                                getLines[exitIndex - 1] = Line.CreateBound(lastLine1.GetEndPoint(0), extendPoint1);
-                                exitLines = getLines;
-                                line1Copy = getLines;
+                                getLines1[exitIndex] = Line.CreateBound(extendPoint1, extendPoint2);
+                                getLines1[exitIndex + 1] = Line.CreateBound(extendPoint2, lastLine2.GetEndPoint(1));
+                                getLines1[exitIndex - 1] = Line.CreateBound(lastLine1.GetEndPoint(0), extendPoint1);
+                                exitLines = getLines1;
+                                line1Copy = getLines1;
                             }
                         }
                         else
@@ -302,6 +302,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 transGroup.RollBack();
             }
 
+            isExit = FireHydrantUtil.IsExit(exitLines, wallAndBoxLines);
             int fightCount = -1;
             if (pipeBoxLines != null)
             {
