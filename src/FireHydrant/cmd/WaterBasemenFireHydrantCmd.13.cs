@@ -350,7 +350,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 							// route stays connected.
 							tar0[0] = Line.CreateBound(tar0[0].GetEndPoint(0), tar0[1].GetEndPoint(0));
 
-							if (2 != tar0.Count - 1)
+							if (tar0.Count > 2)
 							{
 								tar0[2] = Line.CreateBound(tar0[1].GetEndPoint(1), tar0[2].GetEndPoint(1));
 
@@ -547,7 +547,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
 			// With a single unit, the entry point order is decided by the first sub-route found
 			// for it.
-			if (newUnitRoutClasses.Count == 1)
+			if (newUnitRoutClasses.Count == 1 && RealEnterPointsOfUnitRouts2.Count != 0)
 			{
 				RealEnterPoints = new List<XYZ>();
 				RealEnterPoints2 = new List<XYZ>();
