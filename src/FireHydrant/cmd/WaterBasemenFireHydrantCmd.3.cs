@@ -344,11 +344,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
 
                             if (topOrUnder) {
                                 // At the top of the upper half, the upper pipe's top is trimmed to
-                                // 1100 mm below the next level. The lower pipe's top connector
+                                // 1100 mm below the next level. The upper pipe's top connector
                                 // position is used as the point to move from.
                                 if (levels.Last().Id == levelNew.Id) {
                                     Level levelTop2 = levelNew.GetTopLevel(Doc);
-                                    var concon = con.Origin;
+                                    var concon = FireHydrantUtil.GetZMaxCon(pipe2).Origin;
                                     var conZXyz = new XYZ(concon.X, concon.Y, levelTop2.Elevation - JtUnitConversion.MmToFoot(1100));
                                     using (Transaction transactionr = new Transaction(Doc, "Transaction")) {
                                         transactionr.Start();
