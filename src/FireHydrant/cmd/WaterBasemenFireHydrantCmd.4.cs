@@ -101,9 +101,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             Level _level = null;
             foreach (Level l in getAllLvels)
             {
-                // Both elevations are compared by absolute value within 0.1 internal units (feet),
-                // so a level at -3.0 matches Z = 3.05 as well as Z = -3.05.
-                if (Math.Abs(Math.Abs(l.Elevation) - Math.Abs(Z)) < 0.1)
+                // Elevations are compared within 0.1 internal units (feet), so a level at -3.0
+                // matches Z = -3.05 but not Z = 3.05.
+                if (Math.Abs(l.Elevation - Z) < 0.1)
                 {
                     _level = l;
                     break;
@@ -117,7 +117,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 foreach (Level l in getAllLvels)
                 {
                     Level tLevel = l.GetTopLevel(Doc);
-                    if (Math.Abs(Math.Abs(tLevel.Elevation) - Math.Abs(Z)) < 0.1)
+                    if (Math.Abs(tLevel.Elevation - Z) < 0.1)
                     {
                         _level = l;
                         break;
@@ -209,11 +209,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 if (wall1.Id == wall3.Id || wall1.Id == wall4.Id || wall2.Id == wall3.Id || wall2.Id == wall4.Id)
                 {
                     //两竖墙是一个墙
-                    Wall wall = wall1;
+                    Wall wall = (wall1.Id == wall3.Id || wall1.Id == wall4.Id) ? wall1 : wall2;
                     Wall omWall = null;
-                    // When wall1 is not wall3, wall3 is taken as the other wall, including the
-                    // cases where wall2 is the one shared.
-                    if (wall1.Id == wall3.Id)
+                    // The wall of the second pair that is not the shared wall is taken as the
+                    // other wall.
+                    if (wall.Id == wall3.Id)
                     {
                         omWall = wall4;
                     }
@@ -221,6 +221,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     {
                         omWall = wall3;
                     }
+                    // HightLowRous gives the drainage (dPipes) lines first, so tLines holds the
+                    // drainage lines and dLines the other ones.
                     HightLowRous(wall, omWall, routClass, tPipes,dPipes, out List<Line> tLines, out List<Line> dLines,out List<Pipe> dP);
                     allLines.AddRange(dLines);
                     allLines.AddRange(tLines);
