@@ -154,7 +154,14 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     // margin past the trim, or when less than 0.1 ft would remain.
                     if (lines[i].Length < JtUnitConversion.MmToFoot(410) || lines[i].GetEndPoint(1).DistanceTo(startPoint) < 0.1)
                         continue;
-                    Line pipeLine = Line.CreateBound(startPoint, lines[i].GetEndPoint(1));
+                    XYZ lastPoint = lines[i].GetEndPoint(1);
+                    if (lines.Count == 1)
+                    {
+                        lastPoint = JtXYZ.GetExtendPoint(lastPoint, lines[i].Direction.Negate(), JtUnitConversion.MmToFoot(300));
+                        if (lines[i].Length < JtUnitConversion.MmToFoot(710) || startPoint.DistanceTo(lastPoint) < 0.1)
+                            continue;
+                    }
+                    Line pipeLine = Line.CreateBound(startPoint, lastPoint);
                     toHaveLines.Add(pipeLine);
                     continue;
                 }
@@ -295,6 +302,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             {
                 //移动至管子线上
                 MovePointInLine(toHaveLines, ref endPoint);
+                nearLine = WaterLine.GetNearLine(endPoint, toHaveLines);
             }
             //消火栓有管子边
             if (stPoint != null)
@@ -373,9 +381,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 List<RoutCompareClass> compareClasses = GetRoutCompareClasss(splitPoints, wall, enPoint1, routClass);
                 // OrderBy is stable, so routes with equal turn counts keep their order along the
                 // wall and the earliest one wins.
-                compareClasses = compareClasses.OrderBy(x => x.trunNum).ToList();
+                compareClasses = compareClasses.Where(x => x.lines != null && x.lines.Count > 0).OrderBy(x => x.trunNum).ToList();
 
-                lines = compareClasses.First().lines;
+                if (compareClasses.Count > 0)
+                    lines = compareClasses.First().lines;
             }
             return lines;
         }
@@ -471,11 +480,15 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 GetPointGroupTypePaths(ref pointGroupTypePaths1, routClass.pipeCurves, routClass.getWallRectangle, routClass.pointGroups1, enPoint, stPoint, routClass.minClearWidth, routClass.newRoomCurves);
                 // 路径组类型
                 PointGroupType pointGroupType1 = FireHydrantUtil.GetPointGroupType(pointGroupTypePaths1);
-                List<PointGroupResultData> pointGroupResultDatas1 = pointGroupTypePaths1[pointGroupType1];
-                List<Line> lines1 = GetRouteLines(pointGroupResultDatas1, enPoint, stPoint, routClass.wallAndBoxLines, routClass.noxhsPipeLines);
+                List<Line> lines1 = new List<Line>();
+                if (pointGroupType1 != PointGroupType.None)
+                {
+                    List<PointGroupResultData> pointGroupResultDatas1 = pointGroupTypePaths1[pointGroupType1];
+                    lines1 = GetRouteLines(pointGroupResultDatas1, enPoint, stPoint, routClass.wallAndBoxLines, routClass.noxhsPipeLines);
+                }
                 // If the reversed route also ends off square to the wall, the forward route is
                 // kept and SetLines reshapes it at the wall end.
-                if (!JtXYZ.IsVertical(JtXYZ.GetNormal(lines1.Last().Direction), wallDir))
+                if (lines1.Count == 0 || !JtXYZ.IsVertical(JtXYZ.GetNormal(lines1.Last().Direction), wallDir))
                 {
                     //是否有竖起不存在线，让路在反方向端生成
                     SetLines(wall, wallLine, stPoint, ref lines);
@@ -491,8 +504,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             }
             else
             {
-                 // An empty route is stored with a turn count of -1, so it sorts ahead of real
-                 // routes in MonAndRou.
+                 // An empty route is stored with a turn count of -1; MonAndRou skips such
+                 // routes.
                  routCompareClass = new RoutCompareClass(stPoint, enPoint, lines, WaterLine.GetLengths(lines), lines.Count - 1);
             }
             return routCompareClass;
