@@ -150,7 +150,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 }
                 var conn = GetZMinCon(pipe);
                 //调整距离
-                if (!whereEnter)
+                if (!whereEnter && onPipe != null)
                 {
                     using (Transaction t = new Transaction(Doc, "Transaction"))
                     {
@@ -332,7 +332,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     List<Pipe> otherPipes = new List<Pipe>();
                     foreach (var item in toHavePipes)
                     {
-                        TaskDialog.Show("1", $"\n{item.Id}");
                         if (item.Id != onPipe.Id)
                             otherPipes.Add(item);
                     }
