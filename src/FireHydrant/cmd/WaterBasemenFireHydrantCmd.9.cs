@@ -194,7 +194,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     dpipesC.Add(dpipesN1);
                 }
                 SetPipeConOrign(dpipes0, MEPCurveLinkUtils.GetMepCurveConnector(dpipes0, 1).Origin, routClass.wallLevelz, dpipes0.GetCurve().GetLine().Direction);
-                SetPipeConOrign(dpipesN0, MEPCurveLinkUtils.GetMepCurveConnector(dpipesN0, 1).Origin, routClass.wallLevelz, dpipesN0.GetCurve().GetLine().Direction);
+                SetPipeConOrign(dpipesN0, MEPCurveLinkUtils.GetMepCurveConnector(dpipesN0, 1).Origin, routClass.wallLevelz, dpipesN.GetCurve().GetLine().Direction);
 
                 List<Pipe> gpipesA = new List<Pipe>();
                 gpipesA.AddRange(gpipesC);
