@@ -296,6 +296,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             }
                                             transaction1.Commit();
                                         }
+                                        if (pipe == null)
+                                        {
+                                            transaction.RollBack();
+                                            continue;
+                                        }
                                         using (var transaction1 = new SubTransaction(Doc))
                                         {
                                             transaction1.Start();
@@ -459,7 +464,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         }
                                         var pipeStec = new List<Pipe>();
                                         pipeStec.Add(belowFirstPipe1);
-                                        pipeStec.Add(belowFirstPipe2);
+                                        if (belowFirstPipe2 != null)
+                                            pipeStec.Add(belowFirstPipe2);
                                         // allZ1 is the lower of the two riser tops, and the floor
                                         // bracket is searched with it. The riser that ends higher
                                         // receives the tee; the other receives an elbow. For
@@ -1797,6 +1803,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     calcutaLocationXFamily = item2;
                 }
             }
+            if (calcutaLocationXFamily == null)
+                return gage;
             // Facing runs from the nearest room edge toward the hydrant. Without a room, it is the
             // opposite of the hydrant's facing.
             XYZ unitMoveAgXyz = null;
