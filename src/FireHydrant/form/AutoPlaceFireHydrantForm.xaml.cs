@@ -146,7 +146,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.form
                             levelPlan.Add(keyValuePair.Value.First(), viewPlan);
                             // Dictionary.Add throws on a duplicate key, so two multi-level groups
                             // with the same first and last names end loading in the catch.
-                            keyValuePairs1.Add(key, levelPlan);
+                            if (null != viewPlan) keyValuePairs1.Add(key, levelPlan);
                         }
                     }
                 }
