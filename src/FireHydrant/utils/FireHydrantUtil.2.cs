@@ -633,14 +633,15 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     }
                     else
                     {
-                        // 单元信息 holds comma-separated unit names, matched by substring. A room is
-                        // added once for each part that matches, so duplicates are possible.
+                        // 单元信息 holds comma-separated unit names, matched by whole name. A room is
+                        // added at most once.
                         string[] str2 = str1.Split(',');
                         foreach (string s in str2)
                         {
-                            if (s.Contains(unitName))
+                            if (s == unitName)
                             {
                                 rooms.Add(room);
+                                break;
                             }
                         }
                     }
@@ -676,9 +677,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         string[] str2 = str1.Split(',');
                         foreach (string s in str2)
                         {
-                            if (s.Contains(unitName))
+                            if (s == unitName)
                             {
                                 nrooms.Add(room);
+                                break;
                             }
                         }
                     }
