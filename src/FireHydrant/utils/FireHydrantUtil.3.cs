@@ -273,6 +273,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     var outElement = MEPCurveLinkUtils.ElowOrMerge(tempPipe, tempPipe2, false, false);
                     if (outElement is Pipe)
                     {
+                        orgPipes[j + 1] = outElement as Pipe;
                         returnPipes.Add(outElement as Pipe);
                     }
                     else
