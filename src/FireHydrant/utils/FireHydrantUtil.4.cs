@@ -89,6 +89,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils {
 					}
 				}
 
+				if (lines.Count > 2) {
+					return;
+				}
+
 				Line mainLine = null;
 				Line otherLine = null;
 				foreach (var line in lines) {
@@ -99,9 +103,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils {
 					}
 				}
 				// A start leg shorter than 240 mm is rebuilt as a 250 mm leg along the other
-				// line's direction, so the elbow sits clear of the start point. This assumes both
-				// lines were found; a single line containing startPoint leaves otherLine null.
-				if (mainLine.Length < 240.MmToFoot()) {
+				// line's direction, so the elbow sits clear of the start point. A single line
+				// containing startPoint leaves otherLine null and is kept as is.
+				if (mainLine.Length < 240.MmToFoot() && otherLine != null) {
 					var extendPoint = JtXYZ.GetExtendPoint(otherLine.GetEndPoint(0), otherLine.Direction, 250.MmToFoot());
 					mainLine = Line.CreateBound(startPoint, extendPoint);
 					otherLine = Line.CreateBound(extendPoint, enPoint);
