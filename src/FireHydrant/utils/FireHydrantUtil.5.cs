@@ -73,17 +73,16 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     Line Line10 = Line.CreateBound(newPoint3, JtXYZ.GetExtendPoint(startPoint, newXyz4, 1000));
                     Line Line11 = Line.CreateBound(newPoint4, JtXYZ.GetExtendPoint(startPoint, newXyz4, 1000));
                     Line Line12 = Line.CreateBound(newPoint4, JtXYZ.GetExtendPoint(startPoint, newXyz1, 1000));
-                    // Only Line5 and Line9 measure their segment from their own corner; the other
-                    // six measure from the start point. Their obstacle check therefore covers the
-                    // segment from the start point to the boundary hit.
+                    // Each ray measures its segment from its own corner, so the obstacle check
+                    // covers the segment from that corner to the boundary hit.
                     GetPoint(newRoomCurves, Line5, newPoint1, pipeAndWallLines, ref startUsablePoint);
-                    GetPoint(newRoomCurves, Line6, startPoint, pipeAndWallLines, ref startUsablePoint);
-                    GetPoint(newRoomCurves, Line7, startPoint, pipeAndWallLines, ref startUsablePoint);
-                    GetPoint(newRoomCurves, Line8, startPoint, pipeAndWallLines, ref startUsablePoint);
+                    GetPoint(newRoomCurves, Line6, newPoint1, pipeAndWallLines, ref startUsablePoint);
+                    GetPoint(newRoomCurves, Line7, newPoint2, pipeAndWallLines, ref startUsablePoint);
+                    GetPoint(newRoomCurves, Line8, newPoint2, pipeAndWallLines, ref startUsablePoint);
                     GetPoint(newRoomCurves, Line9, newPoint3, pipeAndWallLines, ref startUsablePoint);
-                    GetPoint(newRoomCurves, Line10, startPoint, pipeAndWallLines, ref startUsablePoint);
-                    GetPoint(newRoomCurves, Line11, startPoint, pipeAndWallLines, ref startUsablePoint);
-                    GetPoint(newRoomCurves, Line12, startPoint, pipeAndWallLines, ref startUsablePoint);
+                    GetPoint(newRoomCurves, Line10, newPoint3, pipeAndWallLines, ref startUsablePoint);
+                    GetPoint(newRoomCurves, Line11, newPoint4, pipeAndWallLines, ref startUsablePoint);
+                    GetPoint(newRoomCurves, Line12, newPoint4, pipeAndWallLines, ref startUsablePoint);
                 }
             }
             else
@@ -168,9 +167,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
             foreach (var room1 in rooms)
             {
                 // Rooms where this parameter is empty or null are left out. LookupParameter
-                // returns null when the parameter does not exist, so rooms must carry the "户型信息"
-                // parameter.
-                string type = room1.LookupParameter("户型信息").AsString();
+                // returns null when the parameter does not exist, and such rooms are left out too.
+                string type = room1.LookupParameter("户型信息")?.AsString();
                 if (type != "" && type != null)
                 {
                     unitRoom.Add(room1);
@@ -473,7 +471,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     }
                 }
                 // If nothing qualifies, the unit has no entry, and the second pass then
-                // dereferences a null fx_line.
+                // skips it.
                 if (ol_curve != null) dic_ol.Add(kv.Key, ol_curve);
             }
 
@@ -488,6 +486,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         break;
                     }
                 }
+                if (fx_line == null) continue;
                 Line yj_line = null;
                 double dbl_max = double.MinValue;
                 foreach (var curve in kv.Value)
