@@ -131,7 +131,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         windowOrDoors.AddRange(familyInstances);
                         foreach (FamilyInstance door in familyInstances)
                         {
-                            if (JtElement.GetParameter(door, "单元门").AsValueString().Equals("是"))
+                            if (JtElement.GetParameter(door, "单元门")?.AsValueString() == "是")
                             {
                                 doors.Add(door);
                             }
@@ -248,7 +248,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                                                     // is the start point. If that door has no valid
                                                     // ToRoom, nearRoom1 stays null and this stacked room
                                                     // adds nothing.
-                                                    if (familyInstances.First().ToRoom != null && familyInstances.First().ToRoom.Id != ElementId.InvalidElementId)
+                                                    if (familyInstances != null && familyInstances.Count > 0 && familyInstances.First().ToRoom != null && familyInstances.First().ToRoom.Id != ElementId.InvalidElementId)
                                                     {
                                                         if (familyInstances.First().ToRoom.Id == nearRoom.Id)
                                                         {
@@ -270,7 +270,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                                                         // the group.
                                                         if (wellRooms1 != null && wellRooms1.Count > 0)
                                                         {
-                                                            wellnearRooms.AddRange(wellRooms1);
+                                                            wellnearRooms.AddRange(wellRooms1.Where(r => !plumbingWellRooms.Any(p => p.Id == r.Id) && !wellnearRooms.Any(w => w.Id == r.Id)).ToList());
                                                             plumbingWellRooms.Add(nearRoom);
                                                         }
                                                     }
@@ -327,7 +327,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         ele.Add(roomEle.Id);
                     }
                     // From here on a group is represented only by its first door.
-                    ff.Add(keyValue.Key.First(), ele);
+                    ff[keyValue.Key.First()] = ele;
                 }
                 Dictionary<List<ElementId>, List<FamilyInstance>> ff1 = new Dictionary<List<ElementId>, List<FamilyInstance>>();
 
@@ -433,7 +433,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     foreach(var room in allrooms)
                     {
                         Parameter parameter = room.LookupParameter("户型信息");
-                        string para = room.LookupParameter("户型信息").AsString();
+                        string para = parameter?.AsString();
                         // Only rooms with no "户型信息" value, meaning non-dwelling rooms, can host a
                         // hydrant.
                         if (para == null || para == "")
