@@ -403,7 +403,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
             var alwasIds = unitRooms.Select(x => x.Id).ToList();
             var filters = new Type[] { typeof(SpatialElement) };
             // Unit rooms are left out so that only other rooms can count as holes.
-            var rooms = Doc.GetFilter(filters, viewPlan.Id).Cast<Room>().Where(x => !alwasIds.IsContains(x.Id)).ToList();
+            var rooms = Doc.GetFilter(filters, viewPlan.Id).OfType<Room>().Where(x => !alwasIds.IsContains(x.Id)).ToList();
             foreach (var room in rooms)
             {
                 if (room.GetPoint().IsInPolygon(curves))
