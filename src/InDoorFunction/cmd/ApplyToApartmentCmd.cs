@@ -234,8 +234,9 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                JtTaskDialog.Show(TaskDialog, JtException.ExceptionMessage(ex));
             }
         }
 
@@ -353,9 +354,12 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd
                                     {
                                         // Every element id from the room is cast to
                                         // FamilyInstance. An element that is not a family instance
-                                        // gives null here, and the next line then throws into the
-                                        // outer catch.
+                                        // gives null here and is skipped.
                                         FamilyInstance fam = Doc.GetElement(eleId) as FamilyInstance;
+                                        if (fam == null)
+                                        {
+                                            continue;
+                                        }
                                         string name = fam.Symbol.FamilyName;
                                         if (fam.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PlumbingFixtures)
                                         {
@@ -471,6 +475,10 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.cmd
             if (sb.Length > 0)
             {
                 debugLog.Debug(sb.ToString());
+            }
+            if (sbError.Length > 0)
+            {
+                JtTaskDialog.Show(TaskDialog, sbError.ToString());
             }
         }
 
