@@ -174,7 +174,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
                 preInfoEntity.Psequivalent = 0.45;
                 preInfoEntity.PsTraffic = 0.15;
             }
-            else if (name.Contains("便器") || name.Contains("坐便器"))
+            else if ((name.Contains("便器") && !name.Contains("小便")) || name.Contains("坐便器"))
             {
                 preInfoEntity.Gsequivalent = 0.5;
                 preInfoEntity.GsTraffic = 0.1;
@@ -294,7 +294,15 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
                     }
                     else if (this.preInfoEntities.Count == 0)
                     {
-                        preiInfoLists.LevelHelps.Clear();
+                        string xmName = this.doc.ActiveView.Document.PathName;
+                        for (int c = 0; c < preiInfoLists.LevelHelps.Count; c++)
+                        {
+                            if (preiInfoLists.LevelHelps[c].ProName == xmName)
+                            {
+                                preiInfoLists.LevelHelps.Remove(preiInfoLists.LevelHelps[c]);
+                                c--;
+                            }
+                        }
                         preiInfoLists.Save();
                     }
 
@@ -407,7 +415,15 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
             }
             else if (this.preInfoEntities.Count == 0)
             {
-                preiInfoLists.LevelHelps.Clear();
+                string xmName = this.doc.ActiveView.Document.PathName;
+                for (int c = 0; c < preiInfoLists.LevelHelps.Count; c++)
+                {
+                    if (preiInfoLists.LevelHelps[c].ProName == xmName)
+                    {
+                        preiInfoLists.LevelHelps.Remove(preiInfoLists.LevelHelps[c]);
+                        c--;
+                    }
+                }
                 preiInfoLists.Save();
             }
             this.external.ClearExecutedDelegate();
