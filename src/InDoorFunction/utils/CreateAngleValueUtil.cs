@@ -104,11 +104,11 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
                                 }
                             }
                             // Fixtures are regrouped by room for every connector. Fixtures with no
-                            // room are grouped under a null key.
-                            Dictionary<Room, List<FamilyInstance>> keyValues = new Dictionary<Room, List<FamilyInstance>>();
+                            // room are grouped under an invalid id.
+                            Dictionary<ElementId, List<FamilyInstance>> keyValues = new Dictionary<ElementId, List<FamilyInstance>>();
                             foreach (FamilyInstance c in familyInstances)
                             {
-                                Room room = c.Room;
+                                ElementId room = c.Room != null ? c.Room.Id : ElementId.InvalidElementId;
                                 FamilyInstance fInstance = c;
                                 if (!keyValues.Keys.Contains(room))
                                 {
@@ -122,7 +122,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
                             if (!isExist)
                             {
                                 bool isOk = isExist;
-                                foreach (KeyValuePair<Room, List<FamilyInstance>> pair in keyValues)
+                                foreach (KeyValuePair<ElementId, List<FamilyInstance>> pair in keyValues)
                                 {
                                     isOk = new CreateInstanceCom().CreateInstancesByPoint(Doc, pair.Value, waterSymbol, out var catchmessge,
                                         out var usermessage, out List<Elemente> elses, waterCon, waterCon.Origin);
@@ -159,10 +159,10 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
                                     }
                                 }
                             }
-                            Dictionary<Room, List<FamilyInstance>> keyValues = new Dictionary<Room, List<FamilyInstance>>();
+                            Dictionary<ElementId, List<FamilyInstance>> keyValues = new Dictionary<ElementId, List<FamilyInstance>>();
                             foreach (FamilyInstance c in familyInstances)
                             {
-                                Room room = c.Room;
+                                ElementId room = c.Room != null ? c.Room.Id : ElementId.InvalidElementId;
                                 FamilyInstance fInstance = c;
                                 if (!keyValues.Keys.Contains(room))
                                 {
@@ -175,7 +175,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
                             }
                             if (!isExist)
                             {
-                                foreach (KeyValuePair<Room, List<FamilyInstance>> pair in keyValues)
+                                foreach (KeyValuePair<ElementId, List<FamilyInstance>> pair in keyValues)
                                 {
                                     bool isOk = new CreateInstanceCom().CreateInstancesByPoint(Doc, pair.Value, hotWaterSymbol, out var catchmessge,
                                         out var usermessage, out List<Elemente> elses, hotWaterCon, hotWaterCon.Origin);
@@ -677,6 +677,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
                         if (cathMessage.Length > 0)
                         {
                             transaction.RollBack();
+                            instance = null;
                         }
                         else
                         {
