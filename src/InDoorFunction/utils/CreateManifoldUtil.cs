@@ -244,10 +244,9 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
 
                                                 if (manifoldInstance == null)
                                                 {
-                                                    // A null instance rolls back the room transaction;
-                                                    // the later Commit is then skipped only if an
-                                                    // exception set isRollBack.
-                                                    transaction.RollBack();
+                                                    // A null instance marks the room transaction for
+                                                    // rollback, so the later Commit is skipped.
+                                                    isRollBack = true;
                                                     userMessage.AddLine("创建失败。\tId：" + room.Id);
                                                     Elemente x = new Elemente();
                                                     x.Id = room.Id.IntegerValue;
@@ -738,8 +737,8 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
             //调整族方向
             XYZ vector1 = XYZ.BasisX;
             XYZ vector2 = line.Direction;
-            // GetAngle is unsigned (0 to pi), so two wall directions mirrored about X give the
-            // same rotation.
+            // GetAngle is in degrees, measured counterclockwise about Z (0 to 360), so two wall
+            // directions mirrored about X give different rotations.
             double angel = vector1.GetAngle(vector2);
 
             Line axisRotation = placePoint.GetAxisRotation(XYZ.BasisZ);
