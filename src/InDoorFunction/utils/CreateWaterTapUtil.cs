@@ -53,12 +53,12 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
                      ac.Commit();
                   }
                }
-               // Instances whose Room is null all fall into one group, because the list lookup
-               // uses Contains rather than the dictionary key check.
-               Dictionary<Room, List<FamilyInstance>> keyValues = new Dictionary<Room, List<FamilyInstance>>();
+               // Instances whose Room is null all fall into one group, keyed by the invalid
+               // element id.
+               Dictionary<ElementId, List<FamilyInstance>> keyValues = new Dictionary<ElementId, List<FamilyInstance>>();
                foreach (FamilyInstance familyInstance in familyInstances)
                {
-                  Room room = familyInstance.Room;
+                  ElementId room = familyInstance.Room?.Id ?? ElementId.InvalidElementId;
                   FamilyInstance fi = familyInstance;
                   if (!keyValues.Keys.Contains(room))
                   {
@@ -69,7 +69,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.utils
                      keyValues[room].Add(fi);
                   }
                }
-               foreach (KeyValuePair<Room, List<FamilyInstance>> keyValue in keyValues)
+               foreach (KeyValuePair<ElementId, List<FamilyInstance>> keyValue in keyValues)
                {
                   // A fresh placer is built per room. A false result only adds that room's
                   // messages and does not stop the remaining rooms.
