@@ -443,8 +443,8 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                 JtString.AddLine(cathCopyViewSetValue, JtException.ExceptionMessage(ex));
                 JtString.AddLine(this.UserMessage, "户型图创建失败");
             }
-            // ExportMessage runs after every step and shows the accumulated UserMessage each time,
-            // so an earlier failure can be shown again later.
+            // ExportMessage runs after every step and shows the UserMessage gathered since its
+            // last call, then clears it.
             ExportMessage();
             return view;
         }
@@ -829,7 +829,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                         Gridentity pp1 = new Gridentity();//主要依据是否多根轴网相交的延伸线
                         if (JtXYZ.IsVectorsEqual(valuePairs.FirstOrDefault().Key, gridLine.Direction.Negate().GetNormal(), false))
                         {
-                            line = valuePairs.FirstOrDefault().Value.FirstOrDefault().GetLine();
+                            line = valuePairs.Last().Value.FirstOrDefault().GetLine();
                             line1 = valuePairs.Last().Value.Last().GetLine();
                         }
                         if (JtXYZ.IsVectorsEqual(valuePairs.Last().Key, gridLine.Direction.Negate().GetNormal(), false))
@@ -998,8 +998,8 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
         {
             List<List<Grid>> grids = new List<List<Grid>>();
             // Each pass takes a grid together with every grid parallel to it and removes them all
-            // from the input list, which empties the caller's list. The index still moves forward,
-            // so it skips whatever slides into the freed slot.
+            // from the input list, which empties the caller's list. The index then starts again at
+            // the first grid left.
             for (int i = 0; i < allGrids.Count; i++)
             {
                 Grid gridDiameter = allGrids[i];//取出一个标准管，起始的作为标准管
@@ -1022,6 +1022,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                 {
                     allGrids.Remove(item);
                 }
+                i = -1;
             }
             return grids;
         }
@@ -1904,18 +1905,20 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
 
 
         /// <summary>
-        /// The log is written and the dialog shown every time this runs. The builders are never
-        /// cleared, so the same messages build up and repeat on later calls.
+        /// The log is written and the dialog shown every time this runs. The builders are cleared
+        /// afterwards, so each message is reported once.
         /// </summary>
         public void ExportMessage()
         {
             if (ErrorMessage.Length > 0)
             {
                 debugLog.Error(ErrorMessage.ToString());
+                ErrorMessage.Clear();
             }
             if (UserMessage.Length > 0)
             {
                 JtTaskDialog.Show(YjBaseCommand.TaskDialog, UserMessage.ToString());
+                UserMessage.Clear();
             }
         }
 
