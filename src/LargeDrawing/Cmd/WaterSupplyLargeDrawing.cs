@@ -471,7 +471,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
             catch (Exception ex)
             {
                 caht.AddLine(ex.ExceptionMessage());
-                UserMessage.AddLine($"视图复制错误,{ rooms.First().GetParameter("户型信息").AsString()}" + "大样图创建失败");
+                UserMessage.AddLine($"视图复制错误,{ rooms.FirstOrDefault()?.GetParameter("户型信息")?.AsString()}" + "大样图创建失败");
             }
 
             return viewPlan;
@@ -787,6 +787,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                 {
                     allGrids.Remove(i1);
                 }
+                i = -1;
             }
             return lists;
         }
