@@ -102,6 +102,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             //对找到的标高1视图创建一个墙轮廓
 
             ViewPlan viewPlan = Doc.ActiveView as ViewPlan;
+            if (viewPlan == null)
+            {
+                userMessage.AddLine("请在平面视图中运行该命令");
+                return;
+            }
             List<Curve> curvesWall = new List<Curve>();
 
             Dictionary<Curve, ElementId> curveAndOutWall = null;
@@ -112,10 +117,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             catch (Exception e)
             {
                 e.ShowExceptionMessage();
+                return;
             }
             List<Wall> wallTests=new List<Wall>();
-            // If GetCurvesAndOutWallId throws, the exception is only shown, and curveAndOutWall is
-            // still null here.
+            // If GetCurvesAndOutWallId throws, the exception is only shown and the method returns.
             foreach (KeyValuePair<Curve, ElementId> pair in curveAndOutWall)
             {
                 wallTests.Add(Doc.GetElement(pair.Value) as Wall);
@@ -264,6 +269,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
          
             //P点，也主要是Z的值，应该是雨水管的第一个点的Z值和最后一个点的Z值，而不应该是中点的Z值
             //定义一个ElementType来获取伸缩套等构建
+            if (validPipes.Count == 0)
+            {
+                userMessage.AddLine("阳台内不存在雨水管道");
+                return;
+            }
             ElementId curveTypeId = validPipes.First().GetMEPCurveType(Doc).Id;
             ElementId systemTypeID = validPipes.Last().GetMepSystemType(Doc).Id;
             foreach (Pipe curDrainPipe in validPipes)
@@ -273,7 +283,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 XYZ pStart = centerPLine.GetEndPoint(0);
                 XYZ pEnd = centerPLine.GetEndPoint(1);
                 // The lower end of the riser is the start of the horizontal pipe. If both ends
-                // have the same Z, centerPointP stays null.
+                // have the same Z, centerPointP stays null and the pipe is skipped.
                 if (pStart.Z < pEnd.Z)
                 {
                     centerPointP = pStart;
@@ -283,6 +293,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     centerPointP = pEnd;
                 }
 
+                if (centerPointP == null)
+                {
+                    continue;
+                }
                 //将线的高度统一
 
                 curvesSubSplit.SetCurvesZ(centerPointP.Z);
