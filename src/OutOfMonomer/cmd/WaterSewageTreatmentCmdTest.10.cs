@@ -36,8 +36,9 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     continue;
                 }
                 // GetCurveMinCurve returns null when no public curve is parallel with a positive
-                // distance, so the next line needs a non-null result.
+                // distance, so such segments are skipped.
                 MinCurveInfo info = GetCurveMinCurve(item, publicCurves);
+                if (info == null) continue;
                 info.routeCurve = item;
                 minCurveInfos.Add(info);
             }
@@ -64,8 +65,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             {
                 Line newLine = Line.CreateBound(oneEnd, end);
                 MinCurveInfo info = GetCurveMinCurve(newLine, publicCurves);
-                info.routeCurve = newLine;
-                minCurveInfos.Add(info);
+                if (info != null)
+                {
+                    info.routeCurve = newLine;
+                    minCurveInfos.Add(info);
+                }
             }
 
             //找到最长距离的排水线合并到一起。先找平行的线段，再看是否在同一个直线上，是的话就合并，不是就改连接处点的位置
@@ -472,12 +476,12 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             XYZ pathFe = curve1.GetEndPoint(1);
             XYZ pathDs = curve2.GetEndPoint(0);
             XYZ pathDe = curve2.GetEndPoint(1);
-            // The keys are distances. Two equal distances throw on a duplicate key, for example
-            // when both segments share the same length and are aligned end to end. The value codes
+            // The keys are distances. Two equal distances share one key and the later pair is kept,
+            // for example when both segments share the same length and are aligned end to end. The value codes
             // which endpoint pair produced each distance: 1 = start-start, 2 = start-end, 3 =
             // end-start, 4 = end-end.
-            var fs_fed_d = new Dictionary<double,int> { { pathFs.DistanceTo(pathDs), 1 }, { pathFs.DistanceTo(pathDe), 2 },
-                { pathFe.DistanceTo(pathDs), 3 }, { pathFe.DistanceTo(pathDe), 4 } };
+            var fs_fed_d = new Dictionary<double,int> { [pathFs.DistanceTo(pathDs)] = 1, [pathFs.DistanceTo(pathDe)] = 2,
+                [pathFe.DistanceTo(pathDs)] = 3, [pathFe.DistanceTo(pathDe)] = 4 };
             Line line1 = null;
             // With minArMax 0 the closest pair is returned; with any other value, the farthest
             // pair.
