@@ -53,23 +53,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // parallel to it; its riser comes down from 400 mm under the floor.
             Assert.Equal(new[] { 3300.0, -900, -900 }, Mm(Line(PipeFrom(r, 3300, 1500, -900))[1]));
             Assert.Equal(new[] { 3300.0, 1500, -900 }, Mm(Line(PipeFrom(r, 3300, 1500, -400))[1]));
-            // The follow-up puts a floor drain in the balcony with its S-trap, tied to that riser.
-            var drain = r.Added.Single(e => (string)e["class"] == "FamilyInstance" && (string)e["name"] == "地漏");
-            Assert.Equal(new[] { 3650.0, 1500, 0 }, Mm(drain["point"]));
+            // The follow-up puts a floor drain in each balcony with its S-trap, tied to that balcony's riser.
+            var drains = r.Added.Where(e => (string)e["class"] == "FamilyInstance" && (string)e["name"] == "地漏");
+            Assert.Equal(new[] { new[] { 3650.0, 1500, 0 }, new[] { 5150.0, 1500, 0 } }, drains.Select(e => Mm(e["point"])));
             Assert.Contains(r.Added, e => (string)e["class"] == "Family" && (string)e["name"] == "180°S型存水弯");
             Assert.Equal(new[] { 3300.0, 1500, -400 }, Mm(Line(PipeFrom(r, 3750, 1500, -400))[1]));
 
-            // The second riser's nearest outside wall is the same 4 m wall, but its foot falls beyond
-            // it: two runs at -400, from the riser and from 300 mm beside it, lead (each with a
-            // cleanout at its head) to 200 mm either side of the wall's middle, then drop to -900
-            // and leave through the wall.
-            Assert.Equal(new[] { 4500.0, 1500, -400 }, Mm(Line(r.Changed.Single(e => (int)e["id"] == 140))[0]));
-            Assert.Equal(new[] { 1800.0, 1500, -400 }, Mm(Line(PipeFrom(r, 4500, 1500, -400))[1]));
-            Assert.Equal(new[] { 2200.0, 1200, -400 }, Mm(Line(PipeFrom(r, 4500, 1200, -400))[1]));
-            Assert.Equal(new[] { 1800.0, -289, -900 }, Mm(Line(PipeFrom(r, 1800, 311, -900))[1]));
-            Assert.Equal(new[] { 2200.0, -289, -900 }, Mm(Line(PipeFrom(r, 2200, 311, -900))[1]));
-            Assert.Equal(new[] { new[] { 1500.0, 1500, -400 }, new[] { 1900.0, 1200, -400 } },
-                r.Added.Where(e => (string)e["name"] == "普通清扫口" && (string)e["class"] == "FamilyInstance").Select(e => Mm(e["point"])));
+            // The second riser's nearest outside wall is the 8 m one (y = 0, 1500 mm off; the 4 m wall's
+            // nearest point, its end, is 1581 mm off): its foot falls within it, so it is led out square
+            // through it as the first, and its balcony's own UL pipe and drain follow the same way.
+            Assert.Equal(new[] { 4500.0, 1500, -900 }, Mm(Line(r.Changed.Single(e => (int)e["id"] == 140))[0]));
+            Assert.Equal(new[] { 4500.0, -900, -900 }, Mm(Line(PipeFrom(r, 4500, 1500, -900))[1]));
+            Assert.Equal(new[] { 4800.0, -900, -900 }, Mm(Line(PipeFrom(r, 4800, 1500, -900))[1]));
+            Assert.Equal(new[] { 4800.0, 1500, -900 }, Mm(Line(PipeFrom(r, 4800, 1500, -400))[1]));
+            Assert.Equal(new[] { 4800.0, 1500, -400 }, Mm(Line(PipeFrom(r, 5250, 1500, -400))[1]));
+            Assert.DoesNotContain(r.Added, e => (string)e["name"] == "普通清扫口" && (string)e["class"] == "FamilyInstance");
         }
 
         [Fact]

@@ -77,10 +77,9 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     continue;
                 }
 
-                // Distance is measured to the curve's evaluated point, not to the nearest point on
-                // the wall. A long wall can therefore lose to a short wall whose point lies
-                // closer.
-                var location = line.GetEvaluate();
+                // Distance is measured to the nearest point on the wall's curve, so a long wall is
+                // compared by its closest point rather than by a single evaluated point.
+                var location = line.Project(xYZ).XYZPoint;
                 if (location.DistanceTo(xYZ) < distance)
                 {
                     // With no exclusion list, every closer wall replaces the current best. A
