@@ -43,15 +43,15 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 
             DebugLog debug = new DebugLog("污水立管出单体", SoftWareType.Casing2018);
             // The junction height is -500 mm converted to feet, the internal length unit of Revit
-            // (about -1.640 ft). A riser is picked only when one of its end Z values equals this
-            // value exactly.
+            // (about -1.640 ft). A riser is picked only when one of its end Z values lies within
+            // 0.001 ft of this value.
             double wasteJunctioHeight = -500.MmToFoot();
 
             #region 获取F1
             //获取F1
             Level jumpLevel = new FilteredElementCollector(Doc)
                  .OfCategory(BuiltInCategory.OST_Levels).OfClass(typeof(Level))
-                 .Cast<Level>().Where(x => x.Name.Contains("F1")).FirstOrDefault();
+                 .Cast<Level>().Where(x => x.Name.Contains("F1")).OrderBy(x => x.Elevation).FirstOrDefault();
             var jume = jumpLevel.GetViewPlan(Doc, null, "给排水建模平面");
             // Later steps read Doc.ActiveView, so the F1 plan must become the active view here.
             commandData.Application.ActiveUIDocument.ActiveView = jume;//以此楼层视图为活动视图
@@ -112,9 +112,9 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     Line pipeLine = pipe.GetCurve().GetLine();
                     XYZ pipeStart = pipeLine.GetEndPoint(0);
                     XYZ pipeEnd = pipeLine.GetEndPoint(1);
-                    // This is exact floating-point equality, so a riser ending even slightly off
-                    // the junction height is not picked.
-                    if (pipeStart.Z == wasteJunctioHeight || pipeEnd.Z == wasteJunctioHeight)
+                    // A small tolerance is used, so a riser ending only a rounding error off the
+                    // junction height is still picked.
+                    if (Math.Abs(pipeStart.Z - wasteJunctioHeight) < 0.001 || Math.Abs(pipeEnd.Z - wasteJunctioHeight) < 0.001)
                     {
                         jumpPipes.Add(pipe);
                     }
@@ -167,14 +167,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                            roomName.Contains("夹层"))
                         {
                             FlyintoRooms.Add(room);
-                            if (!isIn)
-                            {
-                                //对储藏室特殊处理
-                                if (room.IsStoreRoom())
-                                {
-                                    FlyintoRooms.Add(room);
-                                }
-                            }
+                        }
+                        else if (!isIn && room.IsStoreRoom())
+                        {
+                            //对储藏室特殊处理
+                            FlyintoRooms.Add(room);
                         }
                         else
                         {
@@ -218,8 +215,9 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     foreach (var item in jumpPipes)
                     {
                         // The loop runs once per riser unless a retry continues it. whileNum is
-                        // never reset, so it counts iterations across all risers together, and
-                        // after 10 in total no further retries happen.
+                        // reset for each riser, so it counts that riser's iterations, and after
+                        // 10 of them no further retries happen.
+                        whileNum = 0;
                         while (true)
                         {
                             whileNum++;
@@ -584,7 +582,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         Line pipeLine = pipe.GetCurve().GetLine();
                         XYZ pipeStart = pipeLine.GetEndPoint(0);
                         XYZ pipeEnd = pipeLine.GetEndPoint(1);
-                        if (pipeStart.Z == wasteJunctioHeight || pipeEnd.Z == wasteJunctioHeight)
+                        if (Math.Abs(pipeStart.Z - wasteJunctioHeight) < 0.001 || Math.Abs(pipeEnd.Z - wasteJunctioHeight) < 0.001)
                         {
                             riserEndPoints.Add(pipe, pipeEnd);
                         }
