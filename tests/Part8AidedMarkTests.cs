@@ -29,6 +29,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void PipeDiameterMarkingLabelsASinglePickedPipe()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p8-pipes.json"), "PipeDiameterMarking", new[] { "201" });
+
+            // One pipe has no spacing to dimension: it is labelled, and nothing fails.
+            Assert.Empty(r.Dialogs);
+            Assert.Equal(new[] { "DN50 2800 mm" }, OfClass(r, "TextNote").Select(t => (string)t["text"]));
+            Assert.Empty(OfClass(r, "Dimension"));
+        }
+
+        [Fact]
+        public void TubeWellsLabelNumbersOnAfterATagOfNeitherSeries()
+        {
+            // The model's earlier tag reads "1": it was placed for a pipe whose system is neither WS nor YS.
+            var r = AddIn.Host.Run(AddIn.Model("p8-tubewells-bare.json"), "TubeWellsLabel", new[] { "201", "202" });
+
+            var tag = Assert.Single(OfClass(r, "AnnotationSymbol"));
+            Assert.Equal("W1", (string)tag["parameters"]["图集编号"]);
+        }
+
+        [Fact]
         public void TubeWellsLabelNumbersTheTagAfterTheLastOneAndRecordsItOnThePipes()
         {
             var r = AddIn.Host.Run(AddIn.Model("p8-tubewells.json"), "TubeWellsLabel", new[] { "201", "202" });
@@ -62,6 +83,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(new List<double> { 2000, 1100 }, dims);
             // The trial dimensions that find coincident heads are rolled back.
             Assert.Equal(2, dims.Count);
+        }
+
+        [Fact]
+        public void SprayPositioningMarkDimensionsInTheBasementPlanWhileAnotherPlanIsActive()
+        {
+            // The ground-floor plan is active; the heads are in the basement plan.
+            var r = AddIn.Host.Run(AddIn.Model("p8-spray-1f.json"), "SprayPositioningMark");
+
+            var dims = OfClass(r, "Dimension").ToList();
+            Assert.Equal(2, dims.Count);
+            Assert.All(dims, d => Assert.Equal(102, (int)d["ownerView"]));
         }
 
         [Fact]
