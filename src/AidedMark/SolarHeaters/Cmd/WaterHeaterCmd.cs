@@ -141,8 +141,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
         public void DrawInstance()
         {
             // The placement prompt only runs after control returns to Revit. Subscribing here lets
-            // App_DocumentChanged see the instance the user places.
+            // App_DocumentChanged see the instance the user places. A subscription left by a
+            // cancelled placement is removed first, so the handler runs once.
             UIDoc.PostRequestForElementTypePlacement(instanceSymbol);
+            UIApp.Application.DocumentChanged -=new EventHandler<DocumentChangedEventArgs>(App_DocumentChanged);
             UIApp.Application.DocumentChanged +=new EventHandler<DocumentChangedEventArgs>(App_DocumentChanged);
         }
 
