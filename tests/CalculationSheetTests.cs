@@ -28,6 +28,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void WaterSupplySheetIsWrittenWhateverTheIdOfTheProjectInformation()
+        {
+            var path = AddIn.Desktop(Report);
+            File.Delete(path);
+            var model = AddIn.ModelWith("water-supply.json", m => AddIn.Element(m, 49504)["id"] = 49600);
+            var r = AddIn.Host.Run(model, "WaterSupplyCalculationCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "提示: 计算书已生成到桌面" }, r.Dialogs);
+            Assert.Contains("住宅1#-;- -1F|5.5|11|0.32|0.63|70|", AddIn.DocxText(path));
+        }
+
+        [Fact]
         public void WaterSupplySheetWithoutPartitionsOnlyWarns()
         {
             var path = AddIn.Desktop(Report);
