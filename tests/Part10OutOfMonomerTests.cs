@@ -30,6 +30,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void RainwaterWithNoRiserInABalconyOnlyTellsTheUser()
+        {
+            var model = AddIn.ModelWith("p10-rainwater.json", m => AddIn.Element(m, 114)["name"] = "卧室");
+            var r = AddIn.Host.Run(model, "RainwaterOutOfMonomer");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Single(r.Dialogs);
+            Assert.Contains("阳台内不存在雨水管道", r.Dialogs[0]);
+            Assert.Empty(r.Added);
+        }
+
+        [Fact]
         public void RainwaterWithoutRainwaterPipesOnlyTellsTheUser()
         {
             var model = AddIn.ModelWith("p10-rainwater.json", m =>
