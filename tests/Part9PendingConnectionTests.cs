@@ -58,6 +58,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void WithoutAHighZoneRiserHighHydrantsShareTheLowZoneRisers()
+        {
+            // The riser above 54 m is a DXHS one too: with no GXHS riser, both zones use the DXHS risers.
+            var model = AddIn.ModelWith("p9-hydrant.json", m => AddIn.Element(m, 113)["system"] = 104);
+            var r = AddIn.Host.Run(model, "FireHydrantConnectionCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal("0,0,1100/3 0,0,57100/2", Points(r));
+        }
+
+        [Fact]
         public void FloorDrainGetsATrapAndIsTeedIntoTheSewageMain()
         {
             var r = AddIn.Host.Run(AddIn.Model("p9-sewage.json"), "ConnectionSewagePipeCmd", new[] { "114" });
