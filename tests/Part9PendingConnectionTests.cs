@@ -46,6 +46,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TapsWithAColdAndAHotInletStillGetTheirColdSupply()
+        {
+            // A mixer tap: a hot inlet 150 mm beside the cold one. The room has no hot main, so only the cold inlets are joined.
+            var model = AddIn.ModelWith("p9-component.json", m =>
+            {
+                var cold = (JObject)AddIn.Element(m, 120)["connectors"][0];
+                var hot = (JObject)cold.DeepClone();
+                hot["origin"] = new JArray(150 / F, 0, 0); hot["systemType"] = "DomesticHotWater";
+                ((JArray)AddIn.Element(m, 120)["connectors"]).Add(hot);
+            });
+            var r = AddIn.Host.Run(model, "ComponentConCmd", new[] { "115" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.EndsWith("2500,1000,200/3 1000,1000,200/2", Points(r));
+        }
+
+        [Fact]
         public void HydrantsAreTeedIntoTheirZonesRiserOrElbowedOntoItsFreeEnd()
         {
             var r = AddIn.Host.Run(AddIn.Model("p9-hydrant.json"), "FireHydrantConnectionCmd");
