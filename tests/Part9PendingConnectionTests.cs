@@ -63,6 +63,24 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TapBesideAMainEndingAtTheDoorLineIsTeedSquareIntoIt()
+        {
+            // One tap facing along the wall, in front of the door; the main runs from the door line (its
+            // end there is the tap's projection on the door line) into the room past the tap.
+            var model = AddIn.ModelWith("p9-component.json", m =>
+            {
+                ((JArray)m["elements"]).Remove(AddIn.Element(m, 121));
+                AddIn.Element(m, 120)["connectors"][0]["direction"] = new JArray(1, 0, 0);
+                AddIn.Element(m, 122)["point"] = new JArray(1300 / F, 1700 / F, 1000 / F);
+                AddIn.Element(m, 123)["curve"]["line"] = new JArray(new JArray(1300 / F, 0, 200 / F), new JArray(1300 / F, 1900 / F, 200 / F));
+            });
+            var r = AddIn.Host.Run(model, "ComponentConCmd", new[] { "115" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal("1380,1700,1000/2 1300,1700,200/3", Points(r));
+        }
+
+        [Fact]
         public void HydrantsAreTeedIntoTheirZonesRiserOrElbowedOntoItsFreeEnd()
         {
             var r = AddIn.Host.Run(AddIn.Model("p9-hydrant.json"), "FireHydrantConnectionCmd");
