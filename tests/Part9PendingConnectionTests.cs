@@ -104,6 +104,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void MopSinkIsJoinedByItsOwnDropToTheSewageMain()
+        {
+            // A mop sink needs no trap: the drop starts at its outlet, so the sink is part of the system.
+            var model = AddIn.ModelWith("p9-sewage.json", m => AddIn.Element(m, 118)["name"] = "拖布池");
+            var r = AddIn.Host.Run(model, "ConnectionSewagePipeCmd", new[] { "114" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal("1000,1500,-300/2 1000,1000,-300/3", Points(r));
+            var sink = r.Changed.Single(e => (int)e["id"] == 120);
+            Assert.NotEmpty(sink["connectors"][0]["links"]);
+        }
+
+        [Fact]
         public void FloorDrainGetsATrapAndIsTeedIntoTheSewageMain()
         {
             var r = AddIn.Host.Run(AddIn.Model("p9-sewage.json"), "ConnectionSewagePipeCmd", new[] { "114" });
