@@ -26,9 +26,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
     public class SewagePipelineCalculationCmd : YjBaseCommand
     {
         /// <summary>
-        /// Test entry point: the user picks one room, and a pipe fetched by a fixed element id is
-        /// passed as the horizontal pipe override. If that id does not resolve to a Pipe, the "as"
-        /// cast gives null and the room's own stored riser is looked up instead.
+        /// Test entry point: the user picks one room. No horizontal pipe override is passed, so
+        /// the room's own stored riser is looked up.
         /// </summary>
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -37,7 +36,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                 // Anything picked that is not a Room casts to null. The later room calls then
                 // throw, and the outer catch below handles that.
                 Room rooms = Doc.GetElement(UIDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, "房间")) as Room;
-                Pipe pipe = Doc.GetElement(new ElementId(3934557)) as Pipe;
+                Pipe pipe = null;
                 StringBuilder catchMessage, userMessage;
                 // The room list always holds exactly one entry here.
                 this.MainMethodOfCalculation(Doc, new List<Room>() { rooms }, out catchMessage, out userMessage, pipe);
