@@ -82,6 +82,26 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TheBathroomsRunsGoToItsOwnRiserNotToAnotherUnitsRiser()
+        {
+            // Another unit's riser, 5 m off, happens to carry element id 3747406.
+            var model = AddIn.ModelWith("p5-horizontal.json", m =>
+            {
+                var other = (JObject)AddIn.Element(m, 321).DeepClone();
+                other["id"] = 3747406;
+                other["curve"]["line"][0][0] = other["curve"]["line"][1][0] = 21.98162729;
+                ((JArray)m["elements"]).Add(other);
+            });
+            var r = AddIn.Host.Run(model, "CreateHorizontalSewagePipeCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(3, r.Added.Count(e => (string)e["class"] == "Pipe"));
+            var tee = Assert.Single(r.Added, e => (string)e["name"] == "三通");
+            Assert.Equal(new double[] { 1700, 1700 }, Mm(tee).Take(2));
+            Assert.DoesNotContain(r.Changed, e => (int)e["id"] == 3747406);
+        }
+
+        [Fact]
         public void ThePumpConnectorAtThePickedPointIsTiedIntoTheHydrantMainThroughItsValves()
         {
             var r = AddIn.Host.Run(AddIn.Model("p5-pump.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
