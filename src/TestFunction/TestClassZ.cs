@@ -831,6 +831,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 XYZ pathStarts = pathLine.GetEndPoint(0);
                 XYZ pathEnds = pathLine.GetEndPoint(1);
                 Line newPathMove1 = null;
+                List<Curve> newPathMoves = new List<Curve>();
                 for (int i = 0; i < theCurves.Count; i++)
                 {
                     Line line = theCurves[i] as Line;
@@ -885,8 +886,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             XYZ end = line.GetEndPoint(1);
                             XYZ startM = pathMove.GetEndPoint(0);
                             XYZ endM = pathMove.GetEndPoint(1);
-                            // Only the last collinear neighbour found sets the connector; earlier
-                            // matches are overwritten.
+                            // Each collinear neighbour gets its own connector to the moved line.
+                            newPathMove1 = null;
                             if (start.IsAlmostEqualTo(pathStarts))
                             {
                                 newPathMove1 = Line.CreateBound(start, startM);
@@ -903,13 +904,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 newPathMove1 = Line.CreateBound(end, endM);
                             }
+                            if (newPathMove1 != null)
+                            {
+                                newPathMoves.Add(newPathMove1);
+                            }
                         }
                     }
                 }
-                if (newPathMove1 != null)
-                {
-                    theCurves.Add(newPathMove1);
-                }
+                theCurves.AddRange(newPathMoves);
                 for (int i = 0; i < theCurves.Count; i++)
                 {
                     Curve curve = theCurves[i];
