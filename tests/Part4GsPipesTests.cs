@@ -150,6 +150,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void HotPipesWithTheCollectorTankInARoomWithoutARouteStillLayTheBathroomsHotLinesAndSaySo()
+        {
+            // p4-gspipes-hot with the collector tank (141) standing in the living room (118), which has no route of its own.
+            var model = AddIn.ModelWith("p4-gspipes-hot.json", m => AddIn.Element(m, 141)["point"] = new Newtonsoft.Json.Linq.JArray(9.842519685, 7.874015748, 0.0));
+            var (doc, _) = RunGsPipes(model, 118, 119, 135);
+            var shown = TaskDialog.Shown.Count;
+            GsPipesCmd.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
+
+            // No heater room line: the public hot line is not routed and the user is told; each bathroom's hot line is laid.
+            Assert.StartsWith("提示: 公区热水处理线失败", Assert.Single(TaskDialog.Shown.Skip(shown)).Trim());
+            var hot = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().Where(p => p.LookupParameter("系统类型").AsValueString() == "家用热水")
+                .Select(p => Ends(p)).ToArray();
+            Assert.Equal(new[] { new[] { 1100, 3550, 300, 1100, 5600, 300 }, new[] { 4700, 3550, 300, 4700, 5600, 300 } }, hot);
+        }
+
+        [Fact]
         public void ARouteSegmentWithNoColdPipeAlongsideIsNotTakenForAnOverlap()
         {
             // publicRout shifts a segment off a cold pipe while the nearest parallel overlapping cold pipe is closer than
