@@ -150,6 +150,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void GsPipesForAUnitWhoseRoomsHoldNoneOfTheModelsColdAngleValvesLaysNothingAndSaysSo()
+        {
+            // p4-gspipes with a cold angle valve (角阀-冷水) in the corridor (117), outside the unit.
+            var model = AddIn.ModelWith("p4-gspipes.json", m =>
+            {
+                var elements = (Newtonsoft.Json.Linq.JArray)m["elements"];
+                elements.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { @class = "Family", name = "角阀", category = "OST_PipeAccessory", id = 900 }));
+                elements.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { @class = "FamilySymbol", name = "角阀-冷水", category = "OST_PipeAccessory", family = 900, id = 901 }));
+                elements.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { @class = "FamilyInstance", name = "角阀-冷水", category = "OST_PipeAccessory", type = 901, level = 103, point = new[] { 9.842519685, -3.280839895, 0.0 }, id = 902 }));
+            });
+            var (doc, dialogs) = RunGsPipes(model);
+
+            Assert.Empty(Laid(doc));
+            Assert.Equal(new[] { "提示: 请检查此户型是否包含角阀" }, dialogs.Select(d => d.Trim()).ToArray());
+        }
+
+        [Fact]
         public void HotPipesWithTheCollectorTankInARoomWithoutARouteStillLayTheBathroomsHotLinesAndSaySo()
         {
             // p4-gspipes-hot with the collector tank (141) standing in the living room (118), which has no route of its own.
