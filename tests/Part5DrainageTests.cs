@@ -147,6 +147,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TheFireTankTurnsItsWetConnectorsToTheAirValveBelowIt()
+        {
+            // p5-tank-v.json with the two wet air valves moved to the room's south side (y = 300 mm): of the four
+            // trial turns only 270 degrees brings the tank's two wet connectors (at its local +X side) next to them.
+            var model = AddIn.ModelWith("p5-tank-v.json", m =>
+            {
+                AddIn.Element(m, 501)["point"] = new JArray(4500 / 304.8, 300 / 304.8, 152.559055118);
+                AddIn.Element(m, 505)["point"] = new JArray(4000 / 304.8, 300 / 304.8, 152.559055118);
+            });
+            var r = AddIn.Host.Run(model, "HighLevelFireWaterTankCmd");
+
+            var tank = Assert.Single(r.Added, e => (string)e["name"] == "消防水箱" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(270, System.Math.Round((double)tank["rotation"] * 180 / System.Math.PI));
+        }
+
+        [Fact]
         public void TheEnlargeChoiceOfTheRiserWindowGivesEachWetRoomADn160RiserAndVentStoredOnTheRoom()
         {
             var doc = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(AddIn.Model("p5-riser.json")).Document;
