@@ -118,6 +118,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TheInletsCheckValveFacesTheMainAsItsGateValveDoes()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-pump.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
+
+            // The inlet (turned 180 degrees) feeds the main along +X: the check and gate valves after it both face
+            // that way, which their families do unturned.
+            double Turn(string name) => System.Math.Round(((double?)Assert.Single(r.Added, e => (string)e["name"] == name && (string)e["class"] == "FamilyInstance")["rotation"] ?? 0) * 180 / System.Math.PI);
+            Assert.Equal(180, Turn("水泵接合器"));
+            Assert.Equal(0, Turn("止回阀"));
+            Assert.Equal(0, Turn("闸阀"));
+        }
+
+        [Fact]
         public void TheFireTankStandsInTheTankRoomOnThreeBaseStripsWithItsDrainAndSupplyValvesAndItsRunsJoinTheRisers()
         {
             var r = AddIn.Host.Run(AddIn.Model("p5-tank-v.json"), "HighLevelFireWaterTankCmd");
