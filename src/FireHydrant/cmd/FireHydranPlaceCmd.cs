@@ -3408,9 +3408,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// <param name="dFLoadDoors"></param>
         public static void RevitDateSet(Autodesk.Revit.DB.Document Doc, List<FireControlPipingInformation> dFLoadDoors)
         {
-            // Project info is fetched by a fixed element id rather than through the document's
-            // ProjectInformation property.
-            var proInfo = Doc.GetElement(new Autodesk.Revit.DB.ElementId(49504)) as Autodesk.Revit.DB.ProjectInfo;
+            // Project info is the document's project information element.
+            var proInfo = Doc.ProjectInformation;
             StoreDataSetting storeDataSetting = new StoreDataSetting()
             {
                 SetDocumentation = "EntranceDoors",
