@@ -890,9 +890,9 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
         /// </summary> 
         public static void RevitDateGet(Document Doc, List<PipelineData> pitRelatedDatas)
         {
-            // The same element id is used by RevitDateSet, so reading and writing address the same
-            // element.
-            ProjectInfo projectInfo = Doc.GetElement(new ElementId(49504)) as ProjectInfo;
+            // RevitDateSet also uses the document's project information element, so reading and
+            // writing address the same element.
+            ProjectInfo projectInfo = Doc.ProjectInformation;
 
             string entityName = "PipelineData";
 
@@ -2123,7 +2123,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
         /// <param name="pitRelatedDatas"></param>
         public static void RevitDateSet(Document Doc, List<PitRelatedData> pitRelatedDatas)
         {
-            ProjectInfo pro = Doc.GetElement(new ElementId(49504)) as ProjectInfo;
+            ProjectInfo pro = Doc.ProjectInformation;
 
 
             // Anyone may read the data, but only the vendor may write it. An empty list still
