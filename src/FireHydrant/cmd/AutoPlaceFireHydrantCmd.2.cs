@@ -230,6 +230,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     List<ElementId> wallIdsIncludeLift = new List<ElementId>();
                     foreach (var item in liftFamilys)
                     {
+                        if (item.Host == null) continue;
                         wallIdsIncludeLift.Add(item.Host.Id);
                     }
                     // This finds the public rooms, other than the lift's own room, that share a
