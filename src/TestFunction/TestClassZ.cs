@@ -71,7 +71,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             List<ElementId> ingorWallIds = new List<ElementId>();
             foreach (var item in instances)
             {
-                // Throws if a lift instance has no host.
+                // A lift instance without a host is skipped.
+                if (item.Host == null) continue;
                 ingorWallIds.Add(item.Host.Id);
             }
             roomCurveAndWallEntities = FireHydrantUtil.FillRoomCurveAndWallEntity(Doc, room, openingPoints, ingorWallIds, floatElevation);
