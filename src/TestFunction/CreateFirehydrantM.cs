@@ -2034,6 +2034,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                     foreach (var v in familyIntances)
                     {
+                        if (v.Host == null) continue;
                         elementIds.Add(v.Host.Id);
                     }
 
