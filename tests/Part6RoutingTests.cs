@@ -94,6 +94,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void RoutingReadsTheStoredRisersFromTheProjectInformationWhateverItsId()
+        {
+            // The project information element's id differs from one document to another (here 150, as in
+            // p11-apartment.json); the stored hydrant-riser pairs are read from it all the same.
+            var model = AddIn.ModelWith(Routing, o => ((JArray)o["elements"]).Single(e => (string)e["class"] == "ProjectInfo")["id"] = 150);
+
+            var r = AddIn.Host.Run(model, "FireHydrantRoutingCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains("共用时长", Assert.Single(r.Dialogs));
+            Assert.Equal(5, Loop(r).Count);
+            Assert.Equal(2, Tees(r).Count);
+        }
+
+        [Fact]
         public void RoutingWithoutAMainRiserStopsAndLeavesTheModelAsItWas()
         {
             // With no hydrant pipe in the plan other than the stored shop risers, there is nothing to route from.
