@@ -41,6 +41,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AMachineOutsideAnyRoomIsReportedAndTheOneInTheBalconyStillGetsItsTap()
+        {
+            // A second washing machine (402) east of the balcony's walls, in no room.
+            var model = AddIn.ModelWith("p3-instance.json", m =>
+            {
+                var els = (JArray)m["elements"];
+                var outside = (JObject)els.First(e => (int?)e["id"] == 401).DeepClone();
+                outside["id"] = 402;
+                outside["point"] = new JArray(13.0, 5.0, 0.0);
+                els.Add(outside);
+            });
+            var r = AddIn.Host.Run(model, "CreateInstanceTest", new[] { "401", "402", "301", "|", "1,1,0" });
+
+            var tap = Assert.Single(r.Added);
+            Assert.Equal(new double[] { 600, 2900, 1000 }, Mm(tap));
+            Assert.Contains(r.Dialogs, d => d.Contains("请查看,该元素是否在房间内"));
+        }
+
+        [Fact]
         public void AnOpeningBelowTheTapOnThatWallSendsItToTheNearerSideWall()
         {
             JObject Opening(int id, string category, int z) => new JObject(
