@@ -50,6 +50,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                 if (room == null)
                 {
                     userMessage.AddLine("请查看,该元素是否在房间内");
+                    return excuteSuccess;
                 }
 
                 Level level = room.Level;
