@@ -40,5 +40,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "1500,5800,-250", "1500,7700,-250", "1800,1100,-250", "1800,2900,-250",
                 "3750,1100,-250", "3750,2900,-250", "5700,1100,-250", "5700,2900,-250" }, heads);
         }
+
+        [Fact]
+        public void SymmetricLShapedRoomWithEqualGapsBetweenItsBlocksGetsHeadsInBoth()
+        {
+            // Two arms 4000 mm wide and 7500 mm long: the wing (0-4000 x 0-7500) and the block beside it
+            // (4000-7500 x 0-4000) face each other across two edge pairs 7500 mm apart, which the audit
+            // keys on; the first pair is kept (the second added the same key and failed the run).
+            var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-lsym.json"), "FireSprinklerLayoutCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "1100,1800,-250", "1100,3750,-250", "1100,5700,-250", "2900,1800,-250", "2900,3750,-250",
+                "2900,5700,-250", "5750,1100,-250", "5750,2900,-250" }, Heads(r));
+        }
     }
 }
