@@ -82,6 +82,26 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TheBathroomsRunsGoToItsOwnRiserNotToAnotherUnitsRiser()
+        {
+            // Another unit's riser, 5 m off, happens to carry element id 3747406.
+            var model = AddIn.ModelWith("p5-horizontal.json", m =>
+            {
+                var other = (JObject)AddIn.Element(m, 321).DeepClone();
+                other["id"] = 3747406;
+                other["curve"]["line"][0][0] = other["curve"]["line"][1][0] = 21.98162729;
+                ((JArray)m["elements"]).Add(other);
+            });
+            var r = AddIn.Host.Run(model, "CreateHorizontalSewagePipeCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(3, r.Added.Count(e => (string)e["class"] == "Pipe"));
+            var tee = Assert.Single(r.Added, e => (string)e["name"] == "三通");
+            Assert.Equal(new double[] { 1700, 1700 }, Mm(tee).Take(2));
+            Assert.DoesNotContain(r.Changed, e => (int)e["id"] == 3747406);
+        }
+
+        [Fact]
         public void ThePumpConnectorAtThePickedPointIsTiedIntoTheHydrantMainThroughItsValves()
         {
             var r = AddIn.Host.Run(AddIn.Model("p5-pump.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
@@ -95,6 +115,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var tee = Assert.Single(r.Added, e => (string)e["name"] == "三通");
             Assert.Equal(new double[] { 300, 5000, -1000 }, Mm(tee));
             Assert.Contains(r.Changed, e => (int)e["id"] == 401);
+        }
+
+        [Fact]
+        public void TheInletsCheckValveFacesTheMainAsItsGateValveDoes()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("p5-pump.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
+
+            // The inlet (turned 180 degrees) feeds the main along +X: the check and gate valves after it both face
+            // that way, which their families do unturned.
+            double Turn(string name) => System.Math.Round(((double?)Assert.Single(r.Added, e => (string)e["name"] == name && (string)e["class"] == "FamilyInstance")["rotation"] ?? 0) * 180 / System.Math.PI);
+            Assert.Equal(180, Turn("水泵接合器"));
+            Assert.Equal(0, Turn("止回阀"));
+            Assert.Equal(0, Turn("闸阀"));
         }
 
         [Fact]
@@ -124,6 +157,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 var run = elbow["connectors"].Select(c => (int)c["links"][0][0]).Single(id => id != riser);
                 Assert.Contains(r.Added, e => (int)e["id"] == run && (string)e["class"] == "Pipe" && (int)e["system"] == (riser == 500 ? 103 : 112));
             }
+        }
+
+        [Fact]
+        public void TheFireTankTurnsItsWetConnectorsToTheAirValveBelowIt()
+        {
+            // p5-tank-v.json with the two wet air valves moved to the room's south side (y = 300 mm): of the four
+            // trial turns only 270 degrees brings the tank's two wet connectors (at its local +X side) next to them.
+            var model = AddIn.ModelWith("p5-tank-v.json", m =>
+            {
+                AddIn.Element(m, 501)["point"] = new JArray(4500 / 304.8, 300 / 304.8, 152.559055118);
+                AddIn.Element(m, 505)["point"] = new JArray(4000 / 304.8, 300 / 304.8, 152.559055118);
+            });
+            var r = AddIn.Host.Run(model, "HighLevelFireWaterTankCmd");
+
+            var tank = Assert.Single(r.Added, e => (string)e["name"] == "消防水箱" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(270, System.Math.Round((double)tank["rotation"] * 180 / System.Math.PI));
         }
 
         [Fact]

@@ -46,6 +46,41 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TapsWithAColdAndAHotInletStillGetTheirColdSupply()
+        {
+            // A mixer tap: a hot inlet 150 mm beside the cold one. The room has no hot main, so only the cold inlets are joined.
+            var model = AddIn.ModelWith("p9-component.json", m =>
+            {
+                var cold = (JObject)AddIn.Element(m, 120)["connectors"][0];
+                var hot = (JObject)cold.DeepClone();
+                hot["origin"] = new JArray(150 / F, 0, 0); hot["systemType"] = "DomesticHotWater";
+                ((JArray)AddIn.Element(m, 120)["connectors"]).Add(hot);
+            });
+            var r = AddIn.Host.Run(model, "ComponentConCmd", new[] { "115" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.EndsWith("2500,1000,200/3 1000,1000,200/2", Points(r));
+        }
+
+        [Fact]
+        public void TapBesideAMainEndingAtTheDoorLineIsTeedSquareIntoIt()
+        {
+            // One tap facing along the wall, in front of the door; the main runs from the door line (its
+            // end there is the tap's projection on the door line) into the room past the tap.
+            var model = AddIn.ModelWith("p9-component.json", m =>
+            {
+                ((JArray)m["elements"]).Remove(AddIn.Element(m, 121));
+                AddIn.Element(m, 120)["connectors"][0]["direction"] = new JArray(1, 0, 0);
+                AddIn.Element(m, 122)["point"] = new JArray(1300 / F, 1700 / F, 1000 / F);
+                AddIn.Element(m, 123)["curve"]["line"] = new JArray(new JArray(1300 / F, 0, 200 / F), new JArray(1300 / F, 1900 / F, 200 / F));
+            });
+            var r = AddIn.Host.Run(model, "ComponentConCmd", new[] { "115" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal("1380,1700,1000/2 1300,1700,200/3", Points(r));
+        }
+
+        [Fact]
         public void HydrantsAreTeedIntoTheirZonesRiserOrElbowedOntoItsFreeEnd()
         {
             var r = AddIn.Host.Run(AddIn.Model("p9-hydrant.json"), "FireHydrantConnectionCmd");
@@ -55,6 +90,30 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // Below 54 m the DXHS riser gets a tee at the cabinet's height; above, the GXHS riser's
             // bottom end (100 mm off) is brought to the cabinet and elbowed.
             Assert.Equal("0,0,1100/3 0,0,57100/2", Points(r));
+        }
+
+        [Fact]
+        public void WithoutAHighZoneRiserHighHydrantsShareTheLowZoneRisers()
+        {
+            // The riser above 54 m is a DXHS one too: with no GXHS riser, both zones use the DXHS risers.
+            var model = AddIn.ModelWith("p9-hydrant.json", m => AddIn.Element(m, 113)["system"] = 104);
+            var r = AddIn.Host.Run(model, "FireHydrantConnectionCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal("0,0,1100/3 0,0,57100/2", Points(r));
+        }
+
+        [Fact]
+        public void MopSinkIsJoinedByItsOwnDropToTheSewageMain()
+        {
+            // A mop sink needs no trap: the drop starts at its outlet, so the sink is part of the system.
+            var model = AddIn.ModelWith("p9-sewage.json", m => AddIn.Element(m, 118)["name"] = "拖布池");
+            var r = AddIn.Host.Run(model, "ConnectionSewagePipeCmd", new[] { "114" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal("1000,1500,-300/2 1000,1000,-300/3", Points(r));
+            var sink = r.Changed.Single(e => (int)e["id"] == 120);
+            Assert.NotEmpty(sink["connectors"][0]["links"]);
         }
 
         [Fact]
