@@ -506,20 +506,25 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 pipeEleId = fire.Id;
             }
             CreateCircle(pipePoint, level, pipeEleId.IntegerValue);
-            List<Line> instanceLines = new List<Line>();
+            List<Line> instanceLines = GetInstanceLines(fire, symbolType);
+            fireHydrantClasse = new FireHydrantClass(fire, instanceLines, symbolType, getRoom, null, pipePoint, null, IsFireFront, getSymbol, 2, false, level, false);
+            return fireHydrantClasse;
+        }
+
+        /// <summary>
+        /// The outline of a placed cabinet: a single-bolt one (symbolType true) takes the auxiliary
+        /// lines drawn in the "大风_单双栓专用线" style, a double-bolt one its box lines.
+        /// </summary>
+        private List<Line> GetInstanceLines(FamilyInstance fire, bool symbolType)
+        {
             if (symbolType)
             {
                 List<string> lineStyleNames = new List<string>();
                 lineStyleNames.Add("大风_单双栓专用线");
-                instanceLines = FireHydrantUtil.GetFamilySymbolSideLineByLineStyleName(Doc, fire, lineStyleNames,
+                return FireHydrantUtil.GetFamilySymbolSideLineByLineStyleName(Doc, fire, lineStyleNames,
                     "辅助线");
             }
-            else
-            {
-                instanceLines = fire.GetBoxLines(Doc);
-            }
-            fireHydrantClasse = new FireHydrantClass(fire, instanceLines, symbolType, getRoom, null, pipePoint, null, IsFireFront, getSymbol, 2, false, level, false);
-            return fireHydrantClasse;
+            return fire.GetBoxLines(Doc);
         }
 
         /// <summary>
@@ -665,7 +670,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             fireHydrantClasse.InstanceRoom = getRoom;
                             fireHydrantClasse.symbolType = symbolType;
                             fireHydrantClasse.IsFireFront = false;
-                            fireHydrantClasse.InstanceLines = insanceLines ?? (symbolType ? FireHydrantUtil.GetFamilySymbolSideLineByLineStyleName(Doc, fireHydrantClasse.familyInstance, new List<string> { "大风_单双栓专用线" }, "辅助线") : fireHydrantClasse.familyInstance.GetBoxLines(Doc));
+                            fireHydrantClasse.InstanceLines = insanceLines ?? GetInstanceLines(fireHydrantClasse.familyInstance, symbolType);
                             fireHydrantClasse.FamilySymbol = getSymbol;
                             fireHydrantClasse.SingleOrDoube = 2;
                             fireHydrantClasse.IsWellPlacePipe = IsFirstRoom;
@@ -719,7 +724,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         fireHydrantClasse.InstanceRoom = getRoom;
                         fireHydrantClasse.symbolType = symbolType;
                         fireHydrantClasse.IsFireFront = IsFireFront;
-                        fireHydrantClasse.InstanceLines = insanceLines ?? (symbolType ? FireHydrantUtil.GetFamilySymbolSideLineByLineStyleName(Doc, fireHydrantClasse.familyInstance, new List<string> { "大风_单双栓专用线" }, "辅助线") : fireHydrantClasse.familyInstance.GetBoxLines(Doc));
+                        fireHydrantClasse.InstanceLines = insanceLines ?? GetInstanceLines(fireHydrantClasse.familyInstance, symbolType);
                         fireHydrantClasse.FamilySymbol = getSymbol;
                         fireHydrantClasse.SingleOrDoube = 2;
                         fireHydrantClasse.IsWellPlacePipe = IsFirstRoom;
