@@ -253,9 +253,14 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             // from it.
             if (isCreateed)
             {
-                var fit5 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe, tempPipes.First(), out var str11,
-                    out var str22);
-                allElem.Add(fit5);
+                using (var trans = new Transaction(YjBaseCommand.Doc, "创建管件"))
+                {
+                    trans.Start();
+                    var fit5 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe, tempPipes.First(), out var str11,
+                        out var str22);
+                    allElem.Add(fit5);
+                    trans.Commit();
+                }
             }
 
             var isNext = true;
@@ -397,11 +402,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         foreach (var pipe in pipes)
                         {
                             //计算是否能放的起点
-                            var pointCen = pointStart + allLenght * wallLine.Direction;
+                            var pointCen = wallLine.GetEndPoint(0) + allLenght * wallLine.Direction;
                             //下次遍历的距离再加300
                             allLenght += JtUnitConversion.MmToFoot(300);
 
-                            var endPointC = pointCen + allLenght * wallLine.Direction;
+                            var endPointC = wallLine.GetEndPoint(0) + allLenght * wallLine.Direction;
                             pointStart = endPointC;
                             //假设这个endPoint也是放的下的 则判断是否落在墙的两点之间
                             if (pointCen.IsInLine(wallLine, false) && endPointC.IsInLine(wallLine, false))
@@ -435,6 +440,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                     errorMessgae.AddLine("该立管找最近的墙时失败，请检查" + pipe.Id?.ToString());
                                     continue;
                                 }
+                                else if (result.TryGetValue(wall2, out var wallPipes))
+                                {
+                                    result[wall2] = new List<Pipe>(wallPipes) { pipe };
+                                }
                                 else
                                 {
                                     result.Add(wall2,new List<Pipe> { pipe });
@@ -456,7 +465,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             }
             else
             {
-                return wallAmdPipeList;
+                return result;
             }
         }
     }
