@@ -330,22 +330,22 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         trap2.GetParameter("公称半径").Set(diameter / 2);
                         allElem.Add(trap2);
                         var handOrientation2 = trap2.HandOrientation;
-                        if (handOrientation2.IsEqual(pipeRight01.GetCurve().GetLine().Direction, 0.001))
+                        if (handOrientation2.IsEqual(newPipe.GetCurve().GetLine().Direction, 0.001))
                         {
-                            PipeWellRiserBranchCmd.PipeConToInstance(extendRightUp.GetEndPoint(1), pipeRight01, trap2);
+                            PipeWellRiserBranchCmd.PipeConToInstance(extendRightUp.GetEndPoint(1), newPipe, trap2);
                         }
                         else
                         {
                             var newPoint2 = trap2.GetPoint();
                             var newDirPoint2 = newPoint2 + 200.MmToFoot() * handOrientation2;
                             var newLine2 = Line.CreateBound(newPoint2, newDirPoint2);
-                            var angle2 = JtXYZ.GetAngle(pipeRight01.GetCurve().GetLine().Direction, newLine2.Direction, true);
+                            var angle2 = JtXYZ.GetAngle(newPipe.GetCurve().GetLine().Direction, newLine2.Direction, true);
                             //旋转
                             ElementTransformUtils.RotateElement(Doc, trap2.Id,
                                 Line.CreateBound(extendRightUp.GetEndPoint(1),
                                     new XYZ(extendRightUp.GetEndPoint(1).X, extendRightUp.GetEndPoint(1).Y,
                                         extendRightUp.GetEndPoint(1).Z + 1)), angle2.AngleToRadian());
-                            PipeWellRiserBranchCmd.PipeConToInstance(extendRightUp.GetEndPoint(1), pipeRight01, trap2);
+                            PipeWellRiserBranchCmd.PipeConToInstance(extendRightUp.GetEndPoint(1), newPipe, trap2);
                         }
 
                         Line pipeRightEx = leftUpRef.Extend(-150.MmToFoot(), 1);
