@@ -185,7 +185,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                     }
                                     else if (tempStartP.IsInPolygon(curves2, false))
                                     {
-                                        targetpoint = tempEndP;
+                                        targetpoint = tempStartP;
                                     }
                                 }
                                 else
@@ -219,9 +219,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                         prolineExtend.GetEndPoint(0), prolineExtend.GetEndPoint(1)) as Pipe;
                                     //修改生成的管道的直径
                                     ulPipe.UpdateMepCurveDiameter(UnitConversion.ToFoot(dia));
-                                    // Dictionary.Add throws ArgumentException if two risers
-                                    // resolve to the same targetRoom1.
-                                    lqandoul.Add(targetRoom1, ulPipe);
+                                    // Only the first UL pipe per targetRoom1 is kept for the
+                                    // follow-up step.
+                                    if (!lqandoul.ContainsKey(targetRoom1))
+                                        lqandoul.Add(targetRoom1, ulPipe);
                                     ulPipe.GetParameter("偏移").Set(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
                                     allElem.Add(ulPipe);
                                     //主要是判断标高是否正确：只要首层的点还在房间内，就认为是正确的
@@ -286,11 +287,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 {
                     List<Room> roomsend = new List<Room>();
                     roomsend.Add(pairs.Key);
-                    // GetDoors(...).First() throws when the room has no doors. Only the first
+                    // When the room has no doors, only the room itself is passed on. Only the first
                     // door's rooms are looked at.
-                    var doors = pairs.Key.GetDoors(Doc).First();
-                    var toroom = doors.ToRoom;
-                    var fromroom = doors.FromRoom;
+                    var doors = pairs.Key.GetDoors(Doc).FirstOrDefault();
+                    var toroom = doors?.ToRoom;
+                    var fromroom = doors?.FromRoom;
                     // A washroom on either side of that door is passed along with the riser's
                     // room.
                     if (toroom != null && toroom.Name.Contains("盥洗室"))
