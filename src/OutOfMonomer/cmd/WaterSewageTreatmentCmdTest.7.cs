@@ -353,8 +353,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                 Connector connectorSyboml2 = null;
                                 foreach (Connector connector2 in sInstance.MEPModel.ConnectorManager.Connectors)
                                 {
-                                    // The trap outlet is the connector that is not exactly at z2.
-                                    if (connector2.Origin.IsEqual(z2))
+                                    // The trap outlet is the connector that is not at z2 in plan.
+                                    if (System.Math.Round(connector2.Origin.X, 2) == System.Math.Round(z2.X, 2) && System.Math.Round(connector2.Origin.Y, 2) == System.Math.Round(z2.Y, 2))
                                         continue;
                                     connectorSyboml2 = connector2;
                                     break;
