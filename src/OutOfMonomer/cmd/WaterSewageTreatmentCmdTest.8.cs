@@ -36,7 +36,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             outCurves.ForEach(x => outCurveLoop.Append(x));
             // CurveLoop.CreateViaOffset needs a continuous loop, hence the sorting above; the
             // offset side follows from the loop's direction and the -Z normal.
-            List<Curve> outCurvesnew = CurveLoop.CreateViaOffset(outCurveLoop, JtUnitConversion.MmToFoot(60), XYZ.BasisZ.Negate()).ToList();
+            List<Curve> outCurvesnew = CurveLoop.CreateViaOffset(outCurveLoop, JtUnitConversion.MmToFoot(value), XYZ.BasisZ.Negate()).ToList();
             foreach (List<Line> ls in rvConnectingLines)
             {
                 // Groups matching the offset group are skipped, so it appears only once, in offset
