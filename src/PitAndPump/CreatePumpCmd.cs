@@ -102,6 +102,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                 trans.Commit();
             }
             pitRelatedData = new List<PitRelatedData>();
+            mapDataInfo = null;
+            hreads.Clear();
             RevitDateGet(Doc, pitRelatedData);
             if (pitRelatedData != null && pitRelatedData.Count > 0)
             {
@@ -815,19 +817,19 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                         Pipe pipeAdd = null;
                         //获取上层
                         Level upperLevel = JtLevel.GetTopLevel(level6, Doc);
-                        // In the fall-back case the nearer riser is stretched from 800 mm below
-                        // zero up to 500 mm under the level above B1. The other riser is bridged
-                        // to its bottom with a tee.
+                        // In the fall-back case the nearer riser is stretched from its top up to
+                        // 500 mm under the level above B1. The other riser is bridged to it at
+                        // its own top height with a tee.
                         double lineHeight = upperLevel.Elevation - JtUnitConversion.MmToFoot(500);
                         XYZ pointPipe2 = JtElement.GetCurve(pipe).GetEndPoint(1);
                         XYZ pointPipe1 = JtElement.GetCurve(newPipe2).GetEndPoint(1);
-                        XYZ pointPipe3 = new XYZ(pointPipe2.X, pointPipe2.Y, -JtUnitConversion.MmToFoot(800));
+                        XYZ pointPipe3 = new XYZ(pointPipe2.X, pointPipe2.Y, pointPipe1.Z);
                         XYZ pointPipe4 = new XYZ(pointPipe2.X, pointPipe2.Y, lineHeight);
                         using (Transaction trans = new Transaction(Doc, "创建管道"))
                         {
                             trans.Start();
                          
-                            WaterPipe.MovePipeCon(pipe, pointPipe3, pointPipe4);
+                            WaterPipe.MovePipeCon(pipe, pointPipe2, pointPipe4);
                             //优先从集水坑开始走
                             newPipe1 = Pipe.Create(Doc, systemTypeId, pipeType.Id,
                                 Doc.ActiveView.GenLevel.Id, pointPipe1, pointPipe3);
@@ -1037,11 +1039,11 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
             // Fitting offsets are the pipe diameter minus 400, 800 and 1300 mm, for the stop
             // valve, check valve and gauge respectively. For a 0.33 ft (100 mm) pipe the offsets
             // come to about -300, -700 and -1200 mm relative to level2.
-            double height1 = pipe3.get_Parameter(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM).AsDouble() -
+            double height1 = pipe3.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).AsDouble() -
                              JtUnitConversion.MmToFoot(400);
-            double height2 = pipe3.get_Parameter(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM).AsDouble() -
+            double height2 = pipe3.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).AsDouble() -
                              JtUnitConversion.MmToFoot(800);
-            double height3 = pipe3.get_Parameter(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM).AsDouble() -
+            double height3 = pipe3.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).AsDouble() -
                              JtUnitConversion.MmToFoot(1300);
             XYZ sumpPointFamily = JtElement.GetPoint(sumpInstance);
             // The pit point is raised to the height of xYZ1, so the direction from pit to fitting
@@ -1096,6 +1098,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                         point1 = new XYZ(pointInstance.X, pointInstance.Y + 0.6561679790026247, pointInstance.Z);
                         line = Line.CreateBound(pointInstance, point1);
                         ElementTransformUtils.RotateElement(Doc, globeValveInstance2.Id, line, Math.PI / 2);
+                        break;
                     }
                 }
               
@@ -1142,6 +1145,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                         point1 = new XYZ(pointInstance.X, pointInstance.Y + 0.6561679790026247, pointInstance.Z);
                         line = Line.CreateBound(pointInstance, point1);
                         ElementTransformUtils.RotateElement(Doc, checkValveInstance2.Id, line, Math.PI / 2);
+                        break;
                     }
                 }
                 PipeUtils.InsertHPipeValve(pipe2, Doc, checkValveInstance1, true);
@@ -1184,6 +1188,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                         point1 = new XYZ(point.X, point.Y + 0.6561679790026247, point.Z);
                         line = Line.CreateBound(point, point1);
                         ElementTransformUtils.RotateElement(Doc, pressureInstance2.Id, line, Math.PI / 2);
+                        break;
                     }
                 }
                 PipeUtils.InsertHPipeValve(pipe2, Doc, pressureInstance1, true);
@@ -1242,6 +1247,11 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
         {
             catchMessage = new StringBuilder();
             userMessage = new StringBuilder();
+            if (jumpLevel == null)
+            {
+                JtString.AddLine(catchMessage, "未找到出单体所需的标高，请检查");
+                return;
+            }
             //出单体的红线
 
             XYZ initialPoin = JtElement.GetCurve(pipe).GetEndPoint(1);
@@ -1403,8 +1413,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                 //创建到达范围线的管子
                 double doubleH = jumpLevel.Elevation - JtUnitConversion.MmToFoot(800);
                 WaterLine.SetCurvesZ(lists1new, doubleH);
-                // hreads is static and only ever grows, so obstacle lines from earlier pits stay
-                // in the path map for later pits in the same session.
+                // hreads is static and grows during a run, so obstacle lines from earlier pits stay
+                // in the path map for later pits in the same run.
                 hreads.AddRange(lists1new);
                 WaterLine.SetCurvesZ(curvesOut, doubleH);
                 hreads.AddRange(curvesOut);
