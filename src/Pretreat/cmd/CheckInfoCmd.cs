@@ -216,12 +216,11 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.cmd
                         {
                             bool containsHouseType = false;
                             // Only the first level on which a house type appears is kept for each
-                            // entrance; later levels with the same type are skipped. The check is
-                            // a substring match, so a type whose name is contained in an existing
-                            // key (for example "A" inside "A1-3") is also skipped.
+                            // entrance; later levels with the same type are skipped. The check
+                            // matches a key equal to the name or starting with the name and "-".
                             foreach (string key in houseTypeIdAndRoomIds.Keys)
                             {
-                                if (key.Contains(houseTypeInfo.houseTypeName))
+                                if (key == houseTypeInfo.houseTypeName || key.StartsWith(houseTypeInfo.houseTypeName + "-", StringComparison.Ordinal))
                                 {
                                     containsHouseType = true;
                                     break;
@@ -247,7 +246,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.cmd
                             bool containsHouseType = false;
                             foreach (string key in houseTypeIdAndRoomIds.Keys)
                             {
-                                if (key.Contains(houseTypeInfo.houseTypeName))
+                                if (key == houseTypeInfo.houseTypeName || key.StartsWith(houseTypeInfo.houseTypeName + "-", StringComparison.Ordinal))
                                 {
                                     containsHouseType = true;
                                     break;
