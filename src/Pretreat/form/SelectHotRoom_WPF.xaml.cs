@@ -97,7 +97,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
             if (GetCellXY(HotInfo))
             {
                 //删除对应的数据
-                SelectHotRoomInfos.RemoveAt(rowIndex);
+                SelectHotRoomInfos.Remove(HotInfo.Items[rowIndex] as DFWarmHotRoomInfo);
                 //绑定数据
                 Binding();
             }
@@ -114,8 +114,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
             IList<DataGridCellInfo> cellList = dg.SelectedCells;
             if (cellList.Any())
             {
-                // The grid lists SelectHotRoomInfos in order, so the index of the first selected
-                // cell's item is the list index that delete removes.
+                // The index of the first selected cell's item in the grid's view, which the user
+                // may have sorted; delete removes the item at that place in the view.
                 rowIndex = dg.Items.IndexOf(cellList.First().Item);
                 columnIndex = cellList.First().Column.DisplayIndex;
                 return true;
@@ -177,6 +177,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
                 copySelecHotRoomInfo = DeepCopy(selectHotRoomInfo);
                 //添加到 已选集合
                 selectHotRoomInfos.Add(copySelecHotRoomInfo);
+                //初始化选择
+                selectHotRoomInfo = new DFWarmHotRoomInfo();
                 //背景色初始
                 hotSelect.Background = null;
                 waterSelect.Background = null;
@@ -368,7 +370,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.InnerException.Message + "\n" + ex.InnerException.StackTrace);
+                MessageBox.Show(ex.Message + "\n" + ex.StackTrace);
             }
         }
         /// <summary>
