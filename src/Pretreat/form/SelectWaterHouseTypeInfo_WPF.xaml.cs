@@ -265,7 +265,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
             {
                 return;
             }
-            dFWaterHouseTypeInfos.RemoveAt(this.rowIndex);
+            dFWaterHouseTypeInfos.Remove(WaterInfo.Items[this.rowIndex] as DFWaterHouseTypeInfo);
             // List<T> raises no change notifications, so the grid only shows the removal after a
             // rebind.
             Binding();
