@@ -105,12 +105,12 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                 }
                             }
                         }
-                        // This check runs after each boundary loop of the room, using the list
-                        // shared by all loops of that room.
-                        if (singlePlumbingWell.Count != 0)
-                        {
-                            systemDiagramGrouping.Add(singlePlumbingWell);
-                        }
+                    }
+                    // This check runs once per room, after all boundary loops, using the list
+                    // shared by all loops of that room.
+                    if (singlePlumbingWell.Count != 0)
+                    {
+                        systemDiagramGrouping.Add(singlePlumbingWell);
                     }
                 }
                 foreach (var item in systemDiagramGrouping)
@@ -159,9 +159,10 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                         {
                             var pipe = Doc.GetElement(pipeId) as Pipe;
                             // A pipe counts as vertical only if its direction is within 0.01 of
-                            // +Z. Sloped pipes and pipes running downward fall into the horizontal
+                            // +Z or -Z. Sloped pipes fall into the horizontal
                             // list.
-                            if (pipe.GetCurve().GetLine().Direction.GetNormal().IsVectorsEqual(XYZ.BasisZ, false, 0.01))
+                            if (pipe.GetCurve().GetLine().Direction.GetNormal().IsVectorsEqual(XYZ.BasisZ, false, 0.01)
+                                || pipe.GetCurve().GetLine().Direction.GetNormal().IsVectorsEqual(XYZ.BasisZ.Negate(), false, 0.01))
                             {
                                 // Vertical pipes of 300 mm or shorter get no labels.
                                 if (pipe.GetCurve().GetLine().Length > 300.0.MmToFoot())
