@@ -380,10 +380,10 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                             if (n == 0)
                                             {
                                                 first = JtXYZ.GetNormal(JtXYZ.GetVector(xYZs[0], xYZs[1]));
-                                                // The exact comparisons against 1 only shift the
-                                                // start point 150 mm left when the direction is
-                                                // exactly along Y, or exactly along X for a cross.
-                                                if (first.Y == 1 || (first.X == 1 && familyInstance.Symbol.FamilyName.Contains("四通")))
+                                                // The start point is shifted 150 mm left when the
+                                                // direction runs along +Y (no X part), or along +X
+                                                // (no Y part) for a cross, sloped runs included.
+                                                if ((Math.Round(first.X, 5) == 0 && first.Y > 0) || (Math.Round(first.Y, 5) == 0 && first.X > 0 && familyInstance.Symbol.FamilyName.Contains("四通")))
                                                 {
                                                     xYZ8 = JtXYZ.GetExtendPoint(xYZ8, -XYZ.BasisX, JtUnitConversion.MmToFoot(150));
                                                 }
@@ -536,7 +536,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
         }
         /// <summary>
         /// Returns the unit direction from the end point nearer xYZ1 to the farther one. Vertical
-        /// runs are turned into drawing Y by swapping Y and Z. Runs along exactly ±Y are rotated by
+        /// runs are turned into drawing Y by swapping Y and Z. Runs along ±Y (no X part) are rotated by
         /// π/4 so they show as oblique lines in the diagram.
         /// </summary>
         public static XYZ GetStandardVector(List<XYZ> xYZs, XYZ xYZ1)
@@ -546,12 +546,12 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
             xYZs = xYZs.OrderBy(x => x.DistanceTo(xYZ1)).ToList();
             xYZ = JtXYZ.GetNormal(JtXYZ.GetVector(xYZs[0], xYZs[1]));
             // The Z component is rounded to five places before the vertical test. The Y test below
-            // compares exactly, so it only catches perfectly aligned pipes.
+            // checks for a rounded zero X component, so sloped runs along Y are also caught.
             if (Math.Abs(Math.Round(xYZ.Z, 5)) == 1)
             {
                 xYZ = new XYZ(xYZ.X, xYZ.Z, xYZ.Y);
             }
-            else if (Math.Abs(xYZ.Y) == 1)
+            else if (Math.Round(xYZ.X, 5) == 0)
             {
                 xYZ = JtXYZ.GetRoteOration(xYZ, Math.PI / 4);
             }
@@ -607,13 +607,13 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                     foreach (ParentPipe item in parentPipes)
                                     {
                                         // The trace stops at the first unvisited pipe with a
-                                        // horizontal direction (exactly zero Z). That pipe is not
+                                        // mostly horizontal direction (Z smaller than XY). That pipe is not
                                         // added, so the list ends at the fitting that joins the
                                         // branch.
                                         if (item.Element is Pipe pipe && !JtElementId.IsContains(allElementIds, item.Element.Id))
                                         {
                                             var xYZ1 = JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(pipe)).Direction);
-                                            if (xYZ1.Z == 0) //判断是不是平面X Y 方向的
+                                            if (Math.Abs(xYZ1.Z) < Math.Sqrt(xYZ1.X * xYZ1.X + xYZ1.Y * xYZ1.Y)) //判断是不是平面X Y 方向的
                                             {
                                                 t = false; break;
                                             }
