@@ -467,14 +467,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     foreach (var connector in connectors)
                                     {
                                         // Only connectors inside the room are considered. An open
-                                        // end there restores validity. A connected end closer than
+                                        // end there is skipped. A connected end closer than
                                         // the cleanout radius plus the pipe radius invalidates the
                                         // candidate.
                                         if (newRoom.IsPointInRoomZ(connector.Origin))
                                         {
                                             if (!connector.IsConnected)
                                             {
-                                                IsPipes = true;
+                                                continue;
                                             }
                                             else
                                             {
@@ -538,7 +538,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         trans.Commit();
                     }
                 }
-                else
+                else if (washFamily != null)
                 {
                     List<XYZ> tempLocat = new List<XYZ>();
                     // Fallback when no toilet position passed: the washbasin (connector index 3)
@@ -565,14 +565,17 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         // washbasin's hand orientation. The cleanout then goes 200 mm from that
                         // projection toward the drain. Example: a drain 600 mm from the wall gives
                         // a point 200 mm off the wall on the same perpendicular.
-                        XYZ cener = bianQiConne.GetProject((tempParts[0] as Line).UniteZ(0));
-                        Line temL = Line.CreateBound(cener, bianQiConne);
-                        XYZ tempXYZ = cener + temL.Direction.GetNormal() * 200.MmToFoot();
-                        using (Transaction tran = new Transaction(Doc, "创建清扫口"))
+                        if (tempParts.Count != 0)
                         {
-                            tran.Start();
-                            WaterFamilyInstance.CreateInstance(Doc, tempXYZ, qingsaosouSymbol, viewPlan.GenLevel, 0);
-                            tran.Commit();
+                            XYZ cener = bianQiConne.GetProject(tempParts[0].GetLine().UniteZ(0));
+                            Line temL = Line.CreateBound(cener, bianQiConne);
+                            XYZ tempXYZ = cener + temL.Direction.GetNormal() * 200.MmToFoot();
+                            using (Transaction tran = new Transaction(Doc, "创建清扫口"))
+                            {
+                                tran.Start();
+                                WaterFamilyInstance.CreateInstance(Doc, tempXYZ, qingsaosouSymbol, viewPlan.GenLevel, 0);
+                                tran.Commit();
+                            }
                         }
                     }
                     else
