@@ -1540,7 +1540,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     // the door.
                                     List<Line> lines = ElectricLine.GetNoOverlap(curveDemo, xLine, ref msg);
                                     americanCurve.AddRange(lines);
-                                    americanCurve.Remove(americanCurve[j]);
+                                    americanCurve.Remove(curveDemo);
                                     if (i == 0)
                                     {
                                         i = 0;
@@ -1674,6 +1674,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         {
             List<Line> ourCurves = GetStairsCurve(stairs).Cast<Line>().ToList();
             List<Line> stairsLine = new List<Line>();
+            if (ourCurves.Count == 0) return stairsLine;
             List<Curve> curves = room.GetCurve().FirstOrDefault(); //获取房间的所有边界线
             JtCurve.Merge(ref curves, 0.001);
             WaterLine.SetCurvesZ(curves, ourCurves.FirstOrDefault().GetEndPoint(0).Z);
@@ -1708,7 +1709,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
             }
             // With two runs, the two projected edges are joined end to end crosswise, which closes
-            // the landing outline with two more lines. At least two runs are needed.
+            // the landing outline with two more lines. With one run its edge is returned alone.
+            if (stairsLine.Count < 2) return stairsLine;
             Line stairLine = stairsLine[0];
             Line stairLine1 = stairsLine[1];
             XYZ p11 = stairLine.GetEndPoint(0);
@@ -1718,6 +1720,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             XYZ p211 = stairLine1.GetEndPoint(0);
             stairsLine.Add(Line.CreateBound(p111, p211));
             return stairsLine;
+        }
+
+        private static double ParseAngle(string valueString)
+        {
+            return Double.Parse(new string(valueString.Where(c => char.IsDigit(c) || c == '.' || c == ',' || c == '-').ToArray()));
         }
 
         //获取门的洞口的边界线
@@ -1741,11 +1748,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 // The value is parsed from the parameter's display string, so it is read in
                 // whatever units the project shows for angles. The later rotation converts it from
                 // degrees to radians.
-                doorAngle = Double.Parse(door.GetParameter("开启角度").AsValueString());
+                doorAngle = ParseAngle(door.GetParameter("开启角度").AsValueString());
             }
             else if (door.Symbol.GetParameter("开启角度") != null)
             {
-                doorAngle = Double.Parse(door.Symbol.GetParameter("开启角度").AsValueString());
+                doorAngle = ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString());
             }
             else
             {
@@ -1966,23 +1973,23 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     {
                         Room f1 = null;
                         Room f2 = null;
-                        if (doors[0].ToRoom.Id == room.Id)
+                        if (doors[0].ToRoom != null && doors[0].ToRoom.Id == room.Id)
                         {
                             f1 = doors[0].FromRoom;
                         }
-                        else if (doors[0].FromRoom.Id == room.Id)
+                        else if (doors[0].FromRoom != null && doors[0].FromRoom.Id == room.Id)
                         {
                             f1 = doors[0].ToRoom;
                         }
-                        if (doors[1].ToRoom.Id == room.Id)
+                        if (doors[1].ToRoom != null && doors[1].ToRoom.Id == room.Id)
                         {
                             f2 = doors[1].FromRoom;
                         }
-                        else if (doors[1].FromRoom.Id == room.Id)
+                        else if (doors[1].FromRoom != null && doors[1].FromRoom.Id == room.Id)
                         {
                             f2 = doors[1].ToRoom;
                         }
-                        if (f1.Id != f2.Id)
+                        if (f1 != null && f2 != null && f1.Id != f2.Id)
                         {
                             if (f1.GetParameter("单元信息").AsString() != f2.GetParameter("单元信息").AsString())
                             {
@@ -2022,7 +2029,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // ids for the boundary data.
                     List<FamilyInstance> familyIntances =
                                 new FilteredElementCollector(Doc, viewPlan.Id).OfCategory(BuiltInCategory.OST_GenericModel)
-                                        .OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("梯") && x.Room.GetParameter("单元信息") != null && x.Room.GetParameter("单元信息").AsString().Equals(item.Key))
+                                        .OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("梯") && x.Room != null && x.Room.GetParameter("单元信息") != null && x.Room.GetParameter("单元信息").AsString().Equals(item.Key))
                                             .ToList();
 
                     //获取楼梯。过滤掉楼梯坑等。
