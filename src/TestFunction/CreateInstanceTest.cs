@@ -89,10 +89,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                 
                 var roomline = WaterGetRoomCurves.GetRoomLineList(Filter_Room, Doc, 0, out StringBuilder ss, out StringBuilder aass);
-                // Cancelling this pick throws and jumps to the catch block, so the problem-element
-                // window, warnings and placement summary are all skipped even though faucets were
-                // already placed.
-                var uu = UIDoc.Selection.PickPoint();
+                // Cancelling this pick is caught here, so the problem-element window, warnings and
+                // placement summary are still shown after faucets were placed.
+                XYZ uu = null;
+                try
+                {
+                    uu = UIDoc.Selection.PickPoint();
+                }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                }
                 if (lstWarn != null && lstWarn.Count > 0)
                 {
                     ShowWarnings(lstWarn);
