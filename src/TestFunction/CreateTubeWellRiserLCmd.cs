@@ -178,6 +178,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             {
                 JtString.AddLine(errorMessage, JtException.ExceptionMessage(e, null) + "\n");
                 userMessage.Append("初始化获取标高出错\n");
+                return;
             }
             // Each room gets its own try block, so one room's failure is logged and the next room
             // still runs.
