@@ -78,6 +78,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 Connector swConnector2 = null;
                 double diameter = DrianginConnector.Radius * 2;
                 CreatePipeSw(viewPlan, DrianginConnector, MEPCurveDirection, diameter, out shortPipe, out swfamilyInstance, ref swConnector1, ref swConnector2);
+                if (errorMessage.Length > 0)
+                {
+                    JtTaskDialog.Show(TaskDialog, this.userMessage.ToString() + "\n" + errorMessage.ToString());
+                    transGroup.RollBack();
+                    return Result.Failed;
+                }
 
                 bool isProject = true;
 
@@ -106,6 +112,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     {
 
                         RoundSw(viewPlan, line, swpoint1, swpoint2, swConnector1, swfamilyInstance, nearPipe);
+                        if (errorMessage.Length > 0)
+                        {
+                            JtTaskDialog.Show(TaskDialog, this.userMessage.ToString() + "\n" + errorMessage.ToString());
+                            transGroup.RollBack();
+                            return Result.Failed;
+                        }
 
                     }
                     else
@@ -116,7 +128,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         // If the outlet is closer than 200 mm in plan to its projection on the
                         // drain, the trap is turned 180° about a vertical axis through its inlet,
                         // so the outlet swings to the other side.
-                        if (JtUnitConversion.FootToMm(line2.Length) < 200)
+                        if (JtUnitConversion.FootToMm(point4.DistanceTo(swpoint2.UniteZ(point4.Z))) < 200)
                         {
                             using (Transaction cmd = new Transaction(Doc, "旋转S弯"))
                             {
@@ -353,11 +365,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     #region//在0度至180度方向上找不到横管时搜索附近的横管
                     foreach (var curPipe in pipeList)
                     {
+                        if (!MepCurveCheck.IsHorizontal_Kz(curPipe))
+                        {
+                            continue;
+                        }
                         Line curLine = (curPipe.Location as LocationCurve).Curve as Line;
                         if (curLine.Length < JtUnitConversion.MmToFoot(300))
                         {
                             continue;
                         }
+                        curLine = curLine.UniteZ(angle);
                         if (curLine.Distance(startPoint) < nearValue2)
                         {
                             pipe = curPipe;
