@@ -154,15 +154,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         }
                     }
                     // The second direction is tried only if the first never came within 1800 mm.
-                    // Its steps start again from the original point, so tmp3 ends up as the last
-                    // step tried in this direction.
+                    // Its steps start from the first direction's result, so tmp3 combines the
+                    // shifts of both directions.
                     if (flag)
                     {
+                        XYZ passPoint = tmp3 ?? point;
                         if (s1 < s2)
                         {
                             for (int j = 1; j <= count2; j++)
                             {
-                                tmp3 = point.GetExtendPoint(n2, 100.MmToFoot() * j);
+                                tmp3 = passPoint.GetExtendPoint(n2, 100.MmToFoot() * j);
                                 if (tmp3.UniteZ(tmpPoint.Z).DistanceTo(tmpPoint) < 1800.MmToFoot())
                                 {
                                     flag = false;
@@ -178,7 +179,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         {
                             for (int j = 1; j <= count1; j++)
                             {
-                                tmp3 = point.GetExtendPoint(n1, 100.MmToFoot() * j);
+                                tmp3 = passPoint.GetExtendPoint(n1, 100.MmToFoot() * j);
                                 if (tmp3.UniteZ(tmpPoint.Z).DistanceTo(tmpPoint) < 1800.MmToFoot())
                                 {
                                     flag = false;
@@ -192,8 +193,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         }
                     }
                     // tmp3 is set whenever either loop ran at least once, so even a step that
-                    // never reached the 1800 mm limit is written back.
-                    if (tmp3 != null)
+                    // never reached the 1800 mm limit is written back; a step within 1800 mm of
+                    // the intersection cleared the flag and is not.
+                    if (flag && tmp3 != null)
                     {
                         // Every copy of the old point is replaced: wall end points, each point
                         // record, and its point list. Later pairs of edges then match against the
