@@ -53,7 +53,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             var mvCurves = new List<MoveCurveEntity>();
             for (int i = 0; i < curves.Count; i++)
             {
-                var a = new MoveCurveEntity();
+                var a = new MoveCurveEntity { Curve = curves[i] };
                 // Sort the other rows by distance to row i, so the first one that is not row i
                 // itself gives the spacing to its nearest neighbour.
                 curves1 = curves1.OrderBy(x => JtLine.GetDistance(JtCurve.GetLine(curves[i]), JtCurve.GetLine(x))).ToList();
