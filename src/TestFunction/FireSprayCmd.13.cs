@@ -55,7 +55,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             //首先找到绝对长度即间距最小的位置
             for (int i = 0; i < curves.Count; i++)
             {
-                MoveCurveEntity info = new MoveCurveEntity();
+                MoveCurveEntity info = new MoveCurveEntity { Curve = curves[i] };
                 // Sorts the other lines by distance from the current one. The loop below skips the
                 // current line itself, found by its midpoint matching within 0.001. It takes the
                 // first remaining line as the nearest neighbour.
@@ -69,8 +69,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     else
                     {
                         // The neighbour spacing is the perpendicular distance in mm, measured at
-                        // the same Z. If there is no other line, the entry keeps its default Curve
-                        // and SpraySpacing.
+                        // the same Z. If there is no other line, the entry keeps its own Curve
+                        // and a SpraySpacing of 0.
                         double SpraySpacing = (curves[i].GetEvaluate().GetProject(dt.GetLine()).UniteZ(curves[i].GetEvaluate().Z)).DistanceTo(curves[i].GetEvaluate()).FootToMm();
                         info.Curve = curves[i];
                         info.SpraySpacing = SpraySpacing;
@@ -297,6 +297,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         {
 
                             mergeCurve = MergeLine(curveLines[i], keyCurve.GetLine());
+                            if (mergeCurve == null)
+                            {
+                                continue;
+                            }
                             // Removes the partner before the head is removed at the bottom of the
                             // loop. Because i > 0, index 0 still points to the head.
                             curveLines.RemoveAt(i);
