@@ -154,7 +154,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                         // are never tried for this point.
                                         break;
                                     }
-                                    movePoints.Add(line.Length, point2.Point);
+                                    if (!movePoints.ContainsKey(line.Length))
+                                    {
+                                        movePoints.Add(line.Length, point2.Point);
+                                    }
                                 }
                                 if (movePoints.Count != 0)
                                 {
@@ -322,7 +325,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                                 List<XYZ> ptsAll_n = new List<XYZ>();
                                                 foreach (var crv in sonSprayRegionBlock.GroupBounds[k].PointDatas)
                                                 {
-                                                    ptsAll_n.Add(crv.Point);
+                                                    if (crv.Point != null)
+                                                    {
+                                                        ptsAll_n.Add(crv.Point);
+                                                    }
                                                 }
                                                 Line line1 = null;
                                                 Line line2 = null;
@@ -488,10 +494,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     {
                                         for (int g = 0; g < sonSprayRegionBlock.GroupBounds[k].PointDatas.Count; g++)
                                         {
-                                            // These equality checks are not null-guarded, unlike
+                                            // The other equality checks are not null-guarded, unlike
                                             // the delete branch, so a null wall point would throw
                                             // during a move.
-                                            if (sonSprayRegionBlock.GroupBounds[k].PointDatas[g].Point.IsEqual(trans.ReferencePoint, 0.001))
+                                            if (sonSprayRegionBlock.GroupBounds[k].PointDatas[g].Point != null && sonSprayRegionBlock.GroupBounds[k].PointDatas[g].Point.IsEqual(trans.ReferencePoint, 0.001))
                                             {
                                                 sonSprayRegionBlock.GroupBounds[k].PointDatas[g].Point = trans.changePoint;
                                             }
@@ -681,7 +687,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                                     // for this point.
                                                     break;
                                                 }
-                                                movePoints.Add(line.Length, point2.Point);
+                                                if (!movePoints.ContainsKey(line.Length))
+                                                {
+                                                    movePoints.Add(line.Length, point2.Point);
+                                                }
                                             }
                                             if (movePoints.Count != 0)
                                             {
@@ -697,7 +706,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                                     SprayPointProgramData sprayPointProgram = new SprayPointProgramData();
                                                     foreach (var pro in m_grow_m.PointDatas)
                                                     {
-                                                        if (pro.Point.IsEqual(movePoints.FirstOrDefault().Value, 0.001))
+                                                        if (pro.Point != null && pro.Point.IsEqual(movePoints.FirstOrDefault().Value, 0.001))
                                                         {
                                                             sprayPointProgram = pro;
                                                             break;
@@ -922,7 +931,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                             {
                                                 for (int k = 0; k < sonSprayRegionBlock.GroupBounds[j].PointDatas.Count; k++)
                                                 {
-                                                    if (sonSprayRegionBlock.GroupBounds[j].PointDatas[k].Point.IsEqual(changePostProDatas[g].ReferencePoint, 0.001))
+                                                    if (sonSprayRegionBlock.GroupBounds[j].PointDatas[k].Point != null && sonSprayRegionBlock.GroupBounds[j].PointDatas[k].Point.IsEqual(changePostProDatas[g].ReferencePoint, 0.001))
                                                     {
                                                         XYZ movePoint = changePostProDatas[g].ReferencePoint;
                                                         bool flagCan = true;
@@ -982,7 +991,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                                             List<XYZ> ptsAll_n = new List<XYZ>();
                                                             foreach (var crv in sonSprayRegionBlock.GroupBounds[j].PointDatas)
                                                             {
-                                                                ptsAll_n.Add(crv.Point);
+                                                                if (crv.Point != null)
+                                                                {
+                                                                    ptsAll_n.Add(crv.Point);
+                                                                }
                                                             }
                                                             Line line1 = null;
                                                             Line line2 = null;
