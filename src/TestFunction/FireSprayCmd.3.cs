@@ -60,7 +60,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 if (line1.Length.FootToMm() > 5400)
                 {
                     var temp = line1.Length.FootToMm() - spacingWallmax * 2;
-                    if (temp > 3600)
+                    if (temp > spacingSprinkmax)
                     {
                         // Worked example, if spacingSprinkmax were 3000: a clear span of 7000
                         // needs Math.Ceiling(7000 / 3000) = 3 gaps. The exact share is 2333.33,
