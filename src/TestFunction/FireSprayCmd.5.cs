@@ -179,6 +179,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         }
                     }
 
+                    if (movePoint == null)
+                        continue;
+
                     List<XYZ> beginPoints = new List<XYZ>();
                     List<XYZ> endPoints = new List<XYZ>();
 
@@ -207,10 +210,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // minus the wall distance.
                     if (beginPoints.Count > 1)
                     {
-                        // Math.Round is applied in feet, before conversion to mm, so this gap is
-                        // rounded to whole feet. The matching end-side value is not rounded at
-                        // all.
-                        beginWDis = Math.Round(movePoint.DistanceTo(beginPoints.First())).FootToMm();
+                        // The gap is converted to mm without rounding, matching the end side.
+                        beginWDis = movePoint.DistanceTo(beginPoints.First()).FootToMm();
                         beginMaxNum = Math.Floor((3600 - beginWDis) / 100);
                     }
                     else
@@ -270,7 +271,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 lastPoint = movePoint.GetExtendPoint(beginV, 100.MmToFoot() * n);
                                 // Moving closer than 1800 mm to the corner aborts. lastPoint still
-                                // keeps the rejected position, and it is applied below.
+                                // keeps the rejected position, but it is not applied below.
                                 if (lastPoint.UniteZ(interPoint.Z).DistanceTo(interPoint) < 1800.MmToFoot())
                                 {
                                     boolean = false;
@@ -296,16 +297,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         }
 
 
-                        // The second pass steps along the other wall from the original point, not
-                        // from the first pass's result, so lastPoint ends up as the last position
-                        // from whichever pass ran last.
+                        // The second pass steps along the other wall from the first pass's result,
+                        // so lastPoint ends up combining the shifts of both passes.
                         if (boolean)
                         {
+                            XYZ passPoint = lastPoint ?? movePoint;
                             if (beginMaxNum < endMaxNum)
                             {
                                 for (int n = 1; n <= endMaxNum; n++)
                                 {
-                                    lastPoint = movePoint.GetExtendPoint(endV, 100.MmToFoot() * n);
+                                    lastPoint = passPoint.GetExtendPoint(endV, 100.MmToFoot() * n);
                                     if (lastPoint.UniteZ(interPoint.Z).DistanceTo(interPoint) < 1800.MmToFoot())
                                     {
                                         boolean = false;
@@ -319,7 +320,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 for (int n = 1; n <= beginMaxNum; n++)
                                 {
-                                    lastPoint = movePoint.GetExtendPoint(beginV, 100.MmToFoot() * n);
+                                    lastPoint = passPoint.GetExtendPoint(beginV, 100.MmToFoot() * n);
                                     if (lastPoint.UniteZ(interPoint.Z).DistanceTo(interPoint) < 1800.MmToFoot())
                                     {
                                         boolean = false;
@@ -334,7 +335,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                         // When neither pass ran, for example because both step counts were zero or
                         // negative, lastPoint stays null and nothing is changed.
-                        if (lastPoint != null)
+                        if (lastPoint != null && boolean)
                         {
                             // Every reference to the old point is replaced across all bounds,
                             // including wall end points and point lists, so shared copies stay
