@@ -277,6 +277,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             List<RectangleCurves> otherRecCs = new List<RectangleCurves>();
             //获取矩形内部最大的矩形边界
             bool b = SplitRectangle.GetMaxRectangleCurves(lines, ref recInfo, ref otherRecCs);
+            if (!b) return;
 
             List<Curve> curves = new List<Curve>();
             List<XYZ> points = new List<XYZ>();
