@@ -256,6 +256,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             List<RectangleCurves> rectangle1 = new List<RectangleCurves>();
             //获取最大矩形曲线
             bool flag = SplitRectangle.GetMaxRectangleCurves(curves, ref rectangle, ref rectangle1);
+            if (!flag) return;
 
             //获取放置喷头的曲线
             List<Curve> pointCurve = new List<Curve>();
@@ -287,8 +288,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 }
                 dic = dic.OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
                 // After sorting by distance, the first group is the row of heads nearest this
-                // edge. If there are no points, this is null.
-                model.points = dic.FirstOrDefault().Value;
+                // edge. If there are no points, this is an empty list.
+                model.points = dic.FirstOrDefault().Value ?? new List<XYZ>();
                 List<Curve> dirctionline = new List<Curve>();
 
                 foreach (var line in pointCurve)
@@ -384,11 +385,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 isflag = true;
                             }
                         }
-                        // The first neighbour that shares no overlapping edge with this base edge
-                        // ends the search for this base edge; later rectangles are not checked.
+                        // A neighbour that shares no overlapping edge with this base edge is
+                        // skipped; later rectangles are still checked.
                         if (!isflag)
                         {
-                            break;
+                            continue;
                         }
                         foreach (var ss in rectangleCurves[j].curves)
                         {
@@ -411,11 +412,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             if (projectPoints.IsInLine(pointLine, false))
                             {
                                 var pointLine1 = Line.CreateBound(sprayEntities[i].points[z], projectPoints);
-                                // A head closer than 1800 mm to the far side makes the whole
-                                // method return null before anything is placed.
+                                // A head closer than 1800 mm to the far side needs no
+                                // compensation and is left as it is.
                                 if (pointLine1.Length < 1800.MmToFoot())
                                 {
-                                    return null;
+                                    continue;
                                 }
                                 else if (pointLine1.Length > 1800.MmToFoot() && pointLine1.Length <= 2400.MmToFoot())
                                 {
