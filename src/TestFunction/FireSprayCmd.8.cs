@@ -18,13 +18,15 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle.Enity.RectangleCurves split = new ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle.Enity.RectangleCurves();
             List<ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle.Enity.RectangleCurves> splits = new List<ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.SplitRectangle.Enity.RectangleCurves>();
             // The largest rectangle comes back in split and the leftover rectangles in splits; the
-            // returned flag b is never checked, so a failed split still flows into the steps
+            // returned flag b is checked, so a failed split does not flow into the steps
             // below.
             bool b= SplitRectangle.GetMaxRectangleCurves(curves, ref split, ref splits);
+            if (!b) return;
             List<Curve> curve;
             List<XYZ> points;
             StringBuilder error;
             ObtainPlacePoint(split.curves, out curve, out points, out error);
+            if (error != null && error.Length > 0) return;
             RectangleEntity h = new RectangleEntity();
             id++;
             List<CurveEntity> curveEntities = new List<CurveEntity>();
@@ -54,9 +56,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 // along the edge is measured only within that row.
                 fs = (from x in fs orderby x.Key select x).ToDictionary(x => x.Key, x => x.Value);
                 List<double> spacings = new List<double>();
-                // fs.First() throws when points is empty; this loop, unlike the one for the
-                // leftover rectangles, has no guard against it.
-                for (int b1 = 1; b1 < fs.First().Value.Count; b1++)
+                // fs.First() throws when points is empty; this loop, like the one for the
+                // leftover rectangles, guards against it.
+                for (int b1 = 1; fs.Count > 0 && b1 < fs.First().Value.Count; b1++)
                 {
                     XYZ n = fs.First().Value[b1];
                     // Spacing is taken from the row's first point to each other point, and the
@@ -72,7 +74,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     j.Spacing = spacings[0];
                 }
                 List<PointEntity> pointEntities = new List<PointEntity>();
-                foreach (var b1 in fs.FirstOrDefault().Value)
+                foreach (var b1 in fs.Count > 0 ? fs.First().Value : new List<XYZ>())
                 {
                     PointEntity q = new PointEntity();
                     q.Point = b1;
