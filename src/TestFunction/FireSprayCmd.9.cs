@@ -217,7 +217,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                        List<PointEntity> pointEntities = new List<PointEntity>();//定义最终的墙面上的
                                        // Only the first group is used to seed the point entities
                                        // for this wall.
-                                       foreach (var item in dic.FirstOrDefault().Value)
+                                       foreach (var item in dic.Count > 0 ? dic.First().Value : new List<XYZ>())
                                        {
                                            PointEntity pointEntity = new PointEntity();
                                            pointEntity.Point = item;
@@ -439,7 +439,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 // missed, the spacing drops by 50 and the layout is recomputed from empty lists.
                 if (curves != null)
                 {
-                    bool bol = true;
+                    bool bol = false;
                     foreach (var item in curves)
                     {
                         bol = true;
@@ -488,7 +488,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     .FirstOrDefault ();
             // The thickness is read through the parameter named "厚度", so a floor without that
             // parameter will not yield a value.
-            double hdisss = JtElement.GetParameter(upFloor,"厚度").AsDouble();
+            var thickness = upFloor == null ? null : JtElement.GetParameter(upFloor,"厚度");
+            if (thickness == null)
+            {
+                return;
+            }
+            double hdisss = thickness.AsDouble();
             // The clear height equals the upper level elevation minus the floor thickness minus a
             // 100 mm allowance minus this level's elevation. For example, levels at 0 and 3000 mm
             // with a 120 mm floor give 2780 mm.
