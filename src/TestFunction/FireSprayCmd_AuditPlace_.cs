@@ -111,8 +111,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     if (cur.Curve.GetLine().GetInterPoint(pc.Curve.GetLine(), true, null) == null&& !JtLine.IsCollinear(cur.Curve.GetLine(), pc.Curve.GetLine(), 0.7 / 304.8))
                     {
                         var dist = JtLine.GetDistance(cur.Curve.GetLine(), pc.Curve.GetLine());
-                        bounds.Add(dist, cur.Curve);
-                        parentBounds.Add(dist, pc.Curve);
+                        if (!bounds.ContainsKey(dist))
+                        {
+                            bounds.Add(dist, cur.Curve);
+                            parentBounds.Add(dist, pc.Curve);
+                        }
                     }
                 }
             }
@@ -157,9 +160,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             }
             //在原始矩形距离最近的边界上放置的点
             var recMovePoints = new List<SprayPointProgramData>();
-            // Without points on the closest child edge there is nothing to relate, so the parent
+            // Without points on the closest child or parent edge there is nothing to relate, so the parent
             // is left unchanged.
-            if (recBound.PointDatas == null)
+            if (recBound.PointDatas == null || parentBound.PointDatas == null)
             {
                 return;
             }
@@ -199,7 +202,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 break;
                             }
                         }
-                        if (isIntersected)
+                        if (isIntersected && !movePoints.ContainsKey(line.Length))
                         {
                             movePoints.Add(line.Length, insidePoint.Point);
                         }
@@ -341,7 +344,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 {
                     for (int i = 0; i < parent.GroupBounds.Count; i++)
                     {
-                        for (int j = 0; j < parent.GroupBounds[i].PointDatas.Count; j++)
+                        for (int j = 0; parent.GroupBounds[i].PointDatas != null && j < parent.GroupBounds[i].PointDatas.Count; j++)
                         {
 
                             if (parent.GroupBounds[i].PointDatas[j].Point.IsEqual(item.Fapoint, 0.001))
