@@ -344,13 +344,13 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 List<Connector> coldConList = coldMep.ConnectorManager.Connectors.Cast<Connector>().ToList();
                 XYZ move = null;
                 // Picks the cold main's connector within 10 ft of the projected point; if several
-                // qualify, the last one wins. With none in range, move stays null and MovePipeCon
+                // qualify, the nearest one wins. With none in range, move stays null and MovePipeCon
                 // receives null.
                 foreach (var item in coldConList)
                 {
                     var addJ = item.Origin;
                     var distaddj = ecoldC.DistanceTo(addJ);
-                    if (distaddj < 10)
+                    if (distaddj < 10 && (move == null || distaddj < ecoldC.DistanceTo(move)))
                     {
                         move = addJ;
                     }
@@ -404,7 +404,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 {
                     var addJ = item.Origin;
                     var distaddj = ehotC.DistanceTo(addJ);
-                    if (distaddj < 10)
+                    if (distaddj < 10 && (addHJ == null || distaddj < ehotC.DistanceTo(addHJ)))
                     {
                         addHJ = addJ;
                     }
