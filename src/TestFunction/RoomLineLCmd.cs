@@ -89,9 +89,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                 List<Line> winDoorLines = new List<Line>();
                 var adoors = new List<FamilyInstance>();
-                // Walls stay in boundary order and are not deduplicated. A wall that bounds the
-                // room more than once adds its doors and windows once for each time it appears.
-                foreach (var item in walls)
+                // Walls stay in boundary order. A wall that bounds the room more than once adds
+                // its doors and windows only once.
+                foreach (var item in walls.GroupBy(w => w.Id).Select(g => g.First()))
                 {
                     var doors = item.GetDoors(Doc, Doc.ActiveView);
                     if (doors != null)
@@ -162,9 +162,13 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         }
                     }
 
-                    // If no boundary curve overlaps the moved line, one stays null and this
-                    // throws, which aborts the whole room. Each split removes the old curve and
-                    // appends its pieces, so a later opening can match one of those pieces.
+                    // If no boundary curve overlaps the moved line, that opening is skipped. Each
+                    // split removes the old curve and appends its pieces, so a later opening can
+                    // match one of those pieces.
+                    if (one == null)
+                    {
+                        continue;
+                    }
                     var two = one.GetLine().GetNointersectLines(line, ref noIntersectMessage);
                     curves.Remove(one);
                     curves.AddRange(two);
@@ -205,8 +209,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             // and the next line would then throw.
             var level = view.GenLevel;
             double elevation = level.GetParameter("立面").AsDouble();
-            XYZ min = new XYZ(bounding.Min.X, bounding.Min.Y, elevation - distance);
-            XYZ max = new XYZ(bounding.Max.X, bounding.Max.Y, elevation + distance);
+            XYZ min = new XYZ(bounding.Min.X, bounding.Min.Y, elevation - distance / 304.8);
+            XYZ max = new XYZ(bounding.Max.X, bounding.Max.Y, elevation + distance / 304.8);
             Outline outline = new Outline(min, max);
             BoundingBoxIntersectsFilter filter = new BoundingBoxIntersectsFilter(outline);
             FilteredElementCollector collector = new FilteredElementCollector(Doc);
