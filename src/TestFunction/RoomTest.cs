@@ -209,16 +209,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             {
                 listRooms.Add(item.Id);
             }
-            // rooms itself is never extended, so the dialog lists only the starting room; the
-            // rooms ForRoom walks are discarded.
+            // ForRoom appends the rooms it walks to listRooms, so the dialog lists the starting
+            // room and its adjacent rooms.
             ForRoom(ref listRooms);
 
 
 
             StringBuilder sb = new StringBuilder();
-            foreach (var item in rooms)
+            foreach (var item in listRooms)
             {
-                sb.Append(item.Id + ";");
+                sb.Append(item + ";");
             }
 
             TaskDialog.Show("标题", sb.ToString());
@@ -268,6 +268,13 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             if (list != null && list.Count > 0)
             {
                 ForRoom(ref list);
+                foreach (var id in list)
+                {
+                    if (!rooms.Contains(id))
+                    {
+                        rooms.Add(id);
+                    }
+                }
             }
         }
 
