@@ -323,11 +323,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     //只判断中点跟起始点的距离是否大于半径
                     var Start = bx.GetEndPoint(0);
                     var End = bx.GetEndPoint(1);
-                    // The distance from the nearer end point to the projected point is compared
+                    // The distance from the nearer end point to the center is compared
                     // with the radius.
                     if (Start.DistanceTo(projectXYZ) < End.DistanceTo(projectXYZ))
                     {
-                        if (Start.DistanceTo(projectXYZ) < arcRadius)
+                        if (Start.DistanceTo(center) < arcRadius)
                         {
                             tp = true;
                             break;
@@ -335,7 +335,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     }
                     else
                     {
-                        if (End.DistanceTo(projectXYZ) < arcRadius)
+                        if (End.DistanceTo(center) < arcRadius)
                         {
                             tp = true;
                             break;
