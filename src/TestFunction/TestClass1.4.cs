@@ -261,11 +261,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             }
                         }
                         // NextLine is an end of the chain, so it stays and line1 is moved instead.
-                        // Tem2 is intersectPoint1 pushed along line1 by line1's own length, and
-                        // the crossing test uses tem2 to intersectPoint2.
+                        // Tem2 is intersectPoint2 pushed along line1's direction by line1's length,
+                        // and the crossing test uses tem2 to intersectPoint2.
                         if (!isSame2)
                         {
-                            XYZ tem2 = intersectPoint1 + temLength1 * line1VectorW;
+                            XYZ tem2 = intersectPoint2 + temLength1 * line1VectorW;
                             Line ffff1 = Line.CreateBound(tem2, intersectPoint2);
                             bool isIntersect6 = false;
                             if (procLines != null && procLines.Count > 0)
