@@ -290,6 +290,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 foreach (var keyValue in famiTypeOnOne)
                 {
                     List<Curve> addLine = new List<Curve>();
+                    List<Curve> stubLine = new List<Curve>();
                     List<FamilyInstance> winDoor = keyValue.Value; //门窗的值
                     List<Curve> anArray = new List<Curve>();
                     foreach (var keyValue1 in famiTypeOnOne2)
@@ -325,6 +326,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             XYZ endPoint = line1.GetEndPoint(1);
                             XYZ pp0 = p0.GetProject(line1);
                             XYZ pp1 = p1.GetProject(line1);
+                            // A piece left by an earlier door that does not hold this door stays whole.
+                            if (item != winDoor.First() && !(pp0.IsInLine(line1) && pp1.IsInLine(line1)))
+                            {
+                                addLine.Add(curve);
+                                continue;
+                            }
                             try
                             {
                                 if (pp0.IsInLine(line1, true) && pp1.IsInLine(line1, true))
@@ -375,9 +382,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     foreach (XYZ xyz in xyzList)
                                     {
                                         XYZ p0Vertical = p0 + hou * xyz;
-                                        addLine.Add(Line.CreateBound(p0, p0Vertical));
+                                        stubLine.Add(Line.CreateBound(p0, p0Vertical));
                                         XYZ p1Vertical = p1 + hou * xyz;
-                                        addLine.Add(Line.CreateBound(p1, p1Vertical));
+                                        stubLine.Add(Line.CreateBound(p1, p1Vertical));
                                     }
                                     continue;
                                 }
@@ -392,7 +399,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         //这里是关键点
                         mmm.Clear();
                         mmm.AddRange(addLine);
+                        anArray = new List<Curve>(addLine);
                     }
+                    addLine.AddRange(stubLine);
                     //向其中添加主墙上去除门窗位置的线
                     foreach (Curve curve in addLine)
                     {
@@ -528,7 +537,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     if (ns>1)
                     {
                         repeatLine.Add(roomLineList[n].GetLine());
-                        roomLineList.Remove(roomLineList[n]);
+                        roomLineList.RemoveAll(c => curveOneStart.IsEqual(c.GetEndPoint(0), 0.001) && curveOneEnd.IsEqual(c.GetEndPoint(1), 0.001));
                         n = -1;
                     }
                     else
