@@ -212,7 +212,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 }
                 // The trimmed first wall is added last, so the dictionary is re-sorted by key
                 // below. This restores the walk order 1, 2, 3.
-                newLines.Add(1, firstLine);
+                if (firstLine != null)
+                {
+                    newLines.Add(1, firstLine);
+                }
             }
             newLines = newLines.OrderBy(o => o.Key).ToDictionary(p => p.Key, o => o.Value);
             int num = 1;
@@ -312,6 +315,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 if (alllineList112[i].IsCollinear(lin, 0.0022965879265091863))
                 {
                     alllineList112.Remove(alllineList112[i]);
+                    i--;
                 }
             }
             XYZ s111 = lin.GetEndPoint(0);
@@ -351,6 +355,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             else
             {
                 problem.Append("没有找到门旁边的线");
+            }
+            if (doorbianxian == null)
+            {
+                if (li.Count > 0)
+                {
+                    problem.Append("没有找到门旁边的线");
+                }
+                return points;
             }
             XYZ doorS = doorbianxian.GetEndPoint(0);
             XYZ doorE = doorbianxian.GetEndPoint(1);
@@ -482,7 +494,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 {
                     newLines.Add(item.Key, item.Value);
                 }
-                newLines.Add(1, firstLine);
+                if (firstLine != null)
+                {
+                    newLines.Add(1, firstLine);
+                }
             }
             newLines = newLines.OrderBy(o => o.Key).ToDictionary(p => p.Key, o => o.Value);
             int num = 1;
