@@ -725,6 +725,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             if (nextMyLine == null)
             {
                 problem.AddLine("该管井对应的管井先和管井门有问题，请检查");
+                return pdxAndLines;
             }
 
 
@@ -845,7 +846,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             // When the first wall is longer than the second, its start is pushed forward by T,
             // which clears the door. T is 700 mm. It rises to 750 mm when a fire hydrant lies
             // within 200 mm of the wall start. The shortened wall is then put back under key 1.
-            if (nextMyLine.Length > jj.Length)
+            if (n != null && nextMyLine.Length > jj.Length)
             {
                 Line tempLine = null;
                 Dictionary<int, Line> temp = new Dictionary<int, Line>();
