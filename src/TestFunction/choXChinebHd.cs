@@ -95,6 +95,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction {
                                                 } else {
                                                     collinearCurveList.Remove(curve1);
                                                 }
+                                                j = -1;
+                                                break;
                                             } else {
                                                 Line newL = Line.CreateBound(endPoint, endPoint2);
                                                 // The merged segment goes in its place; setting j to
