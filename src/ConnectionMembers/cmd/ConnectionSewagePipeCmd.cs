@@ -126,12 +126,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         // so their fixtures drain into the same set of pipes.
                         List<Autodesk.Revit.DB.Architecture.Room> commonRooms = new List<Autodesk.Revit.DB.Architecture.Room>();//找到相邻的卫生间与该房间一同考虑
                         commonRooms.Add(room);
-                        // First() throws when the room has no doors, which aborts the whole
-                        // command through the outer catch.
-                        FamilyInstance door = JtRoom.GetDoors(room, Doc).First();//该房间的第一扇门
+                        // A room with no door is taken alone.
+                        FamilyInstance door = JtRoom.GetDoors(room, Doc).FirstOrDefault();//该房间的第一扇门
                         // A door on an exterior wall has no room on one side, so each side is
                         // checked for null and for an invalid id.
-                        if (door.ToRoom != null && door.ToRoom.Id != ElementId.InvalidElementId)
+                        if (door != null && door.ToRoom != null && door.ToRoom.Id != ElementId.InvalidElementId)
                         {
                             Autodesk.Revit.DB.Architecture.Room oneSideRoom = door.ToRoom;
                             if (JtRoom.IsWashRoom(oneSideRoom))
@@ -139,7 +138,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                 commonRooms.Add(oneSideRoom);
                             }
                         }
-                        if (door.FromRoom != null && door.FromRoom.Id != ElementId.InvalidElementId)
+                        if (door != null && door.FromRoom != null && door.FromRoom.Id != ElementId.InvalidElementId)
                         {
                             Autodesk.Revit.DB.Architecture.Room otherSideRoom = door.FromRoom;
                             if (JtRoom.IsWashRoom(otherSideRoom))
