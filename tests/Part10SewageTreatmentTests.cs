@@ -98,6 +98,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { 139, 140 }, r.Changed.Select(e => (int)e["id"]).OrderBy(i => i));
         }
 
+        [Fact]
+        public void TwoRisersInOneBalconyAreBothLedOutAndTheBalconyDrainsOnce()
+        {
+            // The second riser stands in the first balcony, 1500 mm from the first.
+            var model = AddIn.ModelWith("p10-sewage.json", m =>
+            {
+                foreach (var p in AddIn.Element(m, 140)["curve"]["line"]) p[0] = 1500 / F;
+            });
+            var r = AddIn.Host.Run(model, "WaterSewageTreatmentCmdTest");
+
+            Assert.Single(r.Dialogs);
+            Assert.Equal(new[] { 3000.0, -900, -900 }, Mm(Line(PipeFrom(r, 3000, 1500, -900))[1]));
+            Assert.Equal(new[] { 1500.0, -900, -900 }, Mm(Line(PipeFrom(r, 1500, 1500, -900))[1]));
+            var drains = r.Added.Where(e => (string)e["class"] == "FamilyInstance" && (string)e["name"] == "地漏");
+            Assert.Equal(new[] { 3650.0, 1500, 0 }, Mm(drains.Single()["point"]));
+        }
+
         [Theory]
         [InlineData("该模型没有找到通气帽，请检查是否存在污水立管")]
         [InlineData("没有找到该模型中的符合出单体的污水立管，请检查")]
