@@ -115,6 +115,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { 3650.0, 1500, 0 }, Mm(drains.Single()["point"]));
         }
 
+        [Fact]
+        public void ABalconyWithoutADoorStillGetsItsFloorDrain()
+        {
+            // The first balcony has no door.
+            var r = AddIn.Host.Run(AddIn.ModelWith("p10-sewage.json", m => AddIn.Element(m, 137).Remove()), "WaterSewageTreatmentCmdTest");
+
+            Assert.Single(r.Dialogs);
+            var drains = r.Added.Where(e => (string)e["class"] == "FamilyInstance" && (string)e["name"] == "地漏");
+            Assert.Equal(new[] { new[] { 3650.0, 1500, 0 }, new[] { 5150.0, 1500, 0 } }, drains.Select(e => Mm(e["point"])));
+        }
+
         [Theory]
         [InlineData("该模型没有找到通气帽，请检查是否存在污水立管")]
         [InlineData("没有找到该模型中的符合出单体的污水立管，请检查")]
