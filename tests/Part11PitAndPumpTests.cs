@@ -95,5 +95,32 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // Two pumps in each 1800 x 1800 mm pit.
             Assert.All(pits, pit => Assert.Equal(2, pumps.Count(p => System.Math.Abs(Mm(p["point"][0]) - Mm(pit["point"][0])) <= 900 && System.Math.Abs(Mm(p["point"][1]) - Mm(pit["point"][1])) <= 900)));
         }
+        [Fact]
+        public void OnATransferLayerWithThePumpAtTheCornerTheNearerRiserRunsUpAndTheOtherJoinsItLevel()
+        {
+            // p11-pump.json with the stair pit stored as on a transfer layer, its connection point the stair
+            // room's corner 300 mm in, and the stair room drawn again on F1: the first pump stands at that corner.
+            var model = AddIn.ModelWith("p11-pump.json", m =>
+            {
+                var data = AddIn.Element(m, 49504)["storage"].First.First["Data"];
+                data.Replace(((string)data).Replace("<DateToStore>False</DateToStore>", "<DateToStore>True</DateToStore>")
+                    .Replace("(7.890502800, 18.061106474, 0.000000000)", "(8.530183727, 18.700787401, 0.000000000)"));
+                var room = (JObject)AddIn.Element(m, 117).DeepClone();
+                room["id"] = 126;
+                room["level"] = 103;
+                foreach (var q in room["boundary"].SelectTokens("$..line[*]").Append(room["point"])) q[2] = 9.84251968503937;
+                ((JArray)m["elements"]).Add(room);
+            });
+            var r = AddIn.Host.Run(model, "CreatePumpCmd");
+
+            var pumps = r.Added.Where(e => (string)e["name"] == "潜污泵" && (string)e["class"] == "FamilyInstance").ToList();
+            Assert.Equal(2, pumps.Count);
+            // Both risers stay on their pumps; the one at the corner runs up to 500 mm under F1, and the
+            // bridge from the other riser's top to it is level.
+            Assert.All(pumps, p => Assert.NotEmpty(p["connectors"][0]["links"]));
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").Select(p => p["curve"]["line"]).ToList();
+            Assert.Contains(pipes, l => l.Any(q => System.Math.Abs(Mm(q[2]) - 2500) < 1) && Mm(l[0][0]) == Mm(l[1][0]) && Mm(l[0][1]) == Mm(l[1][1]));
+            Assert.All(pipes, l => Assert.True(Mm(l[0][2]) == Mm(l[1][2]) || (Mm(l[0][0]) == Mm(l[1][0]) && Mm(l[0][1]) == Mm(l[1][1]))));
+        }
     }
 }
