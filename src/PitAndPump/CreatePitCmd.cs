@@ -209,6 +209,11 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                         }
                                     }
                                 }
+                                if (startroom == null)
+                                {
+                                    ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, "没有找到最近的楼梯间，请检查");
+                                    continue;
+                                }
                                 var startpoint = ObnoRex.RevitCommon.ExpansionModule.JtElement.GetPoint(startroom);
 
 
@@ -773,6 +778,10 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                 if (connector != null && connector.Origin != null)
                                 {
                                     var sumpInstance = GetNearSumpInstance(instance, connector.Origin);
+                                    if (sumpInstance == null)
+                                    {
+                                        continue;
+                                    }
                                     var instancePoint = ObnoRex.RevitCommon.ExpansionModule.JtElement.GetPoint(sumpInstance);
 
                                     var connectorPoint = connector.Origin;
@@ -1138,6 +1147,12 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                 {
                                     break;
                                 }
+                            }
+
+                            if (stair1 == null)
+                            {
+                                ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, "该楼梯间没有找到楼梯，请检查" + room.Id);
+                                continue;
                             }
 
                             // The first stair path curve is flattened to the height of its start
@@ -1664,7 +1679,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                 pitRelatedData.connPoint = point1.ToString();
                                 pitRelatedData.transferLayer = false + "";
                                 pitRelatedDatas.Add(pitRelatedData);
-                                break;
+                                continue;
                             }
                         }
 
