@@ -52,6 +52,29 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains("<DateToStore>(38.385826771, 11.154855644, 0.000000000)</DateToStore>", stored);
         }
         [Fact]
+        public void AStairRoomWithNoStairGetsNoPitAndTheOtherRoomsStillGetTheirs()
+        {
+            // p11-pit.json without its stair: the stair room gets no pit, so the fire-lift lobby has no stair pit to drain to.
+            var r = AddIn.Host.Run(AddIn.ModelWith("p11-pit.json", m => { foreach (var id in new[] { 119, 120, 121 }) AddIn.Element(m, id).Remove(); }), "CreatePitCmd");
+
+            Assert.Equal(new[] { "提示: " }, r.Dialogs);
+            var pit = Assert.Single(r.Added, e => (string)e["name"] == "集水坑" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(11100, Mm(pit["point"][0]), 0);
+            Assert.Single(r.Added, e => (string)e["name"] == "地漏" && (string)e["class"] == "FamilyInstance");
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "Pipe");
+        }
+        [Fact]
+        public void EveryRoomOfATypeGetsAPit()
+        {
+            // p11-pit.json with the corridor named as a second heat-meter room.
+            var r = AddIn.Host.Run(AddIn.ModelWith("p11-pit.json", m => AddIn.Element(m, 118)["name"] = "热表间"), "CreatePitCmd");
+
+            var pits = r.Added.Where(e => (string)e["name"] == "集水坑" && (string)e["class"] == "FamilyInstance").ToList();
+            Assert.Equal(3, pits.Count);
+            // One in the corridor (x 3100..8900 mm) besides those of the heat-meter and stair rooms.
+            Assert.Contains(pits, p => Mm(p["point"][0]) > 3100 && Mm(p["point"][0]) < 8900);
+        }
+        [Fact]
         public void TwoPumpsGoIntoTheStoredStairPitWithTheirValvesAndTheDischargeLeavesThroughTheOuterWall()
         {
             // p11-pump.json is p11-pit.json after CreatePitCmd, storing the stair pit only.
