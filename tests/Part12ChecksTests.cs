@@ -127,6 +127,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AHouseTypeWhoseNameIsInsideAnEarlierOnesIsKept()
+        {
+            var model = AddIn.ModelWith(Checks, m => { foreach (var id in new[] { 108, 109, 110 }) AddIn.Element(m, id)["parameters"]["户型信息"] = "A1"; });
+            var (cmd, uidoc) = AddIn.Start(model, "CheckInfoCmd");
+            var result = (Dictionary<string, Dictionary<string, List<int>>>)Call(cmd, "GetEntranceAndHouseType", uidoc.Document);
+            var unit = Assert.Single(result).Value;
+            Assert.Equal(new[] { "A1", "A" }, unit.Keys);
+            Assert.Equal(new[] { 111 }, unit["A"]);
+        }
+
+        [Fact]
         public void LevelTreeForPartitionsLeavesOutGroundAndBasementLevelsAndSortsTheRest()
         {
             var model = AddIn.ModelWith(Checks, m =>
