@@ -135,7 +135,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
             // when the selected item is no longer in the grid's items.
             if (GetCellXY(WaterInfo) && rowIndex >= 0 && rowIndex < selectWaterRoomPartitionInfos.Count)
             {
-                selectWaterRoomPartitionInfos.RemoveAt(rowIndex);
+                selectWaterRoomPartitionInfos.Remove(WaterInfo.Items[rowIndex] as DFWaterRoomPartitionInfo);
             }
             Binding();
         }
@@ -437,7 +437,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.InnerException.Message + "\n" + ex.InnerException.StackTrace);
+                System.Windows.MessageBox.Show(ex.Message + "\n" + ex.StackTrace);
             }
         }
         #endregion
