@@ -158,13 +158,12 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                             }
 
                         }
-                        // This sits inside the boundary loop but the list is created once per
-                        // room. A room with several loops can therefore add the same list more
-                        // than once, and the vents in it get drawn again.
-                        if (ventallListItem.Count != 0)
-                        {
-                            ventallList1.Add(ventallListItem);
-                        }
+                    }
+                    // This runs once per room, after all boundary loops, using the list shared by
+                    // all loops of that room.
+                    if (ventallListItem.Count != 0)
+                    {
+                        ventallList1.Add(ventallListItem);
                     }
                 }
 
