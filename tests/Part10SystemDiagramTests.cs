@@ -44,6 +44,29 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AShaftWithAColumnIsDrawnOnceAndAStackDrawnDownwardsIsLabelledAsARiser()
+        {
+            var model = AddIn.ModelWith("p10-system-diagram.json", o =>
+            {
+                // A column inside the shaft (a second boundary loop), and the waste stack under its vent cap drawn from the top.
+                var pts = new[] { new[] { 2.0, 0.4 }, new[] { 2.0, 1.0 }, new[] { 2.6, 1.0 }, new[] { 2.6, 0.4 } };
+                ((Newtonsoft.Json.Linq.JArray)AddIn.Element(o, 112)["boundary"]).Add(Newtonsoft.Json.Linq.JArray.FromObject(
+                    Enumerable.Range(0, 4).Select(k => new { line = new[] { new[] { pts[k][0], pts[k][1], 0 }, new[] { pts[(k + 1) % 4][0], pts[(k + 1) % 4][1], 0 } } })));
+                var stack = AddIn.Element(o, 140);
+                stack["curve"]["line"] = new Newtonsoft.Json.Linq.JArray(stack["curve"]["line"].Reverse());
+                stack["connectors"] = new Newtonsoft.Json.Linq.JArray(stack["connectors"].Reverse());
+                AddIn.Element(o, 139)["connectors"][0]["links"][0][1] = 0;
+            });
+            var r = AddIn.Host.Run(model, "SystemDiagramCmd");
+
+            var texts = r.Added.Where(e => (string)e["class"] == "TextNote").Select(e => (string)e["text"]).ToList();
+            Assert.Equal(2, texts.Count(t => t == "J1"));
+            Assert.Single(texts, t => t == "W1");
+            Assert.Single(texts, t => t == "DN100");
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "地漏-注释族");
+        }
+
+        [Fact]
         public void TheSharedWalkFollowsADrainageStackWhoseSystemAbbreviationHasNoJ()
         {
             // p2-drainage's vent system is "TJ"; as "TL" the walk from each vent cap must still reach
