@@ -1668,14 +1668,14 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
             XYZ xYZ1 = JtXYZ.GetNormal(xYZ);
 
             // A vertical direction (|Z| rounds to 1) is remapped by swapping Y and Z, so a riser
-            // is drawn as a vertical line on the sheet: (0,0,-1) becomes (0,-1,0). A unit vector
-            // along ±Y is turned by π/4, so model Y runs as the oblique axis of the axonometric. X
-            // passes through unchanged.
+            // is drawn as a vertical line on the sheet: (0,0,-1) becomes (0,-1,0). A vector
+            // along ±Y (no X part, sloped runs included) is turned by π/4, so model Y runs as the
+            // oblique axis of the axonometric. X passes through unchanged.
             if (Math.Abs(Math.Round(xYZ1.Z, 5)) == 1)
             {
                 xYZ1 = new XYZ(xYZ1.X, xYZ1.Z, xYZ1.Y);
             }
-            else if (Math.Abs(Math.Abs(xYZ1.Y) - 1) < 0.000001)
+            else if (Math.Round(xYZ1.X, 5) == 0)
             {
                 xYZ1 = JtXYZ.GetRoteOration(xYZ1, Math.PI / 4, false);
             }
@@ -1821,7 +1821,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                     {
                                         XYZ xYZ1 = JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(pipe)).Direction);
 
-                                        if (xYZ1.Z == 0)
+                                        if (Math.Abs(xYZ1.Z) < Math.Sqrt(xYZ1.X * xYZ1.X + xYZ1.Y * xYZ1.Y))
                                         {
                                             one = false;
                                             break;
@@ -2004,7 +2004,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
             {
                 xYZ2 = new XYZ(xYZ2.X, xYZ2.Z, xYZ2.Y);
             }
-            else if (Math.Abs(Math.Abs(xYZ2.Y) - 1) < 0.000001)
+            else if (Math.Round(xYZ2.X, 5) == 0)
             {
                 xYZ2 = JtXYZ.GetRoteOration(xYZ2, Math.PI / 4, false);
             }
