@@ -67,6 +67,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AFloorDrainOnABranchSlopingAlongYEndsTheObliqueBranchOfTheWasteDiagram()
+        {
+            // p10-waste-branch.json: the kitchen stack (outside the shaft) takes a branch along Y, sloping 2 %,
+            // up to an elbow and a floor drain.
+            var r = AddIn.Host.Run(AddIn.Model("p10-waste-branch.json"), "SystemDiagramCmd");
+
+            Assert.Single(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "地漏-注释族");
+            // As for a level branch: from 150 mm left of the stack's column, at 45° up to the left.
+            var lines = r.Added.Where(e => (string)e["class"] == "DetailCurve" || (string)e["class"] == "DetailLine").Select(e => e["curve"]["line"]);
+            Assert.Contains(lines, l => System.Math.Round((double)l[0][0] * F) == -150 && System.Math.Round(((double)l[1][0] - (double)l[0][0]) * F) == -490 && System.Math.Round(((double)l[1][1] - (double)l[0][1]) * F) == 490);
+        }
+
+        [Fact]
         public void TheSharedWalkFollowsADrainageStackWhoseSystemAbbreviationHasNoJ()
         {
             // p2-drainage's vent system is "TJ"; as "TL" the walk from each vent cap must still reach
