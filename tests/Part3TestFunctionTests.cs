@@ -170,6 +170,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "1600,2700", "1600,900", "1650,4950", "4500,2700", "4500,900", "7400,2700", "7400,900" }, heads);
         }
 
+        [Fact]
+        public void ATShapedRoomWhoseWingHeadIsEquallyFarFromTwoHeadsGetsItsHeads()
+        {
+            // A 7000 x 4000 mm shop with a 3000 x 2700 mm wing on the middle of its long side: the wing's head
+            // is as far from (1600, 2900) as from (5400, 2900); the audit kept the first (the second failed the run).
+            var r = AddIn.Host.Run(AddIn.Model("p3-sprayT.json"), "FireSprayCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+            Assert.Equal(new[] { "1600,1100", "1600,2900", "3500,1100", "3500,2900", "3500,5350", "5400,1100", "5400,2900" }, heads);
+        }
+
         private class Same : System.Collections.Generic.IEqualityComparer<double[]>
         {
             public bool Equals(double[] a, double[] b) => a.SequenceEqual(b);
