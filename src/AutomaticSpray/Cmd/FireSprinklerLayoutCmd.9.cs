@@ -427,7 +427,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                 // distance) is reduced and the whole layout is recomputed.
                 if (curves != null)
                 {
-                    bool wu = true;
+                    bool wu = false;
                     foreach (var c in curves)
                     {
                         wu = true;
