@@ -182,6 +182,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "1600,1100", "1600,2900", "3500,1100", "3500,2900", "3500,5350", "5400,1100", "5400,2900" }, heads);
         }
 
+        [Fact]
+        public void ASymmetricLShapedRoomWhoseBlocksFaceAcrossTwoEqualGapsGetsHeadsInBoth()
+        {
+            // The wing (0-4000 x 0-7500) and the block beside it (4000-7500 x 0-4000) face each other across two
+            // edge pairs 7500 mm apart, which the audit keys on; the first pair is kept (the second failed the run).
+            var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-lsym.json"), "FireSprayCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+            Assert.Equal(new[] { "1100,1600", "1100,3750", "1100,5900", "2900,1600", "2900,3750", "2900,5900", "5750,1100", "5750,2900" }, heads);
+        }
+
         private class Same : System.Collections.Generic.IEqualityComparer<double[]>
         {
             public bool Equals(double[] a, double[] b) => a.SequenceEqual(b);
