@@ -43,6 +43,26 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void BothDoorOpeningsOfOneWallAreInTheOutline()
+        {
+            var model = AddIn.ModelWith("p2-rooms13.json", m =>
+            {
+                foreach (var e in JArray.Parse("[{\"class\":\"Family\",\"name\":\"单扇门\",\"category\":\"OST_Doors\",\"id\":5040},"
+                    + "{\"class\":\"FamilySymbol\",\"name\":\"M0921\",\"category\":\"OST_Doors\",\"family\":5040,\"parameters\":{\"宽度\":2.952755905511811},\"id\":5041},"
+                    + "{\"class\":\"FamilyInstance\",\"name\":\"M0921\",\"category\":\"OST_Doors\",\"type\":5041,\"level\":1001,\"host\":1004,\"point\":[2.0,0.164041995,0],\"id\":5042},"
+                    + "{\"class\":\"FamilyInstance\",\"name\":\"M0921\",\"category\":\"OST_Doors\",\"type\":5041,\"level\":1001,\"host\":1004,\"point\":[8.3,0.164041995,0],\"id\":5043}]"))
+                    ((JArray)m["elements"]).Add(e);
+            });
+            var r = AddIn.Host.Run(model, "TestClass1");
+
+            var outline = Lines(r, "aa");
+            // Two 900 mm doors in the first room's bottom wall: the outline runs through each opening on the wall's centre line.
+            Assert.Contains(new double[] { 160, 50, 1060, 50 }, outline);
+            Assert.Contains(new double[] { 1060, 100, 2080, 100 }, outline);
+            Assert.Contains(new double[] { 2080, 50, 2980, 50 }, outline);
+        }
+
+        [Fact]
         public void TheLivingRoomOutlineIsDrawn200mmInside()
         {
             var r = AddIn.Host.Run(AddIn.Model("p2-rooms9.json"), "WallCorrespondenceClass");
