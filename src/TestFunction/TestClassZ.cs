@@ -515,6 +515,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 // Removing shifts the following items down while i still advances,
                                 // so the item after the removed one is not examined.
                                 moveLines.Remove(moveLine);
+                                if (i < index) index--;
                             }
                             else
                             {
@@ -526,6 +527,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             if (intersectPoint1.IsAlmostEqualTo(moveLine.GetEndPoint(0)))
                             {
                                 moveLines.Remove(moveLine);
+                                if (i < index) index--;
                             }
                             else
                             {
@@ -545,18 +547,20 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         // A collinear neighbour touching the moved line gets a connector line from
                         // its shared endpoint to the shifted line, inserted just after it; the
                         // loop then visits that inserted line as well.
-                        Line line2 = Line.CreateBound(start, endM);//线1
+                        Line line2 = Line.CreateBound(start, start.IsAlmostEqualTo(st) ? startM : endM);//线1
                         moveLines.Insert(i + 1, line2);
+                        if (i + 1 <= index) index++;
                     }
                     else if (end.IsAlmostEqualTo(st) || end.IsAlmostEqualTo(en))
                     {
-                        Line line2 = Line.CreateBound(end, startM);//线1
+                        Line line2 = Line.CreateBound(end, end.IsAlmostEqualTo(st) ? startM : endM);//线1
                         moveLines.Insert(i + 1, line2);
+                        if (i + 1 <= index) index++;
                     }
                 }
             }
-            // index must still point at the moved line, which does not hold if an earlier removal
-            // shifted the list.
+            // index is kept in step with insertions and removals made before it, so it still
+            // points at the moved line.
             moveLines[index] = line1;
         }
 
