@@ -100,6 +100,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void MainsDrawnFromTheHeaterEndAreJoinedAtThatEndAndKeepTheirLength()
+        {
+            // Both mains (1400 mm, so both their ends are within 10 ft of the joint) drawn from y = 2900 to 1500.
+            var model = AddIn.ModelWith("p3-gscon.json", m => ((JArray)m["elements"]).Where(e => (int)e["id"] == 331 || (int)e["id"] == 332).ToList()
+                .ForEach(e => e["curve"]["line"] = new JArray(((JArray)e["curve"]["line"]).Reverse())));
+            var r = AddIn.Host.Run(model, "GsConCmd", new[] { "311" });
+
+            Assert.Single(r.Dialogs);
+            Assert.Equal(new[] { new double[] { 500, 2900, 300 }, new double[] { 500, 1500, 300 } }, Ends(Assert.Single(r.Changed, e => (int)e["id"] == 331)));
+            Assert.Equal(new[] { new double[] { 2500, 2900, 300 }, new double[] { 2500, 1500, 300 } }, Ends(Assert.Single(r.Changed, e => (int)e["id"] == 332)));
+        }
+
+        [Fact]
         public void WithoutItsFixedRoomTheHeaterJobReportsEachStageThatFailed()
         {
             var model = AddIn.ModelWith("p3-gscon.json", m => ((JArray)m["elements"]).Where(e => (int)e["id"] == 3483682).ToList().ForEach(e => e.Remove()));
