@@ -81,6 +81,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ADrainEndingShortOfTheBasinIsRunOnToItAndTheTrapTurnedClearOfIt()
+        {
+            // The drain starts at x = 1500, so nothing runs under the basin (x = 1000); a stack stands nearer, at (700, 700).
+            var model = AddIn.ModelWith("p3-dscon.json", m =>
+            {
+                var els = (JArray)m["elements"];
+                AddIn.Element(m, 321)["curve"]["line"][0][0] = 1500 / 304.8;
+                els.Add(JObject.Parse("{'id':112,'class':'Family','name':'弯头','category':'OST_PipeFitting'}"));
+                els.Add(JObject.Parse("{'id':113,'class':'FamilySymbol','name':'弯头','category':'OST_PipeFitting','family':112}"));
+                els.Add(JObject.Parse("{'id':322,'class':'Pipe','type':101,'system':102,'level':103,'diameter':0.328,'curve':{'line':[[2.2966,2.2966,-9.8425],[2.2966,2.2966,9.8425]]}}"));
+            });
+            var r = AddIn.Host.Run(model, "DsConCmd", new[] { "311" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // The trap's outlet stood over the drain's line: the trap is turned 180°, and the drain runs on to under the basin.
+            Assert.Equal(System.Math.PI, (double)Named(r, "S型存水弯")["rotation"], 6);
+            Assert.Equal(new double[] { 1000, 1150, -500 }, Ends(Assert.Single(r.Changed, e => (int)e["id"] == 321))[0]);
+            Assert.DoesNotContain(r.Changed, e => (int)e["id"] == 322);
+        }
+
+        [Fact]
         public void TheWaterHeaterIsPipedThroughValvesToTheAngleValvesAndTheMains()
         {
             var r = AddIn.Host.Run(AddIn.Model("p3-gscon.json"), "GsConCmd", new[] { "311" });
