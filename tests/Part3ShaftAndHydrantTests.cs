@@ -65,6 +65,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void WithoutAPlumbingPlanOfTheFirstFloorTheShaftJobReportsItsStartFailed()
+        {
+            var model = AddIn.ModelWith("p3-tubewell.json", o => AddIn.Element(o, 109)["name"] = "1F-建筑平面");
+
+            var r = AddIn.Host.Run(model, "CreateTubeWellRiserLCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains("初始化获取标高出错"));
+            Assert.Empty(r.Added);
+        }
+
+        [Fact]
         public void TheFrontRoomCabinetGoesOnTheWallSharedWithTheCorridorAndIsCopiedToTheStairPlan()
         {
             var r = AddIn.Host.Run(AddIn.Model("p3-firehydrant.json"), "CreateFirehydrantM");
