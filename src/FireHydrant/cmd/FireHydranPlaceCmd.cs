@@ -3093,7 +3093,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         // After the new pieces are added and the split piece is
                                         // removed, i steps back by one, but never below 0. This
                                         // makes the loop re-check the list, which has now shifted.
-                                        nums.Remove(nums[m]);
+                                        nums.Remove(item);
                                         if (i == 0)
                                         {
                                             i = 0;
