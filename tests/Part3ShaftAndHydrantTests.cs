@@ -121,6 +121,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void WithoutACorridorAOneRunStairStillGetsTheCabinetOnItsWall()
+        {
+            var model = AddIn.ModelWith("p3-firehydrant.json", o =>
+            {
+                AddIn.Element(o, 123).Remove();
+                AddIn.Element(o, 129).Remove();
+                AddIn.Element(o, 131)["runs"] = new JArray(128);
+            });
+
+            var r = AddIn.Host.Run(model, "CreateFirehydrantM");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // On the front room's face of the stair wall, 400 mm from its north end, half its width towards the wall.
+            var cabinets = Instances(r, "700x1800x240").ToList();
+            Assert.Equal(2, cabinets.Count);
+            Assert.All(cabinets, c => Assert.Equal(new double[] { 2550, 2100, 1100 }, Mm(c["point"])));
+        }
+
+        [Fact]
         public void AboveFiftyFourMetresTheUnitGetsASecondCabinetThePlainHydrantBox()
         {
             var model = AddIn.ModelWith("p3-firehydrant.json", o => AddIn.Element(o, 105)["elevation"] = 60000 / 304.8);
