@@ -75,6 +75,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
         #endregion
 
 
+        private static double ParseAngle(string valueString) {
+            return double.Parse(new string(valueString.Where(c => char.IsDigit(c) || c == '.' || c == ',' || c == '-').ToArray()));
+        }
+
         #region 获取门的打开方向
         /// <summary>
         /// 获取门的开启方向
@@ -94,13 +98,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
             double angle = 0;
 
             // The opening angle comes from the instance parameter first, then from the type
-            // parameter, and falls back to 90 degrees when both are missing or zero. A non-numeric
-            // value string makes double.Parse throw.
-            if(door.GetParameter("开启角度") != null && double.Parse(door.GetParameter("开启角度").AsValueString()) != 0) {
-                angle = double.Parse(door.GetParameter("开启角度").AsValueString());
+            // parameter, and falls back to 90 degrees when both are missing or zero. The unit
+            // symbol of the value string is left out; a string with no number makes double.Parse throw.
+            if(door.GetParameter("开启角度") != null && ParseAngle(door.GetParameter("开启角度").AsValueString()) != 0) {
+                angle = ParseAngle(door.GetParameter("开启角度").AsValueString());
             }
-            else if(door.Symbol.GetParameter("开启角度") != null && double.Parse(door.Symbol.GetParameter("开启角度").AsValueString()) != 0) {
-                angle = double.Parse(door.Symbol.GetParameter("开启角度").AsValueString());
+            else if(door.Symbol.GetParameter("开启角度") != null && ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString()) != 0) {
+                angle = ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString());
             }
             else {
 
