@@ -175,6 +175,16 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ABathroomWithNeitherToiletNorBasinGetsNoCleanout()
+        {
+            var model = AddIn.ModelWith("p3-cleanout.json", m => AddIn.Element(m, 311).Remove());
+            var r = AddIn.Host.Run(model, "CreateCleanoutM", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "FamilyInstance");
+        }
+
+        [Fact]
         public void ARectangularRoomGetsAGridOfHeadsKeptFromItsWalls()
         {
             var r = AddIn.Host.Run(AddIn.Model("p3-spray.json"), "FireSprayCmd");
