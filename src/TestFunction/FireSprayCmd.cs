@@ -448,6 +448,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             // The split yields the largest rectangle plus the remaining rectangles. Heads are
             // placed in each, and then all their edges are drawn.
             var isTrue = SplitRectangle.GetMaxRectangleCurves(curveResults, ref rectangleCurves, ref rectangleCurveses);
+            if (!isTrue) return;
 
             PlacePoint(rectangleCurves.curves);
 
