@@ -65,6 +65,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void WithoutAPlumbingPlanOfTheFirstFloorTheShaftJobReportsItsStartFailed()
+        {
+            var model = AddIn.ModelWith("p3-tubewell.json", o => AddIn.Element(o, 109)["name"] = "1F-建筑平面");
+
+            var r = AddIn.Host.Run(model, "CreateTubeWellRiserLCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains(r.Dialogs, d => d.Contains("初始化获取标高出错"));
+            Assert.Empty(r.Added);
+        }
+
+        [Fact]
         public void TheFrontRoomCabinetGoesOnTheWallSharedWithTheCorridorAndIsCopiedToTheStairPlan()
         {
             var r = AddIn.Host.Run(AddIn.Model("p3-firehydrant.json"), "CreateFirehydrantM");
@@ -106,6 +118,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 Assert.Equal(new double[] { 3250, 2100, 1100 }, Mm(c["point"]));
                 Assert.Equal(System.Math.PI / 2, (double)c["rotation"], 6);
             });
+        }
+
+        [Fact]
+        public void WithoutACorridorAOneRunStairStillGetsTheCabinetOnItsWall()
+        {
+            var model = AddIn.ModelWith("p3-firehydrant.json", o =>
+            {
+                AddIn.Element(o, 123).Remove();
+                AddIn.Element(o, 129).Remove();
+                AddIn.Element(o, 131)["runs"] = new JArray(128);
+            });
+
+            var r = AddIn.Host.Run(model, "CreateFirehydrantM");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // On the front room's face of the stair wall, 400 mm from its north end, half its width towards the wall.
+            var cabinets = Instances(r, "700x1800x240").ToList();
+            Assert.Equal(2, cabinets.Count);
+            Assert.All(cabinets, c => Assert.Equal(new double[] { 2550, 2100, 1100 }, Mm(c["point"])));
         }
 
         [Fact]

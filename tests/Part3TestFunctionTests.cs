@@ -81,6 +81,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ADrainEndingShortOfTheBasinIsRunOnToItAndTheTrapTurnedClearOfIt()
+        {
+            // The drain starts at x = 1500, so nothing runs under the basin (x = 1000); a stack stands nearer, at (700, 700).
+            var model = AddIn.ModelWith("p3-dscon.json", m =>
+            {
+                var els = (JArray)m["elements"];
+                AddIn.Element(m, 321)["curve"]["line"][0][0] = 1500 / 304.8;
+                els.Add(JObject.Parse("{'id':112,'class':'Family','name':'弯头','category':'OST_PipeFitting'}"));
+                els.Add(JObject.Parse("{'id':113,'class':'FamilySymbol','name':'弯头','category':'OST_PipeFitting','family':112}"));
+                els.Add(JObject.Parse("{'id':322,'class':'Pipe','type':101,'system':102,'level':103,'diameter':0.328,'curve':{'line':[[2.2966,2.2966,-9.8425],[2.2966,2.2966,9.8425]]}}"));
+            });
+            var r = AddIn.Host.Run(model, "DsConCmd", new[] { "311" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // The trap's outlet stood over the drain's line: the trap is turned 180°, and the drain runs on to under the basin.
+            Assert.Equal(System.Math.PI, (double)Named(r, "S型存水弯")["rotation"], 6);
+            Assert.Equal(new double[] { 1000, 1150, -500 }, Ends(Assert.Single(r.Changed, e => (int)e["id"] == 321))[0]);
+            Assert.DoesNotContain(r.Changed, e => (int)e["id"] == 322);
+        }
+
+        [Fact]
         public void TheWaterHeaterIsPipedThroughValvesToTheAngleValvesAndTheMains()
         {
             var r = AddIn.Host.Run(AddIn.Model("p3-gscon.json"), "GsConCmd", new[] { "311" });
@@ -97,6 +118,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").Select(Ends).ToList();
             Assert.Contains(new[] { new double[] { 890, 2900, 300 }, new double[] { 500, 2900, 300 } }, pipes, new SameLine());
             Assert.Contains(new[] { new double[] { 2110, 2900, 300 }, new double[] { 2500, 2900, 300 } }, pipes, new SameLine());
+        }
+
+        [Fact]
+        public void MainsDrawnFromTheHeaterEndAreJoinedAtThatEndAndKeepTheirLength()
+        {
+            // Both mains (1400 mm, so both their ends are within 10 ft of the joint) drawn from y = 2900 to 1500.
+            var model = AddIn.ModelWith("p3-gscon.json", m => ((JArray)m["elements"]).Where(e => (int)e["id"] == 331 || (int)e["id"] == 332).ToList()
+                .ForEach(e => e["curve"]["line"] = new JArray(((JArray)e["curve"]["line"]).Reverse())));
+            var r = AddIn.Host.Run(model, "GsConCmd", new[] { "311" });
+
+            Assert.Single(r.Dialogs);
+            Assert.Equal(new[] { new double[] { 500, 2900, 300 }, new double[] { 500, 1500, 300 } }, Ends(Assert.Single(r.Changed, e => (int)e["id"] == 331)));
+            Assert.Equal(new[] { new double[] { 2500, 2900, 300 }, new double[] { 2500, 1500, 300 } }, Ends(Assert.Single(r.Changed, e => (int)e["id"] == 332)));
         }
 
         [Fact]
@@ -141,6 +175,16 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ABathroomWithNeitherToiletNorBasinGetsNoCleanout()
+        {
+            var model = AddIn.ModelWith("p3-cleanout.json", m => AddIn.Element(m, 311).Remove());
+            var r = AddIn.Host.Run(model, "CreateCleanoutM", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "FamilyInstance");
+        }
+
+        [Fact]
         public void ARectangularRoomGetsAGridOfHeadsKeptFromItsWalls()
         {
             var r = AddIn.Host.Run(AddIn.Model("p3-spray.json"), "FireSprayCmd");
@@ -168,6 +212,30 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
             // The block beside it (3300 x 2700, each side under 3600) gets one head at its middle.
             Assert.Equal(new[] { "1600,2700", "1600,900", "1650,4950", "4500,2700", "4500,900", "7400,2700", "7400,900" }, heads);
+        }
+
+        [Fact]
+        public void ATShapedRoomWhoseWingHeadIsEquallyFarFromTwoHeadsGetsItsHeads()
+        {
+            // A 7000 x 4000 mm shop with a 3000 x 2700 mm wing on the middle of its long side: the wing's head
+            // is as far from (1600, 2900) as from (5400, 2900); the audit kept the first (the second failed the run).
+            var r = AddIn.Host.Run(AddIn.Model("p3-sprayT.json"), "FireSprayCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+            Assert.Equal(new[] { "1600,1100", "1600,2900", "3500,1100", "3500,2900", "3500,5350", "5400,1100", "5400,2900" }, heads);
+        }
+
+        [Fact]
+        public void ASymmetricLShapedRoomWhoseBlocksFaceAcrossTwoEqualGapsGetsHeadsInBoth()
+        {
+            // The wing (0-4000 x 0-7500) and the block beside it (4000-7500 x 0-4000) face each other across two
+            // edge pairs 7500 mm apart, which the audit keys on; the first pair is kept (the second failed the run).
+            var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-lsym.json"), "FireSprayCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+            Assert.Equal(new[] { "1100,1600", "1100,3750", "1100,5900", "2900,1600", "2900,3750", "2900,5900", "5750,1100", "5750,2900" }, heads);
         }
 
         private class Same : System.Collections.Generic.IEqualityComparer<double[]>
