@@ -1722,11 +1722,6 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             return stairsLine;
         }
 
-        private static double ParseAngle(string valueString)
-        {
-            return Double.Parse(new string(valueString.Where(c => char.IsDigit(c) || c == '.' || c == ',' || c == '-').ToArray()));
-        }
-
         //获取门的洞口的边界线
         public List<Curve> GetDoorCurves(FamilyInstance door, double z = 0.0)
         {
@@ -1748,11 +1743,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 // The value is parsed from the parameter's display string, so it is read in
                 // whatever units the project shows for angles. The later rotation converts it from
                 // degrees to radians.
-                doorAngle = ParseAngle(door.GetParameter("开启角度").AsValueString());
+                doorAngle = FireHydrantUtil.ParseAngle(door.GetParameter("开启角度").AsValueString());
             }
             else if (door.Symbol.GetParameter("开启角度") != null)
             {
-                doorAngle = ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString());
+                doorAngle = FireHydrantUtil.ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString());
             }
             else
             {

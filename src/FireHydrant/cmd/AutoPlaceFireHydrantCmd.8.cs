@@ -75,10 +75,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
         #endregion
 
 
-        private static double ParseAngle(string valueString) {
-            return double.Parse(new string(valueString.Where(c => char.IsDigit(c) || c == '.' || c == ',' || c == '-').ToArray()));
-        }
-
         #region 获取门的打开方向
         /// <summary>
         /// 获取门的开启方向
@@ -100,11 +96,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
             // The opening angle comes from the instance parameter first, then from the type
             // parameter, and falls back to 90 degrees when both are missing or zero. The unit
             // symbol of the value string is left out; a string with no number makes double.Parse throw.
-            if(door.GetParameter("开启角度") != null && ParseAngle(door.GetParameter("开启角度").AsValueString()) != 0) {
-                angle = ParseAngle(door.GetParameter("开启角度").AsValueString());
+            if(door.GetParameter("开启角度") != null && FireHydrantUtil.ParseAngle(door.GetParameter("开启角度").AsValueString()) != 0) {
+                angle = FireHydrantUtil.ParseAngle(door.GetParameter("开启角度").AsValueString());
             }
-            else if(door.Symbol.GetParameter("开启角度") != null && ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString()) != 0) {
-                angle = ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString());
+            else if(door.Symbol.GetParameter("开启角度") != null && FireHydrantUtil.ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString()) != 0) {
+                angle = FireHydrantUtil.ParseAngle(door.Symbol.GetParameter("开启角度").AsValueString());
             }
             else {
 

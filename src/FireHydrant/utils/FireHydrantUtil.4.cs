@@ -9,6 +9,11 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 
 namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils {
 	public static partial class FireHydrantUtil {
+		/// <summary>A door's opening angle (开启角度) from its display string, the unit symbol left out.</summary>
+		public static double ParseAngle(string valueString) {
+			return double.Parse(new string(valueString.Where(c => char.IsDigit(c) || c == '.' || c == ',' || c == '-').ToArray()));
+		}
+
 		public static int GetMinWidth(List<Line> lines) {
 			double firstWidth = lines.GetMinClearWidth();
 			Dictionary<List<Line>, double> dicLines = new Dictionary<List<Line>, double>();
