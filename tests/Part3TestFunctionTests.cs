@@ -13,6 +13,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         private static double[][] Ends(JObject element) => ((JArray)element["curve"]["line"])
             .Select(p => ((JArray)p).Select(v => System.Math.Round((double)v * 304.8)).ToArray()).ToArray();
 
+        // The placed heads' plan points in mm, "x,y", in order.
+        private static IOrderedEnumerable<string> Heads(RunResult r) => r.Added.Where(e => (string)e["class"] == "FamilyInstance")
+            .Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+
         private static JObject Named(RunResult r, string name) => Assert.Single(r.Added, e => (string)e["name"] == name);
 
         [Fact]
@@ -209,7 +213,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var edges = r.Added.Where(e => (string)e["class"] == "DetailCurve" || (string)e["class"] == "DetailLine").Select(e => string.Join(",", Ends(e).SelectMany(p => p.Take(2)))).ToList();
             Assert.Equal(new[] { "0,0,9000,0", "9000,0,9000,3600", "9000,3600,0,3600", "0,3600,0,0",
                 "0,3600,3300,3600", "3300,3600,3300,6300", "3300,6300,0,6300", "0,6300,0,3600" }, edges);
-            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+            var heads = Heads(r);
             // The block beside it (3300 x 2700, each side under 3600) gets one head at its middle.
             Assert.Equal(new[] { "1600,2700", "1600,900", "1650,4950", "4500,2700", "4500,900", "7400,2700", "7400,900" }, heads);
         }
@@ -222,7 +226,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var r = AddIn.Host.Run(AddIn.Model("p3-sprayT.json"), "FireSprayCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
-            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+            var heads = Heads(r);
             Assert.Equal(new[] { "1600,1100", "1600,2900", "3500,1100", "3500,2900", "3500,5350", "5400,1100", "5400,2900" }, heads);
         }
 
@@ -234,7 +238,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-lsym.json"), "FireSprayCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
-            var heads = r.Added.Where(e => (string)e["class"] == "FamilyInstance").Select(h => string.Join(",", Mm(h).Take(2))).OrderBy(x => x);
+            var heads = Heads(r);
             Assert.Equal(new[] { "1100,1600", "1100,3750", "1100,5900", "2900,1600", "2900,3750", "2900,5900", "5750,1100", "5750,2900" }, heads);
         }
 
