@@ -7,7 +7,7 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>Part 8: the annotation commands of AidedMark that need no window.</summary>
-    public class Part8AidedMarkTests
+    public class AidedMarkTests
     {
         private static IEnumerable<JObject> OfClass(Example.RunResult r, string cls) => r.Added.Where(e => (string)e["class"] == cls);
 

@@ -20,7 +20,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// DoWork does before the window (loads the five tool families, lists the house types), then presses the window's
     /// buttons: each hands one command method to the external event, which Revit runs once idle.
     /// </summary>
-    public class Part11ApartmentTests
+    public class ApartmentTests
     {
         private sealed class Run
         {

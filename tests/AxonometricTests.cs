@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part10AxonometricTests
+    public class AxonometricTests
     {
         private const double F = 304.8;
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part7BasementTests
+    public class BasementHydrantRingTests
     {
         private const string Model = "p7-basement.json";
         // Element ids of p7-basement.json: the basement level, the ground floor's two risers and the

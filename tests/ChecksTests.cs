@@ -16,7 +16,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// be built here (no WPF under Mono), so after the command runs up to its window, the work the
     /// window raises is called on the command with the values the window would hand on.
     /// </summary>
-    public class Part12ChecksTests
+    public class ChecksTests
     {
         private const string Checks = "p12-checks.json";
         private const string Place = "p12-place.json";

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part4CreatePipesTests
+    public class CreatePipesTests
     {
 
         private static int[][] PipeLines(Example.RunResult r) =>

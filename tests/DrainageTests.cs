@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part5DrainageTests
+    public class DrainageTests
     {
         private static double[] Mm(JObject element) => ((JArray)element["point"]).Select(v => System.Math.Round((double)v * 304.8)).ToArray();
 

@@ -10,7 +10,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// The connection jobs that waited for other parts' classes (part 5's CreateHorizontalSewagePipeCmd,
     /// GenerationComponentsCmd and SewageVentRiserCmd; part 2's TestClass1): fixtures and hydrants joined to their mains.
     /// </summary>
-    public class Part9PendingConnectionTests
+    public class FixtureAndHydrantConnectionTests
     {
         private const double F = 304.8;
 

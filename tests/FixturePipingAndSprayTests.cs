@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part3TestFunctionTests
+    public class FixturePipingAndSprayTests
     {
         private static double[] Mm(JObject element) => ((JArray)element["point"]).Select(v => System.Math.Round((double)v * 304.8)).ToArray();
 

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part4GsPipesTests
+    public class GsPipesTests
     {
         /// <summary>Runs GsPipesCmd: the entry door (122) and the unit's rooms picked, it routes and lays the unit's cold pipes
         /// (GsPipes); OBNOREX_REVITSTORE names the folder of the map it reads (baseMapDataInfo.xml).</summary>

@@ -16,7 +16,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// Its review window cannot be built under Mono, so the test runs the window's confirm: the
     /// external event with SaveFireHydrantInfo.IsOk, on the command's zones, as Button_Click does.
     /// </summary>
-    public class Part6AutoPlaceTests
+    public class HydrantAutoPlaceTests
     {
         private const string Model = "p6-autoplace.json";
 

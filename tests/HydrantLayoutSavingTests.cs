@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part6FireHydrantTests
+    public class HydrantLayoutSavingTests
     {
         private const string Model = "p6-hydrants.json";
         // Element ids of p6-hydrants.json.

@@ -15,7 +15,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// hydrant risers 立管-1/立管-2 and the test hydrant's pipe point). p6-waterfire-ring.json has a flat on 1F and
     /// walls, so the vertical ring and riser-transfer stages run.
     /// </summary>
-    public class Part6PlaceTests
+    public class HydrantPlaceTests
     {
         private const string Place = "p6-place.json", WaterFire = "p6-waterfire.json", WaterFireRing = "p6-waterfire-ring.json";
         private const int PlaceF1 = 107;

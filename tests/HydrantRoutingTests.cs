@@ -11,7 +11,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part6RoutingTests
+    public class HydrantRoutingTests
     {
         private const string Routing = "p6-routing.json";
         // Element ids of p6-routing.json: the shop risers stored with their cabinets (front-wall ones 125, 129),

@@ -11,7 +11,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// step may ask a WPF question (MessageBox): that step cannot load under Mono, so the command fails
     /// there: the first test reads the drainage detail drawn before it, the second runs the water-supply step's work.
     /// </summary>
-    public class Part11LargeDrawingTests
+    public class LargeDrawingTests
     {
         [Fact]
         public void EachUnitGetsACroppedDrainageDetailOfItsPlan()

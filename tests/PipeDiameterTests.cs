@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part11PipeDiameterTests
+    public class PipeDiameterTests
     {
         [Fact]
         public void TheRiserFromThePumpRoomCarriesTheSumOfItsBranchesAndEachPipeIsSizedFromItsLoad()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part11PitAndPumpTests
+    public class PitAndPumpTests
     {
         private static double Mm(JToken feet) => (double)feet * 304.8;
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part10OutOfMonomerTests
+    public class RainwaterOutOfMonomerTests
     {
         private const double F = 304.8;
 

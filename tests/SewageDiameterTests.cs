@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part11SewageDiameterTests
+    public class SewageDiameterTests
     {
         // p11-sewage.json: a bathroom (301) storing its riser 201; the riser's tee (206) 400 mm below
         // the floor sends A (203) west to a second tee, which branches to a toilet (B, 204) and a

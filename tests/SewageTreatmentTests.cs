@@ -12,7 +12,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part10SewageTreatmentTests
+    public class SewageTreatmentTests
     {
         private const double F = 304.8;
 

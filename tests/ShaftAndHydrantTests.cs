@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part3ShaftAndHydrantTests
+    public class ShaftAndHydrantTests
     {
         private static double[] Mm(JToken point) => ((JArray)point).Select(v => System.Math.Round((double)v * 304.8)).ToArray();
 

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part9ConnectionAndLayoutTests
+    public class SprinklerConnectionAndSheetLayoutTests
     {
         private const double F = 304.8;
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part9SprinklerLayoutTests
+    public class SprinklerLayoutTests
     {
         private const double F = 304.8;
 

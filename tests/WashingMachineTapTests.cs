@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    public class Part3InstanceTests
+    public class WashingMachineTapTests
     {
         // The washing machine (401) and the balcony (301), then the point the command asks for.
         private static readonly string[] Picks = { "401", "301", "|", "1,1,0" };

@@ -8,7 +8,7 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>Part 8: WaterHeaterCmd's window buttons, each raised through the command's external event as the window does.</summary>
-    public partial class Part8WindowJobsTests
+    public partial class WindowJobsTests
     {
         /// <summary>
         /// Does what DoWork does before the window (it keeps the plan it starts in, takes the sleeve symbol, already

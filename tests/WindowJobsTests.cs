@@ -13,7 +13,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// DoWork, which builds the window, does not run here; the test does what it does before the
     /// window, then calls the work the window raises with the values the window hands on.
     /// </summary>
-    public partial class Part8WindowJobsTests
+    public partial class WindowJobsTests
     {
         private static object Call(object o, string method, params object[] args) =>
             o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
