@@ -16,7 +16,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void PipeDiameterMarkingLabelsEachPickedPipeAndDimensionsTheirSpacing()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p8-pipes.json"), "PipeDiameterMarking", new[] { "201", "202" });
+            var r = AddIn.Host.Run(AddIn.Model("pipe-marking.json"), "PipeDiameterMarking", new[] { "201", "202" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -31,7 +31,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void PipeDiameterMarkingLabelsASinglePickedPipe()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p8-pipes.json"), "PipeDiameterMarking", new[] { "201" });
+            var r = AddIn.Host.Run(AddIn.Model("pipe-marking.json"), "PipeDiameterMarking", new[] { "201" });
 
             // One pipe has no spacing to dimension: it is labelled, and nothing fails.
             Assert.Empty(r.Dialogs);
@@ -43,7 +43,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void TubeWellsLabelNumbersOnAfterATagOfNeitherSeries()
         {
             // The model's earlier tag reads "1": it was placed for a pipe whose system is neither WS nor YS.
-            var r = AddIn.Host.Run(AddIn.Model("p8-tubewells-bare.json"), "TubeWellsLabel", new[] { "201", "202" });
+            var r = AddIn.Host.Run(AddIn.Model("tubewells-label-bare.json"), "TubeWellsLabel", new[] { "201", "202" });
 
             var tag = Assert.Single(OfClass(r, "AnnotationSymbol"));
             Assert.Equal("W1", (string)tag["parameters"]["图集编号"]);
@@ -52,7 +52,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellsLabelNumbersTheTagAfterTheLastOneAndRecordsItOnThePipes()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p8-tubewells.json"), "TubeWellsLabel", new[] { "201", "202" });
+            var r = AddIn.Host.Run(AddIn.Model("tubewells-label.json"), "TubeWellsLabel", new[] { "201", "202" });
 
             var tag = Assert.Single(OfClass(r, "AnnotationSymbol"));
             Assert.Equal("W2", (string)tag["parameters"]["图集编号"]);
@@ -66,7 +66,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellsLabelTakesNoRiserEvenOnePointingDown()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p8-tubewells.json"), "TubeWellsLabel", new[] { "203" });
+            var r = AddIn.Host.Run(AddIn.Model("tubewells-label.json"), "TubeWellsLabel", new[] { "203" });
 
             Assert.Empty(r.Added);
             Assert.Empty(r.Changed);
@@ -75,7 +75,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void SprayPositioningMarkDimensionsHeadsToTheOuterWallFace()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p8-spray.json"), "SprayPositioningMark");
+            var r = AddIn.Host.Run(AddIn.Model("spray-positioning.json"), "SprayPositioningMark");
 
             var dims = OfClass(r, "Dimension").Select(Mm).ToList();
             // Heads at x 1500 and 4500, the right wall's outer face at 6100; in y 1000, 3000 and 4100.
@@ -89,7 +89,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void SprayPositioningMarkDimensionsInTheBasementPlanWhileAnotherPlanIsActive()
         {
             // The ground-floor plan is active; the heads are in the basement plan.
-            var r = AddIn.Host.Run(AddIn.Model("p8-spray-1f.json"), "SprayPositioningMark");
+            var r = AddIn.Host.Run(AddIn.Model("spray-positioning-1f.json"), "SprayPositioningMark");
 
             var dims = OfClass(r, "Dimension").ToList();
             Assert.Equal(2, dims.Count);
@@ -99,7 +99,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WaterSupplyAndDrainageDimensionsTheGridsOfEachStoreyToTheOuterWalls()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p8-grids.json"), "WaterSupplyAndDrainage");
+            var r = AddIn.Host.Run(AddIn.Model("grids.json"), "WaterSupplyAndDrainage");
 
             var dims = OfClass(r, "Dimension").ToList();
             Assert.All(dims, d => Assert.Equal(0, (int)d["leader"]));
@@ -113,8 +113,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WaterSupplyAndDrainageFindsAnOuterWallDrawnAgainstItsGrid()
         {
-            // p8-grids-v.json: 240 mm walls drawn as a loop, so the north and west walls run against grids C and 1.
-            var mm = OfClass(AddIn.Host.Run(AddIn.Model("p8-grids-v.json"), "WaterSupplyAndDrainage"), "Dimension").Select(Mm).ToList();
+            // grids-v.json: 240 mm walls drawn as a loop, so the north and west walls run against grids C and 1.
+            var mm = OfClass(AddIn.Host.Run(AddIn.Model("grids-v.json"), "WaterSupplyAndDrainage"), "Dimension").Select(Mm).ToList();
 
             Assert.Equal(4, mm.Count(d => d.SequenceEqual(new[] { 120.0, 3600, 4200, 3600, 120 })));
             Assert.Equal(4, mm.Count(d => d.SequenceEqual(new[] { 120.0, 4500, 4500, 120 })));
@@ -122,7 +122,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void RiserMarkNamesTheStackUnderItsVentCapOnEveryPlanAndLabelsTheCap()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p8-risers.json"), "RiserMarkMain");
+            var r = AddIn.Host.Run(AddIn.Model("riser-mark.json"), "RiserMarkMain");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);

@@ -103,7 +103,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheWindowsButtonsPlaceTheDwellingsValveManifoldTapAndAngleValvesThenItsColdRunToTheManifold()
         {
-            var run = Start("p11-apartment.json");
+            var run = Start("apartment.json");
             var sum = Assert.Single((List<UnitTypeSum>)run.Field("sumUnitTypes"));
             Assert.Equal("1单元A", sum.unitTypeName);
             Assert.Equal(122, sum.unitTypes.Single().door.Id.IntegerValue);
@@ -144,7 +144,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
     
         /// <summary>The dwelling selected and furnished as the window's first five buttons leave it (see the first test).</summary>
-        private static Run Furnished(string model = "p11-apartment.json")
+        private static Run Furnished(string model = "apartment.json")
         {
             var run = Start(model);
             Select(run, ((List<UnitTypeSum>)run.Field("sumUnitTypes")).Single());
@@ -251,10 +251,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WithAWaterHeaterConnectionPipesTheToiletAndTheHeatersValvesToTheManifoldAndTheSizingLoadsThem()
         {
-            // p11-apartment-heater: the flat of p11-apartment with a vertical water heater (集热器水箱-立式, 149) hung on the
+            // apartment-heater: the flat of apartment.json with a vertical water heater (集热器水箱-立式, 149) hung on the
             // bathroom's back wall, its cold (1) and hot (2) connectors on its underside 1500 mm up, above the angle
             // valves 1200 mm up that 角阀及水嘴 gives it; the entry pipe (127) lies at the level, as the supply runs do.
-            var run = Furnished("p11-apartment-heater.json");
+            var run = Furnished("apartment-heater.json");
             var valves = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.StartsWith("角阀")).ToDictionary(v => string.Join(",", At(v)), v => v);
             Assert.Equal(new[] { "2000,6400,1200", "2100,6400,1200", "250,6400,300", "7500,1900,400", "7500,2100,400" }, valves.Keys.OrderBy(k => k));
             // 热水管创建: the heater's hot run, joined: its leg in the bathroom, from the manifold's line (y 4050) down to
@@ -341,7 +341,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AHouseTypeWhoseStoredDataLeavesOutTheIndoorValveGetsNoStopValve()
         {
-            var model = AddIn.ModelWith("p11-apartment.json", o =>
+            var model = AddIn.ModelWith("apartment.json", o =>
             {
                 var storage = (Newtonsoft.Json.Linq.JObject)((Newtonsoft.Json.Linq.JArray)o["elements"]).First(e => (string)e["class"] == "ProjectInfo")["storage"];
                 var entity = (Newtonsoft.Json.Linq.JObject)((Newtonsoft.Json.Linq.JProperty)storage.First).Value;
@@ -356,14 +356,14 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheKitchenRouteOfOneDwellingIsNotCarriedIntoTheNextDwellingsHotRun()
         {
-            // GsPipes keeps the kitchen's route for HotPipes in a static: the next dwelling (p4-gspipes-hot, no kitchen)
+            // GsPipes keeps the kitchen's route for HotPipes in a static: the next dwelling (gspipes-hot, no kitchen)
             // must not route hot water to this flat's kitchen.
-            var run = Start("p11-apartment.json");
+            var run = Start("apartment.json");
             Select(run, ((List<UnitTypeSum>)run.Field("sumUnitTypes")).Single());
             run.AngleValves();
             run.Press("GsPipes");
 
-            var next = AddIn.Host.Run(AddIn.Model("p4-gspipes-hot.json"), "GsPipesCmd", new[] { "122", "118", "119", "135" });
+            var next = AddIn.Host.Run(AddIn.Model("gspipes-hot.json"), "GsPipesCmd", new[] { "122", "118", "119", "135" });
             var doc = next.Document;
             var unit = new UnitType
             {

@@ -11,7 +11,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void FireAxonometricDrawsTheMainFromThePumpAdapterAndItsRiser()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p10-axonometric.json"), "AxonometricDrawing");
+            var r = AddIn.Host.Run(AddIn.Model("axonometric.json"), "AxonometricDrawing");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);

@@ -10,8 +10,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     public class BasementHydrantRingTests
     {
-        private const string Model = "p7-basement.json";
-        // Element ids of p7-basement.json: the basement level, the ground floor's two risers and the
+        private const string Model = "basement-ring.json";
+        // Element ids of basement-ring.json: the basement level, the ground floor's two risers and the
         // basement corridor's west and east walls (the inlet walls picked).
         private const int B1 = 101, Riser1 = 119, Riser2 = 120;
         private static readonly string[] InletWalls = { "125", "123" };

@@ -58,7 +58,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             var path = AddIn.Desktop("排水计算书.docx");
             File.Delete(path);
-            var r = AddIn.Host.Run(AddIn.Model("p2-drainage.json"), "DrainageCalculationCmd");
+            var r = AddIn.Host.Run(AddIn.Model("drainage-calculation.json"), "DrainageCalculationCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { "温馨提示: 排水计算书已生成到桌面!" }, r.Dialogs);

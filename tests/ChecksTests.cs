@@ -18,8 +18,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
     /// </summary>
     public class ChecksTests
     {
-        private const string Checks = "p12-checks.json";
-        private const string Place = "p12-place.json";
+        private const string Checks = "checks.json";
+        private const string Place = "place-components.json";
 
         private static object Call(object o, string method, params object[] args) =>
             o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);

@@ -20,7 +20,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellToIndoorRoutesOneColdBranchFromTheShaftRiserToEachEntryDoor()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p4-tubewell-to-indoor.json"), "TubeWellToIndoor");
+            var r = AddIn.Host.Run(AddIn.Model("tubewell-to-indoor.json"), "TubeWellToIndoor");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -46,7 +46,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellToIndoorWithoutARiserInTheShaftCreatesNothing()
         {
-            var model = AddIn.ModelWith("p4-tubewell-to-indoor.json", m => ((JArray)m["elements"]).Cast<JObject>().First(e => (string)e["class"] == "Pipe").Remove());
+            var model = AddIn.ModelWith("tubewell-to-indoor.json", m => ((JArray)m["elements"]).Cast<JObject>().First(e => (string)e["class"] == "Pipe").Remove());
             var r = AddIn.Host.Run(model, "TubeWellToIndoor");
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -76,7 +76,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void PipeWellRiserBranchBuildsAZoneRiserEachWithAnAirValveAndAVentedWasteRiserWithAFloorDrainPerStorey()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p4-pipewell-riser.json"), "PipeWellRiserBranchCmd");
+            var r = AddIn.Host.Run(AddIn.Model("pipewell-riser.json"), "PipeWellRiserBranchCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.DoesNotContain(r.Dialogs, d => d.StartsWith("a:"));
@@ -106,7 +106,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void PipeWellRiserBranchWithoutStoredPartitionsOnlyReportsIt()
         {
-            var model = AddIn.ModelWith("p4-pipewell-riser.json", m => AddIn.Element(m, 49504).Remove("storage"));
+            var model = AddIn.ModelWith("pipewell-riser.json", m => AddIn.Element(m, 49504).Remove("storage"));
             var r = AddIn.Host.Run(model, "PipeWellRiserBranchCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -117,7 +117,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void UnitProductionFromTubeWellRisesASupplyAndAReturnHeatingRiserThroughTheOneZoneAndStoresTheZone()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p4-unit-riser.json"), "UnitProductionFromTubeWellCmd");
+            var r = AddIn.Host.Run(AddIn.Model("unit-riser.json"), "UnitProductionFromTubeWellCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -127,7 +127,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 + ":" + (int)System.Math.Round((double)p["diameter"] * 304.8)).OrderBy(x => x).ToArray();
             Assert.Equal(new[] { "采暖热供水:450,400,0,450,400,7000:32", "采暖热回水:750,400,0,750,400,7000:32" }, Risers(r));
             // The zone generated from the levels is stored; a second run reads it back and lays out the same risers.
-            var saved = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + "-p4-unit-riser.json");
+            var saved = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + "-unit-riser.json");
             r.Document.SaveAs(saved);
             var again = AddIn.Host.Run(saved, "UnitProductionFromTubeWellCmd");
             Assert.Equal(Risers(r), Risers(again));
@@ -137,9 +137,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ApplyToHouseTypeCopiesTheReferenceUnitsColdRunOntoTheUnitAboveAndJoinsItToThatUnitsEntryPipe()
         {
-            // p4-housetype.json: unit 1单元A on 1F (laid out: entry pipe 127, two pipes and two elbows to the bathroom)
+            // housetype.json: unit 1单元A on 1F (laid out: entry pipe 127, two pipes and two elbows to the bathroom)
             // and on 2F (3000 above: only its entry pipe 156, through its entrance door 153).
-            var r = AddIn.Host.Run(AddIn.Model("p4-housetype.json"), "ApplyToHouseTypeCmd");
+            var r = AddIn.Host.Run(AddIn.Model("housetype.json"), "ApplyToHouseTypeCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -159,10 +159,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellBranchTeesEachStoreysBranchOffTheZoneRiserWithAStopValveAndAMeterDownToTheDoorPipe()
         {
-            // p4-tubewell-branch.json: the shaft of p4-pipewell-riser (2400 x 1000, door at x=1200 in its y=1000 wall), its
+            // tubewell-branch.json: the shaft of pipewell-riser (2400 x 1000, door at x=1200 in its y=1000 wall), its
             // zone risers J1 (1F-2F, municipal) and J2, a unit 1单元A on 1F and 2F (entrance door 所属户型 A, stored house
             // type info for the shaft) and on each of those storeys the door pipe (x=1200, 300 above the level) out of the shaft.
-            var r = AddIn.Host.Run(AddIn.Model("p4-tubewell-branch.json"), "TubeWellBranchCmd");
+            var r = AddIn.Host.Run(AddIn.Model("tubewell-branch.json"), "TubeWellBranchCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);

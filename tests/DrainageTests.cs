@@ -17,7 +17,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheCleanoutStandsBesideTheToiletOffTheSideWall()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p5-cleanout.json"), "CreateACleanoutCmd", new[] { "301" });
+            var r = AddIn.Host.Run(AddIn.Model("cleanout-floor-drain.json"), "CreateACleanoutCmd", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
@@ -29,7 +29,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ABathroomWithNoStoredRiserGetsNoCleanout()
         {
-            var model = AddIn.ModelWith("p5-cleanout.json", m => AddIn.Element(m, 301).Remove("storage"));
+            var model = AddIn.ModelWith("cleanout-floor-drain.json", m => AddIn.Element(m, 301).Remove("storage"));
             var r = AddIn.Host.Run(model, "CreateACleanoutCmd", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -39,7 +39,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AnInspectionOpeningIsThreadedOntoTheRiserAMetreAboveTheFloor()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p5-checkpoint.json"), "GenerationComponentsCmd");
+            var r = AddIn.Host.Run(AddIn.Model("checkpoint.json"), "GenerationComponentsCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             var opening = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
@@ -55,7 +55,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ABathroomWithoutShowerGetsItsFloorDrain400mmAlongTheToiletsWall()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p5-cleanout.json"), "CreateFloorDrainCmd", new[] { "301" });
+            var r = AddIn.Host.Run(AddIn.Model("cleanout-floor-drain.json"), "CreateFloorDrainCmd", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var drain = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
@@ -68,7 +68,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheGroundFloorBathroomsRunsMeetAtTheRiserAndDropThroughATee()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p5-horizontal.json"), "CreateHorizontalSewagePipeCmd", new[] { "301" });
+            var r = AddIn.Host.Run(AddIn.Model("horizontal-sewage.json"), "CreateHorizontalSewagePipeCmd", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
@@ -85,7 +85,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void TheBathroomsRunsGoToItsOwnRiserNotToAnotherUnitsRiser()
         {
             // Another unit's riser, 5 m off, happens to carry element id 3747406.
-            var model = AddIn.ModelWith("p5-horizontal.json", m =>
+            var model = AddIn.ModelWith("horizontal-sewage.json", m =>
             {
                 var other = (JObject)AddIn.Element(m, 321).DeepClone();
                 other["id"] = 3747406;
@@ -104,7 +104,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ThePumpConnectorAtThePickedPointIsTiedIntoTheHydrantMainThroughItsValves()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p5-pump.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
+            var r = AddIn.Host.Run(AddIn.Model("pump-combiner.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var connector = Assert.Single(r.Added, e => (string)e["name"] == "水泵接合器" && (string)e["class"] == "FamilyInstance");
@@ -120,7 +120,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheInletsCheckValveFacesTheMainAsItsGateValveDoes()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p5-pump.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
+            var r = AddIn.Host.Run(AddIn.Model("pump-combiner.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });
 
             // The inlet (turned 180 degrees) feeds the main along +X: the check and gate valves after it both face
             // that way, which their families do unturned.
@@ -133,7 +133,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheFireTankStandsInTheTankRoomOnThreeBaseStripsWithItsDrainAndSupplyValvesAndItsRunsJoinTheRisers()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p5-tank-v.json"), "HighLevelFireWaterTankCmd");
+            var r = AddIn.Host.Run(AddIn.Model("high-fire-tank-v.json"), "HighLevelFireWaterTankCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             // The tank goes to the room's centre, 500 mm above the top level (45 m).
@@ -162,9 +162,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheFireTankTurnsItsWetConnectorsToTheAirValveBelowIt()
         {
-            // p5-tank-v.json with the two wet air valves moved to the room's south side (y = 300 mm): of the four
+            // high-fire-tank-v.json with the two wet air valves moved to the room's south side (y = 300 mm): of the four
             // trial turns only 270 degrees brings the tank's two wet connectors (at its local +X side) next to them.
-            var model = AddIn.ModelWith("p5-tank-v.json", m =>
+            var model = AddIn.ModelWith("high-fire-tank-v.json", m =>
             {
                 AddIn.Element(m, 501)["point"] = new JArray(4500 / 304.8, 300 / 304.8, 152.559055118);
                 AddIn.Element(m, 505)["point"] = new JArray(4000 / 304.8, 300 / 304.8, 152.559055118);
@@ -178,7 +178,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheEnlargeChoiceOfTheRiserWindowGivesEachWetRoomADn160RiserAndVentStoredOnTheRoom()
         {
-            var doc = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(AddIn.Model("p5-riser.json")).Document;
+            var doc = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(AddIn.Model("sewage-vent-riser.json")).Document;
             var rooms = new[] { 301, 302, 303 }.Select(id => (Room)doc.GetElement(new ElementId(id))).ToList();
             var type = AddIn.Type("ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd.SewageVentRiserCmd");
 
@@ -202,7 +202,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheRiserButtonOfTheDrainageWindowGivesTheSelectedHouseTypeARiserOnEveryFloorAboveGround()
         {
-            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "SewageRiser");
+            var doc = DrainageSteps(AddIn.Model("drainage-application.json"), "SewageRiser");
 
             // Bathroom and kitchen on 2F and 3F (not 1F, at ground level): four risers, stored on their rooms
             // (the model's two stacks from B1 stand below ground).
@@ -247,7 +247,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheCleanoutAndFloorDrainButtonsPlaceThemInTheBathroomBesideTheToilet()
         {
-            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "CreateAcleaningPort", "FloorDrainGeneration");
+            var doc = DrainageSteps(AddIn.Model("drainage-application.json"), "CreateAcleaningPort", "FloorDrainGeneration");
 
             // The toilet (400, 1000) faces east: the cleanout goes 350 mm from its drain toward the south wall,
             // the side away from the riser (1700, 2100); the floor drain 400 mm along its wall to the north.
@@ -261,7 +261,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheInspectionOpeningButtonThreadsAnOpeningOntoEachStackAMetreAboveEveryStoreyButTheTop()
         {
-            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "CreateCheckpointAndConnector");
+            var doc = DrainageSteps(AddIn.Model("drainage-application.json"), "CreateCheckpointAndConnector");
 
             var openings = Instances(doc, "立式检查口");
             Assert.Equal(6, openings.Count);
@@ -272,7 +272,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(8, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).GetElementCount());
 
             // A stack shorter than 3 m gets none.
-            var shortStacks = AddIn.ModelWith("p5-drainage.json", m =>
+            var shortStacks = AddIn.ModelWith("drainage-application.json", m =>
             {
                 foreach (var e in ((JArray)m["elements"]).Where(e => (string)e["class"] == "Pipe")) e["curve"]["line"][1][2] = (-3300 + 2900) / 304.8;
             });
@@ -282,7 +282,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheBranchButtonRunsTheBathroomAndKitchenBranchesToTheirStacks()
         {
-            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "WastewaterHorizontalPipe");
+            var doc = DrainageSteps(AddIn.Model("drainage-application.json"), "WastewaterHorizontalPipe");
 
             // The bathroom's branches: dn100, 400 mm under the floor (3300 mm), meeting at its stack.
             var bath = PipesAt(doc, 2900);
@@ -299,7 +299,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheFixtureAndStackButtonsTieTheToiletIntoItsBranchAndTheKitchenBranchIntoItsStack()
         {
-            var doc = DrainageSteps(AddIn.Model("p5-drainage.json"), "WastewaterHorizontalPipe", "ComponentConnection", "HorizontalRiserConnection");
+            var doc = DrainageSteps(AddIn.Model("drainage-application.json"), "WastewaterHorizontalPipe", "ComponentConnection", "HorizontalRiserConnection");
 
             // The toilet's drain drops 120 mm, turns through an elbow and joins the bathroom branch in a tee.
             var elbow = Assert.Single(Instances(doc, "弯头"));
@@ -316,7 +316,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void TheDiameterButtonTagsTheKitchenBranchOnTheDrawingPlanOnceTheStepsBeforeHaveRun()
         {
             // A house type with no stacks yet: the riser button draws them a storey high, the branch sits on the riser.
-            var model = AddIn.ModelWith("p5-drainage.json", m =>
+            var model = AddIn.ModelWith("drainage-application.json", m =>
             {
                 ((JArray)m["elements"]).Where(e => (string)e["class"] == "Pipe").ToList().ForEach(e => e.Remove());
                 foreach (var e in m["elements"]) ((JObject)e).Remove("storage");

@@ -21,7 +21,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ComponentConnectionDropsEachTapToTheMainAndTeesItIn()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p9-component.json"), "ComponentConCmd", new[] { "115" });
+            var r = AddIn.Host.Run(AddIn.Model("component-connection.json"), "ComponentConCmd", new[] { "115" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             // Each tap: 80 mm to the wall, down to the main, across to it; the nearer tap is teed in,
@@ -34,7 +34,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ComponentConnectionTeesTheTapInFrontOfTheDoorIntoAMainRunningOnPastIt()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p9-component-v.json"), "ComponentConCmd", new[] { "115" });
+            var r = AddIn.Host.Run(AddIn.Model("component-connection-v.json"), "ComponentConCmd", new[] { "115" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             // Three taps on one main, the middle one (2200) in front of the door: the two nearer the
@@ -49,7 +49,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void TapsWithAColdAndAHotInletStillGetTheirColdSupply()
         {
             // A mixer tap: a hot inlet 150 mm beside the cold one. The room has no hot main, so only the cold inlets are joined.
-            var model = AddIn.ModelWith("p9-component.json", m =>
+            var model = AddIn.ModelWith("component-connection.json", m =>
             {
                 var cold = (JObject)AddIn.Element(m, 120)["connectors"][0];
                 var hot = (JObject)cold.DeepClone();
@@ -67,7 +67,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             // One tap facing along the wall, in front of the door; the main runs from the door line (its
             // end there is the tap's projection on the door line) into the room past the tap.
-            var model = AddIn.ModelWith("p9-component.json", m =>
+            var model = AddIn.ModelWith("component-connection.json", m =>
             {
                 ((JArray)m["elements"]).Remove(AddIn.Element(m, 121));
                 AddIn.Element(m, 120)["connectors"][0]["direction"] = new JArray(1, 0, 0);
@@ -83,7 +83,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void HydrantsAreTeedIntoTheirZonesRiserOrElbowedOntoItsFreeEnd()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p9-hydrant.json"), "FireHydrantConnectionCmd");
+            var r = AddIn.Host.Run(AddIn.Model("hydrant-connection.json"), "FireHydrantConnectionCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -96,7 +96,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void WithoutAHighZoneRiserHighHydrantsShareTheLowZoneRisers()
         {
             // The riser above 54 m is a DXHS one too: with no GXHS riser, both zones use the DXHS risers.
-            var model = AddIn.ModelWith("p9-hydrant.json", m => AddIn.Element(m, 113)["system"] = 104);
+            var model = AddIn.ModelWith("hydrant-connection.json", m => AddIn.Element(m, 113)["system"] = 104);
             var r = AddIn.Host.Run(model, "FireHydrantConnectionCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -107,7 +107,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void MopSinkIsJoinedByItsOwnDropToTheSewageMain()
         {
             // A mop sink needs no trap: the drop starts at its outlet, so the sink is part of the system.
-            var model = AddIn.ModelWith("p9-sewage.json", m => AddIn.Element(m, 118)["name"] = "拖布池");
+            var model = AddIn.ModelWith("sewage-connection.json", m => AddIn.Element(m, 118)["name"] = "拖布池");
             var r = AddIn.Host.Run(model, "ConnectionSewagePipeCmd", new[] { "114" });
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -119,7 +119,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void FloorDrainGetsATrapAndIsTeedIntoTheSewageMain()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p9-sewage.json"), "ConnectionSewagePipeCmd", new[] { "114" });
+            var r = AddIn.Host.Run(AddIn.Model("sewage-connection.json"), "ConnectionSewagePipeCmd", new[] { "114" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);

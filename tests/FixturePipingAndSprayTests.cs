@@ -22,7 +22,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void EachRiserOfTheFixedViewGetsItsDiameterCircleAndFillAndIsHidden()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-risers.json"), "TestClassM");
+            var r = AddIn.Host.Run(AddIn.Model("riser-fill.json"), "TestClassM");
 
             Assert.Equal(Result.Succeeded, r.Result);
             var circle = Assert.Single(r.Added, e => (string)e["class"] == "DetailCurve");
@@ -41,7 +41,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheRoomOutlineIsCutAtItsDoorAndWindow()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-roomline.json"), "RoomLineLCmd", new[] { "301" });
+            var r = AddIn.Host.Run(AddIn.Model("roomline.json"), "RoomLineLCmd", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var lines = r.Added.Where(e => (string)e["name"] == "族线").Select(e => Ends(e).SelectMany(p => p.Take(2)).ToArray()).ToList();
@@ -56,7 +56,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void PickingSomethingOtherThanARoomDrawsNothingAndShowsTheError()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-roomline.json"), "RoomLineLCmd", new[] { "104" });
+            var r = AddIn.Host.Run(AddIn.Model("roomline.json"), "RoomLineLCmd", new[] { "104" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.StartsWith("标题: NullReferenceException", Assert.Single(r.Dialogs));
@@ -66,7 +66,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheBasinDrainDropsThroughATrapAndTeesIntoTheDrain()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-dscon.json"), "DsConCmd", new[] { "311" });
+            var r = AddIn.Host.Run(AddIn.Model("dscon.json"), "DsConCmd", new[] { "311" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
@@ -88,7 +88,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void ADrainEndingShortOfTheBasinIsRunOnToItAndTheTrapTurnedClearOfIt()
         {
             // The drain starts at x = 1500, so nothing runs under the basin (x = 1000); a stack stands nearer, at (700, 700).
-            var model = AddIn.ModelWith("p3-dscon.json", m =>
+            var model = AddIn.ModelWith("dscon.json", m =>
             {
                 var els = (JArray)m["elements"];
                 AddIn.Element(m, 321)["curve"]["line"][0][0] = 1500 / 304.8;
@@ -108,7 +108,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheWaterHeaterIsPipedThroughValvesToTheAngleValvesAndTheMains()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-gscon.json"), "GsConCmd", new[] { "311" });
+            var r = AddIn.Host.Run(AddIn.Model("gscon.json"), "GsConCmd", new[] { "311" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Single(r.Dialogs);
@@ -128,7 +128,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void MainsDrawnFromTheHeaterEndAreJoinedAtThatEndAndKeepTheirLength()
         {
             // Both mains (1400 mm, so both their ends are within 10 ft of the joint) drawn from y = 2900 to 1500.
-            var model = AddIn.ModelWith("p3-gscon.json", m => ((JArray)m["elements"]).Where(e => (int)e["id"] == 331 || (int)e["id"] == 332).ToList()
+            var model = AddIn.ModelWith("gscon.json", m => ((JArray)m["elements"]).Where(e => (int)e["id"] == 331 || (int)e["id"] == 332).ToList()
                 .ForEach(e => e["curve"]["line"] = new JArray(((JArray)e["curve"]["line"]).Reverse())));
             var r = AddIn.Host.Run(model, "GsConCmd", new[] { "311" });
 
@@ -140,7 +140,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WithoutItsFixedRoomTheHeaterJobReportsEachStageThatFailed()
         {
-            var model = AddIn.ModelWith("p3-gscon.json", m => ((JArray)m["elements"]).Where(e => (int)e["id"] == 3483682).ToList().ForEach(e => e.Remove()));
+            var model = AddIn.ModelWith("gscon.json", m => ((JArray)m["elements"]).Where(e => (int)e["id"] == 3483682).ToList().ForEach(e => e.Remove()));
             var r = AddIn.Host.Run(model, "GsConCmd", new[] { "311" });
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -151,7 +151,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AFlueOnOneSideOfTheToiletLeavesTheCleanoutOnTheOther()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-cleanout.json"), "CreateCleanoutM", new[] { "301" });
+            var r = AddIn.Host.Run(AddIn.Model("cleanout-m.json"), "CreateCleanoutM", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Contains("与房间内烟气道有碰撞", r.Dialogs.First());
@@ -164,7 +164,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void OfTwoFreeCleanoutSpotsTheOneFartherFromTheStackIsTaken()
         {
             // Without the flue both spots 350 mm beside the toilet are free; the stack moves to the east corner.
-            var model = AddIn.ModelWith("p3-cleanout.json", m =>
+            var model = AddIn.ModelWith("cleanout-m.json", m =>
             {
                 var elements = (JArray)m["elements"];
                 elements.Where(e => (int)e["id"] == 312).ToList().ForEach(e => e.Remove());
@@ -181,7 +181,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ABathroomWithNeitherToiletNorBasinGetsNoCleanout()
         {
-            var model = AddIn.ModelWith("p3-cleanout.json", m => AddIn.Element(m, 311).Remove());
+            var model = AddIn.ModelWith("cleanout-m.json", m => AddIn.Element(m, 311).Remove());
             var r = AddIn.Host.Run(model, "CreateCleanoutM", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -191,7 +191,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ARectangularRoomGetsAGridOfHeadsKeptFromItsWalls()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-spray.json"), "FireSprayCmd");
+            var r = AddIn.Host.Run(AddIn.Model("fire-spray.json"), "FireSprayCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { "提示: 创建成功" }, r.Dialogs);
@@ -206,7 +206,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AnLShapedRoomIsSplitIntoItsLargestRectangleAndTheBlockBesideIt()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-sprayL.json"), "FireSprayCmd");
+            var r = AddIn.Host.Run(AddIn.Model("fire-spray-l.json"), "FireSprayCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             // The block edges are drawn: the 9000 x 3600 mm rectangle, then the 3300 x 2700 mm block on its side.
@@ -223,7 +223,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             // A 7000 x 4000 mm shop with a 3000 x 2700 mm wing on the middle of its long side: the wing's head
             // is as far from (1600, 2900) as from (5400, 2900); the audit kept the first (the second failed the run).
-            var r = AddIn.Host.Run(AddIn.Model("p3-sprayT.json"), "FireSprayCmd");
+            var r = AddIn.Host.Run(AddIn.Model("fire-spray-t.json"), "FireSprayCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             var heads = Heads(r);
@@ -235,7 +235,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             // The wing (0-4000 x 0-7500) and the block beside it (4000-7500 x 0-4000) face each other across two
             // edge pairs 7500 mm apart, which the audit keys on; the first pair is kept (the second failed the run).
-            var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-lsym.json"), "FireSprayCmd");
+            var r = AddIn.Host.Run(AddIn.Model("sprinkler-lsym.json"), "FireSprayCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             var heads = Heads(r);

@@ -17,7 +17,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         private static (Document doc, string[] dialogs) RunGsPipes(string model, params int[] roomIds)
         {
             roomIds = roomIds.Length == 0 ? new[] { 118, 119 } : roomIds;
-            Environment.SetEnvironmentVariable("OBNOREX_REVITSTORE", AddIn.Model("p4-gspipes-store"));
+            Environment.SetEnvironmentVariable("OBNOREX_REVITSTORE", AddIn.Model("gspipes-store"));
             try
             {
                 var r = AddIn.Host.Run(AddIn.Model(model), "GsPipesCmd", new[] { "122" }.Concat(roomIds.Select(i => i.ToString())).ToArray());
@@ -51,7 +51,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void GsPipesLaysTheWholeColdRunFromTheEntryPipeThroughTheLivingRoomToTheBathroomShower()
         {
-            var (doc, dialogs) = RunGsPipes("p4-gspipes.json");
+            var (doc, dialogs) = RunGsPipes("gspipes.json");
             var pipes = Laid(doc);
             // The public route leaves the entry pipe's end (3000,1000) square across the living room to the bathroom's
             // line (x=1200), which runs on through its door to the shower's height: 20 mm, at the entry pipe's offset,
@@ -74,7 +74,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             // Rooms: the living room; "|" ends that pick, then the end pipes and the start pipes (the entry pipe both
             // times); then the start point, on the entry pipe's line 3500 mm up the living room.
-            var r = AddIn.Host.Run(AddIn.Model("p4-gspipes.json"), "GSCreatePipesCmd",
+            var r = AddIn.Host.Run(AddIn.Model("gspipes.json"), "GSCreatePipesCmd",
                 new[] { "118", "|", "127", "|", "127", (3000 / 304.8) + "," + (3500 / 304.8) + ",0" });
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -92,7 +92,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             // ApplyToApartmentCmd's window runs GsPipes, then HotPipes on the state GsPipes left (the window's class holds
             // a WPF field, so Mono cannot load it: the statics are run here as its buttons run them).
-            var (doc, _) = RunGsPipes("p4-gspipes.json");
+            var (doc, _) = RunGsPipes("gspipes.json");
             var shown = TaskDialog.Shown.Count;
             GsPipesCmd.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
 
@@ -103,8 +103,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WithASecondBathroomTheSecondRouteRunsSquareFromTheFirstBranchAndJoinsItThroughATee()
         {
-            // p4-gspipes-two.json: a second bathroom (卫生间2, 3600-6000 x 4000-6400, door at x=4800) beside the first.
-            var (doc, dialogs) = RunGsPipes("p4-gspipes-two.json", 118, 119, 135);
+            // gspipes-two.json: a second bathroom (卫生间2, 3600-6000 x 4000-6400, door at x=4800) beside the first.
+            var (doc, dialogs) = RunGsPipes("gspipes-two.json", 118, 119, 135);
 
             Assert.Empty(dialogs);
             var lines = Laid(doc).Select(p => Ends(p, plan: true)).ToArray();
@@ -127,8 +127,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void HotPipesRunTheHotLineBesideTheColdFromTheCollectorTanksBathroomToTheOtherBathroom()
         {
-            // p4-gspipes-hot.json: p4-gspipes-two with a collector tank (集热器水箱-立式) in the first bathroom.
-            var (doc, _) = RunGsPipes("p4-gspipes-hot.json", 118, 119, 135);
+            // gspipes-hot.json: gspipes-two with a collector tank (集热器水箱-立式) in the first bathroom.
+            var (doc, _) = RunGsPipes("gspipes-hot.json", 118, 119, 135);
             var shown = TaskDialog.Shown.Count;
             GsPipesCmd.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
 
@@ -152,8 +152,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void GsPipesForAUnitWhoseRoomsHoldNoneOfTheModelsColdAngleValvesLaysNothingAndSaysSo()
         {
-            // p4-gspipes with a cold angle valve (角阀-冷水) in the corridor (117), outside the unit.
-            var model = AddIn.ModelWith("p4-gspipes.json", m =>
+            // gspipes with a cold angle valve (角阀-冷水) in the corridor (117), outside the unit.
+            var model = AddIn.ModelWith("gspipes.json", m =>
             {
                 var elements = (Newtonsoft.Json.Linq.JArray)m["elements"];
                 elements.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { @class = "Family", name = "角阀", category = "OST_PipeAccessory", id = 900 }));
@@ -169,8 +169,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void HotPipesWithTheCollectorTankInARoomWithoutARouteStillLayTheBathroomsHotLinesAndSaySo()
         {
-            // p4-gspipes-hot with the collector tank (141) standing in the living room (118), which has no route of its own.
-            var model = AddIn.ModelWith("p4-gspipes-hot.json", m => AddIn.Element(m, 141)["point"] = new Newtonsoft.Json.Linq.JArray(9.842519685, 7.874015748, 0.0));
+            // gspipes-hot with the collector tank (141) standing in the living room (118), which has no route of its own.
+            var model = AddIn.ModelWith("gspipes-hot.json", m => AddIn.Element(m, 141)["point"] = new Newtonsoft.Json.Linq.JArray(9.842519685, 7.874015748, 0.0));
             var (doc, _) = RunGsPipes(model, 118, 119, 135);
             var shown = TaskDialog.Shown.Count;
             GsPipesCmd.GetMethod("HotPipes", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { doc });
@@ -207,9 +207,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ABalconyWithAWashingMachineTapGetsItsOwnRouteTeedOffTheEntryPipesEnd()
         {
-            // p4-gspipes-balcony.json: p4-gspipes with a balcony (阳台, 6000-7500 x 0-4000) off the living room, door at
+            // gspipes-balcony.json: gspipes with a balcony (阳台, 6000-7500 x 0-4000) off the living room, door at
             // (6000,2000), and a washing machine tap (洗衣机水龙头) at (7000,3850).
-            var (doc, dialogs) = RunGsPipes("p4-gspipes-balcony.json", 118, 119, 135);
+            var (doc, dialogs) = RunGsPipes("gspipes-balcony.json", 118, 119, 135);
 
             Assert.Empty(dialogs);
             var lines = Laid(doc).Select(p => string.Join(",", Ends(p, plan: true))).OrderBy(x => x).ToArray();
@@ -224,10 +224,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void ABalconyTapOnTheWallOppositeTheDoorIsReachedThroughTheDoorAndAlongThatWall()
         {
-            // p4-gspipes-balcony-far.json: p4-gspipes-balcony with the washing machine tap on the balcony's far wall
+            // gspipes-balcony-far.json: gspipes-balcony with the washing machine tap on the balcony's far wall
             // (x=7500), at (7350,3000), across from the door at (6000,2000). The path map is the rooms' walls with the
             // doors between them open: the balcony is reached through its door, not through the wall beside it.
-            var (doc, dialogs) = RunGsPipes("p4-gspipes-balcony-far.json", 118, 119, 135);
+            var (doc, dialogs) = RunGsPipes("gspipes-balcony-far.json", 118, 119, 135);
 
             Assert.Empty(dialogs);
             var lines = Laid(doc).Select(p => string.Join(",", Ends(p, plan: true))).OrderBy(x => x).ToArray();
@@ -243,9 +243,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheSecondUnitRoutedInASessionIsRoutedOnItsOwnPathMap()
         {
-            // p4-gspipes-two-units.json: p4-gspipes-balcony-far's unit, and a copy of it 10000 mm to the right (ids +100).
+            // gspipes-two-units.json: gspipes-balcony-far's unit, and a copy of it 10000 mm to the right (ids +100).
             // ApplyToApartmentCmd runs GsPipes once a unit; the second unit gets the first one's routes, moved over.
-            var (doc, _) = RunGsPipes("p4-gspipes-two-units.json", 118, 119, 135);
+            var (doc, _) = RunGsPipes("gspipes-two-units.json", 118, 119, 135);
             string[] Lines(Func<double, bool> inUnit) => new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>()
                 .Where(p => p.Id.IntegerValue != 127 && p.Id.IntegerValue != 227)
                 .Select(p => ((LocationCurve)p.Location).Curve).Where(c => inUnit(c.GetEndPoint(0).X * 304.8))

@@ -21,13 +21,13 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 
             // Esc at the first pick is the user cancelling: no dialog.
-            var cancelled = Main("p4-gspipes-two.json", "GSCreatePipesCmd", saved);
+            var cancelled = Main("gspipes-two.json", "GSCreatePipesCmd", saved);
             Assert.Contains("[Result] Cancelled" + Environment.NewLine, cancelled);
             Assert.DoesNotContain("[TaskDialog]", cancelled);
             Assert.Contains("[Saved] " + saved, cancelled);
 
             // Any other exception fails the command, shown; what it committed (the drainage detail) is saved.
-            var failed = Main("p11-large.json", "LargeApartmentCmd", saved);
+            var failed = Main("large-apartment.json", "LargeApartmentCmd", saved);
             Assert.Contains("[TaskDialog] LargeApartmentCmd: FileNotFoundException", failed);
             Assert.Contains("[Result] Failed: FileNotFoundException", failed);
             Assert.Contains("[Saved] " + saved, failed);

@@ -11,14 +11,14 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
-    /// Part 6: AutoPlaceFireHydrantCmd lays the hydrants out on p6-autoplace.json (a 24 m building:
+    /// Part 6: AutoPlaceFireHydrantCmd lays the hydrants out on hydrant-autoplace.json (a 24 m building:
     /// 1F~3F typical, 屋面; per floor a stair, a shared front room 合用前室, a corridor and a flat).
     /// Its review window cannot be built under Mono, so the test runs the window's confirm: the
     /// external event with SaveFireHydrantInfo.IsOk, on the command's zones, as Button_Click does.
     /// </summary>
     public class HydrantAutoPlaceTests
     {
-        private const string Model = "p6-autoplace.json";
+        private const string Model = "hydrant-autoplace.json";
 
         private static FamilyInstance[] Hydrants(Document doc) =>
             new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_FireAlarmDevices).OfClass(typeof(FamilyInstance))

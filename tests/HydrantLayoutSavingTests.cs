@@ -10,8 +10,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     public class HydrantLayoutSavingTests
     {
-        private const string Model = "p6-hydrants.json";
-        // Element ids of p6-hydrants.json.
+        private const string Model = "hydrant-layouts.json";
+        // Element ids of hydrant-layouts.json.
         private const int B1 = 101, F1 = 103, F2 = 105, F3 = 107, F4 = 109, RF = 111;
 
         /// <summary>The hydrant layouts the run stored on the project information, by level id.</summary>

@@ -9,15 +9,15 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
     /// Part 6b: FireHydranPlaceCmd places the hydrant cabinets and risers of the ground-floor shops
-    /// of p6-place.json (a 12 m x 10 m 商业 room, 120 m², one street door, one fire compartment).
+    /// of shop-hydrants.json (a 12 m x 10 m 商业 room, 120 m², one street door, one fire compartment).
     /// WaterFireHydrantCmd rebuilds hydrants and pipes from the layout SaveFireHydrantInfo
-    /// stored in p6-waterfire.json (1F lobby, 2F~3F typical floors, RF with the test hydrant; two
-    /// hydrant risers 立管-1/立管-2 and the test hydrant's pipe point). p6-waterfire-ring.json has a flat on 1F and
+    /// stored in waterfire.json (1F lobby, 2F~3F typical floors, RF with the test hydrant; two
+    /// hydrant risers 立管-1/立管-2 and the test hydrant's pipe point). waterfire-ring.json has a flat on 1F and
     /// walls, so the vertical ring and riser-transfer stages run.
     /// </summary>
     public class HydrantPlaceTests
     {
-        private const string Place = "p6-place.json", WaterFire = "p6-waterfire.json", WaterFireRing = "p6-waterfire-ring.json";
+        private const string Place = "shop-hydrants.json", WaterFire = "waterfire.json", WaterFireRing = "waterfire-ring.json";
         private const int PlaceF1 = 107;
         private const int F1 = 115, F2 = 117, F3 = 119, RF = 121, XHS = 102;
         private const double Ft = 304.8;
@@ -53,7 +53,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         /// <summary>
-        /// p6-waterfire-ring.json: a flat on every floor from 1F, walls round the corridors; riser 1 stands at
+        /// waterfire-ring.json: a flat on every floor from 1F, walls round the corridors; riser 1 stands at
         /// (3.3 m, 0.4 m) on 1F and at (5.3 m, 1.6 m) from 2F up, with the test hydrant's pipe over it on RF;
         /// riser 2 at (15.3 m, 0.4 m).
         /// </summary>
@@ -106,7 +106,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AShopOf300M2OrMoreWithWideShortSidesIsHalvedAlongItsLengthAndEachHalfGetsItsCabinets()
         {
-            // p6-place stretched to 30 m x 16 m (480 m²): twice the short side (32 m) reaches 27 m, so the shop is
+            // shop-hydrants stretched to 30 m x 16 m (480 m²): twice the short side (32 m) reaches 27 m, so the shop is
             // split along the line joining its short sides' midpoints (y = 8 m) and each half is laid out.
             var model = AddIn.ModelWith(Place, m =>
             {
@@ -194,7 +194,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             "[[" + string.Join(",", new[] { (x0, y0, x1, y0), (x1, y0, x1, y1), (x1, y1, x0, y1), (x0, y1, x0, y0) }
                 .Select(l => "{'line':[[" + l.Item1 / Ft + "," + l.Item2 / Ft + ",0],[" + l.Item3 / Ft + "," + l.Item4 / Ft + ",0]]}")) + "]]";
 
-        /// <summary>p6-place with a second shop east of the first (x 12~20 m), joined to it by an inner door and with its own street door.</summary>
+        /// <summary>shop-hydrants with a second shop east of the first (x 12~20 m), joined to it by an inner door and with its own street door.</summary>
         private static void TwoShops(JObject m)
         {
             var els = (JArray)m["elements"];

@@ -13,8 +13,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     public class HydrantRoutingTests
     {
-        private const string Routing = "p6-routing.json";
-        // Element ids of p6-routing.json: the shop risers stored with their cabinets (front-wall ones 125, 129),
+        private const string Routing = "hydrant-routing.json";
+        // Element ids of hydrant-routing.json: the shop risers stored with their cabinets (front-wall ones 125, 129),
         // the two main risers that feed the loop, the pipe and system types.
         private const int Riser1 = 123, Riser2 = 125, Riser3 = 127, Riser4 = 129, Main1 = 130, Main2 = 131, PipeType = 105, System = 106;
         private const double Ft = 304.8;
@@ -64,10 +64,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void RoutingOnAWiderShopJoinsEveryEndOfTheLoop()
         {
-            // p6-routing-v.json: the shop 30 m x 9 m, each cabinet and its riser moved with it. The third riser's route
+            // hydrant-routing-v.json: the shop 30 m x 9 m, each cabinet and its riser moved with it. The third riser's route
             // is shorter to the front riser 125, so the loop branches to it: a 110 mm run joins that branch to the riser
             // (the route's lines are split before the pipes are drawn, at the lines' height, which is not a length).
-            var r = AddIn.Host.Run(AddIn.Model("p6-routing-v.json"), "FireHydrantRoutingCmd");
+            var r = AddIn.Host.Run(AddIn.Model("hydrant-routing-v.json"), "FireHydrantRoutingCmd");
 
             Assert.Contains("共用时长", Assert.Single(r.Dialogs));
             var loop = Loop(r);
@@ -79,9 +79,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void RoutingOnADeeperShopClosesTheLoopThroughTheFrontRisers()
         {
-            // p6-routing-y.json: the shop 1 m deeper. The first route, riser 125 to riser 123, has two L shapes of one length;
+            // hydrant-routing-y.json: the shop 1 m deeper. The first route, riser 125 to riser 123, has two L shapes of one length;
             // it runs along the front first, so riser 127's route meets riser 123 and not a corner between them.
-            var r = AddIn.Host.Run(AddIn.Model("p6-routing-y.json"), "FireHydrantRoutingCmd");
+            var r = AddIn.Host.Run(AddIn.Model("hydrant-routing-y.json"), "FireHydrantRoutingCmd");
 
             Assert.Contains("共用时长", Assert.Single(r.Dialogs));
             var loop = Loop(r);
@@ -97,7 +97,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void RoutingReadsTheStoredRisersFromTheProjectInformationWhateverItsId()
         {
             // The project information element's id differs from one document to another (here 150, as in
-            // p11-apartment.json); the stored hydrant-riser pairs are read from it all the same.
+            // apartment.json); the stored hydrant-riser pairs are read from it all the same.
             var model = AddIn.ModelWith(Routing, o => ((JArray)o["elements"]).Single(e => (string)e["class"] == "ProjectInfo")["id"] = 150);
 
             var r = AddIn.Host.Run(model, "FireHydrantRoutingCmd");
@@ -122,9 +122,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Empty(r.Deleted);
         }
 
-        // p6-basement.json: a 20 m x 12 m garage on B1 and B2 (one fire compartment, drawn in the area plan B1-防火分区);
+        // hydrant-basement.json: a 20 m x 12 m garage on B1 and B2 (one fire compartment, drawn in the area plan B1-防火分区);
         // the typical floor's stored layout: two hydrant boxes, at the south wall (x 6000) and the north wall (x 14000).
-        private const string Basement = "p6-basement.json";
+        private const string Basement = "hydrant-basement.json";
 
         private static string[] Hydrants(Document doc, string level) =>
             new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_FireAlarmDevices).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
@@ -169,10 +169,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void BasementCoveredOnlyOnceKeepsTheBoxesOfAGarageWithoutAUnitAndCopiesThemToTheLowerBasement()
         {
-            // p6-basement-long.json: the garage made 32 m long, its rooms' 单元信息 empty. The two boxes reach all of it but
+            // hydrant-basement-long.json: the garage made 32 m long, its rooms' 单元信息 empty. The two boxes reach all of it but
             // not all of it twice, so GetFillUpPoint fills up per unit (单元信息): with no unit it adds none, and the two
             // boxes, which stay on B1, are handed on, so B2 gets its two cabinets under them.
-            var r = AddIn.Host.Run(AddIn.Model("p6-basement-long.json"), "BasemenFireHydrantCmd");
+            var r = AddIn.Host.Run(AddIn.Model("hydrant-basement-long.json"), "BasemenFireHydrantCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.DoesNotContain(r.Dialogs, d => d.Contains("补充点位失败") || d.Contains("映射到其余楼层失败"));

@@ -16,10 +16,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void EachUnitGetsACroppedDrainageDetailOfItsPlan()
         {
-            // p11-large.json: the 2F drawing plan with unit 1单元 (a bathroom and a kitchen between
+            // large-apartment.json: the 2F drawing plan with unit 1单元 (a bathroom and a kitchen between
             // grids 1–2 / A–B), a toilet, a sewage riser under a vent cap and a supply riser.
             // The host ends the command as Revit does: failed, the missing assembly shown, the detail kept.
-            var r = AddIn.Host.Run(AddIn.Model("p11-large.json"), "LargeApartmentCmd");
+            var r = AddIn.Host.Run(AddIn.Model("large-apartment.json"), "LargeApartmentCmd");
             Assert.Equal(Result.Failed, r.Result);
             Assert.Contains("PresentationFramework", Assert.Single(r.Dialogs));
 
@@ -51,7 +51,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // The command runs up to the water-supply step (WaterSupplyLargeDrawing.CreateLargeDrawing), whose WPF
             // question (delete the existing 给水大样图?) cannot load under Mono. With no such view in the model the
             // question is not asked: the step's work for the unit 1单元 on the 2F drawing plan is run here, in its order.
-            var (_, uidoc) = AddIn.StartUpToWindow("p11-large.json", "LargeApartmentCmd");
+            var (_, uidoc) = AddIn.StartUpToWindow("large-apartment.json", "LargeApartmentCmd");
             var doc = uidoc.Document;
             var step = AddIn.Type("ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd.WaterSupplyLargeDrawing");
             object[] Call(string method, params object[] args) { step.GetMethod(method).Invoke(null, args); return args; }

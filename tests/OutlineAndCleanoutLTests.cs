@@ -13,7 +13,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void CleanoutGoes350mmFromTheToiletDrainTowardAFarWall()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p2-cleanout.json"), "CreateCleanoutL", new[] { "301" });
+            var r = AddIn.Host.Run(AddIn.Model("cleanout-l.json"), "CreateCleanoutL", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
@@ -31,7 +31,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void RoomOutlinesOfTheThirteenRoomsAreDrawn()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p2-rooms13.json"), "TestClass1");
+            var r = AddIn.Host.Run(AddIn.Model("rooms13.json"), "TestClass1");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { "a: 弹id" }, r.Dialogs);
@@ -45,7 +45,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void BothDoorOpeningsOfOneWallAreInTheOutline()
         {
-            var model = AddIn.ModelWith("p2-rooms13.json", m =>
+            var model = AddIn.ModelWith("rooms13.json", m =>
             {
                 foreach (var e in JArray.Parse("[{\"class\":\"Family\",\"name\":\"单扇门\",\"category\":\"OST_Doors\",\"id\":5040},"
                     + "{\"class\":\"FamilySymbol\",\"name\":\"M0921\",\"category\":\"OST_Doors\",\"family\":5040,\"parameters\":{\"宽度\":2.952755905511811},\"id\":5041},"
@@ -65,7 +65,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheLivingRoomOutlineIsDrawn200mmInside()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p2-rooms9.json"), "WallCorrespondenceClass");
+            var r = AddIn.Host.Run(AddIn.Model("rooms9.json"), "WallCorrespondenceClass");
 
             Assert.Equal(Result.Succeeded, r.Result);
             var outline = Lines(r, "aa");
@@ -80,7 +80,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AFlueOnTheToiletSpotSendsTheCleanoutBesideTheWashbasin()
         {
-            var model = AddIn.ModelWith("p2-cleanout.json", m => ((JArray)m["elements"]).Add(JObject.Parse(
+            var model = AddIn.ModelWith("cleanout-l.json", m => ((JArray)m["elements"]).Add(JObject.Parse(
                 "{\"id\":332,\"class\":\"FamilyInstance\",\"name\":\"烟气道\",\"category\":\"OST_GenericModel\",\"type\":331,\"level\":103,\"point\":[5.0853,0.9843,0]}")));
             var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });
 
@@ -92,7 +92,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void APickedLoopIsOffset110mmAndDrawn()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p2-loop.json"), "TestClass2", new[] { "201", "202", "203", "204" });
+            var r = AddIn.Host.Run(AddIn.Model("offset-loop.json"), "TestClass2", new[] { "201", "202", "203", "204" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             // The 2000 x 1000 mm counter-clockwise outline, offset 110 mm against the normal -Z.

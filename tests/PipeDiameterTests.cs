@@ -9,10 +9,10 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheRiserFromThePumpRoomCarriesTheSumOfItsBranchesAndEachPipeIsSizedFromItsLoad()
         {
-            // p11-diameter.json: a J riser (113) from -500 mm in the basement water room (水泵房) up
+            // pipe-diameter-calculation.json: a J riser (113) from -500 mm in the basement water room (水泵房) up
             // into the room above on F1, a tee, and two DN50 branches to basins: 115 to one with
             // 给水当量 0.75 / 额定流量 0.15, 117 to one with 1.0 / 0.2.
-            var r = AddIn.Host.Run(AddIn.Model("p11-diameter.json"), "CalculationPipeDiameter");
+            var r = AddIn.Host.Run(AddIn.Model("pipe-diameter-calculation.json"), "CalculationPipeDiameter");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);

@@ -12,7 +12,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void PitsGoIntoTheStairAndHeatMeterRoomsAndTheFireLiftLobbyDrainsToTheStairPit()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p11-pit.json"), "CreatePitCmd");
+            var r = AddIn.Host.Run(AddIn.Model("pit.json"), "CreatePitCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             // The closing message box is shown even when there is nothing to tell.
@@ -54,8 +54,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AStairRoomWithNoStairGetsNoPitAndTheOtherRoomsStillGetTheirs()
         {
-            // p11-pit.json without its stair: the stair room gets no pit, so the fire-lift lobby has no stair pit to drain to.
-            var r = AddIn.Host.Run(AddIn.ModelWith("p11-pit.json", m => { foreach (var id in new[] { 119, 120, 121 }) AddIn.Element(m, id).Remove(); }), "CreatePitCmd");
+            // pit.json without its stair: the stair room gets no pit, so the fire-lift lobby has no stair pit to drain to.
+            var r = AddIn.Host.Run(AddIn.ModelWith("pit.json", m => { foreach (var id in new[] { 119, 120, 121 }) AddIn.Element(m, id).Remove(); }), "CreatePitCmd");
 
             Assert.Equal(new[] { "提示: " }, r.Dialogs);
             var pit = Assert.Single(r.Added, e => (string)e["name"] == "集水坑" && (string)e["class"] == "FamilyInstance");
@@ -66,8 +66,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void EveryRoomOfATypeGetsAPit()
         {
-            // p11-pit.json with the corridor named as a second heat-meter room.
-            var r = AddIn.Host.Run(AddIn.ModelWith("p11-pit.json", m => AddIn.Element(m, 118)["name"] = "热表间"), "CreatePitCmd");
+            // pit.json with the corridor named as a second heat-meter room.
+            var r = AddIn.Host.Run(AddIn.ModelWith("pit.json", m => AddIn.Element(m, 118)["name"] = "热表间"), "CreatePitCmd");
 
             var pits = r.Added.Where(e => (string)e["name"] == "集水坑" && (string)e["class"] == "FamilyInstance").ToList();
             Assert.Equal(3, pits.Count);
@@ -77,8 +77,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TwoPumpsGoIntoTheStoredStairPitWithTheirValvesAndTheDischargeLeavesThroughTheOuterWall()
         {
-            // p11-pump.json is p11-pit.json after CreatePitCmd, storing the stair pit only.
-            var r = AddIn.Host.Run(AddIn.Model("p11-pump.json"), "CreatePumpCmd");
+            // pit-pump.json is pit.json after CreatePitCmd, storing the stair pit only.
+            var r = AddIn.Host.Run(AddIn.Model("pit-pump.json"), "CreatePumpCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -106,8 +106,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void EveryStoredPitGetsBothPumps()
         {
-            // p11-pump-v.json is p11-pit-v.json after CreatePitCmd: the stair, heat-meter and 热力小室 pits stored.
-            var model = AddIn.Model("p11-pump-v.json");
+            // pit-pump-v.json is pit-v.json after CreatePitCmd: the stair, heat-meter and 热力小室 pits stored.
+            var model = AddIn.Model("pit-pump-v.json");
             var r = AddIn.Host.Run(model, "CreatePumpCmd");
 
             Assert.Empty(r.Dialogs);
@@ -121,9 +121,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void OnATransferLayerWithThePumpAtTheCornerTheNearerRiserRunsUpAndTheOtherJoinsItLevel()
         {
-            // p11-pump.json with the stair pit stored as on a transfer layer, its connection point the stair
+            // pit-pump.json with the stair pit stored as on a transfer layer, its connection point the stair
             // room's corner 300 mm in, and the stair room drawn again on F1: the first pump stands at that corner.
-            var model = AddIn.ModelWith("p11-pump.json", m =>
+            var model = AddIn.ModelWith("pit-pump.json", m =>
             {
                 var data = AddIn.Element(m, 49504)["storage"].First.First["Data"];
                 data.Replace(((string)data).Replace("<DateToStore>False</DateToStore>", "<DateToStore>True</DateToStore>")

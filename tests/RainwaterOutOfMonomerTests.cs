@@ -12,7 +12,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void RainwaterRiserInABalconyIsLedPastTheNearestOutsideWall()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p10-rainwater.json"), "RainwaterOutOfMonomer");
+            var r = AddIn.Host.Run(AddIn.Model("rainwater.json"), "RainwaterOutOfMonomer");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -32,7 +32,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void RainwaterWithNoRiserInABalconyOnlyTellsTheUser()
         {
-            var model = AddIn.ModelWith("p10-rainwater.json", m => AddIn.Element(m, 114)["name"] = "卧室");
+            var model = AddIn.ModelWith("rainwater.json", m => AddIn.Element(m, 114)["name"] = "卧室");
             var r = AddIn.Host.Run(model, "RainwaterOutOfMonomer");
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -44,7 +44,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void RainwaterWithoutRainwaterPipesOnlyTellsTheUser()
         {
-            var model = AddIn.ModelWith("p10-rainwater.json", m =>
+            var model = AddIn.ModelWith("rainwater.json", m =>
             {
                 foreach (var e in ((JArray)m["elements"]).Cast<JObject>().Where(e => (string)e["class"] == "PipingSystemType")) e["name"] = "W1污水系统";
             });

@@ -6,7 +6,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     public class SewageDiameterTests
     {
-        // p11-sewage.json: a bathroom (301) storing its riser 201; the riser's tee (206) 400 mm below
+        // sewage-diameter.json: a bathroom (301) storing its riser 201; the riser's tee (206) 400 mm below
         // the floor sends A (203) west to a second tee, which branches to a toilet (B, 204) and a
         // basin (C, 205). All pipes start at DN50.
         private static int Mm(Newtonsoft.Json.Linq.JToken pipe) => (int)System.Math.Round((double)pipe["diameter"] * 304.8);
@@ -14,7 +14,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheDrainsBelowTheBathroomAreSizedByToiletAndTaggedInTheDrawingPlan()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p11-sewage.json"), "SewagePipelineCalculationCmd", new[] { "301" });
+            var r = AddIn.Host.Run(AddIn.Model("sewage-diameter.json"), "SewagePipelineCalculationCmd", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -32,7 +32,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             foreach (var (name, changed) in new[] { ("西厨", 0), ("厨房", 3) })
             {
-                var model = AddIn.ModelWith("p11-sewage.json", m => AddIn.Element(m, 301)["name"] = name);
+                var model = AddIn.ModelWith("sewage-diameter.json", m => AddIn.Element(m, 301)["name"] = name);
                 var r = AddIn.Host.Run(model, "SewagePipelineCalculationCmd", new[] { "301" });
                 Assert.Equal(changed, r.Changed.Count(e => (string)e["class"] == "Pipe"));
             }
@@ -42,7 +42,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void TheBranchesFromTheRiserTeeAreSizedByTheirFixtureLoad()
         {
             // Toilet 3, basin 1: A carries 4 and B 3 (100 mm), C 1 (75 mm); the riser stays.
-            var r = AddIn.Host.Run(AddIn.Model("p11-sewage.json"), "DiameterCalculationToWMCmd", new[] { "301" });
+            var r = AddIn.Host.Run(AddIn.Model("sewage-diameter.json"), "DiameterCalculationToWMCmd", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var pipes = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(p => (int)p["id"], Mm);

@@ -36,7 +36,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void SewageRisersOfTheBalconiesAreLedOutUnderTheFloorAndTheBalconiesDrainIntoThem()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
+            var r = AddIn.Host.Run(AddIn.Model("sewage-treatment.json"), "WaterSewageTreatmentCmdTest");
 
             Assert.Equal(Result.Succeeded, r.Result);
             // Only the timing dialog: no error was collected.
@@ -74,8 +74,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void ASecondRunInTheSessionStillLeadsTheRiserThroughTheNearestWall()
         {
             // The walls already used are kept in a static list; a new run must not inherit them.
-            AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
-            var r = AddIn.Host.Run(AddIn.Model("p10-sewage.json"), "WaterSewageTreatmentCmdTest");
+            AddIn.Host.Run(AddIn.Model("sewage-treatment.json"), "WaterSewageTreatmentCmdTest");
+            var r = AddIn.Host.Run(AddIn.Model("sewage-treatment.json"), "WaterSewageTreatmentCmdTest");
 
             Assert.Single(r.Dialogs);
             Assert.Equal(new[] { 3000.0, -900, -900 }, Mm(Line(PipeFrom(r, 3000, 1500, -900))[1]));
@@ -84,7 +84,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WithoutHouseTypedWetRoomsOnF1TheRisersAreLedThroughTheOutsideWallsOfTheBasementCorridor()
         {
-            var r = AddIn.Host.Run(AddIn.ModelWith("p10-sewage.json", NoWetRooms), "WaterSewageTreatmentCmdTest");
+            var r = AddIn.Host.Run(AddIn.ModelWith("sewage-treatment.json", NoWetRooms), "WaterSewageTreatmentCmdTest");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Single(r.Dialogs);
@@ -102,7 +102,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void TwoRisersInOneBalconyAreBothLedOutAndTheBalconyDrainsOnce()
         {
             // The second riser stands in the first balcony, 1500 mm from the first.
-            var model = AddIn.ModelWith("p10-sewage.json", m =>
+            var model = AddIn.ModelWith("sewage-treatment.json", m =>
             {
                 foreach (var p in AddIn.Element(m, 140)["curve"]["line"]) p[0] = 1500 / F;
             });
@@ -119,7 +119,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void ABalconyWithoutADoorStillGetsItsFloorDrain()
         {
             // The first balcony has no door.
-            var r = AddIn.Host.Run(AddIn.ModelWith("p10-sewage.json", m => AddIn.Element(m, 137).Remove()), "WaterSewageTreatmentCmdTest");
+            var r = AddIn.Host.Run(AddIn.ModelWith("sewage-treatment.json", m => AddIn.Element(m, 137).Remove()), "WaterSewageTreatmentCmdTest");
 
             Assert.Single(r.Dialogs);
             var drains = r.Added.Where(e => (string)e["class"] == "FamilyInstance" && (string)e["name"] == "地漏");
@@ -131,7 +131,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [InlineData("没有找到该模型中的符合出单体的污水立管，请检查")]
         public void NothingIsLedOutWhenTheModelLacksWhatTheRoutingNeeds(string told)
         {
-            var model = AddIn.ModelWith("p10-sewage.json", m =>
+            var model = AddIn.ModelWith("sewage-treatment.json", m =>
             {
                 if (told.Contains("通气帽")) { Model(m, "FamilyInstance", "通气帽").Remove(); return; }
                 // No house-typed wet room, and the risers stop 100 mm above the junction height.
@@ -165,8 +165,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void ArcSewageLeadsTheRiserOutListsTheBasementRoomsOnTheWayAndItsWindowDeletesAll()
         {
             var before = new FilteredElementCollector(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())
-                .OpenAndActivateDocument(AddIn.Model("p10-arcsewage.json")).Document).Select(e => e.Id.IntegerValue).ToList();
-            var (cmd, doc, list, args) = RunArc(AddIn.Model("p10-arcsewage.json"));
+                .OpenAndActivateDocument(AddIn.Model("arc-sewage.json")).Document).Select(e => e.Id.IntegerValue).ToList();
+            var (cmd, doc, list, args) = RunArc(AddIn.Model("arc-sewage.json"));
             Assert.Equal("", args[3].ToString());
             var all = (List<Element>)args[5];
             // The balcony riser is led out under the floor (isIn): the walls of the basement's other
@@ -196,7 +196,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void ArcSewageDoesNothingInABuildingWithAMezzanine()
         {
-            var model = AddIn.ModelWith("p10-arcsewage.json", m => AddIn.Element(m, 116)["name"] = "F2夹层");
+            var model = AddIn.ModelWith("arc-sewage.json", m => AddIn.Element(m, 116)["name"] = "F2夹层");
             var (cmd, doc, list, args) = RunArc(model);
 
             Assert.Null(list);

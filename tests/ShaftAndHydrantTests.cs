@@ -19,7 +19,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellRisersLineTheShaftWallsFromTheFixedReferencePoints()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-tubewell.json"), "CreateTubeWellRiserLCmd");
+            var r = AddIn.Host.Run(AddIn.Model("tubewell-riser-l.json"), "CreateTubeWellRiserLCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.DoesNotContain(r.Dialogs, d => d.Contains("出错"));
@@ -52,7 +52,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellRisersNeedTheStoredShaftOutline()
         {
-            var model = AddIn.ModelWith("p3-tubewell.json", o =>
+            var model = AddIn.ModelWith("tubewell-riser-l.json", o =>
             {
                 var storage = (JObject)AddIn.Element(o, 49504)["storage"];
                 storage.Remove(storage.Properties().Last().Name);
@@ -67,7 +67,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WithoutAPlumbingPlanOfTheFirstFloorTheShaftJobReportsItsStartFailed()
         {
-            var model = AddIn.ModelWith("p3-tubewell.json", o => AddIn.Element(o, 109)["name"] = "1F-建筑平面");
+            var model = AddIn.ModelWith("tubewell-riser-l.json", o => AddIn.Element(o, 109)["name"] = "1F-建筑平面");
 
             var r = AddIn.Host.Run(model, "CreateTubeWellRiserLCmd");
 
@@ -79,7 +79,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheFrontRoomCabinetGoesOnTheWallSharedWithTheCorridorAndIsCopiedToTheStairPlan()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-firehydrant.json"), "CreateFirehydrantM");
+            var r = AddIn.Host.Run(AddIn.Model("firehydrant-m.json"), "CreateFirehydrantM");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { "提示: 1F", "提示: 前室" }, r.Dialogs);
@@ -96,7 +96,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WithoutACorridorTheCabinetGoesOnTheStairWallClearOfTheRun()
         {
-            var model = AddIn.ModelWith("p3-firehydrant.json", o => AddIn.Element(o, 123).Remove());
+            var model = AddIn.ModelWith("firehydrant-m.json", o => AddIn.Element(o, 123).Remove());
 
             var r = AddIn.Host.Run(model, "CreateFirehydrantM");
 
@@ -123,7 +123,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WithoutACorridorAOneRunStairStillGetsTheCabinetOnItsWall()
         {
-            var model = AddIn.ModelWith("p3-firehydrant.json", o =>
+            var model = AddIn.ModelWith("firehydrant-m.json", o =>
             {
                 AddIn.Element(o, 123).Remove();
                 AddIn.Element(o, 129).Remove();
@@ -142,7 +142,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AboveFiftyFourMetresTheUnitGetsASecondCabinetThePlainHydrantBox()
         {
-            var model = AddIn.ModelWith("p3-firehydrant.json", o => AddIn.Element(o, 105)["elevation"] = 60000 / 304.8);
+            var model = AddIn.ModelWith("firehydrant-m.json", o => AddIn.Element(o, 105)["elevation"] = 60000 / 304.8);
 
             var r = AddIn.Host.Run(model, "CreateFirehydrantM");
 
@@ -162,7 +162,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TestClassZRunsNothing()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p3-testz.json"), "TestClassZ");
+            var r = AddIn.Host.Run(AddIn.Model("testz.json"), "TestClassZ");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Added);

@@ -18,7 +18,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void SprinklerHeadsAreTeedIntoTheNearestBranch()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p9-spray.json"), "SprayTheConnectionLCmd");
+            var r = AddIn.Host.Run(AddIn.Model("spray-connection.json"), "SprayTheConnectionLCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -40,7 +40,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             // A 200 mm stub right under the head and a riser beside it are not branches: the head
             // still goes to the 6 m branch.
-            var model = AddIn.ModelWith("p9-spray.json", m =>
+            var model = AddIn.ModelWith("spray-connection.json", m =>
             {
                 var els = (JArray)m["elements"];
                 var branch = AddIn.Element(m, 111);
@@ -60,7 +60,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void SprinklerConnectionWithoutBranchesReportsTheFailure()
         {
-            var model = AddIn.ModelWith("p9-spray.json", m => AddIn.Element(m, 104)["name"] = "J1给水");
+            var model = AddIn.ModelWith("spray-connection.json", m => AddIn.Element(m, 104)["name"] = "J1给水");
             var r = AddIn.Host.Run(model, "SprayTheConnectionLCmd");
 
             Assert.Equal(new[] { "标题: 循环喷头出错" + System.Environment.NewLine }, r.Dialogs);
@@ -70,7 +70,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void LayoutPutsEachPlanAndSectionOnItsSheetAndBothElevationsOnOne()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p9-layout.json"), "AutomaticLayoutMain");
+            var r = AddIn.Host.Run(AddIn.Model("sheet-layout.json"), "AutomaticLayoutMain");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { 133 }, r.Deleted);
@@ -89,7 +89,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void LayoutTurnsTheTitleBlockForATallSection()
         {
             // 10 m x 45 m at 1:100 is 100 x 450 mm: no block takes it upright, an A2 turned does.
-            var model = AddIn.ModelWith("p9-layout.json", m =>
+            var model = AddIn.ModelWith("sheet-layout.json", m =>
                 AddIn.Element(m, 129)["cropBox"] = new JArray(new JArray(0, 0, 0), new JArray(10000 / F, 45000 / F, 0)));
             var r = AddIn.Host.Run(model, "AutomaticLayoutMain");
 

@@ -17,7 +17,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void RectangularBasementRoomGetsAGridOfHeadsUnderTheSlabAbove()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler.json"), "FireSprinklerLayoutCmd");
+            var r = AddIn.Host.Run(AddIn.Model("sprinkler.json"), "FireSprinklerLayoutCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             // A 6000 x 4000 mm garage on B1 (-3600): a 2 x 2 grid; the heads hang at 1F (0) less the
@@ -33,7 +33,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // gaps of 1950 from 1800 off the walls; 4000: 1100 off the walls, 1800 apart) and the 3000 x
             // 5500 mm wing on its side (3000: one head at the middle; 5500: 1800 off the walls, 1900
             // apart), all at the same mounting height as a rectangular room's.
-            var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-l.json"), "FireSprinklerLayoutCmd");
+            var r = AddIn.Host.Run(AddIn.Model("sprinkler-l.json"), "FireSprinklerLayoutCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             var heads = Heads(r);
@@ -47,7 +47,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // Two arms 4000 mm wide and 7500 mm long: the wing (0-4000 x 0-7500) and the block beside it
             // (4000-7500 x 0-4000) face each other across two edge pairs 7500 mm apart, which the audit
             // keys on; the first pair is kept (the second added the same key and failed the run).
-            var r = AddIn.Host.Run(AddIn.Model("p9-sprinkler-lsym.json"), "FireSprinklerLayoutCmd");
+            var r = AddIn.Host.Run(AddIn.Model("sprinkler-lsym.json"), "FireSprinklerLayoutCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { "1100,1800,-250", "1100,3750,-250", "1100,5700,-250", "2900,1800,-250", "2900,3750,-250",

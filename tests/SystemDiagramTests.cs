@@ -12,7 +12,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void SystemDiagramDrawsLevelsRisersAndTheBranchValvesInADraftingView()
         {
-            var r = AddIn.Host.Run(AddIn.Model("p10-system-diagram.json"), "SystemDiagramCmd");
+            var r = AddIn.Host.Run(AddIn.Model("system-diagram.json"), "SystemDiagramCmd");
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -46,7 +46,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AShaftWithAColumnIsDrawnOnceAndAStackDrawnDownwardsIsLabelledAsARiser()
         {
-            var model = AddIn.ModelWith("p10-system-diagram.json", o =>
+            var model = AddIn.ModelWith("system-diagram.json", o =>
             {
                 // A column inside the shaft (a second boundary loop), and the waste stack under its vent cap drawn from the top.
                 var pts = new[] { new[] { 2.0, 0.4 }, new[] { 2.0, 1.0 }, new[] { 2.6, 1.0 }, new[] { 2.6, 0.4 } };
@@ -69,9 +69,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AFloorDrainOnABranchSlopingAlongYEndsTheObliqueBranchOfTheWasteDiagram()
         {
-            // p10-waste-branch.json: the kitchen stack (outside the shaft) takes a branch along Y, sloping 2 %,
+            // waste-branch.json: the kitchen stack (outside the shaft) takes a branch along Y, sloping 2 %,
             // up to an elbow and a floor drain.
-            var r = AddIn.Host.Run(AddIn.Model("p10-waste-branch.json"), "SystemDiagramCmd");
+            var r = AddIn.Host.Run(AddIn.Model("waste-branch.json"), "SystemDiagramCmd");
 
             Assert.Single(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "地漏-注释族");
             // As for a level branch: from 150 mm left of the stack's column, at 45° up to the left.
@@ -82,9 +82,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheSharedWalkFollowsADrainageStackWhoseSystemAbbreviationHasNoJ()
         {
-            // p2-drainage's vent system is "TJ"; as "TL" the walk from each vent cap must still reach
+            // drainage-calculation's vent system is "TJ"; as "TL" the walk from each vent cap must still reach
             // the stack below it, so the sheet lists the same lowest risers.
-            var model = AddIn.ModelWith("p2-drainage.json", o => AddIn.Element(o, 102)["abbreviation"] = "TL");
+            var model = AddIn.ModelWith("drainage-calculation.json", o => AddIn.Element(o, 102)["abbreviation"] = "TL");
             var path = AddIn.Desktop("排水计算书.docx");
             File.Delete(path);
             var r = AddIn.Host.Run(model, "DrainageCalculationCmd");

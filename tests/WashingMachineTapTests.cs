@@ -15,9 +15,9 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TheWashingMachineGetsItsTapOnTheWallBehindIt()
         {
-            // p3-instance.json: a balcony 100-1900 x 100-2900 mm inside 200 mm walls; the washing machine at (600,2550)
+            // instance.json: a balcony 100-1900 x 100-2900 mm inside 200 mm walls; the washing machine at (600,2550)
             // faces the north wall (106).
-            var r = AddIn.Host.Run(AddIn.Model("p3-instance.json"), "CreateInstanceTest", Picks);
+            var r = AddIn.Host.Run(AddIn.Model("instance.json"), "CreateInstanceTest", Picks);
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Empty(r.Dialogs);
@@ -33,8 +33,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TwoMachinesInOneRoomEachGetTheirTapBehindThem()
         {
-            // p3-instance-v.json: the second balcony (302), 3000-5600 x 0-2100 mm, with two machines facing its north wall (116).
-            var r = AddIn.Host.Run(AddIn.Model("p3-instance-v.json"), "CreateInstanceTest", new[] { "403", "404", "302", "|", "1,1,0" });
+            // instance-v.json: the second balcony (302), 3000-5600 x 0-2100 mm, with two machines facing its north wall (116).
+            var r = AddIn.Host.Run(AddIn.Model("instance-v.json"), "CreateInstanceTest", new[] { "403", "404", "302", "|", "1,1,0" });
 
             Assert.Equal(new[] { new double[] { 3500, 2000, 1000 }, new double[] { 4900, 2000, 1000 } }, r.Added.Select(Mm));
             Assert.All(r.Added, tap => Assert.Equal(116, (int)tap["host"]));
@@ -44,7 +44,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         public void AMachineOutsideAnyRoomIsReportedAndTheOneInTheBalconyStillGetsItsTap()
         {
             // A second washing machine (402) east of the balcony's walls, in no room.
-            var model = AddIn.ModelWith("p3-instance.json", m =>
+            var model = AddIn.ModelWith("instance.json", m =>
             {
                 var els = (JArray)m["elements"];
                 var outside = (JObject)els.First(e => (int?)e["id"] == 401).DeepClone();
@@ -66,7 +66,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 new JProperty("id", id), new JProperty("class", "FamilyInstance"), new JProperty("category", category),
                 new JProperty("type", id + 1), new JProperty("level", 101), new JProperty("host", 106),
                 new JProperty("point", new JArray(600 / 304.8, 3000 / 304.8, z / 304.8)));
-            string With(string category, int z) => AddIn.ModelWith("p3-instance.json", m =>
+            string With(string category, int z) => AddIn.ModelWith("instance.json", m =>
             {
                 var els = (JArray)m["elements"];
                 els.Add(new JObject(new JProperty("id", 500), new JProperty("class", "Family"), new JProperty("name", "洞口"), new JProperty("category", category)));

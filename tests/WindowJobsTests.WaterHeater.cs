@@ -16,7 +16,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         /// </summary>
         private static (UIDocument uidoc, Action<string> press) Heater()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-heater.json", "WaterHeaterCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("water-heater.json", "WaterHeaterCmd");
             var doc = uidoc.Document;
             Set(cmd, "view", doc.GetElement(new ElementId(103)));
             Set(cmd, "instanceSymbol", doc.GetElement(new ElementId(122)));

@@ -26,7 +26,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WaterDistributionDrawsTheDiagramInACroppedCopyWithTitleAndLeader()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-details.json", "WaterDistributionCmd", new XYZ(0, 90, 0), new XYZ(5, 95, 0));
+            var (cmd, uidoc) = AddIn.StartUpToWindow("detail-diagrams.json", "WaterDistributionCmd", new XYZ(0, 90, 0), new XYZ(5, 95, 0));
             var doc = uidoc.Document;
             var shown = TaskDialog.Shown.Count;
             // DoWork loads the diagram family (already in this model), then copies the plan.
@@ -61,7 +61,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [InlineData("SolarDrainageCmd", 157, "太阳能给水原理图")]
         public void DetailDiagramCommandsPlaceTheirDiagramInTheirOwnViewWithALeader(string command, int symbol, string viewName)
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-details.json", command, new XYZ(490, 495, 0), new XYZ(495, 500, 0));
+            var (cmd, uidoc) = AddIn.StartUpToWindow("detail-diagrams.json", command, new XYZ(490, 495, 0), new XYZ(495, 500, 0));
             var doc = uidoc.Document;
             Set(cmd, "familySymbol", doc.GetElement(new ElementId(symbol)));
             var shown = TaskDialog.Shown.Count;
@@ -83,7 +83,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellPipeNamesLabelEachSupplyRiserAboveDn32AtItsWall()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-tubewell.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("tubewell-names.json", "TubeWellCmd");
             var doc = uidoc.Document;
             // DoWork loads the arrow and panel families and lists the valves before the window.
             Call(cmd, "LoadFamily");
@@ -101,7 +101,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TotalValveLeaderNamesThePipeTypeAndTheSlabLayers()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-valve.json", "TotalValveCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("total-valve.json", "TotalValveCmd");
             var doc = uidoc.Document;
             var shown = TaskDialog.Shown.Count;
             // The window's leader button, in the section.
@@ -116,7 +116,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void FireElevatorSetsThePumpLevelsFromTheSumpAndLabelsThePipesInTheSection()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-elevator.json", "FireElevatorCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("fire-elevator.json", "FireElevatorCmd");
             var doc = uidoc.Document;
             var section = uidoc.ActiveView;
             // DoWork opens the lowest output plan and reads the sump before the window.
@@ -135,7 +135,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellInASectionRefusesPipeNamesButLabelsDiameters()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-valve.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("total-valve.json", "TubeWellCmd");
             var shown = TaskDialog.Shown.Count;
             Call(cmd, "FigureAnnotation");
 
@@ -152,7 +152,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void WaterHeaterDimensionsTheRisersToTheWallAndTheTankBetweenTheSlabs()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-heater.json", "WaterHeaterCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("water-heater.json", "WaterHeaterCmd");
             var doc = uidoc.Document;
             // DoWork keeps the plan it starts in; the window's dimension button then works in the section.
             Set(cmd, "view", doc.GetElement(new ElementId(103)));
@@ -190,7 +190,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void IndexLeaderLabelsEachWaterMeterNotYetLabelledWithItsAtlasIndexAtThePickedPoint()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-index.json", "IndexLeaderLabel");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("index-leader.json", "IndexLeaderLabel");
             var doc = uidoc.Document;
             // DoWork loads the two families and lists the kinds found in the view before the window.
             Call(cmd, "LoadFamily", new System.Collections.Generic.List<string> { "引线族", "索引族" });
@@ -215,7 +215,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void IndexLeaderFreeLeaderTakesTwoPicksAndMarksNoElement()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-index.json", "IndexLeaderLabel");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("index-leader.json", "IndexLeaderLabel");
             Call(cmd, "LoadFamily", new System.Collections.Generic.List<string> { "引线族", "索引族" });
             var meters = ((System.Collections.IList)Call(cmd, "DataInput", uidoc.ActiveView, null))[0];
             Set(cmd, "indexLeaderEntity", meters);
@@ -237,7 +237,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellFlowArrowsPointTheReturnBranchToItsRiserAndTheSupplyBranchAway()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-shaft.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("tubewell-shaft.json", "TubeWellCmd");
             Call(cmd, "LoadFamily");
             // The main window's flow button, in the section: the low-zone risers stand left of their branches.
             Call(cmd, "FlowDirection");
@@ -270,7 +270,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // end-on at x 2000. The valve farther from the wall comes first: panels 250 mm apart beyond the wall
             // at 1300 mm; each link rises from the stem's middle by its share of the 800 mm (less 100) and 50 mm,
             // the last not at all.
-            var (panels, links) = TempControl("p8-shaft.json");
+            var (panels, links) = TempControl("tubewell-shaft.json");
             Assert.Equal(new[] { new double[] { 2250, 0, 1300 }, new double[] { 2500, 0, 1300 } }, panels);
             Assert.Equal(new[] { "1000,0,1060>1000,0,1460", "1000,0,1460>2250,0,1460", "2250,0,1460>2250,0,1300",
                 "1200,0,860>2500,0,860", "2500,0,860>2500,0,1300" }, links);
@@ -281,7 +281,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         {
             // The first valve at 1400 mm (100 above the panels), the sleeve 500 mm under its stem's base: the
             // links share 500 - 100 mm, so the first drops 200 mm (and 50 back) from its stem's middle.
-            var model = AddIn.ModelWith("p8-shaft.json", m =>
+            var model = AddIn.ModelWith("tubewell-shaft.json", m =>
             {
                 AddIn.Element(m, 208)["point"][2] = 1400 / 304.8;
                 AddIn.Element(m, 209)["point"][2] = 1200 / 304.8;
@@ -296,7 +296,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellSleeveAndValveLeadersCarryTheWindowsTexts()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-shaft.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("tubewell-shaft.json", "TubeWellCmd");
             var doc = uidoc.Document;
             // The sleeve button with the texts the main window hands on: a leader from the sleeve on the supply riser.
             Set(cmd, "casingTextUp", "DN50刚性防水套管");
@@ -321,7 +321,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellPositioningDimensionsTheBranchesToTheSlabInTheSectionAndTheRisersToTheWallsInThePlan()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-shaft.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("tubewell-shaft.json", "TubeWellCmd");
             var doc = uidoc.Document;
             // "套管上放置" in the section: the two branch heights and the slab, on a line 250 mm right of the supply riser.
             Set(cmd, "isok", false);
@@ -346,7 +346,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void TubeWellTitleGoesUnderTheShaftInItsDetailPlanWithTheNotes()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-shaft.json", "TubeWellCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("tubewell-shaft.json", "TubeWellCmd");
             var doc = uidoc.Document;
             uidoc.ActiveView = (View)doc.GetElement(new ElementId(150));
             // The title window's values.
@@ -364,7 +364,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void SystemAnnotationWritesTheSystemAbbreviationAlongThePickedRunAtTheWindowsSpacing()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-system.json", "SystemAnnotation");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("system-annotation.json", "SystemAnnotation");
             // The window's confirm button with a spacing of 1000 mm; then the pick of pipe 201.
             dynamic form = new System.Dynamic.ExpandoObject();
             dynamic size = new System.Dynamic.ExpandoObject();
@@ -383,7 +383,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void FireWaterTankMarksItsWaterLevelsAboveTheSlabAndNamesItsOverflow()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-tank.json", "FireWaterTankCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("fire-tank-mark.json", "FireWaterTankCmd");
             var doc = uidoc.Document;
             // The window's leader button in the tank's section (it places the title first).
             Call(cmd, "LeadLabel");
@@ -401,7 +401,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void FireElevatorMarksTheSumpLevelsAndLeadsToThePipeAndTheOpeningInTheSection()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-elevator.json", "FireElevatorCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("fire-elevator.json", "FireElevatorCmd");
             var doc = uidoc.Document;
             var section = uidoc.ActiveView;
             Call(cmd, "Initialization");
@@ -425,7 +425,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             [Fact]
         public void TotalValveDimensionsTheBranchToTheSlabAndTheRisersAndTitlesTheSection()
         {
-            var (cmd, uidoc) = AddIn.StartUpToWindow("p8-valve.json", "TotalValveCmd");
+            var (cmd, uidoc) = AddIn.StartUpToWindow("total-valve.json", "TotalValveCmd");
             var doc = uidoc.Document;
             // The window's dimension button: the branch through the valve 80 mm under the slab top, the risers 600 mm apart.
             Call(cmd, "Dimensioning");
