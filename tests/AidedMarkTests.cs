@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    /// <summary>Part 8: the annotation commands of AidedMark that need no window.</summary>
+    /// <summary>The annotation commands of AidedMark that need no window.</summary>
     public class AidedMarkTests
     {
         private static IEnumerable<JObject> OfClass(Example.RunResult r, string cls) => r.Added.Where(e => (string)e["class"] == cls);

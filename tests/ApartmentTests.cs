@@ -16,7 +16,7 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
-    /// Part 11: ApplyToApartmentCmd. Its DoWork builds its WPF window, so under Mono it stops there; the test does what
+    /// ApplyToApartmentCmd. Its DoWork builds its WPF window, so under Mono it stops there; the test does what
     /// DoWork does before the window (loads the five tool families, lists the house types), then presses the window's
     /// buttons: each hands one command method to the external event, which Revit runs once idle.
     /// </summary>

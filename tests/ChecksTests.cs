@@ -12,7 +12,7 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
-    /// Part 12: the information checks, the pre-treatment data and hand placing. The windows cannot
+    /// The information checks, the pre-treatment data and hand placing. The windows cannot
     /// be built here (no WPF under Mono), so after the command runs up to its window, the work the
     /// window raises is called on the command with the values the window would hand on.
     /// </summary>

@@ -7,8 +7,8 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
-    /// The connection jobs that waited for other parts' classes (part 5's CreateHorizontalSewagePipeCmd,
-    /// GenerationComponentsCmd and SewageVentRiserCmd; part 2's TestClass1): fixtures and hydrants joined to their mains.
+    /// The connection jobs (they use CreateHorizontalSewagePipeCmd, GenerationComponentsCmd, SewageVentRiserCmd
+    /// and TestClass1): fixtures and hydrants joined to their mains.
     /// </summary>
     public class FixtureAndHydrantConnectionTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
-    /// Part 6: AutoPlaceFireHydrantCmd lays the hydrants out on hydrant-autoplace.json (a 24 m building:
+    /// AutoPlaceFireHydrantCmd lays the hydrants out on hydrant-autoplace.json (a 24 m building:
     /// 1F~3F typical, 屋面; per floor a stair, a shared front room 合用前室, a corridor and a flat).
     /// Its review window cannot be built under Mono, so the test runs the window's confirm: the
     /// external event with SaveFireHydrantInfo.IsOk, on the command's zones, as Button_Click does.

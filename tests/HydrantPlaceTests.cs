@@ -8,7 +8,7 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
-    /// Part 6b: FireHydranPlaceCmd places the hydrant cabinets and risers of the ground-floor shops
+    /// FireHydranPlaceCmd places the hydrant cabinets and risers of the ground-floor shops
     /// of shop-hydrants.json (a 12 m x 10 m 商业 room, 120 m², one street door, one fire compartment).
     /// WaterFireHydrantCmd rebuilds hydrants and pipes from the layout SaveFireHydrantInfo
     /// stored in waterfire.json (1F lobby, 2F~3F typical floors, RF with the test hydrant; two

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
-    /// <summary>Part 8: WaterHeaterCmd's window buttons, each raised through the command's external event as the window does.</summary>
+    /// <summary>WaterHeaterCmd's window buttons, each raised through the command's external event as the window does.</summary>
     public partial class WindowJobsTests
     {
         /// <summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace ObnoRex.ResidentialWaterMonomer.Tests
 {
     /// <summary>
-    /// Part 8: annotation commands that open a window. WPF cannot load under Mono, so the command's
+    /// Annotation commands that open a window. WPF cannot load under Mono, so the command's
     /// DoWork, which builds the window, does not run here; the test does what it does before the
     /// window, then calls the work the window raises with the values the window hands on.
     /// </summary>
