@@ -282,7 +282,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                                     // entries start at zero. The same values are also pushed onto
                                     // the entry's parent and children, so each one has a first
                                     // Structure that Assignment can read.
-                                    foreach (ParentPipe xzsession in parentList)
+                                    foreach (ParentPipe node in parentList)
                                     {
                                         //压力
                                         double pressure = 0;
@@ -290,10 +290,10 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                                         double equivalent = 0;
                                         //额定流量
                                         double flow = 0;
-                                        double eqivalent1 = 0;
-                                        double velocity = 0;
+                                        double drainageEquivalent = 0;
+                                        double drainageFlow = 0;
 
-                                        Element element = xzsession.Element;
+                                        Element element = node.Element;
                                         #region 获取参数
                                         bool yes = false;
                                         foreach (var p in parents)
@@ -324,41 +324,41 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                                             }
                                             if (element.GetParameter("排水当量") != null)
                                             {
-                                                eqivalent1 = element.GetParameters("排水当量").FirstOrDefault().AsDouble();
+                                                drainageEquivalent = element.GetParameters("排水当量").FirstOrDefault().AsDouble();
                                             }
                                             if (element.GetParameter("排水流量") != null)
                                             {
-                                                velocity = element.GetParameters("排水流量").FirstOrDefault().AsDouble();
+                                                drainageFlow = element.GetParameters("排水流量").FirstOrDefault().AsDouble();
                                             }
                                            
                                             #endregion
                                         }
-                                        if (xzsession.Structures == null)
+                                        if (node.Structures == null)
                                         {
-                                            xzsession.Structures = new List<Structure>();
-                                            xzsession.Structures.Add(new Structure(true, pressure, equivalent, flow, eqivalent1, velocity, 1, 0));
+                                            node.Structures = new List<Structure>();
+                                            node.Structures.Add(new Structure(true, pressure, equivalent, flow, drainageEquivalent, drainageFlow, 1, 0));
                                         }
-                                        if (xzsession.NotParentPipes != null)
+                                        if (node.NotParentPipes != null)
                                         {
-                                            if (xzsession.NotParentPipes.Count > 0)
+                                            if (node.NotParentPipes.Count > 0)
                                             {
-                                                foreach (ParentPipe xzSessionChild in xzsession.NotParentPipes)
+                                                foreach (ParentPipe linkedNode in node.NotParentPipes)
                                                 {
-                                                    xzSessionChild.Structures = new List<Structure>();
-                                                    xzSessionChild.Structures.Add(new Structure(true, pressure, equivalent, flow, eqivalent1, velocity, 1, 0));
+                                                    linkedNode.Structures = new List<Structure>();
+                                                    linkedNode.Structures.Add(new Structure(true, pressure, equivalent, flow, drainageEquivalent, drainageFlow, 1, 0));
 
 
                                                 }
                                             }
                                         }
-                                        if (xzsession.SubParentPipes != null)
+                                        if (node.SubParentPipes != null)
                                         {
-                                            if (xzsession.SubParentPipes.Count > 0)
+                                            if (node.SubParentPipes.Count > 0)
                                             {
-                                                foreach (ParentPipe xzSessionChild in xzsession.SubParentPipes)
+                                                foreach (ParentPipe linkedNode in node.SubParentPipes)
                                                 {
-                                                    xzSessionChild.Structures = new List<Structure>();
-                                                    xzSessionChild.Structures.Add(new Structure(true, pressure, equivalent, flow, eqivalent1, velocity, 1, 0));
+                                                    linkedNode.Structures = new List<Structure>();
+                                                    linkedNode.Structures.Add(new Structure(true, pressure, equivalent, flow, drainageEquivalent, drainageFlow, 1, 0));
 
                                                 }
                                             }
@@ -383,32 +383,32 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                             {
                                 t.Start();
 
-                                List<ParentPipe> distractedPipes = new List<ParentPipe>();
-                                foreach (ParentPipe xzpipe in parentList)
+                                List<ParentPipe> ventEntries = new List<ParentPipe>();
+                                foreach (ParentPipe node in parentList)
                                 {
 
                                     // Entries whose family name contains "排气" are collected
                                     // separately.
-                                    if (xzpipe.Element.GetParameter("族").AsValueString().Contains("排气"))
+                                    if (node.Element.GetParameter("族").AsValueString().Contains("排气"))
                                     {
-                                        distractedPipes.Add(xzpipe);
+                                        ventEntries.Add(node);
                                     }
-                                    if (xzpipe.ParentType == ParentType.Pipe)
+                                    if (node.ParentType == ParentType.Pipe)
                                     {
                                         //当量
-                                        double equivalent = xzpipe.Element.GetParameters("给水当量").FirstOrDefault().AsDouble();
+                                        double equivalent = node.Element.GetParameters("给水当量").FirstOrDefault().AsDouble();
 
-                                        CommonUtil.SetPipeDiameterPar1(xzpipe.Element, null, equivalent, parentList);
+                                        CommonUtil.SetPipeDiameterPar1(node.Element, null, equivalent, parentList);
 
                                     }
 
 
                                 }
-                                if (distractedPipes != null && distractedPipes.Count > 0)
+                                if (ventEntries != null && ventEntries.Count > 0)
                                 {
 
 
-                                    foreach (var te in distractedPipes)
+                                    foreach (var te in ventEntries)
                                     {
                                         ParentPipe firstParentPipe = te.NotParentPipes.First();
                                         ParentPipe secondParentPipe = firstParentPipe.NotParentPipes.First();
@@ -462,8 +462,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                     double pressure = parent.Structures.First().pressure;
                     double equivalent = parent.Structures.First().equivalentJ;
                     double flow = parent.Structures.First().flowJ;
-                    double eqivalent1 = parent.Structures.First().equivalentP;
-                    double velocity = parent.Structures.First().flowP;
+                    double drainageEquivalent = parent.Structures.First().equivalentP;
+                    double drainageFlow = parent.Structures.First().flowP;
                     if (parentPipe.SubParentPipes != null)
                     {
                         if (parentPipe.SubParentPipes.Count > 0)
@@ -480,8 +480,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                             pressure = 0;
                             equivalent = 0;
                             flow = 0;
-                            eqivalent1 = 0;
-                            velocity = 0;
+                            drainageEquivalent = 0;
+                            drainageFlow = 0;
                             // Each child is looked up by element id in parentPipes so its totals
                             // come from the list that was filled in DoWork. A child with no match
                             // adds nothing. For example, two children with equivalents 0.75 and
@@ -508,8 +508,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                                     pressure += pipe2.Structures.First().pressure;
                                     equivalent += pipe2.Structures.First().equivalentJ;
                                     flow += pipe2.Structures.First().flowJ;
-                                    velocity += pipe2.Structures.First().flowP;
-                                    eqivalent1 += pipe2.Structures.First().equivalentP;
+                                    drainageFlow += pipe2.Structures.First().flowP;
+                                    drainageEquivalent += pipe2.Structures.First().equivalentP;
                                 }
                                
                             }
@@ -520,7 +520,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                     // another leaf through the same pipe therefore recomputes its sum from all of
                     // its children at that time.
                     parentPipe.Structures = new List<Structure>();
-                    parentPipe.Structures.Add(new Structure(true, pressure, equivalent, flow, eqivalent1, velocity, 1, 0));
+                    parentPipe.Structures.Add(new Structure(true, pressure, equivalent, flow, drainageEquivalent, drainageFlow, 1, 0));
                     // Each step writes its parameters in its own transaction. These transactions
                     // fold into the group that DoWork starts. Parameters that are absent on the
                     // element are skipped.
