@@ -44,17 +44,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.cmd
             fec = new FilteredElementCollector(Doc);
             // Only the first door found is inspected. If the model has no doors, all three door
             // checks are skipped, and the success text still claims the door parameter exists.
-            FamilyInstance gds = fec.OfCategory(BuiltInCategory.OST_Doors).OfClass(typeof(FamilyInstance)).FirstOrDefault() as FamilyInstance;
-            if (gds != null)
+            FamilyInstance door = fec.OfCategory(BuiltInCategory.OST_Doors).OfClass(typeof(FamilyInstance)).FirstOrDefault() as FamilyInstance;
+            if (door != null)
             {
-                Parameter hxm = gds.LookupParameter("户型门");
-                if (hxm == null)
+                Parameter apartmentDoorParam = door.LookupParameter("户型门");
+                if (apartmentDoorParam == null)
                     sb.AppendLine((++num).ToString() + "、请在户型的门上设置\"户型门\"项目参数并打钩!");
-                Parameter hx = gds.LookupParameter("所属户型");
-                if (hx == null)
+                Parameter apartmentTypeParam = door.LookupParameter("所属户型");
+                if (apartmentTypeParam == null)
                     sb.AppendLine((++num).ToString() + "、请在户型的门上设置\"所属户型\"项目参数!");
-                Parameter hxid = gds.LookupParameter("所属户型ID");
-                if (hxid == null)
+                Parameter apartmentTypeIdParam = door.LookupParameter("所属户型ID");
+                if (apartmentTypeIdParam == null)
                     sb.AppendLine((++num).ToString() + "、请在户型的门上设置\"所属户型ID\"项目参数!");
             }
             List<Level> levels = new FilteredElementCollector(Doc).OfClass(typeof(Level)).OfCategory(BuiltInCategory.OST_Levels).Cast<Level>().Where(x => x.Name.Contains("屋顶")
