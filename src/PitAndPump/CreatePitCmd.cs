@@ -118,18 +118,18 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                         // non-numeric entry.
                         var room1 = Doc.GetElement(new ElementId(int.Parse(pitRelated.roomId))) as Room;
 
-                        var thisviw = ObnoRex.RevitCommon.ExpansionModule.JtElement.GetViewPlan(room1, Doc, null, "给排水建模", null);
-                        var d1 = ObnoRex.RevitCommon.ExpansionModule.JtWall.GetCurvesAndOutWallId(Doc, thisviw);
+                        var viewPlan = ObnoRex.RevitCommon.ExpansionModule.JtElement.GetViewPlan(room1, Doc, null, "给排水建模", null);
+                        var d1 = ObnoRex.RevitCommon.ExpansionModule.JtWall.GetCurvesAndOutWallId(Doc, viewPlan);
 
-                        var fujiancurvetest = new List<Curve>();
+                        var outerWallCurves = new List<Curve>();
                         foreach (var item in d1)
                         {
-                            fujiancurvetest.Add(item.Key);
+                            outerWallCurves.Add(item.Key);
                         }
-                        var roomfujian = WaterGetRoomCurves.ClosedArea(fujiancurvetest);
-                        JtCurve.LineGroupSorting<Curve>(roomfujian);
+                        var outerWallLoop = WaterGetRoomCurves.ClosedArea(outerWallCurves);
+                        JtCurve.LineGroupSorting<Curve>(outerWallLoop);
 
-                        SplitRectangle.HandleCurves(roomfujian);
+                        SplitRectangle.HandleCurves(outerWallLoop);
 
 
                         MapDataInfo mapDataInfo = null;
@@ -149,10 +149,10 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                             foreach (var item in pitRelatedDatas)
                             {
                                 var room = Doc.GetElement(new ElementId(int.Parse(item.roomId)));
-                                var room1111 = room as Room;
-                                if (ObnoRex.RevitCommon.ExpansionModule.JtRoom.IsStaircase(room1111))
+                                var pitRoom = room as Room;
+                                if (ObnoRex.RevitCommon.ExpansionModule.JtRoom.IsStaircase(pitRoom))
                                 {
-                                    stair.Add(room1111);
+                                    stair.Add(pitRoom);
                                 }
 
                             }
@@ -301,7 +301,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
 
                                         // The outline is flattened to the corner's height because
                                         // IsInPolygon compares points and curves in one plane.
-                                        ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.SetCurvesZ(roomfujian, newpoint.Z);
+                                        ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.SetCurvesZ(outerWallLoop, newpoint.Z);
                                         // The loop runs at most twice. The Y-axis corner is kept
                                         // when it lies inside the outer wall loop and the two legs
                                         // cross that loop. Otherwise the X-axis corner is tried
@@ -309,7 +309,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                         // after that try.
                                         while (true)
                                         {
-                                            if (newpoint == null || !JtXYZ.IsInPolygon(newpoint, roomfujian))
+                                            if (newpoint == null || !JtXYZ.IsInPolygon(newpoint, outerWallLoop))
                                             {
                                                 newpoint = null;
 
@@ -323,7 +323,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                                 newpoint = ObnoRex.RevitCommon.ExpansionModule.JtXYZ.GetProject(endpoint, nearline1);
 
 
-                                                if (!ObnoRex.RevitCommon.ExpansionModule.JtXYZ.IsInPolygon(newpoint, roomfujian))
+                                                if (!ObnoRex.RevitCommon.ExpansionModule.JtXYZ.IsInPolygon(newpoint, outerWallLoop))
                                                 {
                                                     newpoint = null;
                                                 }
@@ -332,7 +332,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                                     List<Line> lin1s = new List<Line>();
                                                     lin1s.Add(Line.CreateBound(point, newpoint));
                                                     lin1s.Add(Line.CreateBound(newpoint, endpoint));
-                                                    var findPoint3 = ObnoRex.RevitCommon.ExpansionModule.JtLine.GetIntersection(lin1s, ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetLinesByCurves(roomfujian));
+                                                    var findPoint3 = ObnoRex.RevitCommon.ExpansionModule.JtLine.GetIntersection(lin1s, ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetLinesByCurves(outerWallLoop));
                                                     
                                                     if (findPoint3 == null || findPoint3.Count == 0)
                                                     {
@@ -346,7 +346,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                                 List<Line> lin1s = new List<Line>();
                                                 lin1s.Add(Line.CreateBound(point, newpoint));
                                                 lin1s.Add(Line.CreateBound(newpoint, endpoint));
-                                                var findPoint3 = ObnoRex.RevitCommon.ExpansionModule.JtLine.GetIntersection(lin1s, ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetLinesByCurves(roomfujian));
+                                                var findPoint3 = ObnoRex.RevitCommon.ExpansionModule.JtLine.GetIntersection(lin1s, ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.GetLinesByCurves(outerWallLoop));
                                                 if (findPoint3 == null || findPoint3.Count == 0)
                                                 {
                                                     newpoint = null;
@@ -414,7 +414,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                         {
 
                                             CurveLoop cl = new CurveLoop();
-                                            roomfujian.ForEach(x => cl.Append(x));
+                                            outerWallLoop.ForEach(x => cl.Append(x));
                                             // The path-search area is the outer wall loop offset
                                             // by 180 mm along +Z, using
                                             // CurveLoop.CreateViaOffset's side convention.
@@ -661,7 +661,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                     Doc.Regenerate();
 
 
-                                    var uftType = WaterPipe.GetMEPCurveTypeByName(Doc, "软管");
+                                    var hoseType = WaterPipe.GetMEPCurveTypeByName(Doc, "软管");
 
                                     var listPoint = new List<XYZ>();
                                     Connector nearconnect = null;
@@ -677,7 +677,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                     // pit's location point.
                                     listPoint.Add(new XYZ(curvePoint.X, curvePoint.Y, curvePoint.Z - JtUnitConversion.MmToFoot(500)));
 
-                                    var pipe = Doc.Create.NewFlexPipe(listPoint, uftType as FlexPipeType);
+                                    var pipe = Doc.Create.NewFlexPipe(listPoint, hoseType as FlexPipeType);
                                     Connector nearconnect1 = null;
                                     foreach (Connector item1 in pipe.ConnectorManager.Connectors)
                                     {
@@ -720,9 +720,9 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                     foreach (var item in allPitRelatedDatas)
                     {
                         var ee = Doc.GetElement(new ElementId(int.Parse(item.familyInstance)));
-                        var eeww = ee as FamilyInstance;
+                        var pitInstance = ee as FamilyInstance;
                         StringBuilder catchMessage12, userMessage12;
-                        PlaceTheReservedHole(eeww, reservedHoleSymbol, out catchMessage12, out userMessage12);
+                        PlaceTheReservedHole(pitInstance, reservedHoleSymbol, out catchMessage12, out userMessage12);
                     }
 
                      var waterPumpDate = new List<PipelineData>();
@@ -1022,7 +1022,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
 
             foreach (var item in relatedEntityClasses)
             {
-                List<Room> curositiesRooms = new List<Room>();
+                List<Room> matchingRooms = new List<Room>();
                 foreach (var item1 in rooms)
                 {
                     string name = item1.Name;
@@ -1030,14 +1030,14 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                     // and be handled once for each match.
                     if (name.Contains(item.roomName))
                     {
-                        curositiesRooms.Add(item1);
+                        matchingRooms.Add(item1);
                     }
                     else
                     {
                         continue;
                     }
                 }
-                if (curositiesRooms == null || curositiesRooms.Count == 0)
+                if (matchingRooms == null || matchingRooms.Count == 0)
                 {
                     continue;
                 }
@@ -1046,11 +1046,11 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                 // their drains.
                 if (item.roomName.Contains("消防"))
                 {
-                    pubLicFireRooms.AddRange(curositiesRooms);
+                    pubLicFireRooms.AddRange(matchingRooms);
                 }
                 else
                 {
-                    foreach (var room in curositiesRooms)
+                    foreach (var room in matchingRooms)
                     {
                         List<FamilyInstance> doors = ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetDoors(room, Doc);
                         List<Curve> curves = ObnoRex.RevitCommon.ExpansionModule.JtElementId.MergeCollection(ObnoRex.RevitCommon.ExpansionModule.JtRoom.GetCurve(room));
@@ -1084,8 +1084,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
 
                         if (JtRoom.IsStaircase(room))
                         {
-                            var thisviw = ObnoRex.RevitCommon.ExpansionModule.JtElement.GetViewPlan(room, Doc, null, "给排水建模", null);
-                            var d1 = ObnoRex.RevitCommon.ExpansionModule.JtWall.GetOutWallIdAndCurves(Doc, thisviw);
+                            var viewPlan = ObnoRex.RevitCommon.ExpansionModule.JtElement.GetViewPlan(room, Doc, null, "给排水建模", null);
+                            var d1 = ObnoRex.RevitCommon.ExpansionModule.JtWall.GetOutWallIdAndCurves(Doc, viewPlan);
                             var walll = new List<Wall>();
                             foreach (var item1 in d1)
                             {
@@ -1298,16 +1298,16 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
 
 
 
-                                        var solate = JtLine.UniteInsterLine(ref line3, ref line4);
+                                        var corner = JtLine.UniteInsterLine(ref line3, ref line4);
 
                                         var normao = JtXYZ.GetNormal(ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterXyz.GetVectorByLines(line3, line4));
                                         // A point 700 mm from the corner, along the normalised
                                         // vector that GetVectorByLines returns for the two lines,
                                         // must lie inside the room. Otherwise the pit stays where
                                         // it was and is not recorded.
-                                        var pointsolate = solate + normao * JtUnitConversion.MmToFoot(700);
-                                        ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.SetCurvesZ(curves, solate.Z);
-                                        if (!JtXYZ.IsInPolygon(pointsolate, curves))
+                                        var insidePoint = corner + normao * JtUnitConversion.MmToFoot(700);
+                                        ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water.WaterLine.SetCurvesZ(curves, corner.Z);
+                                        if (!JtXYZ.IsInPolygon(insidePoint, curves))
                                         {
                                             distance3 = 0;
                                             distance4 = 0;
@@ -1334,7 +1334,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                             }
 
 
-                                            var resultPoint = pointsolate;
+                                            var resultPoint = insidePoint;
                                             PitRelatedData pitRelatedData = new PitRelatedData();
                                             pitRelatedData.roomId = room.Id.ToString();
                                             pitRelatedData.familyInstance = instance.Id.ToString();
@@ -1414,16 +1414,16 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
 
                                 foreach (var item1 in roomandcurves)
                                 {
-                                    var curves111 = item1.Value;
-                                    WaterLine.SetCurvesZ(curves111, pointz);
+                                    var lowerRoomCurves = item1.Value;
+                                    WaterLine.SetCurvesZ(lowerRoomCurves, pointz);
 
-                                    if (JtCurve.IsCrocess(curves111, curves))
+                                    if (JtCurve.IsCrocess(lowerRoomCurves, curves))
                                     {
-                                        if (JtCurve.IsCrocess(cc, curves111))
+                                        if (JtCurve.IsCrocess(cc, lowerRoomCurves))
                                         {
                                             //下层房间的夹角点与本房间夹角点重合时为转换点
                                             CurveLoop lowerLoop = new CurveLoop();
-                                            curves111.ForEach(x => lowerLoop.Append(x));
+                                            lowerRoomCurves.ForEach(x => lowerLoop.Append(x));
                                             var lowerCurves = CurveLoop.CreateViaOffset(lowerLoop, JtUnitConversion.MmToFoot(300), XYZ.BasisZ.Negate()).ToList();
                                             var lowerDegree = GetDegreeLines(lowerCurves);
                                             XYZ transferPoint = null;
@@ -1559,7 +1559,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                         else
                                         {
                                             CurveLoop negativeLoop = new CurveLoop();
-                                            curves111.ForEach(x => negativeLoop.Append(x));
+                                            lowerRoomCurves.ForEach(x => negativeLoop.Append(x));
                                             // A room that does not overlap the offset outline gets
                                             // its corners from an offset along −Z.
                                             var negativeCurves = CurveLoop.CreateViaOffset(negativeLoop, JtUnitConversion.MmToFoot(300), XYZ.BasisZ.Negate()).ToList();
@@ -1715,9 +1715,9 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
             {
                 /* 获取楼梯梯段的曲线, 并复制每个楼梯梯段的曲线Profile */
                 var enlist = stair1.GetStairsRuns().ToList();
-                foreach (var stid in enlist)
+                foreach (var runId in enlist)
                 {
-                    Autodesk.Revit.DB.Architecture.StairsRun stairsRun = Doc.GetElement(stid) as Autodesk.Revit.DB.Architecture.StairsRun;
+                    Autodesk.Revit.DB.Architecture.StairsRun stairsRun = Doc.GetElement(runId) as Autodesk.Revit.DB.Architecture.StairsRun;
                     Autodesk.Revit.DB.CurveLoop stairPath = stairsRun.GetStairsPath();
                     List<Autodesk.Revit.DB.Curve> cllist = new List<Autodesk.Revit.DB.Curve>();
                     foreach (var cl in stairPath)
