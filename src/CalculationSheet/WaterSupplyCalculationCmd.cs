@@ -98,11 +98,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                     name = pc.AsString();
                 }
 
-                List<DFWaterRoomPartitionInfo> rpgs = new List<DFWaterRoomPartitionInfo>();
+                List<DFWaterRoomPartitionInfo> partitionInfos = new List<DFWaterRoomPartitionInfo>();
 
-                StoreDateInfoRepair.RevitDateGet(Doc, rpgs);
+                StoreDateInfoRepair.RevitDateGet(Doc, partitionInfos);
                 // With no partition data, both messages are set and no report is produced.
-                if (rpgs == null || rpgs.Count == 0)
+                if (partitionInfos == null || partitionInfos.Count == 0)
                 {
                     catchMessage.AddLine( "没有设置分区信息，请检查");
                     userMessage.AddLine( "没有设置分区信息，请检查");
@@ -220,9 +220,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                     int StartIndex = 0;
                     // StartIndex counts every level at or below the current one, including the
                     // current one and any below zero. The third level from the bottom gives 3.
-                    foreach (var uul in levels)
+                    foreach (var otherLevel in levels)
                     {
-                        if (uul.Elevation <= ucurrent.Elevation)
+                        if (otherLevel.Elevation <= ucurrent.Elevation)
                             StartIndex++;
                     }
                     // Cumulative equivalent is this floor's equivalent times the floor count, for
