@@ -83,12 +83,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                         // lowest one is taken. Nothing is taken if no vertical pipe was found on
                         // this connector, which can happen even when allparent is not empty.
                         par = par.OrderBy(x => x.GetCurve().GetEvaluate().Z).ToList();
-                        var parrr = par.FirstOrDefault();
+                        var lowestPipe = par.FirstOrDefault();
                         // One pipe is added per connector with a vertical run, so a cap with
                         // several connected connectors can add more than one row.
-                        if (parrr != null)
+                        if (lowestPipe != null)
                         {
-                            pipelist.Add(parrr);
+                            pipelist.Add(lowestPipe);
                         }
                     }
 
