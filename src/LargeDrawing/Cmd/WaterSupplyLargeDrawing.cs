@@ -678,17 +678,17 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
             // keyed by the direction of the first edge of each pair.
             keyValuePairs.Add(curves[0].GetLine().Direction.GetNormal(), new List<Curve>() { curves[0], curves[2] });
             keyValuePairs.Add(curves[1].GetLine().Direction.GetNormal(), new List<Curve>() { curves[1], curves[3] });
-            foreach (var ellis in grids)
+            foreach (var parallelGrids in grids)
             {
                 Line lX = null;
                 Line lY = null;
-                if (keyValuePairs.FirstOrDefault().Key.IsVectorsEqual(ellis
+                if (keyValuePairs.FirstOrDefault().Key.IsVectorsEqual(parallelGrids
                         .FirstOrDefault().Curve.GetLine().Direction.GetNormal(), false, 0.01))
                 {
                     lX = keyValuePairs.Last().Value.FirstOrDefault().GetLine();
                     lY = keyValuePairs.Last().Value.Last().GetLine();
                 }
-                if (keyValuePairs.Last().Key.IsVectorsEqual(ellis
+                if (keyValuePairs.Last().Key.IsVectorsEqual(parallelGrids
                        .FirstOrDefault().Curve.GetLine().Direction.GetNormal(), false, 0.01))
                 {
                     lX = keyValuePairs.FirstOrDefault().Value.FirstOrDefault().GetLine();
@@ -696,7 +696,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                 }
                 Dictionary<XYZ, Grid> keyValues = new Dictionary<XYZ, Grid>();
                 Dictionary<XYZ, Grid> keyValues1 = new Dictionary<XYZ, Grid>();
-                foreach (var el in ellis)
+                foreach (var el in parallelGrids)
                 {
                     XYZ xyzX = el.Curve.GetLine().GetIntersectionPoint(lX);
                     if (xyzX != null)
@@ -769,7 +769,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
             for (int i = 0; i < allGrids.Count; i++)
             {
                 Grid grid = allGrids[i];
-                List<Grid> ellisList = new List<Grid>()
+                List<Grid> parallelGrids = new List<Grid>()
                     {
                         grid
                     };
@@ -779,11 +779,11 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     Grid grid1 = allGrids[v];
                     if (grid.Curve.GetLine().IsParallel(grid1.Curve.GetLine()))
                     {
-                        ellisList.Add(grid1);
+                        parallelGrids.Add(grid1);
                     }
                 }
-                lists.Add(ellisList);
-                foreach (var i1 in ellisList)
+                lists.Add(parallelGrids);
+                foreach (var i1 in parallelGrids)
                 {
                     allGrids.Remove(i1);
                 }
@@ -1091,7 +1091,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                         // The nearest crossed wall is used. If no wall crosses the probe, wall1 is
                         // null and the room's dimensions stop through the catch.
                         Wall wall1 = keyValues1.ToDictionary(x => x.Key, v => v.Value).OrderBy(x => x.Key.DistanceTo(xYZ)).ToDictionary(x => x.Key, v => v.Value).FirstOrDefault().Value;
-                        XYZ yx = xYZ.UniteZ(0).GetVector(xYZ.UniteZ(0).GetProject(wall1.GetCurve().GetLine())
+                        XYZ wallDirection = xYZ.UniteZ(0).GetVector(xYZ.UniteZ(0).GetProject(wall1.GetCurve().GetLine())
                             .UniteZ(0))
                             .GetNormal();
                         bool isHas = true;
@@ -1099,7 +1099,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                         {
                             // Fixtures whose direction to their wall matches within 0.001 share
                             // one group and one dimension line.
-                            if (i2.Key.IsEqual(yx, 0.001))
+                            if (i2.Key.IsEqual(wallDirection, 0.001))
                             {
                                 i2.Value.Add(i);
                                 isHas = false;
@@ -1107,7 +1107,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                         }
                         if (isHas)
                         {
-                            keyValues.Add(yx, new List<FamilyInstance> { i });
+                            keyValues.Add(wallDirection, new List<FamilyInstance> { i });
                         }
                     }
                     foreach (var i3 in keyValues)
