@@ -1522,14 +1522,14 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                         lineTwo1 = Line.CreateBound(lineTwo.GetEndPoint(1), lineTwo.GetEndPoint(1).GetExtendPoint(lineTwo1.Direction.Negate(), 1.5));
                     }
                 }
-                XYZ texType = null;
+                XYZ textPoint = null;
                 if (JtXYZ.IsEqual(lineTwo1.Direction.GetNormal(), new XYZ(1, 0, 0), 0.001))
                 {
-                    texType = lineTwo1.GetEndPoint(0).GetExtendPoint(new XYZ(0, 1, 0), 0.6);
+                    textPoint = lineTwo1.GetEndPoint(0).GetExtendPoint(new XYZ(0, 1, 0), 0.6);
                 }
                 else
                 {
-                    texType = lineTwo1.GetEndPoint(1).GetExtendPoint(new XYZ(0, 1, 0), 0.6);
+                    textPoint = lineTwo1.GetEndPoint(1).GetExtendPoint(new XYZ(0, 1, 0), 0.6);
                 }
                 Autodesk.Revit.DB.TextNoteType textNodeType = YjBaseCommand.Doc.DFTextNode(out StringBuilder str, 2, FontType.Chinese);
                 using (TransactionGroup transGroup = new TransactionGroup(YjBaseCommand.Doc, "引线标注"))
@@ -1547,7 +1547,7 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     using (Transaction transaction = new Transaction(YjBaseCommand.Doc, "创建文字"))
                     {
                         transaction.Start();
-                        TextNote textNote = TextNote.Create(YjBaseCommand.Doc, YjBaseCommand.Doc.ActiveView.Id, texType, pName, textNodeType.Id);
+                        TextNote textNote = TextNote.Create(YjBaseCommand.Doc, YjBaseCommand.Doc.ActiveView.Id, textPoint, pName, textNodeType.Id);
                         // The parameters are set on the shared text type, so every note of that
                         // type changes.
                         textNote.Symbol.GetParameter("显示边框").Set(0);
