@@ -85,17 +85,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
                 // checking the root checks every floor.
                 if (levelname == "全楼")
                 {
-                    foreach (LevelPropertyNodeItem sun in LevelPropertyNodeItemForm.First().Children)
+                    foreach (LevelPropertyNodeItem floorItem in LevelPropertyNodeItemForm.First().Children)
                     {
-                        sun.IsChecked = true;
+                        floorItem.IsChecked = true;
                     }
                 }
                 else
                 {
                     int count = 0;
-                    foreach (LevelPropertyNodeItem sun in LevelPropertyNodeItemForm.First().Children)
+                    foreach (LevelPropertyNodeItem floorItem in LevelPropertyNodeItemForm.First().Children)
                     {
-                        if (sun.IsChecked == true)
+                        if (floorItem.IsChecked == true)
                         {
                             count++;
                         }
@@ -126,22 +126,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Pretreat.form
                 if (levelname == "全楼")
                 {
                     // Unchecking the root clears every floor.
-                    foreach (LevelPropertyNodeItem sun in LevelPropertyNodeItemForm.First().Children)
+                    foreach (LevelPropertyNodeItem floorItem in LevelPropertyNodeItemForm.First().Children)
                     {
-                        sun.IsChecked = false;
+                        floorItem.IsChecked = false;
                     }
                 }
                 else
                 {
                     int noSeleceCount = 0;
                     int count = 0;
-                    foreach (LevelPropertyNodeItem sun in LevelPropertyNodeItemForm.First().Children)
+                    foreach (LevelPropertyNodeItem floorItem in LevelPropertyNodeItemForm.First().Children)
                     {
-                        if (sun.IsChecked == false)
+                        if (floorItem.IsChecked == false)
                         {
                             noSeleceCount++;
                         }
-                        if (sun.IsChecked == true)
+                        if (floorItem.IsChecked == true)
                         {
                             count++;
                         }
