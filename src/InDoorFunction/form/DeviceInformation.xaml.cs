@@ -83,12 +83,12 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
                 // defaults.
                 if (preiInfoListsHelps.LevelHelps.Count > 0)
                 {
-                    string xmName = this.doc.ActiveView.Document.PathName;
+                    string projectPath = this.doc.ActiveView.Document.PathName;
                     // Only entries whose ProName equals this document's path are shown, so values
                     // saved for other projects are kept in the store but hidden here.
                     foreach (var item in preiInfoListsHelps.LevelHelps)
                     {
-                        if (item.ProName != null && item.ProName != "" && item.ProName.Equals(xmName))
+                        if (item.ProName != null && item.ProName != "" && item.ProName.Equals(projectPath))
                         {
                             this.preInfoEntities.Add(item);
                         }
@@ -101,7 +101,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
                         if (isTrue == null)
                         {
                             var preInfoEntity = new PreInfoEntity();
-                            preInfoEntity.ProName = xmName;
+                            preInfoEntity.ProName = projectPath;
                             preInfoEntity.EquipmentName = item.Key;
                             fuzhi(item.Key.ToString(), preInfoEntity);
                             this.preInfoEntities.Add(preInfoEntity);
@@ -229,7 +229,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
                     var preiInfoLists = new PreInfoEntityLists().Load<PreInfoEntityLists>(null);
                     if (this.preInfoEntities.Count > 0)
                     {
-                        string xmName = this.doc.ActiveView.Document.PathName;
+                        string projectPath = this.doc.ActiveView.Document.PathName;
                         // Same blank-ProName pruning as on load; the c-- keeps the index on the
                         // shifted element.
                         for (int c = 0; c < preiInfoLists.LevelHelps.Count; c++)
@@ -244,12 +244,12 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
                         var preInfoEntitiesHelps = new List<PreInfoEntity>();
                         foreach (var item in this.preInfoEntities)
                         {
-                            if (item.ProName != null && item.ProName != "" && item.ProName.Equals(xmName))
+                            if (item.ProName != null && item.ProName != "" && item.ProName.Equals(projectPath))
                             {
                                 preInfoEntitiesHelps.Add(item);
                             }
                         }
-                        var preiInfoListsHelps = preiInfoLists.LevelHelps.Where(x => x.ProName != "" && x.ProName != null && x.ProName.Equals(xmName)).ToList();
+                        var preiInfoListsHelps = preiInfoLists.LevelHelps.Where(x => x.ProName != "" && x.ProName != null && x.ProName.Equals(projectPath)).ToList();
                         // Saved rows are updated in place by equipment name. Unmatched rows are
                         // added as copies, so the stored list does not share objects with the
                         // grid.
@@ -294,10 +294,10 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
                     }
                     else if (this.preInfoEntities.Count == 0)
                     {
-                        string xmName = this.doc.ActiveView.Document.PathName;
+                        string projectPath = this.doc.ActiveView.Document.PathName;
                         for (int c = 0; c < preiInfoLists.LevelHelps.Count; c++)
                         {
-                            if (preiInfoLists.LevelHelps[c].ProName == xmName)
+                            if (preiInfoLists.LevelHelps[c].ProName == projectPath)
                             {
                                 preiInfoLists.LevelHelps.Remove(preiInfoLists.LevelHelps[c]);
                                 c--;
@@ -357,7 +357,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
             var preiInfoLists = new PreInfoEntityLists().Load<PreInfoEntityLists>(null);
             if (this.preInfoEntities.Count > 0)
             {
-                string xmName = this.doc.ActiveView.Document.PathName;
+                string projectPath = this.doc.ActiveView.Document.PathName;
                 for (int c = 0; c < preiInfoLists.LevelHelps.Count; c++)
                 {
                     if (preiInfoLists.LevelHelps[c].ProName == "" || preiInfoLists.LevelHelps[c].ProName == null)
@@ -369,12 +369,12 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
                 var preInfoEntitiesHelps = new List<PreInfoEntity>();
                 foreach (var item in this.preInfoEntities)
                 {
-                    if (item.ProName != null && item.ProName != "" && item.ProName.Equals(xmName))
+                    if (item.ProName != null && item.ProName != "" && item.ProName.Equals(projectPath))
                     {
                         preInfoEntitiesHelps.Add(item);
                     }
                 }
-                var preiInfoListsHelps = preiInfoLists.LevelHelps.Where(x => x.ProName != "" && x.ProName != null && x.ProName.Equals(xmName)).ToList();
+                var preiInfoListsHelps = preiInfoLists.LevelHelps.Where(x => x.ProName != "" && x.ProName != null && x.ProName.Equals(projectPath)).ToList();
                 foreach (var item in preInfoEntitiesHelps)
                 {
                     var isTrues = preiInfoListsHelps.Where(x => x.EquipmentName != null && x.EquipmentName.Equals(item.EquipmentName)).FirstOrDefault();
@@ -415,10 +415,10 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.form
             }
             else if (this.preInfoEntities.Count == 0)
             {
-                string xmName = this.doc.ActiveView.Document.PathName;
+                string projectPath = this.doc.ActiveView.Document.PathName;
                 for (int c = 0; c < preiInfoLists.LevelHelps.Count; c++)
                 {
-                    if (preiInfoLists.LevelHelps[c].ProName == xmName)
+                    if (preiInfoLists.LevelHelps[c].ProName == projectPath)
                     {
                         preiInfoLists.LevelHelps.Remove(preiInfoLists.LevelHelps[c]);
                         c--;
