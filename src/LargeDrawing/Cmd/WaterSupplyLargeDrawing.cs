@@ -67,19 +67,19 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
             //标注样式
             DimensionType dimensionType = Doc.DFDimensionType(out StringBuilder caht);
             //获取所有标准层平面视图
-            List<ViewPlan> xxx = Doc.GetElementsByClassAndCategory<ViewPlan>(BuiltInCategory.OST_Views)
+            List<ViewPlan> detailViews = Doc.GetElementsByClassAndCategory<ViewPlan>(BuiltInCategory.OST_Views)
                 .Cast<ViewPlan>()
                 .Where(x => x.Name.Contains("给水大样图"))
                 .ToList();
             // Answering No ends the whole command before any view is made. The else belongs to the
             // message-box test, not to the count test.
-            if (xxx.Count > 0)
+            if (detailViews.Count > 0)
                 if (MessageBox.Show("云帆提示项目中存在给水大样图是否删除", "云帆提示", MessageBoxButton.YesNo,
                         MessageBoxImage.Error) == MessageBoxResult.Yes)
                     using (Transaction transaction = new Transaction(Doc, "删除"))
                     {
                         transaction.Start();
-                        foreach (var i in xxx) Doc.Delete(i.Id);
+                        foreach (var i in detailViews) Doc.Delete(i.Id);
                         transaction.Commit();
                     }
                 else
