@@ -111,13 +111,10 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                 {
                     // The stored ids are parsed with Int32.Parse, so a non-numeric or empty string
                     // throws. That exception is caught by DoWork.
-                    Element ch = Doc.GetElement(new ElementId(Int32.Parse(item.roomId)));
-                    Room roomDrain = ch as Room;
-                    Element che = Doc.GetElement(new ElementId(Int32.Parse(item.familyInstance)));
-                    FamilyInstance sumpInstance = che as FamilyInstance;
+                    Room roomDrain = Doc.GetElement(new ElementId(Int32.Parse(item.roomId))) as Room;
+                    FamilyInstance sumpInstance = Doc.GetElement(new ElementId(Int32.Parse(item.familyInstance))) as FamilyInstance;
                     XYZ xYZ1 = JtXYZ.CovertXYZ(item.connPoint);          
-                    Element c = Doc.GetElement(new ElementId(Int32.Parse(item.familyInstance)));
-                    FamilyInstance sump = c as FamilyInstance;
+                    FamilyInstance sump = Doc.GetElement(new ElementId(Int32.Parse(item.familyInstance))) as FamilyInstance;
                     double minLength = JtUnitConversion.MmToFoot(1000);
                     double minDepth = JtUnitConversion.MmToFoot(1000);
                     double minWidth = JtUnitConversion.MmToFoot(100);
