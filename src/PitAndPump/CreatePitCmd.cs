@@ -719,8 +719,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                     CreatePumpCmd.RevitDateGet(Doc, allPitRelatedDatas);
                     foreach (var item in allPitRelatedDatas)
                     {
-                        var ee = Doc.GetElement(new ElementId(int.Parse(item.familyInstance)));
-                        var pitInstance = ee as FamilyInstance;
+                        var pitInstance = Doc.GetElement(new ElementId(int.Parse(item.familyInstance))) as FamilyInstance;
                         StringBuilder catchMessage12, userMessage12;
                         PlaceTheReservedHole(pitInstance, reservedHoleSymbol, out catchMessage12, out userMessage12);
                     }
@@ -1334,11 +1333,10 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                             }
 
 
-                                            var resultPoint = insidePoint;
                                             PitRelatedData pitRelatedData = new PitRelatedData();
                                             pitRelatedData.roomId = room.Id.ToString();
                                             pitRelatedData.familyInstance = instance.Id.ToString();
-                                            pitRelatedData.connPoint = resultPoint.ToString();
+                                            pitRelatedData.connPoint = insidePoint.ToString();
                                             // A stairwell pit always counts as not on a transfer
                                             // layer.
                                             pitRelatedData.transferLayer = false + "";
