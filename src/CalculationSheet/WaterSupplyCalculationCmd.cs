@@ -202,7 +202,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                         // each room contributes exactly one pipe's value.
                         pipeList = pipeList.OrderBy(x => JtCurve.GetEvaluate(JtElement.GetCurve(x)).Z).ToList();
                         // 取最低的那个
-                        Plumbing.Pipe pipe = (Plumbing.Pipe)pipeList.First();
+                        Plumbing.Pipe pipe = pipeList.First();
 
 
                         // This throws if the pipe lacks the 给水当量 parameter; the whole sheet then
@@ -216,13 +216,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                     double StartEquivalent = 0;
                     double StartEquivalentAnd = 10;
                     unit.Equivalent = Equivalent;
-                    var ucurrent = level;
                     int StartIndex = 0;
                     // StartIndex counts every level at or below the current one, including the
                     // current one and any below zero. The third level from the bottom gives 3.
                     foreach (var otherLevel in levels)
                     {
-                        if (otherLevel.Elevation <= ucurrent.Elevation)
+                        if (otherLevel.Elevation <= level.Elevation)
                             StartIndex++;
                     }
                     // Cumulative equivalent is this floor's equivalent times the floor count, for
