@@ -427,9 +427,9 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     transaction.Start();
                     // First() throws if these browser-organisation parameters are not defined in
                     // the project, and the failure is caught as a copy failure.
-                    Parameter v1 = ((Element)ViewPlan).GetParameters("视图-父").First();
-                    Parameter v2 = ((Element)ViewPlan).GetParameters("视图-子").First();
-                    Parameter v3 = ((Element)ViewPlan).GetParameters("子节点").First();
+                    Parameter v1 = ViewPlan.GetParameters("视图-父").First();
+                    Parameter v2 = ViewPlan.GetParameters("视图-子").First();
+                    Parameter v3 = ViewPlan.GetParameters("子节点").First();
                     v1.Set("03给排水设计");
                     v2.Set("02出图");
                     v3.Set("03给排水专业");
