@@ -1539,9 +1539,9 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     {
                         transaction.Start();
                         DetailCurve detailCurve = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, lineTwo);
-                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "引线", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "引线", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         DetailCurve detailCurve1 = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, lineTwo1);
-                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "引线", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "引线", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         transaction.Commit();
                     }
                     using (Transaction transaction = new Transaction(YjBaseCommand.Doc, "创建文字"))
@@ -1706,9 +1706,9 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     {
                         transaction.Start();
                         DetailCurve detailCurve = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, l);
-                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "1", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "1", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         DetailCurve detailCurve1 = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, l1);
-                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "1", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "1", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         TextNote textNote = TextNote.Create(YjBaseCommand.Doc, YjBaseCommand.Doc.ActiveView.Id, p4, str, textNodeType.Id);
                         textNote.Symbol.GetParameter("显示边框").Set(0);
                         textNote.Symbol.GetParameter("背景").Set(1);
@@ -1792,9 +1792,9 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     {
                         transaction.Start();
                         DetailCurve detailCurve = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, l);
-                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "1", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "1", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         DetailCurve detailCurve1 = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, l1);
-                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "1", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "1", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         TextNote textNote = TextNote.Create(YjBaseCommand.Doc, YjBaseCommand.Doc.ActiveView.Id, p4, first, textNodeType.Id);
                         textNote.Symbol.GetParameter("显示边框").Set(0);
                         textNote.Symbol.GetParameter("背景").Set(1);
