@@ -87,12 +87,12 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                     // Water rooms are searched only on levels whose elevation parameter is below
                     // zero, which means below the project base.
                     List<Room> roomWater = Doc.GetRooms().Where(x => x.Level.GetParameter("立面").AsDouble() < 0).ToList();
-                    foreach (var walWater in roomWater)
+                    foreach (var waterRoom in roomWater)
                     {
-                        if (walWater.Name.Contains("水") || walWater.Name.Contains("S"))
+                        if (waterRoom.Name.Contains("水") || waterRoom.Name.Contains("S"))
                         {
                             Room outroom = null;
-                            XYZ xYZ = walWater.GetPoint();
+                            XYZ xYZ = waterRoom.GetPoint();
                             // For each water room, the room directly above it on level F1 is used
                             // to collect the pipes. If no room on F1 is found, outroom stays null.
                             List<Room> listRooms = Doc.GetVerticalRooms(xYZ);
