@@ -106,7 +106,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void EveryStoredPitGetsBothPumps()
         {
-            // pit-pump-v.json is pit-v.json after CreatePitCmd: the stair, heat-meter and 热力小室 pits stored.
+            // pit-pump-v.json is ../shared/repro/p11-pit-v.json after CreatePitCmd: the stair, heat-meter and 热力小室 pits stored.
             var model = AddIn.Model("pit-pump-v.json");
             var r = AddIn.Host.Run(model, "CreatePumpCmd");
 
