@@ -36,7 +36,7 @@ namespace ObnoRex.RevitCommon.ExpansionModule
 
                 var categorySet = new CategorySet();
                 foreach (var category in categories) categorySet.Insert(Category.GetCategory(document, category));
-                Binding binding = isInstance ? (Binding)new InstanceBinding(categorySet) : new TypeBinding(categorySet);
+                Binding binding = isInstance ? new InstanceBinding(categorySet) : new TypeBinding(categorySet);
 
                 if (document.IsModifiable) return document.ParameterBindings.Insert(definition, binding, parameterGroup);
                 using (var transaction = new Transaction(document, "创建共享参数"))
