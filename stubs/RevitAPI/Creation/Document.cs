@@ -183,7 +183,7 @@ namespace Autodesk.Revit.Creation
         /// <summary>Draws a model line or arc on the sketch plane (at the plane's height, on its level).</summary>
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
-            ModelCurve element = curve is Arc ? (ModelCurve)new ModelArc() : new ModelLine();
+            ModelCurve element = curve is Arc ? new ModelArc() : new ModelLine();
             var z = sketchPlane.GetPlane().Origin.Z;
             var onPlane = curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, z - curve.GetEndPoint(0).Z)));
             element.Location = new LocationCurve(element, onPlane);

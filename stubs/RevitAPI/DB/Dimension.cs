@@ -20,7 +20,7 @@ namespace Autodesk.Revit.DB
         public Curve Curve => ((LocationCurve)Location).Curve;
         public DimensionType DimensionType { get => Document.GetElement(TypeId) as DimensionType; set => ChangeTypeId(value.Id); }
         public int NumberOfSegments => values.Count > 1 ? values.Count : 0;
-        public double? Value => values.Count == 1 ? values[0] : (double?)null;
+        public double? Value => values.Count == 1 ? values[0] : null;
         public string ValueString => Value.HasValue ? Math.Round(Value.Value * 304.8).ToString() : null;
 
         public ReferenceArray References

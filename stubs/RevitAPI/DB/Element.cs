@@ -144,8 +144,8 @@ namespace Autodesk.Revit.DB
             {
                 var type = ModelJson.Enum(typed["storage"], StorageType.Double);
                 var raw = typed["value"];
-                object value = type == StorageType.ElementId ? ModelJson.Id(raw) : type == StorageType.Integer ? (object)(int)raw
-                    : type == StorageType.String ? (string)raw : (object)(double)raw;
+                object value = type == StorageType.ElementId ? ModelJson.Id(raw) : type == StorageType.Integer ? (int)raw
+                    : type == StorageType.String ? (string)raw : (double)raw;
                 return new Parameter(this, name, type, value) { IsLength = (bool?)typed["length"] ?? false };
             }
             switch (v.Type)
