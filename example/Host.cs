@@ -62,7 +62,7 @@ namespace Example
             {
                 if (p == "|") { uidoc.Selection.Picks.Enqueue(Autodesk.Revit.UI.Selection.Selection.EndOfPicks); continue; }
                 var parts = p.Split(',');
-                uidoc.Selection.Picks.Enqueue(parts.Length == 3 ? (object)new XYZ(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture), double.Parse(parts[2], CultureInfo.InvariantCulture)) : new ElementId(int.Parse(p)));
+                uidoc.Selection.Picks.Enqueue(parts.Length == 3 ? new XYZ(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture), double.Parse(parts[2], CultureInfo.InvariantCulture)) : new ElementId(int.Parse(p)));
             }
             TaskDialog.Answers.Clear();
             foreach (var a in answers ?? Enumerable.Empty<TaskDialogResult>()) TaskDialog.Answers.Enqueue(a);
