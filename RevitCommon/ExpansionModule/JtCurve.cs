@@ -170,8 +170,6 @@ namespace ObnoRex.RevitCommon.ExpansionModule
             groups = JtCurveBoolean.UnionGroups(groups);
         }
 
-        /// <summary>The lines as curves.</summary>
-
         /// <summary>
         /// Joins the straight curves of the list that lie on one line and touch or overlap into
         /// one line each, in place; the first curve's run comes first.
