@@ -404,7 +404,7 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.PathAlgorithm
             first = new XYZ(first.X, first.Y, start.Z);
             last = new XYZ(last.X, last.Y, start.Z);
             var tolerance = 1 / 304.8;
-            bool addStart = first.DistanceTo(new XYZ(start.X, start.Y, start.Z)) > tolerance, addEnd = last.DistanceTo(new XYZ(end.X, end.Y, start.Z)) > tolerance;
+            bool addStart = first.DistanceTo(start) > tolerance, addEnd = last.DistanceTo(new XYZ(end.X, end.Y, start.Z)) > tolerance;
             var type = addStart && addEnd ? PointGroupType.AddStartAndEndPoint : addStart ? PointGroupType.AddStart : addEnd ? PointGroupType.AddEnd : PointGroupType.NoAdd;
             result.Add(type, new List<PointGroupResultData> { new PointGroupResultData { AstirsLines = Route(mapData, cells, first, last) } });
             return result;
