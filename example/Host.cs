@@ -128,8 +128,7 @@ namespace Example
 
         private static string Describe(JObject e)
         {
-            var copy = (JObject)e.DeepClone();
-            return copy.ToString(Newtonsoft.Json.Formatting.None);
+            return e.ToString(Newtonsoft.Json.Formatting.None);
         }
     }
 }
