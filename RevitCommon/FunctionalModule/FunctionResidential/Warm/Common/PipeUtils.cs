@@ -29,9 +29,9 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common
             var far = pipe.ConnectorManager.Lookup(1);
             var outer = far.AllRefs.Cast<Connector>().ToList();
             foreach (var o in outer) far.DisconnectFrom(o);
-            var pipeType = (Autodesk.Revit.DB.Plumbing.Pipe)pipe;
+            var plumbingPipe = (Autodesk.Revit.DB.Plumbing.Pipe)pipe;
             var rest = Autodesk.Revit.DB.Plumbing.Pipe.Create(document, pipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId(),
-                pipeType.PipeType.Id, pipe.LevelId, ends[ends.Count - 1].Origin, b);
+                plumbingPipe.PipeType.Id, pipe.LevelId, ends[ends.Count - 1].Origin, b);
             rest.Diameter = pipe.Diameter;
             ((LocationCurve)pipe.Location).Curve = Line.CreateBound(a, ends[0].Origin);
             foreach (var o in outer) rest.ConnectorManager.Lookup(1).ConnectTo(o);
