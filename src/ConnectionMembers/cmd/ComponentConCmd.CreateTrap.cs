@@ -295,30 +295,30 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
 
             for (int i = 0; i < con1Dic.Count; i++)
             {
-                Connector ConDHW = null;
-                Connector ConDEC = null;
-                double doublDwhw = 0;
-                double douldec = 0;
+                Connector coldCon = null;
+                Connector hotCon = null;
+                double coldKey = 0;
+                double hotKey = 0;
                 foreach (KeyValuePair<double, Connector> connpair in con1Dic)
                 {
                     if (connpair.Value.PipeSystemType == PipeSystemType.DomesticColdWater)
                     {
-                        ConDHW = connpair.Value;
-                        doublDwhw = connpair.Key;
+                        coldCon = connpair.Value;
+                        coldKey = connpair.Key;
                     }
                     if (connpair.Value.PipeSystemType == PipeSystemType.DomesticHotWater)
                     {
-                        ConDEC = connpair.Value;
-                        douldec = connpair.Key;
+                        hotCon = connpair.Value;
+                        hotKey = connpair.Key;
                     }
 
-                    if (ConDHW != null && ConDEC != null)
+                    if (coldCon != null && hotCon != null)
                     {
-                        trapConDi.Add(ConDEC, ConDHW);
-                        con1Di.Add(doublDwhw, ConDHW);
-                        con1Di.Add(douldec, ConDEC);
-                        con1Dic.Remove(doublDwhw);
-                        con1Dic.Remove(douldec);
+                        trapConDi.Add(hotCon, coldCon);
+                        con1Di.Add(coldKey, coldCon);
+                        con1Di.Add(hotKey, hotCon);
+                        con1Dic.Remove(coldKey);
+                        con1Dic.Remove(hotKey);
                         // Setting i to -1 and breaking restarts the scan from the top. Removing
                         // entries from con1Dic while enumerating it would otherwise throw
                         // InvalidOperationException on the next step. The loop ends after a full
@@ -336,10 +336,10 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
             Dictionary<Connector, Connector> trapConDiSorted = new Dictionary<Connector, Connector>();
             for (int i = 0; i < con1Di.Count; i++)
             {
-                Connector ConDHW = null;
-                Connector ConDEC = null;
-                double doublDwhw = 0;
-                double douldec = 0;
+                Connector coldCon = null;
+                Connector hotCon = null;
+                double coldKey = 0;
+                double hotKey = 0;
                 foreach (KeyValuePair<double, Connector> connpair in con1Di)
                 {
                     // This drops the outlets nearest to and farthest from the manifold axis, found
@@ -352,20 +352,20 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                     }
                     if (connpair.Value.PipeSystemType == PipeSystemType.DomesticColdWater)
                     {
-                        ConDHW = connpair.Value;
-                        doublDwhw = connpair.Key;
+                        coldCon = connpair.Value;
+                        coldKey = connpair.Key;
                     }
                     if (connpair.Value.PipeSystemType == PipeSystemType.DomesticHotWater)
                     {
-                        ConDEC = connpair.Value;
-                        douldec = connpair.Key;
+                        hotCon = connpair.Value;
+                        hotKey = connpair.Key;
                     }
 
-                    if (ConDHW != null && ConDEC != null)
+                    if (coldCon != null && hotCon != null)
                     {
-                        trapConDiSorted.Add(ConDEC, ConDHW);
-                        con1Di.Remove(doublDwhw);
-                        con1Di.Remove(douldec);
+                        trapConDiSorted.Add(hotCon, coldCon);
+                        con1Di.Remove(coldKey);
+                        con1Di.Remove(hotKey);
                         // This uses the same restart as above. Breaking right after the removals
                         // keeps the enumeration from running over a dictionary that has changed.
                         i = -1;
@@ -414,7 +414,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
             //计算间距
             double spacingCOOHOT = Math.Round(COOrigin.DistanceTo(COOLWATER),1);
             double spacingHOToCOO = Math.Round(HOOlrigin.DistanceTo(HOTWATER),1);
-            Connector LINEofConnec = null;
+            Connector chosenMainCon = null;
 
             //门旁边考虑
             Room doorr = trap.Room;
@@ -440,11 +440,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                 //主管反向找水管连接
                 if (tagDoor == true)
                 {
-                    LINEofConnec = mainConT;
+                    chosenMainCon = mainConT;
                 }
                 else
                 {
-                    LINEofConnec = mainCON;
+                    chosenMainCon = mainCON;
                 }
 
             }
@@ -453,11 +453,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                 toiletAndTrapAngleDic = toiletAndTrapAngleDic.OrderByDescending(o => o.Value).ToDictionary(p => p.Key, o => o.Value);             
                 if (tagDoor == false)
                 {
-                    LINEofConnec = mainConT;
+                    chosenMainCon = mainConT;
                 }
                 else
                 {
-                    LINEofConnec = mainCON;
+                    chosenMainCon = mainCON;
                 }
                 
             }
@@ -487,7 +487,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
             bool LookFordec = false;
             // LookFordec is true only when the chosen main connector is cold. Together with tagRo2
             // it decides whether the distance-ordered pairs or the sorted pairs are tried first.
-            if (LINEofConnec.PipeSystemType == PipeSystemType.DomesticColdWater)
+            if (chosenMainCon.PipeSystemType == PipeSystemType.DomesticColdWater)
             {
                 LookFordec = true;
             }
@@ -588,8 +588,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         // When the flattened test lines cross, the hot and cold runs would cross
                         // in plan. All joins are then discarded and rebuilt from the other pair
                         // map.
-                        XYZ orirr = testCoolHot.First().GetIntersectionPoint(testCoolHot.Last(), 0.0, false);
-                        if (orirr != null)
+                        XYZ coolHotIntersection = testCoolHot.First().GetIntersectionPoint(testCoolHot.Last(), 0.0, false);
+                        if (coolHotIntersection != null)
                         {
                             // testCoolHot is not cleared here, so the rebuilt joins are added
                             // after the first two lines.
@@ -712,8 +712,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                     }
                     if (testCoolHot.Count == 2)
                     {
-                        XYZ orirr = testCoolHot.First().GetIntersectionPoint(testCoolHot.Last(), 0.0, false);
-                        if (orirr != null)
+                        XYZ coolHotIntersection = testCoolHot.First().GetIntersectionPoint(testCoolHot.Last(), 0.0, false);
+                        if (coolHotIntersection != null)
                         {
                             trapConDicnew.Clear();
                             foreach (KeyValuePair<FamilyInstance, double> angCon in toiletAndTrapAngleDic)

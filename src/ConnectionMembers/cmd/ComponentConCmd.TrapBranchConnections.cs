@@ -27,8 +27,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
         public void isMovePipemain(XYZ xyz, Pipe pipe)
         {
             //当移出管道落在主管上时返回,获取主管首尾点
-            var x111 = pipe.GetCurve().GetEndPoint(0);
-            var x2221 = pipe.GetCurve().GetEndPoint(1);
+            var startPoint = pipe.GetCurve().GetEndPoint(0);
+            var endPoint = pipe.GetCurve().GetEndPoint(1);
             var l1 = pipe.GetCurve().GetLine();
             if (xyz.IsInLine(l1))
             {
@@ -36,13 +36,13 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
             }
 
             //当连接点离那点小的时候,
-            if (x111.DistanceTo(xyz) < x2221.DistanceTo(xyz))
+            if (startPoint.DistanceTo(xyz) < endPoint.DistanceTo(xyz))
             {
-                pipe.MovePipeCon(x111, xyz);
+                pipe.MovePipeCon(startPoint, xyz);
             }
             else
             {
-                pipe.MovePipeCon(x2221, xyz);
+                pipe.MovePipeCon(endPoint, xyz);
             }
         }
 
@@ -238,8 +238,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                 }
                             }
                             //创建弯头,弯头加入列表
-                            var ff = MEPCurveLinkUtils.NewElbowFitting(Doc, pipeSt, pipeEnd, false);
-                            allElems.Add(ff);
+                            var elbow = MEPCurveLinkUtils.NewElbowFitting(Doc, pipeSt, pipeEnd, false);
+                            allElems.Add(elbow);
                         }
                     }
                     // The spacing grows by 80 mm per entry even when no match was found, so each
