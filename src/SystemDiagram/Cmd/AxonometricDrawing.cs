@@ -127,8 +127,8 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                     if (parentPipe.Element is FamilyInstance f && (f.Symbol.FamilyName.Contains("便器") || f.Symbol.FamilyName.Contains("地漏") || f.Symbol.FamilyName.Contains("洗面器") || f.Symbol.FamilyName.Contains("清扫口") || f.Symbol.FamilyName.Contains("厨房水槽")))
                                     {
 
-                                        var ggg = ComponentData(Doc, f.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList(), f.Symbol.FamilyName);
-                                        pipelineInformations.Add(ggg);
+                                        var componentInfo = ComponentData(Doc, f.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList(), f.Symbol.FamilyName);
+                                        pipelineInformations.Add(componentInfo);
                                     }
 
                                     subParentPipes.Add(parentPipe);
@@ -197,11 +197,11 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                         XYZ ee = null;
 
-                                        XYZ fff = null;
+                                        XYZ fittingPoint = null;
 
-                                        GetTeeOFelbowInfo(pipeFitting_Ponit, pipe, out ee, out fff);
+                                        GetTeeOFelbowInfo(pipeFitting_Ponit, pipe, out ee, out fittingPoint);
 
-                                        LegalPoint = GetStandardVector(iXyzs1, fff);
+                                        LegalPoint = GetStandardVector(iXyzs1, fittingPoint);
 
                                         //创建立管注释
                                         if (Math.Abs(LegalPoint.Y) == 1 && JtUnitConversion.FootToMm(JtElement.GetCurve(pipe).Length) > 1000)
@@ -785,7 +785,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                         Level level = Doc.GetElement(familyInstances[i].LevelId) as Level;
 
-                        List<int> wwws = new List<int>();
+                        List<int> visibleIds = new List<int>();
 
                         // A connector on the top listed level includes elements visible in every
                         // collected plan. Any other connector leaves out that level's elements.
@@ -793,14 +793,14 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                         {
                             for (int z = 0; z < allids.Count; z++)
                             {
-                                wwws.AddRange(allids[z]);
+                                visibleIds.AddRange(allids[z]);
                             }
                         }
                         else
                         {
                             for (int z = 1; z < allids.Count; z++)
                             {
-                                wwws.AddRange(allids[z]);
+                                visibleIds.AddRange(allids[z]);
                             }
                         }
 
@@ -885,7 +885,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                     Line line1 = null;
 
-                                    if (wwws.Contains(pipe.Id.IntegerValue))
+                                    if (visibleIds.Contains(pipe.Id.IntegerValue))
                                     {
                                         // A vertical riser longer than 10000 mm is cut to 10000
                                         // mm, keeping its lower end. For example, 14000 mm becomes
@@ -932,7 +932,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                     // of further geometry.
                                     if (parentPipes2[j].SubParentPipes == null || parentPipes2[j].SubParentPipes.Count == 0)
                                     {
-                                        if (wwws.Contains(pipe.Id.IntegerValue))
+                                        if (visibleIds.Contains(pipe.Id.IntegerValue))
                                         {
 
                                             //获得是否环网父节点
@@ -971,27 +971,27 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                         if (level1.Id.IntegerValue == viewPlan.GenLevel.Id.IntegerValue)
                                         {
                                             //绘制立管
-                                            if (wwws.Contains(pipe.Id.IntegerValue))
+                                            if (visibleIds.Contains(pipe.Id.IntegerValue))
                                             {
                                                 FamilySymbol familyType = LoadAnnotationFamily(Doc, "管道延伸波浪线-注释族-DF");
 
-                                                Line JHFF = null;
+                                                Line markLine = null;
 
                                                 //如果修改过
                                                 if (line1 != null)
                                                 {
-                                                    JHFF = line1;
+                                                    markLine = line1;
                                                 }
                                                 else
                                                 {
-                                                    JHFF = baseLine;
+                                                    markLine = baseLine;
                                                 }
 
-                                                var xyzsddd = new List<XYZ>() { JHFF.GetEndPoint(0), JHFF.GetEndPoint(1) };
+                                                var markLineEnds = new List<XYZ>() { markLine.GetEndPoint(0), markLine.GetEndPoint(1) };
 
-                                                xyzsddd = xyzsddd.OrderByDescending(x => x.Y).ToList();
+                                                markLineEnds = markLineEnds.OrderByDescending(x => x.Y).ToList();
 
-                                                Line line2 = Line.CreateBound(xyzsddd[0], JtXYZ.GetExtendPoint(xyzsddd[0], XYZ.BasisY, 2));
+                                                Line line2 = Line.CreateBound(markLineEnds[0], JtXYZ.GetExtendPoint(markLineEnds[0], XYZ.BasisY, 2));
 
                                                 Line line3 = Line.CreateBound(line2.GetEndPoint(1), JtXYZ.GetExtendPoint(line2.GetEndPoint(1), XYZ.BasisX, 2));
 
@@ -999,7 +999,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                                 {
                                                     transaction.Start();
 
-                                                    Doc.Create.NewFamilyInstance(xyzsddd[0], familyType, viewDrafting1);
+                                                    Doc.Create.NewFamilyInstance(markLineEnds[0], familyType, viewDrafting1);
 
                                                     JtDetailCurve.SetLineColor(Doc.Create.NewDetailCurve(viewDrafting1, line2), Doc, "立管标注", new Color(0, 255, 0), -1);
                                                     JtDetailCurve.SetLineColor(Doc.Create.NewDetailCurve(viewDrafting1, line3), Doc, "立管标注", new Color(0, 255, 0), -1);
@@ -1067,7 +1067,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                         Line line1 = Line.CreateBound(baseLine.GetEndPoint(1), JtXYZ.GetExtendPoint(baseLine.GetEndPoint(1), vector1, connectors1[0].DistanceTo(newReXYZ)));
                                         Line line2 = Line.CreateBound(line1.GetEndPoint(1), JtXYZ.GetExtendPoint(line1.GetEndPoint(1), vector2, connectors1[1].DistanceTo(newReXYZ)));
 
-                                        if (wwws.Contains(instance3.Id.IntegerValue))
+                                        if (visibleIds.Contains(instance3.Id.IntegerValue))
                                         {
                                             lines1.Add(line1);
                                             lines1.Add(line2);
@@ -1085,7 +1085,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                     else if (instance3.Symbol.FamilyName.Contains("三通"))
                                     {
                                         //获得横线距离
-                                        double aaa = connectors1[0].DistanceTo(newReXYZ);
+                                        double horizontalDistance = connectors1[0].DistanceTo(newReXYZ);
 
                                         //获得与XYZ方向一致的矢量
                                         XYZ normal = JtXYZ.GetNormal(JtXYZ.GetVector(connectors1[0], newReXYZ));
@@ -1149,7 +1149,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                         if (iEqually)
                                         {
 
-                                            Line line1 = Line.CreateBound(baseLine.GetEndPoint(1), JtXYZ.GetExtendPoint(baseLine.GetEndPoint(1), xYZ1, aaa * 2));
+                                            Line line1 = Line.CreateBound(baseLine.GetEndPoint(1), JtXYZ.GetExtendPoint(baseLine.GetEndPoint(1), xYZ1, horizontalDistance * 2));
 
 
                                             XYZ v1 = null;
@@ -1163,9 +1163,9 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                                 v1 = GetStandardVector(vector2);
                                             }
 
-                                            Line line2 = Line.CreateBound(JtCurve.GetEvaluate(line1), JtXYZ.GetExtendPoint(JtCurve.GetEvaluate(line1), v1.Negate(), aaa));
+                                            Line line2 = Line.CreateBound(JtCurve.GetEvaluate(line1), JtXYZ.GetExtendPoint(JtCurve.GetEvaluate(line1), v1.Negate(), horizontalDistance));
 
-                                            if (wwws.Contains(instance3.Id.IntegerValue))
+                                            if (visibleIds.Contains(instance3.Id.IntegerValue))
                                             {
                                                 lines1.Add(line1);
                                                 lines1.Add(line2);
@@ -1186,17 +1186,17 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                         }
                                         else
                                         {
-                                            Line line1 = Line.CreateBound(baseLine.GetEndPoint(1), JtXYZ.GetExtendPoint(baseLine.GetEndPoint(1), xYZ1, aaa));
+                                            Line line1 = Line.CreateBound(baseLine.GetEndPoint(1), JtXYZ.GetExtendPoint(baseLine.GetEndPoint(1), xYZ1, horizontalDistance));
 
                                             xYZ1 = GetStandardVector(vector1);
 
-                                            Line line3 = Line.CreateBound(line1.GetEndPoint(1), JtXYZ.GetExtendPoint(line1.GetEndPoint(1), xYZ1, aaa));
+                                            Line line3 = Line.CreateBound(line1.GetEndPoint(1), JtXYZ.GetExtendPoint(line1.GetEndPoint(1), xYZ1, horizontalDistance));
 
                                             xYZ1 = GetStandardVector(vector2);
 
-                                            Line line2 = Line.CreateBound(line1.GetEndPoint(1), JtXYZ.GetExtendPoint(line1.GetEndPoint(1), xYZ1, aaa));
+                                            Line line2 = Line.CreateBound(line1.GetEndPoint(1), JtXYZ.GetExtendPoint(line1.GetEndPoint(1), xYZ1, horizontalDistance));
 
-                                            if (wwws.Contains(instance3.Id.IntegerValue))
+                                            if (visibleIds.Contains(instance3.Id.IntegerValue))
                                             {
                                                 JtDocument.CreateCurveByLines(Doc, line1, viewDrafting1, "XH", new Color(255, 0, 0), -1);
 
@@ -1217,7 +1217,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                     //消火栓或灭火器
                                     else if (instance3.Symbol.FamilyName.Contains("消火栓") || instance3.Symbol.FamilyName.Contains("灭火器"))
                                     {
-                                        if (wwws.Contains(instance3.Id.IntegerValue))
+                                        if (visibleIds.Contains(instance3.Id.IntegerValue))
                                         {
                                             // The key is a sheet point. If two symbols fall on the
                                             // same point, Add throws and the rest of this fire
@@ -1240,7 +1240,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                         pipeFittingsinfos.Add(pipeFittingsinfo1);
 
-                                        if (wwws.Contains(instance3.Id.IntegerValue))
+                                        if (visibleIds.Contains(instance3.Id.IntegerValue))
                                         {
                                             FamilyInstance instance1 = CreateValveAnnotation("蝶阀-注释族(给水专用)-DF", baseLine.GetEndPoint(1), viewDrafting1);
 
@@ -1285,7 +1285,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                             pipeFittingsinfos.Add(pipeFittingsinfo2);
 
-                                            if (wwws.Contains(instance3.Id.IntegerValue))
+                                            if (visibleIds.Contains(instance3.Id.IntegerValue))
                                             {
                                                 JtDocument.CreateCurveByLines(Doc, line1, viewDrafting1, "XH", new Color(255, 0, 0), -1);
 
@@ -1304,7 +1304,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                             pipeFittingsinfos.Add(pipeFittingsinfo2);
 
-                                            if (wwws.Contains(instance3.Id.IntegerValue))
+                                            if (visibleIds.Contains(instance3.Id.IntegerValue))
                                             {
 
                                                 JtDocument.CreateCurveByLines(Doc, line1, viewDrafting1, "XH", new Color(255, 0, 0), -1);
@@ -1420,11 +1420,11 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                         // This lookup is by reference, so tempLine must be the same object held in
                         // the list.
-                        int asdfasasssss = curveList.IndexOf(tempLine);
+                        int tempLineIndex = curveList.IndexOf(tempLine);
 
                         tempLine = JtLine.Move(tempLine, o, JtUnitConversion.MmToFoot(70));
 
-                        curveList[asdfasasssss] = tempLine;
+                        curveList[tempLineIndex] = tempLine;
 
                         List<XYZ> points = new List<XYZ>();
 
@@ -1463,15 +1463,15 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                         {
                             foreach (var item in dict)
                             {
-                                XYZ asdsadasde = item.Key;
+                                XYZ movedPoint = item.Key;
 
                                 instancePoint.Remove(item.Key);
 
-                                asdsadasde = JtXYZ.GetExtendPoint(item.Key, o, JtUnitConversion.MmToFoot(70));
+                                movedPoint = JtXYZ.GetExtendPoint(item.Key, o, JtUnitConversion.MmToFoot(70));
 
-                                instancePoint.Add(asdsadasde, item.Value);
+                                instancePoint.Add(movedPoint, item.Value);
 
-                                points.Add(asdsadasde);
+                                points.Add(movedPoint);
                             }
                         }
 
@@ -1496,13 +1496,13 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                             tempLine = Line.CreateBound(xYZ1, xYZ2);
 
-                            curveList[asdfasasssss] = tempLine;
+                            curveList[tempLineIndex] = tempLine;
                         }
                         else if (points.Count == 2)
                         {
                             tempLine = Line.CreateBound(points[0], points[1]);
 
-                            curveList[asdfasasssss] = tempLine;
+                            curveList[tempLineIndex] = tempLine;
                         }
                         else if (points.Count > 2)
                         {
@@ -1511,7 +1511,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                             tempLine = Line.CreateBound(points2[0], points2[1]);
 
-                            curveList[asdfasasssss] = tempLine;
+                            curveList[tempLineIndex] = tempLine;
                         }
 
                         #endregion
@@ -1530,7 +1530,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
         {
             // This compares every pair of points and skips pairs that coincide. Fewer than two
             // distinct points leaves both results null.
-            double aaa = double.MinValue;
+            double maxDistance = double.MinValue;
 
             XYZ xYZ1 = null;
 
@@ -1544,13 +1544,13 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                     if (JtXYZ.IsEqual(item, item1, 0.001))
                         continue;
 
-                    if (item.DistanceTo(item1) > aaa)
+                    if (item.DistanceTo(item1) > maxDistance)
                     {
                         xYZ1 = item;
 
                         xYZ2 = item1;
 
-                        aaa = item.DistanceTo(item1);
+                        maxDistance = item.DistanceTo(item1);
                     }
                 }
             }
@@ -1795,11 +1795,11 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                 // fixture's branch fitting.
                 if (con.PipeSystemType.ToString().Equals("Sanitary"))
                 {
-                    List<ParentPipe> Fff = CommonUtil.MainGetConnectorPipe(con, new List<ParentPipe>());
+                    List<ParentPipe> connectedPipes = CommonUtil.MainGetConnectorPipe(con, new List<ParentPipe>());
 
                     List<ElementId> igreIds = new List<ElementId>();
 
-                    foreach (var item in Fff)
+                    foreach (var item in connectedPipes)
                     {
                         igreIds.Add(item.Element.Id);
 
@@ -1811,9 +1811,9 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                             foreach (var item1 in connectors1)
                             {
-                                List<ParentPipe> Fff1 = CommonUtil.MainGetConnectorPipe(item1, new List<ParentPipe>());
+                                List<ParentPipe> fittingPipes = CommonUtil.MainGetConnectorPipe(item1, new List<ParentPipe>());
 
-                                foreach (var item2 in Fff1)
+                                foreach (var item2 in fittingPipes)
                                 {
                                     Pipe pipe = item2.Element as Pipe;
 

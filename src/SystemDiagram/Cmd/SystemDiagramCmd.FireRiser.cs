@@ -867,13 +867,13 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                             JtElement.GetParameter(qFDeTea7.Symbol, "颜色").Set(16777215);
 
-                            Line line666SD = Line.CreateBound(q1StartPointTea, JtXYZ.GetExtendPoint(q1StartPointTea, XYZ.BasisZ, 1));
+                            Line startTextAxis = Line.CreateBound(q1StartPointTea, JtXYZ.GetExtendPoint(q1StartPointTea, XYZ.BasisZ, 1));
 
-                            Line line666123456 = Line.CreateBound(pointQSeTea, JtXYZ.GetExtendPoint(pointQSeTea, XYZ.BasisZ, 1));
+                            Line secondTextAxis = Line.CreateBound(pointQSeTea, JtXYZ.GetExtendPoint(pointQSeTea, XYZ.BasisZ, 1));
 
-                            ElementTransformUtils.RotateElement(Doc, qSDeTea.Id, line666SD, JtUnitConversion.AngleToRadian(rotation));
+                            ElementTransformUtils.RotateElement(Doc, qSDeTea.Id, startTextAxis, JtUnitConversion.AngleToRadian(rotation));
 
-                            ElementTransformUtils.RotateElement(Doc, qFDeTea7.Id, line666123456, JtUnitConversion.AngleToRadian(rotation));
+                            ElementTransformUtils.RotateElement(Doc, qFDeTea7.Id, secondTextAxis, JtUnitConversion.AngleToRadian(rotation));
 
                             // Break-line symbols mark the cut-off bottom ends of both vertical
                             // lines at −400 mm.
@@ -1705,13 +1705,13 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                 JtElement.GetParameter(qFDeTea7.Symbol, "颜色").Set(16777215);
 
-                                Line line666SD = Line.CreateBound(q1StartPointTea, JtXYZ.GetExtendPoint(q1StartPointTea, XYZ.BasisZ, 1));
+                                Line startTextAxis = Line.CreateBound(q1StartPointTea, JtXYZ.GetExtendPoint(q1StartPointTea, XYZ.BasisZ, 1));
 
-                                Line line666123456 = Line.CreateBound(pointQSeTea, JtXYZ.GetExtendPoint(pointQSeTea, XYZ.BasisZ, 1));
+                                Line secondTextAxis = Line.CreateBound(pointQSeTea, JtXYZ.GetExtendPoint(pointQSeTea, XYZ.BasisZ, 1));
 
-                                ElementTransformUtils.RotateElement(Doc, qSDeTea.Id, line666SD, JtUnitConversion.AngleToRadian(rotation));
+                                ElementTransformUtils.RotateElement(Doc, qSDeTea.Id, startTextAxis, JtUnitConversion.AngleToRadian(rotation));
 
-                                ElementTransformUtils.RotateElement(Doc, qFDeTea7.Id, line666123456, JtUnitConversion.AngleToRadian(rotation));
+                                ElementTransformUtils.RotateElement(Doc, qFDeTea7.Id, secondTextAxis, JtUnitConversion.AngleToRadian(rotation));
 
                                 Doc.Create.NewFamilyInstance(lineQd.GetEndPoint(1), pipeExtendWaveLineFamilySymbol, Doc.ActiveView);
 
@@ -2251,13 +2251,13 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                         JtElement.GetParameter(qFDeTea7.Symbol, "颜色").Set(16777215);
 
-                        Line line666SD = Line.CreateBound(q1StartPointTea, JtXYZ.GetExtendPoint(q1StartPointTea, XYZ.BasisZ, 1));
+                        Line startTextAxis = Line.CreateBound(q1StartPointTea, JtXYZ.GetExtendPoint(q1StartPointTea, XYZ.BasisZ, 1));
 
-                        Line line666123456 = Line.CreateBound(pointQSeTea, JtXYZ.GetExtendPoint(pointQSeTea, XYZ.BasisZ, 1));
+                        Line secondTextAxis = Line.CreateBound(pointQSeTea, JtXYZ.GetExtendPoint(pointQSeTea, XYZ.BasisZ, 1));
 
-                        ElementTransformUtils.RotateElement(Doc, qSDeTea.Id, line666SD, JtUnitConversion.AngleToRadian(rotation));
+                        ElementTransformUtils.RotateElement(Doc, qSDeTea.Id, startTextAxis, JtUnitConversion.AngleToRadian(rotation));
 
-                        ElementTransformUtils.RotateElement(Doc, qFDeTea7.Id, line666123456, JtUnitConversion.AngleToRadian(rotation));
+                        ElementTransformUtils.RotateElement(Doc, qFDeTea7.Id, secondTextAxis, JtUnitConversion.AngleToRadian(rotation));
 
                         Doc.Create.NewFamilyInstance(lineQd.GetEndPoint(1), pipeExtendWaveLineFamilySymbol, Doc.ActiveView);
 

@@ -139,9 +139,9 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                         {
                             // Labels are spaced 2000 mm apart, the first at 3500 mm above diagram
                             // zero, counted from zero and not from the riser's own start.
-                            var poipo = new XYZ(hieg, JtUnitConversion.MmToFoot(1500 + 2000 * k), sp.Z);
+                            var labelPoint = new XYZ(hieg, JtUnitConversion.MmToFoot(1500 + 2000 * k), sp.Z);
                             //偏移处理
-                            XYZ po = poipo.GetExtendPoint(new XYZ(-1, 0, 0), JtUnitConversion.MmToFoot(100));
+                            XYZ po = labelPoint.GetExtendPoint(new XYZ(-1, 0, 0), JtUnitConversion.MmToFoot(100));
                             TextNote tx = null;
                             // textNoteType must already be set before this runs, because it starts
                             // as null in this class.
