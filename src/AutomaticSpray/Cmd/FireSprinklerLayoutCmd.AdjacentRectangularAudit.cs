@@ -438,14 +438,14 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                                     points.Add(item);
                                                 }
 
-                                                Line dddd2 = null;
+                                                Line headGapLine = null;
 
                                                 if (points.Count == 0)
                                                 {
-                                                    XYZ KS = RevitCommon.ExpansionModule.JtXYZ.GetProject(PostProPointDatas[v].ReferPoint, RevitCommon.ExpansionModule.JtCurve.GetLine(referoneLine));
-                                                    dddd2 = Line.CreateBound(RevitCommon.ExpansionModule.JtXYZ.UniteZ(PostProPointDatas[v].ReferPoint, KS.Z), KS);
+                                                    XYZ projectedPoint = RevitCommon.ExpansionModule.JtXYZ.GetProject(PostProPointDatas[v].ReferPoint, RevitCommon.ExpansionModule.JtCurve.GetLine(referoneLine));
+                                                    headGapLine = Line.CreateBound(RevitCommon.ExpansionModule.JtXYZ.UniteZ(PostProPointDatas[v].ReferPoint, projectedPoint.Z), projectedPoint);
 
-                                                    if (dddd2.Length > RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(1800))
+                                                    if (headGapLine.Length > RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(1800))
                                                     {
                                                         active = false;
                                                     }
@@ -453,12 +453,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                                 else
                                                 {
                                                     points = points.OrderBy(x => x.DistanceTo(movePoint)).ToList();
-                                                    dddd2 = Line.CreateBound(RevitCommon.ExpansionModule.JtXYZ.UniteZ(PostProPointDatas[v].ReferPoint, points.FirstOrDefault().Z), points.FirstOrDefault());
+                                                    headGapLine = Line.CreateBound(RevitCommon.ExpansionModule.JtXYZ.UniteZ(PostProPointDatas[v].ReferPoint, points.FirstOrDefault().Z), points.FirstOrDefault());
                                                     // The nearest head among the other Points must lie
                                                     // between 1800 and 3600 mm from the neighbour's
                                                     // head. Heads closer than 1800 or farther than 3600
                                                     // reject the removal.
-                                                    if (dddd2.Length > RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(3600) || dddd2.Length < RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(1800))
+                                                    if (headGapLine.Length > RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(3600) || headGapLine.Length < RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(1800))
                                                     {
                                                         active = false;
                                                     }
@@ -1166,14 +1166,14 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                                                       points.Add(pointItem);
                                                                   }
 
-                                                                  Line dddd2 = null;
+                                                                  Line headGapLine = null;
 
                                                                   if (points.Count == 0)
                                                                   {
-                                                                      XYZ KS = RevitCommon.ExpansionModule.JtXYZ.GetProject(PostProPointDatas[v].ReferPoint, RevitCommon.ExpansionModule.JtCurve.GetLine(referoneLine));
-                                                                      dddd2 = Line.CreateBound(RevitCommon.ExpansionModule.JtXYZ.UniteZ(PostProPointDatas[v].ReferPoint, KS.Z), KS);
+                                                                      XYZ projectedPoint = RevitCommon.ExpansionModule.JtXYZ.GetProject(PostProPointDatas[v].ReferPoint, RevitCommon.ExpansionModule.JtCurve.GetLine(referoneLine));
+                                                                      headGapLine = Line.CreateBound(RevitCommon.ExpansionModule.JtXYZ.UniteZ(PostProPointDatas[v].ReferPoint, projectedPoint.Z), projectedPoint);
 
-                                                                      if (dddd2.Length > RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(1800))
+                                                                      if (headGapLine.Length > RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(1800))
                                                                       {
                                                                           active = false;
                                                                       }
@@ -1181,8 +1181,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                                                   else
                                                                   {
                                                                       points = points.OrderBy(x => x.DistanceTo(movePoint)).ToList();
-                                                                      dddd2 = Line.CreateBound(RevitCommon.ExpansionModule.JtXYZ.UniteZ(PostProPointDatas[v].ReferPoint, points.FirstOrDefault().Z), points.FirstOrDefault());
-                                                                      if (dddd2.Length > RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(3600) || dddd2.Length < RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(1800))
+                                                                      headGapLine = Line.CreateBound(RevitCommon.ExpansionModule.JtXYZ.UniteZ(PostProPointDatas[v].ReferPoint, points.FirstOrDefault().Z), points.FirstOrDefault());
+                                                                      if (headGapLine.Length > RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(3600) || headGapLine.Length < RevitCommon.ExpansionModule.JtUnitConversion.MmToFoot(1800))
                                                                       {
                                                                           active = false;
                                                                       }

@@ -290,12 +290,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                         }
                                         if (regionBlock.GroupBounds[i].PointDatas[0].ProgramData.BaseSprinklerDistance != 0)
                                         {
-                                            double sd = Math.Round(regionBlock.GroupBounds[i].PointDatas[0].ProgramData.BaseSprinklerDistance.FootToMm());
+                                            double baseSpacing = Math.Round(regionBlock.GroupBounds[i].PointDatas[0].ProgramData.BaseSprinklerDistance.FootToMm());
                                             // The shift is allowed only while the existing base
                                             // spacing plus the shift stays within 3600 mm.
                                             // Example: base 3400 plus shift 150 gives 3550, so the
                                             // point moves 150 mm toward the child edge.
-                                            if (sd + ouiDistance <= 3600)
+                                            if (baseSpacing + ouiDistance <= 3600)
                                             {
                                                 for (int r = 0; r < regionBlock.GroupBounds.Count; r++)
                                                 {
@@ -383,11 +383,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                                             // 2000 + 1000 = 3000, so the half is 1500, the shift
                                             // is 2000 - 1500 = 500, and the point ends 1500 mm
                                             // from the edge.
-                                            double sdbg = Math.Round(conDMBuffer.FootToMm() + newRecBound.ProgramData.RightWallDistance.FootToMm());
-                                            if (sdbg <= 3600)
+                                            double combinedSpacing = Math.Round(conDMBuffer.FootToMm() + newRecBound.ProgramData.RightWallDistance.FootToMm());
+                                            if (combinedSpacing <= 3600)
                                             {
-                                                sdbg = sdbg / 2;
-                                                ouiDistance = conDMBuffer.FootToMm() - sdbg;
+                                                combinedSpacing = combinedSpacing / 2;
+                                                ouiDistance = conDMBuffer.FootToMm() - combinedSpacing;
                                                 for (int r = 0; r < regionBlock.GroupBounds.Count; r++)
                                                 {
                                                     XYZ pSd = R1Conpoint.GetExtendPoint(vecBuffer, ouiDistance.MmToFoot());

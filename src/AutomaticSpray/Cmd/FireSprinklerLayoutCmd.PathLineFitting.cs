@@ -386,36 +386,36 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                     break;
                 }
 
-                var nnew = endPlaceXyz.GetProject(getLines.LastOrDefault());
+                var endProjection = endPlaceXyz.GetProject(getLines.LastOrDefault());
                 if (targetLine != null)
                 {
                     // When the projection falls strictly inside the target line, the path is
                     // extended only up to that projection. The end point itself is not reached, so
                     // isRetuens becomes false.
-                    if (nnew.IsInLine(targetLine, false))//目标点投影到目标线条内部
+                    if (endProjection.IsInLine(targetLine, false))//目标点投影到目标线条内部
                     {
                         //检查最后一条线线的终点延长线上还有无目标点
-                        if (!getLines.LastOrDefault().GetEndPoint(1).UniteZ(nnew.Z).IsEqual(nnew, 0.001))
+                        if (!getLines.LastOrDefault().GetEndPoint(1).UniteZ(endProjection.Z).IsEqual(endProjection, 0.001))
                         {
-                            getLines.Add(Line.CreateBound(getLines.LastOrDefault().GetEndPoint(1), nnew));
+                            getLines.Add(Line.CreateBound(getLines.LastOrDefault().GetEndPoint(1), endProjection));
                             isRetuens = false;
                         }
                     }
                     else
                     {
-                        if (!getLines.LastOrDefault().GetEndPoint(1).IsEqual(nnew, 0.001))
-                            getLines.Add(Line.CreateBound(getLines.LastOrDefault().GetEndPoint(1), nnew));
-                        if (!nnew.IsEqual(endPlaceXyz, 0.001))
-                            getLines.Add(Line.CreateBound(nnew, endPlaceXyz));
+                        if (!getLines.LastOrDefault().GetEndPoint(1).IsEqual(endProjection, 0.001))
+                            getLines.Add(Line.CreateBound(getLines.LastOrDefault().GetEndPoint(1), endProjection));
+                        if (!endProjection.IsEqual(endPlaceXyz, 0.001))
+                            getLines.Add(Line.CreateBound(endProjection, endPlaceXyz));
                     }
                 }
                 else
                 {
                     //若是没找到，直接LinetoLine
-                    if (!getLines.LastOrDefault().GetEndPoint(1).IsEqual(nnew, 0.001))
-                        getLines.Add(Line.CreateBound(getLines.LastOrDefault().GetEndPoint(1), nnew));
-                    if (!nnew.IsEqual(endPlaceXyz, 0.001))
-                        getLines.Add(Line.CreateBound(nnew, endPlaceXyz));
+                    if (!getLines.LastOrDefault().GetEndPoint(1).IsEqual(endProjection, 0.001))
+                        getLines.Add(Line.CreateBound(getLines.LastOrDefault().GetEndPoint(1), endProjection));
+                    if (!endProjection.IsEqual(endPlaceXyz, 0.001))
+                        getLines.Add(Line.CreateBound(endProjection, endPlaceXyz));
                 }
             }
             return isRetuens;
