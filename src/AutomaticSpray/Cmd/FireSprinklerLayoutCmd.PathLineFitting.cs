@@ -159,8 +159,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                         }
                         if (index)
                         {
-                            if (!tarLines.IsContains(((Curve)curve).GetLine()))
-                                tarLines.Add(((Curve)curve).GetLine());
+                            if (!tarLines.IsContains(curve.GetLine()))
+                                tarLines.Add(curve.GetLine());
                         }
                     }
                     //处理重复线
@@ -382,7 +382,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                 {
                     if (!endPlaceXyz.IsInLine(curve, true)) continue;
 
-                    targetLine = (Line)curve;
+                    targetLine = curve;
                     break;
                 }
 

@@ -173,7 +173,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                 {
                     // A 100-unit line through the point, perpendicular to the wall, picks out the
                     // column of grid points running away from this wall.
-                    var line = (Line)Line.CreateBound(JtXYZ.GetExtendPoint(xyz, normalPoints[0], 100), JtXYZ.GetExtendPoint(xyz, normalPoints[1], 100));
+                    var line = Line.CreateBound(JtXYZ.GetExtendPoint(xyz, normalPoints[0], 100), JtXYZ.GetExtendPoint(xyz, normalPoints[1], 100));
                     SprayPointProgramData pointData = new SprayPointProgramData();
                     pointData.Point = xyz;
                     List<XYZ> roomPoints = new List<XYZ>();
@@ -240,7 +240,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
                 var point = one.FirstOrDefault();
                 // A line along the wall direction orders the nearest row so its ends face the two
                 // adjoining walls.
-                var auxiliaryLine =(Line)Line.CreateBound(JtXYZ.GetExtendPoint(point, JtXYZ.GetNormal(JtCurve.GetLine(curve).Direction), 100), JtXYZ.GetExtendPoint(point, JtXYZ.GetNormal(JtCurve.GetLine(curve).Direction.Negate()), 100));
+                var auxiliaryLine =Line.CreateBound(JtXYZ.GetExtendPoint(point, JtXYZ.GetNormal(JtCurve.GetLine(curve).Direction), 100), JtXYZ.GetExtendPoint(point, JtXYZ.GetNormal(JtCurve.GetLine(curve).Direction.Negate()), 100));
                 one = one.OrderBy(x => x.DistanceTo(auxiliaryLine.GetEndPoint(0))).ToList();
 
                 List<Curve> anotherCurves = new List<Curve>();

@@ -609,7 +609,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                                         foreach (var p in lpList)
                                                         {
                                                             var pline = p.GetCurve().GetLine();
-                                                            var p1 = ((Curve)pline).Project(zxyz).XYZPoint;
+                                                            var p1 = pline.Project(zxyz).XYZPoint;
                                                             if (zxyz.DistanceTo(p1) < dmin)
                                                             {
                                                                 dmin = zxyz.DistanceTo(p1);
