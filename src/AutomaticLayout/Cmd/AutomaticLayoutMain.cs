@@ -279,7 +279,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticLayout.Cmd
             string y = DateTime.Now.ToString("yyyy");
             string m = DateTime.Now.ToString("MM");
             string d = DateTime.Now.ToString("dd");
-            string dd = y + "/" + m + "/" + d;
+            string dateText = y + "/" + m + "/" + d;
             //创建tu纸
             var viewSheet = ViewSheet.Create(Doc, familySymbol.Id);
             //grvt图纸命名
@@ -296,8 +296,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticLayout.Cmd
             var t = viewSheet.SheetNumber;
             int index = t.IndexOf("-");
             // index - 1 drops the space before the hyphen, so the category becomes "建施".
-            var ss = t.Substring(0, index - 1);
-            viewSheet.GetParameter("图别").Set(ss);
+            var sheetCategory = t.Substring(0, index - 1);
+            viewSheet.GetParameter("图别").Set(sheetCategory);
             //图名
             string name = "";
            
@@ -316,7 +316,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticLayout.Cmd
             viewSheet.GetParameter("图纸名称").Set(name);
 
             //设置日期
-            viewSheet.GetParameter("日期").Set(dd);
+            viewSheet.GetParameter("日期").Set(dateText);
 
             //创建完成后-排序
             string recreateName = t.Substring(index + 1, t.Length - (index + 1));
