@@ -523,9 +523,9 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         {
                             if (angCon.Key.Id == toCon.Key.Id)
                             {
-                                foreach (Connector ccc2 in toCon.Value)
+                                foreach (Connector fixtureCon in toCon.Value)
                                 {
-                                    cons2Dic.Add(ccc2);
+                                    cons2Dic.Add(fixtureCon);
                                 }
                             }
                         }
@@ -601,9 +601,9 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                 {
                                     if (angCon.Key.Id == toCon.Key.Id)
                                     {
-                                        foreach (Connector ccc2 in toCon.Value)
+                                        foreach (Connector fixtureCon in toCon.Value)
                                         {
-                                            cons2Dic.Add(ccc2);
+                                            cons2Dic.Add(fixtureCon);
                                         }
                                     }
                                 }
@@ -663,9 +663,9 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         {
                             if (angCon.Key.Id == toCon.Key.Id)
                             {
-                                foreach (Connector ccc2 in toCon.Value)
+                                foreach (Connector fixtureCon in toCon.Value)
                                 {
-                                    cons2Dic.Add(ccc2);
+                                    cons2Dic.Add(fixtureCon);
                                 }
                             }
                         }
@@ -723,9 +723,9 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                                 {
                                     if (angCon.Key.Id == toCon.Key.Id)
                                     {
-                                        foreach (Connector ccc2 in toCon.Value)
+                                        foreach (Connector fixtureCon in toCon.Value)
                                         {
-                                            cons2Dic.Add(ccc2);
+                                            cons2Dic.Add(fixtureCon);
                                         }
                                     }
                                 }

@@ -867,9 +867,9 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                     XYZ legalPoint = JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(pipe)).Direction);
 
                                     //存储弯头偏移后坐标
-                                    PipeFittingsinfo GfffZxx = Gwtfuji(pipeFittingsinfos, pipe);
+                                    PipeFittingsinfo fittingsinfo = Gwtfuji(pipeFittingsinfos, pipe);
 
-                                    Dictionary<XYZ, XYZ> xyz_Conns = GfffZxx.model_Drawing.OrderBy(x => x.Key.DistanceTo(JtElement.GetCurve(pipe).GetEndPoint(1))).ToDictionary(k => k.Key, v => v.Value);
+                                    Dictionary<XYZ, XYZ> xyz_Conns = fittingsinfo.model_Drawing.OrderBy(x => x.Key.DistanceTo(JtElement.GetCurve(pipe).GetEndPoint(1))).ToDictionary(k => k.Key, v => v.Value);
 
                                     XYZ startpoint = xyz_Conns.FirstOrDefault().Value;
 
@@ -1633,16 +1633,16 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
         /// <summary>
         /// 获得弯头偏转后的数据
         /// </summary>
-        /// <param name="wwwws"></param>
+        /// <param name="pipeFittingsinfos"></param>
         /// <param name="pipe"></param>
         /// <returns></returns>
-        public PipeFittingsinfo Gwtfuji(List<PipeFittingsinfo> wwwws, Pipe pipe)
+        public PipeFittingsinfo Gwtfuji(List<PipeFittingsinfo> pipeFittingsinfos, Pipe pipe)
         {
             // If nothing matches, a new empty info is returned, and callers test it for
             // PipeFittings == null.
             PipeFittingsinfo value = new PipeFittingsinfo();
 
-            foreach (var item in wwwws)
+            foreach (var item in pipeFittingsinfos)
             {
                 foreach (var item1 in item.PipeFittings.SubParentPipes)
                 {

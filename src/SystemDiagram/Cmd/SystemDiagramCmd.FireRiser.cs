@@ -485,22 +485,22 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                 }
 
-                                if (pipe.Element is Pipe lineee)
+                                if (pipe.Element is Pipe linePipe)
 
                                 {
 
                                     // Horizontal pipes are detected by an exact zero Z in the
                                     // normalised direction. A pipe sloped by any amount is not
                                     // treated as horizontal.
-                                    if (JtXYZ.GetNormal(JtCurve.GetLine(lineee.GetCurve()).Direction).Z == 0)
+                                    if (JtXYZ.GetNormal(JtCurve.GetLine(linePipe.GetCurve()).Direction).Z == 0)
 
                                     {
 
-                                        if (!(lineIds.Contains(lineee.Id)))
+                                        if (!(lineIds.Contains(linePipe.Id)))
 
                                         {
 
-                                            lineIds.Add(lineee.Id);
+                                            lineIds.Add(linePipe.Id);
 
                                         }
 
@@ -959,19 +959,19 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                 }
 
-                                if (pipe.Element is Pipe lineee)
+                                if (pipe.Element is Pipe linePipe)
 
                                 {
 
-                                    if (JtXYZ.GetNormal(JtCurve.GetLine(lineee.GetCurve()).Direction).Z == 0)
+                                    if (JtXYZ.GetNormal(JtCurve.GetLine(linePipe.GetCurve()).Direction).Z == 0)
 
                                     {
 
-                                        if (!(lineIds.Contains(lineee.Id)))
+                                        if (!(lineIds.Contains(linePipe.Id)))
 
                                         {
 
-                                            lineIds.Add(lineee.Id);
+                                            lineIds.Add(linePipe.Id);
 
                                         }
 
@@ -1373,19 +1373,19 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                     }
 
-                                    if (pipe.Element is Pipe lineee)
+                                    if (pipe.Element is Pipe linePipe)
 
                                     {
 
-                                        if (JtXYZ.GetNormal(JtCurve.GetLine(lineee.GetCurve()).Direction).Z == 0)
+                                        if (JtXYZ.GetNormal(JtCurve.GetLine(linePipe.GetCurve()).Direction).Z == 0)
 
                                         {
 
-                                            if (!(cabinetLineIds.Contains(lineee.Id)))
+                                            if (!(cabinetLineIds.Contains(linePipe.Id)))
 
                                             {
 
-                                                cabinetLineIds.Add(lineee.Id);
+                                                cabinetLineIds.Add(linePipe.Id);
 
                                             }
 
@@ -1914,19 +1914,19 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                             }
 
-                            if (pipe.Element is Pipe lineee)
+                            if (pipe.Element is Pipe linePipe)
 
                             {
 
-                                if (JtXYZ.GetNormal(JtCurve.GetLine(lineee.GetCurve()).Direction).Z == 0)
+                                if (JtXYZ.GetNormal(JtCurve.GetLine(linePipe.GetCurve()).Direction).Z == 0)
 
                                 {
 
-                                    if (!(lineIds.Contains(lineee.Id)))
+                                    if (!(lineIds.Contains(linePipe.Id)))
 
                                     {
 
-                                        lineIds.Add(lineee.Id);
+                                        lineIds.Add(linePipe.Id);
 
                                     }
 
@@ -2331,19 +2331,19 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                             }
 
-                            if (pipe.Element is Pipe lineee)
+                            if (pipe.Element is Pipe linePipe)
 
                             {
 
-                                if (JtXYZ.GetNormal(JtCurve.GetLine(lineee.GetCurve()).Direction).Z == 0)
+                                if (JtXYZ.GetNormal(JtCurve.GetLine(linePipe.GetCurve()).Direction).Z == 0)
 
                                 {
 
-                                    if (!(lineIds.Contains(lineee.Id)))
+                                    if (!(lineIds.Contains(linePipe.Id)))
 
                                     {
 
-                                        lineIds.Add(lineee.Id);
+                                        lineIds.Add(linePipe.Id);
 
                                     }
 
