@@ -39,19 +39,19 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         double spacingWall = 1600F;
         double spacingSprink = 3600F;
 
-        public List<Curve> RectanglePlaces11(Curve detailCurve, List<Curve> cscscscss, List<XYZ> points, List<Curve> sonCurves)
+        public List<Curve> RectanglePlaces11(Curve detailCurve, List<Curve> wallCurves, List<XYZ> points, List<Curve> sonCurves)
         {
             List<Curve> curves = new List<Curve>();
             //首先在墙体上生成对应的喷淋
-            List<Curve> LinesCSS = new List<Curve>();
+            List<Curve> neighbourLines = new List<Curve>();
             foreach (var item in points)
             {
                 // Each point gets a line to its projection on detailCurve. Both lists start with
                 // the same lines, but only curves is changed later.
                 curves.Add(Line.CreateBound(item, item.GetProject(detailCurve.GetLine())));
-                LinesCSS.Add(Line.CreateBound(item, item.GetProject(detailCurve.GetLine())));
+                neighbourLines.Add(Line.CreateBound(item, item.GetProject(detailCurve.GetLine())));
             }
-            List<MoveCurveEntity> sss = new List<MoveCurveEntity>();
+            List<MoveCurveEntity> sprinklerLines = new List<MoveCurveEntity>();
             //首先找到绝对长度即间距最小的位置
             for (int i = 0; i < curves.Count; i++)
             {
@@ -59,8 +59,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 // Sorts the other lines by distance from the current one. The loop below skips the
                 // current line itself, found by its midpoint matching within 0.001. It takes the
                 // first remaining line as the nearest neighbour.
-                LinesCSS = LinesCSS.OrderBy(x => curves[i].GetLine().GetDistance(x.GetLine())).ToList();
-                foreach (var dt in LinesCSS)
+                neighbourLines = neighbourLines.OrderBy(x => curves[i].GetLine().GetDistance(x.GetLine())).ToList();
+                foreach (var dt in neighbourLines)
                 {
                     if (curves[i].GetEvaluate().IsEqual(dt.GetEvaluate(), 0.001))
                     {
@@ -77,19 +77,19 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         break;
                     }
                 }
-                sss.Add(info);
+                sprinklerLines.Add(info);
             }
             //设置撤回的距离
             double moveDistance = 0;
             //排布间距墙上
-            for (int i = 0; i < cscscscss.Count; i++)
+            for (int i = 0; i < wallCurves.Count; i++)
             {
                 int spacingCount = 0;
                 foreach (var dt in curves)
                 {
                     // A wall already crossed by a sprinkler line needs no extra sprinkler, so it
                     // is skipped.
-                    if (dt.GetLine().GetInterPoint(cscscscss[i].GetLine()) != null)
+                    if (dt.GetLine().GetInterPoint(wallCurves[i].GetLine()) != null)
                     {
                         spacingCount = 1;
                         break;
@@ -101,24 +101,24 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 }
                 // Tries candidate sprinklers starting with the one whose line is closest to this
                 // wall's midpoint.
-                sss = sss.OrderBy(x => cscscscss[i].GetEvaluate().GetProject(x.Curve.GetLine()).DistanceTo(cscscscss[i].GetEvaluate())).ToList();
-                foreach (var item in sss)
+                sprinklerLines = sprinklerLines.OrderBy(x => wallCurves[i].GetEvaluate().GetProject(x.Curve.GetLine()).DistanceTo(wallCurves[i].GetEvaluate())).ToList();
+                foreach (var item in sprinklerLines)
                 {
-                    bool cscscscsss = true;
+                    bool clearOfSonCurves = true;
                     // Lines that cross any of sonCurves are not used for wall placement.
-                    foreach (var cscscscs in sonCurves)
+                    foreach (var sonCurve in sonCurves)
                     {
-                        if (item.Curve.GetLine().GetInterPoint(cscscscs.GetLine()) != null)
+                        if (item.Curve.GetLine().GetInterPoint(sonCurve.GetLine()) != null)
                         {
-                            cscscscsss = false;
+                            clearOfSonCurves = false;
                             break;
                         }
                     }
-                    if (!cscscscsss)
+                    if (!clearOfSonCurves)
                     {
                         continue;
                     }
-                    XYZ pt = cscscscss[i].GetLine().Project(item.Curve.GetLine().GetEvaluate()).XYZPoint;
+                    XYZ pt = wallCurves[i].GetLine().Project(item.Curve.GetLine().GetEvaluate()).XYZPoint;
                     Line line = Line.CreateBound(pt, pt.GetProject(item.Curve.GetLine()));
 
                     //求出喷头间距
@@ -135,11 +135,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     }
 
                     //计算最终的喷头间距
-                    double SSSS = Math.Round(item.SpraySpacing - spraySpacingWall);
-                    double SSSSS = Math.Round(item.SpraySpacing + spraySpacingWall);
+                    double spacingMinusWall = Math.Round(item.SpraySpacing - spraySpacingWall);
+                    double spacingPlusWall = Math.Round(item.SpraySpacing + spraySpacingWall);
 
                     //判断喷头间距
-                    if (SSSS < 1800 || SSSSS > 3600)
+                    if (spacingMinusWall < 1800 || spacingPlusWall > 3600)
                     {
                         continue;
                     }
@@ -167,12 +167,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
             // The second pass repeats the same search but moves the sprinklers. It must run after
             // the first pass so every wall uses the final, largest moveDistance.
-            for (int i = 0; i < cscscscss.Count; i++)
+            for (int i = 0; i < wallCurves.Count; i++)
             {
                 int spacingCount = 0;
                 foreach (var dt in curves)
                 {
-                    if (dt.GetLine().GetInterPoint(cscscscss[i].GetLine()) != null)
+                    if (dt.GetLine().GetInterPoint(wallCurves[i].GetLine()) != null)
                     {
                         spacingCount = 1;
                         break;
@@ -182,23 +182,23 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 {
                     continue;
                 }
-                sss = sss.OrderBy(x => cscscscss[i].GetEvaluate().GetProject(x.Curve.GetLine()).DistanceTo(cscscscss[i].GetEvaluate())).ToList();
-                foreach (var item in sss)
+                sprinklerLines = sprinklerLines.OrderBy(x => wallCurves[i].GetEvaluate().GetProject(x.Curve.GetLine()).DistanceTo(wallCurves[i].GetEvaluate())).ToList();
+                foreach (var item in sprinklerLines)
                 {
-                    bool cscscscsss = true;
-                    foreach (var cscscscs in sonCurves)
+                    bool clearOfSonCurves = true;
+                    foreach (var sonCurve in sonCurves)
                     {
-                        if (item.Curve.GetLine().GetInterPoint(cscscscs.GetLine()) != null)
+                        if (item.Curve.GetLine().GetInterPoint(sonCurve.GetLine()) != null)
                         {
-                            cscscscsss = false;
+                            clearOfSonCurves = false;
                             break;
                         }
                     }
-                    if (!cscscscsss)
+                    if (!clearOfSonCurves)
                     {
                         continue;
                     }
-                    XYZ pt = cscscscss[i].GetLine().Project(item.Curve.GetLine().GetEvaluate()).XYZPoint;
+                    XYZ pt = wallCurves[i].GetLine().Project(item.Curve.GetLine().GetEvaluate()).XYZPoint;
                     Line line = Line.CreateBound(pt, pt.GetProject(item.Curve.GetLine()));
 
                     //求出喷头间距
@@ -213,11 +213,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     }
 
                     //计算最终的喷头间距
-                    double SSSS = Math.Round(item.SpraySpacing - spraySpacingWall);
-                    double SSSSS = Math.Round(item.SpraySpacing + spraySpacingWall);
+                    double spacingMinusWall = Math.Round(item.SpraySpacing - spraySpacingWall);
+                    double spacingPlusWall = Math.Round(item.SpraySpacing + spraySpacingWall);
 
                     //判断喷头间距
-                    if (SSSS < 1800 || SSSSS > 3600)
+                    if (spacingMinusWall < 1800 || spacingPlusWall > 3600)
                     {
                         continue;
                     }
@@ -231,7 +231,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     CurveCC = item.Curve.MoveCurve(line.Direction.Negate(), moveDistance.MmToFoot());
 
                     //判断点在直线左右侧。
-                    if (cscscscss[i].GetLine().GetInterPoint(CurveCC.GetLine(), true) == null)
+                    if (wallCurves[i].GetLine().GetInterPoint(CurveCC.GetLine(), true) == null)
                     {
                         CurveCC = item.Curve.MoveCurve(line.Direction.Negate(), spraySpacingWall.MmToFoot());
                     }
@@ -270,7 +270,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 TaskDialog.Show(strEeror.ToString());
             }
             TaskDialog.Show( curveLines.Count.ToString());
-            List<Curve> sdfsdf = new List<Curve>();
+            List<Curve> mergedLines = new List<Curve>();
            
             // Consumes curveLines. The head is written out when no other line merges with it.
             // Otherwise the merged line goes to the end so it can merge again. Every loop removes
@@ -312,7 +312,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 if (boolFX)
                 {
 
-                    sdfsdf.Add(curveLines[0]);
+                    mergedLines.Add(curveLines[0]);
                 }
                 else
                 {
@@ -321,11 +321,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 curveLines.RemoveAt(0);
             }
 
-            foreach (var item in sdfsdf)
+            foreach (var item in mergedLines)
             {
                 Doc.CreateCurveByLines(item);
             }
-            TaskDialog.Show(sdfsdf.Count.ToString());
+            TaskDialog.Show(mergedLines.Count.ToString());
         }
 
         /// <summary>
