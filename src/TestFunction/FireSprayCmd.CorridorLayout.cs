@@ -139,7 +139,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     double spacingPlusWall = Math.Round(item.SpraySpacing + spraySpacingWall);
 
                     //判断喷头间距
-                    if (spacingMinusWall < 1800 || spacingPlusWall > 3600)
+                    if (spacingMinusWall < spacingSprinkmin || spacingPlusWall > spacingSprinkmax)
                     {
                         continue;
                     }
@@ -217,7 +217,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     double spacingPlusWall = Math.Round(item.SpraySpacing + spraySpacingWall);
 
                     //判断喷头间距
-                    if (spacingMinusWall < 1800 || spacingPlusWall > 3600)
+                    if (spacingMinusWall < spacingSprinkmin || spacingPlusWall > spacingSprinkmax)
                     {
                         continue;
                     }

@@ -117,7 +117,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // Skip a row if moving it by dis1 would make its gap to the nearest row fall
                     // below 1800 mm or rise above 3600 mm; e.g. spacing 3000 with dis1 800 gives
                     // 2200 and 3800, so it is skipped.
-                    if (num < 1800 || num1 > 3600)
+                    if (num < spacingSprinkmin || num1 > spacingSprinkmax)
                     {
                         continue;
                     }
@@ -174,7 +174,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     }
                     var num = Math.Round(x.SpraySpacing - dis1);
                     var num1 = Math.Round(x.SpraySpacing + dis1);
-                    if (num < 1800 || num1 > 3600)
+                    if (num < spacingSprinkmin || num1 > spacingSprinkmax)
                     {
                         continue;
                     }
@@ -230,10 +230,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                
                 // When the row spacing limit drops under 1800 mm, lower the wall gap by 100 mm and
                 // reset the spacing limit to 3600 mm.
-                if (num < 1800)
+                if (num < spacingSprinkmin)
                 {
                     num1 = num1 - 100;
-                    num = 3600;
+                    num = spacingSprinkmax;
                 }
 
                 // A length of up to 3600 mm takes one sprinkler at mid-length; this value is in

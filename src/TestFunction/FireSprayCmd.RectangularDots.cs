@@ -267,10 +267,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             {
                 // Once the head spacing has been reduced below 1800, the wall clearance is cut by
                 // 100 and the spacing search restarts from 3600.
-                if (spacingSprink < 1800)
+                if (spacingSprink < spacingSprinkmin)
                 {
                     spacingWall -= 100;
-                    spacingSprink = 3600;
+                    spacingSprink = spacingSprinkmax;
                 }
 
                 //长度小于3600一个点
@@ -391,10 +391,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
             while (true)
             {
-                if (spacingSprink < 1800)
+                if (spacingSprink < spacingSprinkmin)
                 {
                     spacingWall -= 100;
-                    spacingSprink = 3600;
+                    spacingSprink = spacingSprinkmax;
                 }
 
                 //长度小于3600一个点

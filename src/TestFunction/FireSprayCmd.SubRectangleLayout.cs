@@ -330,16 +330,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             int f = 0;
             for (int i=0;;i++)
             {
-                if (minXwall < 300)
+                if (minXwall < spacingWallmin)
                 {
                     break;
                 }
                 // When the spacing drops below 1800 mm, the wall distance shrinks by 50 and the
                 // spacing restarts at 3600.
-                if (minSpacing < 1800)
+                if (minSpacing < spacingSprinkmin)
                 {
                     minXwall = minXwall - 50;
-                    minSpacing = 3600;
+                    minSpacing = spacingSprinkmax;
                 }
 
                 if (dis <= 3600)
