@@ -378,9 +378,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     if (pointss.Count == 0)
                     {
                         bool isflag = false;
-                        foreach (var sss in rectangleCurves[j].curves)
+                        foreach (var rectangleCurve in rectangleCurves[j].curves)
                         {
-                            if (sprayEntities[i].curve.GetLine().GetOverlappingLine(sss.GetLine()) != null)
+                            if (sprayEntities[i].curve.GetLine().GetOverlappingLine(rectangleCurve.GetLine()) != null)
                             {
                                 isflag = true;
                             }

@@ -35,32 +35,32 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 foreach (Curve curveif in regionBlock.Curves)
                 {
 
-                    foreach (var tempp in regionBlock.ChildrenRegionBlockPostProBound)
+                    foreach (var childBound in regionBlock.ChildrenRegionBlockPostProBound)
                     {
                         // Only children whose recorded shared boundary matches this parent curve
                         // are handled, within a tolerance of 0.01.
-                        if (JtCurve.IsEqual(curveif, tempp.Value, 0.01))
+                        if (JtCurve.IsEqual(curveif, childBound.Value, 0.01))
                         {
-                            Curve curveeee = null;
-                            foreach (Curve tempcu in tempp.Key.Curves)
+                            Curve sharedEdge = null;
+                            foreach (Curve tempcu in childBound.Key.Curves)
                             {
                                 // The first child curve that overlaps the parent curve is the
                                 // shared edge. Only that one is looked at.
                                 if (JtLine.GetOverlappingLine(JtCurve.GetLine(curveif), JtCurve.GetLine(tempcu)) != null)
                                 {
-                                    curveeee = JtLine.GetOverlappingLine(JtCurve.GetLine(curveif), JtCurve.GetLine(tempcu));
+                                    sharedEdge = JtLine.GetOverlappingLine(JtCurve.GetLine(curveif), JtCurve.GetLine(tempcu));
                                     // If the overlap is shorter than the child's own curve, the
                                     // child edge is not fully covered by the parent edge. The
-                                    // child is then skipped by setting curveeee to null.
-                                    if (curveeee.Length < tempcu.Length)
+                                    // child is then skipped by setting sharedEdge to null.
+                                    if (sharedEdge.Length < tempcu.Length)
                                     {
-                                        curveeee = null;
+                                        sharedEdge = null;
                                     }
                                     break;
                                 }
   
                             }
-                            if (curveeee == null)
+                            if (sharedEdge == null)
                             {
                                 continue;
                             }
@@ -69,7 +69,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // parent curve. Their first and last entries are the two sides used
                             // below.
                             Dictionary<Curve,bool> newRecBoundCurves = new Dictionary<Curve, bool>();
-                            foreach (TestProject.RegionSplit.SprayRecBoundInfo regionsprayrec in tempp.Key.GroupBounds)
+                            foreach (TestProject.RegionSplit.SprayRecBoundInfo regionsprayrec in childBound.Key.GroupBounds)
                             {
                                 // IsVectorsEqual is called with false. Whether a reversed
                                 // direction counts as equal depends on that flag, so check it
@@ -97,7 +97,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // line is added. From 1800 to 3600 mm lines come in from one or both
                             // ends. Over 3600 mm lines come in from each end that has a bound
                             // element. Lengths are rounded to whole millimetres before comparing.
-                            if (Math.Round(JtUnitConversion.FootToMm(curveeee.Length)) < 1800)
+                            if (Math.Round(JtUnitConversion.FootToMm(sharedEdge.Length)) < 1800)
                             {
                                 // Under 1800 mm, one side marked as a bound element is enough to
                                 // add a line.
@@ -117,11 +117,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     }
                                 }
                             }
-                            else if (Math.Round(JtUnitConversion.FootToMm(curveeee.Length)) <= 3600)//因为后面需要将格栅向中部推移
+                            else if (Math.Round(JtUnitConversion.FootToMm(sharedEdge.Length)) <= 3600)//因为后面需要将格栅向中部推移
                             {
                                 // An overlap of exactly 3600 mm is sent to the per-end branch
                                 // below, the same as longer overlaps.
-                                if (Math.Round(JtUnitConversion.FootToMm(curveeee.Length)) < 3600)
+                                if (Math.Round(JtUnitConversion.FootToMm(sharedEdge.Length)) < 3600)
                                 {
                                     // When both sides are bound elements, one line is made from
                                     // both ends pulled in by 1800 mm. If the points are less than

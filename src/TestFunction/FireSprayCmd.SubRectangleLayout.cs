@@ -392,15 +392,15 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // at 600, 4000 and 7400.
                     double disc = dis - minXwall * 2;
                     double num =Math.Ceiling(disc / minSpacing);//计算段数
-                    double ydsjjj = disc / num;
-                    if (Math.Round(ydsjjj%50)!=0)
+                    double segmentLength = disc / num;
+                    if (Math.Round(segmentLength%50)!=0)
                     {
-                        ydsjjj += 50 - (ydsjjj % 50);
+                        segmentLength += 50 - (segmentLength % 50);
                     }
 
                     // A segment shorter than 1800 mm after rounding means too many segments, so
                     // the spacing is reduced to lower the count.
-                    if (ydsjjj<1800)
+                    if (segmentLength<1800)
                     {
                         minSpacing = minSpacing - 50;
                         continue;
@@ -425,7 +425,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         // num segments need num + 1 heads, so the loop bound is inclusive.
                         for (int j = 0; j <= num; j++)
                         {
-                            lenght.Add(JtUnitConversion.MmToFoot(minXwall) + j * JtUnitConversion.MmToFoot(ydsjjj));
+                            lenght.Add(JtUnitConversion.MmToFoot(minXwall) + j * JtUnitConversion.MmToFoot(segmentLength));
                         }
                     }
                 }
@@ -493,11 +493,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             {
                 return;
             }
-            double hdisss = thickness.AsDouble();
+            double floorThickness = thickness.AsDouble();
             // The clear height equals the upper level elevation minus the floor thickness minus a
             // 100 mm allowance minus this level's elevation. For example, levels at 0 and 3000 mm
             // with a 120 mm floor give 2780 mm.
-            double dis = upLevel.Elevation - hdisss - JtUnitConversion.MmToFoot(100) - level.Elevation;
+            double dis = upLevel.Elevation - floorThickness - JtUnitConversion.MmToFoot(100) - level.Elevation;
             // The result is shown in mm and is not stored.
             JtTaskDialog.Show(TaskDialog, JtUnitConversion.FootToMm(dis).ToString ());
         }
