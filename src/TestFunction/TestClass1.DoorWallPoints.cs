@@ -27,29 +27,29 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             Dictionary<int, Line> newLines = new Dictionary<int, Line>();
             Dictionary<int, XYZ> points = new Dictionary<int, XYZ>();
             XYZ doorpoint = door.GetPoint();
-            List<Line> alllineList123 = new List<Line>();
+            List<Line> roomLines = new List<Line>();
             foreach (Curve curve in roomcurveList)
             {
-                alllineList123.Add(curve.GetLine());
+                roomLines.Add(curve.GetLine());
             }
-            Line lin = GetNearLine(doorpoint, alllineList123);
-            for (int i = 0; i < alllineList123.Count; i++)
+            Line lin = GetNearLine(doorpoint, roomLines);
+            for (int i = 0; i < roomLines.Count; i++)
             {
-                if (alllineList123[i].IsEqual(lin, 0.01))
+                if (roomLines[i].IsEqual(lin, 0.01))
                 {
-                    alllineList123.Remove(alllineList123[i]);
+                    roomLines.Remove(roomLines[i]);
                 }
             }
-            XYZ s111 = lin.GetEndPoint(0);
-            XYZ e111 = lin.GetEndPoint(1);
+            XYZ nearStart = lin.GetEndPoint(0);
+            XYZ nearEnd = lin.GetEndPoint(1);
             List<Line> li = new List<Line>();
             // Candidate walls beside the door are the edges that share an end point with the edge
             // nearest the door.
-            foreach (Line sideLine in alllineList123)
+            foreach (Line sideLine in roomLines)
             {
-                XYZ _s111 = sideLine.GetEndPoint(0);
-                XYZ _e111 = sideLine.GetEndPoint(1);
-                if (s111.IsAlmostEqualTo(_s111) || s111.IsAlmostEqualTo(_e111) || e111.IsAlmostEqualTo(_s111) || e111.IsAlmostEqualTo(_e111)) 
+                XYZ sideStart = sideLine.GetEndPoint(0);
+                XYZ sideEnd = sideLine.GetEndPoint(1);
+                if (nearStart.IsAlmostEqualTo(sideStart) || nearStart.IsAlmostEqualTo(sideEnd) || nearEnd.IsAlmostEqualTo(sideStart) || nearEnd.IsAlmostEqualTo(sideEnd)) 
                 {
                     li.Add(sideLine);
                 }
@@ -64,7 +64,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 foreach (Line candidate in li)
             {
                 bool flag = false;
-                foreach (Line item in alllineList123)
+                foreach (Line item in roomLines)
                 {
                     if (candidate.IsEqual(item, 0.01))
                     {
@@ -96,18 +96,18 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 doorbianxian = Line.CreateBound(doorS, doorE);
                 firstPoint = doorE;
             }
-            for (int i = 0; i < alllineList123.Count; i++)
+            for (int i = 0; i < roomLines.Count; i++)
             {
-                if (alllineList123[i].IsEqual(doorbianxian, 0.01))
+                if (roomLines[i].IsEqual(doorbianxian, 0.01))
                 {
-                    alllineList123.Remove(alllineList123[i]);
+                    roomLines.Remove(roomLines[i]);
                 }
             }
             Line secondLine = null;
             XYZ secondPoint = null;
             // The second wall is the first remaining edge that touches firstPoint at either end.
             // Its other end, secondPoint, is the corner where the third wall must start.
-            foreach (Line line in alllineList123)
+            foreach (Line line in roomLines)
             {
                 XYZ lineS = line.GetEndPoint(0);
                 XYZ lineE = line.GetEndPoint(1);
@@ -136,22 +136,22 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             {
                 secondLine = Line.CreateBound(ee, ss);
             }
-            for (int i = 0; i < alllineList123.Count; i++)
+            for (int i = 0; i < roomLines.Count; i++)
             {
-                if (alllineList123[i].IsEqual(secondLine, 0.01))
+                if (roomLines[i].IsEqual(secondLine, 0.01))
                 {
-                    alllineList123.Remove(alllineList123[i]);
+                    roomLines.Remove(roomLines[i]);
                 }
             }
             Line thirdLine = null;
-            if (alllineList123 != null)
+            if (roomLines != null)
             {
                 // After the nearest edge, the door-side wall and the second wall are removed,
                 // exactly one edge must remain to serve as the third wall. Any other count is
                 // reported through problem.
-                if (alllineList123.Count == 1)
+                if (roomLines.Count == 1)
                 {
-                    thirdLine = alllineList123.First();
+                    thirdLine = roomLines.First();
                     XYZ s1 = thirdLine.GetEndPoint(0);
                     XYZ e1 = thirdLine.GetEndPoint(1);
                     // The third wall is reoriented to start at secondPoint, which continues the
@@ -241,7 +241,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 // The starting point is pushed off the wall by start along tPP, the direction from
                 // the wall's midpoint toward the line through the door. This puts every generated
                 // point on the door side of the wall.
-                XYZ lastPPP = firstP + start * tPP;
+                XYZ lastPlacedPoint = firstP + start * tPP;
                 double firstAlpha = Common.UnitConversion.ToFoot(2650 / 10);
                 // On the third wall the point must keep only 115 units of clearance from the wall
                 // end, not 265. That lets it run closer to its far corner.
@@ -252,17 +252,17 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 for (int i = 0; i < count; i++)
                 {
                     
-                    // The first point sits dis (1150 / 10) along the wall from lastPPP. Every
+                    // The first point sits dis (1150 / 10) along the wall from lastPlacedPoint. Every
                     // later point is 1500 / 10 past the previous one, because dis is reassigned
                     // right after its first use.
-                    XYZ thisP = lastPPP + dis * N;
+                    XYZ thisP = lastPlacedPoint + dis * N;
                     dis = Common.UnitConversion.ToFoot(1500 / 10);
                     // A point is kept only while it stays at least firstAlpha from the wall's end
                     // point. The first point that comes closer ends this wall, so points never
                     // crowd the far end.
                     if (thisP.DistanceTo(lastP) >= firstAlpha)
                     {
-                        lastPPP = thisP;
+                        lastPlacedPoint = thisP;
                         // The wall is flattened to the point's elevation before projecting. This
                         // way IsInLine and the end-gap test measure in plan, not across a height
                         // difference.
@@ -295,37 +295,37 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         {
             Dictionary<int, Line> newLines = new Dictionary<int, Line>();
             Dictionary<int, XYZ> points = new Dictionary<int, XYZ>();
-            List<Line> alllineList123 = new List<Line>();
+            List<Line> curveLines = new List<Line>();
             foreach (Curve curve in curves)
             {
-                alllineList123.Add(curve.GetLine());
+                curveLines.Add(curve.GetLine());
             }
             XYZ doorpoint = door.GetPoint();
-            List<Line> alllineList112 = new List<Line>();
+            List<Line> roomLines = new List<Line>();
             foreach (Curve curve in roomcurveList)
             {
-                alllineList112.Add(curve.GetLine());
+                roomLines.Add(curve.GetLine());
             }
-            Line lin = GetNearLine(doorpoint, alllineList112);
-            for (int i = 0; i < alllineList112.Count; i++)
+            Line lin = GetNearLine(doorpoint, roomLines);
+            for (int i = 0; i < roomLines.Count; i++)
             {
                 // Here the door edge and every edge collinear with it are removed, rather than
                 // only exact matches. A wall split into collinear pieces is therefore dropped
                 // whole.
-                if (alllineList112[i].IsCollinear(lin, 0.0022965879265091863))
+                if (roomLines[i].IsCollinear(lin, 0.0022965879265091863))
                 {
-                    alllineList112.Remove(alllineList112[i]);
+                    roomLines.Remove(roomLines[i]);
                     i--;
                 }
             }
-            XYZ s111 = lin.GetEndPoint(0);
-            XYZ e111 = lin.GetEndPoint(1);
+            XYZ nearStart = lin.GetEndPoint(0);
+            XYZ nearEnd = lin.GetEndPoint(1);
             List<Line> li = new List<Line>();
-            foreach (Line sideLine in alllineList123)
+            foreach (Line sideLine in curveLines)
             {
-                XYZ _s111 = sideLine.GetEndPoint(0);
-                XYZ _e111 = sideLine.GetEndPoint(1);
-                if ((s111.IsAlmostEqualTo(_s111) || s111.IsAlmostEqualTo(_e111) || e111.IsAlmostEqualTo(_s111) || e111.IsAlmostEqualTo(_e111)))
+                XYZ sideStart = sideLine.GetEndPoint(0);
+                XYZ sideEnd = sideLine.GetEndPoint(1);
+                if ((nearStart.IsAlmostEqualTo(sideStart) || nearStart.IsAlmostEqualTo(sideEnd) || nearEnd.IsAlmostEqualTo(sideStart) || nearEnd.IsAlmostEqualTo(sideEnd)))
                 {
                     li.Add(sideLine);
                 }
@@ -338,7 +338,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 foreach (Line candidate in li)
                 {
                     bool flag = false;
-                    foreach (Line item in alllineList112)
+                    foreach (Line item in roomLines)
                     {
                         if (candidate.IsEqual(item, 0.01))
                         {
@@ -377,16 +377,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 doorbianxian = Line.CreateBound(doorS, doorE);
                 firstPoint = doorE;
             }
-            for (int i = 0; i < alllineList112.Count; i++)
+            for (int i = 0; i < roomLines.Count; i++)
             {
-                if (alllineList112[i].IsEqual(doorbianxian, 0.01))
+                if (roomLines[i].IsEqual(doorbianxian, 0.01))
                 {
-                    alllineList112.Remove(alllineList112[i]);
+                    roomLines.Remove(roomLines[i]);
                 }
             }
             Line secondLine = null;
             XYZ secondPoint = null;
-            foreach (Line line in alllineList112)
+            foreach (Line line in roomLines)
             {
                 XYZ lineS = line.GetEndPoint(0);
                 XYZ lineE = line.GetEndPoint(1);
@@ -413,19 +413,19 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             {
                 secondLine = Line.CreateBound(ee, ss);
             }
-            for (int i = 0; i < alllineList112.Count; i++)
+            for (int i = 0; i < roomLines.Count; i++)
             {
-                if (alllineList112[i].IsEqual(secondLine, 0.01))
+                if (roomLines[i].IsEqual(secondLine, 0.01))
                 {
-                    alllineList112.Remove(alllineList112[i]);
+                    roomLines.Remove(roomLines[i]);
                 }
             }
             Line thirdLine = null;
-            if (alllineList112 != null)
+            if (roomLines != null)
             {
-                if (alllineList112.Count == 1)
+                if (roomLines.Count == 1)
                 {
-                    thirdLine = alllineList112.First();
+                    thirdLine = roomLines.First();
                     XYZ s1 = thirdLine.GetEndPoint(0);
                     XYZ e1 = thirdLine.GetEndPoint(1);
                     if (s1.IsAlmostEqualTo(secondPoint))
@@ -515,7 +515,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 double dis = Common.UnitConversion.ToFoot(1150 / 10);
                 XYZ tPP = Line.CreateBound(P, endP).Direction;
                 int count = (int)(wallLine.Length / Common.UnitConversion.ToFoot(1150 / 10));
-                XYZ lastPPP = firstP + start * tPP;
+                XYZ lastPlacedPoint = firstP + start * tPP;
                 double firstAlpha = Common.UnitConversion.ToFoot(2650 / 10);
                 if (wallLine.GetEvaluate().IsAlmostEqualTo(thirdLine.GetEvaluate()))
                 {
@@ -523,7 +523,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 }
                 for (int i = 0; i < count; i++)
                 {
-                    XYZ thisP = lastPPP + dis * N;
+                    XYZ thisP = lastPlacedPoint + dis * N;
                     dis = Common.UnitConversion.ToFoot(1500 / 10);
 
                     if (fireHydrantPipe != null)
@@ -535,7 +535,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // past the pipe.
                             if (thisP.DistanceTo(fireHydrantPipe) >= Common.UnitConversion.ToFoot(200))
                             {
-                                lastPPP = thisP;
+                                lastPlacedPoint = thisP;
                                 wallLine.UniteZ(thisP.Z);
                                 XYZ ppp = wallLine.Project(thisP).XYZPoint;
                                 if (ppp.IsInLine(wallLine))
@@ -551,14 +551,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             }
                             else
                             {
-                                lastPPP = fireHydrantPipe;
+                                lastPlacedPoint = fireHydrantPipe;
                             }
                         }
                         else { break; }
                     }
                     else if (thisP.DistanceTo(lastP) >= firstAlpha)
                     {
-                        lastPPP = thisP;
+                        lastPlacedPoint = thisP;
                         wallLine.UniteZ(thisP.Z);
                         XYZ ppp = wallLine.Project(thisP).XYZPoint;
                         if (ppp.IsInLine(wallLine))
