@@ -76,7 +76,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         public List<Line> GetRoomLines(Document Doc, List<Room> rooms, double Z, double dis, out StringBuilder catchMessage, out StringBuilder userMessage)
         {
             //墙核对后房间线集合
-            List<Line> roomLisnesss = new List<Line>();
+            List<Line> roomLines = new List<Line>();
 
             catchMessage = new StringBuilder();
             userMessage = new StringBuilder();
@@ -104,7 +104,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                 //水系统控制设备扣减
 
-                    Dictionary<Line, double> disDicccc = new Dictionary<Line, double>();
+                    Dictionary<Line, double> gapOffsets = new Dictionary<Line, double>();
 
                     foreach (var dddd in roomCurveList)
                     {
@@ -116,13 +116,13 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // at least dis, the offset is 0 and the segment stays in place.
                             if (dddd.distance <= dis)
                             {
-                                disDicccc.Add(dddd.wallCurve.GetLine(), dis - dddd.distance);
+                                gapOffsets.Add(dddd.wallCurve.GetLine(), dis - dddd.distance);
                             }
 
 
                             else
                             {
-                                disDicccc.Add(dddd.wallCurve.GetLine(), 0);
+                                gapOffsets.Add(dddd.wallCurve.GetLine(), 0);
                             }
                         }
                     }
@@ -183,7 +183,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         WaterCurves1 = WaterLine.GetCurvesByLines(roomLineGroup.First());
                     }
 
-                    List<Line> lisneeee = new List<Line>();
+                    List<Line> unmovedLines = new List<Line>();
 
                     foreach (var item in roomLineGroup)
                     {
@@ -238,7 +238,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                             // When this group fully contains the chosen outline, a side only needs
                             // to fall inside that outline. Lines with neither side inside are kept
-                            // aside in lisneeee without an offset.
+                            // aside in unmovedLines without an offset.
                             if (IsInclude)
                             {
 
@@ -253,7 +253,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                 else
                                 {
-                                    lisneeee.Add(line);
+                                    unmovedLines.Add(line);
                                     start = null;
                                 }
 
@@ -277,7 +277,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                 else
                                 {
-                                    lisneeee.Add(line);
+                                    unmovedLines.Add(line);
                                     start = null;
                                 }
                             }
@@ -288,7 +288,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // Every other line with a direction uses the full dis.
                             bool isexsitk = false;
 
-                            foreach (var itemA in disDicccc)
+                            foreach (var itemA in gapOffsets)
                             {
                                 // Lines are matched to the gap table within 0.01 ft, because the
                                 // table keys come from the entity curves and not from the
@@ -362,26 +362,26 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         // or trims each pair to their common intersection.
                         HandLineRemainsConnected(ref Lines);
 
-                        roomLisnesss.AddRange(Lines);
+                        roomLines.AddRange(Lines);
                     }
 
 
 
 
                 //划出来的区域不存在线相交,重新查看划出来的区域是否超过一个不闭合区域
-                var roomLoops = WaterLine.GetCurvesByLines(roomLisnesss);
+                var roomLoops = WaterLine.GetCurvesByLines(roomLines);
 
 
                 // The offset lines are split at crossings, and only closed areas are kept. Lines
-                // that stayed in place (lisneeee) are then added back unchanged.
+                // that stayed in place (unmovedLines) are then added back unchanged.
                 SplitRectangle.HandleCurves(roomLoops);
                 var areas = WaterGetRoomCurves.ClosedArea(roomLoops);
 
-                roomLisnesss.Clear();
+                roomLines.Clear();
 
-                roomLisnesss = WaterLine.GetLinesByCurves(areas);
+                roomLines = WaterLine.GetLinesByCurves(areas);
 
-                roomLisnesss.AddRange(lisneeee);
+                roomLines.AddRange(unmovedLines);
 
 
                 List<Line> removeLines = new List<Line>();
@@ -389,7 +389,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 // Any line with an endpoint that no other line shares within 0.001 ft is treated
                 // as loose and removed. Lines equal within 0.01 ft are not counted as neighbours
                 // of each other.
-                foreach (var ff in roomLisnesss)
+                foreach (var ff in roomLines)
                 {
                     XYZ xyz1 = ff.GetEndPoint(0);
                     XYZ xyz2 = ff.GetEndPoint(1);
@@ -397,7 +397,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     int ii = 0;
                     int iii = 0;
 
-                    foreach (var ff1 in roomLisnesss)
+                    foreach (var ff1 in roomLines)
                     {
                         if (ff.IsEqual(ff1, 0.01))
                         {
@@ -431,12 +431,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                 foreach (var rem in removeLines)
                 {
-                    foreach (var rmm in roomLisnesss)
+                    foreach (var rmm in roomLines)
                     {
 
                         if (rem.IsEqual(rmm, 0.01))
                         {
-                            roomLisnesss.Remove(rmm);
+                            roomLines.Remove(rmm);
                             break;
                         }
                     }
@@ -451,7 +451,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 catchMessage.AddLine(JtException.ExceptionMessage(ex));
             }
 
-            return roomLisnesss;
+            return roomLines;
         }
 
 
@@ -471,7 +471,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 Line firLine = null;
                 Line secLine = null;
 
-                int IIII = -1;
+                int firIndex = -1;
 
                 int waitI = -1;
 
@@ -483,7 +483,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     firLine = roomCurveList[i].UniteZ(0);
                     secLine = roomCurveList[0].UniteZ(0);
 
-                    IIII = i;
+                    firIndex = i;
                     waitI = 0;
 
 
@@ -494,40 +494,40 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     firLine = roomCurveList[i];
                     secLine = roomCurveList[i + 1];
 
-                    IIII = i;
+                    firIndex = i;
                     waitI = i + 1;
                 }
 
-                Line LLLL = null;
+                Line previousLine = null;
 
-                // LLLL is the previous line, wrapping to the last one when i is 0.
+                // previousLine is the previous line, wrapping to the last one when i is 0.
                 if (i == 0)
                 {
-                    LLLL = roomCurveList[roomCurveList.Count - 1];
+                    previousLine = roomCurveList[roomCurveList.Count - 1];
                 }
 
                 else
                 {
-                    LLLL = roomCurveList[i - 1];
+                    previousLine = roomCurveList[i - 1];
                 }
 
-                Line LLLL1 = null;
+                Line lineTwoAhead = null;
 
-                // LLLL1 is the line two positions ahead, wrapping around the end of the list.
+                // lineTwoAhead is the line two positions ahead, wrapping around the end of the list.
                 if (i + 1 == roomCurveList.Count)
                 {
 
 
-                    LLLL1 = roomCurveList[1];
+                    lineTwoAhead = roomCurveList[1];
                 }
 
                 else if (i + 2 == roomCurveList.Count)
                 {
-                    LLLL1 = roomCurveList[0];
+                    lineTwoAhead = roomCurveList[0];
                 }
                 else
                 {
-                    LLLL1 = roomCurveList[i + 2];
+                    lineTwoAhead = roomCurveList[i + 2];
                 }
 
 
@@ -560,14 +560,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         if (firfirstPnt.DistanceTo(jjj) > firsecPnt.DistanceTo(jjj))
                         {
 
-                            if ((xyzGet != null && xyzGet.DistanceTo(firsecPnt) < 0.01) || LLLL.GetEndPoint(0).DistanceTo(firsecPnt) < 0.1 || LLLL.GetEndPoint(1).DistanceTo(firsecPnt) < 0.1)
+                            if ((xyzGet != null && xyzGet.DistanceTo(firsecPnt) < 0.01) || previousLine.GetEndPoint(0).DistanceTo(firsecPnt) < 0.1 || previousLine.GetEndPoint(1).DistanceTo(firsecPnt) < 0.1)
                             {
                                 // A result of 0.003 ft or less is not created as a line. The line
                                 // is queued for removal instead, which avoids near-zero-length
                                 // segments.
                                 if (jjj.DistanceTo(firsecPnt) > 0.003)
                                 {
-                                    roomCurveList[IIII] = Line.CreateBound(firsecPnt, jjj);
+                                    roomCurveList[firIndex] = Line.CreateBound(firsecPnt, jjj);
                                 }
 
                                 else
@@ -581,7 +581,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 if (jjj.DistanceTo(firfirstPnt) > 0.003)
                                 {
-                                    roomCurveList[IIII] = Line.CreateBound(firfirstPnt, jjj);
+                                    roomCurveList[firIndex] = Line.CreateBound(firfirstPnt, jjj);
                                 }
 
                                 else
@@ -592,11 +592,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         }
                         else
                         {
-                            if ((xyzGet != null && xyzGet.DistanceTo(firfirstPnt) < 0.01) || LLLL.GetEndPoint(0).DistanceTo(firfirstPnt) < 0.1 || LLLL.GetEndPoint(1).DistanceTo(firfirstPnt) < 0.1)
+                            if ((xyzGet != null && xyzGet.DistanceTo(firfirstPnt) < 0.01) || previousLine.GetEndPoint(0).DistanceTo(firfirstPnt) < 0.1 || previousLine.GetEndPoint(1).DistanceTo(firfirstPnt) < 0.1)
                             {
                                 if (jjj.DistanceTo(firfirstPnt) > 0.003)
                                 {
-                                    roomCurveList[IIII] = Line.CreateBound(firfirstPnt, jjj);
+                                    roomCurveList[firIndex] = Line.CreateBound(firfirstPnt, jjj);
                                 }
 
                                 else
@@ -609,7 +609,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 if (jjj.DistanceTo(firsecPnt) > 0.003)
                                 {
-                                    roomCurveList[IIII] = Line.CreateBound(jjj, firsecPnt);
+                                    roomCurveList[firIndex] = Line.CreateBound(jjj, firsecPnt);
                                 }
 
                                 else
@@ -630,7 +630,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                             // If the line after next is parallel and touches this end within 0.1
                             // ft, that end is kept so the following joint is preserved.
-                            if (LLLL1.IsParallel(secLine) && (LLLL1.GetEndPoint(1).DistanceTo(secsceonPnt) < 0.1 || LLLL1.GetEndPoint(0).DistanceTo(secsceonPnt) < 0.1))
+                            if (lineTwoAhead.IsParallel(secLine) && (lineTwoAhead.GetEndPoint(1).DistanceTo(secsceonPnt) < 0.1 || lineTwoAhead.GetEndPoint(0).DistanceTo(secsceonPnt) < 0.1))
                             {
                                 if (jjj.DistanceTo(secsceonPnt) > 0.003)
                                 {
@@ -658,7 +658,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         }
                         else
                         {
-                            if (LLLL1.IsParallel(secLine) && (LLLL1.GetEndPoint(1).DistanceTo(secfirstPnt) < 0.1 || LLLL1.GetEndPoint(0).DistanceTo(secfirstPnt) < 0.1))
+                            if (lineTwoAhead.IsParallel(secLine) && (lineTwoAhead.GetEndPoint(1).DistanceTo(secfirstPnt) < 0.1 || lineTwoAhead.GetEndPoint(0).DistanceTo(secfirstPnt) < 0.1))
                             {
                                 if (jjj.DistanceTo(secfirstPnt) > 0.003)
                                 {
@@ -978,11 +978,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
 
 
-                                XYZ JJJJSSSSSss = start.GetProject(lineOfCurve);
-                                XYZ JJJJSSSSSss1 = end.GetProject(lineOfCurve);
+                                XYZ startProjection = start.GetProject(lineOfCurve);
+                                XYZ endProjection = end.GetProject(lineOfCurve);
 
                                 //只包含门窗一段的情况
-                                if (!JJJJSSSSSss.IsInLine(lineOfCurve) && !JJJJSSSSSss1.IsInLine(lineOfCurve))
+                                if (!startProjection.IsInLine(lineOfCurve) && !endProjection.IsInLine(lineOfCurve))
                                 {
                                     WallCorrespondenceEntity wallCorrespondence = new WallCorrespondenceEntity();
                                     wallCorrespondence.wallCurve = curve;
@@ -1050,11 +1050,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     // Each door end that projects onto the segment yields a
                                     // door-gap entity, running from the projected point to the
                                     // door end, with isCrack set.
-                                    if (JJJJSSSSSss.IsInLine(lineOfCurve))
+                                    if (startProjection.IsInLine(lineOfCurve))
                                     {
                                         //墙未包裹门窗的部分
                                         WallCorrespondenceEntity wallCorrespondence1 = new WallCorrespondenceEntity();
-                                        wallCorrespondence1.wallCurve = Line.CreateBound(JJJJSSSSSss, start);
+                                        wallCorrespondence1.wallCurve = Line.CreateBound(startProjection, start);
                                         wallCorrespondence1.elementId = wallAndDIctionary.Key.Id;
 
                                         wallCorrespondence1.door = item;
@@ -1075,7 +1075,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                         // The host wall end nearer to the projected door point is
                                         // the end this gap runs toward.
-                                        if (JJJJSSSSSss.DistanceTo(ssss1) < JJJJSSSSSss.DistanceTo(ssss2))
+                                        if (startProjection.DistanceTo(ssss1) < startProjection.DistanceTo(ssss2))
                                         {
                                             distance1 = start.DistanceTo(ssss1);
 
@@ -1092,11 +1092,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
 
 
-                                        Wall wallWWWWWWWWWW = null;
+                                        Wall closingWall = null;
 
-                                        foreach (Wall wallDooorrr in Walls2)
+                                        foreach (Wall candidateWall in Walls2)
                                         {
-                                            Line lineOfWallDdd = JtCurve.GetLine(JtElement.GetCurve(wallDooorrr));
+                                            Line lineOfWallDdd = JtCurve.GetLine(JtElement.GetCurve(candidateWall));
 
                                             // Only walls perpendicular to the door's host wall are
                                             // considered as the wall closing the far end of the
@@ -1108,7 +1108,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                             else if (lineOfWallDdd.Tessellate().ToList().IsContains(PNT) || lineOfWallDdd.GetEndPoint(0).DistanceTo(PNT) < JtUnitConversion.MmToFoot(55) || lineOfWallDdd.GetEndPoint(1).DistanceTo(PNT) < JtUnitConversion.MmToFoot(55))
                                             {
-                                                wallWWWWWWWWWW = wallDooorrr;
+                                                closingWall = candidateWall;
 
                                                 break;
                                             }
@@ -1116,9 +1116,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                         double rimit = 0;
 
-                                        if (wallWWWWWWWWWW != null)
+                                        if (closingWall != null)
                                         {
-                                            rimit = wallWWWWWWWWWW.Width / 2;
+                                            rimit = closingWall.Width / 2;
                                         }
 
                                         // The gap length runs from the door end to the wall end,
@@ -1134,10 +1134,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                         WallCorrespondenceList.Add(wallCorrespondence1);
                                     }
 
-                                    if (JJJJSSSSSss1.IsInLine(lineOfCurve))
+                                    if (endProjection.IsInLine(lineOfCurve))
                                     {
                                         WallCorrespondenceEntity wallCorrespondence3 = new WallCorrespondenceEntity();
-                                        wallCorrespondence3.wallCurve = Line.CreateBound(JJJJSSSSSss1, end);
+                                        wallCorrespondence3.wallCurve = Line.CreateBound(endProjection, end);
                                         wallCorrespondence3.elementId = wallAndDIctionary.Key.Id;
 
                                         wallCorrespondence3.door = item;
@@ -1151,9 +1151,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                         // ssss1 and ssss2 are set only in the branch above. If the
                                         // first door end did not project onto this segment,
                                         // distance1 stays 0 and only the half width is subtracted.
-                                        if (JJJJSSSSSss1 != null && ssss1 != null && ssss2 != null)
+                                        if (endProjection != null && ssss1 != null && ssss2 != null)
                                         {
-                                            if (JJJJSSSSSss1.DistanceTo(ssss1) < JJJJSSSSSss1.DistanceTo(ssss2))
+                                            if (endProjection.DistanceTo(ssss1) < endProjection.DistanceTo(ssss2))
                                             {
                                                 distance1 = end.DistanceTo(ssss1);
 
@@ -1168,16 +1168,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                         }
 
                                         //计算包裹门窗断开的那端门窗所连接墙体的宽度
-                                        Wall wallWWWWWWWWWW = null;
+                                        Wall closingWall = null;
 
                                         // linew is set only when the first door end projected onto
                                         // this segment. Otherwise the search for the far wall is
                                         // skipped and rimit stays 0.
                                         if (linew != null && linew.Origin != null)
                                         {
-                                            foreach (Wall wallDooorrr in Walls2)
+                                            foreach (Wall candidateWall in Walls2)
                                             {
-                                                Line lineOfWallDdd = JtCurve.GetLine(JtElement.GetCurve(wallDooorrr));
+                                                Line lineOfWallDdd = JtCurve.GetLine(JtElement.GetCurve(candidateWall));
 
                                                 if (!lineOfWallDdd.Direction.GetNormal().IsVertical(linew.Direction.GetNormal()))
                                                 {
@@ -1186,16 +1186,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                                 else if (lineOfWallDdd.Tessellate().ToList().IsContains(PNT) || lineOfWallDdd.GetEndPoint(0).DistanceTo(PNT) < JtUnitConversion.MmToFoot(55) || lineOfWallDdd.GetEndPoint(1).DistanceTo(PNT) < JtUnitConversion.MmToFoot(55))
                                                 {
-                                                    wallWWWWWWWWWW = wallDooorrr;
+                                                    closingWall = candidateWall;
                                                 }
                                             }
                                         }
 
                                         double rimit = 0;
 
-                                        if (wallWWWWWWWWWW != null)
+                                        if (closingWall != null)
                                         {
-                                            rimit = wallWWWWWWWWWW.Width / 2;
+                                            rimit = closingWall.Width / 2;
                                         }
 
                                         distance1 = distance1 - rimit;
@@ -1205,32 +1205,32 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                     }
                                     //包裹门窗的部分
-                                    if (startOfCurve.DistanceTo(JJJJSSSSSss) < startOfCurve.DistanceTo(JJJJSSSSSss1))
+                                    if (startOfCurve.DistanceTo(startProjection) < startOfCurve.DistanceTo(endProjection))
                                     {
-                                        if (JJJJSSSSSss.DistanceTo(startOfCurve) > 0.003)
+                                        if (startProjection.DistanceTo(startOfCurve) > 0.003)
                                         {
                                             WallCorrespondenceEntity wallCorrespondence = new WallCorrespondenceEntity();
-                                            wallCorrespondence.wallCurve = Line.CreateBound(JJJJSSSSSss, startOfCurve);
+                                            wallCorrespondence.wallCurve = Line.CreateBound(startProjection, startOfCurve);
                                             wallCorrespondence.elementId = wallAndDIctionary.Key.Id;
 
                                             wallCorrespondence.door = null;
                                             wallCorrespondence.isCrack = false;
                                             wallCorrespondencess.Add(wallCorrespondence);
 
-                                            Curvekk.Add(Line.CreateBound(JJJJSSSSSss, startOfCurve));
+                                            Curvekk.Add(Line.CreateBound(startProjection, startOfCurve));
                                         }
 
-                                        if (JJJJSSSSSss1.DistanceTo(endOfCurve) > 0.003)
+                                        if (endProjection.DistanceTo(endOfCurve) > 0.003)
                                         {
                                             WallCorrespondenceEntity wallCorrespondence1 = new WallCorrespondenceEntity();
-                                            wallCorrespondence1.wallCurve = Line.CreateBound(JJJJSSSSSss1, endOfCurve);
+                                            wallCorrespondence1.wallCurve = Line.CreateBound(endProjection, endOfCurve);
                                             wallCorrespondence1.elementId = wallAndDIctionary.Key.Id;
 
                                             wallCorrespondence1.door = null;
                                             wallCorrespondence1.isCrack = false;
                                             wallCorrespondencess.Add(wallCorrespondence1);
 
-                                            Curvekk.Add(Line.CreateBound(JJJJSSSSSss1, endOfCurve));
+                                            Curvekk.Add(Line.CreateBound(endProjection, endOfCurve));
                                         }
 
                                     }
@@ -1238,30 +1238,30 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                     else
                                     {
-                                        if (JJJJSSSSSss1.DistanceTo(startOfCurve) > 0.003)
+                                        if (endProjection.DistanceTo(startOfCurve) > 0.003)
                                         {
                                             WallCorrespondenceEntity wallCorrespondence = new WallCorrespondenceEntity();
-                                            wallCorrespondence.wallCurve = Line.CreateBound(JJJJSSSSSss1, startOfCurve);
+                                            wallCorrespondence.wallCurve = Line.CreateBound(endProjection, startOfCurve);
                                             wallCorrespondence.elementId = wallAndDIctionary.Key.Id;
 
                                             wallCorrespondence.door = null;
                                             wallCorrespondence.isCrack = false;
                                             wallCorrespondencess.Add(wallCorrespondence);
 
-                                            Curvekk.Add(Line.CreateBound(JJJJSSSSSss1, startOfCurve));
+                                            Curvekk.Add(Line.CreateBound(endProjection, startOfCurve));
                                         }
 
-                                        if (JJJJSSSSSss.DistanceTo(endOfCurve) > 0.003)
+                                        if (startProjection.DistanceTo(endOfCurve) > 0.003)
                                         {
                                             WallCorrespondenceEntity wallCorrespondence1 = new WallCorrespondenceEntity();
-                                            wallCorrespondence1.wallCurve = Line.CreateBound(JJJJSSSSSss, endOfCurve);
+                                            wallCorrespondence1.wallCurve = Line.CreateBound(startProjection, endOfCurve);
                                             wallCorrespondence1.elementId = wallAndDIctionary.Key.Id;
 
                                             wallCorrespondence1.door = null;
                                             wallCorrespondence1.isCrack = false;
                                             wallCorrespondencess.Add(wallCorrespondence1);
 
-                                            Curvekk.Add(Line.CreateBound(JJJJSSSSSss, endOfCurve));
+                                            Curvekk.Add(Line.CreateBound(startProjection, endOfCurve));
                                         }
                                     }
 
@@ -1498,7 +1498,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     XYZ b = WallCorrespondenceList[i].wallCurve.GetEndPoint(1);
 
 
-                    int IIIID = 0;
+                    int duplicateCount = 0;
                     for (int j = 0; j < WallCorrespondenceList.Count; j++)
                     {
 
@@ -1508,14 +1508,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                         if (a.IsEqual(a1, 0.001) && b.IsEqual(b1, 0.001))
                         {
-                            IIIID++;
+                            duplicateCount++;
                         }
                     }
 
                     // A segment with another segment of identical endpoints in the same order is
                     // removed, and the scan restarts from the beginning. Only the last copy of a
                     // set of duplicates survives.
-                    if (IIIID > 1)
+                    if (duplicateCount > 1)
                     {
                         SameLines.Add(WallCorrespondenceList[i].wallCurve.GetLine());
                         WallCorrespondenceList.Remove(WallCorrespondenceList[i]);
