@@ -581,7 +581,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     Line theLine = item.GetLine();
                     // Every line is flattened to zValue before ClosedArea runs, so lines taken
                     // from different levels can meet at their ends.
-                    setZCurve.Add((Curve)theLine.UniteZ(zValue));
+                    setZCurve.Add(theLine.UniteZ(zValue));
 
                 }
                 resetRoomLineList =  ClosedArea(setZCurve);
