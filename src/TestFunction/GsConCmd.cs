@@ -304,25 +304,25 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     using (SubTransaction sub = new SubTransaction(Doc))
                     {
                         trans.Start();
-                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipeColdLeft, angleValvesPipeColdStraight, out StringBuilder bstrbr, out StringBuilder bstrdr);
-                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipehotLeft, angleValvesPipeHotStraight, out StringBuilder cstrbr, out StringBuilder cstrdr);
-                        if (bstrbr.Length > 0)
+                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipeColdLeft, angleValvesPipeColdStraight, out StringBuilder coldCatchMessage, out StringBuilder coldUserMessage);
+                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipehotLeft, angleValvesPipeHotStraight, out StringBuilder hotCatchMessage, out StringBuilder hotUserMessage);
+                        if (coldCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(bstrbr);
+                            errorMessage.AddLine(coldCatchMessage);
                         }
 
-                        if (bstrdr.Length > 0)
+                        if (coldUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(bstrdr);
+                            userMessage.AddLine(coldUserMessage);
                         }
-                        if (cstrbr.Length > 0)
+                        if (hotCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(cstrbr);
+                            errorMessage.AddLine(hotCatchMessage);
                         }
 
-                        if (cstrdr.Length > 0)
+                        if (hotUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(cstrdr);
+                            userMessage.AddLine(hotUserMessage);
                         }
                         trans.Commit();
                     }
