@@ -321,26 +321,26 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             }
                         }
 
-                        List<Curve> cccc = new List<Curve>();
+                        List<Curve> offsetCurves = new List<Curve>();
 
 
-                        foreach (var lineDicccc in lineDic)
+                        foreach (var lineEntry in lineDic)
                         {
 
 
-                            var kkkkk = lineDicccc.Key;
+                            var waterCurve = lineEntry.Key;
 
-                            var start = kkkkk.GetEndPoint(0);
-                            var end = kkkkk.GetEndPoint(1);
+                            var start = waterCurve.GetEndPoint(0);
+                            var end = waterCurve.GetEndPoint(1);
 
 
-                            var ddddd = kkkkk.Clone();
+                            var curveCopy = waterCurve.Clone();
 
                             // A zero offset keeps the original curve, so a gap already wider than
                             // dis is not moved.
-                            if (lineDicccc.Value.First().Value == 0)
+                            if (lineEntry.Value.First().Value == 0)
                             {
-                                cccc.Add(kkkkk);
+                                offsetCurves.Add(waterCurve);
 
 
                             }
@@ -351,12 +351,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                 // The clone is moved along the chosen perpendicular by the stored
                                 // distance, so the source curve in WaterCurves is left in place.
-                                cccc.Add(ddddd.MoveCurve(lineDicccc.Value.First().Key, lineDicccc.Value.First().Value));
+                                offsetCurves.Add(curveCopy.MoveCurve(lineEntry.Value.First().Key, lineEntry.Value.First().Value));
 
                             }
                         }
 
-                        var Lines = WaterLine.GetLinesByCurves(cccc);
+                        var Lines = WaterLine.GetLinesByCurves(offsetCurves);
 
                         // After the offset, neighbouring lines no longer meet. This step extends
                         // or trims each pair to their common intersection.
