@@ -301,9 +301,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             break;
                         }
                     }
-                    var mmm = new List<Curve>();    //门窗处理后的线
+                    var doorWindowLines = new List<Curve>();    //门窗处理后的线
 
-                    mmm.AddRange(anArray);
+                    doorWindowLines.AddRange(anArray);
                     //根据门窗信息进行判断，将一根变成多跟
                     foreach (var item in winDoor)
                     {
@@ -397,8 +397,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                         //这里是判断有角的地方的问题
                         //这里是关键点
-                        mmm.Clear();
-                        mmm.AddRange(addLine);
+                        doorWindowLines.Clear();
+                        doorWindowLines.AddRange(addLine);
                         anArray = new List<Curve>(addLine);
                     }
                     addLine.AddRange(stubLine);
@@ -591,9 +591,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 bool isBack = true;
                 List<Line> lines = new List<Line>();
                 //在这里开启简化，将重合的处理 单元test
-                foreach (Curve liext88 in resetRoomLineList)
+                foreach (Curve roomCurve in resetRoomLineList)
                 {
-                    lines.Add(liext88.GetLine());
+                    lines.Add(roomCurve.GetLine());
                 }
                 lines.SetCurvesZ(zValue);
 
