@@ -47,8 +47,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         private Connector hotFaLeft = null;
 
 
-        private XYZ coldLeftLondon = null;
-        private XYZ hotLeftLondon = null;
+        private XYZ coldLeftOrigin = null;
+        private XYZ hotLeftOrigin = null;
         private XYZ hotLeftj = null;
         private XYZ coldLeftj = null;
 
@@ -535,14 +535,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     hotFaLeft = item;
                 }
             }
-            coldLeftLondon = coldFaLeft.Origin;
-            hotLeftLondon = hotFaLeft.Origin;
+            coldLeftOrigin = coldFaLeft.Origin;
+            hotLeftOrigin = hotFaLeft.Origin;
 
             // Steps 0.19685 ft (60 mm, since 0.19685 × 304.8 ≈ 60) out from the supply-side
             // connector along its own Z axis. That gives the point where the short pipe from the
             // valve turns down into the wall riser.
-            coldLeftj = coldLeftLondon + 0.19685039370078738 * coldFaLeft.CoordinateSystem.BasisZ;//冷水角阀连接弯头接入点
-            hotLeftj = hotLeftLondon + 0.19685039370078738 * hotFaLeft.CoordinateSystem.BasisZ;//热水角阀连接弯头接入点
+            coldLeftj = coldLeftOrigin + 0.19685039370078738 * coldFaLeft.CoordinateSystem.BasisZ;//冷水角阀连接弯头接入点
+            hotLeftj = hotLeftOrigin + 0.19685039370078738 * hotFaLeft.CoordinateSystem.BasisZ;//热水角阀连接弯头接入点
 
             coldInLocation = coldFaIn.Origin;
             hotInLocation = hotFaIn.Origin;
