@@ -292,7 +292,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         #endregion
 
         /// <summary>
-        /// 问题2：输出错误信息等
+        /// 输出错误信息等
         /// </summary>
         public void ExportMessage()
         {
