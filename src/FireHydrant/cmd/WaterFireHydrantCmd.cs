@@ -92,14 +92,14 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     UndergroundBusinessRoom businessRoom = FireHydrantUtil.BusinessRoom(Doc, false);
                     var familySymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_FireAlarmDevices, "消火栓箱");
                     var drenchingDevice = WaterFamilySymbol.GetSymbolByCategoryByName(Doc, BuiltInCategory.OST_FireAlarmDevices, "700", "消防柜");
-                    var solularr = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_FireAlarmDevices, "兼做");
+                    var utensilAndTestSymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_FireAlarmDevices, "兼做");
                     var testFamily = WaterFamilySymbol.GetSymbolByCategoryByName(Doc, BuiltInCategory.OST_FireAlarmDevices, "试验消火栓");
-                    var falsk = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeAccessory, "蝶阀");
+                    var butterflyValveSymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeAccessory, "蝶阀");
                     // Symbols must be active before instances are placed from them.
-                    using (var Doubletrends = new Transaction(Doc, "激活族"))
+                    using (var activateTrans = new Transaction(Doc, "激活族"))
                     {
-                        Doubletrends.Start();
-                        Doubletrends.HandleError();
+                        activateTrans.Start();
+                        activateTrans.HandleError();
                         {
                             if (!drenchingDevice.IsActive)
                                 drenchingDevice.Activate();
@@ -109,21 +109,21 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                 familySymbol.Activate();
                         }
                         {
-                            if (!solularr.IsActive)
-                                solularr.Activate();
+                            if (!utensilAndTestSymbol.IsActive)
+                                utensilAndTestSymbol.Activate();
                         }
                         {
                             if (!testFamily.IsActive)
                                 testFamily.Activate();
                         }
                         {
-                            if (!falsk.IsActive)
-                                falsk.Activate();
+                            if (!butterflyValveSymbol.IsActive)
+                                butterflyValveSymbol.Activate();
                         }
-                        Doubletrends.Commit();
+                        activateTrans.Commit();
                     }
                     Dictionary<Level, double> getKeyValuePairs = new Dictionary<Level, double>();
-                    keys = FireHydrantUtil.CreateInstance(Doc, commandData, ref getKeyValuePairs, businessRoom, autoPlaceFireHydrantEntitys, drenchingDevice, familySymbol, solularr, testFamily, out StringBuilder userMessage1, out StringBuilder cathMessage1);
+                    keys = FireHydrantUtil.CreateInstance(Doc, commandData, ref getKeyValuePairs, businessRoom, autoPlaceFireHydrantEntitys, drenchingDevice, familySymbol, utensilAndTestSymbol, testFamily, out StringBuilder userMessage1, out StringBuilder cathMessage1);
                     userMessage.AddLine(userMessage1);
                     cathMessage.AddLine(cathMessage1);
                     // Re-sorted by stored value, so later loops can treat the keys as
@@ -172,22 +172,22 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                     // the points, and the number, when present, becomes the point
                                     // type. A number that fails to parse is logged for that point
                                     // only. The logged text then blocks the later ring stage.
-                                    var tyr = item1.Type.Split('-');
-                                    var xtr = tyr[0];
+                                    var typeParts = item1.Type.Split('-');
+                                    var typeName = typeParts[0];
                                     int xyzType = 0;
-                                    if (tyr.Count() > 1)
+                                    if (typeParts.Count() > 1)
                                     {
-                                        xyzType = Convert.ToInt32(tyr[1]);
+                                        xyzType = Convert.ToInt32(typeParts[1]);
                                     }
-                                    if (xyzAndSystems.Keys.Contains(xtr))
+                                    if (xyzAndSystems.Keys.Contains(typeName))
                                     {
-                                        xyzAndSystems[xtr].Add(new PipeCorrXyz(item1.XYZ, xyzType, item.LevelId));
+                                        xyzAndSystems[typeName].Add(new PipeCorrXyz(item1.XYZ, xyzType, item.LevelId));
                                     }
                                     else
                                     {
                                         var frontierPoints = new List<PipeCorrXyz>();
                                         frontierPoints.Add(new PipeCorrXyz(item1.XYZ, xyzType, item.LevelId));
-                                        xyzAndSystems.Add(xtr, frontierPoints);
+                                        xyzAndSystems.Add(typeName, frontierPoints);
                                     }
                                 }
                                 catch (Exception ex)
@@ -333,18 +333,18 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                     var smePipeGroup1 = GroupSystemPipes(pipes, keyValuePair1.Value, out List<Pipe> upitPipes);
                                     foreach (var item in smePipeGroup1)
                                     {
-                                        var osmePipes = item.Value;
+                                        var groupPipes = item.Value;
                                         var isHaveTopPipe = false;
                                         Pipe upperPipe = null;
-                                        foreach (var osmePipe in osmePipes)
+                                        foreach (var groupPipe in groupPipes)
                                         {
-                                            var getLevel1 = Doc.GetElement(osmePipe.GetParameter(BuiltInParameter.RBS_START_LEVEL_PARAM).AsElementId()) as Level;
+                                            var getLevel1 = Doc.GetElement(groupPipe.GetParameter(BuiltInParameter.RBS_START_LEVEL_PARAM).AsElementId()) as Level;
                                             // getKeyValuePairs is sorted by value, so Last() is
                                             // the highest stored level. Only a riser starting on
                                             // that level counts as the top riser.
                                             if (getKeyValuePairs.Last().Key.Id == getLevel1.Id)
                                             {
-                                                upperPipe = osmePipe;
+                                                upperPipe = groupPipe;
                                                 break;
                                             }
                                         }
@@ -353,9 +353,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             var upperePipeEndPoint1 = upperPipe.GetCurve().GetEvaluate();
                                             var upperePipeZ1 = upperePipeEndPoint1.Z;
                                             Pipe upperPipe1 = null;
-                                            foreach (var osmePip in osmePipes)
+                                            foreach (var groupPipe in groupPipes)
                                             {
-                                                if (osmePip.Id == upperPipe.Id)
+                                                if (groupPipe.Id == upperPipe.Id)
                                                 {
                                                     continue;
                                                 }
@@ -366,10 +366,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                 // projected onto the top riser's line. The top-level
                                                 // riser is then deleted and dropped from the group,
                                                 // so the ring is closed by the neighbour instead.
-                                                var upperEndPoint2 = osmePip.GetCurve().GetEvaluate().UniteZ(upperePipeZ1);
+                                                var upperEndPoint2 = groupPipe.GetCurve().GetEvaluate().UniteZ(upperePipeZ1);
                                                 if (upperePipeEndPoint1.DistanceTo(upperEndPoint2) < 100.MmToFoot())
                                                 {
-                                                    upperPipe1 = osmePip;
+                                                    upperPipe1 = groupPipe;
                                                     break;
                                                 }
                                             }
@@ -387,15 +387,15 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                 }
                                                 var projectLine = upperPipe.GetCurve().GetLine().Project(xyZpoint1).XYZPoint.GetExtendPoint(XYZ.BasisZ, 200.MmToFoot());
                                                 var getLineZmaxCon = FireHydrantUtil.GetZMaxCon(upperPipe1);
-                                                using (var sotran = new Transaction(Doc, "Transaction"))
+                                                using (var moveTrans = new Transaction(Doc, "Transaction"))
                                                 {
-                                                    sotran.Start();
-                                                    sotran.HandleError();
+                                                    moveTrans.Start();
+                                                    moveTrans.HandleError();
                                                     getLineZmaxCon.Origin = new XYZ(getLineZmaxCon.Origin.X, getLineZmaxCon.Origin.Y, projectLine.Z);
                                                     Doc.Delete(upperPipe.Id);
-                                                    sotran.Commit();
+                                                    moveTrans.Commit();
                                                 }
-                                                osmePipes.Remove(upperPipe);
+                                                groupPipes.Remove(upperPipe);
                                             }
                                         }
                                         else
@@ -408,17 +408,17 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         // Picks the valid riser whose top end is highest, skipping
                                         // the top riser. It stays null if every riser is invalid,
                                         // and the ring branch then throws.
-                                        foreach (var osmePi in osmePipes)
+                                        foreach (var groupPipe in groupPipes)
                                         {
-                                            if (!WaterPipe.IsValid(osmePi, Doc))
+                                            if (!WaterPipe.IsValid(groupPipe, Doc))
                                                 continue;
 
-                                            if (upperPipe != null && osmePi.Id == upperPipe.Id)
+                                            if (upperPipe != null && groupPipe.Id == upperPipe.Id)
                                                 continue;
-                                            var upperLevel = osmePi.GetCurve().GetEndPoint(1).Z;
+                                            var upperLevel = groupPipe.GetCurve().GetEndPoint(1).Z;
                                             if (upperLevel > upperLevel1)
                                             {
-                                                belowFirstPipe1 = osmePi;
+                                                belowFirstPipe1 = groupPipe;
                                                 upperLevel1 = upperLevel;
                                             }
                                         }
@@ -431,18 +431,18 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         if (isRingPipe)
                                         {
                                             var ringType = belowFirstPipe1.GetParameter("环管").AsInteger();
-                                            foreach (var osmePi in osmePipes)
+                                            foreach (var groupPipe in groupPipes)
                                             {
-                                                if (upperPipe != null && osmePi.Id == upperPipe.Id)
+                                                if (upperPipe != null && groupPipe.Id == upperPipe.Id)
                                                     continue;
-                                                if (osmePi.Id == belowFirstPipe1.Id)
+                                                if (groupPipe.Id == belowFirstPipe1.Id)
                                                     continue;
-                                                var upperLevel = osmePi.GetCurve().GetEndPoint(1).Z;
+                                                var upperLevel = groupPipe.GetCurve().GetEndPoint(1).Z;
                                                 if (upperLevel >= upperLevel2)
                                                 {
-                                                    if (osmePi.GetParameter("环管").AsInteger() == ringType)
+                                                    if (groupPipe.GetParameter("环管").AsInteger() == ringType)
                                                         continue;
-                                                    belowFirstPipe2 = osmePi;
+                                                    belowFirstPipe2 = groupPipe;
                                                     upperLevel2 = upperLevel;
                                                 }
                                             }
@@ -450,14 +450,14 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         else
                                         {
                                             var xhsId = Convert.ToInt32(belowFirstPipe1.GetParameter("消火栓id").AsValueString());
-                                            foreach (var osmePi in osmePipes)
+                                            foreach (var groupPipe in groupPipes)
                                             {
-                                                var upperLevel = osmePi.GetCurve().GetEndPoint(1).Z;
+                                                var upperLevel = groupPipe.GetCurve().GetEndPoint(1).Z;
                                                 if (upperLevel >= upperLevel2)
                                                 {
-                                                    if (Convert.ToInt32(osmePi.GetParameter("消火栓id").AsValueString()) == xhsId)
+                                                    if (Convert.ToInt32(groupPipe.GetParameter("消火栓id").AsValueString()) == xhsId)
                                                         continue;
-                                                    belowFirstPipe2 = osmePi;
+                                                    belowFirstPipe2 = groupPipe;
                                                     upperLevel2 = upperLevel;
                                                 }
                                             }
@@ -511,15 +511,15 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         {
                                             trans.Start();
                                             trans.HandleError();
-                                            var wage1 = pippellines.First();
-                                            var wage2 = pippellines.Last();
-                                            if (!WaterPipe.IsValid(wage1, Doc))
+                                            var firstNewPipe = pippellines.First();
+                                            var lastNewPipe = pippellines.Last();
+                                            if (!WaterPipe.IsValid(firstNewPipe, Doc))
                                             {
-                                                FireHydrantUtil.IsInvalidPipe(Doc, pippellines, pipeStec.First().GetCurve().GetEndPoint(0), ref wage1);
+                                                FireHydrantUtil.IsInvalidPipe(Doc, pippellines, pipeStec.First().GetCurve().GetEndPoint(0), ref firstNewPipe);
                                             }
-                                            if (!WaterPipe.IsValid(wage2, Doc))
+                                            if (!WaterPipe.IsValid(lastNewPipe, Doc))
                                             {
-                                                FireHydrantUtil.IsInvalidPipe(Doc, pippellines, pipeStec.Last().GetCurve().GetEndPoint(0), ref wage2);
+                                                FireHydrantUtil.IsInvalidPipe(Doc, pippellines, pipeStec.Last().GetCurve().GetEndPoint(0), ref lastNewPipe);
                                             }
                                             if (isHaveTopPipe)
                                             {
@@ -527,22 +527,22 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                 if (getPipe == "getPipe1")
                                                 {
                                                     element2 = getPipe1;
-                                                    MEPCurveLinkUtils.NewElbowFitting(getPipe2, wage2, false);
-                                                    MEPCurveLinkUtils.NewTeeFitting(Doc, ref element2, wage1, ref figur);
+                                                    MEPCurveLinkUtils.NewElbowFitting(getPipe2, lastNewPipe, false);
+                                                    MEPCurveLinkUtils.NewTeeFitting(Doc, ref element2, firstNewPipe, ref figur);
                                                     getPipe1 = element2 as Pipe;
                                                 }
                                                 else
                                                 {
                                                     element2 = getPipe2;
-                                                    MEPCurveLinkUtils.NewElbowFitting(getPipe1, wage1, false);
-                                                    MEPCurveLinkUtils.NewTeeFitting(Doc, ref element2, wage2, ref figur);
+                                                    MEPCurveLinkUtils.NewElbowFitting(getPipe1, firstNewPipe, false);
+                                                    MEPCurveLinkUtils.NewTeeFitting(Doc, ref element2, lastNewPipe, ref figur);
                                                     getPipe2 = element2 as Pipe;
                                                 }
                                             }
                                             else
                                             {
-                                                MEPCurveLinkUtils.NewElbowFitting(getPipe2, wage2, false);
-                                                MEPCurveLinkUtils.NewElbowFitting(getPipe1, wage1, false);
+                                                MEPCurveLinkUtils.NewElbowFitting(getPipe2, lastNewPipe, false);
+                                                MEPCurveLinkUtils.NewElbowFitting(getPipe1, firstNewPipe, false);
                                             }
                                             trans.Commit();
                                         }
@@ -564,7 +564,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         // A butterfly valve goes 150 mm below the top connector of
                                         // each riser in the pair.
                                         var aimCon = GetAccesoriesPoint(getPipe1);
-                                        var pressGageInstance = GetInstance(aimCon, falsk);
+                                        var pressGageInstance = GetInstance(aimCon, butterflyValveSymbol);
                                         using (var trans = new Transaction(Doc, "Transaction"))
                                         {
                                             trans.Start();
@@ -573,7 +573,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             trans.Commit();
                                         }
                                         var aimCon1 = GetAccesoriesPoint(getPipe2);
-                                        var pressGageInstance1 = GetInstance(aimCon1, falsk);
+                                        var pressGageInstance1 = GetInstance(aimCon1, butterflyValveSymbol);
                                         using (var trans = new Transaction(Doc, "Transaction"))
                                         {
                                             trans.Start();
@@ -643,21 +643,21 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                 {
                                                     if (xhsId == transPip.Id)
                                                     {
-                                                        var hwphg = false;
-                                                        foreach (var hkkii in transPip.keyValuePairs)
+                                                        var hasOtherFlag = false;
+                                                        foreach (var flagPipes in transPip.keyValuePairs)
                                                         {
-                                                            if (hkkii.Key != sortType)
+                                                            if (flagPipes.Key != sortType)
                                                             {
-                                                                hwphg = true;
+                                                                hasOtherFlag = true;
                                                                 break;
                                                             }
                                                         }
-                                                        if (hwphg)
+                                                        if (hasOtherFlag)
                                                         {
-                                                            var oddssss = new List<Pipe>();
-                                                            oddssss.Add(zlg);
-                                                            oddssss.Add(corZlg);
-                                                            transPip.keyValuePairs.Add(sortType, oddssss);
+                                                            var pairPipes = new List<Pipe>();
+                                                            pairPipes.Add(zlg);
+                                                            pairPipes.Add(corZlg);
+                                                            transPip.keyValuePairs.Add(sortType, pairPipes);
                                                         }
                                                         isinTransPipes = true;
                                                         break;
@@ -682,24 +682,24 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         {
                                             // Pairs are sorted by their start-end height, so
                                             // getPipe1 is the lower riser.
-                                            var idsssss = item2.Value.ToList().OrderBy(x => x.GetCurve().GetEndPoint(0).Z).ToList();
-                                            var getPipe1 = idsssss.First();
-                                            var getPipe2 = idsssss.Last();
+                                            var sortedPipes = item2.Value.ToList().OrderBy(x => x.GetCurve().GetEndPoint(0).Z).ToList();
+                                            var getPipe1 = sortedPipes.First();
+                                            var getPipe2 = sortedPipes.Last();
                                             var getLevelZ = getPipe1.GetCurve().GetEndPoint(1).Z;
                                             Level getLevel = null;
                                             // The level is matched by exact equality between the
                                             // lower riser's top and a stored value. With no match,
                                             // getLevel stays null, GetPipes throws, and the
                                             // failure is logged for this unit.
-                                            foreach (var vcbn in getKeyValuePairs)
+                                            foreach (var levelAndZ in getKeyValuePairs)
                                             {
-                                                if (vcbn.Value == getLevelZ)
+                                                if (levelAndZ.Value == getLevelZ)
                                                 {
-                                                    getLevel = vcbn.Key;
+                                                    getLevel = levelAndZ.Key;
                                                     break;
                                                 }
                                             }
-                                            var pippellines = GetPipes(getLevel, keyValuePair1.Key, mEPCurveType, upitPipes, idsssss, out double allZ2);
+                                            var pippellines = GetPipes(getLevel, keyValuePair1.Key, mEPCurveType, upitPipes, sortedPipes, out double allZ2);
                                             using (var trans = new Transaction(Doc, "Transaction"))
                                             {
                                                 trans.Start();
@@ -1019,7 +1019,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                     trans.Commit();
                                 }
                                 var accCon = GetAccesoriesPoint(basePipe);
-                                var pressGageInstance1 = GetInstance(accCon, falsk, levels1.First());
+                                var pressGageInstance1 = GetInstance(accCon, butterflyValveSymbol, levels1.First());
                                 using (var trans = new Transaction(Doc, "Transaction"))
                                 {
                                     trans.Start();
@@ -1832,9 +1832,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             }
             var moveAngle = unitMoveAgXyz;
             var rotateAngle = gage.FacingOrientation.GetAngle(moveAngle);
-            var getEevaTore = gage.FacingOrientation.GetRoteOration(rotateAngle, false);
+            var rotatedFacing = gage.FacingOrientation.GetRoteOration(rotateAngle, false);
             double aimAngle;
-            if (moveAngle.IsVectorsEqual(getEevaTore, true, 0.01))
+            if (moveAngle.IsVectorsEqual(rotatedFacing, true, 0.01))
             {
                 aimAngle = 360 - gage.FacingOrientation.GetAngle(moveAngle);
             }
