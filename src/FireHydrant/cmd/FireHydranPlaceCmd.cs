@@ -2310,8 +2310,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 //在房间的线里面找到于line最近的那根
                 var nearLine = WaterLine.GetNearLine(maximum, blongtoRooms_.GetLinesByCurves());
-                var dataXar = default(XYZ);
-                dataXar = nearLine.GetEndPoint(0);
+                var nearLineStart = default(XYZ);
+                nearLineStart = nearLine.GetEndPoint(0);
 
                 var curves = pointInRoom.GetCurve().MergeCollection();
 
@@ -2323,8 +2323,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 var farCurveLines = farCurve_.ToList();
 
-                var uis = 0d;
-                var terminal = WaterLine.GetNearLineByLine(nearLine, farCurveLines.GetLinesByCurves(), ref uis);
+                var nearDistance = 0d;
+                var terminal = WaterLine.GetNearLineByLine(nearLine, farCurveLines.GetLinesByCurves(), ref nearDistance);
 
                 returnPoint = terminal.GetEndPoint(0);
             }
@@ -2339,16 +2339,16 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// <returns></returns>
         public List<Wall> GetTheExteriorWallList(Document Doc, ViewPlan viewPlan)
         {
-            var dieldWounds = new List<Wall>();
+            var exteriorWalls = new List<Wall>();
 
             var elementIds = JtWall.GetOutWallIds(Doc, viewPlan);
 
             foreach (var item in elementIds)
             {
-                dieldWounds.Add(Doc.GetElement(item) as Wall);
+                exteriorWalls.Add(Doc.GetElement(item) as Wall);
             }
 
-            return dieldWounds;
+            return exteriorWalls;
         }
 
         /// <summary>
@@ -2434,7 +2434,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 if (line_ != null)
                 {
                     //curve的方向
-                    var actiaViewDoction = referLine.Direction;
+                    var referDirection = referLine.Direction;
 
                     using (var transaction = new Transaction(Doc, "创建消火栓箱和立管"))
                     {
@@ -2451,7 +2451,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         //转换当前这个族的平面法向量
                         var normal = returnFamilyInstance.FacingOrientation.GetNormal();
 
-                        if (normal.IsVertical(actiaViewDoction))
+                        if (normal.IsVertical(referDirection))
                         {
                             //方向已满足，不旋转
                         }
@@ -2461,7 +2461,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             // reference line, it is turned about a vertical axis through its
                             // insertion point. The turn is by the angle between its facing and the
                             // line's first perpendicular, so that it faces across the wall.
-                            var normal_ = actiaViewDoction.GetVertical().First();
+                            var normal_ = referDirection.GetVertical().First();
                             var returnAngle = normal_.GetAngle(returnFamilyInstance.FacingOrientation, true);
                             ElementTransformUtils.RotateElement(Doc, returnFamilyInstance.Id, Line.CreateBound(point, new XYZ(point.X, point.Y, point.Z + 1)), returnAngle.AngleToRadian());
                             Doc.Regenerate();
@@ -2550,9 +2550,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                         //移动距离
                         var resultSecond = line1.GetEvaluate();
-                        var pectoralResult = resultSecond.GetProject(referLine);
+                        var midpointProjection = resultSecond.GetProject(referLine);
 
-                        var line_1_ = Line.CreateBound(pectoralResult, resultSecond);
+                        var line_1_ = Line.CreateBound(midpointProjection, resultSecond);
 
                         var forward_1_ = line_1_.Direction;
                         var legDistance = line_1_.Length;
@@ -2801,8 +2801,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         var pipe = Pipe.Create(Doc, wasteWaterSystemType.Id, pipeType.Id, referLevel.Id, point_1, point_2);
                         // The riser diameter is set to 100 mm, converted to feet for the
                         // parameter.
-                        var tryit = UnitConversion.ToFoot(100d);
-                        pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(tryit);
+                        var riserDiameter = UnitConversion.ToFoot(100d);
+                        pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(riserDiameter);
 
                         familyInstance = returnFamilyInstance;
                         truePipe = pipe;
