@@ -2310,8 +2310,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 //在房间的线里面找到于line最近的那根
                 var nearLine = WaterLine.GetNearLine(maximum, blongtoRooms_.GetLinesByCurves());
-                var nearLineStart = default(XYZ);
-                nearLineStart = nearLine.GetEndPoint(0);
+                var nearLineStart = nearLine.GetEndPoint(0);
 
                 var curves = pointInRoom.GetCurve().MergeCollection();
 
