@@ -515,7 +515,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                             {
                                 Line l = JtCurve.GetLine(JtElement.GetCurve(item2));
                                 JtLine.UniteZ(l, goc);
-                                double z = ((Curve)l).Distance(xyz);
+                                double z = l.Distance(xyz);
                                 if (z < f)
                                 {
                                     f = z;
