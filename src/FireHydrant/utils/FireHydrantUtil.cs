@@ -42,11 +42,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
             foreach (var stairs in allStairs)
             {
                 bool b = false;
-                var stairsRunIds590 = stairs.GetStairsRuns().ToList();
-                foreach (var stairsRunId590 in stairsRunIds590)
+                var stairsRunIds = stairs.GetStairsRuns().ToList();
+                foreach (var stairsRunId in stairsRunIds)
                 {
-                    StairsRun runs590 = Doc.GetElement(stairsRunId590) as StairsRun;
-                    var box = runs590.get_BoundingBox(Doc.ActiveView);
+                    StairsRun stairsRun = Doc.GetElement(stairsRunId) as StairsRun;
+                    var box = stairsRun.get_BoundingBox(Doc.ActiveView);
                     // The run's box centre is dropped to the height of the room boundary so that
                     // the in-polygon test compares points on one plane.
                     var point = JtXYZ.UniteZ(JtBoundingBoxXYZ.GetCenterPoint(box),
@@ -68,7 +68,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
 
             if(stair!=null)
             {
-                List<StairsLineType> roomCurveNames590 = new List<StairsLineType>()
+                List<StairsLineType> stairsLineTypes = new List<StairsLineType>()
                             {
                                 StairsLineType.RunLeftFace, StairsLineType.RunPath, StairsLineType.RunRightFace, StairsLineType.LandingPath
                             };
@@ -76,14 +76,14 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                 var secCurveLines = new List<Curve>();
                 foreach (var stairsRun in stairsRuns)
                 {
-                    var sherroom = stairsRun.GetStairsPath();
-                    foreach (var curve in sherroom)
+                    var pathCurves = stairsRun.GetStairsPath();
+                    foreach (var curve in pathCurves)
                     {
                         Curve hurricaneJali = curve;
                         secCurveLines.Add(hurricaneJali);
                     }
                 }
-                bool mm = false;
+                bool pathsIntersect = false;
                 // Any two path segments that intersect mark a turning stair; that case takes the
                 // right-angle landing lines, otherwise the rest-platform search runs.
                 for (int i = 0; i < secCurveLines.Count; i++)
@@ -92,23 +92,23 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     {
                         Line line1 = JtCurve.GetLine(secCurveLines[i]);
                         Line line2 = JtCurve.GetLine(secCurveLines[j]);
-                        var sectsu = JtLine.GetIntersectionPoint(line1, line2);
-                        if (sectsu != null)
+                        var intersection = JtLine.GetIntersectionPoint(line1, line2);
+                        if (intersection != null)
                         {
-                            mm = true;
+                            pathsIntersect = true;
                             break;
                         }
                     }
 
-                    if (mm)
+                    if (pathsIntersect)
                     {
                         break;
                     }
                 }
                 // When several lines carry LandingPath, the last one wins.
-                if (mm)
+                if (pathsIntersect)
                 {
-                    var stairsLine = JtStairs.GetRightAngleStairsLines(stair, Doc, secCurveLines, roomCurveNames590);
+                    var stairsLine = JtStairs.GetRightAngleStairsLines(stair, Doc, secCurveLines, stairsLineTypes);
                     foreach (var line in stairsLine)
                     {
                         if (line.StairsLineType == StairsLineType.LandingPath)
@@ -198,10 +198,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     var stairsRunIds = stairs.GetStairsRuns().ToList();
                     foreach (var stairsRunId in stairsRunIds)
                     {
-                        StairsRun runs590 = Doc.GetElement(stairsRunId) as StairsRun;
+                        StairsRun stairsRun = Doc.GetElement(stairsRunId) as StairsRun;
                         // The bounding box is taken in the plan view of the given level, not the
                         // active view.
-                        var box = runs590.get_BoundingBox(JtElement.GetViewPlan(level, Doc));
+                        var box = stairsRun.get_BoundingBox(JtElement.GetViewPlan(level, Doc));
                         var min = box.Min;
                         var max = new XYZ(box.Max.X, box.Max.Y, min.Z);
                         var line = Line.CreateBound(min, max);
@@ -235,8 +235,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                 var secCurveLines = new List<Curve>();
                 foreach (var stairsRun in stairsRuns)
                 {
-                    var sherroom = stairsRun.GetStairsPath();
-                    foreach (var curve in sherroom)
+                    var pathCurves = stairsRun.GetStairsPath();
+                    foreach (var curve in pathCurves)
                     {
                         Curve hurricaneJali = curve;
                         secCurveLines.Add(hurricaneJali);
@@ -244,27 +244,27 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                 }
 
             
-                bool mm = false;
+                bool pathsIntersect = false;
                 for (int i = 0; i < secCurveLines.Count; i++)
                 {
                     for (int j = i + 1; j < secCurveLines.Count; j++)
                     {
                         Line line1 = JtCurve.GetLine(secCurveLines[i]);
                         Line line2 = JtCurve.GetLine(secCurveLines[j]);
-                        var sectsu = JtLine.GetIntersectionPoint(line1, line2);
-                        if (sectsu != null)
+                        var intersection = JtLine.GetIntersectionPoint(line1, line2);
+                        if (intersection != null)
                         {
-                            mm = true;
+                            pathsIntersect = true;
                             break;
                         }
                     }
 
-                    if (mm)
+                    if (pathsIntersect)
                     {
                         break;
                     }
                 }
-                if (mm)
+                if (pathsIntersect)
                 {
                     var stairsLine = JtStairs.GetRightAngleStairsLines(stair, Doc, secCurveLines, roomCurveNames);
 
@@ -437,21 +437,21 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
         /// </summary>
         public static List<Line> GetFamilySymbolSideLineByLineStyleName(Document Doc, FamilyInstance instance, List<string> lineStyleNames, string parmeterName = "辅助线")
         {
-            var aixilisStruct = instance.GetParameters(parmeterName).ToList();
+            var auxiliaryLineParameters = instance.GetParameters(parmeterName).ToList();
             var findLines = new List<Line>();
             using (TransactionGroup transGroup = new TransactionGroup(Doc, "创建"))
             {
                 transGroup.Start();
-                if (aixilisStruct != null && aixilisStruct.Count > 0)
+                if (auxiliaryLineParameters != null && auxiliaryLineParameters.Count > 0)
                 {
                     // The switch is set only when it is off, which avoids opening a transaction
                     // when there is nothing to change.
-                    if (aixilisStruct.First().AsInteger() == 0)
+                    if (auxiliaryLineParameters.First().AsInteger() == 0)
                     {
                         using (Transaction transaction = new Transaction(Doc, "开启"))
                         {
                             transaction.Start();
-                            aixilisStruct.First().Set(1);
+                            auxiliaryLineParameters.First().Set(1);
                             transaction.Commit();
                         }
                     }
