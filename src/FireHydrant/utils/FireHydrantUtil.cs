@@ -79,8 +79,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     var pathCurves = stairsRun.GetStairsPath();
                     foreach (var curve in pathCurves)
                     {
-                        Curve hurricaneJali = curve;
-                        secCurveLines.Add(hurricaneJali);
+                        secCurveLines.Add(curve);
                     }
                 }
                 bool pathsIntersect = false;
@@ -238,8 +237,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     var pathCurves = stairsRun.GetStairsPath();
                     foreach (var curve in pathCurves)
                     {
-                        Curve hurricaneJali = curve;
-                        secCurveLines.Add(hurricaneJali);
+                        secCurveLines.Add(curve);
                     }
                 }
 
