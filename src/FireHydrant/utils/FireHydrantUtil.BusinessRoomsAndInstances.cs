@@ -318,7 +318,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                 }
 
                 // 转换房间
-                Dictionary<FamilyInstance, List<ElementId>> ff = new Dictionary<FamilyInstance, List<ElementId>>();
+                Dictionary<FamilyInstance, List<ElementId>> doorRoomIds = new Dictionary<FamilyInstance, List<ElementId>>();
                 foreach (var keyValue in keyValuePairs)
                 {
                     List<ElementId> ele = new List<ElementId>();
@@ -327,12 +327,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         ele.Add(roomEle.Id);
                     }
                     // From here on a group is represented only by its first door.
-                    ff[keyValue.Key.First()] = ele;
+                    doorRoomIds[keyValue.Key.First()] = ele;
                 }
-                Dictionary<List<ElementId>, List<FamilyInstance>> ff1 = new Dictionary<List<ElementId>, List<FamilyInstance>>();
+                Dictionary<List<ElementId>, List<FamilyInstance>> doorGroups = new Dictionary<List<ElementId>, List<FamilyInstance>>();
 
                 // 需要统一处理
-                foreach (var keyValue in ff)
+                foreach (var keyValue in doorRoomIds)
                 {
                     bool flag = false;
                     List<ElementId> id1 = new List<ElementId>();
@@ -341,7 +341,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     // rooms. For example, key {A,B,C} and door rooms {A,B} give 2 == 2, so the
                     // door joins. Door rooms {A,D} give 1 ≠ 2, so the door does not join. The
                     // first matching group in dictionary order wins.
-                    foreach (var id in ff1.Keys)
+                    foreach (var id in doorGroups.Keys)
                     {
                         int maxCount = 0;
                         foreach (var roomId in id)
@@ -360,7 +360,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     }
                     if (flag)
                     {
-                        ff1[id1].Add(keyValue.Key);
+                        doorGroups[id1].Add(keyValue.Key);
                         flag = false;
                     }
                     else
@@ -369,11 +369,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         // own room-id list.
                         List<FamilyInstance> k = new List<FamilyInstance>();
                         k.Add(keyValue.Key);
-                        ff1.Add(keyValue.Value, k);
+                        doorGroups.Add(keyValue.Value, k);
                     }
 
                 }
-                undergroundBusinessRoom.doorRoom = ff1;
+                undergroundBusinessRoom.doorRoom = doorGroups;
                 }
             }
             return undergroundBusinessRoom;
@@ -406,7 +406,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
 
                 foreach (var item in autoPlaceFireHydrantEntitys)
                 {
-                    List<FamilyInstance> famil = new List<FamilyInstance>();
+                    List<FamilyInstance> placedInstances = new List<FamilyInstance>();
                     
                     Level level = Doc.GetElement(item.LevelId) as Level;
 
@@ -418,12 +418,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     }
                     
                     ViewPlan viewPlan = JtElement.GetViewPlan(level, Doc, null, "给排水建模平面");
-                    double goc = level.Elevation;
+                    double elevation = level.Elevation;
 
                     // Levels below zero elevation are skipped and are not entered in allLevels.
-                    if (goc < 0)
+                    if (elevation < 0)
                         continue;
-                    allLevels.Add(level, goc);
+                    allLevels.Add(level, elevation);
                     // Rooms are collected from the "给排水建模平面" plan of the level rather than from
                     // the whole model.
                     List<Room> allrooms = new FilteredElementCollector(Doc, viewPlan.Id)
@@ -498,7 +498,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     List<Line> lines = GetInstanceLines(xyzAndType.BoxLines);
                     // Box lines and room curves are brought to the level elevation, so distances
                     // compare in one plane.
-                    WaterLine.SetCurvesZ(lines, goc);
+                    WaterLine.SetCurvesZ(lines, elevation);
                     XYZ orientation = null;
                     if (xyzAndType.Type.Equals("familySymbolTest") && placeRoom == null)
                     {
@@ -514,7 +514,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                             foreach (var item2 in walls)
                             {
                                 Line l = JtCurve.GetLine(JtElement.GetCurve(item2));
-                                JtLine.UniteZ(l, goc);
+                                JtLine.UniteZ(l, elevation);
                                 double z = l.Distance(xyz);
                                 if (z < f)
                                 {
@@ -533,7 +533,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     {
                         //找到对应房间的直线
                         List<Curve> curves = JtElementId.MergeCollection(JtRoom.GetCurve(placeRoom));
-                        WaterLine.SetCurvesZ(curves, goc);
+                        WaterLine.SetCurvesZ(curves, elevation);
                         List<Line> lineXxx = WaterLine.GetLinesByCurves(curves);
 
                         Line nearLine = GetnearLine(lines, lineXxx);
@@ -559,13 +559,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         transaction.Commit();
                         }
 
-                        famil.Add(rightFamilyInstance);
+                        placedInstances.Add(rightFamilyInstance);
                 }
                 // The "未找到布置房间" message is written once per level, however many points failed.
                 if (flagCathMessage)
                     JtString.AddLine(userMessage, level.Name + "未找到布置房间");
                 // A level is entered even when none of its points were placed, with an empty list.
-                placeList.Add(level, famil);
+                placeList.Add(level, placedInstances);
                 }
 
             }

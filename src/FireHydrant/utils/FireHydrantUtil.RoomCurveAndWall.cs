@@ -516,13 +516,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
             List<Curve> curves = new List<Curve>();
             radiu = radiu.MmToFoot();
             XYZ up = point.GetExtendPoint(XYZ.BasisY, radiu);
-            XYZ bom = point.GetExtendPoint(-XYZ.BasisY, radiu);
+            XYZ down = point.GetExtendPoint(-XYZ.BasisY, radiu);
             XYZ left = point.GetExtendPoint(-XYZ.BasisX, radiu);
             XYZ right = point.GetExtendPoint(XYZ.BasisX, radiu);
             XYZ leftUp = new XYZ(left.X, up.Y, 0);
-            XYZ leftDown = new XYZ(left.X, bom.Y, 0);
+            XYZ leftDown = new XYZ(left.X, down.Y, 0);
             XYZ rightUp = new XYZ(right.X, up.Y, 0);
-            XYZ rightDown = new XYZ(right.X, bom.Y, 0);
+            XYZ rightDown = new XYZ(right.X, down.Y, 0);
 
             Line up1 = Line.CreateBound(leftUp, rightUp);
             Line down1 = Line.CreateBound(leftDown, rightDown);

@@ -405,8 +405,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     var box = item.Value.GetBoundingBoxCorner();
                     var lines = box.Min.GetBoxBounds(box.Max, item.Value.First().GetEvaluate().Z);
                     var ls_offset = new List<Curve>();
-                    var esd = lines.GetCurvesByLines();
-                    esd.CreateViaOffset(50, true, ref ls_offset);
+                    var boxCurves = lines.GetCurvesByLines();
+                    boxCurves.CreateViaOffset(50, true, ref ls_offset);
                     out_Dic.Add(item.Key, ls_offset);
                 }
                 return out_Dic;
