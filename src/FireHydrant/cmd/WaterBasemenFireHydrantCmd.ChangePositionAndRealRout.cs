@@ -551,8 +551,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 			{
 				RealEnterPoints = new List<XYZ>();
 				RealEnterPoints2 = new List<XYZ>();
-				var unitRout123456 = RealEnterPointsOfUnitRouts2.First().Value.First();
-				if (unitRout123456.EnterPoint.IsEqual(enterWaterPoint, coefficient: 0.001))
+				var firstUnitRout = RealEnterPointsOfUnitRouts2.First().Value.First();
+				if (firstUnitRout.EnterPoint.IsEqual(enterWaterPoint, coefficient: 0.001))
 				{
 					RealEnterPoints = realEnterPoints;
 					RealEnterPoints2 = realEnterPoints2;

@@ -354,8 +354,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         for (int i = routeEntities.Count - 1; i >= 0; i--)
                                         {
                                             index++;
-                                            var ssfd = routeEntities[i];
-                                            var linesd = ssfd.LoopLines;
+                                            var routeEntity = routeEntities[i];
+                                            var linesd = routeEntity.LoopLines;
                                             linesd.First().SetLinesByFirst(linesd, xyzs[index]);
                                         }
                                     }
@@ -365,8 +365,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         for (int i = 0; i < routeEntities.Count; i++)
                                         {
                                             index++;
-                                            var ssfd = routeEntities[i];
-                                            var linesd = ssfd.LoopLines;
+                                            var routeEntity = routeEntities[i];
+                                            var linesd = routeEntity.LoopLines;
                                             linesd.First().SetLinesByFirst(linesd, xyzs[index]);
                                         }
                                     }
@@ -376,21 +376,21 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         var mEPSystemType1 = WaterPipe.GetMepSystemType(pipe11, Doc);
                                         // The first loop line is dropped because the outlet pipe
                                         // created by GetOutPipe takes its place.
-                                        var li256 = item1.LoopLines.Where(x => !x.IsEqual(item1.LoopLines.FirstOrDefault())).ToList();
-                                        var ps = FireHydrantUtil.CreatePipes(Doc, li256, mEPSystemType1, mEPCurveType, routClass.pipeLevel, routClass.offset);
-                                        var psf2 = ps.FirstOrDefault();
-                                        var outPipe = GetOutPipe(Doc, psf2, wall, out Pipe vspip, true);
-                                        if (vspip != null)
+                                        var otherLines = item1.LoopLines.Where(x => !x.IsEqual(item1.LoopLines.FirstOrDefault())).ToList();
+                                        var ps = FireHydrantUtil.CreatePipes(Doc, otherLines, mEPSystemType1, mEPCurveType, routClass.pipeLevel, routClass.offset);
+                                        var firstPipe = ps.FirstOrDefault();
+                                        var outPipe = GetOutPipe(Doc, firstPipe, wall, out Pipe extraOutPipe, true);
+                                        if (extraOutPipe != null)
                                         {
-                                            ps.Add(vspip);
+                                            ps.Add(extraOutPipe);
                                         }
                                         LastPipeCon(ps, item1.LoopLines.Last().GetEndPoint(1), pipe11);
                                         SetPipeConOrign(outPipe, outPipe.GetMepCurveConnector().Origin, level1Ele,
                                         outPipe.GetCurve().GetLine().Direction);
-                                        var ddds = new List<Line>();
+                                        var pipeLines = new List<Line>();
                                         foreach (var item2 in ps)
                                         {
-                                            ddds.Add(item2.GetCurve().GetLine());
+                                            pipeLines.Add(item2.GetCurve().GetLine());
                                         }
                                         // Only pipes whose system name has no "G" (the low or
                                         // single zone) are collected in allDPipes.
@@ -398,8 +398,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         {
                                             allDPipes.AddRange(ps);
                                         }
-                                        allLines.AddRange(ddds);
-                                        alldLines.AddRange(ddds);
+                                        allLines.AddRange(pipeLines);
+                                        alldLines.AddRange(pipeLines);
                                     }
                                 }
                                 else

@@ -330,8 +330,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
                             // Height value passed to the pipe builder. It equals the gap between
                             // the two levels minus 300 mm. For example, levels 3000 mm apart give
                             // 2700 mm.
-                            double nunder = newC - newz - JtUnitConversion.MmToFoot(300);
-                            var lines2 = FireHydrantUtil.CreatePipes(Doc, lines1, mEPSystemType, mEPCurveType, levelNew1, nunder);
+                            double pipeOffset = newC - newz - JtUnitConversion.MmToFoot(300);
+                            var lines2 = FireHydrantUtil.CreatePipes(Doc, lines1, mEPSystemType, mEPCurveType, levelNew1, pipeOffset);
                             using (Transaction transaction = new Transaction(Doc, "Transaction")) {
                                 transaction.Start();
                                 transaction.HandleError();

@@ -66,7 +66,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// point lies exactly at the level elevation; the Z test uses exact equality with no
         /// tolerance.
         /// </summary>
-        bool pq(Pipe x) => x.ReferenceLevel.Id == levelf1.Id && x.GetMepSystemAbbreviate(Doc).Contains("XHS") &&
+        bool IsLevelF1XhsRiser(Pipe x) => x.ReferenceLevel.Id == levelf1.Id && x.GetMepSystemAbbreviate(Doc).Contains("XHS") &&
                          x.GetCurve().GetEndPoint(0).Z == levelf1.Elevation;
 
         #region 一层挑战路线
