@@ -239,7 +239,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                 }
 
                                                 shrinkLine = shrinkLine2;
-                                                foreach (Line tine in recLine)
+                                                foreach (Line touchingLine in recLine)
                                                 {
                                                     // A segment over 1000 mm with a touching
                                                     // perpendicular curve over 200 mm gives the best
@@ -247,13 +247,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                     // 1000 mm keeps searching but is marked as not
                                                     // matched. In both cases the hydrant is moved 450 mm
                                                     // along the segment.
-                                                    if (tine != null && shrinkLine2.Length > JtUnitConversion.MmToFoot(1000) && tine.Length > JtUnitConversion.MmToFoot(200))
+                                                    if (touchingLine != null && shrinkLine2.Length > JtUnitConversion.MmToFoot(1000) && touchingLine.Length > JtUnitConversion.MmToFoot(200))
                                                     {
                                                         doorXyz = intersectionPoint.GetExtendPoint(lineNormal, JtUnitConversion.MmToFoot(450));
                                                         stairPointArg = "SMatchCondition";
                                                         break;
                                                     }
-                                                    else if (tine != null && shrinkLine2.Length >= JtUnitConversion.MmToFoot(800) && tine.Length > JtUnitConversion.MmToFoot(200))
+                                                    else if (touchingLine != null && shrinkLine2.Length >= JtUnitConversion.MmToFoot(800) && touchingLine.Length > JtUnitConversion.MmToFoot(200))
                                                     {
                                                         doorXyz = intersectionPoint.GetExtendPoint(lineNormal, JtUnitConversion.MmToFoot(450));
                                                         stairPointArg = "SNoMatchCondition";
@@ -278,7 +278,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             familyInstance = FireHydrantUtil.CreateInstance(document, doorXyz, level, normal, false, familySymbol, ref angle);
                                             ts.Commit();
                                         }
-                                        List<Curve> crry = WaterLine.GetCurvesByLines(GetFireHydrantLines(Doc, familyInstance));
+                                        List<Curve> hydrantCurves = WaterLine.GetCurvesByLines(GetFireHydrantLines(Doc, familyInstance));
                                         using (Autodesk.Revit.DB.Transaction ts = new Autodesk.Revit.DB.Transaction(Doc, "Transaction"))
                                         {
                                             ts.Start();
@@ -287,14 +287,14 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             XYZ nend = familyInstance.FacingOrientation.GetNormal(); //消火栓的朝向
                                             List<XYZ> xyzs = new List<XYZ>();
 
-                                            foreach (Connector cof in familyInstance.MEPModel.ConnectorManager.Connectors)
+                                            foreach (Connector connector in familyInstance.MEPModel.ConnectorManager.Connectors)
                                             {
                                                 // Only connectors whose Z axis matches the hydrant's
                                                 // facing, within 0.01, are candidates for pipe
                                                 // points.
-                                                if (cof.CoordinateSystem.BasisZ.IsVectorsEqual(nend, false, 0.01))
+                                                if (connector.CoordinateSystem.BasisZ.IsVectorsEqual(nend, false, 0.01))
                                                 {
-                                                    xyzs.Add(cof.Origin);
+                                                    xyzs.Add(connector.Origin);
                                                 }
                                             }
                                             XYZ point = XYZHelp.GetNearPointByPoint(intersectionPoint, xyzs); //当前遍历的点
@@ -422,11 +422,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                     }
                                                     continue;
                                                 }
-                                                crry = crry.UniteZ(stairsCurves.First().GetEvaluate().Z);//合并起始点Z 参考点
+                                                hydrantCurves = hydrantCurves.UniteZ(stairsCurves.First().GetEvaluate().Z);//合并起始点Z 参考点
                                                 // Pipe lines that cross the stair-run outline,
                                                 // compared at the outline's height, also reject the
                                                 // placement.
-                                                if (crry.IsCrocess(stairsCurves))
+                                                if (hydrantCurves.IsCrocess(stairsCurves))
                                                 {
                                                     ts.RollBack();
                                                     using (var ot = new Autodesk.Revit.DB.Transaction(Doc, "Transaction"))
@@ -481,25 +481,25 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                     {
                                                         for (int j = 0; j < roomCurveAndWallEntities.Count; j++)
                                                         {
-                                                            RoomCurveAndWallEntity jq = roomCurveAndWallEntities[j];
-                                                            if (jq.liftOnWall || i == j)
+                                                            RoomCurveAndWallEntity otherEntity = roomCurveAndWallEntities[j];
+                                                            if (otherEntity.liftOnWall || i == j)
                                                             {
                                                                 continue;
                                                             }
-                                                            if (jq.RemainCurves != null && jq.RemainCurves.Count > 0)
+                                                            if (otherEntity.RemainCurves != null && otherEntity.RemainCurves.Count > 0)
                                                             {
-                                                                foreach (Curve zk in jq.RemainCurves)
+                                                                foreach (Curve otherCurve in otherEntity.RemainCurves)
                                                                 {
                                                                     // A corner is where remaining curves of two
                                                                     // different groups, not on lift walls, intersect.
                                                                     // Both curves must be longer than 200 mm.
-                                                                    if (itemCurve.GetLine().GetIntersectionPoint(zk.GetLine(), 0d, false) != null)
+                                                                    if (itemCurve.GetLine().GetIntersectionPoint(otherCurve.GetLine(), 0d, false) != null)
                                                                     {
-                                                                        if (zk.Length > JtUnitConversion.MmToFoot(200) && itemCurve.Length > JtUnitConversion.MmToFoot(200))
+                                                                        if (otherCurve.Length > JtUnitConversion.MmToFoot(200) && itemCurve.Length > JtUnitConversion.MmToFoot(200))
                                                                         {
                                                                             Line itemLine = itemCurve.GetLine();
 
-                                                                            Line crossLine = zk.GetLine();
+                                                                            Line crossLine = otherCurve.GetLine();
 
                                                                             end = JtLine.UniteInsterLine(ref itemLine, ref crossLine);
                                                                             XYZ vector = WaterXyz.GetVectorByLines(itemLine, crossLine);

@@ -209,12 +209,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         {
                             // 平行的方向
                             // 需要移动的距离
-                            XYZ dnir = CurveRelationUtil.GetDirectionByParallelDoubleLine(screenedAuto[j], curve.GetLine(), ref distance);
+                            XYZ moveDir = CurveRelationUtil.GetDirectionByParallelDoubleLine(screenedAuto[j], curve.GetLine(), ref distance);
                             // Only a line within 350 mm of the wall segment is moved onto it. The
                             // nearest line, not the j-th one, is shifted by the measured distance.
                             if (distance < 350.MmToFoot())
                             {
-                                Line newLine = nearLine.Move(dnir, distance);
+                                Line newLine = nearLine.Move(moveDir, distance);
                                 newLine = newLine.UniteZ(curve.GetLine().GetEvaluate().Z);
 
                                 var CheackLine = newLine;

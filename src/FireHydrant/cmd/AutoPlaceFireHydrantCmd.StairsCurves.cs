@@ -58,18 +58,18 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             if (processingCurveRemain != null && processingCurveRemain.Count > 0)
             {
                 //计算该范围内是否出现相交
-                bool fg = false;
+                bool intersects = false;
                 // The point is accepted only when the arc meets none of the room's boundary
                 // curves; a single intersection rejects it.
                 foreach (var curve in processingCurveRemain)
                 {
                     if (curve.IsIntersect(arc))
                     {
-                        fg = true;
+                        intersects = true;
                         break;
                     }
                 }
-                if (fg)
+                if (intersects)
                 {
                     flag = false;
                 }
@@ -96,7 +96,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             var stairsWhere = (from Autodesk.Revit.DB.Architecture.Stairs a1 in new FilteredElementCollector(Doc, viewPlan.Id).OfCategory(BuiltInCategory.OST_Stairs).OfClass(typeof(Autodesk.Revit.DB.Architecture.Stairs))
                                where a1.Name.Contains("梯") && a1.GetParameter("底部标高").AsElementId() == level.Id
                                select a1).ToList();
-            Dictionary<ElementId, List<Autodesk.Revit.DB.Line>> qian = new Dictionary<ElementId, List<Autodesk.Revit.DB.Line>>();
+            Dictionary<ElementId, List<Autodesk.Revit.DB.Line>> stairsRunCurves = new Dictionary<ElementId, List<Autodesk.Revit.DB.Line>>();
             foreach (var room in rooms)
             {
                 if (room.IsStaircase())
@@ -159,10 +159,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     opaPoints.Add(Autodesk.Revit.DB.Line.CreateBound(c1, d1));
                     // Dictionary.Add throws on a duplicate key, so each staircase room must appear
                     // only once in the input.
-                    qian.Add(room.Id, opaPoints);
+                    stairsRunCurves.Add(room.Id, opaPoints);
                 }
             }
-            return qian;
+            return stairsRunCurves;
         }
         /// <summary>
         /// 获取选中楼梯的包络线
@@ -198,7 +198,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
     List<RoomCurveAndWallEntity> roomCurveAndWallEntities, Autodesk.Revit.DB.Architecture.Room room, FamilyInstance familyInstance,
     List<ElementId> publicRoomIds, List<ElementId> roomElds, List<FamilyInstance> winInstances, List<ElementId> liftWalls)
         {
-            bool fg = false;
+            bool found = false;
             XYZ xyz = null;
             // Every ordered pair of distinct non-lift wall entities is tried, so each corner can
             // be visited twice, once from each side.
@@ -240,10 +240,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             xyz = point23.GetExtendPoint(vector, JtUnitConversion.MmToFoot(184)).UniteZ(room.GetPoint().Z);
                                             if (room.IsPointInRoom(xyz))
                                             {
-                                                bool fgs = IsPipePoint(AutoPlaceFireHydrantCmd.Doc, xyz, familyInstance, room, null);
-                                                if (fgs)
+                                                bool isPipePoint = IsPipePoint(AutoPlaceFireHydrantCmd.Doc, xyz, familyInstance, room, null);
+                                                if (isPipePoint)
                                                 {
-                                                    fg = true;
+                                                    found = true;
                                                     break;
                                                 }
                                             }
@@ -260,22 +260,22 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                 // Breaking out of each nested loop in turn stops the whole search
                                 // at the first corner that lies in the room and passes
                                 // IsPipePoint.
-                                if (fg)
+                                if (found)
                                 { break; }
                             }
                         }
-                        if (fg)
+                        if (found)
                         { break; }
                     }
 
-                    if (fg)
+                    if (found)
                     { break; }
                 }
             }
 
             // When no corner qualifies, xyz may still hold the last rejected candidate, so it is
             // replaced by the LoopingPipe fallback result.
-            if (!fg)
+            if (!found)
             {
                 xyz = LoopingPipe(room, publicRoomIds, roomElds, winInstances, liftWalls);
             }
