@@ -138,16 +138,16 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 List<FamilyInstance> rTemps = new List<FamilyInstance>();
                 for (int i = 0; i < socket.Count; i++)
                 {
-                    FamilyInstance ffsfields = socket[i];
+                    FamilyInstance socketInstance = socket[i];
 
-                    var socketBox = ffsfields.get_BoundingBox(viewPlan);
+                    var socketBox = socketInstance.get_BoundingBox(viewPlan);
                     //转换到Z轴
                     var pSFCenter = socketBox.GetCenterPoint(pList.First().GetEndPoint(0).Z);
                     // Device centres are lifted to the wedge's Z so the in-polygon test is done in
                     // one plane.
                     if (JtXYZ.IsInPolygon(pSFCenter, pList, true))
                     {
-                        rTemps.Add(ffsfields);
+                        rTemps.Add(socketInstance);
                     }
                 }
 
@@ -691,10 +691,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         )
                                     {
                                         var pointHint = JtXYZ.GetProject(oPDXCenter, lineFirst);
-                                        var getDinisAttribute = Line.CreateBound(oPDXCenter, pointHint);
+                                        var centerToLine = Line.CreateBound(oPDXCenter, pointHint);
                                         // A first segment lying on a box edge is pushed 15 mm away
                                         // from the box centre so it is not drawn on the outline.
-                                        var yUnique = lineFirst.Move(getDinisAttribute.Direction, JtUnitConversion.MmToFoot(15));
+                                        var yUnique = lineFirst.Move(centerToLine.Direction, JtUnitConversion.MmToFoot(15));
                                         if (
                                             loop.Count > 1
                                             )

@@ -271,13 +271,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     var downLine2 = line4.GetEndPoint(1);
 
 
-                    var cccccc2 = Autodesk.Revit.DB.Line.CreateBound(upLine, upLine2);
-                    var cccccc3 = Autodesk.Revit.DB.Line.CreateBound(downLine, downLine2);
+                    var startEdge = Autodesk.Revit.DB.Line.CreateBound(upLine, upLine2);
+                    var endEdge = Autodesk.Revit.DB.Line.CreateBound(downLine, downLine2);
 
 
                     curves.Clear();
-                    curves.Add(cccccc2);
-                    curves.Add(cccccc3);
+                    curves.Add(startEdge);
+                    curves.Add(endEdge);
                     curves.Add(line);
                     curves.Add(line4);
                 }
@@ -457,10 +457,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             var v = "FireControlPipingInformation";
             // Each stored entity becomes one record. Fields with unrecognised names are ignored,
             // and fields that are missing stay at their default value.
-            var wllMsgs = project.GetStoreDataEnitys(v);
-            if (wllMsgs.Count > 0)
+            var storedEntities = project.GetStoreDataEnitys(v);
+            if (storedEntities.Count > 0)
             {
-                foreach (var item in wllMsgs)
+                foreach (var item in storedEntities)
                 {
                     FireControlPipingInformation f = new FireControlPipingInformation();
                     foreach (var item2 in item.SubModelDatas)

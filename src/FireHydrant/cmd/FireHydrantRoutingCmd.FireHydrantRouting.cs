@@ -358,7 +358,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                     }
                                 }
 
-                                ProcessingRoute(ref LineI, or1, or2, out StringBuilder text123, null, null, null);
+                                ProcessingRoute(ref LineI, or1, or2, out StringBuilder routeMessage, null, null, null);
 
                                 //管道碰撞墙壁的数量
                                 int count = JudgeTheNumberOfFights(LineI, lineWalls);
@@ -1279,7 +1279,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         }
                     }
                     pipeLast.AddRange(pipeV);
-                    Dictionary<XYZ, List<Pipe>> qu1 = new Dictionary<XYZ, List<Pipe>>();
+                    Dictionary<XYZ, List<Pipe>> nodePipes = new Dictionary<XYZ, List<Pipe>>();
                     foreach (XYZ item in xYZs)
                     {
                         List<Pipe> pipe = new List<Pipe>();
@@ -1299,13 +1299,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                 pipe.Add(pipeItem);
                             }
                         }
-                        qu1.Add(item, pipe);
+                        nodePipes.Add(item, pipe);
                     }
 
                     using (Transaction ts = new Transaction(Doc, "连接"))
                     {
                         ts.Start();
-                        foreach (KeyValuePair<XYZ, List<Pipe>> item in qu1)
+                        foreach (KeyValuePair<XYZ, List<Pipe>> item in nodePipes)
                         {
                             if (item.Value.Count == 2)
                             {
