@@ -903,14 +903,14 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             // The test box is 700 mm wide, 350 mm on each side of the point, and
                             // 240 mm deep into the room. A point is rejected when the box crosses
                             // a door's box or lies inside one.
-                            XYZ crezyPointOne = point1.GetExtendPoint(vector, JtUnitConversion.MmToFoot(350));
-                            XYZ crezyPointTwo = point1.GetExtendPoint(vector.Negate(), JtUnitConversion.MmToFoot(350));
-                            XYZ point6 = crezyPointOne.GetExtendPoint(vector1.Negate(), JtUnitConversion.MmToFoot(240));
-                            XYZ point7 = crezyPointTwo.GetExtendPoint(vector1.Negate(), JtUnitConversion.MmToFoot(240));
-                            instanceLines.Add(Line.CreateBound(crezyPointOne, crezyPointTwo));
+                            XYZ boxEdgeStart = point1.GetExtendPoint(vector, JtUnitConversion.MmToFoot(350));
+                            XYZ boxEdgeEnd = point1.GetExtendPoint(vector.Negate(), JtUnitConversion.MmToFoot(350));
+                            XYZ point6 = boxEdgeStart.GetExtendPoint(vector1.Negate(), JtUnitConversion.MmToFoot(240));
+                            XYZ point7 = boxEdgeEnd.GetExtendPoint(vector1.Negate(), JtUnitConversion.MmToFoot(240));
+                            instanceLines.Add(Line.CreateBound(boxEdgeStart, boxEdgeEnd));
                             instanceLines.Add(Line.CreateBound(point6, point7));
-                            instanceLines.Add(Line.CreateBound(crezyPointOne, point6));
-                            instanceLines.Add(Line.CreateBound(crezyPointTwo, point7));
+                            instanceLines.Add(Line.CreateBound(boxEdgeStart, point6));
+                            instanceLines.Add(Line.CreateBound(boxEdgeEnd, point7));
                             // Without doors, the level elevation is used.
                             instanceLines.SetCurvesZ(doorLines.Count > 0 ? doorLines.First().GetEndPoint(0).Z : Z);
                             bool IsIntersect = instanceLines.IsIntersetLines(doorLines);
@@ -940,15 +940,15 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             {
                                 allChoicePoints.Add(point1, point3);
                             }
-                            XYZ crezyPoint3 = point1.GetExtendPoint(vector, moveDis);
+                            XYZ nextPoint = point1.GetExtendPoint(vector, moveDis);
                             // Stepping stops once the next point leaves the segment or comes
                             // within 600 mm of its far end.
-                            if (!(crezyPoint3.IsInLine(curve, false) && (crezyPoint3.DistanceTo(pt2) >= JtUnitConversion.MmToFoot(600))))
+                            if (!(nextPoint.IsInLine(curve, false) && (nextPoint.DistanceTo(pt2) >= JtUnitConversion.MmToFoot(600))))
                             {
                                 break;
                             }
                             point3 = point3.GetExtendPoint(vector, moveDis);
-                            point1 = crezyPoint3;
+                            point1 = nextPoint;
                         }
                     }
                 }
@@ -1346,10 +1346,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             for (int z = 0; z < baseMenFireEntity1.InstanceBounds.Count; z++)
                             {
                                 List<Curve> curves2 = baseMenFireEntity1.InstanceBounds[z];
-                                var cccc = curves1.GetAlienIntersection(curves2);
-                                if (cccc.Count > 0)
+                                var intersections = curves1.GetAlienIntersection(curves2);
+                                if (intersections.Count > 0)
                                 {
-                                    curveBoundary.Add(cccc);
+                                    curveBoundary.Add(intersections);
                                 }
                             }
                         }
