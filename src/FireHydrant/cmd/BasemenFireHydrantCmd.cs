@@ -889,14 +889,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     else
                     {
                         XYZ pt1 = curve.GetEndPoint(0), pt2 = curve.GetEndPoint(1);
-                        XYZ crezyPoint = pt1;
                         XYZ vector = curve.GetLine().Direction.GetNormal();
                         XYZ roomPoint = pt1.GetProject(Doc.GetElement(curveEntity.Walls.First()).GetCurve().GetLine());
                         XYZ vector1 = Line.CreateBound(pt1.UniteZ(roomPoint.Z), roomPoint).Direction.GetNormal();
                         // Candidates start 450 mm from the segment start. The key is the cabinet
                         // centre and the value is a point 500 mm further along the wall.
-                        XYZ point1 = crezyPoint.GetExtendPoint(vector, JtUnitConversion.MmToFoot(450));
-                        XYZ point3 = crezyPoint.GetExtendPoint(vector, JtUnitConversion.MmToFoot(950));
+                        XYZ point1 = pt1.GetExtendPoint(vector, JtUnitConversion.MmToFoot(450));
+                        XYZ point3 = pt1.GetExtendPoint(vector, JtUnitConversion.MmToFoot(950));
                         while (true)
                         {
                             List<Line> instanceLines = new List<Line>();
