@@ -2918,13 +2918,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 // The cabinet is slid along the wall line to the nearer endpoint of the line. The
                 // distance moved is the gap between its projected point and that endpoint.
-                var aimmand = farPoint.DistanceTo(projectPointData);
+                var moveDistance = farPoint.DistanceTo(projectPointData);
                 var normal = Line.CreateBound(projectPointData, farPoint).Direction;
 
                 using (var transaction = new Transaction(Doc, "移动"))
                 {
                     transaction.Start();
-                    ElementTransformUtils.MoveElement(Doc, familyInstance.Id, aimmand * normal);
+                    ElementTransformUtils.MoveElement(Doc, familyInstance.Id, moveDistance * normal);
                     transaction.Commit();
                 }
 

@@ -837,9 +837,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                                             SetTestLines(ref getLines);
 
-                                            var esiststopS = WaterPipe.GetMepSystemType(pipes1.First(), Doc);
+                                            var systemType = WaterPipe.GetMepSystemType(pipes1.First(), Doc);
 
-                                            var pipesL = FireHydrantUtil.CreatePipes(Doc, getLines, esiststopS, mEPCurveType, getLevel, sameZ);
+                                            var pipesL = FireHydrantUtil.CreatePipes(Doc, getLines, systemType, mEPCurveType, getLevel, sameZ);
                                             using (var ctrans__ = new Transaction(Doc, "Transaction"))
                                             {
                                                 ctrans__.Start();
@@ -1190,9 +1190,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             // at 6000 mm give 2500 mm. With no level above, levelZ1 is 0 and the offset goes
             // negative.
             var structureBoolders = levelZ1 - levelZ - 500.MmToFoot();
-            var esiststopS = WaterPipe.GetMepSystemType(samezPipes.First(), Doc);
+            var systemType = WaterPipe.GetMepSystemType(samezPipes.First(), Doc);
 
-            var pipesL = FireHydrantUtil.CreatePipes(Doc, getLines, esiststopS, mEPCurveType, getLevel, structureBoolders);
+            var pipesL = FireHydrantUtil.CreatePipes(Doc, getLines, systemType, mEPCurveType, getLevel, structureBoolders);
             return pipesL;
         }
 
@@ -1246,8 +1246,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         var asLine = FireHydrantUtil.GetNewLines(astrip.AstirsLines);
                                         foreach (var ast in ist.Value)
                                         {
-                                            var osaLIne = FireHydrantUtil.GetNewLines(ast.AstirsLines);
-                                            if (osaLIne.IsEqual(asLine))
+                                            var otherPathLines = FireHydrantUtil.GetNewLines(ast.AstirsLines);
+                                            if (otherPathLines.IsEqual(asLine))
                                                 continue;
                                             var isCollect = true;
                                             foreach (var ispipaath in pathAstStep)
@@ -1345,9 +1345,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         var asLine = FireHydrantUtil.GetNewLines2(astrip.AstirsLines);
                                         foreach (var ast in ist.Value)
                                         {
-                                            var osaLIne = FireHydrantUtil.GetNewLines2(ast.AstirsLines);
+                                            var otherPathLines = FireHydrantUtil.GetNewLines2(ast.AstirsLines);
 
-                                            if (osaLIne.IsEqual(asLine))
+                                            if (otherPathLines.IsEqual(asLine))
                                                 continue;
                                             var isCollect = true;
                                             foreach (var ispipaath in pathAstStep)
@@ -1911,11 +1911,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             {
                 tran.Start();
                 tran.HandleError();
-                using (var sttr = new SubTransaction(Doc))
+                using (var subTransaction = new SubTransaction(Doc))
                 {
-                    sttr.Start();
+                    subTransaction.Start();
                     drainGateInstance.GetParameter("公称直径").Set(UnitConversion.ToFoot(100d));
-                    sttr.Commit();
+                    subTransaction.Commit();
                 }
                 drainGateInstance.PipeConToInstance(locPoint, pipe);
                 tran.Commit();
