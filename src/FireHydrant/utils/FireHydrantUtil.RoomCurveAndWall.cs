@@ -113,7 +113,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
             {
                 foreach (KeyValuePair<Curve, Wall> keyValuePair in dictionaryLine)
                 {
-                    bool IsBre = false;
+                    bool alreadyCollected = false;
                     // A wall already taken into an earlier entity is skipped. Each wall therefore
                     // ends up in at most one entity, even when it bounds the room with several
                     // curves.
@@ -123,13 +123,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         {
                             if (collected.Walls.Contains(keyValuePair.Value.Id))
                             {
-                                IsBre = true;
+                                alreadyCollected = true;
                                 break;
                             }
                         }
                     }
 
-                    if (IsBre)
+                    if (alreadyCollected)
                     {
                         continue;
                     }
@@ -368,12 +368,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                 RoomAndWalls.Add(publicRoom, wallIds);
             }
 
-            ElementId eorId = null;
+            ElementId foundWallId = null;
             // First preference goes to a wall whose bounding-box outline contains the point, with
             // the point's Z set to the box's elevation so the 2D test works.
             foreach (KeyValuePair<Room, List<ElementId>> keyValuePair in RoomAndWalls)
             {
-                bool Isb = false;
+                bool found = false;
                 foreach (ElementId elementId in keyValuePair.Value)
                 {
                     List<Line> boxLines = (Doc.GetElement(elementId) as Wall)
@@ -381,21 +381,21 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     if (xYZ.UniteZ(boxLines.First().GetEvaluate().Z)
                         .IsInPolygon(WaterLine.GetCurvesByLines(boxLines), false))
                     {
-                        eorId = elementId;
-                        Isb = true;
+                        foundWallId = elementId;
+                        found = true;
                         break;
                     }
                 }
 
-                if (Isb)
+                if (found)
                 {
                     break;
                 }
             }
 
-            // Otherwise the wall nearest the point is used. If there are no walls at all, eorId
+            // Otherwise the wall nearest the point is used. If there are no walls at all, foundWallId
             // stays null and no room is matched.
-            if (eorId == null)
+            if (foundWallId == null)
             {
                 double dis = double.MaxValue;
                 foreach (KeyValuePair<Room, List<ElementId>> RoomAndWall in RoomAndWalls)
@@ -406,7 +406,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         if (curDis < dis)
                         {
                             dis = curDis;
-                            eorId = elementId;
+                            foundWallId = elementId;
                         }
                     }
                 }
@@ -419,7 +419,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
 
             foreach (KeyValuePair<Room, List<ElementId>> keyValuePair in RoomAndWalls)
             {
-                if (keyValuePair.Value.Contains(eorId))
+                if (keyValuePair.Value.Contains(foundWallId))
                 {
                     fj_Unit.Add(keyValuePair.Key, keyValuePair.Value);
                 }
@@ -487,7 +487,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
         public static Line GetnearLine(List<Line> boxLines, List<Line> wallLines)
         {
             Line nearLine = null;
-            double dou = double.MaxValue;
+            double minDistance = double.MaxValue;
             foreach (Line boxLine in boxLines)
             {
                 foreach (Line wallLine in wallLines)
@@ -495,9 +495,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     if (boxLine.IsParallel(wallLine))
                     {
                         double dis = wallLine.GetDistance(boxLine);
-                        if (dis < dou)
+                        if (dis < minDistance)
                         {
-                            dou = dis;
+                            minDistance = dis;
                             nearLine = wallLine;
                         }
                     }
