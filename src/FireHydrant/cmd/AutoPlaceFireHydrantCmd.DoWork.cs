@@ -773,17 +773,17 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                 continue;
                                             List<Curve> curves = room.GetCurve().MergeCollection();
                                             curves.SetCurvesZ(Z);
-                                            FireHydrantUtil.IsAccordWith(curves, lines_1, out bool ddd, out Line ttt);
-                                            if (ddd == false)
+                                            FireHydrantUtil.IsAccordWith(curves, lines_1, out bool fitsWall, out Line fitWallLine);
+                                            if (fitsWall == false)
                                             {
                                                 List<Room> roomsTemp3 = new List<Room>();
                                                 roomsTemp3.Add(room);
-                                                List<Curve> cussT = JtRoom.GetMaxBounds(roomsTemp3, document, vp);
-                                                cussT.SetCurvesZ(Z);
-                                                FireHydrantUtil.IsAccordWith(cussT, lines_1, out ddd, out ttt);
+                                                List<Curve> roomMaxBounds = JtRoom.GetMaxBounds(roomsTemp3, document, vp);
+                                                roomMaxBounds.SetCurvesZ(Z);
+                                                FireHydrantUtil.IsAccordWith(roomMaxBounds, lines_1, out fitsWall, out fitWallLine);
                                             }
 
-                                            if (ddd)
+                                            if (fitsWall)
                                             {
                                                 List<FamilyInstance> doorAndWins = room.GetDoorWindows(familys);
                                                 List<FamilyInstance> doors = room.GetDoors(doorAndWins);
@@ -868,12 +868,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                 doorLinesTemp.AddRange(door.GetBoxLines(document));
                                             }
                                             doorLinesTemp.SetCurvesZ(Z);
-                                            List<Curve> cussTemp = new List<Curve>();
-                                            roomCurvesTemp.ForEach(x => cussTemp.AddRange(x.WallCurves));
-                                            cussTemp = cussTemp.OrderByDescending(x => x.Length).ToList();
+                                            List<Curve> sortedWallCurves = new List<Curve>();
+                                            roomCurvesTemp.ForEach(x => sortedWallCurves.AddRange(x.WallCurves));
+                                            sortedWallCurves = sortedWallCurves.OrderByDescending(x => x.Length).ToList();
                                             XYZ tempXYZ = null;
 
-                                            foreach (Curve cu in cussTemp)
+                                            foreach (Curve cu in sortedWallCurves)
                                             {
                                                 RoomCurveAndWallEntity roomCurveAndWallEntityTemp = null;
                                                 foreach (RoomCurveAndWallEntity temp in roomCurvesTemp)
