@@ -302,8 +302,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                 var bxyz3 = kxyz1.GetExtendPoint(normal, 50.MmToFoot()).GetProject(curve.GetLine());
                                 Arc bigArc = WaterLine.CreateArc(document, kxyz1, 55.MmToFoot());
                                 bool isTransfer = false;
-                                var isGoToa = JudgeAccordWithByCurve(publicRoomIds, kxyz1, bigArc);
-                                if (!isGoToa)
+                                var accords = JudgeAccordWithByCurve(publicRoomIds, kxyz1, bigArc);
+                                if (!accords)
                                 {
                                     isTransfer = true;
                                 }

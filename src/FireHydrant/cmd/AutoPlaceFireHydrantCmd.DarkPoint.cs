@@ -114,8 +114,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                 }
                                 // A neighbour qualifies only when the found wall is one of its
                                 // bounding walls. The current room itself is skipped.
-                                List<List<Wall>> lbFbs = tempRoom.GetBoundsIsWall(document);
-                                List<Wall> bounds = lbFbs.MergeCollection();
+                                List<List<Wall>> wallGroups = tempRoom.GetBoundsIsWall(document);
+                                List<Wall> bounds = wallGroups.MergeCollection();
                                 if (WaterWall.IsConWall(findWall, bounds))
                                 {
 

@@ -435,8 +435,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
                     Arc radius = line.GetEvaluate().UniteZ(xYZ.Z).CreateRound(line.Length / 2);
 
                     bool ret = CurveRelationUtil.IntersectCurve(radius,arc,out var xVZ,false,true,false);
-                    bool isinplajg = xYZ.IsInPolygon(new List<Curve> { radius });
-                    if(!isinplajg) {
+                    bool isInCircle = xYZ.IsInPolygon(new List<Curve> { radius });
+                    if(!isInCircle) {
                         if(!ret) isPutPipe = true;
                         else isPutPipe = false;
                     }

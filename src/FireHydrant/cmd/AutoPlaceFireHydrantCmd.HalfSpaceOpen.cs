@@ -260,12 +260,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                     cutDir =
                                         Line.CreateBound(projectPointb, wallLine.GetEndPoint(1))
                                             .Direction.GetNormal();
-                                    var linenimb = Line.CreateBound(projectPointb, projectPointa);
-                                    extendDir = linenimb.Direction.GetNormal();
+                                    var spanLine = Line.CreateBound(projectPointb, projectPointa);
+                                    extendDir = spanLine.Direction.GetNormal();
 
-                                    if (linenimb.Length > 1100.MmToFoot())
+                                    if (spanLine.Length > 1100.MmToFoot())
                                     {
-                                        placeXyz = projectPointb.GetExtendPoint(extendDir, linenimb.Length / 2);
+                                        placeXyz = projectPointb.GetExtendPoint(extendDir, spanLine.Length / 2);
                                     }
                                     else
                                     {
