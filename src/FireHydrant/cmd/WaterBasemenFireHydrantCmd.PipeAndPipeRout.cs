@@ -42,13 +42,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             //打断线
             XYZ endPoint = null;
             double dis = JtUnitConversion.MmToFoot(300);
-            double jvl = basePoint.DistanceTo(getNewLines[0].GetEndPoint(0));
+            double distanceToStart = basePoint.DistanceTo(getNewLines[0].GetEndPoint(0));
             // If the base point is more than 250 mm from the start of the route, the leg drops
             // straight onto the first segment at its full length. Otherwise a fixed 300 mm leg
             // goes out along the room-facing vector, which keeps the pipe clear of the wall.
-            if (jvl > JtUnitConversion.MmToFoot(250))
+            if (distanceToStart > JtUnitConversion.MmToFoot(250))
             {
-                dis = jvl;
+                dis = distanceToStart;
                 endPoint = JtXYZ.GetProject(basePoint, getNewLines[0]);
             }
             else
@@ -59,7 +59,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             getNewLines.Insert(0, line);
             //连接、填补和延伸线
             XYZ endPoint2 = null;
-            if (jvl > JtUnitConversion.MmToFoot(250))
+            if (distanceToStart > JtUnitConversion.MmToFoot(250))
             {
                 endPoint2 = getNewLines[1].GetEndPoint(1);
             }

@@ -217,35 +217,35 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
                 // Within each room group, pipes are bucketed by their hydrant id. Pipes that share
                 // an id are the segments linked into a loop.
                 Dictionary<int, List<Pipe>> dicpipes2 = new Dictionary<int, List<Pipe>>();
-                foreach (var itemitt in pipes) {
-                    int nums = Convert.ToInt32(itemitt.GetParameter("消火栓id").AsInteger());
+                foreach (var groupPipe in pipes) {
+                    int nums = Convert.ToInt32(groupPipe.GetParameter("消火栓id").AsInteger());
                     if (dicpipes2.ContainsKey(nums)) {
-                        dicpipes2[nums].Add(itemitt);
+                        dicpipes2[nums].Add(groupPipe);
                     } else {
                         List<Pipe> pipes2 = new List<Pipe>();
-                        pipes2.Add(itemitt);
+                        pipes2.Add(groupPipe);
                         dicpipes2.Add(nums, pipes2);
                     }
                 }
-                foreach (var itemixx in dicpipes2) {
+                foreach (var idGroup in dicpipes2) {
                     //当有一个管道时
-                    if (itemixx.Value.Count == 1) {
-                        Connector con = GetZMinCon(itemixx.Value.First());
+                    if (idGroup.Value.Count == 1) {
+                        Connector con = GetZMinCon(idGroup.Value.First());
                         XYZ newCXyz = con.Origin;
                         var newLevel = GetPipeLevel(levels, newCXyz.Z);
                         if (newLevel != null) {
                             if (levels.First().Id == newLevel.Id) {
                                 // linkIds stops a pipe from being moved or linked twice when it
                                 // appears in more than one room group.
-                                if (linkIds.IsContains(itemixx.Value.First().Id)) {
+                                if (linkIds.IsContains(idGroup.Value.First().Id)) {
                                     //已处理过的继续往下
                                     continue;
                                 } else {
-                                    linkIds.Add(itemixx.Value.First().Id);
+                                    linkIds.Add(idGroup.Value.First().Id);
                                     XYZ conZXyz = null;
                                     if (topOrUnder) {
                                         Level levelTop2 = newLevel.GetTopLevel(Doc);
-                                        Connector concon = FireHydrantUtil.GetZMaxCon(itemixx.Value.First());
+                                        Connector concon = FireHydrantUtil.GetZMaxCon(idGroup.Value.First());
                                         var conconXyz= concon.Origin;
                                         // In the top half, the upper connector is moved to 1100 mm
                                         // below the level above. In the lower half, the bottom
@@ -259,14 +259,14 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
                                     using (Transaction transactionr = new Transaction(Doc, "Transaction")) {
                                         transactionr.Start();
                                         transactionr.HandleError();
-                                        WaterPipe.MovePipeCon(itemixx.Value.First(), newCXyz, conZXyz);
+                                        WaterPipe.MovePipeCon(idGroup.Value.First(), newCXyz, conZXyz);
                                         transactionr.Commit();
                                     }
                                 }
                             }
                         }
                     } else {
-                        var pipess = itemixx.Value;
+                        var pipess = idGroup.Value;
                         // Sorting by start Z pairs each pipe with the next one up. Consecutive
                         // pairs are linked only if neither pipe was used before, so with three
                         // pipes A, B, C only A–B gets linked and B–C is skipped.
