@@ -972,12 +972,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 Dictionary<string, List<Curve>> boundCurvesByFireRegion = new Dictionary<string, List<Curve>>();
                 foreach (var keyValuePair in unitRooms1)
                 {
-                    List<Curve> mds = new List<Curve>();
+                    List<Curve> regionCurves = new List<Curve>();
                     foreach (Room room in keyValuePair.Value)
                     {
-                        mds.AddRange(room.GetCurve().MergeCollection());
+                        regionCurves.AddRange(room.GetCurve().MergeCollection());
                     }
-                    boundCurvesByFireRegion.Add(keyValuePair.Key, mds);
+                    boundCurvesByFireRegion.Add(keyValuePair.Key, regionCurves);
                 }
                 Dictionary<string, List<BaseMenFireEntity>> allInstance = new Dictionary<string, List<BaseMenFireEntity>>();
                 foreach (var keyValuePair in boundCurvesByFireRegion)

@@ -2479,9 +2479,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         transaction.Start();
 
                         var xyz_ = returnFamilyInstance.GetPoint();
-                        var nearestDoxecoligrams = 0d;
+                        var nearestDistance = 0d;
                         var collinearLine =
-                            WaterLine.GetNearLineByLine(referLine, subordinateLine, ref nearestDoxecoligrams);
+                            WaterLine.GetNearLineByLine(referLine, subordinateLine, ref nearestDistance);
 
                         var judgment = true;
 

@@ -612,9 +612,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                         var isHaveInTransPipes = false;
                                         foreach (var traZlg in transPipes)
                                         {
-                                            foreach (var kt in traZlg.keyValuePairs)
+                                            foreach (var flagPipes in traZlg.keyValuePairs)
                                             {
-                                                if (WaterPipe.IsExit(zlg, kt.Value.ToList()))
+                                                if (WaterPipe.IsExit(zlg, flagPipes.Value.ToList()))
                                                 {
                                                     isHaveInTransPipes = true;
                                                     break;
@@ -1250,9 +1250,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             if (otherPathLines.IsEqual(asLine))
                                                 continue;
                                             var isCollect = true;
-                                            foreach (var ispipaath in pathAstStep)
+                                            foreach (var pathStep in pathAstStep)
                                             {
-                                                var pathL = FireHydrantUtil.GetNewLines(ispipaath.AstirsLines);
+                                                var pathL = FireHydrantUtil.GetNewLines(pathStep.AstirsLines);
                                                 if (pathL.IsEqual(asLine))
                                                 {
                                                     isCollect = false;
@@ -1350,9 +1350,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             if (otherPathLines.IsEqual(asLine))
                                                 continue;
                                             var isCollect = true;
-                                            foreach (var ispipaath in pathAstStep)
+                                            foreach (var pathStep in pathAstStep)
                                             {
-                                                var pathL = FireHydrantUtil.GetNewLines2(ispipaath.AstirsLines);
+                                                var pathL = FireHydrantUtil.GetNewLines2(pathStep.AstirsLines);
                                                 if (pathL.IsEqual(asLine))
                                                 {
                                                     isCollect = false;
