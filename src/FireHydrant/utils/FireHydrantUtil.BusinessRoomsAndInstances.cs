@@ -534,9 +534,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                         //找到对应房间的直线
                         List<Curve> curves = JtElementId.MergeCollection(JtRoom.GetCurve(placeRoom));
                         WaterLine.SetCurvesZ(curves, elevation);
-                        List<Line> lineXxx = WaterLine.GetLinesByCurves(curves);
+                        List<Line> roomLines = WaterLine.GetLinesByCurves(curves);
 
-                        Line nearLine = GetnearLine(lines, lineXxx);
+                        Line nearLine = GetnearLine(lines, roomLines);
                         // The box line nearest the room boundary sets the orientation relative to
                         // placeRoom.
                         orientation = WaterLine.GetVectorByRoom(nearLine, placeRoom);
