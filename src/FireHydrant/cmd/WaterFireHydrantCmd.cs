@@ -844,7 +844,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             {
                                                 ctrans__.Start();
                                                 ctrans__.HandleError();
-                                                var figurs1 = pipesL.First() as Pipe;
+                                                var figurs1 = pipesL.First();
                                                 MEPCurveLinkUtils.NewElbowFitting(figurs1, pipe, false);
                                                 Pipe sameZPipeResult1 = null;
                                                 var sameZDis = double.MaxValue;
