@@ -77,8 +77,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     {
                         // Both ends are moved to -900 mm, so the outlet pipe stays horizontal
                         // below the ground floor.
-                        startP = startP.UniteZ(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
-                        startLineP = startLineP.UniteZ(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
+                        startP = startP.UniteZ(-JtUnitConversion.MmToFoot(900));
+                        startLineP = startLineP.UniteZ(-JtUnitConversion.MmToFoot(900));
                         //获取外立管直径
                         var dia = key.GetParameter("直径").AsDouble() * 304.8;
                         // The end is pushed distanceBetweenTwoUnits past the wall projection, so
@@ -86,12 +86,12 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         // points meet and CreateBound throws.
                         XYZ endP = startLineP + distanceBetweenTwoUnits *
                                    Line.CreateBound(startP, startLineP).Direction;
-                        Pipe pipe = Pipe.Create(Doc, mepSystemTypeId, mepCurveTypeId, level.Id, startP, endP) as Pipe;
+                        Pipe pipe = Pipe.Create(Doc, mepSystemTypeId, mepCurveTypeId, level.Id, startP, endP);
                         //修改生成的管道的直径
                         pipe.UpdateMepCurveDiameter(UnitConversion.ToFoot(dia));
                         allElem.Add(pipe);
                         //使得立管达到透底的效果
-                        pipe.GetParameter("偏移").Set(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
+                        pipe.GetParameter("偏移").Set(-JtUnitConversion.MmToFoot(900));
                         //进行弯头的连接
                         var elbow = WaterPipe.CreateElbowInstance(Doc, key, pipe, out var errormessage, out var usermessage);
                         // Elbow problems are collected as messages and do not stop the loop.
@@ -214,7 +214,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                     // The UL line runs from the probe point toward the wall,
                                     // extended by distanceBetweenTwoUnits at its wall end, then
                                     // flattened to -900 mm.
-                                    prolineExtend = prolineExtend.UniteZ(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
+                                    prolineExtend = prolineExtend.UniteZ(-JtUnitConversion.MmToFoot(900));
                                     Pipe ulPipe = Pipe.Create(Doc, mepSystemTypeId, mepCurveTypeId, level.Id,
                                         prolineExtend.GetEndPoint(0), prolineExtend.GetEndPoint(1)) as Pipe;
                                     //修改生成的管道的直径
@@ -223,7 +223,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                     // follow-up step.
                                     if (!lqandoul.ContainsKey(targetRoom1))
                                         lqandoul.Add(targetRoom1, ulPipe);
-                                    ulPipe.GetParameter("偏移").Set(-Convert.ToDouble(JtUnitConversion.MmToFoot(900)));
+                                    ulPipe.GetParameter("偏移").Set(-JtUnitConversion.MmToFoot(900));
                                     allElem.Add(ulPipe);
                                     //主要是判断标高是否正确：只要首层的点还在房间内，就认为是正确的
                                     if (!isD)
