@@ -65,14 +65,14 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 XYZ roteDirection = direction.GetRoteOration(Math.PI / 2, false);
                 List<Curve> lefts = new List<Curve>();
                 List<Curve> rights = new List<Curve>();
-                foreach (Curve ccc in publicCurves)
+                foreach (Curve publicCurve in publicCurves)
                 {
                     // Only shared lines parallel to this run can bound it on the left or right.
-                    if (!JtLine.IsParallel((Line)curCurve, (Line)ccc))
+                    if (!JtLine.IsParallel((Line)curCurve, (Line)publicCurve))
                     {
                         continue;
                     }
-                    XYZ midpoints = ccc.Evaluate(0.5, true);
+                    XYZ midpoints = publicCurve.Evaluate(0.5, true);
                     XYZ midProject = midpoints.GetProject((Line)curCurve);
                     XYZ directionss = Line.CreateBound(midProject, midpoints).Direction;
                     // A shared line counts as left when the offset from its projected midpoint
@@ -81,11 +81,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     // fit neither side and are dropped.
                     if (directionss.DistanceTo(roteDirection) < 0.01)
                     {
-                        lefts.Add(ccc);
+                        lefts.Add(publicCurve);
                     }
                     else if (directionss.DistanceTo(roteDirection.Negate()) < 0.01)
                     {
-                        rights.Add(ccc);
+                        rights.Add(publicCurve);
                     }
                 }
                 MinCurveInfo l = GetCurveMinCurve(curCurve, lefts);
@@ -138,7 +138,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 XYZ stratcurCurve = curCurve.GetEndPoint(0);
                 XYZ endcurCurve = curCurve.GetEndPoint(1);
                 XYZ curDirection = ((Line)curCurve).Direction;
-                int frontIdndOf = -1;
+                int frontIndex = -1;
                 MinCurveInfo frontCurve = null;
                 Curve frontMaxCurve = null;
                 // Finds the nearest earlier run still present, skipping entries nulled by an
@@ -147,7 +147,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 {
                     if (minCurveInfos[j] != null)
                     {
-                        frontIdndOf = j;
+                        frontIndex = j;
                         frontCurve = minCurveInfos[j];
                         frontMaxCurve = minCurveInfos[j].routeCurve;
                         break;
@@ -345,7 +345,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         }
                         // The previous run is written back at its own index, which may be several
                         // places before i if null entries lay between them.
-                        minCurveInfos[frontIdndOf].routeCurve = newFront;
+                        minCurveInfos[frontIndex].routeCurve = newFront;
                     }
                 }
                 #endregion
@@ -455,22 +455,22 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             XYZ roteDirections = directions.GetRoteOration(Math.PI / 2, false);
             List<Curve> lefts = new List<Curve>();
             List<Curve> rights = new List<Curve>();
-            foreach (Curve ccc in publicCurves)
+            foreach (Curve publicCurve in publicCurves)
             {
-                if (!JtLine.IsParallel((Line)routeCurve, (Line)ccc))
+                if (!JtLine.IsParallel((Line)routeCurve, (Line)publicCurve))
                 {
                     continue;
                 }
-                XYZ midpoints = ccc.Evaluate(0.5, true);
+                XYZ midpoints = publicCurve.Evaluate(0.5, true);
                 XYZ midProject = midpoints.GetProject((Line)routeCurve);
                 XYZ directionss = Line.CreateBound(midProject, midpoints).Direction;
                 if (directionss.DistanceTo(roteDirections) < 0.01)
                 {
-                    lefts.Add(ccc);
+                    lefts.Add(publicCurve);
                 }
                 else if (directionss.DistanceTo(roteDirections.Negate()) < 0.01)
                 {
-                    rights.Add(ccc);
+                    rights.Add(publicCurve);
                 }
             }
             MinCurveInfo l = GetCurveMinCurve(routeCurve, lefts);

@@ -480,45 +480,45 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             // for example when both segments share the same length and are aligned end to end. The value codes
             // which endpoint pair produced each distance: 1 = start-start, 2 = start-end, 3 =
             // end-start, 4 = end-end.
-            var fs_fed_d = new Dictionary<double,int> { [pathFs.DistanceTo(pathDs)] = 1, [pathFs.DistanceTo(pathDe)] = 2,
+            var pairCodeByDistance = new Dictionary<double,int> { [pathFs.DistanceTo(pathDs)] = 1, [pathFs.DistanceTo(pathDe)] = 2,
                 [pathFe.DistanceTo(pathDs)] = 3, [pathFe.DistanceTo(pathDe)] = 4 };
             Line line1 = null;
             // With minArMax 0 the closest pair is returned; with any other value, the farthest
             // pair.
             if (minArMax == 0)
             {
-                if (fs_fed_d[fs_fed_d.Keys.Min()] == 1)
+                if (pairCodeByDistance[pairCodeByDistance.Keys.Min()] == 1)
                 {
                     line1 = Line.CreateBound(pathFs, pathDs);
                 }
-                else if (fs_fed_d[fs_fed_d.Keys.Min()] == 2)
+                else if (pairCodeByDistance[pairCodeByDistance.Keys.Min()] == 2)
                 {
                     line1 = Line.CreateBound(pathFs, pathDe);
                 }
-                else if (fs_fed_d[fs_fed_d.Keys.Min()] == 3)
+                else if (pairCodeByDistance[pairCodeByDistance.Keys.Min()] == 3)
                 {
                     line1 = Line.CreateBound(pathFe, pathDs);
                 }
-                else if (fs_fed_d[fs_fed_d.Keys.Min()] == 4)
+                else if (pairCodeByDistance[pairCodeByDistance.Keys.Min()] == 4)
                 {
                     line1 = Line.CreateBound(pathFe, pathDe);
                 }
             }
             else
             {
-                if (fs_fed_d[fs_fed_d.Keys.Max()] == 1)
+                if (pairCodeByDistance[pairCodeByDistance.Keys.Max()] == 1)
                 {
                     line1 = Line.CreateBound(pathFs, pathDs);
                 }
-                else if (fs_fed_d[fs_fed_d.Keys.Max()] == 2)
+                else if (pairCodeByDistance[pairCodeByDistance.Keys.Max()] == 2)
                 {
                     line1 = Line.CreateBound(pathFs, pathDe);
                 }
-                else if (fs_fed_d[fs_fed_d.Keys.Max()] == 3)
+                else if (pairCodeByDistance[pairCodeByDistance.Keys.Max()] == 3)
                 {
                     line1 = Line.CreateBound(pathFe, pathDs);
                 }
-                else if (fs_fed_d[fs_fed_d.Keys.Max()] == 4)
+                else if (pairCodeByDistance[pairCodeByDistance.Keys.Max()] == 4)
                 {
                     line1 = Line.CreateBound(pathFe, pathDe);
                 }
@@ -562,15 +562,15 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 {
                     for (int j = 0; j < minCurveInfos.Count; j++)
                     {
-                        for (int inis = 0; inis < minCurveInfos.Count; inis++)
+                        for (int k = 0; k < minCurveInfos.Count; k++)
                         {
                             // The check runs on XY-flattened points (UnifyZ), so pipes at
                             // different heights still count as touching.
-                            if (j == inis) { continue; }
-                            if (minCurveInfos[j] == null || minCurveInfos[inis] == null) { continue; }
+                            if (j == k) { continue; }
+                            if (minCurveInfos[j] == null || minCurveInfos[k] == null) { continue; }
                             Line line1 = minCurveInfos[j].routeCurve as Line;
                             XYZ directiopn = line1.Direction;
-                            Line line2 = minCurveInfos[inis].routeCurve as Line;
+                            Line line2 = minCurveInfos[k].routeCurve as Line;
                             if (JtLine.IsCollinear(line1, line2, 0.0022965879265091863))
                             {
                                 XYZ path11 = null, path12 = null, path2 = null;
@@ -620,7 +620,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                             // entry, which keeps the null-checks valid.
                                             if (line1.Length > line2.Length)
                                             {
-                                                minCurveInfos[inis] = null;
+                                                minCurveInfos[k] = null;
                                             }
                                             else
                                             {
@@ -639,7 +639,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                                 line3 = Line.CreateBound(path2, path12);
                                             }
                                             minCurveInfos[j].routeCurve = line3;
-                                            minCurveInfos[inis] = null;
+                                            minCurveInfos[k] = null;
                                             // Setting j to -1 restarts the scan after each fusion,
                                             // because the new line may now touch other segments.
                                             // Each fusion removes one entry, so the restarts are
@@ -737,10 +737,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     normal = ((project - startPoint).Normalize()).GetNormal();
                 }
                 // 2. 平移路由的点到线上，进行平移
-                var lene = curBiase.Distance(end);
+                var distance = curBiase.Distance(end);
                 // A zero distance means the public curve coincides with the route, so it is not
                 // used as a reference.
-                if (lene <= 0)
+                if (distance <= 0)
                 {
                     continue;
                 }
@@ -748,14 +748,14 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 {
                     if (routeLine == null)
                     {
-                        routeLine = new MinCurveInfo(normal, oneCurve, lene);//oneCurve路由
+                        routeLine = new MinCurveInfo(normal, oneCurve, distance);//oneCurve路由
                     }
                     else
                     {
                         // On equal distances the first curve found in publicCurves is kept.
-                        if (routeLine.lenght > lene)
+                        if (routeLine.lenght > distance)
                         {
-                            routeLine = new MinCurveInfo(normal, oneCurve, lene);
+                            routeLine = new MinCurveInfo(normal, oneCurve, distance);
                         }
                     }
                 }

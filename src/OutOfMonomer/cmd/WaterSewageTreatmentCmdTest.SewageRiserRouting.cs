@@ -52,9 +52,9 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             Level jumpLevel = new FilteredElementCollector(Doc)
                  .OfCategory(BuiltInCategory.OST_Levels).OfClass(typeof(Level))
                  .Cast<Level>().Where(x => x.Name.Contains("F1")).OrderBy(x => x.Elevation).FirstOrDefault();
-            var jume = jumpLevel.GetViewPlan(Doc, null, "给排水建模平面");
+            var jumpView = jumpLevel.GetViewPlan(Doc, null, "给排水建模平面");
             // Later steps read Doc.ActiveView, so the F1 plan must become the active view here.
-            commandData.Application.ActiveUIDocument.ActiveView = jume;//以此楼层视图为活动视图
+            commandData.Application.ActiveUIDocument.ActiveView = jumpView;//以此楼层视图为活动视图
             #endregion
 
             #region 获取通气帽
@@ -69,7 +69,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 
             // Only pipes visible in the F1 plan view are collected. Comparing end Z values rounded
             // to two decimals (in feet) keeps vertical or sloped pipes and drops flat ones.
-            List<Pipe> SewagePipe = new FilteredElementCollector(Doc, jume.Id)
+            List<Pipe> SewagePipe = new FilteredElementCollector(Doc, jumpView.Id)
                 .OfClass(typeof(Pipe)).Where(
                 x => x.LookupParameter("系统类型").AsValueString().Contains("污水") &&
                      Math.Round(x.GetCurve().GetEndPoint(0).Z, 2) != Math.Round(x.GetCurve().GetEndPoint(1).Z, 2))
@@ -228,7 +228,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                             {
                                 double newdisc = double.MaxValue;
                                 Curve Curve = null;
-                                Wall wallw = null;
+                                Wall exitWall = null;
                                 foreach (Wall wall in WALLS)
                                 {
                                     //拿到墙的id 跟允许穿过墙的id 进行比较 然后过滤掉
@@ -253,7 +253,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                         {
                                             newdisc = line.Distance(sewageStart);
                                             Curve = line;
-                                            wallw = wall;
+                                            exitWall = wall;
                                         }
                                     }
                                 }
@@ -384,7 +384,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                             flyIn.Add(getEvaluate);
                                             for (var i = 0; i < WALLS.Count; i++)
                                             {
-                                                if (WALLS[i].Id == wallw.Id)
+                                                if (WALLS[i].Id == exitWall.Id)
                                                 {
                                                     WALLS.Remove(WALLS[i]);
                                                     break;
