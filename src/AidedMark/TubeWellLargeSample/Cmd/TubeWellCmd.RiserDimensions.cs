@@ -255,22 +255,22 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                             return;
                         }
 
-                        Dictionary<string, List<Pipe>> LepePipe = new Dictionary<string, List<Pipe>>();
+                        Dictionary<string, List<Pipe>> pipesByElevation = new Dictionary<string, List<Pipe>>();
                         foreach (Pipe pipe in crossingpipes)
                         {
                             // Group horizontal pipes by midpoint elevation, rounded to 5 decimals,
                             // so pipes at the same height form one dimension target.
                             var xyz = Math.Round(pipe.GetCurve().GetLine().GetEvaluate().Z, 5).ToString();
-                            if (LepePipe.ContainsKey(xyz))
+                            if (pipesByElevation.ContainsKey(xyz))
                             {
-                                LepePipe[xyz].Add(pipe);
+                                pipesByElevation[xyz].Add(pipe);
                             }
                             else
                             {
-                                LepePipe.Add(xyz, new List<Pipe> { pipe });
+                                pipesByElevation.Add(xyz, new List<Pipe> { pipe });
                             }
                         }
-                        foreach (var kv in LepePipe)
+                        foreach (var kv in pipesByElevation)
                         {
                             // One pipe per elevation is taken; the order follows first appearance
                             // in the collector.

@@ -88,15 +88,15 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         // which the catch reports as a placement-point failure.
                         Group group = Doc.Create.NewGroup(viewCropIds);
                         BoundingBoxXYZ gBox = group.get_BoundingBox(view);
-                        XYZ maxg = gBox.Max;
-                        XYZ ming = gBox.Min;
+                        XYZ boxMax = gBox.Max;
+                        XYZ boxMin = gBox.Min;
                         XYZ Bot = null;
                         XYZ Top = null;
                         // If the section faces none of the four directions, HeadPos stays null.
                         if (letSection.IsEast() || letSection.IsWest())
                         {
-                            Bot = new XYZ(ming.X, ming.Y, ming.Z);
-                            Top = new XYZ(ming.X, maxg.Y, ming.Z);
+                            Bot = new XYZ(boxMin.X, boxMin.Y, boxMin.Z);
+                            Top = new XYZ(boxMin.X, boxMax.Y, boxMin.Z);
                             Line ln = Line.CreateBound(Bot, Top);
                             // The title sits 500 mm below the midpoint of the bottom edge of the
                             // level group's box.
@@ -105,8 +105,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         }
                         else if (letSection.IsNorth() || letSection.IsSouth())
                         {
-                            Bot = new XYZ(maxg.X, ming.Y, ming.Z);
-                            Top = new XYZ(ming.X, ming.Y, ming.Z);
+                            Bot = new XYZ(boxMax.X, boxMin.Y, boxMin.Z);
+                            Top = new XYZ(boxMin.X, boxMin.Y, boxMin.Z);
                             Line ln = Line.CreateBound(Bot, Top);
                             ln = ln.Move(new XYZ(0, 0, -1), JtUnitConversion.MmToFoot(500));
                             HeadPos = ln.GetEvaluate();
@@ -205,12 +205,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         // The notes are anchored on the placed title's bounding box in this view,
                         // so they follow the title wherever it lands.
                         BoundingBoxXYZ view_CropBox = familyInstance.get_BoundingBox(Doc.ActiveView);
-                        XYZ maxg1 = view_CropBox.Max;
-                        XYZ ming1 = view_CropBox.Min;
-                        double z1 = ming1.Z;
+                        XYZ cropMax = view_CropBox.Max;
+                        XYZ cropMin = view_CropBox.Min;
+                        double z1 = cropMin.Z;
 
-                        XYZ P0 = new XYZ(ming1.X, ming1.Y, z1);
-                        XYZ P1 = new XYZ(maxg1.X, maxg1.Y, z1);
+                        XYZ P0 = new XYZ(cropMin.X, cropMin.Y, z1);
+                        XYZ P1 = new XYZ(cropMax.X, cropMax.Y, z1);
                         Line lineAnn = Line.CreateBound(P0, P1);
                         XYZ P2 = lineAnn.GetEndPoint(0);
                         XYZ P3 = lineAnn.GetEndPoint(1);
@@ -325,25 +325,25 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
             }
             else
             {
-                Room qsspRoom = null;
+                Room shaftRoom = null;
                 var roomPostionPlane = Doc.GetRooms(view as ViewPlan);
                 foreach (var room in roomPostionPlane)
                 {
                     // If several rooms are plumbing shafts, the last one in the list is used. If
-                    // none is, qsspRoom stays null and the title is not placed.
+                    // none is, shaftRoom stays null and the title is not placed.
                     if (room.IsPlumbingWell())
                     {
-                        qsspRoom = room;
+                        shaftRoom = room;
                     }
                 }
 
-                if (qsspRoom == null)
+                if (shaftRoom == null)
                 {
                     userMessage.AddLine("未找到管井房间");
                     ExportMessage();
                     return;
                 }
-                List<Curve> curves = qsspRoom.GetCurve().MergeCollection();
+                List<Curve> curves = shaftRoom.GetCurve().MergeCollection();
                 List<Curve> curves_Matchs = new List<Curve>();
                 foreach (var item in curves)
                 {
@@ -444,15 +444,15 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         #region 对下层标注
 
                         BoundingBoxXYZ view_CropBox = familyInstance.get_BoundingBox(Doc.ActiveView);
-                        XYZ maxg1 = view_CropBox.Max;
-                        XYZ ming1 = view_CropBox.Min;
-                        XYZ P0 = new XYZ(maxg1.X, ming1.Y, ming1.Z);
-                        XYZ P1 = new XYZ(ming1.X, ming1.Y, ming1.Z);
+                        XYZ cropMax = view_CropBox.Max;
+                        XYZ cropMin = view_CropBox.Min;
+                        XYZ P0 = new XYZ(cropMax.X, cropMin.Y, cropMin.Z);
+                        XYZ P1 = new XYZ(cropMin.X, cropMin.Y, cropMin.Z);
 
 
                         // The notes start 120 mm from the box's min corner toward the bottom-right
                         // corner at the same Y.
-                        XYZ anno_P0 = ming1.GetExtendPoint(JtXYZ.GetVector(ming1, P0), JtUnitConversion.MmToFoot(120));
+                        XYZ anno_P0 = cropMin.GetExtendPoint(JtXYZ.GetVector(cropMin, P0), JtUnitConversion.MmToFoot(120));
 
                         TextNoteType type = JtText.DFTextNode(Doc, out StringBuilder sb, 2.0, RevitCommon.Entity.RevitEnum.FontType.WinsorFont);
 

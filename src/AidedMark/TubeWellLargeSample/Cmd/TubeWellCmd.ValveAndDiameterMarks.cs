@@ -15,8 +15,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
         public void SelectValve()
         {
             var nameDics = new Dictionary<string, List<FamilyInstance>>();
-            var adpselems = JtFilter.GetElementsByClassAndCategory<FamilyInstance>(Doc, BuiltInCategory.OST_PipeAccessory, Doc.ActiveView.Id);
-            foreach (var item in adpselems)
+            var accessories = JtFilter.GetElementsByClassAndCategory<FamilyInstance>(Doc, BuiltInCategory.OST_PipeAccessory, Doc.ActiveView.Id);
+            foreach (var item in accessories)
             {
                 // Accessories are grouped by family name so that one instance per family is added
                 // to lableValues.

@@ -130,8 +130,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                 XYZ sectionLinePoint2 = JtCurve.GetEvaluate(sectionLine).GetExtendPoint(new XYZ(0, 0, -1), JtUnitConversion.MmToFoot(1500));
                 Line sectionLineExtend = Line.CreateBound(sectionLinePoint1, sectionLinePoint2);
                 XYZ direction = Doc.ActiveView.ViewDirection;
-                List<FamilyInstance> ltfams = new List<FamilyInstance>();
-                List<FamilyInstance> gtfams = new List<FamilyInstance>();
+                List<FamilyInstance> leftInstances = new List<FamilyInstance>();
+                List<FamilyInstance> rightInstances = new List<FamilyInstance>();
                 //转向
                 List<XYZ> vector = JtXYZ.GetVertical(direction);
                 // A 2000 mm horizontal line through the reference point, used only to project
@@ -151,7 +151,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                     if (projectionPoint.DistanceTo(JtCurve.GetEvaluate(sectionLineExtend)) <
                         Doc.Application.ShortCurveTolerance)
                     {
-                        ltfams.Add(fams1);
+                        leftInstances.Add(fams1);
                         continue;
                     }
                     Line sLine3 = Line.CreateBound(JtCurve.GetEvaluate(sectionLineExtend), projectionPoint);
@@ -160,11 +160,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                     // in neither list and gets no label.
                     if (sLine3.Direction.IsEqual(vector[0], 1 / 1000.0))
                     {
-                        ltfams.Add(fams1);
+                        leftInstances.Add(fams1);
                     }
                     if (sLine3.Direction.IsEqual(vector[1], 1 / 1000.0))
                     {
-                        gtfams.Add(fams1);
+                        rightInstances.Add(fams1);
                     }
                 }
                 //开始标注（正拉线）
@@ -181,7 +181,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                     int rank = -1;
                     int rank2 = -1;
                     //正拉线
-                    foreach (FamilyInstance pt in ltfams)
+                    foreach (FamilyInstance pt in leftInstances)
                     {
                         rank++;
                         string famliyName = pt.Symbol.GetParameter("族名称").AsString();
@@ -275,7 +275,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         }
                     }
                     //负拉线
-                    foreach (FamilyInstance pt in gtfams)
+                    foreach (FamilyInstance pt in rightInstances)
                     {
                         rank2++;
                         string famliyName = pt.Symbol.GetParameter("族名称").AsString();
