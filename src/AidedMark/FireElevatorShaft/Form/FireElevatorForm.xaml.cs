@@ -136,9 +136,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Form
                                                 // scanned. The families found decide how deep the
                                                 // far clip goes.
                                                 FilteredElementCollector coll = new FilteredElementCollector(doc, doc.ActiveView.Id);
-                                                var vvv = coll.WhereElementIsNotElementType().ToList();
-                                                List<Element> collenue = new List<Element>();
-                                                vvv.ForEach(x =>
+                                                var visibleElements = coll.WhereElementIsNotElementType().ToList();
+                                                List<Element> clipTargets = new List<Element>();
+                                                visibleElements.ForEach(x =>
                                                 {
                                                     FamilyInstance family = x as FamilyInstance;
                                                     // Elements that are not family instances, or have no
@@ -147,7 +147,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Form
                                                     try
                                                     {
                                                         if (family.Symbol.FamilyName.Contains("太阳能") || family.Symbol.FamilyName.Contains("集热器") || family.Symbol.FamilyName.Contains("雨棚") || family.Symbol.FamilyName.Contains("雨水斗"))
-                                                            collenue.Add(x);
+                                                            clipTargets.Add(x);
                                                     }
                                                     catch (Exception)
                                                     {
@@ -157,7 +157,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Form
                                                 // far clip offset is set to 4000 mm. Otherwise the
                                                 // fixed offset below is used. Both branches turn on
                                                 // far clipping and the crop box.
-                                                if (collenue.Count > 0)//有需要参与设置剪裁视图对象
+                                                if (clipTargets.Count > 0)//有需要参与设置剪裁视图对象
                                                 {
                                                     Parameter parameter = viewSection.get_Parameter(BuiltInParameter.VIEWER_CROP_REGION);
                                                     parameter.Set(0);

@@ -244,10 +244,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.RiserMark.Cmd
                     groups.Add(group);
                 }
             }
-            var appp = UIDoc.Application.Application;
+            var application = UIDoc.Application.Application;
             // The shared parameter must exist on pipe curves before Set at line 228 can write to
             // it.
-            JtParameter.CreateSharInfo(appp,Doc, "管道名称",  new BuiltInCategory[] { BuiltInCategory.OST_PipeCurves },
+            JtParameter.CreateSharInfo(application,Doc, "管道名称",  new BuiltInCategory[] { BuiltInCategory.OST_PipeCurves },
                    ParameterType.Text, BuiltInParameterGroup.INVALID, SoftWareType.RWaterMonomer, out ErrorMessage);
             using (Transaction createT = new Transaction(Doc, "管道名称"))
             {

@@ -188,8 +188,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
                     var ra = new ReferenceArray();
                     foreach (var spray in SprayGroup)
                     {
-                        var nre = spray.GetReferenceByName(name);
-                        ra.Append(nre);
+                        var reference = spray.GetReferenceByName(name);
+                        ra.Append(reference);
                     }
                     // Search rays of length 1000 go forward and backward along the dimension
                     // direction to find the nearest wall on each side.

@@ -388,11 +388,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Cmd
                     //判断Z轴一样的管道
                     double midNumber = Math.Round((valveCenterPoint.Z), 5);
                     Pipe dimentPipe = null;//尺寸标注找到的管道
-                    foreach (Pipe ppp in orderPipe)
+                    foreach (Pipe pipe in orderPipe)
                     {
-                        if (Math.Round(ppp.GetCurve().GetLine().GetEvaluate().Z, 5).Equals(midNumber))
+                        if (Math.Round(pipe.GetCurve().GetLine().GetEvaluate().Z, 5).Equals(midNumber))
                         {
-                            dimentPipe = ppp;
+                            dimentPipe = pipe;
                             break;
                         }
                     }

@@ -210,15 +210,15 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
                     Line x_Line01 = Line.CreateBound(start, end01);
 
-                    // zzz1 points from the dimension baseline toward the middle of the longest
+                    // xInward points from the dimension baseline toward the middle of the longest
                     // grid. Offsets along it move the strings inward, toward the grids.
-                    XYZ zzz = JtXYZ.GetProject(gettingpoint,x_Line01);
+                    XYZ xFoot = JtXYZ.GetProject(gettingpoint,x_Line01);
 
-                    XYZ zzz1 = JtXYZ.GetVector(zzz, gettingpoint);
+                    XYZ xInward = JtXYZ.GetVector(xFoot, gettingpoint);
 
                     // The overall string sits 1 foot from the baseline. The grid-to-grid string at
                     // x_Line03 is 1.6 further, 2.6 in all, so the two strings do not overlap.
-                    Line x_Line02 = Line.CreateBound(JtXYZ.GetExtendPoint(x_Line01.GetEndPoint(0),zzz1, 1), JtXYZ.GetExtendPoint(x_Line01.GetEndPoint(1), zzz1, 1));
+                    Line x_Line02 = Line.CreateBound(JtXYZ.GetExtendPoint(x_Line01.GetEndPoint(0),xInward, 1), JtXYZ.GetExtendPoint(x_Line01.GetEndPoint(1), xInward, 1));
 
                     // XYZ 沿着Y方向  值 越来越大
                     end = JtXYZ.GetProject(end, JtCurve.GetLine(y.First().grid.Curve));
@@ -227,11 +227,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
                     Line X_Line11 = Line.CreateBound(end, end02);
 
-                    XYZ zzz2 = JtXYZ.GetProject(gettingpoint, X_Line11);
+                    XYZ yFoot = JtXYZ.GetProject(gettingpoint, X_Line11);
 
-                    XYZ zzz3 = JtXYZ.GetVector(zzz2, gettingpoint);
+                    XYZ yInward = JtXYZ.GetVector(yFoot, gettingpoint);
 
-                    Line Y_Line12 = Line.CreateBound(JtXYZ.GetExtendPoint(X_Line11.GetEndPoint(0), zzz3, 1), JtXYZ.GetExtendPoint(X_Line11.GetEndPoint(1), zzz3, 1));
+                    Line Y_Line12 = Line.CreateBound(JtXYZ.GetExtendPoint(X_Line11.GetEndPoint(0), yInward, 1), JtXYZ.GetExtendPoint(X_Line11.GetEndPoint(1), yInward, 1));
 
 
                     // 找出最外侧的墙
@@ -301,7 +301,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
                     x_array01 = reartreatment(x_array01, x_Line02,viewPlan);
 
-                    Line x_Line03 = Line.CreateBound(JtXYZ.GetExtendPoint(x_Line02.GetEndPoint(0), zzz1, 1.6), JtXYZ.GetExtendPoint(x_Line02.GetEndPoint(1), zzz1, 1.6));
+                    Line x_Line03 = Line.CreateBound(JtXYZ.GetExtendPoint(x_Line02.GetEndPoint(0), xInward, 1.6), JtXYZ.GetExtendPoint(x_Line02.GetEndPoint(1), xInward, 1.6));
 
                     ReferenceArray y_array01 = new ReferenceArray();
 
@@ -315,7 +315,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.WaterSupplyAndDrainagePlan.C
 
                     y_array01 = reartreatment(y_array01, Y_Line12,viewPlan);
 
-                    Line y_Line13 = Line.CreateBound(JtXYZ.GetExtendPoint(Y_Line12.GetEndPoint(0), zzz3, 1.6), JtXYZ.GetExtendPoint(Y_Line12.GetEndPoint(1), zzz3, 1.6));
+                    Line y_Line13 = Line.CreateBound(JtXYZ.GetExtendPoint(Y_Line12.GetEndPoint(0), yInward, 1.6), JtXYZ.GetExtendPoint(Y_Line12.GetEndPoint(1), yInward, 1.6));
 
                     // 创建标注
                     using (Transaction t = new Transaction(Doc, "创建"))
