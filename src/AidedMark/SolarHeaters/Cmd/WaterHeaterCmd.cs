@@ -456,18 +456,18 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
                 // walls[0] throws when no wall qualifies. The loop then keeps the wall closest to
                 // the last pipe's midpoint, measured with X flattened.
                 Wall dimensStartWall = walls[0];
-                XYZ dimensStartPoint = (JtCurve.GetLine(JtElement.GetCurve(dimensStartWall)) as Curve).Project(
+                XYZ dimensStartPoint = JtCurve.GetLine(JtElement.GetCurve(dimensStartWall)).Project(
                         JtCurve.GetEvaluate(
                         JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value)))).XYZPoint;
-                double value = (JtLine.UniteX(Line.CreateBound(JtCurve.GetEvaluate(
-                        JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value))), dimensStartPoint), 0) as Curve).Length;
+                double value = JtLine.UniteX(Line.CreateBound(JtCurve.GetEvaluate(
+                        JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value))), dimensStartPoint), 0).Length;
                 foreach (Wall wall in walls)
                 {
-                    XYZ dimensLaterPoint = (JtCurve.GetLine(JtElement.GetCurve(wall)) as Curve).Project(
+                    XYZ dimensLaterPoint = JtCurve.GetLine(JtElement.GetCurve(wall)).Project(
                         JtCurve.GetEvaluate(
                         JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value)))).XYZPoint;
-                    double laterValue = (JtLine.UniteX(Line.CreateBound(JtCurve.GetEvaluate(
-                        JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value))), dimensLaterPoint), 0) as Curve).Length;
+                    double laterValue = JtLine.UniteX(Line.CreateBound(JtCurve.GetEvaluate(
+                        JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value))), dimensLaterPoint), 0).Length;
                     if (value > laterValue)
                     {
                         dimensStartWall = wall;
@@ -477,7 +477,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
 
                 // The floors are ordered by level elevation, so the lowest floor's view bounding
                 // box places the dimension line along Y.
-                BoundingBoxXYZ bb = (floors.First() as Element).get_BoundingBox(Doc.ActiveView);
+                BoundingBoxXYZ bb = floors.First().get_BoundingBox(Doc.ActiveView);
                 XYZ maxP = bb.Max;
                 XYZ minP = bb.Min;
                 //创建尺寸标注位置的线
