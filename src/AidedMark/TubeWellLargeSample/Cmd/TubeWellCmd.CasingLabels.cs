@@ -40,7 +40,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd {
 
                 //获取楼板
                 var floors = Doc.GetElementsByClassAndCategory<Floor>(BuiltInCategory.OST_Floors, Doc.ActiveView.Id)
-                    .OrderByDescending(x => (Doc.GetElement(x.LevelId) as Level).Elevation).Cast<Floor>().ToList();
+                    .OrderByDescending(x => (Doc.GetElement(x.LevelId) as Level).Elevation).ToList();
 
                 //获取该视图内楼层楼板下的套管族实例
                 var instances = new List<FamilyInstance>();

@@ -128,7 +128,6 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                 ExportMessage();
                 Family family = null;
                 System.Collections.Generic.List<Family> families = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID, null)
-                    .Cast<Family>()
                     .Where(x => x.Name.Equals("图名标注")).ToList();
 
                 // An existing "图名标注" family is reused. Only when none is found is DF-图名标注.rfa
@@ -378,7 +377,6 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
 
                 Family family = null;
                 System.Collections.Generic.List<Family> families = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID, null)
-                    .Cast<Family>()
                     .Where(x => x.Name.Equals("图名标注")).ToList();
 
                 if (families.Count > 0)
