@@ -289,7 +289,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.BranchDark.Cmd
             Family family = null;
             // An already loaded "图名标注" family is reused. Only when none is found is the DF file
             // loaded from the library folder.
-            List<Family> fanlyname = JtFilter.GetElementsByClassAndCategory<Family>(Doc, BuiltInCategory.INVALID, null).Cast<Family>()
+            List<Family> fanlyname = JtFilter.GetElementsByClassAndCategory<Family>(Doc, BuiltInCategory.INVALID, null)
          .Where(x => x.Name.Equals("图名标注")).ToList();
             if (fanlyname.Count > 0)
             {

@@ -145,7 +145,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
     {
       // Only plan views whose description contains the marker text count as drawing plans. They
       // are sorted by level elevation so the first one is the lowest floor.
-      var viewPlanList = Doc.GetElementsByClassAndCategory<ViewPlan>(BuiltInCategory.OST_Views).Where(x => x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION) != null && x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION).AsString() != null && x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION).AsString().Contains("给排水出图平面")).Cast<ViewPlan>().ToList();
+      var viewPlanList = Doc.GetElementsByClassAndCategory<ViewPlan>(BuiltInCategory.OST_Views).Where(x => x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION) != null && x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION).AsString() != null && x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION).AsString().Contains("给排水出图平面")).ToList();
       viewPlanList = viewPlanList.OrderBy(x => x.GenLevel.Elevation).ToList();
       //将视图切换到一层平面
       UIDoc.ActiveView = viewPlanList.FirstOrDefault();
@@ -637,7 +637,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
       Family imnFamily = null;
       // An already loaded title family is reused; otherwise it is loaded from the program's family
       // folder.
-      List<Family> imn = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID).Where(x => x.Name.Equals("图名标注")).Cast<Family>().ToList();
+      List<Family> imn = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID).Where(x => x.Name.Equals("图名标注")).ToList();
       if (imn.Count > 0)
       {
         imnFamily = imn.First();

@@ -432,8 +432,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
                 List<Wall> walls = new List<Wall>(JtFilter.GetElementsByClassAndCategory<Wall>(Doc, BuiltInCategory.OST_Walls, Doc.ActiveView.Id)).
                     Where(x => JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(x)).Direction), new XYZ(1, 0, 0), false, 0.01)).ToList();
                 //所有地面
-                List<Floor> floors = new List<Floor>(JtFilter.GetElementsByClassAndCategory<Floor>(Doc, BuiltInCategory.OST_Floors, Doc.ActiveView.Id)).
-                    OrderBy(x => (Doc.GetElement(x.LevelId) as Level).Elevation).Cast<Floor>().ToList();
+                List<Floor> floors = JtFilter.GetElementsByClassAndCategory<Floor>(Doc, BuiltInCategory.OST_Floors, Doc.ActiveView.Id).
+                    OrderBy(x => (Doc.GetElement(x.LevelId) as Level).Elevation).ToList();
                 //所有管道
                 List<Pipe> pipes = new List<Pipe>(JtFilter.GetElementsByClassAndCategory<Pipe>(Doc, BuiltInCategory.OST_PipeCurves, Doc.ActiveView.Id)).
                     Where(x => JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(x)).Direction), new XYZ(0, 0, 1), false, 0.01)).ToList();
@@ -665,7 +665,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
             Family family = null;
             // An already loaded family with the name "图名标注" is reused. Otherwise "DF-图名标注.rfa" is
             // loaded from the program folder.
-            List<Family> families = new List<Family>(JtFilter.GetElementsByClassAndCategory<Family>(Doc, BuiltInCategory.INVALID, null).Where(x => x.Name.Equals("图名标注"))).Cast<Family>().ToList();
+            List<Family> families = JtFilter.GetElementsByClassAndCategory<Family>(Doc, BuiltInCategory.INVALID, null).Where(x => x.Name.Equals("图名标注")).ToList();
             if (families.Count > 0)
             {
                 family = families.First();

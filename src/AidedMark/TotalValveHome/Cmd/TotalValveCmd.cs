@@ -474,7 +474,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Cmd
             Family txtFamily = null;
             //布置标签
             List<Family> markFamilies = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID, null)
-                .Where(x => x.Name.Equals("图名标注")).Cast<Family>().ToList();
+                .Where(x => x.Name.Equals("图名标注")).ToList();
             // An already loaded "图名标注" family is reused; the library file is loaded only when none
             // is present.
             if (markFamilies.Count > 0)//里面有族就用已有的
