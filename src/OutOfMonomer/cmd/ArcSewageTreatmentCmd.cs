@@ -253,10 +253,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 }
                 var points1 = new List<XYZ>();
                 var line = new List<Curve>();
-                foreach (var elemTmpInfoSys in all)
+                foreach (var element in all)
                 {
                     #region WXY
-                        if (elemTmpInfoSys is FamilyInstance fam)
+                        if (element is FamilyInstance fam)
                         {
                             var fam1 = fam.GetPoint();
                             // Fittings and accessories are reduced to a single point, dropped to
@@ -265,7 +265,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                             fam1 = fam1.UniteZ(levelElevation.Elevation);
                             points1.Add(fam1);
                         }
-                        else if (elemTmpInfoSys is Pipe pipe)
+                        else if (element is Pipe pipe)
                         {
                             if (pipe.IsHorizontal_Kz())
                             {
@@ -521,7 +521,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     }
                 }
 
-                var num = key.Key.Name;
+                var roomName = key.Key.Name;
                 #endregion
                 if (flag)
                 {
@@ -538,8 +538,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                             // Rooms whose names contain the water, shaft, stair or electric
                             // markers, or the letters D or S in either case, are excluded even
                             // when they hold the point.
-                            if ( num.Contains("水") || num.Contains("井") || num.Contains("D") || num.Contains("d")
-                                || num.Contains("梯") || num.Contains("S") || num.Contains("s") || num.Contains("电"))
+                            if ( roomName.Contains("水") || roomName.Contains("井") || roomName.Contains("D") || roomName.Contains("d")
+                                || roomName.Contains("梯") || roomName.Contains("S") || roomName.Contains("s") || roomName.Contains("电"))
                             {
 
                             }
@@ -595,10 +595,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
         {
             try
             {
-                var element = new List<ElementId>();
-                foreach (var element1 in all)
+                var elementIds = new List<ElementId>();
+                foreach (var element in all)
                 {
-                    element.Add(element1.Id);
+                    elementIds.Add(element.Id);
                 }
                 using (Transaction transaction = new Transaction(Doc, "删除"))
                 {
@@ -609,7 +609,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 
                     // All elements are deleted in one call inside one transaction, so they are
                     // removed together.
-                    Doc.Delete(element);
+                    Doc.Delete(elementIds);
                     transaction.Commit();
                 }
             }
