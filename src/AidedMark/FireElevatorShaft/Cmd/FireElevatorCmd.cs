@@ -662,22 +662,22 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
           // The underline length is 5 mm per character of title and scale text; for example, a
           // 10-character title and "1:50" give 70 mm.
           double xt_length = text.Length * 5 + scale.Length * 5;
-          FamilyInstance imFiby = null;
+          FamilyInstance imInstance = null;
           using (Transaction tr = new Transaction(Doc, "布置"))
           {
             tr.Start();
-            imFiby = Doc.Create.NewFamilyInstance(endPoint, imFs, Doc.ActiveView);
+            imInstance = Doc.Create.NewFamilyInstance(endPoint, imFs, Doc.ActiveView);
             tr.Commit();
           }
           using (Transaction tr = new Transaction(Doc, "修改"))
           {
             tr.Start();
-            imFiby.GetParameters("图名").First().Set(text);
-            imFiby.GetParameters("比例").First().Set(scale);
-            imFiby.GetParameters("标注类型").First().Set(0);
-            imFiby.GetParameter("线长").Set(JtUnitConversion.MmToFoot(xt_length));
+            imInstance.GetParameters("图名").First().Set(text);
+            imInstance.GetParameters("比例").First().Set(scale);
+            imInstance.GetParameters("标注类型").First().Set(0);
+            imInstance.GetParameter("线长").Set(JtUnitConversion.MmToFoot(xt_length));
             //设置颜色
-            JtElement.SetColor(imFiby.Id, new Color(0x00, 0xee, 0x00), Doc.ActiveView);
+            JtElement.SetColor(imInstance.Id, new Color(0x00, 0xee, 0x00), Doc.ActiveView);
             tr.Commit();
           }
           writeGroup.Assimilate();

@@ -262,7 +262,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireWaterTank.Cmd
 
                     List<HighWaterTank> highWaterTanks = new List<HighWaterTank>();
                     XYZ onPoint = null;
-                    string offand = "";
+                    string offsetText = "";
                     foreach (Connector connector in connectors)
                     {
                         List<ParentPipe> parentPipes = CommonUtil.MainGetConnectorPipe(connector, new List<ParentPipe>());
@@ -294,7 +294,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireWaterTank.Cmd
                                         onPoint = JtCurve.GetEvaluate(JtElement.GetCurve(parentPipes1[0].Element));
                                         // The offset is turned from feet into metres as text.
                                         // Example: 6 ft → 1828.8 mm → "1.8288".
-                                        offand = (JtUnitConversion.FootToMm(JtElement.GetParameter(parentPipes1[0].Element, "偏移").AsDouble()) / 1000).ToString();
+                                        offsetText = (JtUnitConversion.FootToMm(JtElement.GetParameter(parentPipes1[0].Element, "偏移").AsDouble()) / 1000).ToString();
                                     }
 
                                 }
@@ -400,7 +400,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireWaterTank.Cmd
                             transaction.Start();
                             FamilyInstance instance = Doc.Create.NewFamilyInstance(onPoint, familySymbol, viewSection);
 
-                            instance.GetParameter("文字").Set(offand);
+                            instance.GetParameter("文字").Set(offsetText);
                             transaction.Commit();
                         }
                     }
