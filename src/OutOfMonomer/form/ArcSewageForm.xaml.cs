@@ -18,7 +18,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.form
     {
         private UIDocument UIDoc { get; set; }
 
-        private ArcSewageTreatmentCmd ar;
+        private ArcSewageTreatmentCmd arcSewageCmd;
 
         private List<ListViewInfo_Model> listViewInfo_Models;
 
@@ -26,9 +26,9 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.form
 
         private ExternalEventHandlerBase externalEventLayout = null;
 
-        public ArcSewageForm(UIDocument UIDoc,ArcSewageTreatmentCmd ar, List<Room> rooms,List<Element> all,ExternalEventHandlerBase _externalEventLayout)
+        public ArcSewageForm(UIDocument UIDoc,ArcSewageTreatmentCmd arcSewageCmd, List<Room> rooms,List<Element> all,ExternalEventHandlerBase _externalEventLayout)
         {
-            this.ar = ar;
+            this.arcSewageCmd = arcSewageCmd;
             this.UIDoc = UIDoc;
             this.all = all;
             InitializeComponent();
@@ -60,12 +60,12 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.form
         {
             // Clears any delegate left on the shared handler before the new one is assigned.
             this.externalEventLayout.ClearExecutedDelegate();
-            // Deletion is only queued here. ar.Delete(all) runs when Revit raises the external
+            // Deletion is only queued here. arcSewageCmd.Delete(all) runs when Revit raises the external
             // event, after this window has closed, and it removes every collected element, not
             // just the listed rooms.
             this.externalEventLayout.ExecutedDelegate = delegate
             {
-                ar.Delete(all);
+                arcSewageCmd.Delete(all);
             };
             this.externalEventLayout.TriggerExecute();
             this.Close();
