@@ -46,14 +46,14 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.form
         private void Click(object sender, MouseButtonEventArgs e)
         {
             // An empty selection or a non-Room item gives null, so the double-click does nothing.
-            object obj =Infos.SelectedItem as Room;
-            if (obj == null)
+            Room room =Infos.SelectedItem as Room;
+            if (room == null)
             {
                 return;
             }
             // Brings the room into view, then makes it the only selected element.
-            this.UIDoc.ShowElements((obj as Element).Id);
-            this.UIDoc.Selection.SetElementIds(new List<ElementId> { (obj as Element).Id });
+            this.UIDoc.ShowElements(room.Id);
+            this.UIDoc.Selection.SetElementIds(new List<ElementId> { room.Id });
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
