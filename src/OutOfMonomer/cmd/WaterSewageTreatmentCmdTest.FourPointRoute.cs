@@ -131,10 +131,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     }
                 }
                 //绘制仿造管道绘制底平面
-                rightDownRef = rightDownRef.UniteZ(-400.MmToFoot());
-                leftDownRef = leftDownRef.UniteZ(-400.MmToFoot());
-                rightUpRef = rightUpRef.UniteZ(-400.MmToFoot());
-                leftUpRef = leftUpRef.UniteZ(-400.MmToFoot());
+                rightDownRef = rightDownRef.UniteZ(zValueOfRiserEndPoint);
+                leftDownRef = leftDownRef.UniteZ(zValueOfRiserEndPoint);
+                rightUpRef = rightUpRef.UniteZ(zValueOfRiserEndPoint);
+                leftUpRef = leftUpRef.UniteZ(zValueOfRiserEndPoint);
                 //延伸为控制线
                 Line extendRightDown = rightDownRef.Extend(300.MmToFoot(), 1);
                 Line extendRightUp = rightUpRef.Extend(300.MmToFoot(), 1);

@@ -91,7 +91,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 
             //1、给线设置统一的z标高
             WaterLine.SetCurvesZ(lineGroups,
-                -(JtUnitConversion.MmToFoot(400)));
+                zValueOfRiserEndPoint);
             bool isCreated = true;
             var level = YjBaseCommand.Doc.ActiveView.GenLevel;
             // Pipes held here are joined pairwise by tee fittings after all the pipes are built.
