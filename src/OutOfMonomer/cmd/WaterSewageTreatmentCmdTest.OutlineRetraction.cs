@@ -23,7 +23,6 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
         /// </summary>
         public static List<Curve> RetractionMethod(double value, List<Curve> curves,double zValue)
         {
-            List<Curve> ListCl = new List<Curve>();
             List<Line> lines = WaterLine.GetLinesByCurves(curves);
             List<List<Line>> rvConnectingLines = JtLine.CombinationLine(lines);
             // Ascending sort by line count, so Last() is the group with the most lines, which is
@@ -49,8 +48,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     outCurvesnew.AddRange(ls);
                 }
             }
-            ListCl = outCurvesnew;
-            return ListCl;
+            return outCurvesnew;
         }
     }
 }
