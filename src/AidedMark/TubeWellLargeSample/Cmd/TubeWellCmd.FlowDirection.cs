@@ -233,7 +233,6 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
         /// <returns></returns>
         public Line DirLine(Line line1)
         {
-            Line line = null;
             var direction = Doc.ActiveView.ViewDirection;
             List<XYZ> vts = JtXYZ.GetVertical(direction);
             //当前视图
@@ -304,8 +303,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                     point3 = JtXYZ.GetExtendPoint(point, vts[0], line1.Length / 2);
                     point4 = JtXYZ.GetExtendPoint(point, vts[1], line1.Length / 2);
                 }
-                line = Line.CreateBound(point3, point4);
-                return line;
+                return Line.CreateBound(point3, point4);
             }
         }
     }
