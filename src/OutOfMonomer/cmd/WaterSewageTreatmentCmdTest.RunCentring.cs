@@ -176,10 +176,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     Curve endcurve = Line.CreateBound(endcurCurve, isStart);
                     Curve endcurve123 = Line.CreateBound(endcurCurve, isEnd);
                     isAllPublic = true;
-                    foreach (Curve isSgPublic in publicCurves)
+                    foreach (Curve publicCurve in publicCurves)
                     {
                         XYZ pare = null;
-                        if (CurveRelationUtil.IntersectCurve(startCurve, isSgPublic, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(startCurve123, isSgPublic, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(endcurve, isSgPublic, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(endcurve123, isSgPublic, out pare, false, false, false))
+                        if (CurveRelationUtil.IntersectCurve(startCurve, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(startCurve123, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(endcurve, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(endcurve123, publicCurve, out pare, false, false, false))
                         {
                             isAllPublic = false;
                             break;
@@ -371,7 +371,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     if (interSection != null)
                     {
                         ray = Line.CreateBound(start, interSection);
-                        bool isNAm = true;
+                        bool isClear = true;
                         foreach (Curve curve in publicCurves)
                         {
                             // Shared lines lying on the outlet path, or within 0.01 of it, are not
@@ -389,12 +389,12 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                                 // within the projected segment.
                                 if (JtXYZ.IsInLine(p, l, false))
                                 {
-                                    isNAm = false;
+                                    isClear = false;
                                     break;
                                 }
                             }
                         }
-                        if (isNAm)
+                        if (isClear)
                         {
                             minCurveInfos[j].routeCurve = ray;
                             if (j == minCurveInfos.Count - 1)
