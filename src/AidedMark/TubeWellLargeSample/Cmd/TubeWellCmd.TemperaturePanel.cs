@@ -109,7 +109,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                     XYZ endPoint = line.GetEvaluate().GetExtendPoint(verticals[0], 3000.MmToFoot());
                     Line tempwalline = Line.CreateBound(startPoint, endPoint);
                     //设计一个直线距离墙的距离为6米 双向的
-                    List<Line> walllineFive_newline = new List<Line>();
+                    List<Line> projectedWallLines = new List<Line>();
                     foreach (Line l in walllines)
                     {
                         //得到墙中点 再得到中线的投影点
@@ -121,7 +121,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         XYZ  up =drawProjPoinXyz.GetExtendPoint(new XYZ(0,0,1), l.Length / 2);
                         XYZ donw =drawProjPoinXyz.GetExtendPoint(new XYZ(0, 0, -1), l.Length / 2);
                         Line walllinedireciotn = Line.CreateBound(up, donw);
-                        walllineFive_newline.Add(walllinedireciotn);
+                        projectedWallLines.Add(walllinedireciotn);
                     }
 
                     int indexNumber = 0;
@@ -134,17 +134,17 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                         XYZ tempProjPointXyz = tempwalline.Project(location).XYZPoint;
                         // The search is seeded with the first wall line. If no walls are found,
                         // this throws and the catch reports the failure.
-                        Line line1 = walllineFive_newline[0];
+                        Line line1 = projectedWallLines[0];
                         Line line2 = Line.CreateBound(tempProjPointXyz,
                             line1.GetEvaluate());
 
                         double minDistance = line2.Length;
                         xyz1 = line1.Direction;
                         // 遍历其他直线，找到距离最小的直线
-                        foreach (var line3 in walllineFive_newline)
+                        foreach (var line3 in projectedWallLines)
                         {
                             // 当3D线和最近3D线相等时，跳过计算
-                            if (line3.IsEqual(walllineFive_newline[0]))
+                            if (line3.IsEqual(projectedWallLines[0]))
                             {
                                 continue; // 跳过与第一个3D最近直线相同的直线
                             }
@@ -286,12 +286,12 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TubeWellLargeSample.Cmd
                             // The point is moved onto the reference line horizontally but keeps
                             // the valve's own height.
                             newPoint = new XYZ(projXyz.X, projXyz.Y, newPoint.Z);
-                            Line tempLine22 = walllineFive_newline[0];
+                            Line tempLine22 = projectedWallLines[0];
                             Line line2 = Line.CreateBound(projXyz,
                                 tempLine22.GetEvaluate());
                             double minDistance = line2.Length;
                             // 遍历其他直线，找到距离最小的直线
-                            foreach (var line3 in walllineFive_newline)
+                            foreach (var line3 in projectedWallLines)
                             {
                                 var nearestPoint3D = Line.CreateBound(projXyz,
                                     line3.GetEvaluate());
