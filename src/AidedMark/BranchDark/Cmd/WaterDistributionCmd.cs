@@ -289,11 +289,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.BranchDark.Cmd
             Family family = null;
             // An already loaded "图名标注" family is reused. Only when none is found is the DF file
             // loaded from the library folder.
-            List<Family> fanlyname = JtFilter.GetElementsByClassAndCategory<Family>(Doc, BuiltInCategory.INVALID, null)
+            List<Family> families = JtFilter.GetElementsByClassAndCategory<Family>(Doc, BuiltInCategory.INVALID, null)
          .Where(x => x.Name.Equals("图名标注")).ToList();
-            if (fanlyname.Count > 0)
+            if (families.Count > 0)
             {
-                family = fanlyname.First();
+                family = families.First();
             }
             else
             {
