@@ -313,17 +313,17 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
         /// </summary>
         public KeyValuePair<Wall, double> GetWall(List<Wall> walls, Line wLine1)
         {
-            var dictTH = new Dictionary<Wall, double>();
+            var distanceByWall = new Dictionary<Wall, double>();
             foreach (var wll in walls)
             {
                 var xyz = wll.GetCurve().GetLine().GetIntersectionPoint(wLine1);
                 if (xyz == null) continue;
-                if (!dictTH.ContainsKey(wll)) dictTH.Add(wll, wLine1.GetEndPoint(0).DistanceTo(xyz));
+                if (!distanceByWall.ContainsKey(wll)) distanceByWall.Add(wll, wLine1.GetEndPoint(0).DistanceTo(xyz));
             }
-            if (dictTH.Count > 0)
+            if (distanceByWall.Count > 0)
             {
-                dictTH = dictTH.OrderBy(x => x.Value).ToDictionary(x => x.Key, v => v.Value);
-                return dictTH.First();
+                distanceByWall = distanceByWall.OrderBy(x => x.Value).ToDictionary(x => x.Key, v => v.Value);
+                return distanceByWall.First();
             }
             // When no wall is crossed, the default pair is returned: a null Key and a distance of
             // 0.
