@@ -343,8 +343,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             // item1 plus nearPipe.
                             if (closstConnector.IsConnected)
                             {
-                                List<Pipe> pooo = new List<Pipe>();
-                                FamilyInstance ppp = null;
+                                List<Pipe> fittingPipes = new List<Pipe>();
+                                FamilyInstance oldFitting = null;
                                 foreach (Connector coon in closstConnector.AllRefs)
                                 {
                                     Element ele = coon.Owner;
@@ -353,7 +353,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     else if (ele is FamilyInstance)
                                     {
                                         //详细解析
-                                        ppp = ele as FamilyInstance; ;
+                                        oldFitting = ele as FamilyInstance; ;
                                         foreach (Connector tt in (ele as FamilyInstance).MEPModel.ConnectorManager.Connectors)
                                         {
                                             if (tt.IsConnected == true)
@@ -370,7 +370,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                     }
                                                     else if (uu is MEPCurve)
                                                     {
-                                                        pooo.Add(uu as Pipe);
+                                                        fittingPipes.Add(uu as Pipe);
                                                     }
                                                 }
                                             }
@@ -379,15 +379,15 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 }
                                 // The old fitting is removed before CreateFittings so its
                                 // connectors are free for the new fitting.
-                                Doc.Delete(ppp.Id);
-                                if (WaterPipe.IsIncludePipe(nearPipe as Pipe, pooo, Doc) == false)
+                                Doc.Delete(oldFitting.Id);
+                                if (WaterPipe.IsIncludePipe(nearPipe as Pipe, fittingPipes, Doc) == false)
                                 {
-                                    pooo.Add(nearPipe as Pipe);
+                                    fittingPipes.Add(nearPipe as Pipe);
                                 }
 
                                 Element ele1;
                                 List<Pipe> pipe1;
-                                ele1 = CreateFittings(pooo, item1, out pipe1);
+                                ele1 = CreateFittings(fittingPipes, item1, out pipe1);
                                 if (ele1 == null)
                                 {
                                     falg = true;

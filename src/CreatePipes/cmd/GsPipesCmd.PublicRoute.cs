@@ -227,11 +227,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 {
                                     // Only cold lines parallel to this segment are compared, and
                                     // they are flattened to Z so the distance is measured in plan.
-                                    List<Line> coins = GetParLines(firstLine, coldPipeLines);
+                                    List<Line> parallelColdLines = GetParLines(firstLine, coldPipeLines);
                                     //设置Z
-                                    coins.SetCurvesZ(Z);
+                                    parallelColdLines.SetCurvesZ(Z);
                                     double d = 0;
-                                    Line nearLine = WaterLine.GetNearLineByLine(firstLine, coins, ref d);
+                                    Line nearLine = WaterLine.GetNearLineByLine(firstLine, parallelColdLines, ref d);
                                     // A segment closer than 10 mm to a parallel cold pipe is
                                     // treated as lying on top of it.
                                     if (d < JtUnitConversion.MmToFoot(10))

@@ -225,19 +225,19 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         double maxDis = JtUnitConversion.MmToFoot(150);
                         foreach (ElementId id in roomPipes)
                         {
-                            Pipe iiii = Doc.GetElement(id) as Pipe;
-                            bool isNotValid7 = iiii.IsValid(Doc);
+                            Pipe otherPipe = Doc.GetElement(id) as Pipe;
+                            bool isNotValid7 = otherPipe.IsValid(Doc);
                             if (!isNotValid7)
                             {
                                 continue;
                             }
-                            if (pipe.Id == iiii.Id)
+                            if (pipe.Id == otherPipe.Id)
                             {
                                 continue;
                             }
-                            Line pipeLine = iiii.GetCurve().GetLine();
+                            Line pipeLine = otherPipe.GetCurve().GetLine();
 
-                            foreach (Connector yt2 in iiii.ConnectorManager.Connectors)
+                            foreach (Connector yt2 in otherPipe.ConnectorManager.Connectors)
                             {
                                 if (yt2.IsConnected)
                                 {
@@ -248,7 +248,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 // pipe's free connector is measured.
                                 if (conPoint.IsContains(pipeLine.Tessellate().ToList()) || conPoint.DistanceTo(point2) < maxDis || conPoint.DistanceTo(point2) < maxDis)
                                 {
-                                    findPipes.Add(iiii);
+                                    findPipes.Add(otherPipe);
                                 }
                             }
                         }
@@ -318,22 +318,22 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         Pipe connectPipe = null;
                         foreach (ElementId id in roomPipes)
                         {
-                            Pipe iiii = Doc.GetElement(id) as Pipe;
-                            bool isNotValid7 = iiii.IsValid(Doc);
+                            Pipe otherPipe = Doc.GetElement(id) as Pipe;
+                            bool isNotValid7 = otherPipe.IsValid(Doc);
                             if (!isNotValid7)
                             {
                                 continue;
                             }
-                            if (pipe.Id == iiii.Id)
+                            if (pipe.Id == otherPipe.Id)
                             {
                                 continue;
                             }
-                            Line pipeLine = iiii.GetCurve().GetLine();
+                            Line pipeLine = otherPipe.GetCurve().GetLine();
                             // The test uses only the open end, conPoint, so a pipe joined at the
                             // other end is not picked.
                             if (conPoint.IsInLine(pipeLine) || pipeLine.Distance(conPoint) < JtUnitConversion.MmToFoot(202))
                             {
-                                connectPipe = iiii;
+                                connectPipe = otherPipe;
                                 break;
                             }
                         }
