@@ -142,8 +142,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             foreach (ElementId id1 in hotPublicPipes)
             {
                 Pipe pipe1 = Doc.GetElement(id1) as Pipe;
-                bool isNotValid = pipe1.IsValid(Doc);
-                if (!isNotValid)
+                bool isValid = pipe1.IsValid(Doc);
+                if (!isValid)
                 {
                     continue;
                 }
@@ -176,8 +176,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             for (int i = 0; i < roomPipes.Count; i++)
             {
                 Pipe pipe = Doc.GetElement(roomPipes[i]) as Pipe;
-                bool isNotValid = pipe.IsValid(Doc);
-                if (!isNotValid)
+                bool isValid = pipe.IsValid(Doc);
+                if (!isValid)
                 {
                     continue;
                 }
@@ -197,8 +197,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     foreach (ElementId id in roomPipes)
                     {
                         Pipe x = Doc.GetElement(id) as Pipe;
-                        bool isNotValid2 = x.IsValid(Doc);
-                        if (!isNotValid2)
+                        bool isValid2 = x.IsValid(Doc);
+                        if (!isValid2)
                         {
                             continue;
                         }
@@ -226,8 +226,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         foreach (ElementId id in roomPipes)
                         {
                             Pipe otherPipe = Doc.GetElement(id) as Pipe;
-                            bool isNotValid7 = otherPipe.IsValid(Doc);
-                            if (!isNotValid7)
+                            bool isValid7 = otherPipe.IsValid(Doc);
+                            if (!isValid7)
                             {
                                 continue;
                             }
@@ -319,8 +319,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         foreach (ElementId id in roomPipes)
                         {
                             Pipe otherPipe = Doc.GetElement(id) as Pipe;
-                            bool isNotValid7 = otherPipe.IsValid(Doc);
-                            if (!isNotValid7)
+                            bool isValid7 = otherPipe.IsValid(Doc);
+                            if (!isValid7)
                             {
                                 continue;
                             }
@@ -370,8 +370,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         {
                             foreach (Pipe pipe1 in newPipes)
                             {
-                                bool isNotValid1 = pipe1.IsValid(Doc);
-                                if (!isNotValid1)
+                                bool isValid1 = pipe1.IsValid(Doc);
+                                if (!isValid1)
                                 {
                                     continue;
                                 }
