@@ -380,9 +380,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 // The old fitting is removed before CreateFittings so its
                                 // connectors are free for the new fitting.
                                 Doc.Delete(oldFitting.Id);
-                                if (WaterPipe.IsIncludePipe(nearPipe as Pipe, fittingPipes, Doc) == false)
+                                if (WaterPipe.IsIncludePipe(nearPipe, fittingPipes, Doc) == false)
                                 {
-                                    fittingPipes.Add(nearPipe as Pipe);
+                                    fittingPipes.Add(nearPipe);
                                 }
 
                                 Element ele1;
