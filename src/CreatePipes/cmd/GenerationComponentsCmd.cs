@@ -762,7 +762,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             {
                 XYZ ventLocation = connector.Origin;
                 // The first and last connectors from the manager are taken as the two pipe ends.
-                List<Connector> manager =((MEPCurve) ventPipe).ConnectorManager.Connectors.Cast<Connector>().ToList();
+                List<Connector> manager = ventPipe.ConnectorManager.Connectors.Cast<Connector>().ToList();
                 Connector zero = manager.First();
                 Connector one = manager.Last();
                 if (ventLocation.DistanceTo(zero.Origin)< ventLocation.DistanceTo(one.Origin))

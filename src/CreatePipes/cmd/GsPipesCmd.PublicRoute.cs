@@ -242,7 +242,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 }
                                 if (deleteLine != null)
                                 {
-                                    if (shiftedLines.Any(x => ((Curve)x).IsEqual(deleteLine, 0.01)))
+                                    if (shiftedLines.Any(x => x.IsEqual(deleteLine, 0.01)))
                                         break;
                                     shiftedLines.Add(deleteLine);
                                     XYZ firstPoint1 = deleteLine.GetEndPoint(0);
@@ -270,7 +270,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         for (int i = 0; i < region1Curves.Count; i++)
                                         {
                                             Line item = region1Curves[i];
-                                            if (((Curve)item).IsEqual(deleteLine, 0.01))
+                                            if (item.IsEqual(deleteLine, 0.01))
                                             {
                                                 continue;
                                             }
@@ -298,7 +298,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         {
                                             // The moved segment itself is replaced last. The first
                                             // loop needs the original deleteLine to recognise it.
-                                            if (((Curve)region1Curves[i]).IsEqual(deleteLine, 0.01))
+                                            if (region1Curves[i].IsEqual(deleteLine, 0.01))
                                             {
                                                 region1Curves[i] = Line.CreateBound(sipoint1, sipoint2);
                                                 break;
@@ -313,7 +313,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         for (int i = 0; i < region2Curves.Count; i++)
                                         {
                                             Line item = region2Curves[i];
-                                            if (((Curve)item).IsEqual(deleteLine, 0.01))
+                                            if (item.IsEqual(deleteLine, 0.01))
                                             {
                                                 continue;
                                             }
@@ -339,7 +339,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         //更新当前直线
                                         for (int i = 0; i < region2Curves.Count; i++)
                                         {
-                                            if (((Curve)region2Curves[i]).IsEqual(deleteLine, 0.01))
+                                            if (region2Curves[i].IsEqual(deleteLine, 0.01))
                                             {
                                                 region2Curves[i] = Line.CreateBound(lastpoint1, lastpoint2);
                                                 break;
@@ -391,7 +391,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         Line line2 = Line.CreateBound(nearPoint, newPointStart);
                         // Moves the path's start point sideways by the branch-to-path offset, so
                         // that line3 runs straight from the offset point to the branch start.
-                        XYZ newSp = line1.GetEndPoint(0).GetExtendPoint(line2.Direction.GetNormal(), ((Curve)line2).Length).UniteZ(Z);
+                        XYZ newSp = line1.GetEndPoint(0).GetExtendPoint(line2.Direction.GetNormal(), line2.Length).UniteZ(Z);
                         Line line3 = Line.CreateBound(newSp, newPointStart).UniteZ(Z);
                         // The ref overload also records the position of this cold line in the
                         // index field. That position is used below to replace the line in
@@ -404,12 +404,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             {
                                 // When the leg is collinear with the cold line, it is snapped to
                                 // the nearest tessellation point of that line.
-                                XYZ newSp2 = newSp.UniteZ(Z).GetNearPointByPoint(((Curve)line4).Tessellate().ToList()).UniteZ(Z);
+                                XYZ newSp2 = newSp.UniteZ(Z).GetNearPointByPoint(line4.Tessellate().ToList()).UniteZ(Z);
                                 line3 = Line.CreateBound(newSp2, newPointStart);
                             }
                             else
                             {
-                                XYZ newSp2 = newSp.UniteZ(Z).GetNearPointByPoint(((Curve)line4).Tessellate().ToList());
+                                XYZ newSp2 = newSp.UniteZ(Z).GetNearPointByPoint(line4.Tessellate().ToList());
                                 // When the leg is parallel but offset, a short perpendicular jog
                                 // line5 is added to reach the cold line.
                                 XYZ newSp3 = newSp2.GetProject(line3).UniteZ(Z);
@@ -433,14 +433,14 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 // the new line.
                                 if (!interPoint.IsInLine(line4, true))
                                 {
-                                    XYZ newSp2 = WaterXyz.GetFarPointByPoint(interPoint, ((Curve)line4).Tessellate().ToList());
+                                    XYZ newSp2 = WaterXyz.GetFarPointByPoint(interPoint, line4.Tessellate().ToList());
 
                                     Line line5 = Line.CreateBound(interPoint, newSp2);
                                     //存储
                                     alreadyCurves[index] = line5;
                                     foreach (PipePointEntity entity in pipePoints)
                                     {
-                                        if (((Curve)entity.Line).IsEqual(line4, 0.01))
+                                        if (entity.Line.IsEqual(line4, 0.01))
                                         {
                                             entity.Line = line5;
                                             entity.Start = interPoint;
@@ -522,7 +522,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                                 first.SetLinesByFirst(newCurves, sp1);
                                 //如果第一个点在并行的直线上，那么就不必加直角了，else不在，那么就
-                                if (!sp1.IsInLine(line1, true) && ((Curve)line1).Distance(sp1) > 0.1)
+                                if (!sp1.IsInLine(line1, true) && line1.Distance(sp1) > 0.1)
                                 {
                                     //如果由厨房过来的会在第三根线的尾部
                                     if (!nearPoint.IsEqual(sp1, 0.001))
@@ -585,7 +585,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         PipePointEntity entity = new PipePointEntity(item.GetEndPoint(0), item.GetEndPoint(1), item.Direction.GetNormal(), item, false);
                         pipePoints.Add(entity);
                     }
-                    newCurves.ForEach(x => alreadyCurves.Add(((Curve)x).GetLine().UniteZ(Z)));
+                    newCurves.ForEach(x => alreadyCurves.Add(x.GetLine().UniteZ(Z)));
                     // The branch line itself is added to alreadyCurves only when there is no
                     // kitchen pipe, or when the room is not a kitchen.
                     if (kitchenRoomPipe == null)

@@ -796,9 +796,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 var pipeLine = item3.GetCurve().GetLine();
 
                                 XYZ p = item2.Key.GetPoint();
-                                if (((Curve)pipeLine).Distance(p) < minDistance)
+                                if (pipeLine.Distance(p) < minDistance)
                                 {
-                                    minDistance = ((Curve)pipeLine).Distance(p);
+                                    minDistance = pipeLine.Distance(p);
                                     firstPipe = item3;
                                 }
                             }
