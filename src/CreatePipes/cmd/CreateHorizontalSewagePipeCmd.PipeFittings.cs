@@ -255,32 +255,32 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     }
                     else
                     {
-                        XYZ tsv = null;
-                        XYZ tsc = null;
+                        XYZ bridgeEnd = null;
+                        XYZ bridgeStart = null;
                         // Whichever horizontal run ends at the main pipe's plan position (main
                         // pipe midpoint, moved onto the second run's end in plan) keeps that end,
                         // and the bridging pipe runs from the other run's end point.
                         if (myMainPipeEndPointReal.IsEqual(mainPipeXyz, 0.001))
                         {
-                            tsv = myMainPipeEndPoint;
-                            tsc = mySecondPipeEndPointRealXyz;
+                            bridgeEnd = myMainPipeEndPoint;
+                            bridgeStart = mySecondPipeEndPointRealXyz;
                         }
                         else
                         {
-                            tsv = mySecondPipeEndPointRealXyz;
-                            tsc = myMainPipeEndPoint;
+                            bridgeEnd = mySecondPipeEndPointRealXyz;
+                            bridgeStart = myMainPipeEndPoint;
                         }
                         using (Transaction transaction = new Transaction(Doc, "创建"))
                         {
                             transaction.Start();
                             // Separate transactions are used so each stage's geometry is committed
                             // before the next stage reads pipe curves and connectors.
-                            Pipe ee = Pipe.Create(Doc, pipeSysTypeId, pipeTypeId, level.Id, tsc, tsv);
-                            ee.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(JtUnitConversion.MmToFoot(100));
+                            Pipe bridgePipe = Pipe.Create(Doc, pipeSysTypeId, pipeTypeId, level.Id, bridgeStart, bridgeEnd);
+                            bridgePipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(JtUnitConversion.MmToFoot(100));
 
                             StringBuilder val1;
                             StringBuilder val2;
-                            WaterPipe.CreateElbowInstance(Doc, ee, myPipe, out val1, out val2);
+                            WaterPipe.CreateElbowInstance(Doc, bridgePipe, myPipe, out val1, out val2);
                             if (val1.Length > 0)
                             {
                                 catchMessage.AddLine(val1);
@@ -291,7 +291,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             }
                             StringBuilder val3;
                             StringBuilder val4;
-                            WaterPipe.CreateElbowInstance(Doc, mySecondPipe, ee, out val3, out val4);
+                            WaterPipe.CreateElbowInstance(Doc, mySecondPipe, bridgePipe, out val3, out val4);
                             if (val3.Length > 0)
                             {
                                 catchMessage.AddLine(val3);
