@@ -75,8 +75,6 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     XYZ startPoint = line.GetEndPoint(0);
                     XYZ endPoint = line.GetEndPoint(1);
 
-                    Pipe aaa = null;
-
                     // Both ends are placed at the level elevation plus the chosen height, so every
                     // run is horizontal at the same Z.
                     startPoint = startPoint.UniteZ(level.Elevation + zValue);
@@ -92,22 +90,16 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         // Every created pipe is forced to 100 mm diameter, converted to feet
                         // because Revit stores lengths in feet.
                         myPipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(JtUnitConversion.MmToFoot(100));
-
-                        aaa = myPipe;
                     }
                     else if (wallAndCurveClassList.Count == 2 && wallAndCurveClass.wall.Id == wallAndCurveClassList.First().wall.Id)
                     {
                         myPipe = Pipe.Create(Doc, pipeSysTypeId, pipeTypeId, level.Id, startPoint, endPoint);
                         myPipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(JtUnitConversion.MmToFoot(100));
-
-                        aaa = myPipe;
                     }
                     else
                     {
                         mySecondPipe = Pipe.Create(Doc, pipeSysTypeId, pipeTypeId, level.Id, startPoint, endPoint);
                         mySecondPipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(JtUnitConversion.MmToFoot(100));
-
-                        aaa = mySecondPipe;
                     }
                 }
 
