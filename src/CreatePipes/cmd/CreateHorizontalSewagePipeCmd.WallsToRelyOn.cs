@@ -40,19 +40,19 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // behind a fixture runs perpendicular to the way it faces.
             if (Category.Contains("地漏") || Category.Contains("立式清扫口"))
             {
-                var xx = double.MaxValue;
+                var nearestDistance = double.MaxValue;
                 foreach (var item in walls)
                 {
                     var lineTest = item.GetCurve().GetLine();
                     // The wall line is moved to the fixture's height so the projection and
                     // distance are measured in plan.
                     lineTest = JtLine.UniteZ(lineTest, point.Z);
-                    var ppppointnn = JtXYZ.GetProject(point, lineTest);
-                    if (JtXYZ.IsInLine(ppppointnn, lineTest, false))
+                    var projectPoint = JtXYZ.GetProject(point, lineTest);
+                    if (JtXYZ.IsInLine(projectPoint, lineTest, false))
                     {
-                        if (ppppointnn.DistanceTo(point) < xx)
+                        if (projectPoint.DistanceTo(point) < nearestDistance)
                         {
-                            xx = ppppointnn.DistanceTo(point);
+                            nearestDistance = projectPoint.DistanceTo(point);
                             wall = item;
                         }
                         else
@@ -68,11 +68,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 {
                     var lineTest = item.GetCurve().GetLine();
                     var dirTest = JtXYZ.GetNormal(lineTest.Direction);
-                    var anghdant = JtXYZ.GetNormal(dirTest.Negate());
+                    var reversedDir = JtXYZ.GetNormal(dirTest.Negate());
 
                     // Both the wall direction and its reverse are checked, because a wall line can
                     // be drawn either way.
-                    if (JtXYZ.IsEqual(direction, dirTest, 0.001) || JtXYZ.IsEqual(direction, anghdant, 0.001))
+                    if (JtXYZ.IsEqual(direction, dirTest, 0.001) || JtXYZ.IsEqual(direction, reversedDir, 0.001))
                     { continue; }
                     if (lineTest.Distance(point) < distance)
                     {
