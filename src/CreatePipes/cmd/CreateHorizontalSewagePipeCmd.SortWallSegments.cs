@@ -51,9 +51,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                 if (lastFamilyInstanceList != null && lastFamilyInstanceList.Count == 1)
                 {
-                    foreach (FamilyInstance faminy in lastFamilyInstanceList)
+                    foreach (FamilyInstance fam in lastFamilyInstanceList)
                     {
-                        FamilyInstance fam = faminy;
                         string fanName = fam.GetParameter("族").AsValueString();
                         if (fanName.Contains("清扫口") || fanName.Contains("地漏"))
                         {
