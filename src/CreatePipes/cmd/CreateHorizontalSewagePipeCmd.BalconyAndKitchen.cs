@@ -342,8 +342,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         // the riser.
                         XYZ end2 = start2 + 5 * n1;
 
-                        Line ll = Line.CreateBound(start2, end2);
-                        Line lll = ll.Extend(JtUnitConversion.MmToFoot(2000), 0);
+                        Line riserRay = Line.CreateBound(start2, end2);
+                        Line extendedRiserRay = riserRay.Extend(JtUnitConversion.MmToFoot(2000), 0);
 
                         XYZ end3 = null;
                         foreach (Connector c in endFamily.MEPModel.ConnectorManager.Connectors)
@@ -358,7 +358,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                         // The fixture is in line with the riser along the wall, so the drain
                         // branches off the straight main run.
-                        if (end1.IsInLine(lll, false))
+                        if (end1.IsInLine(extendedRiserRay, false))
                         {
                             Line l3 = Line.CreateBound(end1, start2);
                             //获取交点坐标
@@ -556,7 +556,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             // The fixture is off the wall line. The main run goes from the
                             // fixture's foot point on that line to the riser, and the drain is
                             // projected onto it.
-                            XYZ pt = end1.GetProject(lll);
+                            XYZ pt = end1.GetProject(extendedRiserRay);
                             Line line3 = Line.CreateBound(pt, start2);
                             Line line5 = line3;
                             XYZ ptPipe5 = end3.GetProject(line5);
