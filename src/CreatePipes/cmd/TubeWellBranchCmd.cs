@@ -488,8 +488,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             isCreateKai = false;
                         }
                         //  门对面的线
-                        Line ll = null;
-                        Line ppp = null;
+                        Line oppositeLine = null;
+                        Line qitaLineBase = null;
                         foreach (var o in allrommline)
                         {
                             XYZ Spt = o.GetEndPoint(0);
@@ -499,15 +499,15 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             // toward the door. When several walls qualify, the last one wins.
                             if (!Spt.IsAlmostEqualTo(lineSpt) && !Spt.IsAlmostEqualTo(lineEpt) && !Ept.IsAlmostEqualTo(lineEpt) && !Ept.IsAlmostEqualTo(lineSpt))
                             {
-                                ll = o;
-                                XYZ dsaa = o.Project(findPoint).XYZPoint;
-                                if (dsaa != null)
+                                oppositeLine = o;
+                                XYZ findPointFoot = o.Project(findPoint).XYZPoint;
+                                if (findPointFoot != null)
                                 {
-                                    XYZ devaa = Autodesk.Revit.DB.Line.CreateBound(dsaa, findPoint).Direction;
-                                    XYZ dspPoint = dsaa + pipeDistance * devaa;
+                                    XYZ towardFindPoint = Autodesk.Revit.DB.Line.CreateBound(findPointFoot, findPoint).Direction;
+                                    XYZ dspPoint = findPointFoot + pipeDistance * towardFindPoint;
                                     XYZ ddpoint = dspPoint + UnitConversion.ToFoot(800) * o.Direction;
                                     qitaLine = Autodesk.Revit.DB.Line.CreateBound(dspPoint, ddpoint);
-                                    ppp = o;
+                                    qitaLineBase = o;
                                 }
                                 else
                                 {
@@ -516,20 +516,20 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             }
                         }
 
-                        XYZ pointss = nearestLine.GetEvaluate();
-                        XYZ uvaa = ll.Project(pointss).XYZPoint;
+                        XYZ nearestLineMid = nearestLine.GetEvaluate();
+                        XYZ oppositeFoot = oppositeLine.Project(nearestLineMid).XYZPoint;
 
                         #endregion
 
                         //  中立线
                         Line middlenearestLine = null;
-                        if (uvaa != null)
+                        if (oppositeFoot != null)
                         {
                             // The middle line is drawn parallel to the door wall, pipeDistance in
                             // from its midpoint, and extended 50 ft each way so it intersects the
                             // other shaft lines.
-                            XYZ directionadsa = Autodesk.Revit.DB.Line.CreateBound(pointss, uvaa).Direction;
-                            XYZ directionSpt = pointss + pipeDistance * directionadsa;
+                            XYZ towardOppositeLine = Autodesk.Revit.DB.Line.CreateBound(nearestLineMid, oppositeFoot).Direction;
+                            XYZ directionSpt = nearestLineMid + pipeDistance * towardOppositeLine;
 
                             XYZ directionEpt = directionSpt + 50 * nearestLine.Direction;
                             XYZ directionOppositEpt = directionSpt + 50 * nearestLine.Direction.Negate();
@@ -541,13 +541,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 // In a shallow shaft the middle line must be at least 500 mm from
                                 // the opposite wall. It is moved to leave exactly 500 mm, and the
                                 // shaft is skipped when the depth is less than 500 mm.
-                                if (JtLine.GetDistance(middlenearestLine, ll) < UnitConversion.ToFoot(500))
+                                if (JtLine.GetDistance(middlenearestLine, oppositeLine) < UnitConversion.ToFoot(500))
                                 {
 
-                                    double moveDistance = JtLine.GetDistance(ll, nearestLine) - UnitConversion.ToFoot(500);
+                                    double moveDistance = JtLine.GetDistance(oppositeLine, nearestLine) - UnitConversion.ToFoot(500);
                                     if (moveDistance > 0)
                                     {
-                                        XYZ sptPo = pointss + moveDistance * directionadsa;
+                                        XYZ sptPo = nearestLineMid + moveDistance * towardOppositeLine;
                                         XYZ eptPpo = sptPo + 50 * nearestLine.Direction;
                                         middlenearestLine = Autodesk.Revit.DB.Line.CreateBound(sptPo, eptPpo);
                                     }
@@ -575,7 +575,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         for (int k = 0; k < allrommline.Count; k++)
                         {
 
-                            if (JtLine.IsCollinear(allrommline[k], ppp, 0.0022965879265091863))
+                            if (JtLine.IsCollinear(allrommline[k], qitaLineBase, 0.0022965879265091863))
                             {
                                 allrommline.Remove(allrommline[k]);
                                 k--;
@@ -1885,8 +1885,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                                     // their final locations before they are rotated and
                                                                     // cut into the pipe.
                                                                     Doc.Regenerate();
-                                                                    List<Pipe> vaelalise = new List<Pipe>();
-                                                                    vaelalise.Add(outPipe);
+                                                                    List<Pipe> valveSplitPipes = new List<Pipe>();
+                                                                    valveSplitPipes.Add(outPipe);
                                                                     foreach (var mm in inserFamilyLocation)
                                                                     {
                                                                         // 旋转阀件
@@ -1906,7 +1906,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                                         //  找到离阀件最近的管道
                                                                         Pipe newpipe = null;
                                                                         double distance = double.MaxValue;
-                                                                        foreach (var candidate in vaelalise)
+                                                                        foreach (var candidate in valveSplitPipes)
                                                                         {
                                                                             Line candidateLine = candidate.GetCurve().GetLine();
                                                                             XYZ ptInstance = mm.Key.GetPoint();
@@ -1917,17 +1917,17 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                                             }
                                                                         }
                                                                         // Inserting a valve splits a pipe, so the piece that
-                                                                        // is not yet in vaelalise is added. The next valve
+                                                                        // is not yet in valveSplitPipes is added. The next valve
                                                                         // then searches the pipe pieces that exist after the
                                                                         // cut.
                                                                         MEPCurve pipeValve = PipeUtils.InsertHPipeValve(newpipe, Doc, mm.Key, true);
-                                                                        if (vaelalise.Contains(pipeValve as Pipe))
+                                                                        if (valveSplitPipes.Contains(pipeValve as Pipe))
                                                                         {
-                                                                            vaelalise.Add(newpipe);
+                                                                            valveSplitPipes.Add(newpipe);
                                                                         }
-                                                                        else if (vaelalise.Contains(newpipe))
+                                                                        else if (valveSplitPipes.Contains(newpipe))
                                                                         {
-                                                                            vaelalise.Add(pipeValve as Pipe);
+                                                                            valveSplitPipes.Add(pipeValve as Pipe);
                                                                         }
                                                                     }
 
@@ -1938,7 +1938,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                                     foreach (Pipe connectedPipe in connectedPipeList)
                                                                     {
                                                                         Line connectedLine = connectedPipe.GetCurve().GetLine();
-                                                                        foreach (Pipe valvePipe in vaelalise)
+                                                                        foreach (Pipe valvePipe in valveSplitPipes)
                                                                         {
                                                                             Line valvePipeLine = valvePipe.GetCurve().GetLine();
                                                                             if (JtLine.IsCollinear(connectedLine, valvePipeLine, 0.0022965879265091863))
