@@ -477,10 +477,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             XYZ pipeNor = lpipe.Direction.GetNormal();
                             XYZ end = startPoint.GetProject(lpipe).UniteZ(h);
                             //关键的那个点
-                            XYZ kkkk = end.GetProject(doorCurve).UniteZ(h);
-                            Line tshape = Line.CreateBound(end, kkkk); //厨房的起点的水平线
+                            XYZ doorFootPoint = end.GetProject(doorCurve).UniteZ(h);
+                            Line tshape = Line.CreateBound(end, doorFootPoint); //厨房的起点的水平线
                             XYZ tshapeNor = tshape.Direction.GetNormal();
-                            XYZ wallPoint = kkkk.GetExtendPoint(tshapeNor, kitchenWall.Width / 2.0 + 300.MmToFoot());
+                            XYZ wallPoint = doorFootPoint.GetExtendPoint(tshapeNor, kitchenWall.Width / 2.0 + 300.MmToFoot());
                             XYZ left = XYZHelp.LeftDirection(pipeNor);
                             XYZ tstart = wallPoint.GetExtendPoint(left, 100.MmToFoot());
                             //排水管上的终点
@@ -635,11 +635,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         WaterLine.SetCurvesZ(kitchenRemoveFilter, h);
                         MapDataInfo mapData1 = SafePath.GetMapData(Doc, Doc.ActiveView as ViewPlan, kitchenRemoveFilter, 100);
                         //起点
-                        XYZ ppppppppp = connector.Origin.UniteZ(kitchenRemoveFilter[0].GetEvaluate().Z);
+                        XYZ routeStart = connector.Origin.UniteZ(kitchenRemoveFilter[0].GetEvaluate().Z);
 
                         //终点
                         XYZ end = null;
-                        List<AstirsLine> routLinesTest = SafePath.GetPath(Doc, ppppppppp, new List<Curve> { kitchenRestRoomLine.UniteZ(kitchenRemoveFilter[0].GetEvaluate().Z) }, mapData1, out end, 600, 200, SearchType.Fast);
+                        List<AstirsLine> routLinesTest = SafePath.GetPath(Doc, routeStart, new List<Curve> { kitchenRestRoomLine.UniteZ(kitchenRemoveFilter[0].GetEvaluate().Z) }, mapData1, out end, 600, 200, SearchType.Fast);
                         List<Line> groundLines = new List<Line>();
                         foreach (var vroundLine in routLinesTest)
                         {
@@ -648,7 +648,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             groundLines.Add(temp);
                         }
                         JtDocument.CreateLineByPoints(Doc, end);
-                        WaterLine.SetLinesByFirst(groundLines[0], groundLines, ppppppppp);
+                        WaterLine.SetLinesByFirst(groundLines[0], groundLines, routeStart);
                         List<Line> afterCorrectActionLines = new List<Line>();
                         int countIndex = 0;
                         foreach (Line vCorrectLines in groundLines)
@@ -1226,20 +1226,20 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         }
                                     }
                                     //一个方向 需要从门口来确定线性走向
-                                    XYZ daydayup = null;
+                                    XYZ doorOffsetPoint = null;
                                     if (vRoom.IsKitchen() && !vRoom.Name.Contains("西"))
                                     {
-                                        daydayup = doorKeyPoint + vRoutPath.KichDis.MmToFoot() *
+                                        doorOffsetPoint = doorKeyPoint + vRoutPath.KichDis.MmToFoot() *
                                                    hotLine.Direction.GetNormal().Negate().GetNormal();
                                     }
                                     else
                                     {
-                                        daydayup = doorKeyPoint + vRoutPath.OtherDis.MmToFoot() *
+                                        doorOffsetPoint = doorKeyPoint + vRoutPath.OtherDis.MmToFoot() *
                                                    hotLine.Direction.GetNormal().Negate().GetNormal();
                                     }
                                     //生热水
-                                    Line dayLine = Line.CreateBound(hotLine.GetEndPoint(1), daydayup);
-                                    routLine.Add(dayLine);
+                                    Line doorOffsetLine = Line.CreateBound(hotLine.GetEndPoint(1), doorOffsetPoint);
+                                    routLine.Add(doorOffsetLine);
                                 }
                             }
                         }
