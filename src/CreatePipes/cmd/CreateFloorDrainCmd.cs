@@ -71,7 +71,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
             // 外墙是线
             // 根据线算法分析端点
-            double vool = double.MaxValue;
+            double nearestDistance = double.MaxValue;
             // This stays null when no corner survives the filtering in GetAuglePointOrder. No
             // drain is then created.
             XYZ doorWindowsPoints = null;
@@ -100,9 +100,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 // Distances are compared in plan only: the target point is brought to the
                 // candidate's height first. The corner whose 700 mm inward point lies nearest the
                 // riser wins.
-                if (asPoint.DistanceTo(JtXYZ.UniteZ(wz, asPoint.Z)) < vool)
+                if (asPoint.DistanceTo(JtXYZ.UniteZ(wz, asPoint.Z)) < nearestDistance)
                 {
-                    vool = asPoint.DistanceTo(JtXYZ.UniteZ(wz, asPoint.Z));
+                    nearestDistance = asPoint.DistanceTo(JtXYZ.UniteZ(wz, asPoint.Z));
                     doorWindowsPoints = asPoint;
                 }
             }
@@ -140,15 +140,15 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // fails at this line, not at the test.
             Level level = room.Level;
             string unit = room.GetParameter("单元信息").AsString();
-            List<FamilyInstance> investments = new List<FamilyInstance>();
+            List<FamilyInstance> doorWindows = new List<FamilyInstance>();
 
             if (room != null)
             {
-                investments = room.GetDoorWindows(Doc);
+                doorWindows = room.GetDoorWindows(Doc);
             }
 
             List<Line> winDoors = new List<Line>();
-            foreach (var i in investments)
+            foreach (var i in doorWindows)
             {
                 winDoors.Add(i.GetWinDoorLine());
             }
@@ -252,19 +252,19 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             Line line2 = key.Value[1];
                             // After this call both lines share the returned point, so the bisector
                             // below starts exactly at the corner.
-                            XYZ eas = JtLine.UniteInsterLine(ref line1, ref line2);
+                            XYZ probePoint = JtLine.UniteInsterLine(ref line1, ref line2);
 
                             // 获取中垂线的方向
-                            XYZ fai =
+                            XYZ bisector =
                                 JtXYZ.GetNormal(WaterXyz.GetVectorByLines(line1, line2));
 
                             // 获取111段上的转折点投影出来的路由点（转折点的范围需要适当的调整，原先为300mm的偏移量）
 
-                            eas += fai * JtUnitConversion.MmToFoot(300);
+                            probePoint += bisector * JtUnitConversion.MmToFoot(300);
 
                             // 判断路由点是否在房间之内，若不在 说明为外凸的情况
 
-                            if (!JtXYZ.IsInPolygon(eas, unJoinedCurves, false))
+                            if (!JtXYZ.IsInPolygon(probePoint, unJoinedCurves, false))
                             {
                                 // If a point 300 mm along the bisector falls outside the room, the
                                 // corner points outward (convex from outside) and cannot hold a
@@ -419,7 +419,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // Elements are collected within a 2000 mm height band from the room floor.
             List<Element> viewAllElements = TestClass1.GetRoomElems(room, YjBaseCommand.Doc,
                 viewPlan, JtUnitConversion.MmToFoot(2000), 0);
-            var eat = new List<FamilyInstance>();
+            var sinksAndWashers = new List<FamilyInstance>();
             foreach (var item in viewAllElements)
             {
                 if (item is FamilyInstance)
@@ -430,21 +430,21 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     // beside.
                     if (type.Contains("拖布池") || type.Contains("洗衣机"))
                     {
-                        eat.Add(instance);
+                        sinksAndWashers.Add(instance);
                     }
                 }
             }
 
             // 需要分析是否是洗衣机
-            if (eat != null && eat.Count > 0)
+            if (sinksAndWashers != null && sinksAndWashers.Count > 0)
             {
                 // 洗衣机与拖布池
 
                 bool isWasher = false;
 
-                FamilyInstance attachment = null;
+                FamilyInstance fixture = null;
                 // 取出拖布池还是洗衣机
-                foreach (var instance in eat)
+                foreach (var instance in sinksAndWashers)
                 {
                     // A washing machine is preferred over a mop sink. Families whose name also
                     // contains 水龙头 (a tap) are excluded, and the last match wins.
@@ -452,25 +452,25 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         !instance.GetParameter("族").AsValueString().Contains("水龙头"))
 
                     {
-                        attachment = instance;
+                        fixture = instance;
                     }
                 }
 
-                if (attachment != null)
+                if (fixture != null)
                 {
                     isWasher = true;
                 }
                 else
                 {
-                    attachment = eat.First();
+                    fixture = sinksAndWashers.First();
                 }
 
                 // The edges of the fixture's bounding box are brought to height 0. Each edge is
                 // then tried as a side of the fixture next to which the drain can sit.
-                List<Line> lLines = ObnoRex.RevitCommon.ExpansionModule.JtFamilyInstance.GetBoxLines(attachment, Doc);
+                List<Line> lLines = ObnoRex.RevitCommon.ExpansionModule.JtFamilyInstance.GetBoxLines(fixture, Doc);
                 WaterLine.SetCurvesZ(lLines, 0);
                 // 获取范围盒相交的点
-                XYZ center = attachment.GetPoint();
+                XYZ center = fixture.GetPoint();
                 center = JtXYZ.UniteZ(center, deviation);
 
                 Element pipe = null;
