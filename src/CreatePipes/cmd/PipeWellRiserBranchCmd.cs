@@ -550,9 +550,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 									sw1++;
 									qidian = fireHydrantPipe;
 									qidian = qidian.UniteZ(directionLine.GetEvaluate().Z);
-									XYZ hhh = qidian.GetProject(directionLine);
-									var hhddddd = Line.CreateBound(hhh, qidian).Direction;
-									var qidian16 = hhh + (radius + 100 / 304.8) * hhddddd;
+									XYZ startFoot = qidian.GetProject(directionLine);
+									var towardStart = Line.CreateBound(startFoot, qidian).Direction;
+									var qidian16 = startFoot + (radius + 100 / 304.8) * towardStart;
 									qidian = qidian16;
 								}
 								else
