@@ -552,8 +552,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 									qidian = qidian.UniteZ(directionLine.GetEvaluate().Z);
 									XYZ startFoot = qidian.GetProject(directionLine);
 									var towardStart = Line.CreateBound(startFoot, qidian).Direction;
-									var qidian16 = startFoot + (radius + 100 / 304.8) * towardStart;
-									qidian = qidian16;
+									qidian = startFoot + (radius + 100 / 304.8) * towardStart;
 								}
 								else
 								{
