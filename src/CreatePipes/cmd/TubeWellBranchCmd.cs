@@ -631,11 +631,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     // infinite line, so a door beyond the wall's ends still gives
                                     // a foot point.
                                     v.MakeUnbound();
-                                    XYZ uvg = v.Project(findPoint).XYZPoint;
-                                    if (uvg != null)
+                                    XYZ wallFoot = v.Project(findPoint).XYZPoint;
+                                    if (wallFoot != null)
                                     {
-                                        XYZ directionadg = Autodesk.Revit.DB.Line.CreateBound(uvg, findPoint).Direction;
-                                        XYZ directionVspt = uvg + pipeDistance * directionadg;
+                                        XYZ towardFindPoint = Autodesk.Revit.DB.Line.CreateBound(wallFoot, findPoint).Direction;
+                                        XYZ directionVspt = wallFoot + pipeDistance * towardFindPoint;
 
                                         XYZ directionVspts = directionVspt + UnitConversion.ToFoot(800) * v.Direction;
 
@@ -657,8 +657,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             XYZ uv = firstInterSectionLine.Project(findPoint).XYZPoint;
                             if (uv != null)
                             {
-                                XYZ directionad = Autodesk.Revit.DB.Line.CreateBound(uv, findPoint).Direction;
-                                XYZ directionSpt = uv + pipeDistance * directionad;
+                                XYZ towardFindPoint = Autodesk.Revit.DB.Line.CreateBound(uv, findPoint).Direction;
+                                XYZ directionSpt = uv + pipeDistance * towardFindPoint;
 
                                 XYZ directionVspt = directionSpt + UnitConversion.ToFoot(800) * firstInterSectionLine.Direction;
 
