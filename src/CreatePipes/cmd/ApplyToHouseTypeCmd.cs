@@ -1339,21 +1339,21 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             {
                 foreach (Autodesk.Revit.DB.Architecture.Room room in rooms)
                 {
-                    List<Element> eelsashu = new List<Element>();
+                    List<Element> roomElements = new List<Element>();
                     // Wet rooms use the expanded box. Other rooms use the exact box and then keep
                     // only instances whose point lies inside the room outline.
                     if (room.IsBalcony() || room.IsWashRoom() || room.IsBathroom() || room.IsKitchen())
                     {
-                        eelsashu = GetRoomElements(room, Doc, fromView, 2, true);
+                        roomElements = GetRoomElements(room, Doc, fromView, 2, true);
                     }
                     else
                     {
-                        eelsashu = GetRoomElements(room, Doc, fromView, 2, false);
+                        roomElements = GetRoomElements(room, Doc, fromView, 2, false);
                         List<Line> roomLines = room.GetCurve().MergeCollection().GetLinesByCurves();
                         JtLine.Merge(ref roomLines);
-                        for (int i = 0; i < eelsashu.Count; i++)
+                        for (int i = 0; i < roomElements.Count; i++)
                         {
-                            Element ele1 = eelsashu[i];
+                            Element ele1 = roomElements[i];
                             if (ele1 is FamilyInstance)
                             {
                                 XYZ ele1Point = ele1.GetPoint();
@@ -1363,13 +1363,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 {
                                     // Removing and decrementing i keeps the next element from
                                     // being skipped.
-                                    eelsashu.Remove(eelsashu[i]);
+                                    roomElements.Remove(roomElements[i]);
                                     i--;
                                 }
                             }
                         }
                     }
-                    foreach (Element ele in eelsashu)
+                    foreach (Element ele in roomElements)
                     {
                         if (ele is FamilyInstance)
                         {
