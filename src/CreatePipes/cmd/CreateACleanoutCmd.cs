@@ -471,10 +471,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                             var line = JtCurve.GetLine(JtElement.GetCurve(wall1));
 
                                                             //判断向量方向是否一致
-                                                            var quciQore = line.Direction.GetNormal();
+                                                            var wallDir = line.Direction.GetNormal();
                                                             //加一个判断
 
-                                                            if (JtXYZ.IsEqual(quciQore, v2, 0.001) || JtXYZ.IsEqual((quciQore), (v2).Negate(), 0.001))
+                                                            if (JtXYZ.IsEqual(wallDir, v2, 0.001) || JtXYZ.IsEqual((wallDir), (v2).Negate(), 0.001))
                                                             {
 
                                                                 if (line.Distance(p1) < distanceX)
@@ -505,10 +505,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                             var line = JtCurve.GetLine(JtElement.GetCurve(wall1));
 
                                                             //判断向量方向是否一致
-                                                            var quciQore = line.Direction.GetNormal();
+                                                            var wallDir = line.Direction.GetNormal();
                                                             //加一个判断
 
-                                                            if (JtXYZ.IsEqual(quciQore, v2, 0.001) || JtXYZ.IsEqual((quciQore), (v2).Negate(), 0.001))
+                                                            if (JtXYZ.IsEqual(wallDir, v2, 0.001) || JtXYZ.IsEqual((wallDir), (v2).Negate(), 0.001))
                                                             {
                                                                 if (line.Distance(p1) < distanceX)
                                                                 {
