@@ -1098,7 +1098,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 									//立管顶部连接楼层
 									FamilyInstance door1 = JtRoom.GetDoors(room, YjBaseCommand.Doc).FirstOrDefault();
 									int num2 = 0;
-									string nnn = JtElement.GetParameter(room, "单元信息").AsString();
+									string unitInfo = JtElement.GetParameter(room, "单元信息").AsString();
 									View viewPlan = JtElement.GetViewPlan(room, YjBaseCommand.Doc, null, "给排水建模平面", null);
 									List<FamilyInstance> familyInstances = new FilteredElementCollector(YjBaseCommand.Doc, viewPlan.Id).OfCategory(BuiltInCategory.OST_Doors).
 										OfClass(typeof(FamilyInstance)).Where(x => JtElement.GetParameter(x, "所属户型") != null && JtElement.GetParameter(x, "所属户型").AsString() != null).Cast<FamilyInstance>().ToList();
@@ -1124,7 +1124,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 										}
 										else
 										{
-											if (s.Equals(nnn))
+											if (s.Equals(unitInfo))
 											{
 												num2 += 1;
 											}
