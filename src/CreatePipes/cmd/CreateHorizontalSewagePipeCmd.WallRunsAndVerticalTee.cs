@@ -11,8 +11,8 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 {
     /// <summary>
-    /// The members of the class that no other piece holds: the split of the room's walls into the two
-    /// runs that leave the riser, a fixture's drain connector, and the tee down from a ground-floor room.
+    /// The split of the room's walls into the two runs that leave the riser, a fixture's drain
+    /// connector, and the tee down from a ground-floor room.
     /// </summary>
     public partial class CreateHorizontalSewagePipeCmd : YjBaseCommand
     {
