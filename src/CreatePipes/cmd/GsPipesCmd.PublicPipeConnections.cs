@@ -345,32 +345,32 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             {
                                 List<Pipe> fittingPipes = new List<Pipe>();
                                 FamilyInstance oldFitting = null;
-                                foreach (Connector coon in closstConnector.AllRefs)
+                                foreach (Connector endRef in closstConnector.AllRefs)
                                 {
-                                    Element ele = coon.Owner;
+                                    Element ele = endRef.Owner;
                                     if (ele.Id == item1.Id)
                                         continue;
                                     else if (ele is FamilyInstance)
                                     {
                                         //详细解析
                                         oldFitting = ele as FamilyInstance; ;
-                                        foreach (Connector tt in (ele as FamilyInstance).MEPModel.ConnectorManager.Connectors)
+                                        foreach (Connector fittingConnector in (ele as FamilyInstance).MEPModel.ConnectorManager.Connectors)
                                         {
-                                            if (tt.IsConnected == true)
+                                            if (fittingConnector.IsConnected == true)
                                             {
-                                                foreach (Connector cmm in tt.AllRefs)
+                                                foreach (Connector fittingRef in fittingConnector.AllRefs)
                                                 {
-                                                    Element uu = cmm.Owner;
+                                                    Element joinedElement = fittingRef.Owner;
                                                     // Skips the fitting itself and the current pipe so
                                                     // only the other pipes joined to the fitting are
                                                     // collected.
-                                                    if (uu.Id == ele.Id || uu.Id == item1.Id)
+                                                    if (joinedElement.Id == ele.Id || joinedElement.Id == item1.Id)
                                                     {
                                                         continue;
                                                     }
-                                                    else if (uu is MEPCurve)
+                                                    else if (joinedElement is MEPCurve)
                                                     {
-                                                        fittingPipes.Add(uu as Pipe);
+                                                        fittingPipes.Add(joinedElement as Pipe);
                                                     }
                                                 }
                                             }
