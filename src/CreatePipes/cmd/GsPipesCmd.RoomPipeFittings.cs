@@ -185,13 +185,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 XYZ hasPoint = hasLine.GetEndPoint(0);
                 XYZ hasPoint2 = hasLine.GetEndPoint(1);
                 // Only free connectors are handled. Connected ends are already joined.
-                foreach (Connector yt in pipe.ConnectorManager.Connectors)
+                foreach (Connector connector in pipe.ConnectorManager.Connectors)
                 {
-                    if (yt.IsConnected)
+                    if (connector.IsConnected)
                     {
                         continue;
                     }
-                    XYZ conPoint = yt.Origin;
+                    XYZ conPoint = connector.Origin;
 
                     List<Pipe> findPipes = new List<Pipe>();
                     foreach (ElementId id in roomPipes)
@@ -237,13 +237,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             }
                             Line pipeLine = otherPipe.GetCurve().GetLine();
 
-                            foreach (Connector yt2 in otherPipe.ConnectorManager.Connectors)
+                            foreach (Connector otherConnector in otherPipe.ConnectorManager.Connectors)
                             {
-                                if (yt2.IsConnected)
+                                if (otherConnector.IsConnected)
                                 {
                                     continue;
                                 }
-                                XYZ point2 = yt2.Origin;
+                                XYZ point2 = otherConnector.Origin;
                                 // The second distance test repeats the first. Only the other
                                 // pipe's free connector is measured.
                                 if (conPoint.IsContains(pipeLine.Tessellate().ToList()) || conPoint.DistanceTo(point2) < maxDis || conPoint.DistanceTo(point2) < maxDis)
