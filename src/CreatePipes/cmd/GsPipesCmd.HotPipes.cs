@@ -127,7 +127,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                     //定义目标 集热器水箱
                     FamilyInstance waterFamilyInstance = null;
-                    Room hotStorageScale = null;
+                    Room hotStorageRoom = null;
                     XYZ hotStoragePoint = null;
 
                     //上述筛选出不止一个的情况下，需要筛选指定的 集热器水箱
@@ -145,7 +145,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             if (room != null && roomIds.Contains(room.Id))
                             {
                                 waterFamilyInstance = item;
-                                hotStorageScale = room;
+                                hotStorageRoom = room;
 
                                 hotStoragePoint = room.GetPoint();
 
@@ -300,7 +300,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                             pointEntities.Add(new PipePointEntity(localPoint1, localPoint2, pointEntity.Direction, newLine, pointEntity.IsNeedLine));
 
                                             //如果该路由属于此房间的路由
-                                            if (room.Id == hotStorageScale.Id)
+                                            if (room.Id == hotStorageRoom.Id)
                                             {
                                                 // The last segment built in the heater's room
                                                 // becomes the reference line for sorting and for the
@@ -323,7 +323,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                             pointEntities.Add(new PipePointEntity(lcocationPoint1, lcocationPoint2, pointEntity.Direction, newLine, pointEntity.IsNeedLine));
 
                                             //如果该路由属于此房间的路由
-                                            if (room.Id == hotStorageScale.Id)
+                                            if (room.Id == hotStorageRoom.Id)
                                             {
                                                 waterHeadterRoomLine = newLine;
                                             }
@@ -386,7 +386,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         newLine = Line.CreateBound(lcocationPoint1, lcocationPoint2);
 
                                         //如果该路由属于此房间的路由
-                                        if (room.Id == hotStorageScale.Id)
+                                        if (room.Id == hotStorageRoom.Id)
                                         {
                                             waterHeadterRoomLine = newLine;
                                         }
@@ -424,10 +424,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         if (cathMessage.Length == 0 && userMessage.Length == 0)
                         {
 
-                            List<PipePointEntity> paPipes = new List<PipePointEntity>();
+                            List<PipePointEntity> publicPipePoints = new List<PipePointEntity>();
 
-                            List<Curve> curvervPipesTtree = new List<Curve>();
-                            curvervPipesTtree.Add(waterHeadterRoomLine);
+                            List<Curve> publicCurList = new List<Curve>();
+                            publicCurList.Add(waterHeadterRoomLine);
 
                             //路由集合按路由线与输出线的距离排序
                             routingHotPipesEntities = routingHotPipesEntities.OrderBy(x => x.DoorLine.GetEvaluate().DistanceTo(waterHeadterRoomLine.GetEndPoint(0))).ToList();
@@ -438,10 +438,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                             try
                             {
-                                // publicRout fills paPipes with the segments to draw. If it
+                                // publicRout fills publicPipePoints with the segments to draw. If it
                                 // throws, r_pire stays true and no public pipe is created, but the
                                 // room pipes below are still drawn.
-                                publicRout(routingHotPipesEntities, hotStorageScale, viewPlan, Z, curvervPipesTtree, pointGroups, kitchenRoomPipe, paPipes);
+                                publicRout(routingHotPipesEntities, hotStorageRoom, viewPlan, Z, publicCurList, pointGroups, kitchenRoomPipe, publicPipePoints);
                             }
 
                             catch (Exception ex)
@@ -461,7 +461,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     t.Start();
                                     t.HandleError();
 
-                                    foreach (PipePointEntity pointEntity in paPipes)
+                                    foreach (PipePointEntity pointEntity in publicPipePoints)
                                     {
                                         // Every public pipe is 20 mm in diameter at offsetPipe on
                                         // roomLevel. Its line is also recorded in deviceLines.
