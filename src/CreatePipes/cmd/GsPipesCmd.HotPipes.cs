@@ -434,19 +434,19 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                             //处理公区管线，以正确创建 路由线到 出门位置的 公区管线
                             //间接性检测 异常
-                            bool r_pire = false;
+                            bool isHasException = false;
 
                             try
                             {
                                 // publicRout fills publicPipePoints with the segments to draw. If it
-                                // throws, r_pire stays true and no public pipe is created, but the
+                                // throws, isHasException stays true and no public pipe is created, but the
                                 // room pipes below are still drawn.
                                 publicRout(routingHotPipesEntities, hotStorageRoom, viewPlan, Z, publicCurList, pointGroups, kitchenRoomPipe, publicPipePoints);
                             }
 
                             catch (Exception ex)
                             {
-                                r_pire = true;
+                                isHasException = true;
 
                                 cathMessage.AddLine(ex.ExceptionMessage());
                                 userMessage.AddLine("公区热水处理线失败");
@@ -454,7 +454,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             }
 
 
-                            if (!r_pire)
+                            if (!isHasException)
                             {
                                 using (Transaction t = new Transaction(Doc, "Transaction"))
                                 {
