@@ -36,13 +36,13 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
         public Line GetNearLine(XYZ point, List<Line> Lines)
         {
             Line line = null;
-            double buff = Double.MaxValue;
+            double nearestDistance = Double.MaxValue;
             foreach (Line l in Lines)
             {
-                if (l.Distance(point) < buff)
+                if (l.Distance(point) < nearestDistance)
                 {
                     line = l;
-                    buff =  l.Distance(point);
+                    nearestDistance =  l.Distance(point);
                 }
             }
             return line;
