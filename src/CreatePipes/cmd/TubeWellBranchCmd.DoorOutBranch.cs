@@ -717,7 +717,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     var thirdDirection = item.Value.GetCurve().GetLine().Direction.Normalize();
                     // Every fitting takes its offset from the riser pipe's "偏移" parameter, so all
                     // three sit at the pipe's elevation.
-                    var doorlinePipe2020_level_2 = item.Value.GetParameter("偏移").AsDouble();
+                    var riserOffset = item.Value.GetParameter("偏移").AsDouble();
                     var firstPoint = item.Value.GetCurve().GetEndPoint(0);
                     // Fittings go 150 mm (valve), 320 mm (reducer) and 450 mm (meter) from the
                     // pipe start along its direction. The valve is therefore nearest the riser and
@@ -726,11 +726,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     XYZ firstZeroPoint = firstPoint + UnitConversion.ToFoot(320) * thirdDirection;
                     XYZ firstWaterPoint = firstPoint + UnitConversion.ToFoot(450) * thirdDirection;
                     FamilyInstance gateInstance = WaterFamilyInstance.CreateInstance(Doc,
-                        firstGatePoint, shutOffSymbol, myLevel, doorlinePipe2020_level_2);
+                        firstGatePoint, shutOffSymbol, myLevel, riserOffset);
 
                     FamilyInstance waterInstance = WaterFamilyInstance.CreateInstance(Doc,
                         firstWaterPoint,
-                        waterMeterSymbol, myLevel, doorlinePipe2020_level_2);
+                        waterMeterSymbol, myLevel, riserOffset);
 
                     FamilyInstance firstZero = null;
 
@@ -750,7 +750,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     {
                         firstZero = WaterFamilyInstance.CreateInstance(Doc,
                             firstZeroPoint,
-                            stressRelieverSymbol, myLevel, doorlinePipe2020_level_2);
+                            stressRelieverSymbol, myLevel, riserOffset);
                     }
 
                     // Insertion order here is the order the fittings are cut into the pipe: valve,
