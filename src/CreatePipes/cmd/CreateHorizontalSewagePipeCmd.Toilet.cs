@@ -315,9 +315,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             }
 
                             List<Curve> list5 = new List<Curve>();
-                            foreach (Curve value48 in dictionary.Values)
+                            foreach (Curve curve in dictionary.Values)
                             {
-                                list5.Add(value48);
+                                list5.Add(curve);
                             }
                             // Snaps each run line to a parallel room wall curve within 150 mm, so
                             // pipes follow the actual wall line. The first match in dictionary
