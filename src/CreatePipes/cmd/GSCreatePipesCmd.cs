@@ -643,9 +643,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         List<Line> groundLines = new List<Line>();
                         foreach (var vroundLine in routLinesTest)
                         {
-                            Line temp = null;
-                            temp = Line.CreateBound(vroundLine.Start, vroundLine.End);
-                            groundLines.Add(temp);
+                            groundLines.Add(Line.CreateBound(vroundLine.Start, vroundLine.End));
                         }
                         JtDocument.CreateLineByPoints(Doc, end);
                         WaterLine.SetLinesByFirst(groundLines[0], groundLines, routeStart);
