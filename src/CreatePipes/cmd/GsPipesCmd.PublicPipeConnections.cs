@@ -353,8 +353,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     else if (ele is FamilyInstance)
                                     {
                                         //详细解析
-                                        oldFitting = ele as FamilyInstance; ;
-                                        foreach (Connector fittingConnector in (ele as FamilyInstance).MEPModel.ConnectorManager.Connectors)
+                                        oldFitting = ele as FamilyInstance;
+                                        foreach (Connector fittingConnector in oldFitting.MEPModel.ConnectorManager.Connectors)
                                         {
                                             if (fittingConnector.IsConnected == true)
                                             {
