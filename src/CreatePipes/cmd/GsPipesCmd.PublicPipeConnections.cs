@@ -507,7 +507,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // Counts crossings between the shifted hot route and the cold pipes, each cold line
             // flattened to the hot line's height, leaving out touches at a tessellation point of
             // the hot line, meaning its ends, so lines that only meet are not counted.
-            int loadNums_conver = 0;
+            int fightNumbers = 0;
             foreach (Line item1 in tempDir)
             {
                 double z = item1.GetEvaluate().Z;
@@ -521,7 +521,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     {
                         if (resultPoint.IsContains(item1.Tessellate().ToList()) == false)
                         {
-                            loadNums_conver++;
+                            fightNumbers++;
                         }
                     }
                 }
@@ -529,7 +529,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             // Crossings and turning points are stored together so candidate routes can be ranked;
             // fewer of each is taken as the better route.
             int turningPoints = GetTurningPoint(tempDir);
-            getRouingsEntities.Add(new GetRouingsEntity(tempDir, loadNums_conver, turningPoints));
+            getRouingsEntities.Add(new GetRouingsEntity(tempDir, fightNumbers, turningPoints));
         }
     }
 }
