@@ -47,8 +47,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         private Connector hotFaLeft = null;
 
 
-        private XYZ coldLeftLondon = null;
-        private XYZ hotLeftLondon = null;
+        private XYZ coldLeftOrigin = null;
+        private XYZ hotLeftOrigin = null;
         private XYZ hotLeftj = null;
         private XYZ coldLeftj = null;
 
@@ -304,25 +304,25 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     using (SubTransaction sub = new SubTransaction(Doc))
                     {
                         trans.Start();
-                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipeColdLeft, angleValvesPipeColdStraight, out StringBuilder bstrbr, out StringBuilder bstrdr);
-                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipehotLeft, angleValvesPipeHotStraight, out StringBuilder cstrbr, out StringBuilder cstrdr);
-                        if (bstrbr.Length > 0)
+                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipeColdLeft, angleValvesPipeColdStraight, out StringBuilder coldCatchMessage, out StringBuilder coldUserMessage);
+                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipehotLeft, angleValvesPipeHotStraight, out StringBuilder hotCatchMessage, out StringBuilder hotUserMessage);
+                        if (coldCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(bstrbr);
+                            errorMessage.AddLine(coldCatchMessage);
                         }
 
-                        if (bstrdr.Length > 0)
+                        if (coldUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(bstrdr);
+                            userMessage.AddLine(coldUserMessage);
                         }
-                        if (cstrbr.Length > 0)
+                        if (hotCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(cstrbr);
+                            errorMessage.AddLine(hotCatchMessage);
                         }
 
-                        if (cstrdr.Length > 0)
+                        if (hotUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(cstrdr);
+                            userMessage.AddLine(hotUserMessage);
                         }
                         trans.Commit();
                     }
@@ -535,14 +535,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     hotFaLeft = item;
                 }
             }
-            coldLeftLondon = coldFaLeft.Origin;
-            hotLeftLondon = hotFaLeft.Origin;
+            coldLeftOrigin = coldFaLeft.Origin;
+            hotLeftOrigin = hotFaLeft.Origin;
 
             // Steps 0.19685 ft (60 mm, since 0.19685 × 304.8 ≈ 60) out from the supply-side
             // connector along its own Z axis. That gives the point where the short pipe from the
             // valve turns down into the wall riser.
-            coldLeftj = coldLeftLondon + 0.19685039370078738 * coldFaLeft.CoordinateSystem.BasisZ;//冷水角阀连接弯头接入点
-            hotLeftj = hotLeftLondon + 0.19685039370078738 * hotFaLeft.CoordinateSystem.BasisZ;//热水角阀连接弯头接入点
+            coldLeftj = coldLeftOrigin + 0.19685039370078738 * coldFaLeft.CoordinateSystem.BasisZ;//冷水角阀连接弯头接入点
+            hotLeftj = hotLeftOrigin + 0.19685039370078738 * hotFaLeft.CoordinateSystem.BasisZ;//热水角阀连接弯头接入点
 
             coldInLocation = coldFaIn.Origin;
             hotInLocation = hotFaIn.Origin;

@@ -889,28 +889,27 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     else
                     {
                         XYZ pt1 = curve.GetEndPoint(0), pt2 = curve.GetEndPoint(1);
-                        XYZ crezyPoint = pt1;
                         XYZ vector = curve.GetLine().Direction.GetNormal();
                         XYZ roomPoint = pt1.GetProject(Doc.GetElement(curveEntity.Walls.First()).GetCurve().GetLine());
                         XYZ vector1 = Line.CreateBound(pt1.UniteZ(roomPoint.Z), roomPoint).Direction.GetNormal();
                         // Candidates start 450 mm from the segment start. The key is the cabinet
                         // centre and the value is a point 500 mm further along the wall.
-                        XYZ point1 = crezyPoint.GetExtendPoint(vector, JtUnitConversion.MmToFoot(450));
-                        XYZ point3 = crezyPoint.GetExtendPoint(vector, JtUnitConversion.MmToFoot(950));
+                        XYZ point1 = pt1.GetExtendPoint(vector, JtUnitConversion.MmToFoot(450));
+                        XYZ point3 = pt1.GetExtendPoint(vector, JtUnitConversion.MmToFoot(950));
                         while (true)
                         {
                             List<Line> instanceLines = new List<Line>();
                             // The test box is 700 mm wide, 350 mm on each side of the point, and
                             // 240 mm deep into the room. A point is rejected when the box crosses
                             // a door's box or lies inside one.
-                            XYZ crezyPointOne = point1.GetExtendPoint(vector, JtUnitConversion.MmToFoot(350));
-                            XYZ crezyPointTwo = point1.GetExtendPoint(vector.Negate(), JtUnitConversion.MmToFoot(350));
-                            XYZ point6 = crezyPointOne.GetExtendPoint(vector1.Negate(), JtUnitConversion.MmToFoot(240));
-                            XYZ point7 = crezyPointTwo.GetExtendPoint(vector1.Negate(), JtUnitConversion.MmToFoot(240));
-                            instanceLines.Add(Line.CreateBound(crezyPointOne, crezyPointTwo));
+                            XYZ boxEdgeStart = point1.GetExtendPoint(vector, JtUnitConversion.MmToFoot(350));
+                            XYZ boxEdgeEnd = point1.GetExtendPoint(vector.Negate(), JtUnitConversion.MmToFoot(350));
+                            XYZ point6 = boxEdgeStart.GetExtendPoint(vector1.Negate(), JtUnitConversion.MmToFoot(240));
+                            XYZ point7 = boxEdgeEnd.GetExtendPoint(vector1.Negate(), JtUnitConversion.MmToFoot(240));
+                            instanceLines.Add(Line.CreateBound(boxEdgeStart, boxEdgeEnd));
                             instanceLines.Add(Line.CreateBound(point6, point7));
-                            instanceLines.Add(Line.CreateBound(crezyPointOne, point6));
-                            instanceLines.Add(Line.CreateBound(crezyPointTwo, point7));
+                            instanceLines.Add(Line.CreateBound(boxEdgeStart, point6));
+                            instanceLines.Add(Line.CreateBound(boxEdgeEnd, point7));
                             // Without doors, the level elevation is used.
                             instanceLines.SetCurvesZ(doorLines.Count > 0 ? doorLines.First().GetEndPoint(0).Z : Z);
                             bool IsIntersect = instanceLines.IsIntersetLines(doorLines);
@@ -940,15 +939,15 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             {
                                 allChoicePoints.Add(point1, point3);
                             }
-                            XYZ crezyPoint3 = point1.GetExtendPoint(vector, moveDis);
+                            XYZ nextPoint = point1.GetExtendPoint(vector, moveDis);
                             // Stepping stops once the next point leaves the segment or comes
                             // within 600 mm of its far end.
-                            if (!(crezyPoint3.IsInLine(curve, false) && (crezyPoint3.DistanceTo(pt2) >= JtUnitConversion.MmToFoot(600))))
+                            if (!(nextPoint.IsInLine(curve, false) && (nextPoint.DistanceTo(pt2) >= JtUnitConversion.MmToFoot(600))))
                             {
                                 break;
                             }
                             point3 = point3.GetExtendPoint(vector, moveDis);
-                            point1 = crezyPoint3;
+                            point1 = nextPoint;
                         }
                     }
                 }
@@ -973,12 +972,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 Dictionary<string, List<Curve>> boundCurvesByFireRegion = new Dictionary<string, List<Curve>>();
                 foreach (var keyValuePair in unitRooms1)
                 {
-                    List<Curve> mds = new List<Curve>();
+                    List<Curve> regionCurves = new List<Curve>();
                     foreach (Room room in keyValuePair.Value)
                     {
-                        mds.AddRange(room.GetCurve().MergeCollection());
+                        regionCurves.AddRange(room.GetCurve().MergeCollection());
                     }
-                    boundCurvesByFireRegion.Add(keyValuePair.Key, mds);
+                    boundCurvesByFireRegion.Add(keyValuePair.Key, regionCurves);
                 }
                 Dictionary<string, List<BaseMenFireEntity>> allInstance = new Dictionary<string, List<BaseMenFireEntity>>();
                 foreach (var keyValuePair in boundCurvesByFireRegion)
@@ -1346,10 +1345,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             for (int z = 0; z < baseMenFireEntity1.InstanceBounds.Count; z++)
                             {
                                 List<Curve> curves2 = baseMenFireEntity1.InstanceBounds[z];
-                                var cccc = curves1.GetAlienIntersection(curves2);
-                                if (cccc.Count > 0)
+                                var intersections = curves1.GetAlienIntersection(curves2);
+                                if (intersections.Count > 0)
                                 {
-                                    curveBoundary.Add(cccc);
+                                    curveBoundary.Add(intersections);
                                 }
                             }
                         }

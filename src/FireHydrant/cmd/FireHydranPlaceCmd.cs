@@ -2310,8 +2310,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 //在房间的线里面找到于line最近的那根
                 var nearLine = WaterLine.GetNearLine(maximum, blongtoRooms_.GetLinesByCurves());
-                var dataXar = default(XYZ);
-                dataXar = nearLine.GetEndPoint(0);
+                var nearLineStart = nearLine.GetEndPoint(0);
 
                 var curves = pointInRoom.GetCurve().MergeCollection();
 
@@ -2323,8 +2322,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 var farCurveLines = farCurve_.ToList();
 
-                var uis = 0d;
-                var terminal = WaterLine.GetNearLineByLine(nearLine, farCurveLines.GetLinesByCurves(), ref uis);
+                var nearDistance = 0d;
+                var terminal = WaterLine.GetNearLineByLine(nearLine, farCurveLines.GetLinesByCurves(), ref nearDistance);
 
                 returnPoint = terminal.GetEndPoint(0);
             }
@@ -2339,16 +2338,16 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// <returns></returns>
         public List<Wall> GetTheExteriorWallList(Document Doc, ViewPlan viewPlan)
         {
-            var dieldWounds = new List<Wall>();
+            var exteriorWalls = new List<Wall>();
 
             var elementIds = JtWall.GetOutWallIds(Doc, viewPlan);
 
             foreach (var item in elementIds)
             {
-                dieldWounds.Add(Doc.GetElement(item) as Wall);
+                exteriorWalls.Add(Doc.GetElement(item) as Wall);
             }
 
-            return dieldWounds;
+            return exteriorWalls;
         }
 
         /// <summary>
@@ -2434,7 +2433,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 if (line_ != null)
                 {
                     //curve的方向
-                    var actiaViewDoction = referLine.Direction;
+                    var referDirection = referLine.Direction;
 
                     using (var transaction = new Transaction(Doc, "创建消火栓箱和立管"))
                     {
@@ -2451,7 +2450,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         //转换当前这个族的平面法向量
                         var normal = returnFamilyInstance.FacingOrientation.GetNormal();
 
-                        if (normal.IsVertical(actiaViewDoction))
+                        if (normal.IsVertical(referDirection))
                         {
                             //方向已满足，不旋转
                         }
@@ -2461,7 +2460,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             // reference line, it is turned about a vertical axis through its
                             // insertion point. The turn is by the angle between its facing and the
                             // line's first perpendicular, so that it faces across the wall.
-                            var normal_ = actiaViewDoction.GetVertical().First();
+                            var normal_ = referDirection.GetVertical().First();
                             var returnAngle = normal_.GetAngle(returnFamilyInstance.FacingOrientation, true);
                             ElementTransformUtils.RotateElement(Doc, returnFamilyInstance.Id, Line.CreateBound(point, new XYZ(point.X, point.Y, point.Z + 1)), returnAngle.AngleToRadian());
                             Doc.Regenerate();
@@ -2480,9 +2479,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         transaction.Start();
 
                         var xyz_ = returnFamilyInstance.GetPoint();
-                        var nearestDoxecoligrams = 0d;
+                        var nearestDistance = 0d;
                         var collinearLine =
-                            WaterLine.GetNearLineByLine(referLine, subordinateLine, ref nearestDoxecoligrams);
+                            WaterLine.GetNearLineByLine(referLine, subordinateLine, ref nearestDistance);
 
                         var judgment = true;
 
@@ -2550,9 +2549,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                         //移动距离
                         var resultSecond = line1.GetEvaluate();
-                        var pectoralResult = resultSecond.GetProject(referLine);
+                        var midpointProjection = resultSecond.GetProject(referLine);
 
-                        var line_1_ = Line.CreateBound(pectoralResult, resultSecond);
+                        var line_1_ = Line.CreateBound(midpointProjection, resultSecond);
 
                         var forward_1_ = line_1_.Direction;
                         var legDistance = line_1_.Length;
@@ -2801,8 +2800,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         var pipe = Pipe.Create(Doc, wasteWaterSystemType.Id, pipeType.Id, referLevel.Id, point_1, point_2);
                         // The riser diameter is set to 100 mm, converted to feet for the
                         // parameter.
-                        var tryit = UnitConversion.ToFoot(100d);
-                        pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(tryit);
+                        var riserDiameter = UnitConversion.ToFoot(100d);
+                        pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(riserDiameter);
 
                         familyInstance = returnFamilyInstance;
                         truePipe = pipe;
@@ -2919,13 +2918,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 // The cabinet is slid along the wall line to the nearer endpoint of the line. The
                 // distance moved is the gap between its projected point and that endpoint.
-                var aimmand = farPoint.DistanceTo(projectPointData);
+                var moveDistance = farPoint.DistanceTo(projectPointData);
                 var normal = Line.CreateBound(projectPointData, farPoint).Direction;
 
                 using (var transaction = new Transaction(Doc, "移动"))
                 {
                     transaction.Start();
-                    ElementTransformUtils.MoveElement(Doc, familyInstance.Id, aimmand * normal);
+                    ElementTransformUtils.MoveElement(Doc, familyInstance.Id, moveDistance * normal);
                     transaction.Commit();
                 }
 

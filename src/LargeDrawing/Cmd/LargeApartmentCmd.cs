@@ -427,9 +427,9 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     transaction.Start();
                     // First() throws if these browser-organisation parameters are not defined in
                     // the project, and the failure is caught as a copy failure.
-                    Parameter v1 = ((Element)ViewPlan).GetParameters("视图-父").First();
-                    Parameter v2 = ((Element)ViewPlan).GetParameters("视图-子").First();
-                    Parameter v3 = ((Element)ViewPlan).GetParameters("子节点").First();
+                    Parameter v1 = ViewPlan.GetParameters("视图-父").First();
+                    Parameter v2 = ViewPlan.GetParameters("视图-子").First();
+                    Parameter v3 = ViewPlan.GetParameters("子节点").First();
                     v1.Set("03给排水设计");
                     v2.Set("02出图");
                     v3.Set("03给排水专业");
@@ -1522,14 +1522,14 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                         lineTwo1 = Line.CreateBound(lineTwo.GetEndPoint(1), lineTwo.GetEndPoint(1).GetExtendPoint(lineTwo1.Direction.Negate(), 1.5));
                     }
                 }
-                XYZ texType = null;
+                XYZ textPoint = null;
                 if (JtXYZ.IsEqual(lineTwo1.Direction.GetNormal(), new XYZ(1, 0, 0), 0.001))
                 {
-                    texType = lineTwo1.GetEndPoint(0).GetExtendPoint(new XYZ(0, 1, 0), 0.6);
+                    textPoint = lineTwo1.GetEndPoint(0).GetExtendPoint(new XYZ(0, 1, 0), 0.6);
                 }
                 else
                 {
-                    texType = lineTwo1.GetEndPoint(1).GetExtendPoint(new XYZ(0, 1, 0), 0.6);
+                    textPoint = lineTwo1.GetEndPoint(1).GetExtendPoint(new XYZ(0, 1, 0), 0.6);
                 }
                 Autodesk.Revit.DB.TextNoteType textNodeType = YjBaseCommand.Doc.DFTextNode(out StringBuilder str, 2, FontType.Chinese);
                 using (TransactionGroup transGroup = new TransactionGroup(YjBaseCommand.Doc, "引线标注"))
@@ -1539,15 +1539,15 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     {
                         transaction.Start();
                         DetailCurve detailCurve = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, lineTwo);
-                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "引线", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "引线", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         DetailCurve detailCurve1 = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, lineTwo1);
-                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "引线", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "引线", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         transaction.Commit();
                     }
                     using (Transaction transaction = new Transaction(YjBaseCommand.Doc, "创建文字"))
                     {
                         transaction.Start();
-                        TextNote textNote = TextNote.Create(YjBaseCommand.Doc, YjBaseCommand.Doc.ActiveView.Id, texType, pName, textNodeType.Id);
+                        TextNote textNote = TextNote.Create(YjBaseCommand.Doc, YjBaseCommand.Doc.ActiveView.Id, textPoint, pName, textNodeType.Id);
                         // The parameters are set on the shared text type, so every note of that
                         // type changes.
                         textNote.Symbol.GetParameter("显示边框").Set(0);
@@ -1706,9 +1706,9 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     {
                         transaction.Start();
                         DetailCurve detailCurve = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, l);
-                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "1", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "1", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         DetailCurve detailCurve1 = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, l1);
-                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "1", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "1", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         TextNote textNote = TextNote.Create(YjBaseCommand.Doc, YjBaseCommand.Doc.ActiveView.Id, p4, str, textNodeType.Id);
                         textNote.Symbol.GetParameter("显示边框").Set(0);
                         textNote.Symbol.GetParameter("背景").Set(1);
@@ -1792,9 +1792,9 @@ namespace ObnoRex.ResidentialWaterMonomer.LargeDrawing.Cmd
                     {
                         transaction.Start();
                         DetailCurve detailCurve = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, l);
-                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "1", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve, YjBaseCommand.Doc, "1", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         DetailCurve detailCurve1 = YjBaseCommand.Doc.Create.NewDetailCurve(YjBaseCommand.Doc.ActiveView, l1);
-                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "1", new Color(0, 238, 0), -1);
+                        JtDetailCurve.SetLineColor(detailCurve1, YjBaseCommand.Doc, "1", new Color(0, 238, 0), OverrideGraphicSettingWhetherOrNot.No);
                         TextNote textNote = TextNote.Create(YjBaseCommand.Doc, YjBaseCommand.Doc.ActiveView.Id, p4, first, textNodeType.Id);
                         textNote.Symbol.GetParameter("显示边框").Set(0);
                         textNote.Symbol.GetParameter("背景").Set(1);

@@ -18,7 +18,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.form
     {
         private UIDocument UIDoc { get; set; }
 
-        private ArcSewageTreatmentCmd ar;
+        private ArcSewageTreatmentCmd arcSewageCmd;
 
         private List<ListViewInfo_Model> listViewInfo_Models;
 
@@ -26,9 +26,9 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.form
 
         private ExternalEventHandlerBase externalEventLayout = null;
 
-        public ArcSewageForm(UIDocument UIDoc,ArcSewageTreatmentCmd ar, List<Room> rooms,List<Element> all,ExternalEventHandlerBase _externalEventLayout)
+        public ArcSewageForm(UIDocument UIDoc,ArcSewageTreatmentCmd arcSewageCmd, List<Room> rooms,List<Element> all,ExternalEventHandlerBase _externalEventLayout)
         {
-            this.ar = ar;
+            this.arcSewageCmd = arcSewageCmd;
             this.UIDoc = UIDoc;
             this.all = all;
             InitializeComponent();
@@ -46,26 +46,26 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.form
         private void Click(object sender, MouseButtonEventArgs e)
         {
             // An empty selection or a non-Room item gives null, so the double-click does nothing.
-            object obj =Infos.SelectedItem as Room;
-            if (obj == null)
+            Room room =Infos.SelectedItem as Room;
+            if (room == null)
             {
                 return;
             }
             // Brings the room into view, then makes it the only selected element.
-            this.UIDoc.ShowElements((obj as Element).Id);
-            this.UIDoc.Selection.SetElementIds(new List<ElementId> { (obj as Element).Id });
+            this.UIDoc.ShowElements(room.Id);
+            this.UIDoc.Selection.SetElementIds(new List<ElementId> { room.Id });
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             // Clears any delegate left on the shared handler before the new one is assigned.
             this.externalEventLayout.ClearExecutedDelegate();
-            // Deletion is only queued here. ar.Delete(all) runs when Revit raises the external
+            // Deletion is only queued here. arcSewageCmd.Delete(all) runs when Revit raises the external
             // event, after this window has closed, and it removes every collected element, not
             // just the listed rooms.
             this.externalEventLayout.ExecutedDelegate = delegate
             {
-                ar.Delete(all);
+                arcSewageCmd.Delete(all);
             };
             this.externalEventLayout.TriggerExecute();
             this.Close();

@@ -145,7 +145,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
     {
       // Only plan views whose description contains the marker text count as drawing plans. They
       // are sorted by level elevation so the first one is the lowest floor.
-      var viewPlanList = Doc.GetElementsByClassAndCategory<ViewPlan>(BuiltInCategory.OST_Views).Where(x => x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION) != null && x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION).AsString() != null && x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION).AsString().Contains("给排水出图平面")).Cast<ViewPlan>().ToList();
+      var viewPlanList = Doc.GetElementsByClassAndCategory<ViewPlan>(BuiltInCategory.OST_Views).Where(x => x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION) != null && x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION).AsString() != null && x.GetParameter(BuiltInParameter.VIEW_DESCRIPTION).AsString().Contains("给排水出图平面")).ToList();
       viewPlanList = viewPlanList.OrderBy(x => x.GenLevel.Elevation).ToList();
       //将视图切换到一层平面
       UIDoc.ActiveView = viewPlanList.FirstOrDefault();
@@ -637,7 +637,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
       Family imnFamily = null;
       // An already loaded title family is reused; otherwise it is loaded from the program's family
       // folder.
-      List<Family> imn = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID).Where(x => x.Name.Equals("图名标注")).Cast<Family>().ToList();
+      List<Family> imn = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID).Where(x => x.Name.Equals("图名标注")).ToList();
       if (imn.Count > 0)
       {
         imnFamily = imn.First();
@@ -662,22 +662,22 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
           // The underline length is 5 mm per character of title and scale text; for example, a
           // 10-character title and "1:50" give 70 mm.
           double xt_length = text.Length * 5 + scale.Length * 5;
-          FamilyInstance imFiby = null;
+          FamilyInstance imInstance = null;
           using (Transaction tr = new Transaction(Doc, "布置"))
           {
             tr.Start();
-            imFiby = Doc.Create.NewFamilyInstance(endPoint, imFs, Doc.ActiveView);
+            imInstance = Doc.Create.NewFamilyInstance(endPoint, imFs, Doc.ActiveView);
             tr.Commit();
           }
           using (Transaction tr = new Transaction(Doc, "修改"))
           {
             tr.Start();
-            imFiby.GetParameters("图名").First().Set(text);
-            imFiby.GetParameters("比例").First().Set(scale);
-            imFiby.GetParameters("标注类型").First().Set(0);
-            imFiby.GetParameter("线长").Set(JtUnitConversion.MmToFoot(xt_length));
+            imInstance.GetParameters("图名").First().Set(text);
+            imInstance.GetParameters("比例").First().Set(scale);
+            imInstance.GetParameters("标注类型").First().Set(0);
+            imInstance.GetParameter("线长").Set(JtUnitConversion.MmToFoot(xt_length));
             //设置颜色
-            JtElement.SetColor(imFiby.Id, new Color(0x00, 0xee, 0x00), Doc.ActiveView);
+            JtElement.SetColor(imInstance.Id, new Color(0x00, 0xee, 0x00), Doc.ActiveView);
             tr.Commit();
           }
           writeGroup.Assimilate();

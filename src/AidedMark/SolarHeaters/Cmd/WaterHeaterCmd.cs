@@ -432,8 +432,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
                 List<Wall> walls = new List<Wall>(JtFilter.GetElementsByClassAndCategory<Wall>(Doc, BuiltInCategory.OST_Walls, Doc.ActiveView.Id)).
                     Where(x => JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(x)).Direction), new XYZ(1, 0, 0), false, 0.01)).ToList();
                 //所有地面
-                List<Floor> floors = new List<Floor>(JtFilter.GetElementsByClassAndCategory<Floor>(Doc, BuiltInCategory.OST_Floors, Doc.ActiveView.Id)).
-                    OrderBy(x => (Doc.GetElement(x.LevelId) as Level).Elevation).Cast<Floor>().ToList();
+                List<Floor> floors = JtFilter.GetElementsByClassAndCategory<Floor>(Doc, BuiltInCategory.OST_Floors, Doc.ActiveView.Id).
+                    OrderBy(x => (Doc.GetElement(x.LevelId) as Level).Elevation).ToList();
                 //所有管道
                 List<Pipe> pipes = new List<Pipe>(JtFilter.GetElementsByClassAndCategory<Pipe>(Doc, BuiltInCategory.OST_PipeCurves, Doc.ActiveView.Id)).
                     Where(x => JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(JtElement.GetCurve(x)).Direction), new XYZ(0, 0, 1), false, 0.01)).ToList();
@@ -456,18 +456,18 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
                 // walls[0] throws when no wall qualifies. The loop then keeps the wall closest to
                 // the last pipe's midpoint, measured with X flattened.
                 Wall dimensStartWall = walls[0];
-                XYZ dimensStartPoint = (JtCurve.GetLine(JtElement.GetCurve(dimensStartWall)) as Curve).Project(
+                XYZ dimensStartPoint = JtCurve.GetLine(JtElement.GetCurve(dimensStartWall)).Project(
                         JtCurve.GetEvaluate(
                         JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value)))).XYZPoint;
-                double value = (JtLine.UniteX(Line.CreateBound(JtCurve.GetEvaluate(
-                        JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value))), dimensStartPoint), 0) as Curve).Length;
+                double value = JtLine.UniteX(Line.CreateBound(JtCurve.GetEvaluate(
+                        JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value))), dimensStartPoint), 0).Length;
                 foreach (Wall wall in walls)
                 {
-                    XYZ dimensLaterPoint = (JtCurve.GetLine(JtElement.GetCurve(wall)) as Curve).Project(
+                    XYZ dimensLaterPoint = JtCurve.GetLine(JtElement.GetCurve(wall)).Project(
                         JtCurve.GetEvaluate(
                         JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value)))).XYZPoint;
-                    double laterValue = (JtLine.UniteX(Line.CreateBound(JtCurve.GetEvaluate(
-                        JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value))), dimensLaterPoint), 0) as Curve).Length;
+                    double laterValue = JtLine.UniteX(Line.CreateBound(JtCurve.GetEvaluate(
+                        JtCurve.GetLine(JtElement.GetCurve(dic.Last().Value))), dimensLaterPoint), 0).Length;
                     if (value > laterValue)
                     {
                         dimensStartWall = wall;
@@ -477,7 +477,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
 
                 // The floors are ordered by level elevation, so the lowest floor's view bounding
                 // box places the dimension line along Y.
-                BoundingBoxXYZ bb = (floors.First() as Element).get_BoundingBox(Doc.ActiveView);
+                BoundingBoxXYZ bb = floors.First().get_BoundingBox(Doc.ActiveView);
                 XYZ maxP = bb.Max;
                 XYZ minP = bb.Min;
                 //创建尺寸标注位置的线
@@ -665,7 +665,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
             Family family = null;
             // An already loaded family with the name "图名标注" is reused. Otherwise "DF-图名标注.rfa" is
             // loaded from the program folder.
-            List<Family> families = new List<Family>(JtFilter.GetElementsByClassAndCategory<Family>(Doc, BuiltInCategory.INVALID, null).Where(x => x.Name.Equals("图名标注"))).Cast<Family>().ToList();
+            List<Family> families = JtFilter.GetElementsByClassAndCategory<Family>(Doc, BuiltInCategory.INVALID, null).Where(x => x.Name.Equals("图名标注")).ToList();
             if (families.Count > 0)
             {
                 family = families.First();

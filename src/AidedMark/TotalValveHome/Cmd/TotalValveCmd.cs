@@ -388,11 +388,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Cmd
                     //判断Z轴一样的管道
                     double midNumber = Math.Round((valveCenterPoint.Z), 5);
                     Pipe dimentPipe = null;//尺寸标注找到的管道
-                    foreach (Pipe ppp in orderPipe)
+                    foreach (Pipe pipe in orderPipe)
                     {
-                        if (Math.Round(ppp.GetCurve().GetLine().GetEvaluate().Z, 5).Equals(midNumber))
+                        if (Math.Round(pipe.GetCurve().GetLine().GetEvaluate().Z, 5).Equals(midNumber))
                         {
-                            dimentPipe = ppp;
+                            dimentPipe = pipe;
                             break;
                         }
                     }
@@ -474,7 +474,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.TotalValveHome.Cmd
             Family txtFamily = null;
             //布置标签
             List<Family> markFamilies = Doc.GetElementsByClassAndCategory<Family>(BuiltInCategory.INVALID, null)
-                .Where(x => x.Name.Equals("图名标注")).Cast<Family>().ToList();
+                .Where(x => x.Name.Equals("图名标注")).ToList();
             // An already loaded "图名标注" family is reused; the library file is loaded only when none
             // is present.
             if (markFamilies.Count > 0)//里面有族就用已有的

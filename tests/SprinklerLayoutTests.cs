@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace ObnoRex.ResidentialWaterMonomer.Tests
+{
+    public class SprinklerLayoutTests
+    {
+        private const double F = 304.8;
+
+        /// <summary>The sprinkler heads the run added, by their point in mm ("x,y,z"), in order.</summary>
+        private static IEnumerable<string> Heads(Example.RunResult r) =>
+            r.Added.Where(e => (string)e["category"] == "OST_Sprinklers" && (string)e["class"] == "FamilyInstance")
+                .Select(e => string.Join(",", e["point"].Select(v => System.Math.Round((double)v * F)))).OrderBy(s => s);
+
+        [Fact]
+        public void RectangularBasementRoomGetsAGridOfHeadsUnderTheSlabAbove()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("sprinkler.json"), "FireSprinklerLayoutCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            // A 6000 x 4000 mm garage on B1 (-3600): a 2 x 2 grid; the heads hang at 1F (0) less the
+            // 150 mm slab and 100 mm cover, i.e. 3350 mm above B1.
+            var heads = Heads(r);
+            Assert.Equal(new[] { "1800,1000,-250", "1800,2950,-250", "4200,1000,-250", "4200,2950,-250" }, heads);
+        }
+
+        [Fact]
+        public void IrregularRoomIsSplitIntoBlocksAndEachBlockGetsItsHeads()
+        {
+            // An L-shaped room goes through the region split: the 7500 x 4000 mm block below (7500: two
+            // gaps of 1950 from 1800 off the walls; 4000: 1100 off the walls, 1800 apart) and the 3000 x
+            // 5500 mm wing on its side (3000: one head at the middle; 5500: 1800 off the walls, 1900
+            // apart), all at the same mounting height as a rectangular room's.
+            var r = AddIn.Host.Run(AddIn.Model("sprinkler-l.json"), "FireSprinklerLayoutCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var heads = Heads(r);
+            Assert.Equal(new[] { "1500,5800,-250", "1500,7700,-250", "1800,1100,-250", "1800,2900,-250",
+                "3750,1100,-250", "3750,2900,-250", "5700,1100,-250", "5700,2900,-250" }, heads);
+        }
+
+        [Fact]
+        public void SymmetricLShapedRoomWithEqualGapsBetweenItsBlocksGetsHeadsInBoth()
+        {
+            // Two arms 4000 mm wide and 7500 mm long: the wing (0-4000 x 0-7500) and the block beside it
+            // (4000-7500 x 0-4000) face each other across two edge pairs 7500 mm apart, which the audit
+            // keys on; the first pair is kept (the second added the same key and failed the run).
+            var r = AddIn.Host.Run(AddIn.Model("sprinkler-lsym.json"), "FireSprinklerLayoutCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "1100,1800,-250", "1100,3750,-250", "1100,5700,-250", "2900,1800,-250", "2900,3750,-250",
+                "2900,5700,-250", "5750,1100,-250", "5750,2900,-250" }, Heads(r));
+        }
+    }
+}
