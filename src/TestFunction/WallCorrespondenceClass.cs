@@ -106,23 +106,23 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                     Dictionary<Line, double> gapOffsets = new Dictionary<Line, double>();
 
-                    foreach (var dddd in roomCurveList)
+                    foreach (var roomCurveEntity in roomCurveList)
                     {
-                        if (dddd.isCrack)
+                        if (roomCurveEntity.isCrack)
                         {
                             // For a door-gap segment, the inward offset is reduced by the gap
                             // length already measured. For example, with dis = 200 mm (about 0.656
                             // ft) and distance = 0.4 ft, the offset is 0.256 ft. When distance is
                             // at least dis, the offset is 0 and the segment stays in place.
-                            if (dddd.distance <= dis)
+                            if (roomCurveEntity.distance <= dis)
                             {
-                                gapOffsets.Add(dddd.wallCurve.GetLine(), dis - dddd.distance);
+                                gapOffsets.Add(roomCurveEntity.wallCurve.GetLine(), dis - roomCurveEntity.distance);
                             }
 
 
                             else
                             {
-                                gapOffsets.Add(dddd.wallCurve.GetLine(), 0);
+                                gapOffsets.Add(roomCurveEntity.wallCurve.GetLine(), 0);
                             }
                         }
                     }
@@ -232,9 +232,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // Probe points 0.2 ft to either side of the line's midpoint decide
                             // which perpendicular side faces into the chosen outline. That side
                             // becomes the offset direction.
-                            XYZ ccc = mid.GetExtendPoint(vers.First(), 0.2);
+                            XYZ firstSidePoint = mid.GetExtendPoint(vers.First(), 0.2);
 
-                            XYZ ccc1 = mid.GetExtendPoint(vers.Last(), 0.2);
+                            XYZ lastSidePoint = mid.GetExtendPoint(vers.Last(), 0.2);
 
                             // When this group fully contains the chosen outline, a side only needs
                             // to fall inside that outline. Lines with neither side inside are kept
@@ -242,11 +242,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             if (IsInclude)
                             {
 
-                                if (ccc.IsInPolygon(WaterCurves1))
+                                if (firstSidePoint.IsInPolygon(WaterCurves1))
                                 {
                                     start = vers.First();
                                 }
-                                else if (ccc1.IsInPolygon(WaterCurves1))
+                                else if (lastSidePoint.IsInPolygon(WaterCurves1))
                                 {
                                     start = vers.Last();
                                 }
@@ -266,11 +266,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 // For other groups, the side must lie inside the chosen outline
                                 // and outside this group's own outline.
-                                if (ccc.IsInPolygon(WaterCurves1) && !ccc.IsInPolygon(WaterCurves))
+                                if (firstSidePoint.IsInPolygon(WaterCurves1) && !firstSidePoint.IsInPolygon(WaterCurves))
                                 {
                                     start = vers.First();
                                 }
-                                else if (ccc1.IsInPolygon(WaterCurves1) && !ccc1.IsInPolygon(WaterCurves))
+                                else if (lastSidePoint.IsInPolygon(WaterCurves1) && !lastSidePoint.IsInPolygon(WaterCurves))
                                 {
                                     start = vers.Last();
                                 }
@@ -297,9 +297,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 {
                                     if (start != null)
                                     {
-                                        Dictionary<XYZ, double> ddd = new Dictionary<XYZ, double>();
-                                        ddd.Add(start, itemA.Value);
-                                        lineDic.Add(WaterCurves[i], ddd);
+                                        Dictionary<XYZ, double> offsetByDirection = new Dictionary<XYZ, double>();
+                                        offsetByDirection.Add(start, itemA.Value);
+                                        lineDic.Add(WaterCurves[i], offsetByDirection);
                                         isexsitk = true;
                                         break;
                                     }
@@ -314,9 +314,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 if (start != null)
                                 {
-                                    Dictionary<XYZ, double> ddd = new Dictionary<XYZ, double>();
-                                    ddd.Add(start, dis);
-                                    lineDic.Add(WaterCurves[i], ddd);
+                                    Dictionary<XYZ, double> offsetByDirection = new Dictionary<XYZ, double>();
+                                    offsetByDirection.Add(start, dis);
+                                    lineDic.Add(WaterCurves[i], offsetByDirection);
                                 }
                             }
                         }
@@ -394,8 +394,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     XYZ xyz1 = ff.GetEndPoint(0);
                     XYZ xyz2 = ff.GetEndPoint(1);
 
-                    int ii = 0;
-                    int iii = 0;
+                    int startNeighbourCount = 0;
+                    int endNeighbourCount = 0;
 
                     foreach (var ff1 in roomLines)
                     {
@@ -404,25 +404,25 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             continue;
                         }
 
-                        XYZ xyxx1 = ff1.GetEndPoint(0);
+                        XYZ otherStart = ff1.GetEndPoint(0);
 
-                        XYZ xyxx2 = ff1.GetEndPoint(1);
+                        XYZ otherEnd = ff1.GetEndPoint(1);
 
-                        if (xyz1.IsEqual(xyxx1, 0.001) || xyz1.IsEqual(xyxx2, 0.001))
+                        if (xyz1.IsEqual(otherStart, 0.001) || xyz1.IsEqual(otherEnd, 0.001))
                         {
-                            ii++;
+                            startNeighbourCount++;
                         }
 
-                        if (xyz2.IsEqual(xyxx1, 0.001) || xyz2.IsEqual(xyxx2, 0.001))
+                        if (xyz2.IsEqual(otherStart, 0.001) || xyz2.IsEqual(otherEnd, 0.001))
                         {
-                            iii++;
+                            endNeighbourCount++;
                         }
 
 
 
                     }
 
-                    if (ii == 0 || iii == 0)
+                    if (startNeighbourCount == 0 || endNeighbourCount == 0)
                     {
                         removeLines.Add(ff);
                     }
@@ -541,12 +541,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 if (firLine.IsParallel(secLine)) continue;
 
 
-                firLine.IntersectCurve(secLine, out XYZ jjj, true, true);
+                firLine.IntersectCurve(secLine, out XYZ intersection, true, true);
 
-                jjj = jjj.UniteZ(firfirstPnt.Z);
+                intersection = intersection.UniteZ(firfirstPnt.Z);
 
 
-                if (jjj != null)
+                if (intersection != null)
                 {
                     // A line already queued for removal is not reshaped again.
                     if (removeLine.IsContains(firLine)) //防止已经修改过的线再次修改
@@ -554,10 +554,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                     // Nothing is trimmed when the intersection already coincides with an endpoint
                     // within 0.001 ft.
-                    if (!firfirstPnt.IsEqual(jjj, 0.001) && !firsecPnt.IsEqual(jjj, 0.001))
+                    if (!firfirstPnt.IsEqual(intersection, 0.001) && !firsecPnt.IsEqual(intersection, 0.001))
                     {
                         //判断交点离那个端点进，则将离交点远的那个端点作为此线的端点
-                        if (firfirstPnt.DistanceTo(jjj) > firsecPnt.DistanceTo(jjj))
+                        if (firfirstPnt.DistanceTo(intersection) > firsecPnt.DistanceTo(intersection))
                         {
 
                             if ((xyzGet != null && xyzGet.DistanceTo(firsecPnt) < 0.01) || previousLine.GetEndPoint(0).DistanceTo(firsecPnt) < 0.1 || previousLine.GetEndPoint(1).DistanceTo(firsecPnt) < 0.1)
@@ -565,9 +565,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 // A result of 0.003 ft or less is not created as a line. The line
                                 // is queued for removal instead, which avoids near-zero-length
                                 // segments.
-                                if (jjj.DistanceTo(firsecPnt) > 0.003)
+                                if (intersection.DistanceTo(firsecPnt) > 0.003)
                                 {
-                                    roomCurveList[firIndex] = Line.CreateBound(firsecPnt, jjj);
+                                    roomCurveList[firIndex] = Line.CreateBound(firsecPnt, intersection);
                                 }
 
                                 else
@@ -579,9 +579,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                             else
                             {
-                                if (jjj.DistanceTo(firfirstPnt) > 0.003)
+                                if (intersection.DistanceTo(firfirstPnt) > 0.003)
                                 {
-                                    roomCurveList[firIndex] = Line.CreateBound(firfirstPnt, jjj);
+                                    roomCurveList[firIndex] = Line.CreateBound(firfirstPnt, intersection);
                                 }
 
                                 else
@@ -594,9 +594,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         {
                             if ((xyzGet != null && xyzGet.DistanceTo(firfirstPnt) < 0.01) || previousLine.GetEndPoint(0).DistanceTo(firfirstPnt) < 0.1 || previousLine.GetEndPoint(1).DistanceTo(firfirstPnt) < 0.1)
                             {
-                                if (jjj.DistanceTo(firfirstPnt) > 0.003)
+                                if (intersection.DistanceTo(firfirstPnt) > 0.003)
                                 {
-                                    roomCurveList[firIndex] = Line.CreateBound(firfirstPnt, jjj);
+                                    roomCurveList[firIndex] = Line.CreateBound(firfirstPnt, intersection);
                                 }
 
                                 else
@@ -607,9 +607,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                             else
                             {
-                                if (jjj.DistanceTo(firsecPnt) > 0.003)
+                                if (intersection.DistanceTo(firsecPnt) > 0.003)
                                 {
-                                    roomCurveList[firIndex] = Line.CreateBound(jjj, firsecPnt);
+                                    roomCurveList[firIndex] = Line.CreateBound(intersection, firsecPnt);
                                 }
 
                                 else
@@ -620,21 +620,21 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         }
                     }
 
-                    if (!secfirstPnt.IsEqual(jjj, 0.001) && !secLine.GetEndPoint(1).IsEqual(jjj, 0.001))
+                    if (!secfirstPnt.IsEqual(intersection, 0.001) && !secLine.GetEndPoint(1).IsEqual(intersection, 0.001))
                     {
                         // The intersection is remembered so that, on the next pass, this line
                         // (then the first of the pair) keeps its end at this point.
-                        xyzGet = jjj;
-                        if (secfirstPnt.DistanceTo(jjj) > secsceonPnt.DistanceTo(jjj))
+                        xyzGet = intersection;
+                        if (secfirstPnt.DistanceTo(intersection) > secsceonPnt.DistanceTo(intersection))
                         {
 
                             // If the line after next is parallel and touches this end within 0.1
                             // ft, that end is kept so the following joint is preserved.
                             if (lineTwoAhead.IsParallel(secLine) && (lineTwoAhead.GetEndPoint(1).DistanceTo(secsceonPnt) < 0.1 || lineTwoAhead.GetEndPoint(0).DistanceTo(secsceonPnt) < 0.1))
                             {
-                                if (jjj.DistanceTo(secsceonPnt) > 0.003)
+                                if (intersection.DistanceTo(secsceonPnt) > 0.003)
                                 {
-                                    roomCurveList[waitI] = Line.CreateBound(secsceonPnt, jjj);
+                                    roomCurveList[waitI] = Line.CreateBound(secsceonPnt, intersection);
                                 }
 
                                 else
@@ -644,9 +644,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             }
                             else
                             {
-                                if (jjj.DistanceTo(secfirstPnt) > 0.003)
+                                if (intersection.DistanceTo(secfirstPnt) > 0.003)
                                 {
-                                    roomCurveList[waitI] = Line.CreateBound(secfirstPnt, jjj);
+                                    roomCurveList[waitI] = Line.CreateBound(secfirstPnt, intersection);
                                 }
 
                                 else
@@ -660,9 +660,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         {
                             if (lineTwoAhead.IsParallel(secLine) && (lineTwoAhead.GetEndPoint(1).DistanceTo(secfirstPnt) < 0.1 || lineTwoAhead.GetEndPoint(0).DistanceTo(secfirstPnt) < 0.1))
                             {
-                                if (jjj.DistanceTo(secfirstPnt) > 0.003)
+                                if (intersection.DistanceTo(secfirstPnt) > 0.003)
                                 {
-                                    roomCurveList[waitI] = Line.CreateBound(jjj, secfirstPnt);
+                                    roomCurveList[waitI] = Line.CreateBound(intersection, secfirstPnt);
                                 }
 
                                 else
@@ -672,9 +672,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             }
                             else
                             {
-                                if (jjj.DistanceTo(secsceonPnt) > 0.003)
+                                if (intersection.DistanceTo(secsceonPnt) > 0.003)
                                 {
-                                    roomCurveList[waitI] = Line.CreateBound(jjj, secsceonPnt);
+                                    roomCurveList[waitI] = Line.CreateBound(intersection, secsceonPnt);
                                 }
 
                                 else
@@ -795,7 +795,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     waterGetRoomCurveEntitys.Add(waterGetRoomCurveEntity);
                 }
                 //给出门窗
-                List<Line> aaaa = new List<Line>();
+                List<Line> airWallLines = new List<Line>();
 
 
 
@@ -1042,8 +1042,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 }
                                 else
                                 {
-                                    XYZ ssss1 = null;
-                                    XYZ ssss2 = null;
+                                    XYZ hostWallStart = null;
+                                    XYZ hostWallEnd = null;
                                     Line linew = null;
 
 
@@ -1066,8 +1066,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                         linew = JtCurve.GetLine(JtElement.GetCurve(wallNEwAt));
 
-                                        ssss1 = linew.GetEndPoint(0);
-                                        ssss2 = linew.GetEndPoint(1);
+                                        hostWallStart = linew.GetEndPoint(0);
+                                        hostWallEnd = linew.GetEndPoint(1);
 
                                         double distance1 = 0;
 
@@ -1075,16 +1075,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                                         // The host wall end nearer to the projected door point is
                                         // the end this gap runs toward.
-                                        if (startProjection.DistanceTo(ssss1) < startProjection.DistanceTo(ssss2))
+                                        if (startProjection.DistanceTo(hostWallStart) < startProjection.DistanceTo(hostWallEnd))
                                         {
-                                            distance1 = start.DistanceTo(ssss1);
+                                            distance1 = start.DistanceTo(hostWallStart);
 
-                                            PNT = ssss1;
+                                            PNT = hostWallStart;
                                         }
                                         else
                                         {
-                                            PNT = ssss2;
-                                            distance1 = start.DistanceTo(ssss2);
+                                            PNT = hostWallEnd;
+                                            distance1 = start.DistanceTo(hostWallEnd);
                                         }
 
                                         //计算包裹门窗断开的那端门窗所连接墙体的宽度
@@ -1148,22 +1148,22 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                         double distance1 = 0;
 
                                         XYZ PNT = null;
-                                        // ssss1 and ssss2 are set only in the branch above. If the
+                                        // hostWallStart and hostWallEnd are set only in the branch above. If the
                                         // first door end did not project onto this segment,
                                         // distance1 stays 0 and only the half width is subtracted.
-                                        if (endProjection != null && ssss1 != null && ssss2 != null)
+                                        if (endProjection != null && hostWallStart != null && hostWallEnd != null)
                                         {
-                                            if (endProjection.DistanceTo(ssss1) < endProjection.DistanceTo(ssss2))
+                                            if (endProjection.DistanceTo(hostWallStart) < endProjection.DistanceTo(hostWallEnd))
                                             {
-                                                distance1 = end.DistanceTo(ssss1);
+                                                distance1 = end.DistanceTo(hostWallStart);
 
-                                                PNT = ssss1;
+                                                PNT = hostWallStart;
                                             }
                                             else
                                             {
-                                                distance1 = end.DistanceTo(ssss2);
+                                                distance1 = end.DistanceTo(hostWallEnd);
 
-                                                PNT = ssss2;
+                                                PNT = hostWallEnd;
                                             }
                                         }
 
@@ -1533,12 +1533,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 for (int i = 0; i < WallCorrespondenceList.Count; i++)
                 {
                     int threeNumber = 0;
-                    for (int k = 0; k < aaaa.Count; k++)
+                    for (int k = 0; k < airWallLines.Count; k++)
                     {
-                        Line overlappingLine = JtLine.GetOverlappingLine(WallCorrespondenceList[i].wallCurve.GetLine(), aaaa[k]);
+                        Line overlappingLine = JtLine.GetOverlappingLine(WallCorrespondenceList[i].wallCurve.GetLine(), airWallLines[k]);
                         if (overlappingLine != null)
                         {
-                            if (WallCorrespondenceList[i].wallCurve.GetLine().Length != aaaa[k].Length)
+                            if (WallCorrespondenceList[i].wallCurve.GetLine().Length != airWallLines[k].Length)
                             {
                                 threeNumber++;
                             }
@@ -1649,13 +1649,13 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 curveInOneRoom.Add(lineWallListSS);
                             }
                         }
-                        foreach (var ddd in WallCorrespondenceList2)
+                        foreach (var addedEntity in WallCorrespondenceList2)
                         {
                             // An entity is skipped if one with the same flag, element, distance
                             // and door id is already in the result.
-                            if (ddd.isCrack == WallList[s].isCrack && ddd.elementId == WallList[s].elementId && ddd.distance == WallList[s].distance)
+                            if (addedEntity.isCrack == WallList[s].isCrack && addedEntity.elementId == WallList[s].elementId && addedEntity.distance == WallList[s].distance)
                             {
-                                if (ddd.door != null && WallList[s].door != null && ddd.door.Id == WallList[s].door.Id)
+                                if (addedEntity.door != null && WallList[s].door != null && addedEntity.door.Id == WallList[s].door.Id)
                                 {
                                     isAdress = true;
                                     break;
