@@ -1488,7 +1488,6 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 //起点重合平行的线
 
 
-                bool hhhh = true;
                 //处理重叠线问题和过短线问题
                 List<Line> SameLines = new List<Line>();
 
