@@ -267,13 +267,13 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         // way IsInLine and the end-gap test measure in plan, not across a height
                         // difference.
                         wallLine.UniteZ(thisP.Z);
-                        XYZ ppp = wallLine.Project(thisP).XYZPoint;
-                        if (ppp.IsInLine(wallLine))
+                        XYZ projectedPoint = wallLine.Project(thisP).XYZPoint;
+                        if (projectedPoint.IsInLine(wallLine))
                         {
                             // Points whose projection falls within this fixed gap of either wall
                             // end are dropped, but num still advances. The returned keys can
                             // therefore skip numbers.
-                            if (wallLine.GetEndPoint(1).DistanceTo(ppp) > 0.32808398950131235 && wallLine.GetEndPoint(0).DistanceTo(ppp) > 0.32808398950131235)
+                            if (wallLine.GetEndPoint(1).DistanceTo(projectedPoint) > 0.32808398950131235 && wallLine.GetEndPoint(0).DistanceTo(projectedPoint) > 0.32808398950131235)
                             {
                                 points.Add(num, thisP);
                             }
@@ -537,12 +537,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 lastPlacedPoint = thisP;
                                 wallLine.UniteZ(thisP.Z);
-                                XYZ ppp = wallLine.Project(thisP).XYZPoint;
-                                if (ppp.IsInLine(wallLine))
+                                XYZ projectedPoint = wallLine.Project(thisP).XYZPoint;
+                                if (projectedPoint.IsInLine(wallLine))
                                 {
                                     // The end gap used with a pipe present is wider than the one
                                     // used in the branch without a pipe.
-                                    if (wallLine.GetEndPoint(1).DistanceTo(ppp) > 0.37729658792650916 && wallLine.GetEndPoint(0).DistanceTo(ppp) > 0.37729658792650916)
+                                    if (wallLine.GetEndPoint(1).DistanceTo(projectedPoint) > 0.37729658792650916 && wallLine.GetEndPoint(0).DistanceTo(projectedPoint) > 0.37729658792650916)
                                     {
                                         points.Add(num, thisP);
                                     }
@@ -560,10 +560,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     {
                         lastPlacedPoint = thisP;
                         wallLine.UniteZ(thisP.Z);
-                        XYZ ppp = wallLine.Project(thisP).XYZPoint;
-                        if (ppp.IsInLine(wallLine))
+                        XYZ projectedPoint = wallLine.Project(thisP).XYZPoint;
+                        if (projectedPoint.IsInLine(wallLine))
                         {
-                            if (wallLine.GetEndPoint(1).DistanceTo(ppp) > 0.32808398950131235 && wallLine.GetEndPoint(0).DistanceTo(ppp) > 0.32808398950131235)
+                            if (wallLine.GetEndPoint(1).DistanceTo(projectedPoint) > 0.32808398950131235 && wallLine.GetEndPoint(0).DistanceTo(projectedPoint) > 0.32808398950131235)
                             {
                                 points.Add(num, thisP);
                             }

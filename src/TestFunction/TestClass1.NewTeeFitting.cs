@@ -456,8 +456,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 double elevation = item.Level.Elevation;
                 // Each room is tested 1 mm above its own level, so a point lying on the floor
                 // still counts as inside.
-                XYZ pppp = new XYZ(point.X, point.Y, elevation + 1.MmToFoot());
-                if (room is Autodesk.Revit.DB.Architecture.Room && item.IsPointInRoom(pppp))
+                XYZ testPoint = new XYZ(point.X, point.Y, elevation + 1.MmToFoot());
+                if (room is Autodesk.Revit.DB.Architecture.Room && item.IsPointInRoom(testPoint))
                 {
                     rooms.Add(room as Autodesk.Revit.DB.Architecture.Room);
                 }

@@ -274,9 +274,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 {
                     StairsRun stairRun = YjBaseCommand.Doc.GetElement(id) as StairsRun;
                     //楼梯边界线获取
-                    CurveLoop clFp = stairRun.GetStairsPath();
+                    CurveLoop stairsPath = stairRun.GetStairsPath();
                     List<Curve> NCurves = new List<Curve>();
-                    foreach (Curve curve in clFp)
+                    foreach (Curve curve in stairsPath)
                     {
                         NCurves.Add(curve);
                     }

@@ -211,14 +211,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // along nextLine's direction by nextLine's length. For example, with
                             // nextLine 3 long pointing +Y, tem1 = intersectPoint1 + (0,3,0).
                             XYZ tem1 = intersectPoint1 + temLength2 * line2VectorW;
-                            Line ffff = Line.CreateBound(tem1, intersectPoint1);
+                            Line newSegment = Line.CreateBound(tem1, intersectPoint1);
                             bool isIntersect1 = false;
                             // If the new segment would cross a line that was handled earlier, the
                             // whole chain is kept as is and the scan ends. This check only runs
                             // when procLines is non-empty.
                             if (procLines != null && procLines.Count > 0)
                             {
-                                isIntersect1 = CurveRelationUtil.IsIntersectCurves(ffff, WaterLine.GetCurvesByLines(procLines));
+                                isIntersect1 = CurveRelationUtil.IsIntersectCurves(newSegment, WaterLine.GetCurvesByLines(procLines));
                             }
                             if (isIntersect1)
                             {
@@ -266,11 +266,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         if (!isSame2)
                         {
                             XYZ tem2 = intersectPoint2 + temLength1 * line1VectorW;
-                            Line ffff1 = Line.CreateBound(tem2, intersectPoint2);
+                            Line newSegment = Line.CreateBound(tem2, intersectPoint2);
                             bool isIntersect6 = false;
                             if (procLines != null && procLines.Count > 0)
                             {
-                                isIntersect6 = CurveRelationUtil.IsIntersectCurves(ffff1, WaterLine.GetCurvesByLines(procLines));
+                                isIntersect6 = CurveRelationUtil.IsIntersectCurves(newSegment, WaterLine.GetCurvesByLines(procLines));
                             }
                             if (isIntersect6)
                             {
