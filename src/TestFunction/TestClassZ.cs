@@ -657,10 +657,10 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             for (int i = 0; i < lines.Count; i++)
             {
                 Line line = lines[i];
-                XYZ ddd = line.Direction.GetNormal();
+                XYZ lineDirection = line.Direction.GetNormal();
                 XYZ startP = line.GetEndPoint(0);
                 XYZ endP = line.GetEndPoint(1);
-                if (ddd.IsVectorsEqual(direction))
+                if (lineDirection.IsVectorsEqual(direction))
                 {
                     MoveLines(coldPipeLines, direction, line, roomCurves, startP, endP, rightOrLeftDir, i, lines);
                 }
