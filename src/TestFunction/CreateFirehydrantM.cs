@@ -1713,12 +1713,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             if (stairsLine.Count < 2) return stairsLine;
             Line stairLine = stairsLine[0];
             Line stairLine1 = stairsLine[1];
-            XYZ p11 = stairLine.GetEndPoint(0);
-            XYZ p21 = stairLine1.GetEndPoint(1);
-            stairsLine.Add(Line.CreateBound(p11, p21));
-            XYZ p111 = stairLine.GetEndPoint(1);
-            XYZ p211 = stairLine1.GetEndPoint(0);
-            stairsLine.Add(Line.CreateBound(p111, p211));
+            XYZ stairLineStart = stairLine.GetEndPoint(0);
+            XYZ stairLine1End = stairLine1.GetEndPoint(1);
+            stairsLine.Add(Line.CreateBound(stairLineStart, stairLine1End));
+            XYZ stairLineEnd = stairLine.GetEndPoint(1);
+            XYZ stairLine1Start = stairLine1.GetEndPoint(0);
+            stairsLine.Add(Line.CreateBound(stairLineEnd, stairLine1Start));
             return stairsLine;
         }
 
