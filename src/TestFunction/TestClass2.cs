@@ -693,7 +693,6 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 }
             }
 
-            bool br_g_j = true;
             Line nextMyLine = null;
             if (oDataindex_l_new.Count > 0)
             {
@@ -840,7 +839,6 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             }
             #endregion
 
-            bool brjj = true;
 
 #region 排序   
             // When the first wall is longer than the second, its start is pushed forward by T,
