@@ -269,11 +269,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             Pipe pipe3 = null;
             try
             {
-                using (Transaction stcmd = new Transaction(Doc, "创建小立管"))
+                using (Transaction riserTransaction = new Transaction(Doc, "创建小立管"))
                 {
-                    stcmd.Start();
+                    riserTransaction.Start();
                     pipe3 = Pipe.Create(Doc, pipeTypeId, viewPlan.GenLevel.Id, swWonnector2, point5);
-                    stcmd.Commit();
+                    riserTransaction.Commit();
                 }
             }
             catch (Exception exception)
@@ -407,11 +407,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             swConnector2 = null;
             try
             {
-                using (Transaction stcmd = new Transaction(Doc, "创建小立管"))
+                using (Transaction riserTransaction = new Transaction(Doc, "创建小立管"))
                 {
-                    stcmd.Start();
+                    riserTransaction.Start();
                     shortPipe = Pipe.Create(Doc, pipeTypeId, viewPlan.GenLevel.Id, connector, endPoint);
-                    stcmd.Commit();
+                    riserTransaction.Commit();
                 }
                 //存水弯族
                 FamilySymbol swFamilySymbol = Doc.GetElement(new ElementId(4031907)) as FamilySymbol;
