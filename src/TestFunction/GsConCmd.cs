@@ -210,25 +210,25 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         // Elbows need both pipes to exist. That is why this comes after the
                         // vertical pipes through the valves and the horizontal cross pipes are
                         // created.
-                        WaterPipe.CreateElbowInstance(Doc, hotPipewCross, newhotPipe, out StringBuilder hstrbr, out StringBuilder hstrdr);
-                        WaterPipe.CreateElbowInstance(Doc, lenPipewCross, newcoldPipe, out StringBuilder lstrbr, out StringBuilder lstrdr);
-                        if (hstrbr.Length > 0)
+                        WaterPipe.CreateElbowInstance(Doc, hotPipewCross, newhotPipe, out StringBuilder hotCrossCatchMessage, out StringBuilder hotCrossUserMessage);
+                        WaterPipe.CreateElbowInstance(Doc, lenPipewCross, newcoldPipe, out StringBuilder coldCrossCatchMessage, out StringBuilder coldCrossUserMessage);
+                        if (hotCrossCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(hstrbr);
+                            errorMessage.AddLine(hotCrossCatchMessage);
                         }
 
-                        if (hstrdr.Length > 0)
+                        if (hotCrossUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(hstrdr);
+                            userMessage.AddLine(hotCrossUserMessage);
                         }
-                        if (lstrbr.Length > 0)
+                        if (coldCrossCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(lstrbr);
+                            errorMessage.AddLine(coldCrossCatchMessage);
                         }
 
-                        if (lstrdr.Length > 0)
+                        if (coldCrossUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(lstrdr);
+                            userMessage.AddLine(coldCrossUserMessage);
                         }
                         trans.Commit();
                     }
@@ -251,25 +251,25 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     using (SubTransaction sub = new SubTransaction(Doc))
                     {
                         trans.Start();
-                        WaterPipe.CreateElbowInstance(Doc, hotPipewCross, hot, out StringBuilder gstrbr, out StringBuilder gstrdr);
-                        WaterPipe.CreateElbowInstance(Doc, lenPipewCross, cold, out StringBuilder ggstrbr, out StringBuilder ggstrdr);
-                        if (gstrbr.Length > 0)
+                        WaterPipe.CreateElbowInstance(Doc, hotPipewCross, hot, out StringBuilder hotValveCatchMessage, out StringBuilder hotValveUserMessage);
+                        WaterPipe.CreateElbowInstance(Doc, lenPipewCross, cold, out StringBuilder coldValveCatchMessage, out StringBuilder coldValveUserMessage);
+                        if (hotValveCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(gstrbr);
+                            errorMessage.AddLine(hotValveCatchMessage);
                         }
 
-                        if (gstrdr.Length > 0)
+                        if (hotValveUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(gstrdr);
+                            userMessage.AddLine(hotValveUserMessage);
                         }
-                        if (ggstrbr.Length > 0)
+                        if (coldValveCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(ggstrbr);
+                            errorMessage.AddLine(coldValveCatchMessage);
                         }
 
-                        if (ggstrdr.Length > 0)
+                        if (coldValveUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(ggstrdr);
+                            userMessage.AddLine(coldValveUserMessage);
                         }
                         trans.Commit();
                     }
@@ -556,8 +556,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             {
                 // FirstOrDefault returns null for a pipe without the "系统类型" parameter, and
                 // AsValueString then throws. Pipes whose system type contains "污水" are skipped.
-                string strtr = item.GetParameters("系统类型").FirstOrDefault().AsValueString();
-                if (!strtr.Contains("污水"))
+                string systemType = item.GetParameters("系统类型").FirstOrDefault().AsValueString();
+                if (!systemType.Contains("污水"))
                 {
                     waterPipe.Add(item);
                 }
@@ -568,12 +568,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             // name containing both characters counts as cold, because the cold check comes first.
             foreach (var item in waterPipe)
             {
-                string strtr = item.GetParameters("系统类型").FirstOrDefault().AsValueString();
-                if (strtr.Contains("冷"))
+                string systemType = item.GetParameters("系统类型").FirstOrDefault().AsValueString();
+                if (systemType.Contains("冷"))
                 {
                     coldPipe = item;
                 }
-                else if (strtr.Contains("热"))
+                else if (systemType.Contains("热"))
                 {
                     hotPipe = item;
                 }
