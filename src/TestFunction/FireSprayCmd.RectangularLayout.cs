@@ -21,45 +21,45 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         /// 矩形布置
         /// </summary>
         /// <param name="curves">区域边界曲线</param>
-        /// <param name="ccss">相邻边界内缩曲线集合</param>
+        /// <param name="extendLines">相邻边界内缩曲线集合</param>
         /// <returns></returns>
-        public List<SprayRecBoundInfo> RectangularLayout(List<Curve> curves, Dictionary<Curve, List<Curve>> ccss)
+        public List<SprayRecBoundInfo> RectangularLayout(List<Curve> curves, Dictionary<Curve, List<Curve>> extendLines)
         {
             // A null map is replaced by an empty one, so every edge is later added with a null
             // inset list.
-            if (ccss == null)
+            if (extendLines == null)
             {
-                ccss = new Dictionary<Curve, List<Curve>>();
+                extendLines = new Dictionary<Curve, List<Curve>>();
             }
             //方向相同的矩形边界集合
-            List<KeyValuePair<Curve, List<Curve>>> ccs1 = new List<KeyValuePair<Curve, List<Curve>>>();
+            List<KeyValuePair<Curve, List<Curve>>> parallelEdges = new List<KeyValuePair<Curve, List<Curve>>>();
             //与第一条方向垂直的矩形边界集合
-            List<KeyValuePair<Curve, List<Curve>>> ccs2 = new List<KeyValuePair<Curve, List<Curve>>>();
+            List<KeyValuePair<Curve, List<Curve>>> perpendicularEdges = new List<KeyValuePair<Curve, List<Curve>>>();
             foreach (var curve in curves)
             {
-                if (!ccss.ContainsKey(curve))
+                if (!extendLines.ContainsKey(curve))
                 {
-                    ccss.Add(curve, null);
+                    extendLines.Add(curve, null);
                 }
             }
             // The outline must hold at least one curve, or First throws. The first edge sets the
             // reference direction for grouping.
-            ccs1.Add(ccss.First());
-            foreach (var keyValuePair in ccss)
+            parallelEdges.Add(extendLines.First());
+            foreach (var keyValuePair in extendLines)
             {
-                if (keyValuePair.Key.IsEqual(ccss.FirstOrDefault().Key))
+                if (keyValuePair.Key.IsEqual(extendLines.FirstOrDefault().Key))
                 {
                     continue;
                 }
-                // Edges parallel to the first edge go into ccs1 and all others into ccs2. For a
-                // rectangle each group ends up with the two opposite walls.
-                if (ccss.FirstOrDefault().Key.GetLine().Direction.GetNormal().IsVectorsEqual(keyValuePair.Key.GetLine().Direction.GetNormal()))
+                // Edges parallel to the first edge go into parallelEdges and all others into
+                // perpendicularEdges. For a rectangle each group ends up with the two opposite walls.
+                if (extendLines.FirstOrDefault().Key.GetLine().Direction.GetNormal().IsVectorsEqual(keyValuePair.Key.GetLine().Direction.GetNormal()))
                 {
-                    ccs1.Add(keyValuePair);
+                    parallelEdges.Add(keyValuePair);
                 }
                 else
                 {
-                    ccs2.Add(keyValuePair);
+                    perpendicularEdges.Add(keyValuePair);
                 }
             }
 
@@ -67,21 +67,21 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             // Both edge groups must hold at least one edge, so the outline needs one edge parallel
             // to the first and one across it. A room narrower than 200 mm on either side gets no
             // layout and returns null.
-            if (ccs1[0].Key.Length < 200.0.MmToFoot() || ccs2[0].Key.Length < 200.0.MmToFoot())
+            if (parallelEdges[0].Key.Length < 200.0.MmToFoot() || perpendicularEdges[0].Key.Length < 200.0.MmToFoot())
             {
                 return null;
             }
-            List<XYZ> vecs1 = StraightLineLayout(ccs1[0].Key, ccs1[0].Value);
+            List<XYZ> vecs1 = StraightLineLayout(parallelEdges[0].Key, parallelEdges[0].Value);
             foreach (var xyz in vecs1)
             {
                 // Each layout point on one wall is joined to its projection on the opposite
                 // parallel wall. This gives one grid line across the room per sprinkler row.
-                curveList.Add(Line.CreateBound(xyz, xyz.GetProject(ccs1[1].Key.GetLine())));
+                curveList.Add(Line.CreateBound(xyz, xyz.GetProject(parallelEdges[1].Key.GetLine())));
             }
-            List<XYZ> vecs2 = StraightLineLayout(ccs2[0].Key, ccs2[0].Value);
+            List<XYZ> vecs2 = StraightLineLayout(perpendicularEdges[0].Key, perpendicularEdges[0].Value);
             foreach (var xyz in vecs2)
             {
-                curveList.Add(Line.CreateBound(xyz, xyz.GetProject(ccs2[1].Key.GetLine())));
+                curveList.Add(Line.CreateBound(xyz, xyz.GetProject(perpendicularEdges[1].Key.GetLine())));
             }
 
             List<XYZ> pps = new List<XYZ>();
@@ -156,8 +156,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     lps = lps.OrderBy(x => x.DistanceTo(lineP.GetEndPoint(0))).ToList();
                     ProgramData programData = new ProgramData();
                     XYZ zhoulwz = item.GetProject(curve.GetLine());
-                    double jlss = zhoulwz.DistanceTo(item);
-                    programData.LeftWallDistance = jlss;
+                    double leftWallDistance = zhoulwz.DistanceTo(item);
+                    programData.LeftWallDistance = leftWallDistance;
                     programData.LeftWallPoint = item;
                     Curve auxiliaryLine = null;
                     foreach (var item1 in curves)
@@ -327,7 +327,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     curves2.Add(item);
                 }
                 //布置点
-                List<double> rlwp = new List<double>();
+                List<double> rowDistances = new List<double>();
                 // Distances are measured from the midpoint of the first parallel row to each other
                 // row, with Z levelled so height does not count. The smallest distance is taken as
                 // the row spacing.
@@ -336,11 +336,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     XYZ xYZ = curves2[0].GetEvaluate().GetProject(curves2[i].GetLine());
                     XYZ xYZ1 = curves2[0].GetEvaluate().UniteZ(xYZ.Z);
                     double dist = xYZ1.DistanceTo(xYZ);
-                    rlwp.Add(dist);
+                    rowDistances.Add(dist);
                 }
-                rlwp = rlwp.OrderBy(x => x).ToList();
+                rowDistances = rowDistances.OrderBy(x => x).ToList();
                 // If there is only one parallel row, the list is empty and the spacing is 0.
-                sprayEntity.spacing = rlwp.FirstOrDefault();
+                sprayEntity.spacing = rowDistances.FirstOrDefault();
                 sprayEntities.Add(sprayEntity);
             }
 
