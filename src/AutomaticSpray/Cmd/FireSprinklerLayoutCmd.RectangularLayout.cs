@@ -58,13 +58,13 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
         /// </summary>
         /// <param name="curves"></param>
         /// <returns></returns>
-        public List<SprayRecBoundInfo> RectangularLayout(List<Curve> curves, Dictionary<Curve, List<Curve>> ccss)
+        public List<SprayRecBoundInfo> RectangularLayout(List<Curve> curves, Dictionary<Curve, List<Curve>> extendLines)
         {
             // A null map is replaced so every curve can be added as a key with no companion
             // curves.
-            if (ccss == null)
+            if (extendLines == null)
             {
-                ccss = new Dictionary<Curve, List<Curve>>();
+                extendLines = new Dictionary<Curve, List<Curve>>();
             }
             //短边
             List<KeyValuePair<Curve, List<Curve>>> short_edige = new List<KeyValuePair<Curve, List<Curve>>>();
@@ -72,22 +72,22 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
             List<KeyValuePair<Curve, List<Curve>>> LongEdige = new List<KeyValuePair<Curve, List<Curve>>>();
             foreach (Curve curve in curves)
             {
-                if (!ccss.ContainsKey(curve))
+                if (!extendLines.ContainsKey(curve))
                 {
-                    ccss.Add(curve, null);
+                    extendLines.Add(curve, null);
                 }
             }
             // The first entry serves as the reference edge: edges parallel to it go to the first
             // group and the rest to the second, so a rectangle yields two pairs of two.
-            short_edige.Add(ccss.First());
-            foreach (var ccs in ccss)
+            short_edige.Add(extendLines.First());
+            foreach (var ccs in extendLines)
             {
-                if (JtCurve.IsEqual(ccs.Key, ccss.FirstOrDefault().Key))
+                if (JtCurve.IsEqual(ccs.Key, extendLines.FirstOrDefault().Key))
                 {
                     continue;
                 }
 
-                if (JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(ccs.Key).Direction), JtXYZ.GetNormal(JtCurve.GetLine(ccss.FirstOrDefault().Key).Direction)))
+                if (JtXYZ.IsVectorsEqual(JtXYZ.GetNormal(JtCurve.GetLine(ccs.Key).Direction), JtXYZ.GetNormal(JtCurve.GetLine(extendLines.FirstOrDefault().Key).Direction)))
                 {
                     short_edige.Add(ccs);
                 }
