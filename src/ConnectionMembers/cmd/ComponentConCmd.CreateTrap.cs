@@ -102,7 +102,7 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
 
             foreach (FamilyInstance toilet in toiletList)
             {
-                List<Connector> cnLs = new List<Connector>();
+                List<Connector> inflowConnectors = new List<Connector>();
                 foreach (FamilyInstance angle in angleList)
                 {
                     DFAngleValueInfoEntity m_AngleData = new DFAngleValueInfoEntity();
@@ -117,16 +117,16 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                         {
                             if (c.Direction == FlowDirectionType.In)
                             {
-                                cnLs.Add(c);
+                                inflowConnectors.Add(c);
                             }
                         }
                     }
                 }
-                // cnLs is never null here. When no angle valve names this fixture through its
+                // inflowConnectors is never null here. When no angle valve names this fixture through its
                 // MemberId, the fixture's own inflow connectors are used instead.
-                if (cnLs != null && cnLs.Count > 0)
+                if (inflowConnectors != null && inflowConnectors.Count > 0)
                 {
-                    toiletAndtrapConnectorDic.Add(toilet, cnLs);
+                    toiletAndtrapConnectorDic.Add(toilet, inflowConnectors);
                 }
                 else
                 {
@@ -134,10 +134,10 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                     {
                         if (cn.Direction == FlowDirectionType.In)
                         {
-                            cnLs.Add(cn);
+                            inflowConnectors.Add(cn);
                         }
                     }
-                    toiletAndtrapConnectorDic.Add(toilet, cnLs);
+                    toiletAndtrapConnectorDic.Add(toilet, inflowConnectors);
                 }
 
             }
@@ -827,25 +827,25 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
                 LinGet = LinGet.UniteZ(0.0);
                 foreach (KeyValuePair<Connector, Connector> coppair in con1Dic2)
                 {
-                    Dictionary<Connector, Connector> collll = new Dictionary<Connector, Connector>();
-                    collll.Add(coppair.Key, coppair.Value);
+                    Dictionary<Connector, Connector> connectorPairKey = new Dictionary<Connector, Connector>();
+                    connectorPairKey.Add(coppair.Key, coppair.Value);
                     XYZ endLin = new XYZ(coppair.Value.Origin.X, coppair.Value.Origin.Y, posit.Z);
                     Line lline = Line.CreateBound(posit, endLin);
                     lline = lline.UniteZ(0.0);
                     double angle = lline.GetAngle(LinGet);
-                    coldicDict.Add(collll, angle);
+                    coldicDict.Add(connectorPairKey, angle);
                 }
 
                 Dictionary<Dictionary<Connector, Connector>, double> hotdicDict = new Dictionary<Dictionary<Connector, Connector>, double>();
                 foreach (KeyValuePair<Connector, Connector> coppair in trapConDic2)
                 {
-                    Dictionary<Connector, Connector> collll = new Dictionary<Connector, Connector>();
-                    collll.Add(coppair.Key, coppair.Value);
+                    Dictionary<Connector, Connector> connectorPairKey = new Dictionary<Connector, Connector>();
+                    connectorPairKey.Add(coppair.Key, coppair.Value);
                     XYZ endLin = new XYZ(coppair.Value.Origin.X, coppair.Value.Origin.Y, posit.Z);
                     Line lline = Line.CreateBound(posit, endLin);
                     LinGet = LinGet.UniteZ(endLin.Z);
                     double angle = lline.GetAngle(LinGet);
-                    hotdicDict.Add(collll, angle);
+                    hotdicDict.Add(connectorPairKey, angle);
                 }
 
                 List<AngleAndSpaceEntity> disPairList = new List<AngleAndSpaceEntity>();
