@@ -2411,18 +2411,18 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
         public static List<Element> PipeInsideTheRoomBoundary(Autodesk.Revit.DB.Element room, Autodesk.Revit.DB.Document Doc, View view)
         {
             List<Autodesk.Revit.DB.Element> pipelsitRw = new List<Autodesk.Revit.DB.Element>();
-            BoundingBoxXYZ b_rw = room.get_BoundingBox(view);
+            BoundingBoxXYZ roomBox = room.get_BoundingBox(view);
             Level level = view.GenLevel;
             // Takes the "立面" value of the view's level and searches 3 ft above and below it,
             // within the room's bounding box in plan.
             double elevation = JtElement.GetParameter(level, "立面").AsDouble();
-            XYZ min_rw = new XYZ(b_rw.Min.X, b_rw.Min.Y, elevation - 3);
-            XYZ max_rw = new XYZ(b_rw.Max.X, b_rw.Max.Y, elevation + 3);
+            XYZ min_rw = new XYZ(roomBox.Min.X, roomBox.Min.Y, elevation - 3);
+            XYZ max_rw = new XYZ(roomBox.Max.X, roomBox.Max.Y, elevation + 3);
             Outline outline_rw = new Outline(min_rw, max_rw);
-            BoundingBoxIntersectsFilter bb_rw = new BoundingBoxIntersectsFilter(outline_rw);
+            BoundingBoxIntersectsFilter boxFilter = new BoundingBoxIntersectsFilter(outline_rw);
             // Only pipes visible in the given view are collected.
             FilteredElementCollector viewrw = new FilteredElementCollector(Doc, view.Id);
-            viewrw = viewrw.WherePasses(bb_rw);
+            viewrw = viewrw.WherePasses(boxFilter);
             viewrw.OfCategory(BuiltInCategory.OST_PipeCurves);
             List<Autodesk.Revit.DB.Element> elesrw = viewrw.Where(x => x is Autodesk.Revit.DB.Plumbing.Pipe).ToList();
             pipelsitRw.AddRange(elesrw);
