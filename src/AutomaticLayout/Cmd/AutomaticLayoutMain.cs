@@ -97,9 +97,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticLayout.Cmd
             }
 
             drawingEntitys = GetViewData(viewPlans, viewplanData);
-            ViewFamilyType vsft1 = (from x in new FilteredElementCollector(Doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>() where x.ViewFamily == ViewFamily.Elevation select x).First();
-            ViewFamilyType vsft2 = (from x in new FilteredElementCollector(Doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>() where x.ViewFamily == ViewFamily.Detail select x).First();
-            List<ViewSection> viewSections = (from x in new FilteredElementCollector(Doc).OfClass(typeof(ViewSection)).Cast<ViewSection>() where (x.GetTypeId() == vsft2.Id || x.GetTypeId() == vsft1.Id) select x).ToList();
+            ViewFamilyType elevationViewType = (from x in new FilteredElementCollector(Doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>() where x.ViewFamily == ViewFamily.Elevation select x).First();
+            ViewFamilyType detailViewType = (from x in new FilteredElementCollector(Doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>() where x.ViewFamily == ViewFamily.Detail select x).First();
+            List<ViewSection> viewSections = (from x in new FilteredElementCollector(Doc).OfClass(typeof(ViewSection)).Cast<ViewSection>() where (x.GetTypeId() == detailViewType.Id || x.GetTypeId() == elevationViewType.Id) select x).ToList();
 
             List<ViewportEntity> data2 = new List<ViewportEntity>();
             data2 = GetViewData(viewSections, viewplanData);
