@@ -368,25 +368,25 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     using (SubTransaction sub = new SubTransaction(Doc))
                     {
                         trans.Start();
-                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipeColdStraight, eCold, out StringBuilder estrbr, out StringBuilder estrdr);
-                        WaterPipe.CreateElbowInstance(Doc, eCold, coldMep, out StringBuilder e0strbr, out StringBuilder e0strdr);
-                        if (estrbr.Length > 0)
+                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipeColdStraight, eCold, out StringBuilder coldRiserCatchMessage, out StringBuilder coldRiserUserMessage);
+                        WaterPipe.CreateElbowInstance(Doc, eCold, coldMep, out StringBuilder coldMainCatchMessage, out StringBuilder coldMainUserMessage);
+                        if (coldRiserCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(estrbr);
+                            errorMessage.AddLine(coldRiserCatchMessage);
                         }
 
-                        if (estrdr.Length > 0)
+                        if (coldRiserUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(estrdr);
+                            userMessage.AddLine(coldRiserUserMessage);
                         }
-                        if (e0strbr.Length > 0)
+                        if (coldMainCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(e0strbr);
+                            errorMessage.AddLine(coldMainCatchMessage);
                         }
 
-                        if (e0strdr.Length > 0)
+                        if (coldMainUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(e0strdr);
+                            userMessage.AddLine(coldMainUserMessage);
                         }
                         trans.Commit();
                     }
@@ -420,25 +420,25 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     using (SubTransaction sub = new SubTransaction(Doc))
                     {
                         trans.Start();
-                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipeHotStraight, ehot, out StringBuilder hestrbr, out StringBuilder hestrdr);
-                        WaterPipe.CreateElbowInstance(Doc, ehot, hotMep, out StringBuilder he0strbr, out StringBuilder he0strdr);
-                        if (hestrbr.Length > 0)
+                        WaterPipe.CreateElbowInstance(Doc, angleValvesPipeHotStraight, ehot, out StringBuilder hotRiserCatchMessage, out StringBuilder hotRiserUserMessage);
+                        WaterPipe.CreateElbowInstance(Doc, ehot, hotMep, out StringBuilder hotMainCatchMessage, out StringBuilder hotMainUserMessage);
+                        if (hotRiserCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(hestrbr);
+                            errorMessage.AddLine(hotRiserCatchMessage);
                         }
 
-                        if (hestrdr.Length > 0)
+                        if (hotRiserUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(hestrdr);
+                            userMessage.AddLine(hotRiserUserMessage);
                         }
-                        if (he0strbr.Length > 0)
+                        if (hotMainCatchMessage.Length > 0)
                         {
-                            errorMessage.AddLine(he0strbr);
+                            errorMessage.AddLine(hotMainCatchMessage);
                         }
 
-                        if (he0strdr.Length > 0)
+                        if (hotMainUserMessage.Length > 0)
                         {
-                            userMessage.AddLine(he0strdr);
+                            userMessage.AddLine(hotMainUserMessage);
                         }
                         trans.Commit();
                     }
