@@ -781,11 +781,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
                             // Stacked shaft rooms are processed bottom to top, sorted by their
                             // point's Z.
-                            foreach (Room rrr in roomToBelow1)
+                            foreach (Room shaftRoom in roomToBelow1)
                             {
-                                double lowerlevel = rrr.GetParameter("标高").AsDouble();
-                                View view1 = rrr.GetViewPlan(Doc, null, "给排水建模", null);
-                                Level level1 = Doc.GetElement(rrr.GetParameter("标高").AsElementId()) as Level;
+                                double lowerlevel = shaftRoom.GetParameter("标高").AsDouble();
+                                View view1 = shaftRoom.GetViewPlan(Doc, null, "给排水建模", null);
+                                Level level1 = Doc.GetElement(shaftRoom.GetParameter("标高").AsElementId()) as Level;
                                 List<FamilyInstance> daiyuan = new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_Doors).Cast<FamilyInstance>().Where(x => x.GetParameter("所属户型").AsString() != null).ToList();
                                 StringBuilder sb = new StringBuilder();
                                 foreach (FamilyInstance f in daiyuan)
@@ -796,7 +796,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 //  只保留当前楼层的门
                                 for (int g = 0; g < daiyuan.Count; g++)
                                 {
-                                    Level levelLevel12 = Doc.GetElement(rrr.GetParameter("标高").AsElementId()) as Level;
+                                    Level levelLevel12 = Doc.GetElement(shaftRoom.GetParameter("标高").AsElementId()) as Level;
                                     if (Math.Round(levelLevel12.Elevation, 2) != Math.Round(daiyuan[g].GetPoint().Z, 2))
                                     {
                                         daiyuan.Remove(daiyuan[g]);
@@ -839,10 +839,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 foreach (Huxingadanyuan hhi in jsonhuxingdanyuan)
                                 {
                                     bool isLegal = false;
-                                    foreach (Room ddd in allDanyuanAndHuxing)
+                                    foreach (Room doorRoom in allDanyuanAndHuxing)
                                     {
-                                        string danyuan1 = ddd.GetParameter("单元信息").AsString();
-                                        string huxing1 = ddd.GetParameter("户型信息").AsString();
+                                        string danyuan1 = doorRoom.GetParameter("单元信息").AsString();
+                                        string huxing1 = doorRoom.GetParameter("户型信息").AsString();
 
                                         if (hhi.huxing.Contains(huxing1) && hhi.danyuan.Contains(danyuan1))
                                         {
@@ -927,11 +927,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 // unchanged for every level of this shaft.
                                 double middleZ = middlenearestLine.GetEvaluate().Z;
                                 Line middleLineCopy = Line.CreateBound(middlenearestLine.GetEndPoint(0), middlenearestLine.GetEndPoint(1));
-                                Level roomLevel = rrr.Level;
+                                Level roomLevel = shaftRoom.Level;
                                 Pipe mainPipe = null;
                                 zhuInLevelId = roomLevel.Id;
                                 int levelIdValue = zhuInLevelId.IntegerValue;
-                                List<Element> pipesInLevelRoom = PipeInsideTheRoomBoundary3(rrr, Doc);
+                                List<Element> pipesInLevelRoom = PipeInsideTheRoomBoundary3(shaftRoom, Doc);
 
                                 #region  找出当前楼层所在分区的主立管
                                 // The riser for this level is the non-horizontal pipe in the room
@@ -2204,9 +2204,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 }
                                 else
                                 {
-                                    if (rrr.Level.Elevation > 0)
+                                    if (shaftRoom.Level.Elevation > 0)
                                     {
-                                        JtString.AddLine(sbError, "没有找到距离该管井最近的管子" + rrr.Id);
+                                        JtString.AddLine(sbError, "没有找到距离该管井最近的管子" + shaftRoom.Id);
                                     }
                                 }
                             }
