@@ -2066,11 +2066,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             //判断如果创建的管上的点与立管垂直投影，则记录为立管相关的管
                             bool flagLifu22 = false;
                             XYZ repairPoint = con.Origin;
-                            foreach (Pipe lll in riserPipes)
+                            foreach (Pipe riserPipe in riserPipes)
                             {
-                                if (WaterPipe.IsValid(lll, Doc))
+                                if (WaterPipe.IsValid(riserPipe, Doc))
                                 {
-                                    XYZ rpoint1 = lll.GetCurve().GetEndPoint(0);
+                                    XYZ rpoint1 = riserPipe.GetCurve().GetEndPoint(0);
                                     rpoint1 = rpoint1.UniteZ(repairPoint.Z);
                                     // A free connector within 200 mm in plan of a riser's endpoint
                                     // 0 marks its owner as a riser branch.
@@ -2373,11 +2373,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 }
                                 XYZ point = pipe1.GetInterPoint(pipe2, true, null);
                                 bool flagLifu2 = false;
-                                foreach (Pipe lll in riserPipes)
+                                foreach (Pipe riserPipe in riserPipes)
                                 {
-                                    if (WaterPipe.IsValid(lll, Doc))
+                                    if (WaterPipe.IsValid(riserPipe, Doc))
                                     {
-                                        XYZ repairPoint = lll.GetCurve().GetLine().GetEvaluate();
+                                        XYZ repairPoint = riserPipe.GetCurve().GetLine().GetEvaluate();
                                         repairPoint = repairPoint.UniteZ(point.Z);
                                         // No elbow is made at a riser position: same X and Y to
                                         // 0.01 ft, or within 200 mm.
