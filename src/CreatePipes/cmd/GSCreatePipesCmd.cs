@@ -2112,8 +2112,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     foreach (ElementId cld in roomPipes)
                     {
                         Pipe pipe2 = Doc.GetElement(cld) as Pipe;
-                        bool valid245 = WaterPipe.IsValid(pipe2, Doc);
-                        if (!valid245)
+                        bool isPipeValid = WaterPipe.IsValid(pipe2, Doc);
+                        if (!isPipeValid)
                         {
                             continue;
                         }
@@ -2235,8 +2235,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             foreach (var vroomPipe in roomPipes)
                             {
                                 Pipe pipe2 = Doc.GetElement(vroomPipe) as Pipe;
-                                bool valid345 = WaterPipe.IsValid(pipe2, Doc);
-                                if (!valid345)
+                                bool isPipeValid = WaterPipe.IsValid(pipe2, Doc);
+                                if (!isPipeValid)
                                 {
                                     continue;
                                 }
