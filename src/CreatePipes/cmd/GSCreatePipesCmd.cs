@@ -809,9 +809,6 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
             if (cathMessage.Length == 0 && userMessage.Length == 0 && waterHeadterRoomLine != null)
             {
-                List<PipePointEntity> ppp222 = new List<PipePointEntity>();
-                List<Curve> linesss = new List<Curve>();
-                linesss.Add(waterHeadterRoomLine);
                 // Hot routings are ordered by the distance from each door line's midpoint to the
                 // heater room line. This happens only when no message has been raised and the
                 // heater room line is set.
