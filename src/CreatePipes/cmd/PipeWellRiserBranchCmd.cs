@@ -1589,9 +1589,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 															familyInstance.GetParameter("出口直径").Set(UnitConversion.ToFoot(75));
 
 															Connector conn = null;
-															foreach (Connector connn in familyInstance.MEPModel.ConnectorManager.Connectors)
+															foreach (Connector outletConnector in familyInstance.MEPModel.ConnectorManager.Connectors)
 															{
-																conn = connn;
+																conn = outletConnector;
 																break;
 															}
 															Autodesk.Revit.DB.Plumbing.Pipe pip1 = Autodesk.Revit.DB.Plumbing.Pipe.Create(YjBaseCommand.Doc, pipeTypesPPR.Id, verticalLevel.First().Id, conn, polint1);
@@ -1608,10 +1608,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 																//创建地漏
 																FamilyInstance familyInstance11 = WaterFamilyInstance.CreateInstance(YjBaseCommand.Doc, new XYZ(drainPoint.X, drainPoint.Y, polintHight), drainage, level11, 0);
 																familyInstance11.GetParameter("出口直径").Set(UnitConversion.ToFoot(75));
-																foreach (Connector connn in familyInstance11.MEPModel.ConnectorManager.Connectors)
+																foreach (Connector outletConnector in familyInstance11.MEPModel.ConnectorManager.Connectors)
 																{
 																	XYZ originllxx = new XYZ(drainPoint.X, drainPoint.Y, polintHight - JtUnitConversion.MmToFoot(200));
-																	var pip11 = Autodesk.Revit.DB.Plumbing.Pipe.Create(YjBaseCommand.Doc, pipeTypesPPR.Id, level11.Id, connn, originllxx);
+																	var pip11 = Autodesk.Revit.DB.Plumbing.Pipe.Create(YjBaseCommand.Doc, pipeTypesPPR.Id, level11.Id, outletConnector, originllxx);
 																	pip11.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).Set(pipingSystemType.Id);
 																	pip11.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(UnitConversion.ToFoot(75));
 																	double cException = polintHight - JtUnitConversion.MmToFoot(200);
@@ -1656,12 +1656,12 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 															//创建地漏
 															FamilyInstance familyInstance11 = WaterFamilyInstance.CreateInstance(YjBaseCommand.Doc, new XYZ(drainPoint.X, drainPoint.Y, polintHight), drainage, verticalLevel.First(), 0);
 															familyInstance11.GetParameter("出口直径").Set(UnitConversion.ToFoot(75));
-															foreach (Connector connn in familyInstance11.MEPModel.ConnectorManager.Connectors)
+															foreach (Connector outletConnector in familyInstance11.MEPModel.ConnectorManager.Connectors)
 															{
 																XYZ z = new XYZ(0, 0, 1);
-																XYZ origin11 = connn.Origin;
+																XYZ origin11 = outletConnector.Origin;
 																XYZ originllxx = origin11 - JtUnitConversion.MmToFoot(200) * z;
-																var pip11 = Autodesk.Revit.DB.Plumbing.Pipe.Create(YjBaseCommand.Doc, pipeTypesPPR.Id, verticalLevel.First().Id, connn, originllxx);
+																var pip11 = Autodesk.Revit.DB.Plumbing.Pipe.Create(YjBaseCommand.Doc, pipeTypesPPR.Id, verticalLevel.First().Id, outletConnector, originllxx);
 																pip11.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).Set(pipingSystemType.Id);
 																pip11.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(UnitConversion.ToFoot(75));
 																pipeLince = pip11;
