@@ -47,7 +47,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 {
                     rooms.Add(Doc.GetElement(r) as Room);
                 }
-                var selectedRoomLines = WaterGetRoomCurves.GetRoomLineList(rooms, Doc, 0, out StringBuilder sbKtj, out StringBuilder sbNo);//选取Curve
+                var selectedRoomLines = WaterGetRoomCurves.GetRoomLineList(rooms, Doc, 0, out StringBuilder roomLineMessage, out StringBuilder sbNo);//选取Curve
 
                 var resultDataAll = JtCurve.CopyCurves(selectedRoomLines);
                 #endregion
