@@ -363,7 +363,7 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
 
                                         // Both route types lay their pipes 900 mm below the
                                         // elevation of the starting stairwell's level.
-                                        var basdpoint = pit1Level.Elevation - JtUnitConversion.MmToFoot(900);
+                                        var pipeElevation = pit1Level.Elevation - JtUnitConversion.MmToFoot(900);
                                      
                                         // When neither L-shaped corner qualifies, the route falls
                                         // back to the path search in the else branch.
@@ -382,21 +382,21 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                                     // Every point is reset to the same pipe height, so
                                                     // both legs are level and the elbow joins them at
                                                     // the corner.
-                                                    newpoint = new XYZ(newpoint.X, newpoint.Y, basdpoint);
-                                                    var endpoint1 = new XYZ(endpoint.X, endpoint.Y, basdpoint);
-                                                    var startpoint1 = new XYZ(point.X, point.Y, basdpoint);
+                                                    newpoint = new XYZ(newpoint.X, newpoint.Y, pipeElevation);
+                                                    var endpoint1 = new XYZ(endpoint.X, endpoint.Y, pipeElevation);
+                                                    var startpoint1 = new XYZ(point.X, point.Y, pipeElevation);
 
-                                                    var pipe111 = Pipe.Create(Doc, mepsysid, mepcurve1.Id, pit1Level.Id, startpoint1, newpoint);
-                                                    pipe111.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).Set(mepsys.Id);
+                                                    var startPipe = Pipe.Create(Doc, mepsysid, mepcurve1.Id, pit1Level.Id, startpoint1, newpoint);
+                                                    startPipe.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).Set(mepsys.Id);
                                                     // Each drain pipe is set to a 100 mm diameter,
                                                     // converted to feet as the API needs.
-                                                    pipe111.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(100d.ToFoot());
+                                                    startPipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(100d.ToFoot());
 
                                                     var pipe2 = Pipe.Create(Doc, mepsysid, mepcurve1.Id, pit1Level.Id, newpoint, endpoint1);
                                                     pipe2.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).Set(mepsys.Id);
                                                     pipe2.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(100d.ToFoot());
                                                     StringBuilder catchMessage1, userMessage1;
-                                                    WaterPipe.CreateElbowInstance(Doc, pipe111, pipe2, out catchMessage1, out userMessage1);
+                                                    WaterPipe.CreateElbowInstance(Doc, startPipe, pipe2, out catchMessage1, out userMessage1);
                                                     if (catchMessage1.Length > 0)
                                                     {
                                                         ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, catchMessage1); ;
@@ -454,8 +454,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                                     // Path segments may come back at any height, so both
                                                     // ends are flattened to the pipe height before
                                                     // creating each pipe.
-                                                    sp = sp.UniteZ(basdpoint);
-                                                    ep = ep.UniteZ(basdpoint);
+                                                    sp = sp.UniteZ(pipeElevation);
+                                                    ep = ep.UniteZ(pipeElevation);
                                                     var pipe1 = Pipe.Create(Doc, mepsysid, mepcurve1.Id, pit1Level.Id, sp, ep);
                                                     pipe1.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).Set(mepsys.Id);
                                                     pipe1.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(100d.ToFoot());
@@ -803,15 +803,15 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                                         // fire-elevator drains.
                                         pipe1.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(75d.ToFoot());
 
-                                        StringBuilder catchMessage123123, userMessage123123;
-                                        WaterPipe.CreateElbowInstance(Doc, pipe, pipe1, out catchMessage123123, out userMessage123123);
-                                        if (catchMessage123123.Length > 0)
+                                        StringBuilder elbowCatchMessage, elbowUserMessage;
+                                        WaterPipe.CreateElbowInstance(Doc, pipe, pipe1, out elbowCatchMessage, out elbowUserMessage);
+                                        if (elbowCatchMessage.Length > 0)
                                         {
-                                            ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, catchMessage123123); ;
+                                            ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(catchMessage, elbowCatchMessage); ;
                                         }
-                                        if (userMessage123123.Length > 0)
+                                        if (elbowUserMessage.Length > 0)
                                         {
-                                            ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(userMessage, userMessage123123); ;
+                                            ObnoRex.RevitCommon.ExpansionModule.JtString.AddLine(userMessage, elbowUserMessage); ;
                                         }
                                         trans.Commit();
                                     }
