@@ -212,8 +212,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         WaterPipe.UpdateMepCurveDiameter(pipe3, 100d.ToFoot());
                         allElem.Add(pipe3);
 
-                        var fit1 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe2, pipe3, out var str11,
-                            out var str22);
+                        var fit1 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe2, pipe3, out _,
+                            out _);
                         allElem.Add(fit1);
 
                         var direcation = Line.CreateBound(startPoint, endPoint).Direction;
@@ -225,8 +225,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 
 
 
-                        var fit2 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe3, pipe4, out var str111,
-                            out var str222);
+                        var fit2 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe3, pipe4, out _,
+                            out _);
                         allElem.Add(fit2);
 
                         var nextPoint2 = new XYZ(pointtem.X, pointtem.Y, -JtUnitConversion.MmToFoot(900));
@@ -237,12 +237,12 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         var pipe6 = Pipe.Create(YjBaseCommand.Doc, sysId, typeId, level.Id, nextPoint2, nextpoint6);
                         allElem.Add(pipe6);
 
-                        var fit3 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe4, pipe5, out var str1111,
-                            out var str2222);
+                        var fit3 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe4, pipe5, out _,
+                            out _);
                         allElem.Add(fit3);
 
-                        var fit4 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe5, pipe6, out var str11111,
-                            out var str22222);
+                        var fit4 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe5, pipe6, out _,
+                            out _);
                         allElem.Add(fit4);
                     }
                     trans.Commit();
@@ -256,8 +256,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 using (var trans = new Transaction(YjBaseCommand.Doc, "创建管件"))
                 {
                     trans.Start();
-                    var fit5 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe, tempPipes.First(), out var str11,
-                        out var str22);
+                    var fit5 = WaterPipe.CreateElbowInstance(YjBaseCommand.Doc, pipe, tempPipes.First(), out _,
+                        out _);
                     allElem.Add(fit5);
                     trans.Commit();
                 }
