@@ -193,11 +193,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         }
 
                         //连接立管与横管
-                        var elbowNewWith2 = WaterPipe.CreateElbowInstance(Doc, pipe, hengGuanFirst, out var cmd221, out var cmd222);
+                        var elbowNewWith2 = WaterPipe.CreateElbowInstance(Doc, pipe, hengGuanFirst, out var riserElbowMessage, out _);
                         allElem.Add(elbowNewWith2);
-                        if (cmd221.Length > 0)
+                        if (riserElbowMessage.Length > 0)
                         {
-                            catchMessage.AddLine(cmd221);
+                            catchMessage.AddLine(riserElbowMessage);
                         }
 
                         Line aim2ExtendR = leftDownRef.Extend(300.MmToFoot(), 1);
