@@ -172,14 +172,14 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     XYZ isStart = isParallelPublicCurve.GetEndPoint(0);
                     XYZ isEnd = isParallelPublicCurve.GetEndPoint(1);
                     Curve startCurve = Line.CreateBound(stratcurCurve, isStart);
-                    Curve startCurve123 = Line.CreateBound(stratcurCurve, isEnd);
+                    Curve startCurveToEnd = Line.CreateBound(stratcurCurve, isEnd);
                     Curve endcurve = Line.CreateBound(endcurCurve, isStart);
-                    Curve endcurve123 = Line.CreateBound(endcurCurve, isEnd);
+                    Curve endcurveToEnd = Line.CreateBound(endcurCurve, isEnd);
                     isAllPublic = true;
                     foreach (Curve publicCurve in publicCurves)
                     {
                         XYZ pare = null;
-                        if (CurveRelationUtil.IntersectCurve(startCurve, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(startCurve123, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(endcurve, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(endcurve123, publicCurve, out pare, false, false, false))
+                        if (CurveRelationUtil.IntersectCurve(startCurve, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(startCurveToEnd, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(endcurve, publicCurve, out pare, false, false, false) || CurveRelationUtil.IntersectCurve(endcurveToEnd, publicCurve, out pare, false, false, false))
                         {
                             isAllPublic = false;
                             break;
