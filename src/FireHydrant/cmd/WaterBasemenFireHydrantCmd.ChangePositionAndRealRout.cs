@@ -30,18 +30,18 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
 			// Take copies before the swap, because the next lines overwrite unitRoutClassi's
 			// pipes. Without them, unitRoutClassj would get its own values back instead of i's.
-			var unitRoutClasssi = GetUnitRout(unitRoutClassi);
-			var unitRoutClasssj = GetUnitRout(unitRoutClassj);
+			var unitRoutClassiCopy = GetUnitRout(unitRoutClassi);
+			var unitRoutClassjCopy = GetUnitRout(unitRoutClassj);
 
 			unitRoutClassi.Pipe1 = unitRoutClassj.Pipe1;
 			unitRoutClassi.Pipe2 = unitRoutClassj.Pipe2;
 			unitRoutClassi.Pipe1Point = unitRoutClassj.Pipe1Point;
 			unitRoutClassi.Pipe2Point = unitRoutClassj.Pipe2Point;
 
-			unitRoutClassj.Pipe1 = unitRoutClasssi.Pipe1;
-			unitRoutClassj.Pipe2 = unitRoutClasssi.Pipe2;
-			unitRoutClassj.Pipe1Point = unitRoutClasssi.Pipe1Point;
-			unitRoutClassj.Pipe2Point = unitRoutClasssi.Pipe2Point;
+			unitRoutClassj.Pipe1 = unitRoutClassiCopy.Pipe1;
+			unitRoutClassj.Pipe2 = unitRoutClassiCopy.Pipe2;
+			unitRoutClassj.Pipe1Point = unitRoutClassiCopy.Pipe1Point;
+			unitRoutClassj.Pipe2Point = unitRoutClassiCopy.Pipe2Point;
 			// j's cached route and grid come from before the swap. They are cleared so nothing
 			// reads them before j is routed again.
 			unitRoutClassj.RoutCompareClass = null;
@@ -120,7 +120,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 				// the scan so no element is skipped after RemoveAt shifts the list.
 				for (int i = 0; i < newUnitRoutClasses.Count; i++)
 				{
-					if (newUnitRoutClasses[i].Pipe1.Id == unitRoutClasssi.Pipe1.Id || newUnitRoutClasses[i].Pipe1.Id == unitRoutClasssj.Pipe1.Id)
+					if (newUnitRoutClasses[i].Pipe1.Id == unitRoutClassiCopy.Pipe1.Id || newUnitRoutClasses[i].Pipe1.Id == unitRoutClassjCopy.Pipe1.Id)
 					{
 						newUnitRoutClasses.RemoveAt(i);
 						i = -1;
@@ -161,7 +161,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
 			for (int i = 0; i < newUnitRoutClasses.Count; i++)
 			{
-				if (newUnitRoutClasses[i].Pipe1.Id == unitRoutClasssi.Pipe1.Id || newUnitRoutClasses[i].Pipe1.Id == unitRoutClasssj.Pipe1.Id)
+				if (newUnitRoutClasses[i].Pipe1.Id == unitRoutClassiCopy.Pipe1.Id || newUnitRoutClasses[i].Pipe1.Id == unitRoutClassjCopy.Pipe1.Id)
 				{
 					newUnitRoutClasses.RemoveAt(i);
 					i = -1;
