@@ -425,7 +425,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         /// <returns></returns>
         public List<RoutCompareClass> GetRoutCompareClasss(List<XYZ> splitPoints, Wall wall, XYZ enPoint1, RoutClass routClass)
         {
-            List<RoutCompareClass> routCompareClasss = new List<RoutCompareClass>();
+            List<RoutCompareClass> routCompareClasses = new List<RoutCompareClass>();
             Line wallLine = wall.GetCurve().GetLine();
             // Each split point is judged against this wall normal, which is shared by every
             // candidate.
@@ -433,9 +433,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             foreach (XYZ sp in splitPoints)
             {
                 RoutCompareClass routCompareClass = GetRoutCompareClass(sp, enPoint1, routClass.pointGroups1, wall, wallLine, wallDir, true);
-                routCompareClasss.Add(routCompareClass);
+                routCompareClasses.Add(routCompareClass);
             }
-            return routCompareClasss;
+            return routCompareClasses;
         }
         /// <summary>
         /// 得到Rout对比类
