@@ -172,10 +172,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 Wall closeWall = GetNearWallByPoint(wallsAll, p, out StringBuilder logger);
 
-                List<FamilySymbol> fs22 = new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_Windows).Cast<FamilySymbol>().Where(x => x.FamilyName.Contains("窗")).ToList();
+                List<FamilySymbol> windowSymbols = new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_Windows).Cast<FamilySymbol>().Where(x => x.FamilyName.Contains("窗")).ToList();
                 // First() throws when no window-category symbol whose family name contains the
                 // given text is loaded.
-                FamilySymbol FF2 = fs22.First();
+                FamilySymbol FF2 = windowSymbols.First();
 
                 #region 放置虚拟族实例
 
