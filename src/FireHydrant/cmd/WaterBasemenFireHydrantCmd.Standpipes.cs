@@ -320,9 +320,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd {
                             var sps = SafePath.GetPath(Doc, xyz1, xyz2, mapData, 250, SearchType.Astar);
                             // The path is searched in both directions, and GetLines combines the
                             // two results into one line set.
-                            var sps2 = SafePath.GetPath(Doc, xyz2, xyz1, mapData, 250, SearchType.Astar);
+                            var reversePath = SafePath.GetPath(Doc, xyz2, xyz1, mapData, 250, SearchType.Astar);
 
-                            var lines1 = GetLines(sps, sps2);
+                            var lines1 = GetLines(sps, reversePath);
                             // The path's ends are snapped to the exact riser positions so the
                             // elbows below can join them.
                             WaterLine.SetLinesFirstAndlast(ref lines1, xyz1, xyz2);
