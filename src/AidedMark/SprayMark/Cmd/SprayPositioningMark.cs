@@ -96,21 +96,21 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
                             // This is a one-unit line along the head's facing direction. It is
                             // used only as an infinite axis to project other heads onto.
                             var wLine1 = Line.CreateBound(spr.GetPoint(), spr.GetPoint().GetExtendPoint(spr.FacingOrientation.GetNormal(), 1));
-                            foreach (var spr2 in spray.Value)
+                            foreach (var candidateSpray in spray.Value)
                             {
                                 try
                                 {
-                                    if (Ids.Contains(spr2.Id.IntegerValue)) continue;
-                                    var p1 = spr2.GetPoint();
+                                    if (Ids.Contains(candidateSpray.Id.IntegerValue)) continue;
+                                    var p1 = candidateSpray.GetPoint();
                                     // Z is reset to the head's own height so the comparison with
                                     // p1 is made in plan.
-                                    var p2 = spr2.GetPoint().GetProject(wLine1).UniteZ(p1.Z);
+                                    var p2 = candidateSpray.GetPoint().GetProject(wLine1).UniteZ(p1.Z);
                                     // A head lying on the axis, within 0.001, joins the group with
                                     // no wall check.
                                     if (p1.IsEqual(p2,0.001))
                                     {
-                                        Ids.Add(spr2.Id.IntegerValue);
-                                        dictTemp2.Add(spr2);
+                                        Ids.Add(candidateSpray.Id.IntegerValue);
+                                        dictTemp2.Add(candidateSpray);
                                         continue;
                                     }
                                     var wLine2 = Line.CreateBound(p1, p2);
@@ -125,13 +125,13 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SprayMark.Cmd
                                     // heads separated by a wall in different groups.
                                     if (xyz == null)
                                     {
-                                        Ids.Add(spr2.Id.IntegerValue);
-                                        dictTemp2.Add(spr2);
+                                        Ids.Add(candidateSpray.Id.IntegerValue);
+                                        dictTemp2.Add(candidateSpray);
                                     }
                                 }
                                 catch (Exception e)
                                 {
-                                    JtTaskDialog.Show(YjBaseCommand.TaskDialog,spr2.Id.ToString());
+                                    JtTaskDialog.Show(YjBaseCommand.TaskDialog,candidateSpray.Id.ToString());
                                    continue;
                                 }
                             }
