@@ -368,11 +368,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         catch (Exception ex2)
                                         {
                                             // On failure the lists stay empty. The reference is
-                                            // then skipped later because PipeEela is empty.
+                                            // then skipped later because PipeClassList is empty.
                                             catchMessage.AddLine(ex2.StackTrace);
                                         }
-                                        htc.EthnicEela = ethnicEelaList;
-                                        htc.PipeEela = pipeClassList;
+                                        htc.FixtureClassList = ethnicEelaList;
+                                        htc.PipeClassList = pipeClassList;
                                         htc.flexPipeClassList = flexPipeClassList;
                                         //标准户型
                                         htc.familyInstance = familyInstanceList;
@@ -585,8 +585,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         StringBuilder mess1, mess2;
                                         numberList2 = GetAllTheFamilies(system, unitType.rooms, unitType.door, ref pipeEelaTemp,
                                             ref ethnicEelaTemp, ref flexPipeTemp, out mess1, out mess2);
-                                        htcTemp.EthnicEela = ethnicEelaTemp;
-                                        htcTemp.PipeEela = pipeEelaTemp;
+                                        htcTemp.FixtureClassList = ethnicEelaTemp;
+                                        htcTemp.PipeClassList = pipeEelaTemp;
                                         htcTemp.flexPipeClassList = flexPipeTemp;
                                         //标准户型
                                         htcTemp.familyInstance = numberList2;
@@ -617,7 +617,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 foreach (var item in houseTypeList)
                 {
                     // A reference apartment with no recorded pipes has nothing to copy.
-                    if (item.PipeEela == null || item.PipeEela.Count == 0)
+                    if (item.PipeClassList == null || item.PipeClassList.Count == 0)
                     {
                         continue;
                     }
@@ -643,7 +643,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     // The ids of pipes, hoses and fixtures to copy are gathered once and reused
                     // for every stacked target.
                     List<ElementId> eIdlist = new List<ElementId>();
-                    foreach (var temp in item.PipeEela)
+                    foreach (var temp in item.PipeClassList)
                     {
                         eIdlist.Add(temp.pipe.Id);
                     }
@@ -651,7 +651,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     {
                         eIdlist.Add(temp.flexPipe.Id);
                     }
-                    foreach (var temp in item.EthnicEela)
+                    foreach (var temp in item.FixtureClassList)
                     {
                         eIdlist.Add(temp.FamilyInstance.Id);
                     }
@@ -1198,7 +1198,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             {
                                 //执行户型修改功能
                                 StringBuilder catchMess, userMess;
-                                OuseTypeReproductionMethod(system, angle, temp_lvl, fromView3, item.PipeEela, item.EthnicEela,
+                                OuseTypeReproductionMethod(system, angle, temp_lvl, fromView3, item.PipeClassList, item.FixtureClassList,
                                     item.flexPipeClassList, temp, out catchMess, out userMess);
                                 if (catchMess.Length > 0)
                                 {

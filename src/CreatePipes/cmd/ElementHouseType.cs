@@ -20,8 +20,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
         public FamilyInstance door { set; get; }//门图元
         public Pipe HousetypePipe { set; get; }//立管
         public List<Room> AllRooms { get; set; }//所有房间图元
-        public List<PipeClass> PipeEela { get; set; }//管道集合
-        public List<FamilyInstanceClass> EthnicEela { get; set; }//设备集合
+        public List<PipeClass> PipeClassList { get; set; }//管道集合
+        public List<FamilyInstanceClass> FixtureClassList { get; set; }//设备集合
         public List<FlexPipeClass> flexPipeClassList { get; set; }//软管集合
         public List<FamilyInstance> familyInstance { get; set; }//图元集合去除了软管，只做计算
         public List<HouseTypeClass> ElseHouseTypeList { get; set; }//其他户型集合
