@@ -352,7 +352,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         htc.door = doorJiHe;
                                         htc.AllRooms = unitType.rooms;
                                         List<PipeClass> pipeClassList = new List<PipeClass>();
-                                        List<FamilyInstanceClass> ethnicEelaList = new List<FamilyInstanceClass>();
+                                        List<FamilyInstanceClass> fixtureClassList = new List<FamilyInstanceClass>();
                                         List<FlexPipeClass> flexPipeClassList = new List<FlexPipeClass>();
                                         List<FamilyInstance> familyInstanceList = null;
                                         try
@@ -362,7 +362,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                             // are recorded as distances and directions from its
                                             // door. Copies are rebuilt from these.
                                             familyInstanceList = GetAllTheFamilies(system, unitType.rooms, doorJiHe,
-                                                ref pipeClassList, ref ethnicEelaList, ref flexPipeClassList, out mess1,
+                                                ref pipeClassList, ref fixtureClassList, ref flexPipeClassList, out mess1,
                                                 out mess2);
                                         }
                                         catch (Exception ex2)
@@ -371,7 +371,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                             // then skipped later because PipeClassList is empty.
                                             catchMessage.AddLine(ex2.StackTrace);
                                         }
-                                        htc.FixtureClassList = ethnicEelaList;
+                                        htc.FixtureClassList = fixtureClassList;
                                         htc.PipeClassList = pipeClassList;
                                         htc.flexPipeClassList = flexPipeClassList;
                                         //标准户型
@@ -573,9 +573,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     //立管
                                     htcTemp.HousetypePipe = lifu;
                                     //集合管
-                                    List<PipeClass> pipeEelaTemp = new List<PipeClass>();
+                                    List<PipeClass> pipeClassTemp = new List<PipeClass>();
                                     // 集合卫浴设备
-                                    List<FamilyInstanceClass> ethnicEelaTemp = new List<FamilyInstanceClass>();
+                                    List<FamilyInstanceClass> fixtureClassTemp = new List<FamilyInstanceClass>();
                                     // 软管
                                     List<FlexPipeClass> flexPipeTemp = new List<FlexPipeClass>();
                                     //设置族编号为了创建新的族进行赋值
@@ -583,10 +583,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     try
                                     {
                                         StringBuilder mess1, mess2;
-                                        numberList2 = GetAllTheFamilies(system, unitType.rooms, unitType.door, ref pipeEelaTemp,
-                                            ref ethnicEelaTemp, ref flexPipeTemp, out mess1, out mess2);
-                                        htcTemp.FixtureClassList = ethnicEelaTemp;
-                                        htcTemp.PipeClassList = pipeEelaTemp;
+                                        numberList2 = GetAllTheFamilies(system, unitType.rooms, unitType.door, ref pipeClassTemp,
+                                            ref fixtureClassTemp, ref flexPipeTemp, out mess1, out mess2);
+                                        htcTemp.FixtureClassList = fixtureClassTemp;
+                                        htcTemp.PipeClassList = pipeClassTemp;
                                         htcTemp.flexPipeClassList = flexPipeTemp;
                                         //标准户型
                                         htcTemp.familyInstance = numberList2;
@@ -676,7 +676,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         }
                         View fromView = temp_doorFromRoom.GetViewPlan(Doc, null, "给排水建模");
                         //该户型的卫浴设备
-                        var ethnicEela = temp.familyInstance;
+                        var fixtures = temp.familyInstance;
                         //该户型是否属于驱动户型所在垂直的立管上，属于封套内
                         if (doorVeticalCenterPointRoom.IsContains(temp_doorFromRoom))
                         {
@@ -894,10 +894,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                                             //获取复制的设备的连接件
                                                             Connector connector2 = null;
                                                             //遍历宿主卫浴设备
-                                                            foreach (FamilyInstance ethnicE1 in ethnicEela)
+                                                            foreach (FamilyInstance hostFixture in fixtures)
                                                             {
                                                                 //遍历和管连接的设备是否与宿主卫浴设备属于同一设备
-                                                                foreach (Connector fatherConnector in ethnicE1.MEPModel.ConnectorManager.Connectors)
+                                                                foreach (Connector fatherConnector in hostFixture.MEPModel.ConnectorManager.Connectors)
                                                                 {
                                                                     // && binds tighter than ||, so a connector matches
                                                                     // when X and Y agree to 0.01 ft, or when it lies
@@ -1229,15 +1229,15 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
         /// <param name="houseTypeDoor"></param>
         /// <returns></returns>
         public List<FamilyInstance> GetAllTheFamilies(string sysName, List<Autodesk.Revit.DB.Architecture.Room> rooms,
-            FamilyInstance houseTypeDoor, ref List<PipeClass> pipeClassList, ref List<FamilyInstanceClass> ethnicEelaList,
+            FamilyInstance houseTypeDoor, ref List<PipeClass> pipeClassList, ref List<FamilyInstanceClass> fixtureClassList,
             ref List<FlexPipeClass> flexPipeClassList, out StringBuilder catchMessage, out StringBuilder userMessage)
         {
             catchMessage = new StringBuilder();
             userMessage = new StringBuilder();
             List<FamilyInstance> familyInstanceList = new List<FamilyInstance>();
-            List<FamilyInstance> ethnicEelaList1 = new List<FamilyInstance>();
-            List<Pipe> pipeEelaList1 = new List<Pipe>();
-            List<FlexPipe> flexPipeEelaList1 = new List<FlexPipe>();
+            List<FamilyInstance> fixtureList = new List<FamilyInstance>();
+            List<Pipe> pipeList = new List<Pipe>();
+            List<FlexPipe> flexPipeList = new List<FlexPipe>();
             List<Pipe> tongqimaoInCurPoint = new List<Pipe>();
             try
             {
@@ -1429,7 +1429,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                         {
                                             continue;
                                         }
-                                        ethnicEelaList1.Add(fi);
+                                        fixtureList.Add(fi);
                                         flag = true;
                                     }
                                     else
@@ -1456,7 +1456,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     fic.door = houseTypeDoor;
                                     //判断之前是否记录过了
                                     bool firstOrNot = false;
-                                    foreach (var tt in ethnicEelaList)
+                                    foreach (var tt in fixtureClassList)
                                     {
                                         if (tt.FamilyInstance.Id == fi.Id)
                                         {
@@ -1467,7 +1467,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     {
                                         continue;
                                     }
-                                    ethnicEelaList.Add(fic);
+                                    fixtureClassList.Add(fic);
                                 }
                                 else
                                 {
@@ -1625,7 +1625,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     }
                                     pipeClassList.Add(pipeClass);
                                     //把管加入到集合中
-                                    pipeEelaList1.Add(pipe);
+                                    pipeList.Add(pipe);
                                 }
                                 else
                                 {
@@ -1645,7 +1645,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             if (sysName.Equals("给水") && ele is FlexPipe)
                             {
                                 FlexPipe flexPipe = ele as FlexPipe;
-                                flexPipeEelaList1.Add(flexPipe);
+                                flexPipeList.Add(flexPipe);
                                 //计算点到门的距离和方向
                                 List<Connector> conns = flexPipe.ConnectorManager.Connectors.Cast<Connector>().ToList();
                                 XYZ conn1 = conns.First().Origin;
@@ -1684,7 +1684,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
         /// </summary>
         /// <returns></returns>
         public List<ElementId> OuseTypeReproductionMethod(string system, double angle, Level level, View view,
-            List<PipeClass> pipeEela, List<FamilyInstanceClass> ethnicEela, List<FlexPipeClass> flexPipeClassList,
+            List<PipeClass> pipeClasses, List<FamilyInstanceClass> fixtureClasses, List<FlexPipeClass> flexPipeClassList,
             HouseTypeClass currentHouseType, out StringBuilder catchMessge, out StringBuilder userMessage)
         {
             catchMessge = new StringBuilder();
@@ -1711,7 +1711,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 using (Transaction trans = new Transaction(Doc, "创建管道 "))
                 {
                     trans.Start();
-                    foreach (PipeClass pipeClass in pipeEela)
+                    foreach (PipeClass pipeClass in pipeClasses)
                     {
                         XYZ startPointToDirection = pipeClass.startDirDoor;
                         XYZ endPointToDirection = pipeClass.endDirDoor;
@@ -1840,7 +1840,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                 using (Transaction transaction = new Transaction(Doc, "创建族"))
                 {
                     transaction.Start();
-                    foreach (FamilyInstanceClass fic in ethnicEela)
+                    foreach (FamilyInstanceClass fic in fixtureClasses)
                     {
                         FamilyInstance fi = fic.FamilyInstance;
                         string fiName = fi.GetParameter("族").AsValueString();
@@ -1880,7 +1880,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                     foreach (Connector cop in familyInstance.MEPModel.ConnectorManager.Connectors)
                                     {
                                         Connector copTemp = null;
-                                        foreach (PipeClass pipe1 in pipeEela)
+                                        foreach (PipeClass pipe1 in pipeClasses)
                                         {
                                             Pipe pipe = pipe1.pipe;
                                             foreach (Connector connec in pipe.ConnectorManager.Connectors)
@@ -2085,10 +2085,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             {
                                 riserLinkPipes.Add(con.Owner as Pipe);
                             }
-                            foreach (FamilyInstance fieEla in houseFamilyInstances)
+                            foreach (FamilyInstance houseFamilyInstance in houseFamilyInstances)
                             {
                                 Connector flexCon = null;
-                                foreach (Connector fi11 in fieEla.MEPModel.ConnectorManager.Connectors)
+                                foreach (Connector fi11 in houseFamilyInstance.MEPModel.ConnectorManager.Connectors)
                                 {
                                     // A candidate is found within 15 mm, but connection only
                                     // happens when X and Y agree to 0.01 ft and the points agree
