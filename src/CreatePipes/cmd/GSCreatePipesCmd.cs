@@ -809,9 +809,6 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
             if (cathMessage.Length == 0 && userMessage.Length == 0 && waterHeadterRoomLine != null)
             {
-                List<PipePointEntity> ppp222 = new List<PipePointEntity>();
-                List<Curve> linesss = new List<Curve>();
-                linesss.Add(waterHeadterRoomLine);
                 // Hot routings are ordered by the distance from each door line's midpoint to the
                 // heater room line. This happens only when no message has been raised and the
                 // heater room line is set.
@@ -2112,8 +2109,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     foreach (ElementId cld in roomPipes)
                     {
                         Pipe pipe2 = Doc.GetElement(cld) as Pipe;
-                        bool valid245 = WaterPipe.IsValid(pipe2, Doc);
-                        if (!valid245)
+                        bool isPipeValid = WaterPipe.IsValid(pipe2, Doc);
+                        if (!isPipeValid)
                         {
                             continue;
                         }
@@ -2235,8 +2232,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             foreach (var vroomPipe in roomPipes)
                             {
                                 Pipe pipe2 = Doc.GetElement(vroomPipe) as Pipe;
-                                bool valid345 = WaterPipe.IsValid(pipe2, Doc);
-                                if (!valid345)
+                                bool isPipeValid = WaterPipe.IsValid(pipe2, Doc);
+                                if (!isPipeValid)
                                 {
                                     continue;
                                 }
