@@ -161,6 +161,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ACabinetAtTheDoorIsReCreatedOnAnotherWallLineAndGetsItsRiser()
+        {
+            // The street door moved to 11.73 m, by the south-east corner: the first cabinet, at the foot of the east wall,
+            // clashes with it, so JudgeTheFight deletes it and re-creates it on the nearest other wall line, the south
+            // wall's stretch west of the door, where it stands clear.
+            var model = AddIn.ModelWith(Place, m => AddIn.Element(m, 120)["point"][0] = 11730 / Ft);
+            var r = AddIn.Host.Run(model, "FireHydranPlaceCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var cabinet = r.Added.Single(e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance");
+            var at = cabinet["point"].Select(v => System.Math.Round((double)v * Ft)).ToArray();
+            Assert.Equal(new[] { 350.0, 130.0, 1100.0 }, at);
+            var riser = r.Added.Single(e => (string)e["class"] == "Pipe");
+            var stored = Stored(r).Single();
+            Assert.Equal(((int)riser["id"]).ToString(), stored["pipeId"]);
+            Assert.Equal(((int)cabinet["id"]).ToString(), stored["familyInstanceId"]);
+        }
+
+        [Fact]
         public void AResidentialProjectHasNoShopHydrantsToPlace()
         {
             var model = AddIn.ModelWith(Place, m =>

@@ -2987,7 +2987,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 for (var i = 0; i < roomLines.Count; i++)
                 {
                     var roomLine = roomLines[i].GetLine();
-                    if (roomLine.IsEqual(line, 0.01))
+                    if (roomLine.UniteZ(line.GetEndPoint(0).Z).IsEqual(line, 0.01))
                     {
                         roomLines.Remove(roomLines[i]);
                         break;
@@ -3030,9 +3030,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 }
             }
 
-            // returnFamilyInstance is never assigned in this method. After a move or re-creation
-            // the method returns null, and only the two no-clash paths return the instance.
-            return returnFamilyInstance;
+            // The cabinet that stands after the check: the one handed in when the room has no
+            // doors or windows, or the one re-created on another wall line.
+            return familyInstance;
         }
 
         /// <summary>
