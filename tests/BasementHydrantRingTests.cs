@@ -64,6 +64,24 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AnUpperBasementRiserOfItsOwnIsJoinedToTheRingBelow()
+        {
+            // basement-ring.json with a B2 under B1, its inlet walls picked (west 225, east 223), and a
+            // third B1 cabinet midway between the two under the ground floor's risers. The B1 risers
+            // under those are deleted (the ground floor's risers come down through B1 to the ring);
+            // the third one comes down to the ring and is joined to it.
+            var r = Run(AddIn.Model("basement-ring-two-levels.json"), new[] { "225", "223" }, out _);
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var riser3 = r.Added.Single(e => (string)e["class"] == "Pipe" && (int)e["parameters"]["消火栓id"]["value"] == 3);
+            var ringZ = (double)r.Changed.Single(e => (int)e["id"] == Riser1)["curve"]["line"][0][2];
+            Assert.Equal(ringZ, (double)riser3["curve"]["line"][0][2], 6);
+            Assert.NotEmpty(riser3["connectors"][0]["links"]);
+            foreach (var id in new[] { Riser1, Riser2 })
+                Assert.NotEmpty(r.Changed.Single(e => (int)e["id"] == id)["connectors"][0]["links"]);
+        }
+
+        [Fact]
         public void AFailedInletRouteIsReportedAndTheRestOfTheBasementStays()
         {
             // South and north inlets: the two routes meet the risers on one line, so the run that

@@ -212,13 +212,13 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     Doc.Delete(delElemIds);
                     transaction.Commit();
                 }
-                // The Pipe objects of the deleted ids are collected from topPipes so their
-                // positions can still be routed to the ring main below; only their Revit elements
-                // were removed.
+                // The top pipes that were not deleted are collected, so that they can be routed to
+                // the ring main below; a deleted one lies on a first-floor riser, which reaches the
+                // ring already.
                 List<Pipe> delPipes = new List<Pipe>();
                 foreach (var item3 in topPipes)
                 {
-                    if (delElemIds.IsContains(item3.Id))
+                    if (!delElemIds.IsContains(item3.Id))
                     {
                         delPipes.Add(item3);
                     }
@@ -230,7 +230,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 alldLines.AddRange(this.alldLines);
                 List<XYZ> allEndPoint = new List<XYZ>();
                 List<List<Line>> xhsPipeRous = new List<List<Line>>();
-                // Under pipes are linked first and the removed duplicates second; both calls share
+                // Under pipes are linked first and the remaining top pipes second; both calls share
                 // allEndPoint and xhsPipeRous, so the second call sees the routes made by the
                 // first.
                 PipeAndPipeRout(uhsPipes, ref allDPipes, ref alldLines, routClass, ref allEndPoint, ref xhsPipeRous, allLines, mEPSystemType, isBase);
