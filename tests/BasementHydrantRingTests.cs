@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Example;
 using Xunit;
@@ -79,6 +82,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.NotEmpty(riser3["connectors"][0]["links"]);
             foreach (var id in new[] { Riser1, Riser2 })
                 Assert.NotEmpty(r.Changed.Single(e => (int)e["id"] == id)["connectors"][0]["links"]);
+        }
+
+        [Fact]
+        public void ARouteOnAnotherOutsideTheWallIsKeptWhenNeitherSideIsFree()
+        {
+            // After a run, a route whose last run lies on an existing line 1 m outside the west wall:
+            // both 300 mm offsets stay outside the corridor, so the route is kept as it is.
+            Environment.SetEnvironmentVariable("OBNOREX_REVITSTORE", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
+            var (cmd, _) = AddIn.Start(Model, "WaterBasemenFireHydrantCmd", new ElementId(125), new ElementId(123));
+            Environment.SetEnvironmentVariable("OBNOREX_REVITSTORE", null);
+            dynamic routClass = cmd.GetType().GetField("routClass", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cmd);
+            double z = routClass.wallLevelz, x = -1000 / 304.8;
+            var existing = new List<Line> { Line.CreateBound(new XYZ(x, 2, z), new XYZ(x, 18, z)) };
+            var route = new List<Line> { Line.CreateBound(new XYZ(5, 10, z), new XYZ(x, 10, z)), Line.CreateBound(new XYZ(x, 10, z), new XYZ(x, 15, z)) };
+            var args = new object[] { route, z, existing, routClass.newRoomCurves, new XYZ(x, 15, z), routClass.wallViewPlan };
+
+            cmd.GetType().GetMethod("AdjustOverlapLine").Invoke(cmd, args);
+
+            var kept = (List<Line>)args[0];
+            Assert.Equal(2, kept.Count);
+            Assert.True(kept[1].GetEndPoint(1).IsAlmostEqualTo(new XYZ(x, 15, z)));
         }
 
         [Fact]

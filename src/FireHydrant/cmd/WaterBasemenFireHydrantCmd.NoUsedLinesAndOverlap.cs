@@ -191,8 +191,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
         public void AdjustOverlapLine(ref List<Line> firstLines, double wallLevelz, List<Line> pipeLines, List<Curve> newRoomCurves, XYZ firstEndPoint1, ViewPlan wallViewPlan)
         {
             // Repeats until no segment lies on a parallel existing line. Each pass moves at most
-            // one overlapping segment sideways. If neither side is acceptable, firstLines is left
-            // empty and the next pass finds nothing, which ends the loop.
+            // one overlapping segment sideways. If neither side is acceptable, firstLines is kept
+            // as it is and the loop ends.
             while (true)
             {
                 Line overLapLine = null;//重合的线
@@ -297,8 +297,10 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             }
                         }
                     }
-                    // Clearing here empties the caller's list only when both sides fail. Otherwise
-                    // firstLines is rebound to one of the candidate lists.
+                    // When both sides fail the route is kept as it is. Otherwise firstLines is
+                    // rebound to one of the candidate lists.
+                    if (firstLine1.Count == 0 && firstLine2.Count == 0)
+                        break;
                     firstLines.Clear();
                     if (firstLine1.Count != 0 && firstLine2.Count != 0)
                     {
