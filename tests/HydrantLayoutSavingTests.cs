@@ -62,6 +62,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ARepeatedFloorWithoutAWaterPlanStillGetsTheGroupsLayout()
+        {
+            // 3F has only its architectural plan: it is stored as a copy of 2F, as 4F is.
+            var model = AddIn.ModelWith(Model, m => AddIn.Element(m, 108)["name"] = "3F-建筑平面");
+            var r = AddIn.Host.Run(model, "FireHydrantRoomExistProgram2018.Command");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var stored = Stored(r);
+            Assert.Equal(new[] { B1, F1, F2, F3, F4, RF }, stored.Keys.OrderBy(k => k));
+            Assert.Equal(Hydrants(stored[F2]), Hydrants(stored[F3]));
+            Assert.NotEmpty(r.Deleted);
+        }
+
+        [Fact]
         public void SavingAgainKeepsANewBasementBesideTheStoredLevels()
         {
             // The layout of every level is stored; then a second basement B2 is drawn.

@@ -304,6 +304,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     autoPlaceFireHydrantEntities.Add(autoPlaceFireHydrantEntityD);
                     //得到视图
                     var viewPlanD = t.Value[j].GetViewPlan(Doc, null, "给排水建模平面", null);
+                    // A level without that plan keeps its copy and has nothing drawn to delete.
+                    if (viewPlanD == null) continue;
                     //获取消火栓族
                     var lstD = new FilteredElementCollector(Doc, viewPlanD.Id)
                         .OfCategory(BuiltInCategory.OST_FireAlarmDevices)
