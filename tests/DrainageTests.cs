@@ -39,7 +39,7 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AnInspectionOpeningIsThreadedOntoTheRiserAMetreAboveTheFloor()
         {
-            var r = AddIn.Host.Run(AddIn.Model("checkpoint.json"), "GenerationComponentsCmd");
+            var r = AddIn.Host.Run(AddIn.Model("checkpoint.json"), "GenerationComponentsCmd", new[] { "3476018" });
 
             Assert.Equal(Result.Succeeded, r.Result);
             var opening = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
@@ -50,6 +50,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(900, System.Math.Round((double)riser["curve"]["line"][1][2] * 304.8));
             var above = Assert.Single(r.Added, e => (string)e["class"] == "Pipe");
             Assert.Equal(new double[] { 1100, 3500 }, ((JArray)above["curve"]["line"]).Select(p => System.Math.Round((double)p[2] * 304.8)));
+        }
+
+        [Fact]
+        public void TheInspectionOpeningGoesOnThePickedBathroomsRiserWhateverTheRoomsId()
+        {
+            // The same bathroom as another project numbers it: the command works on the room picked.
+            var model = AddIn.ModelWith("checkpoint.json", m => AddIn.Element(m, 3476018)["id"] = 301);
+            var r = AddIn.Host.Run(model, "GenerationComponentsCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var opening = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 1700, 1700, 1000 }, Mm(opening));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
 using ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd;
 using ObnoRex.ResidentialWaterMonomer.CreatePipes.eh;
 using ObnoRex.RevitCommon.Command;
@@ -46,7 +47,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
         /// <returns></returns>
         public override Result DoWork(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            Room room = Doc.GetElement(new ElementId(3476018)) as Room;
+            Room room = Doc.GetElement(UIDoc.Selection.PickObject(ObjectType.Element, "房间")) as Room;
             List<UnitTypeSum> creationRooms = UseRoomInfoUtil.GetRoomInfo(Doc);
             CreateCheckpoints(Doc, new List<Room>{room}, creationRooms, out StringBuilder catchMessage, out StringBuilder userMessage);
             return Result.Succeeded;
