@@ -205,6 +205,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AHotRunBesideAPackedChainOfColdPipesIsMovedPastTheChainIntoTheFirstWideGap()
+        {
+            // A hot run 60 mm right of a cold pipe; more cold pipes lie further right, packed 150 and 150 mm apart, then
+            // 300 mm to the next: the run goes 100 mm past the packed chain (x = 240 mm), not into the 150 mm gap.
+            Assert.NotNull(AddIn.Host);
+            Line L(double x0, double y0, double x1, double y1) => Line.CreateBound(new XYZ(x0 / 304.8, y0 / 304.8, 0), new XYZ(x1 / 304.8, y1 / 304.8, 0));
+            var hot = L(0, 0, 0, 3000);
+            var cold = new System.Collections.Generic.List<Line> { L(-60, -500, -60, 3500), L(90, -500, 90, 3500), L(240, -500, 240, 3500), L(540, -500, 540, 3500) };
+            var args = new object[] { cold, XYZ.BasisY, hot, new System.Collections.Generic.List<Curve>(), hot.GetEndPoint(0), hot.GetEndPoint(1), XYZ.BasisX, 0,
+                new System.Collections.Generic.List<Line> { hot } };
+            GsPipesCmd.GetMethod("MoveLines", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+            var moved = Assert.Single((System.Collections.Generic.List<Line>)args[8]);
+            Assert.Equal(new[] { 340, 0, 340, 3000 }, new[] { moved.GetEndPoint(0), moved.GetEndPoint(1) }.SelectMany(q => new[] { q.X, q.Y }).Select(v => (int)Math.Round(v * 304.8)));
+        }
+
+        [Fact]
         public void ABalconyWithAWashingMachineTapGetsItsOwnRouteTeedOffTheEntryPipesEnd()
         {
             // gspipes-balcony.json: gspipes with a balcony (阳台, 6000-7500 x 0-4000) off the living room, door at

@@ -173,8 +173,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
 
         /// <summary>
         /// Adds the gaps from line to the first sorted pipe and then between neighbours, stopping
-        /// at the first gap under 200 mm. rayLines must be non-empty, or First throws. Gaps of 250
-        /// and 300 then 150 mm give 550 mm.
+        /// at the first gap of 200 mm or more. rayLines must be non-empty, or First throws. Gaps of
+        /// 150 and 120 then 300 mm give 270 mm.
         /// </summary>
         private static double ConfirmDis(Line line, List<Line> rayLines)
         {
@@ -188,9 +188,9 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
         
             foreach (double temp in disArray)
             {
-                // A gap under 200 mm ends the run of counted pipes, so the sum covers only the
-                // leading gaps of at least 200 mm.
-                if (temp < JtUnitConversion.MmToFoot(200)) break;
+                // A gap of 200 mm or more ends the packed chain, so the sum covers only the
+                // leading gaps under 200 mm.
+                if (temp >= JtUnitConversion.MmToFoot(200)) break;
                 dis += temp;
             }
             return dis;
