@@ -65,6 +65,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ABathroomWithNoStoredRiserGetsNoInspectionOpeningAndTheUserIsTold()
+        {
+            var model = AddIn.ModelWith("checkpoint.json", m => AddIn.Element(m, 3476018).Remove("storage"));
+            var r = AddIn.Host.Run(model, "GenerationComponentsCmd", new[] { "3476018" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Contains(r.Dialogs, d => d.Contains("请检查该房间内是否有立管3476018"));
+        }
+
+        [Fact]
         public void ABathroomWithoutShowerGetsItsFloorDrain400mmAlongTheToiletsWall()
         {
             var r = AddIn.Host.Run(AddIn.Model("cleanout-floor-drain.json"), "CreateFloorDrainCmd", new[] { "301" });

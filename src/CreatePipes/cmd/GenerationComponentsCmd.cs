@@ -50,6 +50,14 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             Room room = Doc.GetElement(UIDoc.Selection.PickObject(ObjectType.Element, "房间")) as Room;
             List<UnitTypeSum> creationRooms = UseRoomInfoUtil.GetRoomInfo(Doc);
             CreateCheckpoints(Doc, new List<Room>{room}, creationRooms, out StringBuilder catchMessage, out StringBuilder userMessage);
+            if (catchMessage.Length > 0)
+            {
+                TaskDialog.Show("a", catchMessage.ToString());
+            }
+            if (userMessage.Length > 0)
+            {
+                TaskDialog.Show("a", userMessage.ToString());
+            }
             return Result.Succeeded;
         }
 
