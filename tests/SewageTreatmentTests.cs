@@ -126,6 +126,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { new[] { 3650.0, 1500, 0 }, new[] { 5150.0, 1500, 0 } }, drains.Select(e => Mm(e["point"])));
         }
 
+        [Fact]
+        public void WithoutTheCleanoutFamilyFileTheRisersAreStillLedOutAndTheLoadErrorIsShown()
+        {
+            var file = System.IO.Path.Combine(AddIn.Folder, "FamilyLib", "2018", "WaterSewageTreatmenFamily", "普通清扫口.rfa");
+            System.IO.File.Move(file, file + ".away");
+            try
+            {
+                var r = AddIn.Host.Run(AddIn.Model("sewage-treatment.json"), "WaterSewageTreatmentCmdTest");
+
+                Assert.Equal(Result.Succeeded, r.Result);
+                Assert.Contains(r.Dialogs, d => d.Contains("族文件不存在"));
+                Assert.Equal(new[] { 3000.0, -900, -900 }, Mm(Line(PipeFrom(r, 3000, 1500, -900))[1]));
+            }
+            finally
+            {
+                System.IO.File.Move(file + ".away", file);
+            }
+        }
+
         [Theory]
         [InlineData("该模型没有找到通气帽，请检查是否存在污水立管")]
         [InlineData("没有找到该模型中的符合出单体的污水立管，请检查")]

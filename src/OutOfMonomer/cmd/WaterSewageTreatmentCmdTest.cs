@@ -56,7 +56,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             using (var t99 = new Transaction(Doc, "激活族"))
             {
                 t99.Start();
-                if (!cleanoutSymbol.IsActive)
+                if (cleanoutSymbol != null && !cleanoutSymbol.IsActive)
                     cleanoutSymbol.Activate();
                 t99.Commit();
             }
