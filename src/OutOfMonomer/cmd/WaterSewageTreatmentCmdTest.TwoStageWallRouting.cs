@@ -62,7 +62,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 Line wallCurve2 = Line.CreateBound(wallPoint, wallPoint2);
                 XYZ wallUnitPoint2 = JtXYZ.GetProject(pipePoint, wallCurve2);
                 XYZ unitDirection = Line.CreateBound(pipePoint, wallUnitPoint2).Direction;
-                if (!JtXYZ.IsEqual(unitDirection, unitDirection))
+                if (!JtXYZ.IsEqual(unitDirection, wallCurve.Direction))
                     wallCurve = Line.CreateBound(wallCurve.GetEndPoint(1), wallCurve.GetEndPoint(0));
                 XYZ endWallPoint = wallCurve.GetEndPoint(1);
 
