@@ -85,5 +85,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             tap = Assert.Single(AddIn.Host.Run(With("OST_Windows", 1200), "CreateInstanceTest", Picks).Added);
             Assert.Equal(new double[] { 600, 2900, 1000 }, Mm(tap));
         }
+
+        [Fact]
+        public void AToiletGivenNoPointIsPlacedBehindItWithoutTheSidewaysStep()
+        {
+            // CreateInstanceCom called, as the tap placer calls it, with no point: the fixture in the balcony is a toilet.
+            var model = AddIn.ModelWith("instance.json", m => AddIn.Element(m, 108)["name"] = "坐便器");
+            var uidoc = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(model);
+            var doc = uidoc.Document;
+            var toilet = (Autodesk.Revit.DB.FamilyInstance)doc.GetElement(new Autodesk.Revit.DB.ElementId(401));
+            var tapSymbol = (Autodesk.Revit.DB.FamilySymbol)doc.GetElement(new Autodesk.Revit.DB.ElementId(111));
+            var com = System.Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common.CreateInstanceCom"));
+            var args = new object[] { doc, new System.Collections.Generic.List<Autodesk.Revit.DB.FamilyInstance> { toilet }, tapSymbol, null, null, null, null, null };
+            using (var t = new Autodesk.Revit.DB.Transaction(doc, "activate")) { t.Start(); tapSymbol.Activate(); t.Commit(); }
+
+            Assert.True((bool)com.GetType().GetMethod("CreateInstancesByPoint").Invoke(com, args));
+            Assert.Equal("", args[3].ToString());
+            // On the wall it faces, in line with it.
+            var placed = new Autodesk.Revit.DB.FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.FamilyInstance))
+                .Cast<Autodesk.Revit.DB.FamilyInstance>().Single(i => i.Symbol.Id.IntegerValue == 111);
+            var at = ((Autodesk.Revit.DB.LocationPoint)placed.Location).Point;
+            Assert.Equal(new double[] { 600, 2900 }, new[] { at.X, at.Y }.Select(v => System.Math.Round(v * 304.8)));
+        }
     }
 }

@@ -104,7 +104,8 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                     else
                     {
                         // wall1 is set only when the first wall found along the facing direction
-                        // is accepted. The toilet sideways shift below runs only in that case.
+                        // is accepted. The toilet sideways shift below runs only in that case, and
+                        // only with a point passed in, whose side it steps toward.
                         wall1 = wall;
                     }
 
@@ -242,7 +243,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
 
                     }
 
-                    if (wall1 != null)
+                    if (wall1 != null && !ownPoint)
                     {
                         string familyName = basSink.Symbol.FamilyName;
 
