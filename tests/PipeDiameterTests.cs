@@ -27,5 +27,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 Assert.Equal(dn, (double)pipes[id]["diameter"] * 304.8, 3);
             }
         }
+
+        [Fact]
+        public void ABasinThatAlsoCarriesItsWorkingPressureStillAddsItsEquivalents()
+        {
+            // The same network, each basin carrying 工作压力 0.1 beside its 给水当量 and 额定流量.
+            var model = AddIn.ModelWith("pipe-diameter-calculation.json", m =>
+            {
+                foreach (var id in new[] { 116, 118 })
+                {
+                    AddIn.Element(m, id)["parameters"]["工作压力"] = 0.1;
+                }
+            });
+            var r = AddIn.Host.Run(model, "CalculationPipeDiameter");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var pipes = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(p => (int)p["id"]);
+            foreach (var (id, equivalent, dn) in new[] { (113, 1.75, 20.0), (115, 0.75, 15.0), (117, 1.0, 20.0) })
+            {
+                Assert.Equal(equivalent, (double)pipes[id]["parameters"]["给水当量"], 6);
+                Assert.Equal(dn, (double)pipes[id]["parameters"]["新管径"]);
+            }
+        }
     }
 }

@@ -306,14 +306,13 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                                         }
                                         if (yes)
                                         {
-                                            // The pressure and the supply equivalent are read as
-                                            // alternatives. The equivalent is read only when the
-                                            // pressure parameter is absent.
+                                            // The pressure and the supply equivalent are each read
+                                            // where the element carries them.
                                             if (element.GetParameter("工作压力") != null)
                                             {
                                                 pressure = element.GetParameters("工作压力").FirstOrDefault().AsDouble();
                                             }
-                                            else if (element.GetParameter("给水当量") != null)
+                                            if (element.GetParameter("给水当量") != null)
                                             {
                                                 equivalent = element.GetParameters("给水当量").FirstOrDefault().AsDouble();
                                             }
