@@ -1,5 +1,7 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Xunit;
 
@@ -52,6 +54,45 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { "1100,1800,-250", "1100,3750,-250", "1100,5700,-250", "2900,1800,-250", "2900,3750,-250",
                 "2900,5700,-250", "5750,1100,-250", "5750,2900,-250" }, Heads(r));
+        }
+
+        [Fact]
+        public void ShortRunFromAHeadMovesTheRunAcrossItsEndAndBridgesItOnlyWhereItLeavesItsOwnMain()
+        {
+            // The garage's heads placed, the connection step's PointToLine on three runs on B1: a far run with no
+            // main through its route end (first in the list: the index the short run has among the short runs),
+            // a 100 mm run from the head at 1800,1000, and a run across its end (y 1100) whose start, its route end,
+            // is on a main along y at x 1000. The crossing run moves 150 mm away from the head; its start stays on
+            // its own main, so no bridge is added and it keeps its dry-pipe mark.
+            var (cmd, uidoc) = AddIn.Start("sprinkler.json", "FireSprinklerLayoutCmd");
+            var doc = uidoc.Document;
+            var dataType = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.LineConnectData");
+            var dryPipe = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.DryPipe");
+            XYZ P(double x, double y) => new XYZ(x, y, -3600) / F;
+            object Data(XYZ start, XYZ end, string mark, params Line[] mains)
+            {
+                var data = System.Activator.CreateInstance(dataType);
+                dataType.GetProperty("Line").SetValue(data, Line.CreateBound(start, end));
+                dataType.GetProperty("StartPoint").SetValue(data, start);
+                dataType.GetProperty("EndPoint").SetValue(data, end);
+                dataType.GetProperty("dryPipe").SetValue(data, System.Enum.Parse(dryPipe, mark));
+                dataType.GetProperty("DryPipeLines").SetValue(data, mains.ToList());
+                return data;
+            }
+            var list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(dataType));
+            list.Add(Data(P(5000, 5000), P(6000, 5000), "contain"));
+            list.Add(Data(P(1800, 1000), P(1800, 1100), "contain"));
+            var crossing = Data(P(1000, 1100), P(3000, 1100), "spoint", Line.CreateBound(P(1000, 0), P(1000, 3000)));
+            list.Add(crossing);
+            var args = new object[] { list, doc.GetElement(new ElementId(103)) };
+            cmd.GetType().GetMethod("PointToLine").Invoke(cmd, args);
+
+            list = (IList)args[0];
+            Assert.Equal(3, list.Count);
+            var moved = (Line)dataType.GetProperty("MoveLine").GetValue(crossing);
+            Assert.Equal("1000,1250>3000,1250", string.Join(">", new[] { moved.GetEndPoint(0), moved.GetEndPoint(1) }
+                .Select(p => System.Math.Round(p.X * F) + "," + System.Math.Round(p.Y * F))));
+            Assert.Equal("spoint", dataType.GetProperty("dryPipe").GetValue(crossing).ToString());
         }
     }
 }

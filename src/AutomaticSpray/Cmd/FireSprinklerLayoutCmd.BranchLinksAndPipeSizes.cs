@@ -92,10 +92,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                         // on one of the dry-pipe lines.
                                         case DryPipe.spoint:
                                             bool isThroughs = true;
-                                            // This loop reads DryPipeLines at index i, an index
-                                            // into lineShortDatas, while every other access in
-                                            // this block uses index j.
-                                            foreach (Line line2 in lineConnectDatas[i].DryPipeLines)
+                                            // The moved line's own dry-pipe lines are read,
+                                            // the same ones the bridge below is handed.
+                                            foreach (Line line2 in lineConnectDatas[j].DryPipeLines)
                                             {
                                                 //端点相交
                                                 if (JtXYZ.IsInLine(moveLine.GetEndPoint(0), line2, true))
@@ -127,7 +126,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                         // EndPoint to the moved end.
                                         default:
                                             isThroughs = true;
-                                            foreach (Line line2 in lineConnectDatas[i].DryPipeLines)
+                                            foreach (Line line2 in lineConnectDatas[j].DryPipeLines)
                                             {
                                                 //端点相交
                                                 if (JtXYZ.IsInLine(moveLine.GetEndPoint(1), line2, true))
@@ -188,7 +187,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                     {
                                         case DryPipe.spoint:
                                             bool isThroughs = true;
-                                            foreach (Line line2 in lineConnectDatas[i].DryPipeLines)
+                                            foreach (Line line2 in lineConnectDatas[j].DryPipeLines)
                                             {
                                                 //端点相交
                                                 if (JtXYZ.IsInLine(moveLine.GetEndPoint(0), line2, true))
@@ -211,7 +210,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                             break;
                                         default:
                                             isThroughs = true;
-                                            foreach (Line line2 in lineConnectDatas[i].DryPipeLines)
+                                            foreach (Line line2 in lineConnectDatas[j].DryPipeLines)
                                             {
                                                 //端点相交
                                                 if (JtXYZ.IsInLine(moveLine.GetEndPoint(1), line2, true))
