@@ -25,5 +25,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "水泵接合器注释族");
             Assert.Equal(2, r.Added.Count(e => (string)e["class"] == "TextNote" && ((string)e["text"]).StartsWith("DN100")));
         }
+
+        [Fact]
+        public void AWasteTeeWhoseStraightOutletComesThirdHandsTheRunAndTheBranchTheirOwnEnds()
+        {
+            // axonometric-drain-tee.json: a B1 floor drain, 1900 mm of pipe to a tee, 1 m on straight along X
+            // and 500 mm of branch along Y; the branch outlet is nearer the inlet, so it is the tee's second.
+            var r = AddIn.Host.Run(AddIn.Model("axonometric-drain-tee.json"), "AxonometricDrawing");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var lines = r.Added.Where(e => (string)e["class"] == "DetailCurve" || (string)e["class"] == "DetailLine")
+                .Select(e => e["curve"]["line"]).ToList();
+            // The tee is drawn 200 mm along X to (2100, 0), its branch 100 mm at 45° from (2000, 0) to (1929, 71):
+            // the straight pipe goes on from the first, the branch pipe from the second.
+            Assert.Contains(lines, l => System.Math.Round((double)l[0][0] * F) == 2100 && System.Math.Round((double)l[0][1] * F) == 0
+                && System.Math.Round(((double)l[1][0] - (double)l[0][0]) * F) == 1000);
+            Assert.Contains(lines, l => System.Math.Round((double)l[0][0] * F) == 1929 && System.Math.Round((double)l[0][1] * F) == 71
+                && System.Math.Round(((double)l[1][0] - (double)l[0][0]) * F) == -354);
+        }
     }
 }

@@ -617,8 +617,8 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                         JtDocument.CreateCurveByLines(Doc, line1, viewDrafting, "FS", new Color(255, 222, 173), -1);
                                         JtDocument.CreateCurveByLines(Doc, line2, viewDrafting, "FS", new Color(255, 222, 173), -1);
 
-                                        pipeFittingsinfo.model_Drawing.Add(connectors1[1], line1.GetEndPoint(1));
-                                        pipeFittingsinfo.model_Drawing.Add(connectors1[2], line2.GetEndPoint(1));
+                                        pipeFittingsinfo.model_Drawing.Add(collinearPoint, line1.GetEndPoint(1));
+                                        pipeFittingsinfo.model_Drawing.Add(JtXYZ.IsEqual(collinearPoint, connectors1[1], 0.001) ? connectors1[2] : connectors1[1], line2.GetEndPoint(1));
                                     }
                                     else
                                     {
