@@ -90,6 +90,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AToiletWithNoWall550mmAwaySendsTheCleanoutBesideTheWashbasin()
+        {
+            // The toilet moved to x = 2000 mm: the wall x = 2400 running its way is only 400 mm off.
+            var model = AddIn.ModelWith("cleanout-l.json", m => ((JArray)AddIn.Element(m, 311)["point"])[0] = 2000 / 304.8);
+            var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            // Basin drain at (1200, 1700): 200 mm along the line to the wall x = 2400, on the side away from the riser.
+            Assert.Equal(new double[] { 1400, 1700, 0 }, Mm(cleanout));
+        }
+
+        [Fact]
         public void APickedLoopIsOffset110mmAndDrawn()
         {
             var r = AddIn.Host.Run(AddIn.Model("offset-loop.json"), "TestClass2", new[] { "201", "202", "203", "204" });

@@ -388,7 +388,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             }
 
             #region 通过过节点遍历符合尺寸的点位
-            if (xyzs != null && xyzs.Count > 0)
+            // Runs with no candidate too (no wall 550 mm away, or no toilet): then nothing is
+            // accepted and the wash-basin rule below is used.
+            if (xyzs != null)
             {
 
                 XYZ closestWMB = null;
