@@ -90,6 +90,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void WithoutASewageRiserTheCleanoutStillGoes350mmFromTheToiletDrain()
+        {
+            var model = AddIn.ModelWith("cleanout-l.json", m => AddIn.Element(m, 321).Remove());
+            var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 1550, 300, 0 }, Mm(cleanout));
+        }
+
+        [Fact]
         public void AToiletWithNoWall550mmAwaySendsTheCleanoutBesideTheWashbasin()
         {
             // The toilet moved to x = 2000 mm: the wall x = 2400 running its way is only 400 mm off.

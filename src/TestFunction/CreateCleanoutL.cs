@@ -601,47 +601,41 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     {
                         if (xyzList != null && xyzList.Count > 0)
                         {
-                            // closestWMB is set only when a sewage riser exists. Without one,
-                            // accepted candidates are never placed and no fallback runs, so the
-                            // room gets no cleanout.
-                            if (closestWMB != null)
+                            XYZ resultPt1 = null;
+                            foreach (var pt in xyzList)
                             {
-                                XYZ resultPt1 = null;
-                                foreach (var pt in xyzList)
+
+                                // Takes the first accepted point that is farther from the
+                                // riser than the toilet connector is, so the cleanout is not
+                                // placed between the toilet and the riser. closestWMB is set
+                                // only when a sewage riser exists; without one no point lies
+                                // between, so the first accepted point is taken.
+                                if (closestWMB == null || pt.UniteZ(0).DistanceTo(closestWMB.UniteZ(0)) > closestPoint.UniteZ(0).DistanceTo(closestWMB.UniteZ(0)))
                                 {
-
-                                    double distance1 = pt.UniteZ(0).DistanceTo(closestWMB.UniteZ(0));
-                                    double distance2 = closestPoint.UniteZ(0).DistanceTo(closestWMB.UniteZ(0));
-                                    // Takes the first accepted point that is farther from the
-                                    // riser than the toilet connector is, so the cleanout is not
-                                    // placed between the toilet and the riser.
-                                    if (distance1 > distance2)
+                                    resultPt1 = pt;
+                                    using (Transaction trans1 = new Transaction(Doc, "创建清扫口"))
                                     {
-                                        resultPt1 = pt;
-                                        using (Transaction trans1 = new Transaction(Doc, "创建清扫口"))
-                                        {
-                                            trans1.Start();
-                                            new_WashBasin = WaterFamilyInstance.CreateInstance(Doc, resultPt1, cleanoutSymbol, room.Level, 0);
-                                            new_WashBasin.GetParameter("偏移").Set(0);
-                                            trans1.Commit();
-                                        }
-
-                                        break;
+                                        trans1.Start();
+                                        new_WashBasin = WaterFamilyInstance.CreateInstance(Doc, resultPt1, cleanoutSymbol, room.Level, 0);
+                                        new_WashBasin.GetParameter("偏移").Set(0);
+                                        trans1.Commit();
                                     }
+
+                                    break;
                                 }
-                                // When no accepted point was farther from the riser than the
-                                // connector, the code falls back to the wash-basin rule.
-                                if (new_WashBasin == null || new_WashBasin.Id == null)
+                            }
+                            // When no accepted point was farther from the riser than the
+                            // connector, the code falls back to the wash-basin rule.
+                            if (new_WashBasin == null || new_WashBasin.Id == null)
+                            {
+                                WashBasin(room, roomBathroom, cleanoutSymbol, wpipe, view, out StringBuilder user1, out StringBuilder catch1);
+                                if (user1.Length > 0)
                                 {
-                                    WashBasin(room, roomBathroom, cleanoutSymbol, wpipe, view, out StringBuilder user1, out StringBuilder catch1);
-                                    if (user1.Length > 0)
-                                    {
-                                        JtString.AddLine(userMessage, user1);
-                                    }
-                                    if (catch1.Length > 0)
-                                    {
-                                        JtString.AddLine(catchMessage, catch1);
-                                    }
+                                    JtString.AddLine(userMessage, user1);
+                                }
+                                if (catch1.Length > 0)
+                                {
+                                    JtString.AddLine(catchMessage, catch1);
                                 }
                             }
                         }
