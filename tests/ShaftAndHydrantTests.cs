@@ -87,7 +87,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var guide = Assert.Single(r.Added, e => (string)e["class"] == "DetailLine");
             Assert.Equal(new[] { new double[] { 4700, 2500, 0 }, new double[] { 2900, 2500, 0 } }, Ends(guide));
             // The cabinet (700 wide) 400 mm in from that end, 1100 mm up, half its width towards the wall;
-            // the copy in the fixed stair plan stands at the same place.
+            // the copy in the level's stair plan (楼梯平面) stands at the same place.
+            var cabinets = Instances(r, "700x1800x240").ToList();
+            Assert.Equal(2, cabinets.Count);
+            Assert.All(cabinets, c => Assert.Equal(new double[] { 4300, 2850, 1100 }, Mm(c["point"])));
+        }
+
+        [Fact]
+        public void TheCabinetIsCopiedToTheStairPlanOfItsLevelWhateverThatPlansId()
+        {
+            var model = AddIn.ModelWith("firehydrant-m.json", o => AddIn.Element(o, 3415122)["id"] = 140);
+
+            var r = AddIn.Host.Run(model, "CreateFirehydrantM");
+
+            Assert.Equal(Result.Succeeded, r.Result);
             var cabinets = Instances(r, "700x1800x240").ToList();
             Assert.Equal(2, cabinets.Count);
             Assert.All(cabinets, c => Assert.Equal(new double[] { 4300, 2850, 1100 }, Mm(c["point"])));

@@ -123,7 +123,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             List<ElementId> ids = CreateFireHydrant(YjBaseCommand.Doc, selectViewPlan, maxElevation, chuTuiSymbol, gateValveSymbol);
 
             //复制到楼梯平面
-            ViewPlan nextViewPlan = YjBaseCommand.Doc.GetElement(new ElementId(3415122)) as ViewPlan;//1楼梯平面
+            ViewPlan nextViewPlan = (ViewPlan)JtElement.GetViewPlan(resultLevel, YjBaseCommand.Doc, null, "楼梯平面", null);//1楼梯平面
             var ids2 = new List<ElementId>();
             using (Transaction ts = new Transaction(YjBaseCommand.Doc, "复制消火栓"))
             {
