@@ -85,6 +85,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AProjectWithoutTheTrapFamilyGetsItLoadedAndTheTrapPlaced()
+        {
+            var model = AddIn.ModelWith("dscon.json", m =>
+            {
+                AddIn.Element(m, 109).Remove();
+                AddIn.Element(m, 4031907).Remove();
+                ((JArray)m["elements"]).Add(JObject.Parse("{'id':112,'class':'Family','name':'弯头','category':'OST_PipeFitting'}"));
+                ((JArray)m["elements"]).Add(JObject.Parse("{'id':113,'class':'FamilySymbol','name':'弯头','category':'OST_PipeFitting','family':112}"));
+            });
+            var r = AddIn.Host.Run(model, "DsConCmd", new[] { "311" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var family = Assert.Single(r.Added, e => (string)e["class"] == "Family" && (string)e["name"] == "180°S型存水弯");
+            var symbol = Assert.Single(r.Added, e => (string)e["class"] == "FamilySymbol" && (int)e["family"] == (int)family["id"]);
+            var trap = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance" && (int)e["type"] == (int)symbol["id"]);
+            // 150 mm down from the basin outlet (1000, 1000, 500), as with the project's own trap.
+            Assert.Equal(new double[] { 1000, 1000, 350 }, Mm(trap));
+            Assert.Single(r.Added, e => (string)e["name"] == "三通");
+        }
+
+        [Fact]
         public void ADrainEndingShortOfTheBasinIsRunOnToItAndTheTrapTurnedClearOfIt()
         {
             // The drain starts at x = 1500, so nothing runs under the basin (x = 1000); a stack stands nearer, at (700, 700).

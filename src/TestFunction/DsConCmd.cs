@@ -16,6 +16,7 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.RevitCommon.LogHelper;
 using ObnoRex.RevitCommon.UI;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
+using ObnoRex.ResidentialWaterMonomer.BuildPath;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
@@ -414,7 +415,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     riserTransaction.Commit();
                 }
                 //存水弯族
-                FamilySymbol swFamilySymbol = Doc.GetElement(new ElementId(4031907)) as FamilySymbol;
+                JtFamily.Load(Doc, "180°S型存水弯", $"{BPath.ProgramPath}\\FamilyLib\\2018\\ConnectionSewagePipeFamily\\180°S型存水弯.rfa", out _);
+                FamilySymbol swFamilySymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeAccessory, "180°S型存水弯");
+                using (Transaction activate = new Transaction(Doc, "激活族"))
+                {
+                    activate.Start();
+                    if (!swFamilySymbol.IsActive) swFamilySymbol.Activate();
+                    activate.Commit();
+                }
                 //获得排水管偏移
                 double shortPipeOffset = WaterElement.GetElementOffset(shortPipe);
                 // Placement uses the height relative to the level, and the same value is then
