@@ -106,6 +106,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ATrapWhoseOutletDropsIsTurnedSoThatItsOutletPipeFallsStraightOntoTheDrain()
+        {
+            // The library's trap: outlet 100 mm along its X axis and 150 mm down; the drain runs 50 mm from the basin drain in plan.
+            var model = AddIn.ModelWith("dscon.json", m =>
+            {
+                AddIn.Element(m, 109).Remove();
+                AddIn.Element(m, 4031907).Remove();
+                foreach (var p in AddIn.Element(m, 321)["curve"]["line"]) p[1] = 1050 / 304.8;
+            });
+            var r = AddIn.Host.Run(model, "DsConCmd", new[] { "311" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
+            // The outlet swings 100 mm round the inlet (1000, 1000) onto the drain's line y = 1050, and drops from 200 to it.
+            Assert.Contains(pipes, p => Ends(p).SequenceEqual(new[] { new double[] { 1087, 1050, 200 }, new double[] { 1087, 1050, -500 } }, new Same()));
+            Assert.Equal(new double[] { 1087, 1050, -500 }, Ends(Assert.Single(r.Changed, e => (int)e["id"] == 321))[1]);
+        }
+
+        [Fact]
         public void ADrainEndingShortOfTheBasinIsRunOnToItAndTheTrapTurnedClearOfIt()
         {
             // The drain starts at x = 1500, so nothing runs under the basin (x = 1000); a stack stands nearer, at (700, 700).

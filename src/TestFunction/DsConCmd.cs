@@ -104,9 +104,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 {
                     Curve line1 =line;
                     // The circle is centred under the trap inlet, and its radius is the
-                    // inlet-to-outlet distance. If it meets the drain, turning the trap about its
-                    // inlet can bring the outlet over the drain.
-                    double distance = Line.CreateBound(swpoint1, swpoint2).Length;
+                    // inlet-to-outlet distance in plan. If it meets the drain, turning the trap
+                    // about its inlet can bring the outlet over the drain.
+                    double distance = swpoint1.UniteZ(0).DistanceTo(swpoint2.UniteZ(0));
                     Arc small_circle = JtArc.CreateRound(swConnector1.Origin.UniteZ(line1.GetEvaluate().Z), distance);
                     List<XYZ> list = small_circle.GetInsterPoint(line1);
                     if (list != null && list.Count != 0)
@@ -499,7 +499,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             try
             {
                 Curve line1 = hLine;
-                double distance = Line.CreateBound(xYZ, xYZ2).Length;
+                double distance = xYZ.UniteZ(0).DistanceTo(xYZ2.UniteZ(0));
                 Arc small_circle = JtArc.CreateRound(swConnector1.Origin.UniteZ(line1.GetEvaluate().Z), distance);
                 List<XYZ> list = small_circle.GetInsterPoint(line1);
                 if (list != null && list.Count != 0)
