@@ -114,6 +114,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ABathroomLeftWithoutACleanoutIsReported()
+        {
+            // No wall 550 mm from the toilet and no sewage riser: the wash-basin rule has no riser to keep away from.
+            var model = AddIn.ModelWith("cleanout-l.json", m =>
+            {
+                ((JArray)AddIn.Element(m, 311)["point"])[0] = 2000 / 304.8;
+                AddIn.Element(m, 321).Remove();
+            });
+            var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });
+
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Contains(r.Dialogs, d => d.Contains("创建清扫口失败"));
+        }
+
+        [Fact]
         public void APickedLoopIsOffset110mmAndDrawn()
         {
             var r = AddIn.Host.Run(AddIn.Model("offset-loop.json"), "TestClass2", new[] { "201", "202", "203", "204" });

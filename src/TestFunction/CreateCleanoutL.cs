@@ -41,8 +41,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             List<Room> rooms = UIDoc.Selection.PickObjects(ObjectType.Element, JtFilter.GetSelectFilter(FilterType.Room), "请选择房间").Select(x => Doc.GetElement(x) as Room).ToList();
             RevitCommon.FunctionalModule.FunctionCommon.StopWatchUtil.Start();
             // Uses the active view's level, so the plan view for that level provides the room
-            // extents and element search. The messages returned are not shown to the user.
+            // extents and element search.
             CreateCleanoutMethod(Doc, rooms, Doc.ActiveView.GenLevel, out StringBuilder sb, out StringBuilder userMsg);
+            if (sb.Length > 0)
+            {
+                JtTaskDialog.Show(TaskDialog, sb.ToString());
+            }
+            if (userMsg.Length > 0)
+            {
+                JtTaskDialog.Show(TaskDialog, userMsg.ToString());
+            }
             RevitCommon.FunctionalModule.FunctionCommon.StopWatchUtil.Stop();
             return Result.Succeeded;
         }
