@@ -316,6 +316,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 distance = distance - 0.1;
                                 XYZ.Clear();
+                                position.Clear();
                                 continue;
                             }
                             else break;
