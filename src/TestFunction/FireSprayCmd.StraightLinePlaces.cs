@@ -42,10 +42,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // Each retry lowers it by 0.1, which is 100 mm.
                     double distance = 3.6;
                     // This loop exits only by break: either points were produced for both pipe
-                    // ends, or one of them lands on the beam midpoint. Every other path lowers the
-                    // spacing and tries again.
+                    // ends, or one of them lands on the beam midpoint, or the spacing has fallen
+                    // below 1800 mm and the user is told the length cannot be placed. Every other
+                    // path lowers the spacing and tries again.
                     while (true)
                     {
+                        if (Math.Round(distance * 1000) < spacingSprinkmin)
+                        {
+                            JtTaskDialog.Show(TaskDialog, "长度不允许放置");
+                            break;
+                        }
                         // The segment runs between the two beam-side points projected onto the
                         // pipe line. Its midpoint xyz9 is the place a sprinkler must hit for a
                         // spacing to be accepted.
