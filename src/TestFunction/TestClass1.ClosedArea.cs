@@ -452,14 +452,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                 {
                                     // With several sub-branches, all three values are plain sums
                                     // over the branches, and working pressure is summed as well.
-                                    // Every branch must carry 总给水当量 here, or AsDouble is called on
-                                    // null.
+                                    // A fixture element that has no 总给水当量 adds its own 给水当量
+                                    // instead, as in the single-branch case.
                                     double totalDotation = 0;
                                     double totalQ = 0;
                                     double totalP = 0;
                                     foreach (var item in subParentPipes)
                                     {
-                                        totalDotation += item.Element.GetParameter("总给水当量").AsDouble();
+                                        totalDotation += (item.Element.GetParameter("总给水当量") ?? item.Element.GetParameter("给水当量")).AsDouble();
                                         totalQ += item.Element.GetParameter("额定流量").AsDouble();
                                         totalP += item.Element.GetParameter("工作压力").AsDouble();
                                     }
