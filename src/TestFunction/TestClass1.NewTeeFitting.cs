@@ -45,7 +45,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             }
             Level level = Doc.ActiveView.GenLevel;
             List<Pipe> lineIds = new List<Pipe>();
-            Pipe mepCurve = Doc.GetElement(new ElementId(3577983)) as Pipe;
+            Pipe mepCurve = Doc.GetElement(UIDoc.Selection.PickObject(ObjectType.Element, "管道")) as Pipe;
             ElementId ductTypeId = mepCurve.GetMEPCurveType(Doc).Id;
             ElementId systemId = mepCurve.GetMepSystemType(Doc).Id;
             foreach (var item in Lines)
