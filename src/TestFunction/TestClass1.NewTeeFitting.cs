@@ -100,7 +100,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 foreach (var item1 in lineIds)
                 {
                     XYZ pointq = item1.GetCurve().GetLine().GetEndPoint(0);
-                    if (pointq.IsInLine(line, false))
+                    if (item1.Id != item.Id && pointq.IsInLine(line, false))
                     {
                         pipe = item1;
                         break;
