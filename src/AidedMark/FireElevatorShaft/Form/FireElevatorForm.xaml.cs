@@ -118,8 +118,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Form
                                     try
                                     {
                                         // The view change is only requested. The view settings
-                                        // below are applied to viewSection directly, and the
-                                        // collector uses doc.ActiveView.
+                                        // below and the collector use viewSection directly.
                                         fireElevatorCmd.CmdData.Application.ActiveUIDocument.RequestViewChange(viewSection);
                                         if (IsSectionDetail == true)
                                         {
@@ -132,10 +131,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Form
                                                 // 1:100 at Fine.
                                                 viewSection.Scale = 50;
                                                 viewSection.DetailLevel = ViewDetailLevel.Medium;
-                                                // Only elements visible in the active view are
+                                                // Only elements visible in the new section are
                                                 // scanned. The families found decide how deep the
                                                 // far clip goes.
-                                                FilteredElementCollector coll = new FilteredElementCollector(doc, doc.ActiveView.Id);
+                                                FilteredElementCollector coll = new FilteredElementCollector(doc, viewSection.Id);
                                                 var visibleElements = coll.WhereElementIsNotElementType().ToList();
                                                 List<Element> clipTargets = new List<Element>();
                                                 visibleElements.ForEach(x =>
