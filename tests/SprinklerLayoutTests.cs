@@ -94,5 +94,49 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 .Select(p => System.Math.Round(p.X * F) + "," + System.Math.Round(p.Y * F))));
             Assert.Equal("spoint", dataType.GetProperty("dryPipe").GetValue(crossing).ToString());
         }
+
+        [Fact]
+        public void RunJoinedToTheEndOfAMovedRunIsStretchedFromItsFarEndWhicheverWayItIsDrawn()
+        {
+            // The garage's heads placed, the connection step's PointToLine on four runs on B1: a 100 mm run from the
+            // head at 1800,1000, a run across its end (y 1100, no main) that moves 150 mm away from the head, and two
+            // runs along x 3000 off that run's end at 3000,1100: one drawn up to it (its end 1), one drawn from it
+            // (its end 0). Each keeps its far end and is rejoined to the moved run's end at 3000,1250.
+            var (cmd, uidoc) = AddIn.Start("sprinkler.json", "FireSprinklerLayoutCmd");
+            var doc = uidoc.Document;
+            var dataType = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.LineConnectData");
+            var dryPipe = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.DryPipe");
+            XYZ P(double x, double y) => new XYZ(x, y, -3600) / F;
+            object Data(XYZ start, XYZ end)
+            {
+                var data = System.Activator.CreateInstance(dataType);
+                dataType.GetProperty("Line").SetValue(data, Line.CreateBound(start, end));
+                dataType.GetProperty("StartPoint").SetValue(data, start);
+                dataType.GetProperty("EndPoint").SetValue(data, end);
+                dataType.GetProperty("dryPipe").SetValue(data, System.Enum.Parse(dryPipe, "none"));
+                dataType.GetProperty("DryPipeLines").SetValue(data, new List<Line>());
+                return data;
+            }
+            string Moved(object data)
+            {
+                var line = (Line)dataType.GetProperty("MoveLine").GetValue(data);
+                return string.Join(">", new[] { line.GetEndPoint(0), line.GetEndPoint(1) }
+                    .Select(p => System.Math.Round(p.X * F) + "," + System.Math.Round(p.Y * F)));
+            }
+            var list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(dataType));
+            list.Add(Data(P(1800, 1000), P(1800, 1100)));
+            var crossing = Data(P(1000, 1100), P(3000, 1100));
+            list.Add(crossing);
+            var up = Data(P(3000, 0), P(3000, 1100));
+            list.Add(up);
+            var away = Data(P(3000, 1100), P(3000, 2000));
+            list.Add(away);
+            var args = new object[] { list, doc.GetElement(new ElementId(103)) };
+            cmd.GetType().GetMethod("PointToLine").Invoke(cmd, args);
+
+            Assert.Equal("1000,1250>3000,1250", Moved(crossing));
+            Assert.Equal("3000,0>3000,1250", Moved(up));
+            Assert.Equal("3000,2000>3000,1250", Moved(away));
+        }
     }
 }

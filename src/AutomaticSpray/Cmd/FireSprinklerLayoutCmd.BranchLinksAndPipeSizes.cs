@@ -327,9 +327,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                         }
                         else
                         {
-                            // This check compares with pointStart even though the branch was
-                            // entered on pointEnd.
-                            if (JtXYZ.IsEqual(lineConnectDatas[i].Line.GetEndPoint(0), pointStart))
+                            // The neighbour keeps its end away from pointEnd and is rejoined to
+                            // MoveLine's end point 1.
+                            if (JtXYZ.IsEqual(lineConnectDatas[i].Line.GetEndPoint(1), pointEnd))
                             {
                                 lineConnectDatas[i].MoveLine = Line.CreateBound(lineConnectDatas[i].Line.GetEndPoint(0), lineConnectData.MoveLine.GetEndPoint(1));
                             }
