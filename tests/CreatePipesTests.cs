@@ -187,5 +187,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "1200,868,300,1200,2400,300", "1200,868,3300,1200,2400,3300" }, doorPipes);
             Assert.All(r.Added.Where(o => (string)o["class"] == "Pipe"), p => Assert.Equal("J1区给水", r.Document.GetElement(new ElementId((int)p["system"])).Name));
         }
+
+        [Fact]
+        public void TubeWellBranchStillTeesTheBranchesWhenADoorLacksTheHouseTypeParameter()
+        {
+            // The shaft door 126 without the 所属户型 parameter at all, as a door of a family that has none.
+            var model = AddIn.ModelWith("tubewell-branch.json", m => ((JObject)AddIn.Element(m, 126)["parameters"]).Remove("所属户型"));
+            var r = AddIn.Host.Run(model, "TubeWellBranchCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            var doorPipes = r.Changed.Where(o => (int)o["id"] == 139 || (int)o["id"] == 140)
+                .Select(o => string.Join(",", o["curve"]["line"].SelectMany(q => q).Select(v => (int)System.Math.Round((double)v * 304.8)))).OrderBy(x => x);
+            Assert.Equal(new[] { "1200,868,300,1200,2400,300", "1200,868,3300,1200,2400,3300" }, doorPipes);
+        }
     }
 }

@@ -786,7 +786,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                                 double lowerlevel = shaftRoom.GetParameter("标高").AsDouble();
                                 View view1 = shaftRoom.GetViewPlan(Doc, null, "给排水建模", null);
                                 Level level1 = Doc.GetElement(shaftRoom.GetParameter("标高").AsElementId()) as Level;
-                                List<FamilyInstance> daiyuan = new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_Doors).Cast<FamilyInstance>().Where(x => x.GetParameter("所属户型").AsString() != null).ToList();
+                                List<FamilyInstance> daiyuan = new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_Doors).Cast<FamilyInstance>().Where(x => x.GetParameter("所属户型") != null && x.GetParameter("所属户型").AsString() != null).ToList();
                                 StringBuilder sb = new StringBuilder();
                                 foreach (FamilyInstance f in daiyuan)
                                 {
