@@ -65,6 +65,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AProjectWithNoRoofLevelStillGetsItsInspectionOpening()
+        {
+            // checkpoint.json with its roof level (屋面层) named as an ordinary storey, 2F.
+            var model = AddIn.ModelWith("checkpoint.json", m => AddIn.Element(m, 104)["name"] = "2F");
+            var r = AddIn.Host.Run(model, "GenerationComponentsCmd", new[] { "3476018" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var opening = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 1700, 1700, 1000 }, Mm(opening));
+        }
+
+        [Fact]
         public void ABathroomWithNoStoredRiserGetsNoInspectionOpeningAndTheUserIsTold()
         {
             var model = AddIn.ModelWith("checkpoint.json", m => AddIn.Element(m, 3476018).Remove("storage"));

@@ -115,10 +115,10 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     if (!levelName.Contains("机房层") && !levelName.Contains("屋顶层") && !levelName.Contains("屋面层"))
                     {
                         // topLevel becomes the level below the last ordinary level whose next
-                        // level up is a machine-room or roof floor. If no such level exists,
-                        // topLevel stays null.
+                        // level up is a machine-room or roof floor, or that has no level above it
+                        // (the highest level, in a project with no such floor).
                         Level topLevel2 = JtLevel.GetTopLevel(level, Doc);
-                        if (topLevel2.Name.Contains("机房层") || topLevel2.Name.Contains("屋顶层") || topLevel2.Name.Contains("屋面层"))
+                        if (topLevel2 == null || topLevel2.Name.Contains("机房层") || topLevel2.Name.Contains("屋顶层") || topLevel2.Name.Contains("屋面层"))
                         {
                             topLevel = JtLevel.GetBottomLevel(level, Doc);
                         }
