@@ -20,10 +20,11 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { "提示: 计算书已生成到桌面" }, r.Dialogs);
             var text = AddIn.DocxText(path);
-            // Floor, own equivalent, equivalent times the levels up to it (B1 counts), probability, flow.
-            Assert.Contains("住宅1#-;- -1F|5.5|11|0.32|0.63|70|", text);
-            Assert.Contains("住宅1#-;- -2F|4|12|", text);
-            Assert.Contains("住宅1#-;- -3F|3|12|", text);
+            // Floor, own equivalent, equivalent times the levels up to it (B1 counts), and from that total Ng the
+            // probability 1/√Ng and the flow 0.2·U·Ng.
+            Assert.Contains("住宅1#-;- -1F|5.5|11|0.3|0.66|70|", text);
+            Assert.Contains("住宅1#-;- -2F|4|12|0.29|0.69|70|", text);
+            Assert.Contains("住宅1#-;- -3F|3|12|0.29|0.69|70|", text);
             Assert.DoesNotContain("-B1|", text);
         }
 
@@ -37,7 +38,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
 
             Assert.Equal(Result.Succeeded, r.Result);
             Assert.Equal(new[] { "提示: 计算书已生成到桌面" }, r.Dialogs);
-            Assert.Contains("住宅1#-;- -1F|5.5|11|0.32|0.63|70|", AddIn.DocxText(path));
+            Assert.Contains("住宅1#-;- -1F|5.5|11|0.3|0.66|70|", AddIn.DocxText(path));
+        }
+
+        [Fact]
+        public void WaterSupplySheetGivesAStoreyWithNoRisersNoFlow()
+        {
+            var path = AddIn.Desktop(Report);
+            File.Delete(path);
+            // A roof level above 3F, with its plan but no rooms.
+            var model = AddIn.ModelWith("water-supply.json", m =>
+            {
+                var elements = (JArray)m["elements"];
+                elements.Add(JObject.Parse("{\"class\": \"Level\", \"name\": \"屋面\", \"elevation\": 29.527559055118, \"id\": 130}"));
+                elements.Add(JObject.Parse("{\"class\": \"ViewPlan\", \"name\": \"屋面-给排水建模平面\", \"level\": 130, \"viewType\": \"FloorPlan\", \"id\": 131}"));
+            });
+            var r = AddIn.Host.Run(model, "WaterSupplyCalculationCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains("住宅1#-;- -屋面|0|0|0|0|70|", AddIn.DocxText(path));
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
             var userMessage = new System.Text.StringBuilder();
 
             // These values and the optional T go into Get_CalculationSheet, where the per-floor
-            // figures below are computed from the fixed constants there, not from these arguments.
+            // figures are computed from each floor's equivalents, not from these arguments.
             double qL = 250;
             double m = 3.2;
             double Kh = 2.5;
@@ -214,7 +214,6 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                     
                        
                     double StartEquivalent = 0;
-                    double StartEquivalentAnd = 10;
                     unit.Equivalent = Equivalent;
                     int StartIndex = 0;
                     // StartIndex counts every level at or below the current one, including the
@@ -227,10 +226,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CalculationSheet
                     // Cumulative equivalent is this floor's equivalent times the floor count, for
                     // example 5.5 × 3 = 16.5. This assumes every floor has the same load.
                     unit.EquivalentAnd = Equivalent * StartIndex;
-                    // With StartEquivalent = 0 and StartEquivalentAnd = 10, this gives U1 = 1/√10
-                    // ≈ 0.316, so every row shows 0.32. Flow1 = 0.2 × 0.316 × 10 ≈ 0.63.
-                    double U1 = (1 + StartEquivalent * Math.Pow(StartEquivalentAnd - 1, 0.49)) / Math.Sqrt(StartEquivalentAnd);
-                    double Flow1 = 0.2 * U1 * StartEquivalentAnd;
+                    // Ng is the row's total equivalent (the ∑Ng column). With StartEquivalent (αc)
+                    // = 0 this gives U1 = 1/√Ng: for Ng = 11, U1 ≈ 0.30 and Flow1 = 0.2 × 0.30 × 11
+                    // ≈ 0.66. A floor with no load gets 0 for both.
+                    double U1 = unit.EquivalentAnd > 0 ? (1 + StartEquivalent * Math.Pow(unit.EquivalentAnd - 1, 0.49)) / Math.Sqrt(unit.EquivalentAnd) : 0;
+                    double Flow1 = 0.2 * U1 * unit.EquivalentAnd;
                     unit.Probability = Math.Round(U1, 2);
                     unit.Flow = Math.Round(Flow1, 2);
                     unit.PipeDiameter = 70.0;
