@@ -94,6 +94,26 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void RoutingWithAMainRiserRightBelowACornerOfTheFirstRouteStillLaysTheLoop()
+        {
+            // Main riser 130 moved to x 11.81 ft, the line of the first route's run up to riser 123: the main's leg
+            // meets that route at its corner, the very end of the run it lands on.
+            var model = AddIn.ModelWith(Routing, o =>
+            {
+                foreach (JArray p in ((JArray)o["elements"]).Single(e => (int)e["id"] == Main1)["curve"]["line"])
+                    p[0] = 11.81;
+            });
+
+            var r = AddIn.Host.Run(model, "FireHydrantRoutingCmd");
+
+            Assert.Contains("共用时长", Assert.Single(r.Dialogs));
+            var loop = Loop(r);
+            Assert.Equal(5, loop.Count);
+            Assert.All(loop, p => Assert.All((JArray)p["connectors"], c => Assert.Single((JArray)c["links"])));
+            Assert.Equal(2, Tees(r).Count);
+        }
+
+        [Fact]
         public void RoutingReadsTheStoredRisersFromTheProjectInformationWhateverItsId()
         {
             // The project information element's id differs from one document to another (here 150, as in

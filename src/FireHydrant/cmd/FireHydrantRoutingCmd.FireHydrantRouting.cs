@@ -634,7 +634,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             }
                             //创建立线
 
-                            XYZ dic = Line.CreateBound(projectXYZ, centerLast).Direction;
+                            XYZ dic = Line.CreateBound(projectXYZ, JtCurve.GetEvaluate(lineWall)).Direction;
                             XYZ centerP = projectXYZ + JtUnitConversion.MmToFoot(300) * dic;
                             List<Line> linesLast = WaterLine.GetLinesByCurves(lineBeginLast);
                             SetLinesByLast(JtCurve.GetLine(lineBeginLast.Last()), linesLast, centerP);
@@ -696,7 +696,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             }
                             //创建立线
 
-                            XYZ dic1 = Line.CreateBound(projectXYZ1, centerLast1).Direction;
+                            XYZ dic1 = Line.CreateBound(projectXYZ1, JtCurve.GetEvaluate(lineWall)).Direction;
                             XYZ centerP1 = projectXYZ1 + JtUnitConversion.MmToFoot(300) * dic1;
                             List<Line> linesEnd = WaterLine.GetLinesByCurves(lineEndLast);
                             SetLinesByLast(JtCurve.GetLine(lineEndLast.Last()), linesEnd, centerP1);
