@@ -567,12 +567,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 WaterLine.SetCurvesZ(lineCopyP, level1);
                 WaterLine.SetCurvesZ(lineCopyPEnd, level1);
 
-                // Every pipe except the last gets a 300 keep-out box in the start map. The end map
-                // below does the same for every pipe except the first, so each end leg may still
+                // Every pipe except the first gets a 300 keep-out box in the start map. The end map
+                // below does the same for every pipe except the last, so each end leg may still
                 // reach its own hydrant.
                 foreach (Pipe item in pipeV)
                 {
-                    if (item.Id == pipeV.Last().Id)
+                    if (item.Id == pipeV.First().Id)
                     {
                         continue;
                     }
@@ -583,7 +583,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 foreach (Pipe item in pipeV)
                 {
-                    if (item.Id == pipeV.First().Id)
+                    if (item.Id == pipeV.Last().Id)
                     {
                         continue;
                     }
