@@ -210,11 +210,11 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             // 平行的方向
                             // 需要移动的距离
                             XYZ moveDir = CurveRelationUtil.GetDirectionByParallelDoubleLine(screenedAuto[j], curve.GetLine(), ref distance);
-                            // Only a line within 350 mm of the wall segment is moved onto it. The
-                            // nearest line, not the j-th one, is shifted by the measured distance.
+                            // Only a line within 350 mm of the wall segment is moved onto it, by
+                            // its own measured direction and distance.
                             if (distance < 350.MmToFoot())
                             {
-                                Line newLine = nearLine.Move(moveDir, distance);
+                                Line newLine = screenedAuto[j].Move(moveDir, distance);
                                 newLine = newLine.UniteZ(curve.GetLine().GetEvaluate().Z);
 
                                 var CheackLine = newLine;
