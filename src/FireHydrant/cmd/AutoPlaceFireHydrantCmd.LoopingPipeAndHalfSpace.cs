@@ -204,7 +204,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         double distance = 0;
                         screenedAuto.SetCurvesZ(curve.GetEvaluate().Z);
                         Line nearLine = WaterLine.GetNearLineByLine(curve.GetLine(), screenedAuto, ref distance);
-                        nearLine = nearLine.UniteZ(curve.GetEvaluate().Z);
+                        nearLine = nearLine?.UniteZ(curve.GetEvaluate().Z);
                         for (int j = 0; j < screenedAuto.Count; j++)
                         {
                             // 平行的方向
