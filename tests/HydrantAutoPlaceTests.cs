@@ -74,6 +74,38 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
     
         [Fact]
+        public void ACabinetWhoseSideOutletsAreBothBlockedByDoorsIsTriedAgainFromTheOtherEndOfTheStairWall()
+        {
+            // After a run, the stair's half-space placement on 2F along its south wall (face at y 100 mm, x 100 to 2900 mm):
+            // the first try puts the cabinet 630 mm in from the west end (x 730 mm). A door outline 200 mm beside each side
+            // outlet (x 180 mm and 1280 mm) leaves no side for the supply pipe, so the cabinet goes 630 mm in from the east end.
+            var (cmd, uidoc) = AddIn.Start(Model, "AutoPlaceFireHydrantCmd");
+            var doc = uidoc.Document;
+            var type = cmd.GetType();
+            var room = (Autodesk.Revit.DB.Architecture.Room)doc.GetElement(new ElementId(141));
+            var level = (Level)doc.GetElement(room.LevelId);
+            type.GetField("Z").SetValue(null, level.Elevation);
+            var doors = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Doors).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+            var entity = new object[] { room, level, doors, null, null, null };
+            type.GetMethod("GetPlaceEntity").Invoke(null, entity);
+            var cabinet = new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().First(s => s.FamilyName.Contains("消防柜"));
+            Func<double, double, List<Line>> door = (x0, x1) =>
+            {
+                XYZ a = new XYZ(x0, 0.33, level.Elevation), b = new XYZ(x1, 0.33, level.Elevation), c = new XYZ(x1, 2, level.Elevation), d = new XYZ(x0, 2, level.Elevation);
+                return new List<Line> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) };
+            };
+            var doorLines = door(0.4, 180 / 304.8).Concat(door(1280 / 304.8, 5)).ToList();
+            var args = new object[] { ((System.Collections.IList)entity[5])[0], null, true, 1, null, doorLines, cabinet, entity[3], null, entity[5], room,
+                doors, new List<ElementId>(), new List<ElementId>(), new List<ElementId>() };
+
+            type.GetMethod("HalfSpaceOpen").Invoke(null, args);
+
+            dynamic placed = args[8];
+            Assert.Equal(2270, Math.Round(((LocationPoint)((FamilyInstance)placed.familyInstance).Location).Point.X * 304.8));
+            Assert.NotNull((XYZ)placed.PipeXyz);
+        }
+
+        [Fact]
         public void AtMost21MetresHighTheUserMayLeaveTheHydrantsOut()
         {
             // The roof at 18 m: each unit asks whether to lay hydrants out at all.

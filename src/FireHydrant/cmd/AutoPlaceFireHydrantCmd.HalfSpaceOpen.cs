@@ -404,9 +404,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                             XYZ pipeXyz = null;
 
                                             // a is the pipe point, b the connector direction and c
-                                            // the connector that gave a. All stay null when no
-                                            // connector passes, and the later code would then fail
-                                            // on them.
+                                            // the connector that gave a. a stays null when no
+                                            // connector passes, and the try is then dropped as a
+                                            // blocked cabinet is.
                                             XYZ a = null, b = null, c = null;
                                             foreach (XYZ xyz in xyzs)
                                             {
@@ -443,6 +443,20 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                                         break;
                                                     }
                                                 }
+                                            }
+
+                                            if (a == null)
+                                            {
+                                                transactionGroup.RollBack();
+                                                if (isEnd)
+                                                {
+                                                    placeXyz = point1.GetExtendPoint(
+                                                        extendDir.Negate(), 630.MmToFoot());
+                                                    isEnd = false;
+                                                    continue;
+                                                }
+                                                placeXyz = null;
+                                                break;
                                             }
 
                                             fireHydrantClass = new FireHydrantClass();
