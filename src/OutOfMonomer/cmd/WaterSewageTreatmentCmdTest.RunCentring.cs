@@ -74,6 +74,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     }
                     XYZ midpoints = publicCurve.Evaluate(0.5, true);
                     XYZ midProject = midpoints.GetProject((Line)curCurve);
+                    if (midpoints.DistanceTo(midProject) < Doc.Application.ShortCurveTolerance)
+                    {
+                        continue;
+                    }
                     XYZ directionss = Line.CreateBound(midProject, midpoints).Direction;
                     // A shared line counts as left when the offset from its projected midpoint
                     // points along the run direction turned by a quarter turn, and as right when
