@@ -467,6 +467,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 }
                 XYZ midpoints = publicCurve.Evaluate(0.5, true);
                 XYZ midProject = midpoints.GetProject((Line)routeCurve);
+                if (midpoints.DistanceTo(midProject) < Doc.Application.ShortCurveTolerance)
+                {
+                    continue;
+                }
                 XYZ directionss = Line.CreateBound(midProject, midpoints).Direction;
                 if (directionss.DistanceTo(roteDirections) < 0.01)
                 {
