@@ -16,6 +16,7 @@ using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Water;
 using ObnoRex.RevitCommon.LogHelper;
 using ObnoRex.RevitCommon.UI;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Warm.Common;
+using ObnoRex.ResidentialWaterMonomer.BuildPath;
 
 namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
@@ -103,9 +104,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 {
                     Curve line1 =line;
                     // The circle is centred under the trap inlet, and its radius is the
-                    // inlet-to-outlet distance. If it meets the drain, turning the trap about its
-                    // inlet can bring the outlet over the drain.
-                    double distance = Line.CreateBound(swpoint1, swpoint2).Length;
+                    // inlet-to-outlet distance in plan. If it meets the drain, turning the trap
+                    // about its inlet can bring the outlet over the drain.
+                    double distance = swpoint1.UniteZ(0).DistanceTo(swpoint2.UniteZ(0));
                     Arc small_circle = JtArc.CreateRound(swConnector1.Origin.UniteZ(line1.GetEvaluate().Z), distance);
                     List<XYZ> list = small_circle.GetInsterPoint(line1);
                     if (list != null && list.Count != 0)
@@ -414,7 +415,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     riserTransaction.Commit();
                 }
                 //存水弯族
-                FamilySymbol swFamilySymbol = Doc.GetElement(new ElementId(4031907)) as FamilySymbol;
+                JtFamily.Load(Doc, "180°S型存水弯", $"{BPath.ProgramPath}\\FamilyLib\\2018\\ConnectionSewagePipeFamily\\180°S型存水弯.rfa", out _);
+                FamilySymbol swFamilySymbol = WaterFamilySymbol.GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeAccessory, "180°S型存水弯");
+                using (Transaction activate = new Transaction(Doc, "激活族"))
+                {
+                    activate.Start();
+                    if (!swFamilySymbol.IsActive) swFamilySymbol.Activate();
+                    activate.Commit();
+                }
                 //获得排水管偏移
                 double shortPipeOffset = WaterElement.GetElementOffset(shortPipe);
                 // Placement uses the height relative to the level, and the same value is then
@@ -491,7 +499,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             try
             {
                 Curve line1 = hLine;
-                double distance = Line.CreateBound(xYZ, xYZ2).Length;
+                double distance = xYZ.UniteZ(0).DistanceTo(xYZ2.UniteZ(0));
                 Arc small_circle = JtArc.CreateRound(swConnector1.Origin.UniteZ(line1.GetEvaluate().Z), distance);
                 List<XYZ> list = small_circle.GetInsterPoint(line1);
                 if (list != null && list.Count != 0)

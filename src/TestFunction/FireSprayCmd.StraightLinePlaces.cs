@@ -42,10 +42,16 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // Each retry lowers it by 0.1, which is 100 mm.
                     double distance = 3.6;
                     // This loop exits only by break: either points were produced for both pipe
-                    // ends, or one of them lands on the beam midpoint. Every other path lowers the
-                    // spacing and tries again.
+                    // ends, or one of them lands on the beam midpoint, or the spacing has fallen
+                    // below 1800 mm and the user is told the length cannot be placed. Every other
+                    // path lowers the spacing and tries again.
                     while (true)
                     {
+                        if (Math.Round(distance * 1000) < spacingSprinkmin)
+                        {
+                            JtTaskDialog.Show(TaskDialog, "长度不允许放置");
+                            break;
+                        }
                         // The segment runs between the two beam-side points projected onto the
                         // pipe line. Its midpoint xyz9 is the place a sprinkler must hit for a
                         // spacing to be accepted.
@@ -316,6 +322,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             {
                                 distance = distance - 0.1;
                                 XYZ.Clear();
+                                position.Clear();
                                 continue;
                             }
                             else break;
@@ -384,6 +391,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                             // to 1.6 m. That leaves 1800, and the points fall at 1600 and 3400 mm.
                             l = length - (pipedistance * 1000 * 2); //约束条件太多，有可能不能放置
                                                                     //计算需要放置的位置，以这块的起始位置为平移点
+                            if (pipedistance < 0.3)
+                            {
+                                JtTaskDialog.Show(TaskDialog, "长度不允许放置");
+                                break;
+                            }
                             if (l < 1800)
                             {
                                 //约束条件太多，不能放置

@@ -204,17 +204,17 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         double distance = 0;
                         screenedAuto.SetCurvesZ(curve.GetEvaluate().Z);
                         Line nearLine = WaterLine.GetNearLineByLine(curve.GetLine(), screenedAuto, ref distance);
-                        nearLine = nearLine.UniteZ(curve.GetEvaluate().Z);
+                        nearLine = nearLine?.UniteZ(curve.GetEvaluate().Z);
                         for (int j = 0; j < screenedAuto.Count; j++)
                         {
                             // 平行的方向
                             // 需要移动的距离
                             XYZ moveDir = CurveRelationUtil.GetDirectionByParallelDoubleLine(screenedAuto[j], curve.GetLine(), ref distance);
-                            // Only a line within 350 mm of the wall segment is moved onto it. The
-                            // nearest line, not the j-th one, is shifted by the measured distance.
+                            // Only a line within 350 mm of the wall segment is moved onto it, by
+                            // its own measured direction and distance.
                             if (distance < 350.MmToFoot())
                             {
-                                Line newLine = nearLine.Move(moveDir, distance);
+                                Line newLine = screenedAuto[j].Move(moveDir, distance);
                                 newLine = newLine.UniteZ(curve.GetLine().GetEvaluate().Z);
 
                                 var CheackLine = newLine;

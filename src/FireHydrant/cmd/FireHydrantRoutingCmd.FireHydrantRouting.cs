@@ -567,12 +567,12 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 WaterLine.SetCurvesZ(lineCopyP, level1);
                 WaterLine.SetCurvesZ(lineCopyPEnd, level1);
 
-                // Every pipe except the last gets a 300 keep-out box in the start map. The end map
-                // below does the same for every pipe except the first, so each end leg may still
+                // Every pipe except the first gets a 300 keep-out box in the start map. The end map
+                // below does the same for every pipe except the last, so each end leg may still
                 // reach its own hydrant.
                 foreach (Pipe item in pipeV)
                 {
-                    if (item.Id == pipeV.Last().Id)
+                    if (item.Id == pipeV.First().Id)
                     {
                         continue;
                     }
@@ -583,7 +583,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                 foreach (Pipe item in pipeV)
                 {
-                    if (item.Id == pipeV.First().Id)
+                    if (item.Id == pipeV.Last().Id)
                     {
                         continue;
                     }
@@ -634,7 +634,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             }
                             //创建立线
 
-                            XYZ dic = Line.CreateBound(projectXYZ, centerLast).Direction;
+                            XYZ dic = Line.CreateBound(projectXYZ, JtCurve.GetEvaluate(lineWall)).Direction;
                             XYZ centerP = projectXYZ + JtUnitConversion.MmToFoot(300) * dic;
                             List<Line> linesLast = WaterLine.GetLinesByCurves(lineBeginLast);
                             SetLinesByLast(JtCurve.GetLine(lineBeginLast.Last()), linesLast, centerP);
@@ -696,7 +696,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             }
                             //创建立线
 
-                            XYZ dic1 = Line.CreateBound(projectXYZ1, centerLast1).Direction;
+                            XYZ dic1 = Line.CreateBound(projectXYZ1, JtCurve.GetEvaluate(lineWall)).Direction;
                             XYZ centerP1 = projectXYZ1 + JtUnitConversion.MmToFoot(300) * dic1;
                             List<Line> linesEnd = WaterLine.GetLinesByCurves(lineEndLast);
                             SetLinesByLast(JtCurve.GetLine(lineEndLast.Last()), linesEnd, centerP1);
