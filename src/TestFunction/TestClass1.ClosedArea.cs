@@ -410,8 +410,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         }
 
         /// <summary>
-        /// Writes load, flow and pressure onto each child pipe of this node from that pipe's own
-        /// SubParentPipes, then recurses into each child. Each level runs in its own transaction,
+        /// Writes load, flow and pressure onto each parent of this node (NotParentPipes) from that
+        /// parent's own SubParentPipes, then recurses into each parent, so the walk runs from the
+        /// fixture up to the main. Each level runs in its own transaction,
         /// committed before the recursion starts, so no transaction is ever nested.
         /// </summary>
         public void GetStruct(Document Doc, ParentPipe equipment)
@@ -474,8 +475,8 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 t.Commit();
             }
 
-            // Children are written after their parent. The parent therefore takes whatever values
-            // the children held when this call ran.
+            // Each parent is written after the child on this path, from the values its children
+            // hold now.
             if (notParentPipes != null && notParentPipes.Count > 0)
             {
                 foreach (var item in notParentPipes)

@@ -503,8 +503,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils
                     }
                 }
                 var xyz_st1 = fx_line.Direction.GetNormal();
-                // The reference line's ends are pushed 90 in opposite normal directions, so line4
-                // runs diagonally across it rather than along it.
+                // GetNormal gives the unit direction: the reference line's ends are each moved 90
+                // along the line toward the other, so line4 stays on the line of fx_line.
                 var xyz_ed1 = fx_line.GetEndPoint(0).GetExtendPoint(xyz_st1, 90);
                 var xyz_ed2 = fx_line.GetEndPoint(1).GetExtendPoint(xyz_st1.Negate(), 90);
 
