@@ -96,6 +96,55 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ShortRunFromAHeadBridgesTheMovedRunFromItsRouteEndOnAMainAlongItToItsMovedEnd()
+        {
+            // The garage's heads placed, PointToLine on a 100 mm run from the head at 1800,1000 (the head at either
+            // end of it) and a run across its end (y 1100) whose route end, at 1000,1100 (its start, spoint, or its
+            // end, epoint), is on a main along x. The crossing run moves 150 mm away from the head, off its main, so a
+            // bridge from its route end to its moved end is added; the bridge keeps its line and the run is contain.
+            var (cmd, uidoc) = AddIn.Start("sprinkler.json", "FireSprinklerLayoutCmd");
+            var doc = uidoc.Document;
+            var dataType = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.LineConnectData");
+            var dryPipe = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.DryPipe");
+            XYZ P(double x, double y) => new XYZ(x, y, -3600) / F;
+            object Data(XYZ start, XYZ end, string mark, params Line[] mains)
+            {
+                var data = System.Activator.CreateInstance(dataType);
+                dataType.GetProperty("Line").SetValue(data, Line.CreateBound(start, end));
+                dataType.GetProperty("StartPoint").SetValue(data, start);
+                dataType.GetProperty("EndPoint").SetValue(data, end);
+                dataType.GetProperty("dryPipe").SetValue(data, System.Enum.Parse(dryPipe, mark));
+                dataType.GetProperty("DryPipeLines").SetValue(data, mains.ToList());
+                return data;
+            }
+            string Ends(Line line) => string.Join(">", new[] { line.GetEndPoint(0), line.GetEndPoint(1) }
+                .Select(p => System.Math.Round(p.X * F) + "," + System.Math.Round(p.Y * F)));
+            foreach (var headAtStart in new[] { true, false })
+            {
+                foreach (var mark in new[] { "spoint", "epoint" })
+                {
+                    var list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(dataType));
+                    list.Add(headAtStart ? Data(P(1800, 1000), P(1800, 1100), "contain") : Data(P(1800, 1100), P(1800, 1000), "contain"));
+                    var main = Line.CreateBound(P(0, 1100), P(1000, 1100));
+                    var crossing = mark == "spoint" ? Data(P(1000, 1100), P(3000, 1100), mark, main) : Data(P(3000, 1100), P(1000, 1100), mark, main);
+                    list.Add(crossing);
+                    var args = new object[] { list, doc.GetElement(new ElementId(103)) };
+                    cmd.GetType().GetMethod("PointToLine").Invoke(cmd, args);
+
+                    list = (IList)args[0];
+                    Assert.Equal(3, list.Count);
+                    Assert.Equal(mark == "spoint" ? "1000,1250>3000,1250" : "3000,1250>1000,1250", Ends((Line)dataType.GetProperty("MoveLine").GetValue(crossing)));
+                    Assert.Equal("contain", dataType.GetProperty("dryPipe").GetValue(crossing).ToString());
+                    var bridge = list[2];
+                    Assert.Equal(mark, dataType.GetProperty("dryPipe").GetValue(bridge).ToString());
+                    Assert.Equal("1000,1100>1000,1250", Ends((Line)dataType.GetProperty("Line").GetValue(bridge)));
+                    var bridgeMoved = (Line)dataType.GetProperty("MoveLine").GetValue(bridge);
+                    Assert.Equal("1000,1100>1000,1250", bridgeMoved == null ? "none" : Ends(bridgeMoved));
+                }
+            }
+        }
+
+        [Fact]
         public void RunJoinedToTheEndOfAMovedRunIsStretchedFromItsFarEndWhicheverWayItIsDrawn()
         {
             // The garage's heads placed, the connection step's PointToLine on four runs on B1: a 100 mm run from the

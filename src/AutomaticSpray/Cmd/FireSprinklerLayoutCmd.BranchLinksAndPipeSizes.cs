@@ -107,6 +107,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                             {
                                                 LineConnectData lineConnectDataDry = new LineConnectData();
                                                 lineConnectDataDry.Line = Line.CreateBound(lineConnectDatas[j].StartPoint, moveLine.GetEndPoint(0));
+                                                // The bridge already joins the route end to the moved end, so it is given its
+                                                // MoveLine and DealWithParallel, which stretches only lines without one, leaves it.
+                                                lineConnectDataDry.MoveLine = lineConnectDataDry.Line;
                                                 // The moved line is marked contain once its bridge
                                                 // piece exists, so a later pass does not add a
                                                 // second bridge for it.
@@ -139,6 +142,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                             {
                                                 LineConnectData lineConnectDataDry = new LineConnectData();
                                                 lineConnectDataDry.Line = Line.CreateBound(lineConnectDatas[j].EndPoint, moveLine.GetEndPoint(1));
+                                                lineConnectDataDry.MoveLine = lineConnectDataDry.Line;
                                                 lineConnectDatas[j].dryPipe = DryPipe.contain;
                                                 lineConnectDataDry.dryPipe = DryPipe.epoint;
                                                 lineConnectDataDry.StartPoint = lineConnectDatas[j].EndPoint;
@@ -200,6 +204,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                             {
                                                 LineConnectData lineConnectDataDry = new LineConnectData();
                                                 lineConnectDataDry.Line = Line.CreateBound(lineConnectDatas[j].StartPoint, moveLine.GetEndPoint(0));
+                                                lineConnectDataDry.MoveLine = lineConnectDataDry.Line;
                                                 lineConnectDatas[j].dryPipe = DryPipe.contain;
                                                 lineConnectDataDry.dryPipe = DryPipe.spoint;
                                                 lineConnectDataDry.StartPoint = lineConnectDatas[j].StartPoint;
@@ -223,6 +228,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                             {
                                                 LineConnectData lineConnectDataDry = new LineConnectData();
                                                 lineConnectDataDry.Line = Line.CreateBound(lineConnectDatas[j].EndPoint, moveLine.GetEndPoint(1));
+                                                lineConnectDataDry.MoveLine = lineConnectDataDry.Line;
                                                 lineConnectDatas[j].dryPipe = DryPipe.contain;
                                                 lineConnectDataDry.dryPipe = DryPipe.epoint;
                                                 lineConnectDataDry.StartPoint = lineConnectDatas[j].EndPoint;
