@@ -56,6 +56,40 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 "2900,5700,-250", "5750,1100,-250", "5750,2900,-250" }, Heads(r));
         }
 
+        private static System.Type LineConnectData => AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.LineConnectData");
+
+        /// <summary>A point on B1 (-3600), given in mm.</summary>
+        private static XYZ P(double x, double y) => new XYZ(x, y, -3600) / F;
+
+        /// <summary>A run of the connection step: its line, ends, dry-pipe mark and the mains through its route end.</summary>
+        private static object Run(XYZ start, XYZ end, string mark, params Line[] mains)
+        {
+            var data = System.Activator.CreateInstance(LineConnectData);
+            LineConnectData.GetProperty("Line").SetValue(data, Line.CreateBound(start, end));
+            LineConnectData.GetProperty("StartPoint").SetValue(data, start);
+            LineConnectData.GetProperty("EndPoint").SetValue(data, end);
+            LineConnectData.GetProperty("dryPipe").SetValue(data, System.Enum.Parse(AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.DryPipe"), mark));
+            LineConnectData.GetProperty("DryPipeLines").SetValue(data, mains.ToList());
+            return data;
+        }
+
+        private static object Get(object run, string property) => LineConnectData.GetProperty(property).GetValue(run);
+
+        /// <summary>A line's ends in mm on the plan ("x,y>x,y").</summary>
+        private static string Ends(Line line) => string.Join(">", new[] { line.GetEndPoint(0), line.GetEndPoint(1) }
+            .Select(p => System.Math.Round(p.X * F) + "," + System.Math.Round(p.Y * F)));
+
+        /// <summary>The connection step's PointToLine on the runs, in B1's plan (103) of the started command; the list it leaves.</summary>
+        private static IList PointToLine(object cmd, UIDocument uidoc, params object[] runs)
+        {
+            var list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(LineConnectData));
+            foreach (var run in runs)
+                list.Add(run);
+            var args = new object[] { list, uidoc.Document.GetElement(new ElementId(103)) };
+            cmd.GetType().GetMethod("PointToLine").Invoke(cmd, args);
+            return (IList)args[0];
+        }
+
         [Fact]
         public void ShortRunFromAHeadMovesTheRunAcrossItsEndAndBridgesItOnlyWhereItLeavesItsOwnMain()
         {
@@ -65,34 +99,12 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // is on a main along y at x 1000. The crossing run moves 150 mm away from the head; its start stays on
             // its own main, so no bridge is added and it keeps its dry-pipe mark.
             var (cmd, uidoc) = AddIn.Start("sprinkler.json", "FireSprinklerLayoutCmd");
-            var doc = uidoc.Document;
-            var dataType = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.LineConnectData");
-            var dryPipe = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.DryPipe");
-            XYZ P(double x, double y) => new XYZ(x, y, -3600) / F;
-            object Data(XYZ start, XYZ end, string mark, params Line[] mains)
-            {
-                var data = System.Activator.CreateInstance(dataType);
-                dataType.GetProperty("Line").SetValue(data, Line.CreateBound(start, end));
-                dataType.GetProperty("StartPoint").SetValue(data, start);
-                dataType.GetProperty("EndPoint").SetValue(data, end);
-                dataType.GetProperty("dryPipe").SetValue(data, System.Enum.Parse(dryPipe, mark));
-                dataType.GetProperty("DryPipeLines").SetValue(data, mains.ToList());
-                return data;
-            }
-            var list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(dataType));
-            list.Add(Data(P(5000, 5000), P(6000, 5000), "contain"));
-            list.Add(Data(P(1800, 1000), P(1800, 1100), "contain"));
-            var crossing = Data(P(1000, 1100), P(3000, 1100), "spoint", Line.CreateBound(P(1000, 0), P(1000, 3000)));
-            list.Add(crossing);
-            var args = new object[] { list, doc.GetElement(new ElementId(103)) };
-            cmd.GetType().GetMethod("PointToLine").Invoke(cmd, args);
+            var crossing = Run(P(1000, 1100), P(3000, 1100), "spoint", Line.CreateBound(P(1000, 0), P(1000, 3000)));
+            var list = PointToLine(cmd, uidoc, Run(P(5000, 5000), P(6000, 5000), "contain"), Run(P(1800, 1000), P(1800, 1100), "contain"), crossing);
 
-            list = (IList)args[0];
             Assert.Equal(3, list.Count);
-            var moved = (Line)dataType.GetProperty("MoveLine").GetValue(crossing);
-            Assert.Equal("1000,1250>3000,1250", string.Join(">", new[] { moved.GetEndPoint(0), moved.GetEndPoint(1) }
-                .Select(p => System.Math.Round(p.X * F) + "," + System.Math.Round(p.Y * F))));
-            Assert.Equal("spoint", dataType.GetProperty("dryPipe").GetValue(crossing).ToString());
+            Assert.Equal("1000,1250>3000,1250", Ends((Line)Get(crossing, "MoveLine")));
+            Assert.Equal("spoint", Get(crossing, "dryPipe").ToString());
         }
 
         [Fact]
@@ -103,42 +115,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // end, epoint), is on a main along x. The crossing run moves 150 mm away from the head, off its main, so a
             // bridge from its route end to its moved end is added; the bridge keeps its line and the run is contain.
             var (cmd, uidoc) = AddIn.Start("sprinkler.json", "FireSprinklerLayoutCmd");
-            var doc = uidoc.Document;
-            var dataType = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.LineConnectData");
-            var dryPipe = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.DryPipe");
-            XYZ P(double x, double y) => new XYZ(x, y, -3600) / F;
-            object Data(XYZ start, XYZ end, string mark, params Line[] mains)
-            {
-                var data = System.Activator.CreateInstance(dataType);
-                dataType.GetProperty("Line").SetValue(data, Line.CreateBound(start, end));
-                dataType.GetProperty("StartPoint").SetValue(data, start);
-                dataType.GetProperty("EndPoint").SetValue(data, end);
-                dataType.GetProperty("dryPipe").SetValue(data, System.Enum.Parse(dryPipe, mark));
-                dataType.GetProperty("DryPipeLines").SetValue(data, mains.ToList());
-                return data;
-            }
-            string Ends(Line line) => string.Join(">", new[] { line.GetEndPoint(0), line.GetEndPoint(1) }
-                .Select(p => System.Math.Round(p.X * F) + "," + System.Math.Round(p.Y * F)));
             foreach (var headAtStart in new[] { true, false })
             {
                 foreach (var mark in new[] { "spoint", "epoint" })
                 {
-                    var list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(dataType));
-                    list.Add(headAtStart ? Data(P(1800, 1000), P(1800, 1100), "contain") : Data(P(1800, 1100), P(1800, 1000), "contain"));
+                    var shortRun = headAtStart ? Run(P(1800, 1000), P(1800, 1100), "contain") : Run(P(1800, 1100), P(1800, 1000), "contain");
                     var main = Line.CreateBound(P(0, 1100), P(1000, 1100));
-                    var crossing = mark == "spoint" ? Data(P(1000, 1100), P(3000, 1100), mark, main) : Data(P(3000, 1100), P(1000, 1100), mark, main);
-                    list.Add(crossing);
-                    var args = new object[] { list, doc.GetElement(new ElementId(103)) };
-                    cmd.GetType().GetMethod("PointToLine").Invoke(cmd, args);
+                    var crossing = mark == "spoint" ? Run(P(1000, 1100), P(3000, 1100), mark, main) : Run(P(3000, 1100), P(1000, 1100), mark, main);
+                    var list = PointToLine(cmd, uidoc, shortRun, crossing);
 
-                    list = (IList)args[0];
                     Assert.Equal(3, list.Count);
-                    Assert.Equal(mark == "spoint" ? "1000,1250>3000,1250" : "3000,1250>1000,1250", Ends((Line)dataType.GetProperty("MoveLine").GetValue(crossing)));
-                    Assert.Equal("contain", dataType.GetProperty("dryPipe").GetValue(crossing).ToString());
+                    Assert.Equal(mark == "spoint" ? "1000,1250>3000,1250" : "3000,1250>1000,1250", Ends((Line)Get(crossing, "MoveLine")));
+                    Assert.Equal("contain", Get(crossing, "dryPipe").ToString());
                     var bridge = list[2];
-                    Assert.Equal(mark, dataType.GetProperty("dryPipe").GetValue(bridge).ToString());
-                    Assert.Equal("1000,1100>1000,1250", Ends((Line)dataType.GetProperty("Line").GetValue(bridge)));
-                    var bridgeMoved = (Line)dataType.GetProperty("MoveLine").GetValue(bridge);
+                    Assert.Equal(mark, Get(bridge, "dryPipe").ToString());
+                    Assert.Equal("1000,1100>1000,1250", Ends((Line)Get(bridge, "Line")));
+                    var bridgeMoved = (Line)Get(bridge, "MoveLine");
                     Assert.Equal("1000,1100>1000,1250", bridgeMoved == null ? "none" : Ends(bridgeMoved));
                 }
             }
@@ -152,40 +144,14 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // runs along x 3000 off that run's end at 3000,1100: one drawn up to it (its end 1), one drawn from it
             // (its end 0). Each keeps its far end and is rejoined to the moved run's end at 3000,1250.
             var (cmd, uidoc) = AddIn.Start("sprinkler.json", "FireSprinklerLayoutCmd");
-            var doc = uidoc.Document;
-            var dataType = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.LineConnectData");
-            var dryPipe = AddIn.Type("ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd.DryPipe");
-            XYZ P(double x, double y) => new XYZ(x, y, -3600) / F;
-            object Data(XYZ start, XYZ end)
-            {
-                var data = System.Activator.CreateInstance(dataType);
-                dataType.GetProperty("Line").SetValue(data, Line.CreateBound(start, end));
-                dataType.GetProperty("StartPoint").SetValue(data, start);
-                dataType.GetProperty("EndPoint").SetValue(data, end);
-                dataType.GetProperty("dryPipe").SetValue(data, System.Enum.Parse(dryPipe, "none"));
-                dataType.GetProperty("DryPipeLines").SetValue(data, new List<Line>());
-                return data;
-            }
-            string Moved(object data)
-            {
-                var line = (Line)dataType.GetProperty("MoveLine").GetValue(data);
-                return string.Join(">", new[] { line.GetEndPoint(0), line.GetEndPoint(1) }
-                    .Select(p => System.Math.Round(p.X * F) + "," + System.Math.Round(p.Y * F)));
-            }
-            var list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(dataType));
-            list.Add(Data(P(1800, 1000), P(1800, 1100)));
-            var crossing = Data(P(1000, 1100), P(3000, 1100));
-            list.Add(crossing);
-            var up = Data(P(3000, 0), P(3000, 1100));
-            list.Add(up);
-            var away = Data(P(3000, 1100), P(3000, 2000));
-            list.Add(away);
-            var args = new object[] { list, doc.GetElement(new ElementId(103)) };
-            cmd.GetType().GetMethod("PointToLine").Invoke(cmd, args);
+            var crossing = Run(P(1000, 1100), P(3000, 1100), "none");
+            var up = Run(P(3000, 0), P(3000, 1100), "none");
+            var away = Run(P(3000, 1100), P(3000, 2000), "none");
+            PointToLine(cmd, uidoc, Run(P(1800, 1000), P(1800, 1100), "none"), crossing, up, away);
 
-            Assert.Equal("1000,1250>3000,1250", Moved(crossing));
-            Assert.Equal("3000,0>3000,1250", Moved(up));
-            Assert.Equal("3000,2000>3000,1250", Moved(away));
+            Assert.Equal("1000,1250>3000,1250", Ends((Line)Get(crossing, "MoveLine")));
+            Assert.Equal("3000,0>3000,1250", Ends((Line)Get(up, "MoveLine")));
+            Assert.Equal("3000,2000>3000,1250", Ends((Line)Get(away, "MoveLine")));
         }
     }
 }
