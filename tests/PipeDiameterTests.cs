@@ -49,5 +49,26 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 Assert.Equal(dn, (double)pipes[id]["parameters"]["新管径"]);
             }
         }
+
+        [Fact]
+        public void AWaterRoomWithNoRoomAboveItOnF1DoesNotStopTheOthersPipesBeingSized()
+        {
+            // The same network, and a second basement water room (水箱间) 20 ft east with no room above it.
+            var model = AddIn.ModelWith("pipe-diameter-calculation.json", m =>
+            {
+                var tank = (Newtonsoft.Json.Linq.JObject)AddIn.Element(m, 107).DeepClone();
+                tank["id"] = 900;
+                tank["name"] = "水箱间";
+                foreach (var xyz in tank["boundary"].SelectTokens("$..line[*]").Append(tank["point"])) xyz[0] = (double)xyz[0] + 20;
+                ((Newtonsoft.Json.Linq.JArray)m["elements"]).Add(tank);
+            });
+            var r = AddIn.Host.Run(model, "CalculationPipeDiameter");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            var pipes = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(p => (int)p["id"]);
+            Assert.Equal(1.75, (double)pipes[113]["parameters"]["给水当量"], 6);
+            Assert.Equal(20.0, (double)pipes[113]["parameters"]["新管径"]);
+        }
     }
 }

@@ -94,7 +94,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                             Room outroom = null;
                             XYZ xYZ = waterRoom.GetPoint();
                             // For each water room, the room directly above it on level F1 is used
-                            // to collect the pipes. If no room on F1 is found, outroom stays null.
+                            // to collect the pipes. A water room with no room above it on F1 gives
+                            // no pipes and is passed over.
                             List<Room> listRooms = Doc.GetVerticalRooms(xYZ);
                             foreach (Room room in listRooms)
                             {
@@ -103,6 +104,10 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                                     outroom = room;
                                     break;
                                 }
+                            }
+                            if (outroom == null)
+                            {
+                                continue;
                             }
                             View outplan = outroom.GetViewPlan(Doc, null, "给排水建模平面");
                             List<Element> elements1 = PipeInsideTheRoomBoundaryUtil.PipeInsideTheRoomBoundary(outroom, Doc, outplan);
