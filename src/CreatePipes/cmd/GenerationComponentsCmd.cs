@@ -356,11 +356,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
             {
                 JtString.AddLine(catchMessage, message5);
             }
-            // The three H connector symbols are looked up under the pipe category, not pipe
-            // fittings.
-            FamilySymbol newFamilySymbol = GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeCurves, "H连接件");
-            FamilySymbol bottomSymbol = GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeCurves, "H连接件底端");
-            FamilySymbol topSymbol = GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeCurves, "H连接件顶端");
+            // The three H connector families are pipe fittings, so their symbols are looked up
+            // under the pipe fitting category.
+            FamilySymbol newFamilySymbol = GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeFitting, "H连接件");
+            FamilySymbol bottomSymbol = GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeFitting, "H连接件底端");
+            FamilySymbol topSymbol = GetSymbolByCategory(Doc, BuiltInCategory.OST_PipeFitting, "H连接件顶端");
             using (Transaction ts1 = new Transaction(Doc, "激活族"))
             {
                 ts1.Start();
