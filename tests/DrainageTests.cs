@@ -315,6 +315,33 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TheInspectionOpeningButtonGivesEachOfTwoBathroomsAnHConnectorOnEveryStoreyButTheTop()
+        {
+            // drainage-application.json with the 2F kitchen (150) made a second bathroom, and a vent stack (900, 901)
+            // 200 mm beside each drain stack, stored on its room.
+            var model = AddIn.ModelWith("drainage-application.json", m =>
+            {
+                AddIn.Element(m, 150)["name"] = "卫生间";
+                foreach (var (room, stack, vent) in new[] { (149, 121, 900), (150, 122, 901) })
+                {
+                    var pipe = (JObject)AddIn.Element(m, stack).DeepClone();
+                    pipe["id"] = vent;
+                    pipe["system"] = 103;
+                    foreach (var end in pipe["curve"]["line"]) end[0] = (double)end[0] + 200 / 304.8;
+                    ((JArray)m["elements"]).Add(pipe);
+                    var data = (JValue)AddIn.Element(m, room)["storage"].First.First["Data"];
+                    data.Value = ((string)data).Replace("</ArrayOfModelData>", "<ModelData><ParameterName>ventilationId</ParameterName><DateToStore>" + vent + "</DateToStore></ModelData>\n</ArrayOfModelData>");
+                }
+            });
+            var doc = DrainageSteps(model, "CreateCheckpointAndConnector");
+
+            // 1F, 2F and 3F (the roof has none): 1300 mm above each, on both stacks.
+            var connectors = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(f => f.Name.StartsWith("H连接件")).ToList();
+            foreach (var x in new double[] { 1700, 4700 })
+                Assert.Equal(new double[] { 1300, 4600, 7900 }, connectors.Select(c => Mm(((LocationPoint)c.Location).Point)).Where(p => p[0] == x).Select(p => p[2]).OrderBy(z => z));
+        }
+
+        [Fact]
         public void TheBranchButtonRunsTheBathroomAndKitchenBranchesToTheirStacks()
         {
             var doc = DrainageSteps(AddIn.Model("drainage-application.json"), "WastewaterHorizontalPipe");

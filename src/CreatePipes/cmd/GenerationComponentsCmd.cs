@@ -418,23 +418,23 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         {
                             ts1.Start();
                             //获得所有标高
-                            levels2 = levels2.OrderBy(x => x.Elevation).ToList();
-                            // Drops the highest level from the shared levels2 list. That list is a
-                            // field, so the removal lasts for later rooms and later calls as well.
-                            for (int j = 0; j < levels2.Count; j++)
+                            List<Level> levels = levels2.OrderBy(x => x.Elevation).ToList();
+                            // Drops the highest level from this room's copy of levels2. The shared
+                            // field keeps all its levels, so every room loses the same top level.
+                            for (int j = 0; j < levels.Count; j++)
                             {
-                                if (levels2[j].Id == levels2.Last().Id)
+                                if (levels[j].Id == levels.Last().Id)
                                 {
-                                    levels2.Remove(levels2[j]);
+                                    levels.Remove(levels[j]);
                                     break;
                                 }
                             }
-                            levels2 = levels2.OrderBy(x => x.Elevation).ToList();
-                            Level firstLevel = levels2.First();
-                            Level lastLevel = levels2.Last();
+                            levels = levels.OrderBy(x => x.Elevation).ToList();
+                            Level firstLevel = levels.First();
+                            Level lastLevel = levels.Last();
                             List<List<Connector>> tjfCons = new List<List<Connector>>();
                             List<List<Connector>> concurrent = new List<List<Connector>>();
-                            foreach (Level level in levels2)
+                            foreach (Level level in levels)
                             {
                                 //得到对应的标高
                                 double elevation = level.Elevation;
