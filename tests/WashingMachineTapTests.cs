@@ -60,6 +60,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AMachineWhoseTapFailsDoesNotCostTheNextMachineItsTap()
+        {
+            // instance-v.json with the second balcony's east wall (115) drawn on its room face: 403, turned to face it,
+            // cannot have its tap turned (its point is on the wall's line); 404 still gets its tap on the north wall.
+            var model = AddIn.ModelWith("instance-v.json", m =>
+            {
+                AddIn.Element(m, 115)["curve"] = JObject.Parse("{'line': [[18.04461942257218, 0.0, 0], [18.04461942257218, 6.889763779527558, 0]]}");
+                AddIn.Element(m, 403)["rotation"] = -System.Math.PI / 2;
+            });
+            var r = AddIn.Host.Run(model, "CreateInstanceTest", new[] { "403", "404", "302", "|", "1,1,0" });
+
+            var tap = Assert.Single(r.Added);
+            Assert.Equal(new double[] { 4900, 2000, 1000 }, Mm(tap));
+            Assert.Equal(116, (int)tap["host"]);
+        }
+
+        [Fact]
         public void AnOpeningBelowTheTapOnThatWallSendsItToTheNearerSideWall()
         {
             JObject Opening(int id, string category, int z) => new JObject(

@@ -291,9 +291,9 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                     }
 
                     DFAngleValueInfoEntity cloudAngle = new DFAngleValueInfoEntity();
-                    // One transaction per fixture. It is rolled back whenever cathMessage holds
-                    // any text, and that text accumulates across fixtures. So once one fixture
-                    // fails, the later ones in the same call are rolled back too.
+                    // One transaction per fixture. It is rolled back when this fixture added text
+                    // to cathMessage, so a failed fixture does not roll back the later ones.
+                    int messageLength = cathMessage.Length;
                     using (Transaction tr = new Transaction(Doc, "创建"))
                     {
                         tr.Start();
@@ -381,7 +381,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                             ele.Add(elE);
                         }
 
-                        if (cathMessage.Length > 0)
+                        if (cathMessage.Length > messageLength)
                         {
                             tr.RollBack();
                         }
