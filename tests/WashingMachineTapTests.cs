@@ -60,6 +60,24 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AMachineFacingNoWallIsReportedAndTheNextMachineStillGetsItsTap()
+        {
+            // instance-v.json with the second balcony's north side a room separation line (no wall): 403 faces it,
+            // 404 is turned to face the east wall (115).
+            var model = AddIn.ModelWith("instance-v.json", m =>
+            {
+                ((JObject)AddIn.Element(m, 302)["boundary"][0][2]).Remove("wall");
+                AddIn.Element(m, 404)["rotation"] = -System.Math.PI / 2;
+            });
+            var r = AddIn.Host.Run(model, "CreateInstanceTest", new[] { "403", "404", "302", "|", "1,1,0" });
+
+            var tap = Assert.Single(r.Added);
+            Assert.Equal(new double[] { 5500, 1650, 1000 }, Mm(tap));
+            Assert.Equal(115, (int)tap["host"]);
+            Assert.Contains(r.Dialogs, d => d.Contains("请查看,未找到放置墙"));
+        }
+
+        [Fact]
         public void AMachineWhoseTapFailsDoesNotCostTheNextMachineItsTap()
         {
             // instance-v.json with the second balcony's east wall (115) drawn on its room face: 403, turned to face it,

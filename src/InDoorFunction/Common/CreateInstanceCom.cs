@@ -90,6 +90,8 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                     if (wall == null)
                     {
                         userMessage.AddLine("请查看,未找到放置墙");
+                        childCount--;
+                        continue;
                     }
 
                     // A wall is rejected when the hit point falls on a door or window box set
