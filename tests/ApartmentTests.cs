@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
 using ObnoRex.RevitCommon.ExpansionModule;
 using ObnoRex.RevitCommon.ExternalEventHelper;
 using ObnoRex.RevitCommon.FunctionalModule.FunctionCommon.UseRoomInfo;
@@ -336,6 +337,32 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.All(toilet.pipes, p => Assert.Equal(15, Dn(p)));
             Assert.All(heaterCold.pipes.Concat(feed.pipes).Concat(cold.pipes), p => Assert.Equal(20, Dn(p)));
             Assert.Contains("当量1.5, DN20", args[1].ToString());
+        }
+
+        [Fact]
+        public void AManifoldWithEachHotOutletUnderItsColdOneStillPipesTheToiletAndTheHeater()
+        {
+            // apartment-heater's flat with a manifold whose hot outlets lie 100 mm under the cold ones before them, at the
+            // same distance from its axis.
+            var model = AddIn.ModelWith("apartment-heater.json", m =>
+            {
+                var family = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AddIn.Folder, "FamilyLib", "2018", "ApplyToApartmentFamily", "分水器-不带阀件.rfa")));
+                var outlets = family["connectors"].Skip(2).ToList();
+                for (int i = 1; i < outlets.Count; i += 2) outlets[i]["origin"] = new JArray(outlets[i - 1]["origin"][0], 0, 0.32808399);
+                var els = (JArray)m["elements"];
+                els.Add(new JObject { ["class"] = "Family", ["name"] = "分水器", ["category"] = "OST_MechanicalEquipment", ["id"] = 900 });
+                els.Add(new JObject { ["class"] = "FamilySymbol", ["name"] = "分水器", ["category"] = "OST_MechanicalEquipment", ["family"] = 900, ["id"] = 901,
+                    ["connectors"] = family["connectors"], ["parameters"] = family["types"][0]["parameters"], ["instanceParameters"] = family["types"][0]["instanceParameters"] });
+            });
+            var run = Furnished(model);
+            run.Press("HotGsPipes");
+            run.Press("Connection");
+            // Each fixture still takes its outlets, as with the manifold in a row: the toilet the cold 4, the heater the hot 5
+            // (now under 4) and the cold 6.
+            var manifold = run.All<FamilyInstance>().Single(i => i.Symbol.FamilyName == "分水器");
+            var valves = run.All<FamilyInstance>().Where(i => i.Symbol.FamilyName.StartsWith("角阀")).ToDictionary(v => string.Join(",", At(v)), v => v);
+            string End(string valve) => Follow(valves[valve].MEPModel.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Direction == FlowDirectionType.In)).end;
+            Assert.Equal(new[] { ":4", ":6", ":5" }.Select(c => manifold.Id.IntegerValue + c), new[] { "250,6400,300", "2000,6400,1200", "2100,6400,1200" }.Select(End));
         }
 
         [Fact]

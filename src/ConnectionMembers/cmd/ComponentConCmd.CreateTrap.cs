@@ -226,8 +226,10 @@ namespace ObnoRex.ResidentialWaterMonomer.ConnectionMembers.cmd
             {
                 XYZ point = new XYZ(cn.Origin.X,cn.Origin.Y,trapStart.Z);
                 double distance = trapXLine.Distance(point);
-                // The distance from the manifold axis is used as the key. Two outlets at the same
-                // distance would make Add throw ArgumentException.
+                // The distance from the manifold axis is used as the key. An outlet at the same
+                // distance as one before it (stacked or mirrored) is keyed a hair farther, so both
+                // are kept, in the order met.
+                while (con1Dic.ContainsKey(distance)) distance += 1e-9;
                 con1Dic.Add(distance, cn);
             }
 
