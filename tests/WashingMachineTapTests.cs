@@ -122,6 +122,30 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AMachineFacingNoWallIsStillReportedWhenTheNextOneGoesToASideWall()
+        {
+            // instance.json with the balcony's south side a room separation line, a second machine (402) facing it, and a
+            // door (sill 0) where 401's tap would go, which sends 401's tap to the west wall (107).
+            var model = AddIn.ModelWith("instance.json", m =>
+            {
+                ((JObject)AddIn.Element(m, 301)["boundary"][0][0]).Remove("wall");
+                var els = (JArray)m["elements"];
+                var machine = (JObject)AddIn.Element(m, 401).DeepClone();
+                machine["id"] = 402;
+                machine["point"] = new JArray(1500 / 304.8, 1000 / 304.8, 0.0);
+                machine["rotation"] = System.Math.PI;
+                els.Add(machine);
+                els.Add(JObject.Parse("{'id': 500, 'class': 'Family', 'name': '单扇门', 'category': 'OST_Doors'}"));
+                els.Add(JObject.Parse("{'id': 502, 'class': 'FamilySymbol', 'name': '900', 'category': 'OST_Doors', 'family': 500, 'parameters': {'宽度': 2.953, '深度': 0.787}}"));
+                els.Add(JObject.Parse("{'id': 501, 'class': 'FamilyInstance', 'category': 'OST_Doors', 'type': 502, 'level': 101, 'host': 106, 'point': [1.969, 9.843, 0]}"));
+            });
+            var r = AddIn.Host.Run(model, "CreateInstanceTest", new[] { "402", "401", "301", "|", "1,1,0" });
+
+            Assert.Equal(107, (int)Assert.Single(r.Added)["host"]);
+            Assert.Contains(r.Dialogs, d => d.Contains("请查看,未找到放置墙"));
+        }
+
+        [Fact]
         public void AToiletGivenNoPointIsPlacedBehindItWithoutTheSidewaysStep()
         {
             // CreateInstanceCom called, as the tap placer calls it, with no point: the fixture in the balcony is a toilet.

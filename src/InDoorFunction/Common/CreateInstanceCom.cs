@@ -101,7 +101,8 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
 
                     if (!boolCorrect)
                     {
-                        IsSideAppro(Doc, instanceVector, referPoint, outWallsCurves, room, viewPlan, offset, out userMessage, ref wall, ref placePoint);
+                        IsSideAppro(Doc, instanceVector, referPoint, outWallsCurves, room, viewPlan, offset, out StringBuilder sideMessage, ref wall, ref placePoint);
+                        userMessage.Append(sideMessage);
                     }
                     else
                     {
@@ -427,8 +428,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
         /// <param name="projectPoint">基础定位线与墙的交点</param>
         public void IsSideAppro(Document Doc, XYZ instanceVector, XYZ referPoint, List<Dictionary<Wall, Curve>> outWallsCurves, Room room, ViewPlan viewPlan, double offset, out StringBuilder userMessage, ref Wall wall, ref XYZ projectPoint)
         {
-            // This replaces the caller's userMessage, so messages added to it earlier are dropped
-            // from the caller's variable.
+            // A fresh builder for this search's messages; the caller appends it to its own.
             userMessage = new StringBuilder();
 
             //instanceVector的方向方向90 ° / instanceVector的反向90°
