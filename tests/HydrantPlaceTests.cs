@@ -207,6 +207,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 string.Join("+", ((System.Collections.Generic.List<FamilyInstance>)groups[k]).Select(d => d.Id.IntegerValue).OrderBy(id => id))).ToArray();
         }
 
+        [Fact]
+        public void ARouteWhoseFirstLegCrossesAPipeBoxIsJoinedToItsStartByADrop()
+        {
+            // FireHydrantUtil.SetRoute, as WaterFireHydrantCmd's GetRouts calls it: the route's second line crosses a pipe box
+            // once (FightCount 0), so its copy is not clash-free and the start is joined by a drop, not taken as it lies.
+            XYZ P(double x, double y) => new XYZ(x, y, 0);
+            var lines = new System.Collections.Generic.List<Line> { Line.CreateBound(P(0, 0), P(0, 10)), Line.CreateBound(P(0, 10), P(10, 10)) };
+            var args = new object[] { Line.CreateBound(P(1, 0), P(0, 0)), Line.CreateBound(P(10, 10), P(10, 11)), P(1, 0), P(10, 11),
+                new System.Collections.Generic.Dictionary<ElementId, System.Collections.Generic.List<Line>>(),
+                new System.Collections.Generic.List<Line> { Line.CreateBound(P(5, 9), P(5, 11)) }, lines };
+            AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.utils.FireHydrantUtil").GetMethod("SetRoute").Invoke(null, args);
+
+            var route = (System.Collections.Generic.List<Line>)args[6];
+            Assert.True(route.First().GetEndPoint(0).IsAlmostEqualTo(P(1, 0)));
+            Assert.True(route.Last().GetEndPoint(1).IsAlmostEqualTo(P(10, 11)));
+        }
+
         private static JObject Element(string json) => JObject.Parse(json);
 
         private static string Box(double x0, double y0, double x1, double y1) =>

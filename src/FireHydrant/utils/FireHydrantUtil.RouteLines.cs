@@ -229,8 +229,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.utils {
 			if (pipeBoxLines != null) {
 				fightCount1 = GsPipesCmd.FightCount(exitLines, pipeBoxLines);
 			}
-			// Pass when FightCount is below 1, which also takes 0. SetLastLine only takes -1.
-			if (!isExitWall1 && fightCount1 < 1) {
+			// Pass only when FightCount is -1 (no clash), as in SetLastLine.
+			if (!isExitWall1 && fightCount1 == -1) {
 				isInterfere = true;
 			}
 			return isInterfere;
