@@ -417,7 +417,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 
 
                                 //使用新的mapInfo再次寻路
-                                var path1New = SafePath.GetPath(Doc, startpoint, startpoint2, mapInfo);
+                                var path1New = SafePath.GetPath(Doc, point, wallCuvePoint, mapInfo);
                                 List<Curve> curvesNew = new List<Curve>();
                                 XYZ tempNew = path1New.Last().Start;
                                 //墙垂直线与走线最后一条线平行的话，去掉最后一条线
