@@ -418,122 +418,127 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
 
                                 //使用新的mapInfo再次寻路
                                 var path1New = SafePath.GetPath(Doc, point, wallCuvePoint, mapInfo);
-                                List<Curve> curvesNew = new List<Curve>();
-                                XYZ tempNew = path1New.Last().Start;
-                                //墙垂直线与走线最后一条线平行的话，去掉最后一条线
-                                foreach (var coveItem in path1New)
+                                // As after the first search, an empty or null main route leaves this pipe
+                                // without routes.
+                                if (path1New != null && path1New.Count > 0)
                                 {
-                                    Line line = Line.CreateBound(coveItem.Start, coveItem.End);
-                                    if (JtXYZ.IsEqual(coveItem.Start, tempNew))
-                                    {
-                                        if (JtLine.IsParallel(line, wallCurve))
-                                            continue;
-
-                                        curvesNew.Add(line);
-                                    }
-
-                                    else
-                                    {
-                                        curvesNew.Add(line);
-                                    }
-                                }
-
-                                //垂线处，换成墙的垂线
-                                XYZ path1NewEndPoint = curvesNew.Last().GetEndPoint(1);
-
-                                if (JtXYZ.IsEqual(wallCuvePoint, wallCurve.GetEndPoint(0)) ||
-                                   JtXYZ.IsEqual(wallCuvePoint, wallCurve.GetEndPoint(1)))
-                                {
-                                    if (!JtXYZ.IsInLine(path1NewEndPoint, wallCurve))
-                                    {
-                                        wallCuvePoint = JtXYZ.GetProject(path1NewEndPoint, wallCurve);
-                                    }
-                                }
-
-
-                                List<Line> path1NewList = new List<Line>();
-                                path1NewList.AddRange(WaterLine.GetLinesByCurves(curvesNew));
-
-                                //将起始点的位置替换为管线点
-                                Line current1 = JtCurve.GetLine(path1NewList.First());
-                                WaterLine.SetLinesByFirst(current1, path1NewList, point);
-
-                                //将终点的位置替换为墙垂线
-                                Line current2 = JtCurve.GetLine(path1NewList.Last());
-                                WaterLine.SetLinesByLast(current2, path1NewList, wallCuvePoint);
-
-                                //将走线作为障碍加入图集
-                                List<Line> path1Obs = WaterLine.GetLinesByCurves(SafePath.SetObstacleBounds(path1NewList, isPiple));
-                                content.AddRange(path1Obs);
-
-                                startpoint2 = wallCuvePoint + (300.MmToFoot() * wallCurve.Direction.Negate());
-                                mainLines.AddRange(path1NewList);
-
-                                //更新图集
-                                MapDataInfo mapInfo2 = SafePath.SetMapData(mapInfo, content, false);
-                                //获取寻路线
-                                List<AstirsLine> path2New = SafePath.GetPath(Doc, startpoint, startpoint2, mapInfo2, 300);
-                                if (path2New != null && path2New.Count > 0)
-                                {
-                                    List<Curve> curves2 = new List<Curve>();
-                                    XYZ temp2 = path2New.Last().Start;
+                                    List<Curve> curvesNew = new List<Curve>();
+                                    XYZ tempNew = path1New.Last().Start;
                                     //墙垂直线与走线最后一条线平行的话，去掉最后一条线
-                                    foreach (var coveItem in path2New)
+                                    foreach (var coveItem in path1New)
                                     {
                                         Line line = Line.CreateBound(coveItem.Start, coveItem.End);
-                                        if (JtXYZ.IsEqual(coveItem.Start, temp2))
+                                        if (JtXYZ.IsEqual(coveItem.Start, tempNew))
                                         {
                                             if (JtLine.IsParallel(line, wallCurve))
                                                 continue;
 
-                                            curves2.Add(line);
+                                            curvesNew.Add(line);
                                         }
 
                                         else
                                         {
-                                            curves2.Add(line);
+                                            curvesNew.Add(line);
+                                        }
+                                    }
+
+                                    //垂线处，换成墙的垂线
+                                    XYZ path1NewEndPoint = curvesNew.Last().GetEndPoint(1);
+
+                                    if (JtXYZ.IsEqual(wallCuvePoint, wallCurve.GetEndPoint(0)) ||
+                                       JtXYZ.IsEqual(wallCuvePoint, wallCurve.GetEndPoint(1)))
+                                    {
+                                        if (!JtXYZ.IsInLine(path1NewEndPoint, wallCurve))
+                                        {
+                                            wallCuvePoint = JtXYZ.GetProject(path1NewEndPoint, wallCurve);
                                         }
                                     }
 
 
-                                    List<Line> path2List2 = new List<Line>();
-                                    path2List2.AddRange(WaterLine.GetLinesByCurves(curves2));
-                                    //将起始点的位置替换为寻路起点
-                                    Line currline02 = JtCurve.GetLine(path2List2.First());
-                                    WaterLine.SetLinesByFirst(currline02, path2List2, startpoint);
-                                    //将终点的位置替换为偏移点
-                                    Line currline12 = JtCurve.GetLine(path2List2.Last());
-                                    WaterLine.SetLinesByLast(currline12, path2List2, startpoint2);
+                                    List<Line> path1NewList = new List<Line>();
+                                    path1NewList.AddRange(WaterLine.GetLinesByCurves(curvesNew));
+
+                                    //将起始点的位置替换为管线点
+                                    Line current1 = JtCurve.GetLine(path1NewList.First());
+                                    WaterLine.SetLinesByFirst(current1, path1NewList, point);
+
+                                    //将终点的位置替换为墙垂线
+                                    Line current2 = JtCurve.GetLine(path1NewList.Last());
+                                    WaterLine.SetLinesByLast(current2, path1NewList, wallCuvePoint);
 
                                     //将走线作为障碍加入图集
-                                    List<Line> obsLine2 = WaterLine.GetLinesByCurves(SafePath.SetObstacleBounds(path2List2, 200));
-                                    content.AddRange(obsLine2);
-                                    //将走线放入结果
-                                    branchLines.AddRange(path2List2);
-                                }
-                                else
-                                {
-                                    branchLines = null;
-                                }
+                                    List<Line> path1Obs = WaterLine.GetLinesByCurves(SafePath.SetObstacleBounds(path1NewList, isPiple));
+                                    content.AddRange(path1Obs);
 
-                                if (mainLines != null && mainLines.Count > 0
-                                    && branchLines != null && branchLines.Count > 0)
-                                {
-                                    List<Line> intersection2 = mainLines.GetIntersection(branchLines);
-                                    if (intersection2 == null || intersection2.Count == 0)
+                                    startpoint2 = wallCuvePoint + (300.MmToFoot() * wallCurve.Direction.Negate());
+                                    mainLines.AddRange(path1NewList);
+
+                                    //更新图集
+                                    MapDataInfo mapInfo2 = SafePath.SetMapData(mapInfo, content, false);
+                                    //获取寻路线
+                                    List<AstirsLine> path2New = SafePath.GetPath(Doc, startpoint, startpoint2, mapInfo2, 300);
+                                    if (path2New != null && path2New.Count > 0)
                                     {
-                                        List<Element> current3 = new List<Element>();
-                                        PointToPointLineProcessing(null, item, isSheild, out current3, mainLines);
-                                        allElem.AddRange(current3);
+                                        List<Curve> curves2 = new List<Curve>();
+                                        XYZ temp2 = path2New.Last().Start;
+                                        //墙垂直线与走线最后一条线平行的话，去掉最后一条线
+                                        foreach (var coveItem in path2New)
+                                        {
+                                            Line line = Line.CreateBound(coveItem.Start, coveItem.End);
+                                            if (JtXYZ.IsEqual(coveItem.Start, temp2))
+                                            {
+                                                if (JtLine.IsParallel(line, wallCurve))
+                                                    continue;
 
-                                        List<Element> current4 = new List<Element>();
-                                        PointToPointLineProcessing(null, item, !isSheild, out current4, branchLines);
-                                        allElem.AddRange(current4);
+                                                curves2.Add(line);
+                                            }
 
-                                        // Success on retry. The remaining statement in the loop
-                                        // body is skipped, so this pipe does not advance the next
-                                        // pipe's wall target.
-                                        continue;
+                                            else
+                                            {
+                                                curves2.Add(line);
+                                            }
+                                        }
+
+
+                                        List<Line> path2List2 = new List<Line>();
+                                        path2List2.AddRange(WaterLine.GetLinesByCurves(curves2));
+                                        //将起始点的位置替换为寻路起点
+                                        Line currline02 = JtCurve.GetLine(path2List2.First());
+                                        WaterLine.SetLinesByFirst(currline02, path2List2, startpoint);
+                                        //将终点的位置替换为偏移点
+                                        Line currline12 = JtCurve.GetLine(path2List2.Last());
+                                        WaterLine.SetLinesByLast(currline12, path2List2, startpoint2);
+
+                                        //将走线作为障碍加入图集
+                                        List<Line> obsLine2 = WaterLine.GetLinesByCurves(SafePath.SetObstacleBounds(path2List2, 200));
+                                        content.AddRange(obsLine2);
+                                        //将走线放入结果
+                                        branchLines.AddRange(path2List2);
+                                    }
+                                    else
+                                    {
+                                        branchLines = null;
+                                    }
+
+                                    if (mainLines != null && mainLines.Count > 0
+                                        && branchLines != null && branchLines.Count > 0)
+                                    {
+                                        List<Line> intersection2 = mainLines.GetIntersection(branchLines);
+                                        if (intersection2 == null || intersection2.Count == 0)
+                                        {
+                                            List<Element> current3 = new List<Element>();
+                                            PointToPointLineProcessing(null, item, isSheild, out current3, mainLines);
+                                            allElem.AddRange(current3);
+
+                                            List<Element> current4 = new List<Element>();
+                                            PointToPointLineProcessing(null, item, !isSheild, out current4, branchLines);
+                                            allElem.AddRange(current4);
+
+                                            // Success on retry. The remaining statement in the loop
+                                            // body is skipped, so this pipe does not advance the next
+                                            // pipe's wall target.
+                                            continue;
+                                        }
                                     }
                                 }
                             }
