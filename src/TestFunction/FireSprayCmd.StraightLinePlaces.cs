@@ -144,7 +144,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                             if (i != l - 1)
                                                 position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + i * distance * 1000);
                                             else
-                                                position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + i - 1 * (distance * 1000) + (distance * 1000) + z);
+                                                position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + (i - 1) * (distance * 1000) + (distance * 1000) + z);
                                         }
                                     }
                                 }
@@ -244,7 +244,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                             if (i != l - 2 && i != l - 1)
                                                 position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + i * distance * 1000);
                                             else
-                                                position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + i - 1 * (distance * 1000) + (distance * 1000) + chaeee);
+                                                position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + (i - 1) * (distance * 1000) + (distance * 1000) + chaeee);
                                         }
                                     }
                                 }
