@@ -216,7 +216,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     for (int i = 0; i < l; i++)
                                     {
                                         if (i != 0 && i != 1)
-                                            position.Add(JtUnitConversion.FootToMm(ca) % (distance * 1000) + chaeee + (distance * 1000) - chaeee + i - 1 * (distance * 1000));
+                                            position.Add(JtUnitConversion.FootToMm(ca) % (distance * 1000) + chaeee + (distance * 1000) - chaeee + (i - 1) * (distance * 1000));
                                         else
                                         {
                                             if (i == 0)
