@@ -10,7 +10,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
     public partial class FireSprayCmd : YjBaseCommand
     {
-        public void RectanglePlaces(List<XYZ> points,List<Curve> sonCurves)
+        public List<Curve> RectanglePlaces(List<XYZ> points,List<Curve> sonCurves)
         {
 
             #region  选择喷淋和墙的边线
@@ -204,7 +204,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
             #endregion
             
-
+            return curves;
         }
         public void StraightLinePlaces11(Curve curve, List<Curve> curves)
         {
