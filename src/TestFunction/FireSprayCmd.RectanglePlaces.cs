@@ -236,11 +236,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     num = spacingSprinkmax;
                 }
 
-                // A length of up to 3600 mm takes one sprinkler at mid-length; this value is in
-                // millimetres, while the other offsets are converted to feet.
+                // A length of up to 3600 mm takes one sprinkler at mid-length, added straight to
+                // the points because the break skips the conversion below.
                 if (baseDis <= 3600)
                 {
-                    mmXs.Add(baseDis / 2);
+                    points.Add(JtCurve.GetEvaluate(curve));
                     break;
                 }
 
