@@ -281,7 +281,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         num = num - 100;
                         continue;
                     }
-                    if (num1 < 0.3)
+                    if (num1 < spacingWallmin)
                     {
                         JtTaskDialog.Show(TaskDialog, "长度不允许放置");
                         break;
