@@ -249,6 +249,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // From 3600 mm to 5000 mm use two sprinklers at the wall gap from each end,
                     // with the gap between them cut down to a multiple of 50 mm.
                     var dis = baseDis - num1 * 2;
+                    if (num1 < spacingWallmin)
+                    {
+                        JtTaskDialog.Show(TaskDialog, "长度不允许放置");
+                        break;
+                    }
                     if (dis < 1800)
                     {
                         num1 = num1 - 100;
