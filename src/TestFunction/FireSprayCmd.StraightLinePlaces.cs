@@ -524,6 +524,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         double l = 0;
                         l = length - (pipedistance * 1000 * 2); //约束条件太多，有可能不能放置
                                                                 //计算需要放置的位置，以这块的起始位置为平移点
+                        if (pipedistance < 0.3)
+                        {
+                            JtTaskDialog.Show(TaskDialog, "长度不允许放置");
+                            break;
+                        }
                         if (l < 1800)
                         {
                             //约束条件太多，不能放置
