@@ -103,8 +103,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         [Fact]
         public void AToiletWithNoWall550mmAwaySendsTheCleanoutBesideTheWashbasin()
         {
-            // The toilet moved to x = 2000 mm: the wall x = 2400 running its way is only 400 mm off.
-            var model = AddIn.ModelWith("cleanout-l.json", m => ((JArray)AddIn.Element(m, 311)["point"])[0] = 2000 / 304.8);
+            // The toilet turned 45°: no room edge runs along its facing.
+            var model = AddIn.ModelWith("cleanout-l.json", m => AddIn.Element(m, 311)["rotation"] = System.Math.PI / 4);
             var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });
 
             Assert.Equal(Result.Succeeded, r.Result);
@@ -114,12 +114,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AWallRunningAgainstTheToiletFacingIsACandidateToo()
+        {
+            // The toilet turned to face -y: the wall x = 2400 runs +y around the room, 1200 mm off.
+            var model = AddIn.ModelWith("cleanout-l.json", m => AddIn.Element(m, 311)["rotation"] = System.Math.PI);
+            var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });
+
+            var cleanout = Assert.Single(r.Added, e => (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new double[] { 1550, 300, 0 }, Mm(cleanout));
+        }
+
+        [Fact]
         public void ABathroomLeftWithoutACleanoutIsReported()
         {
-            // No wall 550 mm from the toilet and no sewage riser: the wash-basin rule has no riser to keep away from.
+            // No room edge along the toilet turned 45° and no sewage riser: the wash-basin rule has no riser to keep away from.
             var model = AddIn.ModelWith("cleanout-l.json", m =>
             {
-                ((JArray)AddIn.Element(m, 311)["point"])[0] = 2000 / 304.8;
+                AddIn.Element(m, 311)["rotation"] = System.Math.PI / 4;
                 AddIn.Element(m, 321).Remove();
             });
             var r = AddIn.Host.Run(model, "CreateCleanoutL", new[] { "301" });

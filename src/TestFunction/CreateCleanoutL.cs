@@ -355,10 +355,9 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     XYZ tempVector = curveLine.Direction.GetNormal();
                     if (normal != null)
                     {
-                        // The false argument and the one-sided comparison mean only edges running
-                        // the same way as the toilet facing qualify. An edge running the opposite
-                        // way is skipped.
-                        if (tempVector.IsVectorsEqual(normal, false, 0.01))
+                        // As in WashBasin, either direction of a room edge counts as parallel to
+                        // the toilet facing, so edges listed in either order around the boundary match.
+                        if (tempVector.IsVectorsEqual(normal, false, 0.01) || tempVector.Negate().IsVectorsEqual(normal, false, 0.01))
                         {
                             ListCurve.Add(curveLine);
                         }
@@ -785,7 +784,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     XYZ tempVector = curveLine.Direction.GetNormal();
                     if (normal != null)
                     {
-                        // Unlike Toilet, either direction of a room edge counts as parallel to the
+                        // As in Toilet, either direction of a room edge counts as parallel to the
                         // basin facing, so edges listed in either order around the boundary match.
                         if (tempVector.IsVectorsEqual(normal, false, 0.01) || tempVector.Negate().IsVectorsEqual(normal, false, 0.01))
                         {
