@@ -165,6 +165,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TheHeaterJobsHotPipesAreInTheHotWaterSystem()
+        {
+            var r = AddIn.Host.Run(AddIn.Model("gscon.json"), "GsConCmd", new[] { "311" });
+
+            // Hot side lies at x > 1500 mm (hot inlet 1600, hot main 2500): RJ热水 (103); the cold side J冷水 (102).
+            var pipes = r.Added.Where(e => (string)e["class"] == "Pipe").ToList();
+            Assert.Equal(15, pipes.Count);
+            Assert.All(pipes, p => Assert.Equal(Ends(p).All(q => q[0] > 1500) ? 103 : 102, (int)p["system"]));
+        }
+
+        [Fact]
         public void MainsDrawnFromTheHeaterEndAreJoinedAtThatEndAndKeepTheirLength()
         {
             // Both mains (1400 mm, so both their ends are within 10 ft of the joint) drawn from y = 2900 to 1500.

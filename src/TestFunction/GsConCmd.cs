@@ -79,6 +79,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
         private double angle = 90;
         private ElementId pipeTypeId;
         private ElementId pipeSysTypeId;
+        private ElementId hotPipeSysTypeId;
 
         private FamilyInstance zhf = null;
         private FamilyInstance jzf = null;
@@ -195,7 +196,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 hotCrossj = new XYZ(hotInLocation.X, hotInLocation.Y, rej.Z);
                 coldCrossj = new XYZ(coldInLocation.X, coldInLocation.Y, lenj.Z);
 
-                hotPipewCross = CreatPipe(rej, hotCrossj);//接地热水入口    
+                hotPipewCross = CreatPipe(rej, hotCrossj, hotPipeSysTypeId);//接地热水入口    
                 Modify(hotPipewCross);
                 lenPipewCross = CreatPipe(lenj, coldCrossj);//接地冷水入口 
                 Modify(lenPipewCross);
@@ -297,7 +298,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
                 angleValvesPipeColdStraight = CreatPipe(coldLeftj, eColdStraightj);//骑弯头，冷水角阀对瘦弯头竖直接出的管子
                 Modify(angleValvesPipeColdStraight);//修改管子大小
-                angleValvesPipeHotStraight = CreatPipe(hotLeftj, eHotStraightj);//骑弯头，热水角阀对瘦弯头竖直接出的管子
+                angleValvesPipeHotStraight = CreatPipe(hotLeftj, eHotStraightj, hotPipeSysTypeId);//骑弯头，热水角阀对瘦弯头竖直接出的管子
                 Modify(angleValvesPipeHotStraight);//修改管子大小
                 using (Transaction trans = new Transaction(Doc, "立管弯头"))
                 {
@@ -396,7 +397,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 Pipe ehot = null;
                 // Hot side repeats the cold steps with hotPipeLine and hotMep.
                 XYZ ehotC = eHotStraightj.GetProject(hotPipeLine);//接地的点到热水管垂直点
-                ehot = CreatPipe(eHotStraightj, ehotC);//接地点到热水管 垂直点得管子
+                ehot = CreatPipe(eHotStraightj, ehotC, hotPipeSysTypeId);//接地点到热水管 垂直点得管子
                 Modify(ehot);
                 List<Connector> hotConList = hotMep.ConnectorManager.Connectors.Cast<Connector>().ToList();
                 XYZ addHJ = null;
@@ -591,22 +592,24 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
             lenj = new XYZ(len.X, len.Y, len.Z - 200.MmToFoot());
             rej = new XYZ(ren.X, ren.Y, ren.Z - 200.MmToFoot());
 
-            // Every new pipe reuses the cold supply pipe's pipe type and system type, hot pipes
-            // included. This throws if the cold pipe is not a Pipe.
+            // Every new pipe reuses the cold supply pipe's pipe type; the hot pipes drawn between
+            // points take the hot supply pipe's system type, the others the cold one's. This
+            // throws if the cold pipe is not a Pipe.
             pipeTypeId = (coldPipe as Pipe).GetMEPCurveType(Doc).Id;
             pipeSysTypeId = (coldPipe as Pipe).GetMepSystemType(Doc).Id;
+            hotPipeSysTypeId = hotMep.GetMepSystemType(Doc).Id;
         }
         /// <summary>
-        /// Creates a straight pipe between two points on the active view's level, with the stored
-        /// system and pipe types, in its own committed transaction.
+        /// Creates a straight pipe between two points on the active view's level, with the given
+        /// system type (else the stored cold one) and the stored pipe type, in its own committed transaction.
         /// </summary>
-        public Pipe CreatPipe(XYZ start, XYZ end)
+        public Pipe CreatPipe(XYZ start, XYZ end, ElementId sysTypeId = null)
         {
             Pipe tubangle1 = null;
             using (Transaction trans = new Transaction(Doc,"创建"))
             {
                 trans.Start();
-                tubangle1 = Pipe.Create(Doc, pipeSysTypeId, pipeTypeId, levele, start, end);
+                tubangle1 = Pipe.Create(Doc, sysTypeId ?? pipeSysTypeId, pipeTypeId, levele, start, end);
                 trans.Commit();
             }
             return tubangle1;
