@@ -411,6 +411,8 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var levels = All<TextNote>(doc).Select(t => t.Text).ToList();
             foreach (var t in new[] { "-6", "-5.7(停泵水位)", "-5.1(开泵水位)", "-5(报警水位)", "-4.9(双泵开启水位)", "0" })
                 Assert.Contains(t, levels);
+            // The opening, 2500 mm above B1 (-5000), is labelled to one decimal as the others are.
+            Assert.Contains("-2.5", levels);
 
             // The leader button: the pump's rising main by its system, then the opening, at the picked point.
             uidoc.Selection.Picks.Enqueue(new XYZ(2500, 0, -2000) / 304.8);

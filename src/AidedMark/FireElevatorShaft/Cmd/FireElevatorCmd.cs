@@ -228,9 +228,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.FireElevatorShaft.Cmd
           (point.ToString(), (Math.Round(JtUnitConversion.FootToMm(pipeEvaluate) / 1000.0, 1)).ToString());
         point = JtXYZ.UniteZ(point, JtUnitConversion.MmToFoot(opening));//预留洞水位点
         pointList.Add(point);
-        // The opening elevation is rounded to whole metres, unlike the other labels, which keep
-        // one decimal.
-        pointDictionary.Add(point.ToString(), (Math.Round(opening / 1000.0)).ToString());
+        pointDictionary.Add(point.ToString(), (Math.Round(opening / 1000.0, 1)).ToString());
         // Sorting by height sets the order in which labels alternate sides. The dictionary lookups
         // still work because the sorted list holds the same point instances.
         pointList = pointList.OrderBy(x => x.Z).ToList();
