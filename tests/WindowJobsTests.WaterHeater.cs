@@ -55,6 +55,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void WaterHeaterConnectionIsNotRaisedByAnotherElementAddedAfterTheSleevePlacementIsCancelled()
+        {
+            var (uidoc, press) = Heater();
+            var doc = uidoc.Document;
+            // The connection button, its sleeve placement cancelled (no point given), then the user places a tank.
+            press("ConnInstance");
+            var shown = TaskDialog.Shown.Count;
+            uidoc.Selection.Picks.Enqueue(new XYZ(0, 3000, 0) / 304.8);
+            Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => uidoc.PromptForFamilyInstancePlacement((FamilySymbol)doc.GetElement(new ElementId(111))));
+            ExternalEvent.RunPending(uidoc.Application);
+
+            Assert.Equal(new string[0], TaskDialog.Shown.Skip(shown));
+            Assert.Empty(All<DetailLine>(doc));
+        }
+
+        [Fact]
         public void WaterHeaterTitleGoesUnderTheSectionsLevelsWithAnUnderlineOf5MmACharacter()
         {
             var (uidoc, press) = Heater();

@@ -132,6 +132,8 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
             waterHeatLordForm.WindowStartupLocation = WindowStartupLocation.Manual;
             waterHeatLordForm.Left = 20;
             waterHeatLordForm.Top =180;
+            // A handler left by a cancelled placement is released when the window closes.
+            waterHeatLordForm.Closed += (s, e) => UIApp.Application.DocumentChanged -= new EventHandler<DocumentChangedEventArgs>(App_DocumentChanged);
             waterHeatLordForm.Show();
 
             return Result.Succeeded;
@@ -155,7 +157,14 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
                 ICollection<ElementId> addIds = e.GetAddedElementIds();                
                 foreach (ElementId item in addIds)
                 {                   
-                    // count only records whether this event added anything and is reset below. ids
+                    // Only the sleeve placed through DrawInstance counts: after a cancelled
+                    // placement the handler stays on, and other additions must not raise the
+                    // connection.
+                    if (!(Doc.GetElement(item) is AnnotationSymbol sleeve) || sleeve.Symbol.Id != instanceSymbol.Id)
+                    {
+                        continue;
+                    }
+                    // count only records whether this event added the sleeve and is reset below. ids
                     // and instanceIds keep growing for the life of the command.
                     count++;                    
                     ids.Add(item);
