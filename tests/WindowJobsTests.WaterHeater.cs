@@ -55,6 +55,22 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void WaterHeaterConnectionRepeatedGoesThroughTheNewSleeve()
+        {
+            var (uidoc, press) = Heater();
+            var doc = uidoc.Document;
+            // The connection button twice: a sleeve at 1500 mm, then another at 2000 mm.
+            uidoc.Selection.Picks.Enqueue(new XYZ(0, 0, 1500) / 304.8);
+            press("ConnInstance");
+            uidoc.Selection.Picks.Enqueue(new XYZ(0, 0, 2000) / 304.8);
+            press("ConnInstance");
+
+            // The second connection drops to the new sleeve's bore (90 mm from 1955), at 3/4 and 1/4.
+            Assert.Equal(new[] { "0,980,2400>0,980,2022.5", "0,1050,2400>0,1050,1977.5", "0,980,2022.5>0,-977.5,2022.5", "0,1050,1977.5>0,-1022.5,1977.5" },
+                All<DetailLine>(doc).Skip(4).Select(l => Line(l.GeometryCurve)));
+        }
+
+        [Fact]
         public void WaterHeaterConnectionIsNotRaisedByAnotherElementAddedAfterTheSleevePlacementIsCancelled()
         {
             var (uidoc, press) = Heater();

@@ -222,9 +222,10 @@ namespace ObnoRex.ResidentialWaterMonomer.AidedMark.SolarHeaters.Cmd
         {
             try
             {
-                // This takes the first AnnotationSymbol among every id added since the command
-                // started, not necessarily the latest one. First() throws when none was added.
-                AnnotationSymbol instance = instanceIds.Select(x => Doc.GetElement(x)).Where(x => x is AnnotationSymbol).ToList().First() as AnnotationSymbol;
+                // This takes the latest sleeve still in the model among every id added since the
+                // command started, so a repeated step goes through its own sleeve. Last() throws
+                // when none was added.
+                AnnotationSymbol instance = instanceIds.Select(x => Doc.GetElement(x)).Where(x => x is AnnotationSymbol).ToList().Last() as AnnotationSymbol;
 
                 FamilyInstance hostInstance = JtFilter.GetElementsByClassAndCategory<FamilyInstance>(Doc, BuiltInCategory.OST_MechanicalEquipment, Doc.ActiveView.Id)
                     .Where(x => JtElement.GetParameter(x, "族与类型").AsValueString().Contains("集热器")).First();
