@@ -153,5 +153,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("3000,0>3000,1250", Ends((Line)Get(up, "MoveLine")));
             Assert.Equal("3000,2000>3000,1250", Ends((Line)Get(away, "MoveLine")));
         }
+
+        [Fact]
+        public void EachShortRunFromAHeadMovesItsRunWhenTheOneBeforeItWasRejoinedToItsOwnMovedRun()
+        {
+            // The garage's heads placed, PointToLine on two 100 mm runs up from the heads at 1800,1000 and 1800,2950,
+            // each with a run along x starting at its end. The first run's move rejoins that short run itself to
+            // the moved run; the second short run is still handled and its run moves too.
+            var (cmd, uidoc) = AddIn.Start("sprinkler.json", "FireSprinklerLayoutCmd");
+            var second = Run(P(1800, 2950), P(1800, 3050), "none");
+            var crossing = Run(P(1800, 3050), P(3000, 3050), "none");
+            PointToLine(cmd, uidoc, Run(P(1800, 1000), P(1800, 1100), "none"), Run(P(1800, 1100), P(3000, 1100), "none"), second, crossing);
+
+            Assert.Equal("1800,3200>3000,3200", Get(crossing, "MoveLine") is Line moved ? Ends(moved) : "none");
+            Assert.Equal("1800,2950>1800,3200", Ends((Line)Get(second, "MoveLine")));
+        }
     }
 }

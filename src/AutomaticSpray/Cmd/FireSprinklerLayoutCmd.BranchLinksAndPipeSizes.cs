@@ -35,8 +35,15 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
             // head point lets a head at any height match a line endpoint in plan.
             List<FamilyInstance> teeses = Doc.GetElementsByClassAndCategory<FamilyInstance>(BuiltInCategory.OST_Sprinklers)
                .Where(x => x.LevelId.IntegerValue == viewPlan.GenLevel.Id.IntegerValue).ToList();
+            // DealWithParallel takes the short lines it handles off this pending copy. The loop runs
+            // over the whole list and skips them, so a removal at or before i shifts no line past it.
+            List<LineConnectData> pendingShortDatas = new List<LineConnectData>(lineShortDatas);
             for (int i = 0; i < lineShortDatas.Count; i++)
             {
+                if (!pendingShortDatas.Contains(lineShortDatas[i]))
+                {
+                    continue;
+                }
                 XYZ pointStart = lineShortDatas[i].StartPoint;
                 XYZ pointEnd = lineShortDatas[i].EndPoint;
                 // isStart/isEnd start true and turn false when a sprinkler sits on that endpoint.
@@ -158,7 +165,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                 // neighbours onto it and reads its endpoints.
                                 lineConnectDatas[j].MoveLine = moveLine;
                                 #region 处理与此平移线平行的所有点的连接线
-                                DealWithParallel(ref lineConnectDatas, ref lineShortDatas, lineConnectDatas[j]);
+                                DealWithParallel(ref lineConnectDatas, ref pendingShortDatas, lineConnectDatas[j]);
                                 #endregion
 
                                 // Only the first crossing line found at the junction is moved for
@@ -242,7 +249,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                                 #endregion
                                 lineConnectDatas[j].MoveLine = moveLine;
                                 #region 处理与此平移线平行的某些点的连接线
-                                DealWithParallel(ref lineConnectDatas, ref lineShortDatas, lineConnectDatas[j]);
+                                DealWithParallel(ref lineConnectDatas, ref pendingShortDatas, lineConnectDatas[j]);
                                 #endregion
 
                                 break;
