@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Example;
 using Xunit;
@@ -103,6 +104,31 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var kept = (List<Line>)args[0];
             Assert.Equal(2, kept.Count);
             Assert.True(kept[1].GetEndPoint(1).IsAlmostEqualTo(new XYZ(x, 15, z)));
+        }
+
+        [Fact]
+        public void ARunEndingOnAPipeWithNoMainBeyondInLineIsTeedIntoIt()
+        {
+            // After a run, a new run comes from the north onto the east inlet's top pipe (x 10000 to 12942 mm, y 140 mm),
+            // 1442 mm from its elbow down to the inlet (a vertical pipe); beyond the tee at its other end the ring goes on
+            // along x, across the new run, so the new run is teed into the inlet pipe where it ends.
+            var doc = Run(AddIn.Model(Model), InletWalls, out _).Document;
+            var pipes = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().ToList();
+            var inlet = pipes.Single(p => ((LocationCurve)p.Location).Curve.GetEndPoint(1).DistanceTo(new XYZ(12942 / 304.8, 140 / 304.8, -400 / 304.8)) < 0.01);
+            var end = new XYZ(11500 / 304.8, 140 / 304.8, -400 / 304.8);
+            Pipe run;
+            using (var t = new Transaction(doc, "run"))
+            {
+                t.Start();
+                run = Pipe.Create(doc, inlet.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId(), inlet.GetTypeId(), inlet.ReferenceLevel.Id, new XYZ(end.X, 2000 / 304.8, end.Z), end);
+                t.Commit();
+            }
+            var cmd = Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.WaterBasemenFireHydrantCmd"));
+
+            cmd.GetType().GetMethod("GetPipeCon").Invoke(cmd, new object[] { new List<Pipe> { run }, end, pipes, end.Z });
+
+            var joined = run.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Origin.IsAlmostEqualTo(end)).AllRefs.Cast<Connector>();
+            Assert.Contains(joined, c => c.Owner is FamilyInstance f && f.Symbol.FamilyName == "三通");
         }
 
         [Fact]

@@ -398,6 +398,23 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                             Connector onPipeCon2 = createPipe.GetNearPointCon(endPoint);
                             deleteAndCon(createPipe, fightPipe, onPipeCon2);
                         }
+                        else
+                        {
+                            // No main beyond lines up with the new run: it is teed into onPipe, as a larger one is.
+                            using (Transaction t = new Transaction(Doc, "Transaction"))
+                            {
+                                t.Start();
+                                t.HandleError();
+                                MEPCurve curve1 = onPipe;
+                                MEPCurve curve2 = null;
+                                MEPCurveLinkUtils.NewTeeFitting(Doc, ref curve1, fightPipe, ref curve2);
+                                if (!(curve1 as Pipe).IsIncludePipe(toHavePipes, Doc))
+                                    toHavePipes.Add(curve1 as Pipe);
+                                if (!(curve2 as Pipe).IsIncludePipe(toHavePipes, Doc))
+                                    toHavePipes.Add(curve2 as Pipe);
+                                t.Commit();
+                            }
+                        }
 
                     }
                 }
