@@ -218,11 +218,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     var sumArea = 0d;
                     foreach (var item in rooms)
                     {
-                        var areaParameter = item.GetParameter("面积").AsValueString();
-                        // The displayed area string must parse as a whole number. A decimal or
-                        // unit suffix throws FormatException. Inside the single-level path,
-                        // nothing catches it.
-                        var a = int.Parse(areaParameter);
+                        // The area in m², from the value in square feet (its display may carry decimals and a unit).
+                        var a = item.GetParameter("面积").AsDouble().SquareFeetToSquareMeter();
                         sumArea = sumArea + a;
                     }
 
