@@ -77,12 +77,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var r = Run(AddIn.Model("basement-ring-two-levels.json"), new[] { "225", "223" }, out _);
 
             Assert.Equal(Result.Succeeded, r.Result);
-            var riser3 = r.Added.Single(e => (string)e["class"] == "Pipe" && (int)e["parameters"]["消火栓id"]["value"] == 3);
+            var riser3 = r.Added.Single(e => (string)e["class"] == "Pipe" && (int?)e["parameters"]?["消火栓id"]?["value"] == 3);
             var ringZ = (double)r.Changed.Single(e => (int)e["id"] == Riser1)["curve"]["line"][0][2];
             Assert.Equal(ringZ, (double)riser3["curve"]["line"][0][2], 6);
             Assert.NotEmpty(riser3["connectors"][0]["links"]);
             foreach (var id in new[] { Riser1, Riser2 })
                 Assert.NotEmpty(r.Changed.Single(e => (int)e["id"] == id)["connectors"][0]["links"]);
+            // Its leg meets the ring 4000 mm from either end and is teed into it there: every pipe along the ring's level
+            // is joined at both ends (the east inlet's too), each to a fitting standing at that end.
+            var ends = new FilteredElementCollector(r.Document).OfClass(typeof(Pipe)).Cast<Pipe>()
+                .Where(p => Math.Abs(((LocationCurve)p.Location).Curve.GetEndPoint(0).Z - ringZ) < 1e-6 && Math.Abs(((LocationCurve)p.Location).Curve.GetEndPoint(1).Z - ringZ) < 1e-6)
+                .SelectMany(p => p.ConnectorManager.Connectors.Cast<Connector>()).ToList();
+            Assert.All(ends, c => Assert.NotEmpty(c.AllRefs.Cast<Connector>()));
+            Assert.All(ends.SelectMany(c => c.AllRefs.Cast<Connector>().Select(o => (c.Origin, o.Owner as FamilyInstance))).Where(j => j.Item2 != null),
+                j => Assert.True(((LocationPoint)j.Item2.Location).Point.IsAlmostEqualTo(j.Origin)));
         }
 
         [Fact]

@@ -382,8 +382,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     }
                     else
                     {
-                        // Smaller pipes connect to the main pipe beyond onPipe's fitting. If that
-                        // is a vertical pipe, the fitting at the other end is used.
+                        // Smaller pipes ending by onPipe's fitting connect to the main pipe beyond it.
+                        // If that is a vertical pipe, the fitting at the other end is used.
                         var cons = PipeUtils.GetConIdsByOnePipe(onPipe, onPipeCon);
                         var createPipe = Doc.GetElement(cons.Last()) as Pipe;
                         if (createPipe.IsZMepCurve())
@@ -393,14 +393,15 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         }
                         //以上为获取连接的管道主水管
                         var vector2 = createPipe.GetCurve().GetLine().Direction.GetNormal();
-                        if (vector2.IsVectorsEqual(vector1))
+                        if (vector2.IsVectorsEqual(vector1) && createPipe.GetNearPointCon(endPoint).Origin.UniteZ(wallLevelz).DistanceTo(endPoint) < JtUnitConversion.MmToFoot(250))
                         {
                             Connector onPipeCon2 = createPipe.GetNearPointCon(endPoint);
                             deleteAndCon(createPipe, fightPipe, onPipeCon2);
                         }
                         else
                         {
-                            // No main beyond lines up with the new run: it is teed into onPipe, as a larger one is.
+                            // No main beyond lines up with the new run, or the run ends away from the fitting:
+                            // it is teed into onPipe, as a larger one is.
                             using (Transaction t = new Transaction(Doc, "Transaction"))
                             {
                                 t.Start();
