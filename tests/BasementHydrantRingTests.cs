@@ -52,13 +52,14 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 var start = r.Changed.Single(e => (int)e["id"] == id)["curve"]["line"][0];
                 Assert.Equal(-400 / 304.8, (double)start[2], 6);
             }
-            // Each inlet runs from outside its wall (900 mm down) to a riser, and a run along the
-            // south side closes the ring between the two risers: three tees join them.
+            // Each inlet runs from outside its wall (900 mm down) to a riser, and the shortest one-turn run
+            // closes the ring between the two risers, teed into the east inlet's pipe 260 mm short of its
+            // riser and run 8000 mm west (not along the south side, 600 mm longer): three tees join them.
             var ring = r.Added.Where(e => (string)e["class"] == "Pipe" && (int)e["level"] != B1)
                 .Select(e => e["curve"]["line"].Select(p => p.Select(v => Math.Round((double)v * 304.8)).ToArray()).ToArray()).ToList();
             Assert.Contains(ring, l => l.Any(p => p[0] < -100 && p[2] == -900));
             Assert.Contains(ring, l => l.Any(p => p[0] > 12100 && p[2] == -900));
-            Assert.Contains(ring, l => l[0][1] == 140 && l[1][1] == 140 && Math.Abs(l[0][0] - l[1][0]) == 8000);
+            Assert.Contains(ring, l => l[0][1] == 740 && l[1][1] == 740 && Math.Abs(l[0][0] - l[1][0]) == 8000);
             Assert.Equal(3, r.Added.Count(e => (string)e["name"] == "三通"));
             Assert.DoesNotContain(r.Dialogs, d => d.Contains("失败"));
             // The route map is kept for the later routing jobs, in the RevitStore folder.

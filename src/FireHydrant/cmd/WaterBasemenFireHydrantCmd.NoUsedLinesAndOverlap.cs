@@ -377,9 +377,9 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     compareClasses.Add(item);
                 }
             }
-            // Among routes with equally few turns, the longest total length is taken, not the
-            // shortest. For example, two one-turn routes of 5 ft and 8 ft yield the 8 ft route.
-            compareClasses = compareClasses.OrderByDescending(x => x.lengths).ToList();
+            // Among routes with equally few turns, the shortest total length is taken. For
+            // example, two one-turn routes of 5 ft and 8 ft yield the 5 ft route.
+            compareClasses = compareClasses.OrderBy(x => x.lengths).ToList();
             RoutCompareClass compareClass = compareClasses.First();
             return compareClass;
         }
