@@ -27,12 +27,16 @@ namespace ObnoRex.RevitCommon.FunctionalModule.FunctionResidential.Electric
         }
         /// <summary>
         /// Draws the lines as detail lines in the active view (a check drawing). The stand-in keeps no line styles,
-        /// so the style name and colour only name how they would be drawn.
+        /// so the style name and colour only name how they would be drawn. Unless inTransaction, the drawing runs in its
+        /// own transaction, committed when keep, else rolled back.
         /// </summary>
         public static List<DetailCurve> CreateDetailCurve(this Document document, List<Line> lines, string styleName, Color color, bool inTransaction, bool keep)
         {
             var result = new List<DetailCurve>();
+            Transaction t = inTransaction ? null : new Transaction(document, "创建详图线");
+            t?.Start();
             foreach (var line in lines) result.Add(document.Create.NewDetailCurve(document.ActiveView, line));
+            if (keep) t?.Commit(); else t?.RollBack();
             return result;
         }
     }
