@@ -141,6 +141,19 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ARouteWhoseLastLegCrossesAPipeBoxIsNotTakenAsClashFree()
+        {
+            // The command's own SetLastLine: the route's last line crosses a pipe box once (FightCount 0).
+            XYZ P(double x, double y) => new XYZ(x, y, 0);
+            var lines = new List<Line> { Line.CreateBound(P(0, 0), P(0, 10)), Line.CreateBound(P(0, 10), P(10, 10)) };
+            var args = new object[] { lines, P(10, 10), new Dictionary<ElementId, List<Line>>(), new List<Line> { Line.CreateBound(P(5, 9), P(5, 11)) }, null,
+                new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(AddIn.Model(Model)).Document };
+            var cmd = Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.WaterBasemenFireHydrantCmd"));
+
+            Assert.False((bool)cmd.GetType().GetMethod("SetLastLine").Invoke(cmd, args));
+        }
+
+        [Fact]
         public void AFailedInletRouteIsReportedAndTheRestOfTheBasementStays()
         {
             // South and north inlets: the two routes meet the risers on one line, so the run that

@@ -309,8 +309,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 fightCount = GsPipesCmd.FightCount(exitLines, pipeBoxLines);
             }
             // Success requires no wall exit in the checked segments and no pipe-box conflict: a
-            // fight count of -1 or 0.
-            if (!isExit && fightCount < 1)
+            // fight count of -1, as in FireHydrantUtil.SetLastLine.
+            if (!isExit && fightCount == -1)
             {
                 isSetLastLine = true;
             }
