@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Example;
 using Xunit;
@@ -51,13 +52,14 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 var start = r.Changed.Single(e => (int)e["id"] == id)["curve"]["line"][0];
                 Assert.Equal(-400 / 304.8, (double)start[2], 6);
             }
-            // Each inlet runs from outside its wall (900 mm down) to a riser, and a run along the
-            // south side closes the ring between the two risers: three tees join them.
+            // Each inlet runs from outside its wall (900 mm down) to a riser, and the shortest one-turn run
+            // closes the ring between the two risers, teed into the east inlet's pipe 260 mm short of its
+            // riser and run 8000 mm west (not along the south side, 600 mm longer): three tees join them.
             var ring = r.Added.Where(e => (string)e["class"] == "Pipe" && (int)e["level"] != B1)
                 .Select(e => e["curve"]["line"].Select(p => p.Select(v => Math.Round((double)v * 304.8)).ToArray()).ToArray()).ToList();
             Assert.Contains(ring, l => l.Any(p => p[0] < -100 && p[2] == -900));
             Assert.Contains(ring, l => l.Any(p => p[0] > 12100 && p[2] == -900));
-            Assert.Contains(ring, l => l[0][1] == 140 && l[1][1] == 140 && Math.Abs(l[0][0] - l[1][0]) == 8000);
+            Assert.Contains(ring, l => l[0][1] == 740 && l[1][1] == 740 && Math.Abs(l[0][0] - l[1][0]) == 8000);
             Assert.Equal(3, r.Added.Count(e => (string)e["name"] == "三通"));
             Assert.DoesNotContain(r.Dialogs, d => d.Contains("失败"));
             // The route map is kept for the later routing jobs, in the RevitStore folder.
@@ -76,12 +78,20 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var r = Run(AddIn.Model("basement-ring-two-levels.json"), new[] { "225", "223" }, out _);
 
             Assert.Equal(Result.Succeeded, r.Result);
-            var riser3 = r.Added.Single(e => (string)e["class"] == "Pipe" && (int)e["parameters"]["消火栓id"]["value"] == 3);
+            var riser3 = r.Added.Single(e => (string)e["class"] == "Pipe" && (int?)e["parameters"]?["消火栓id"]?["value"] == 3);
             var ringZ = (double)r.Changed.Single(e => (int)e["id"] == Riser1)["curve"]["line"][0][2];
             Assert.Equal(ringZ, (double)riser3["curve"]["line"][0][2], 6);
             Assert.NotEmpty(riser3["connectors"][0]["links"]);
             foreach (var id in new[] { Riser1, Riser2 })
                 Assert.NotEmpty(r.Changed.Single(e => (int)e["id"] == id)["connectors"][0]["links"]);
+            // Its leg meets the ring 4000 mm from either end and is teed into it there: every pipe along the ring's level
+            // is joined at both ends (the east inlet's too), each to a fitting standing at that end.
+            var ends = new FilteredElementCollector(r.Document).OfClass(typeof(Pipe)).Cast<Pipe>()
+                .Where(p => Math.Abs(((LocationCurve)p.Location).Curve.GetEndPoint(0).Z - ringZ) < 1e-6 && Math.Abs(((LocationCurve)p.Location).Curve.GetEndPoint(1).Z - ringZ) < 1e-6)
+                .SelectMany(p => p.ConnectorManager.Connectors.Cast<Connector>()).ToList();
+            Assert.All(ends, c => Assert.NotEmpty(c.AllRefs.Cast<Connector>()));
+            Assert.All(ends.SelectMany(c => c.AllRefs.Cast<Connector>().Select(o => (c.Origin, o.Owner as FamilyInstance))).Where(j => j.Item2 != null),
+                j => Assert.True(((LocationPoint)j.Item2.Location).Point.IsAlmostEqualTo(j.Origin)));
         }
 
         [Fact]
@@ -103,6 +113,44 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var kept = (List<Line>)args[0];
             Assert.Equal(2, kept.Count);
             Assert.True(kept[1].GetEndPoint(1).IsAlmostEqualTo(new XYZ(x, 15, z)));
+        }
+
+        [Fact]
+        public void ARunEndingOnAPipeWithNoMainBeyondInLineIsTeedIntoIt()
+        {
+            // After a run, a new run comes from the north onto the east inlet's top pipe (x 10000 to 12942 mm, y 140 mm),
+            // 1442 mm from its elbow down to the inlet (a vertical pipe); beyond the tee at its other end the ring goes on
+            // along x, across the new run, so the new run is teed into the inlet pipe where it ends.
+            var doc = Run(AddIn.Model(Model), InletWalls, out _).Document;
+            var pipes = new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Cast<Pipe>().ToList();
+            var inlet = pipes.Single(p => ((LocationCurve)p.Location).Curve.GetEndPoint(1).DistanceTo(new XYZ(12942 / 304.8, 140 / 304.8, -400 / 304.8)) < 0.01);
+            var end = new XYZ(11500 / 304.8, 140 / 304.8, -400 / 304.8);
+            Pipe run;
+            using (var t = new Transaction(doc, "run"))
+            {
+                t.Start();
+                run = Pipe.Create(doc, inlet.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM).AsElementId(), inlet.GetTypeId(), inlet.ReferenceLevel.Id, new XYZ(end.X, 2000 / 304.8, end.Z), end);
+                t.Commit();
+            }
+            var cmd = Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.WaterBasemenFireHydrantCmd"));
+
+            cmd.GetType().GetMethod("GetPipeCon").Invoke(cmd, new object[] { new List<Pipe> { run }, end, pipes, end.Z });
+
+            var joined = run.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Origin.IsAlmostEqualTo(end)).AllRefs.Cast<Connector>();
+            Assert.Contains(joined, c => c.Owner is FamilyInstance f && f.Symbol.FamilyName == "三通");
+        }
+
+        [Fact]
+        public void ARouteWhoseLastLegCrossesAPipeBoxIsNotTakenAsClashFree()
+        {
+            // The command's own SetLastLine: the route's last line crosses a pipe box once (FightCount 0).
+            XYZ P(double x, double y) => new XYZ(x, y, 0);
+            var lines = new List<Line> { Line.CreateBound(P(0, 0), P(0, 10)), Line.CreateBound(P(0, 10), P(10, 10)) };
+            var args = new object[] { lines, P(10, 10), new Dictionary<ElementId, List<Line>>(), new List<Line> { Line.CreateBound(P(5, 9), P(5, 11)) }, null,
+                new UIApplication(new Autodesk.Revit.ApplicationServices.Application()).OpenAndActivateDocument(AddIn.Model(Model)).Document };
+            var cmd = Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.WaterBasemenFireHydrantCmd"));
+
+            Assert.False((bool)cmd.GetType().GetMethod("SetLastLine").Invoke(cmd, args));
         }
 
         [Fact]

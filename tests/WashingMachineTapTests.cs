@@ -60,6 +60,41 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AMachineFacingNoWallIsReportedAndTheNextMachineStillGetsItsTap()
+        {
+            // instance-v.json with the second balcony's north side a room separation line (no wall): 403 faces it,
+            // 404 is turned to face the east wall (115).
+            var model = AddIn.ModelWith("instance-v.json", m =>
+            {
+                ((JObject)AddIn.Element(m, 302)["boundary"][0][2]).Remove("wall");
+                AddIn.Element(m, 404)["rotation"] = -System.Math.PI / 2;
+            });
+            var r = AddIn.Host.Run(model, "CreateInstanceTest", new[] { "403", "404", "302", "|", "1,1,0" });
+
+            var tap = Assert.Single(r.Added);
+            Assert.Equal(new double[] { 5500, 1650, 1000 }, Mm(tap));
+            Assert.Equal(115, (int)tap["host"]);
+            Assert.Contains(r.Dialogs, d => d.Contains("请查看,未找到放置墙"));
+        }
+
+        [Fact]
+        public void AMachineWhoseTapFailsDoesNotCostTheNextMachineItsTap()
+        {
+            // instance-v.json with the second balcony's east wall (115) drawn on its room face: 403, turned to face it,
+            // cannot have its tap turned (its point is on the wall's line); 404 still gets its tap on the north wall.
+            var model = AddIn.ModelWith("instance-v.json", m =>
+            {
+                AddIn.Element(m, 115)["curve"] = JObject.Parse("{'line': [[18.04461942257218, 0.0, 0], [18.04461942257218, 6.889763779527558, 0]]}");
+                AddIn.Element(m, 403)["rotation"] = -System.Math.PI / 2;
+            });
+            var r = AddIn.Host.Run(model, "CreateInstanceTest", new[] { "403", "404", "302", "|", "1,1,0" });
+
+            var tap = Assert.Single(r.Added);
+            Assert.Equal(new double[] { 4900, 2000, 1000 }, Mm(tap));
+            Assert.Equal(116, (int)tap["host"]);
+        }
+
+        [Fact]
         public void AnOpeningBelowTheTapOnThatWallSendsItToTheNearerSideWall()
         {
             JObject Opening(int id, string category, int z) => new JObject(
@@ -84,6 +119,30 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             // A window whose sill (1200 mm) is above the tap leaves it on the north wall.
             tap = Assert.Single(AddIn.Host.Run(With("OST_Windows", 1200), "CreateInstanceTest", Picks).Added);
             Assert.Equal(new double[] { 600, 2900, 1000 }, Mm(tap));
+        }
+
+        [Fact]
+        public void AMachineFacingNoWallIsStillReportedWhenTheNextOneGoesToASideWall()
+        {
+            // instance.json with the balcony's south side a room separation line, a second machine (402) facing it, and a
+            // door (sill 0) where 401's tap would go, which sends 401's tap to the west wall (107).
+            var model = AddIn.ModelWith("instance.json", m =>
+            {
+                ((JObject)AddIn.Element(m, 301)["boundary"][0][0]).Remove("wall");
+                var els = (JArray)m["elements"];
+                var machine = (JObject)AddIn.Element(m, 401).DeepClone();
+                machine["id"] = 402;
+                machine["point"] = new JArray(1500 / 304.8, 1000 / 304.8, 0.0);
+                machine["rotation"] = System.Math.PI;
+                els.Add(machine);
+                els.Add(JObject.Parse("{'id': 500, 'class': 'Family', 'name': '单扇门', 'category': 'OST_Doors'}"));
+                els.Add(JObject.Parse("{'id': 502, 'class': 'FamilySymbol', 'name': '900', 'category': 'OST_Doors', 'family': 500, 'parameters': {'宽度': 2.953, '深度': 0.787}}"));
+                els.Add(JObject.Parse("{'id': 501, 'class': 'FamilyInstance', 'category': 'OST_Doors', 'type': 502, 'level': 101, 'host': 106, 'point': [1.969, 9.843, 0]}"));
+            });
+            var r = AddIn.Host.Run(model, "CreateInstanceTest", new[] { "402", "401", "301", "|", "1,1,0" });
+
+            Assert.Equal(107, (int)Assert.Single(r.Added)["host"]);
+            Assert.Contains(r.Dialogs, d => d.Contains("请查看,未找到放置墙"));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 {
     public partial class FireSprayCmd : YjBaseCommand
     {
-        public void RectanglePlaces(List<XYZ> points,List<Curve> sonCurves)
+        public List<Curve> RectanglePlaces(List<XYZ> points,List<Curve> sonCurves)
         {
 
             #region  选择喷淋和墙的边线
@@ -204,7 +204,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
 
             #endregion
             
-
+            return curves;
         }
         public void StraightLinePlaces11(Curve curve, List<Curve> curves)
         {
@@ -236,11 +236,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     num = spacingSprinkmax;
                 }
 
-                // A length of up to 3600 mm takes one sprinkler at mid-length; this value is in
-                // millimetres, while the other offsets are converted to feet.
+                // A length of up to 3600 mm takes one sprinkler at mid-length, added straight to
+                // the points because the break skips the conversion below.
                 if (baseDis <= 3600)
                 {
-                    mmXs.Add(baseDis / 2);
+                    points.Add(JtCurve.GetEvaluate(curve));
                     break;
                 }
 
@@ -249,6 +249,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // From 3600 mm to 5000 mm use two sprinklers at the wall gap from each end,
                     // with the gap between them cut down to a multiple of 50 mm.
                     var dis = baseDis - num1 * 2;
+                    if (num1 < spacingWallmin)
+                    {
+                        JtTaskDialog.Show(TaskDialog, "长度不允许放置");
+                        break;
+                    }
                     if (dis < 1800)
                     {
                         num1 = num1 - 100;
@@ -281,7 +286,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         num = num - 100;
                         continue;
                     }
-                    if (num1 < 0.3)
+                    if (num1 < spacingWallmin)
                     {
                         JtTaskDialog.Show(TaskDialog, "长度不允许放置");
                         break;

@@ -144,7 +144,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                             if (i != l - 1)
                                                 position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + i * distance * 1000);
                                             else
-                                                position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + i - 1 * (distance * 1000) + (distance * 1000) + z);
+                                                position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + (i - 1) * (distance * 1000) + (distance * 1000) + z);
                                         }
                                     }
                                 }
@@ -216,7 +216,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     for (int i = 0; i < l; i++)
                                     {
                                         if (i != 0 && i != 1)
-                                            position.Add(JtUnitConversion.FootToMm(ca) % (distance * 1000) + chaeee + (distance * 1000) - chaeee + i - 1 * (distance * 1000));
+                                            position.Add(JtUnitConversion.FootToMm(ca) % (distance * 1000) + chaeee + (distance * 1000) - chaeee + (i - 1) * (distance * 1000));
                                         else
                                         {
                                             if (i == 0)
@@ -244,7 +244,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                             if (i != l - 2 && i != l - 1)
                                                 position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + i * distance * 1000);
                                             else
-                                                position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + i - 1 * (distance * 1000) + (distance * 1000) + chaeee);
+                                                position.Add(JtUnitConversion.FootToMm(xyz9.DistanceTo(curve.GetEndPoint(0).UniteZ(xyz9.Z))) + (i - 1) * (distance * 1000) + (distance * 1000) + chaeee);
                                         }
                                     }
                                 }
@@ -524,6 +524,11 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                         double l = 0;
                         l = length - (pipedistance * 1000 * 2); //约束条件太多，有可能不能放置
                                                                 //计算需要放置的位置，以这块的起始位置为平移点
+                        if (pipedistance < 0.3)
+                        {
+                            JtTaskDialog.Show(TaskDialog, "长度不允许放置");
+                            break;
+                        }
                         if (l < 1800)
                         {
                             //约束条件太多，不能放置

@@ -90,6 +90,8 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                     if (wall == null)
                     {
                         userMessage.AddLine("请查看,未找到放置墙");
+                        childCount--;
+                        continue;
                     }
 
                     // A wall is rejected when the hit point falls on a door or window box set
@@ -99,7 +101,8 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
 
                     if (!boolCorrect)
                     {
-                        IsSideAppro(Doc, instanceVector, referPoint, outWallsCurves, room, viewPlan, offset, out userMessage, ref wall, ref placePoint);
+                        IsSideAppro(Doc, instanceVector, referPoint, outWallsCurves, room, viewPlan, offset, out StringBuilder sideMessage, ref wall, ref placePoint);
+                        userMessage.Append(sideMessage);
                     }
                     else
                     {
@@ -291,9 +294,9 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                     }
 
                     DFAngleValueInfoEntity cloudAngle = new DFAngleValueInfoEntity();
-                    // One transaction per fixture. It is rolled back whenever cathMessage holds
-                    // any text, and that text accumulates across fixtures. So once one fixture
-                    // fails, the later ones in the same call are rolled back too.
+                    // One transaction per fixture. It is rolled back when this fixture added text
+                    // to cathMessage, so a failed fixture does not roll back the later ones.
+                    int messageLength = cathMessage.Length;
                     using (Transaction tr = new Transaction(Doc, "创建"))
                     {
                         tr.Start();
@@ -381,7 +384,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
                             ele.Add(elE);
                         }
 
-                        if (cathMessage.Length > 0)
+                        if (cathMessage.Length > messageLength)
                         {
                             tr.RollBack();
                         }
@@ -425,8 +428,7 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
         /// <param name="projectPoint">基础定位线与墙的交点</param>
         public void IsSideAppro(Document Doc, XYZ instanceVector, XYZ referPoint, List<Dictionary<Wall, Curve>> outWallsCurves, Room room, ViewPlan viewPlan, double offset, out StringBuilder userMessage, ref Wall wall, ref XYZ projectPoint)
         {
-            // This replaces the caller's userMessage, so messages added to it earlier are dropped
-            // from the caller's variable.
+            // A fresh builder for this search's messages; the caller appends it to its own.
             userMessage = new StringBuilder();
 
             //instanceVector的方向方向90 ° / instanceVector的反向90°
