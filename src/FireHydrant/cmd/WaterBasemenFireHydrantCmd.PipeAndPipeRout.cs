@@ -352,6 +352,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                 }
                 if (isReRountPipe)
                 {
+                    // A run not joined at the fitting beyond is teed into onPipe.
+                    bool isTee = true;
                     //第一,根据管径区分
                     if (onPipe.GetParameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).AsDouble() > JtUnitConversion.MmToFoot(350))
                     {
@@ -365,19 +367,6 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                                 ElementTransformUtils.MoveElement(Doc, fightPipe.Id, tranlate * (JtUnitConversion.MmToFoot(250)));
                                 t.Commit();
                             }
-                        }
-                        using (Transaction t = new Transaction(Doc, "Transaction"))
-                        {
-                            t.Start();
-                            t.HandleError();
-                            MEPCurve curve1 = onPipe;
-                            MEPCurve curve2 = null;
-                            MEPCurveLinkUtils.NewTeeFitting(Doc, ref curve1, fightPipe, ref curve2);
-                            if (!(curve1 as Pipe).IsIncludePipe(toHavePipes, Doc))
-                                toHavePipes.Add(curve1 as Pipe);
-                            if (!(curve2 as Pipe).IsIncludePipe(toHavePipes, Doc))
-                                toHavePipes.Add(curve2 as Pipe);
-                            t.Commit();
                         }
                     }
                     else
@@ -397,26 +386,25 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         {
                             Connector onPipeCon2 = createPipe.GetNearPointCon(endPoint);
                             deleteAndCon(createPipe, fightPipe, onPipeCon2);
-                        }
-                        else
-                        {
-                            // No main beyond lines up with the new run, or the run ends away from the fitting:
-                            // it is teed into onPipe, as a larger one is.
-                            using (Transaction t = new Transaction(Doc, "Transaction"))
-                            {
-                                t.Start();
-                                t.HandleError();
-                                MEPCurve curve1 = onPipe;
-                                MEPCurve curve2 = null;
-                                MEPCurveLinkUtils.NewTeeFitting(Doc, ref curve1, fightPipe, ref curve2);
-                                if (!(curve1 as Pipe).IsIncludePipe(toHavePipes, Doc))
-                                    toHavePipes.Add(curve1 as Pipe);
-                                if (!(curve2 as Pipe).IsIncludePipe(toHavePipes, Doc))
-                                    toHavePipes.Add(curve2 as Pipe);
-                                t.Commit();
-                            }
+                            isTee = false;
                         }
 
+                    }
+                    if (isTee)
+                    {
+                        using (Transaction t = new Transaction(Doc, "Transaction"))
+                        {
+                            t.Start();
+                            t.HandleError();
+                            MEPCurve curve1 = onPipe;
+                            MEPCurve curve2 = null;
+                            MEPCurveLinkUtils.NewTeeFitting(Doc, ref curve1, fightPipe, ref curve2);
+                            if (!(curve1 as Pipe).IsIncludePipe(toHavePipes, Doc))
+                                toHavePipes.Add(curve1 as Pipe);
+                            if (!(curve2 as Pipe).IsIncludePipe(toHavePipes, Doc))
+                                toHavePipes.Add(curve2 as Pipe);
+                            t.Commit();
+                        }
                     }
                 }
             }
