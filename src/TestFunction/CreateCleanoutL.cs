@@ -357,7 +357,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     {
                         // As in WashBasin, either direction of a room edge counts as parallel to
                         // the toilet facing, so edges listed in either order around the boundary match.
-                        if (tempVector.IsVectorsEqual(normal, false, 0.01) || tempVector.Negate().IsVectorsEqual(normal, false, 0.01))
+                        if (tempVector.IsVectorsEqual(normal, true, 0.01))
                         {
                             ListCurve.Add(curveLine);
                         }
