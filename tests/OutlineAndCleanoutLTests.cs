@@ -63,6 +63,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AnOutlineLeftOpenInAnEarlierRoomIsNotTakenAsClosed()
+        {
+            var model = AddIn.ModelWith("rooms13.json", m =>
+            {
+                foreach (var e in JArray.Parse("[{\"class\":\"Family\",\"name\":\"单扇门\",\"category\":\"OST_Doors\",\"id\":5040},"
+                    + "{\"class\":\"FamilySymbol\",\"name\":\"M0921\",\"category\":\"OST_Doors\",\"family\":5040,\"parameters\":{\"宽度\":2.952755905511811},\"id\":5041},"
+                    + "{\"class\":\"FamilyInstance\",\"name\":\"M0921\",\"category\":\"OST_Doors\",\"type\":5041,\"level\":1001,\"host\":1004,\"point\":[1.804461942,0.164041995,0],\"id\":5042}]"))
+                    ((JArray)m["elements"]).Add(e);
+            });
+            var r = AddIn.Host.Run(model, "TestClass1");
+
+            // A door flush with the first room's corner leaves the rest of its wall out, so that room's outline is open.
+            Assert.NotEqual(Result.Succeeded, r.Result);
+            Assert.Empty(Lines(r, "aa"));
+        }
+
+        [Fact]
         public void TheLivingRoomOutlineIsDrawn200mmInside()
         {
             var r = AddIn.Host.Run(AddIn.Model("rooms9.json"), "WallCorrespondenceClass");

@@ -650,15 +650,14 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                     // Draws the intermediate lines in green as detail curves in Doc.
                     ElectricCreateClass.CreateDetailCurve(Doc, jt, "可以连", new Autodesk.Revit.DB.Color(0, 255, 0), false, true);
                     // Lines are grouped, and each group is merged using a 700 mm tolerance.
-                    // isClosed keeps only the last group's result from LineGroupSorting, so
-                    // earlier groups do not affect whether the result is returned.
+                    // isClosed stays true only if LineGroupSorting chains every group.
                     List<List<Line>> lin = JtCurve.CombinationGrouping(jt.GetLinesByCurves(), JtUnitConversion.MmToFoot(700));
                     resetRoomLineList.Clear();
                     for (int n = 0; n < lin.Count; n++)
                     {
                         var l = lin[n];
                         JtCurve.Merge(ref l, JtUnitConversion.MmToFoot(700));
-                        isClosed = l.LineGroupSorting();
+                        isClosed &= l.LineGroupSorting();
                         lin[n] = l;
                         resetRoomLineList.AddRange(l);
                     }
