@@ -95,6 +95,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void TheLivingRoomOutlineIsDrawn200mmInsideOnAStoreyAbove0()
+        {
+            var model = AddIn.ModelWith("rooms9.json", m =>
+            {
+                // The storey raised to 3000 mm: its level and every point of its walls and rooms.
+                foreach (var level in m["elements"].Where(e => (string)e["class"] == "Level"))
+                    level["elevation"] = 9.842519685;
+                foreach (var p in m.Descendants().OfType<JArray>().Where(a => a.Count == 3 && a.All(v => v.Type != JTokenType.Array)).ToList())
+                    p[2] = (double)p[2] + 9.842519685;
+            });
+            var r = AddIn.Host.Run(model, "WallCorrespondenceClass");
+
+            var outline = Lines(r, "aa");
+            Assert.Equal(36, outline.Length);
+            Assert.Contains(new double[] { 300, 300, 2900, 300 }, outline);
+            Assert.Contains(new double[] { 300, 2900, 300, 300 }, outline);
+        }
+
+        [Fact]
         public void AFlueOnTheToiletSpotSendsTheCleanoutBesideTheWashbasin()
         {
             var model = AddIn.ModelWith("cleanout-l.json", m => ((JArray)m["elements"]).Add(JObject.Parse(

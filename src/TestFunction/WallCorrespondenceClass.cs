@@ -476,12 +476,12 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                 int waitI = -1;
 
                 // The last line is paired with the first, so the outline is treated as a closed
-                // ring. Both lines are flattened to Z = 0 for the intersection.
+                // ring. Both lines are flattened to the last line's height for the intersection.
                 if (i + 1 == roomCurveList.Count)
                 {
                     //打散最后一根线和第一根线
-                    firLine = roomCurveList[i].UniteZ(0);
-                    secLine = roomCurveList[0].UniteZ(0);
+                    firLine = roomCurveList[i].UniteZ(roomCurveList[i].GetEndPoint(0).Z);
+                    secLine = roomCurveList[0].UniteZ(roomCurveList[i].GetEndPoint(0).Z);
 
                     firIndex = i;
                     waitI = 0;
