@@ -114,7 +114,7 @@ namespace ObnoRex.ResidentialWaterMonomer.TestFunction
                                     for (int i = 0; i < l; i++)
                                     {
                                         if (i != 0 && i != 1)
-                                            position.Add(JtUnitConversion.FootToMm(ca) % (distance * 1000) - z + (distance * 1000) - z + distance * i - 1000 - z);
+                                            position.Add(JtUnitConversion.FootToMm(ca) % (distance * 1000) - z + (distance * 1000) - z + (i - 1) * (distance * 1000) - z);
                                         else
                                         {
                                             if (i == 0)
