@@ -168,5 +168,24 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal("1800,3200>3000,3200", Get(crossing, "MoveLine") is Line moved ? Ends(moved) : "none");
             Assert.Equal("1800,2950>1800,3200", Ends((Line)Get(second, "MoveLine")));
         }
+
+        [Fact]
+        public void EveryLineOfANetworkOfMoreThanFiftyLinesIsSized()
+        {
+            // The garage's heads placed, the pipe sizing on a comb of 60 lines on B1: a main of 30 runs of 200 mm
+            // along y 5000 and a 300 mm branch up from each run's far end. Each line is sized; the last branch,
+            // a line of its own head, takes 25 mm.
+            var (cmd, uidoc) = AddIn.Start("sprinkler.json", "FireSprinklerLayoutCmd");
+            var lines = new List<Line>();
+            for (int i = 0; i < 30; i++)
+            {
+                lines.Add(Line.CreateBound(P(200 * i, 5000), P(200 * i + 200, 5000)));
+                lines.Add(Line.CreateBound(P(200 * i + 200, 5000), P(200 * i + 200, 5300)));
+            }
+            var sizes = (Dictionary<Line, double>)cmd.GetType().GetMethod("CalculatePipe").Invoke(cmd, new object[] { lines, lines[0] });
+
+            Assert.Equal(60, sizes.Count);
+            Assert.Equal(25, sizes[lines[59]]);
+        }
     }
 }

@@ -518,10 +518,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
             {
                 List<XYZ> takeUs = new List<XYZ>();
                 List<Line> curves2 = new List<Line>();
-                // whileNums counts calls across the whole walk through ref. After 50 calls all
-                // further branches are skipped silently.
+                // whileNums counts calls across the whole walk through ref. Each call after the
+                // first enters a line at a joint not used before, so a line is entered at most once
+                // from each line it meets; the cap, lines squared, cuts no walk of the network.
                 whileNums++;
-                if (whileNums > 50)
+                if (whileNums > curves.Count * curves.Count)
                 {
                     return;
                 }
