@@ -187,5 +187,28 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(60, sizes.Count);
             Assert.Equal(25, sizes[lines[59]]);
         }
+
+        [Fact]
+        public void CorridorBoundedOnlyByRoomSeparationLinesIsRoutedFromTheRiserToItsBranch()
+        {
+            // The garage as a corridor (走道) drawn by room-separation lines, its walls still in the plan: the
+            // corridor route takes the clearance of the plan's thinnest wall (200 mm), offsets the branch at
+            // y 1000 by 300 mm and runs to it from the riser at 150,150.
+            var model = AddIn.ModelWith("sprinkler.json", m =>
+            {
+                AddIn.Element(m, 106)["parameters"]["CONSTRUCTION_TYPE_THICKNESS"] = 200 / F;
+                var room = AddIn.Element(m, 111);
+                room["name"] = "走道";
+                foreach (var seg in room["boundary"][0]) ((Newtonsoft.Json.Linq.JObject)seg).Remove("wall");
+            });
+            var (cmd, uidoc) = AddIn.Start(model, "FireSprinklerLayoutCmd");
+            var view = uidoc.Document.GetElement(new ElementId(103));
+            var branch = Line.CreateBound(P(1800, 1000), P(4200, 1000));
+            var map = cmd.GetType().GetMethod("ObtainMaxBorderLine").Invoke(cmd, new object[] { view, P(150, 150) });
+            var route = (List<Line>)cmd.GetType().GetMethod("CorridorPipeRoute").Invoke(cmd,
+                new object[] { P(150, 150), view, new List<List<Line>> { new List<Line> { branch } }, new List<Line> { branch }, map });
+
+            Assert.Equal(new[] { "1800,1300>4200,1300", "150,150>1725,150", "1725,150>1725,1300", "1725,1300>1800,1300" }, route.Select(Ends));
+        }
     }
 }

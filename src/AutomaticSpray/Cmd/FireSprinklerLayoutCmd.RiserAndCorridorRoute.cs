@@ -240,9 +240,9 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd
 
             List<Wall> walls1 = wallPs.GetWallByStructuralType(true);
 
-            // radius1 comes from the thinnest wall around the corridor and front rooms. It fails
-            // if those rooms have no bounding walls.
-            int radius1 = Convert.ToInt32(Math.Round(wallPs.FirstOrDefault().WallType.GetParameter(BuiltInParameter.CONSTRUCTION_TYPE_THICKNESS).AsDouble().FootToMm()));
+            // radius1 comes from the thinnest wall around the corridor and front rooms; with no
+            // such rooms, or none bounded by walls, from the thinnest wall of the view, as radius2.
+            int radius1 = Convert.ToInt32(Math.Round((wallPs.FirstOrDefault() ?? walls.FirstOrDefault()).WallType.GetParameter(BuiltInParameter.CONSTRUCTION_TYPE_THICKNESS).AsDouble().FootToMm()));
 
             if (!(walls1 == null || walls1.Count == 0))
             {
