@@ -626,8 +626,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
             }
             else if (level == 1)
             {
-                // In level 1 the 4 to 7 band gives 10, smaller than the bands around it. Counts
-                // from 32 to 63 match no band and return 0.
+                // In level 1 counts from 32 to 63 match no band and return 0.
                 if (num >= 1 && num < 3)
                 {
                     diameter = 25;
@@ -638,7 +637,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                 }
                 else if (num >= 4 && num < 8)
                 {
-                    diameter = 10;
+                    diameter = 50;
                 }
                 else if (num >= 8 && num < 12)
                 {
