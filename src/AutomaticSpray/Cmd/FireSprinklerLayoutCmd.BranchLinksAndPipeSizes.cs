@@ -626,7 +626,6 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
             }
             else if (level == 1)
             {
-                // In level 1 counts from 32 to 63 match no band and return 0.
                 if (num >= 1 && num < 3)
                 {
                     diameter = 25;
@@ -647,7 +646,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                 {
                     diameter = 80;
                 }
-                else if (num >= 64)
+                else if (num >= 32)
                 {
                     diameter = 100;
                 }
