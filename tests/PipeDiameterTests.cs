@@ -70,5 +70,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(1.75, (double)pipes[113]["parameters"]["给水当量"], 6);
             Assert.Equal(20.0, (double)pipes[113]["parameters"]["新管径"]);
         }
+
+        [Fact]
+        public void ADoorWithoutTheApartmentDoorParameterDoesNotStopThePipesBeingSized()
+        {
+            // The same network, and a plain door in the F1 bathroom that carries no 户型门.
+            var model = AddIn.ModelWith("pipe-diameter-calculation.json", m =>
+            {
+                var elements = (Newtonsoft.Json.Linq.JArray)m["elements"];
+                elements.Add(Newtonsoft.Json.Linq.JObject.Parse("{'id':901,'class':'Family','name':'单扇平开门','category':'OST_Doors'}"));
+                elements.Add(Newtonsoft.Json.Linq.JObject.Parse("{'id':902,'class':'FamilySymbol','name':'M0821','category':'OST_Doors','family':901}"));
+                elements.Add(Newtonsoft.Json.Linq.JObject.Parse("{'id':903,'class':'FamilyInstance','name':'M0821','category':'OST_Doors','type':902,'level':103,'point':[3.0,1.0,0.0]}"));
+            });
+            var r = AddIn.Host.Run(model, "CalculationPipeDiameter");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            var pipes = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(p => (int)p["id"]);
+            Assert.Equal(1.75, (double)pipes[113]["parameters"]["给水当量"], 6);
+            Assert.Equal(20.0, (double)pipes[113]["parameters"]["新管径"]);
+        }
     }
 }

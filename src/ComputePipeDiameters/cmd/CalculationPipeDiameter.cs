@@ -37,8 +37,8 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
                 try
                 {
                     // Only doors whose integer parameter 户型门 equals 1 count as apartment entry
-                    // doors. A door that lacks the parameter makes FirstOrDefault return null.
-                    List<FamilyInstance> windoors = new FilteredElementCollector(Doc).OfCategory(BuiltInCategory.OST_Doors).OfClass(typeof(FamilyInstance)).Where(x => x.GetParameters("户型门").FirstOrDefault().HasValue && x.GetParameters("户型门").FirstOrDefault().AsInteger() == 1).Cast<FamilyInstance>().ToList();
+                    // doors. A door that lacks the parameter is passed over.
+                    List<FamilyInstance> windoors = new FilteredElementCollector(Doc).OfCategory(BuiltInCategory.OST_Doors).OfClass(typeof(FamilyInstance)).Where(x => x.GetParameters("户型门").FirstOrDefault() != null && x.GetParameters("户型门").FirstOrDefault().HasValue && x.GetParameters("户型门").FirstOrDefault().AsInteger() == 1).Cast<FamilyInstance>().ToList();
                     List<Line> listWindoorLines = new List<Line>();
                     List<Pipe> listPipe = new List<Pipe>();
                     foreach (var windoor in windoors)
