@@ -90,5 +90,29 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(1.75, (double)pipes[113]["parameters"]["给水当量"], 6);
             Assert.Equal(20.0, (double)pipes[113]["parameters"]["新管径"]);
         }
+        [Fact]
+        public void AnAirVentOnTheTeeAtopTheRiserDoesNotStopThePipesBeingSized()
+        {
+            // The same network, an automatic air vent (自动排气阀) on the tee's west outlet in place of branch 117 and its basin.
+            var model = AddIn.ModelWith("pipe-diameter-calculation.json", m =>
+            {
+                var elements = (Newtonsoft.Json.Linq.JArray)m["elements"];
+                AddIn.Element(m, 117).Remove();
+                elements.Add(Newtonsoft.Json.Linq.JObject.Parse("{'id':901,'class':'Family','name':'自动排气阀','category':'OST_PipeAccessory'}"));
+                elements.Add(Newtonsoft.Json.Linq.JObject.Parse("{'id':902,'class':'FamilySymbol','name':'自动排气阀','category':'OST_PipeAccessory','family':901}"));
+                var vent = AddIn.Element(m, 118);
+                vent.Merge(Newtonsoft.Json.Linq.JObject.Parse("{'name':'自动排气阀','category':'OST_PipeAccessory','type':902,'point':[4.921259843,4.921259843,8.202099738],'connectors':[{'origin':[0,0,0],'direction':[-1,0,0],'radius':0.03280839895013123,'links':[[114,2]]}]}"), new Newtonsoft.Json.Linq.JsonMergeSettings { MergeArrayHandling = Newtonsoft.Json.Linq.MergeArrayHandling.Replace });
+                vent.Remove("parameters");
+                AddIn.Element(m, 114)["connectors"][2]["links"] = Newtonsoft.Json.Linq.JArray.Parse("[[118,0]]");
+            });
+            var r = AddIn.Host.Run(model, "CalculationPipeDiameter");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Empty(r.Dialogs);
+            var pipes = r.Changed.Where(e => (string)e["class"] == "Pipe").ToDictionary(p => (int)p["id"]);
+            Assert.Equal(0.75, (double)pipes[113]["parameters"]["给水当量"], 6);
+            Assert.Equal(15.0, (double)pipes[113]["parameters"]["新管径"]);
+            Assert.Equal(15.0, (double)pipes[115]["diameter"] * 304.8, 3);
+        }
     }
 }

@@ -414,9 +414,11 @@ namespace ObnoRex.ResidentialWaterMonomer.ComputePipeDiameters.cmd
 
                                     foreach (var te in ventEntries)
                                     {
+                                        // A vent fewer than three steps from the starting riser
+                                        // leaves the steps past that riser null.
                                         ParentPipe firstParentPipe = te.NotParentPipes.First();
-                                        ParentPipe secondParentPipe = firstParentPipe.NotParentPipes.First();
-                                        ParentPipe towParentPipe = secondParentPipe.NotParentPipes.First();
+                                        ParentPipe secondParentPipe = firstParentPipe.NotParentPipes?.FirstOrDefault();
+                                        ParentPipe towParentPipe = secondParentPipe?.NotParentPipes?.FirstOrDefault();
 
                                     }
                                 }
