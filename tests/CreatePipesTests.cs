@@ -201,5 +201,17 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 .Select(o => string.Join(",", o["curve"]["line"].SelectMany(q => q).Select(v => (int)System.Math.Round((double)v * 304.8)))).OrderBy(x => x);
             Assert.Equal(new[] { "1200,868,300,1200,2400,300", "1200,868,3300,1200,2400,3300" }, doorPipes);
         }
+
+        [Fact]
+        public void TubeWellBranchReportsAndSkipsAShaftWhoseRisersAreAllJ4()
+        {
+            // Both risers of tubewell-branch.json on the J4 system (116): no J1-J3 riser gives the shaft's main wall.
+            var model = AddIn.ModelWith("tubewell-branch.json", m => { AddIn.Element(m, 133)["system"] = 116; AddIn.Element(m, 134)["system"] = 116; });
+            var r = AddIn.Host.Run(model, "TubeWellBranchCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Contains("没有找到J1、J2或J3主立管", Assert.Single(r.Dialogs));
+            Assert.DoesNotContain(r.Added, o => (string)o["class"] == "Pipe");
+        }
     }
 }

@@ -587,7 +587,8 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                         //  主立管的点
                         XYZ pointIn = null;
                         // If several J1, J2 or J3 risers are present, the last one found sets
-                        // zhuPoint. That riser picks the wall that becomes firstLine.
+                        // zhuPoint. That riser picks the wall that becomes firstLine. A shaft with
+                        // none of them is reported and skipped.
                         foreach (var o in allPipeInsideRoom)
                         {
                             if (o.GetParameter("系统类型").AsValueString().Contains("J1"))
@@ -607,6 +608,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                             }
                         }
                         var zhuPoint = pointIn;
+                        if (zhuPoint == null)
+                        {
+                            JtString.AddLine(sbNotFindPipe, r.Id + "管井内没有找到J1、J2或J3主立管，请检查");
+                            continue;
+                        }
 
                         //  主立管相关的线
                         Line firstInterSectionLine = null;
