@@ -137,6 +137,27 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ARunPassingAFlueNearItsFarEndStopsShortOfTheFluesClearance()
+        {
+            // horizontal-sewage.json turned over in y: riser at (1700, 300), toilet drain at (700, 1600); a 200 mm flue at
+            // (1700, 1700) on the run along x = 1700, whose 50 mm clearance (y 1550..1850) that run crosses twice.
+            var model = AddIn.ModelWith("horizontal-sewage.json", m =>
+            {
+                foreach (var p in AddIn.Element(m, 321)["curve"]["line"]) p[1] = 2000 / 304.8 - (double)p[1];
+                AddIn.Element(m, 311)["point"][1] = 1600 / 304.8;
+                ((JArray)m["elements"]).Add(JObject.Parse("{\"class\":\"Family\",\"name\":\"烟气道\",\"category\":\"OST_GenericModel\",\"id\":331}"));
+                ((JArray)m["elements"]).Add(JObject.Parse("{\"id\":332,\"class\":\"FamilySymbol\",\"name\":\"烟气道\",\"category\":\"OST_GenericModel\",\"family\":331,\"parameters\":{\"尺寸\":0.656168}}"));
+                ((JArray)m["elements"]).Add(JObject.Parse("{\"id\":333,\"class\":\"FamilyInstance\",\"name\":\"烟气道\",\"category\":\"OST_GenericModel\",\"type\":332,\"level\":103,\"point\":[5.577428,5.577428,0]}"));
+            });
+            var r = AddIn.Host.Run(model, "CreateHorizontalSewagePipeCmd", new[] { "301" });
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var run = r.Added.Where(e => (string)e["class"] == "Pipe").Select(p => p["curve"]["line"].SelectMany(q => q.Take(2)).Select(v => System.Math.Round((double)v * 304.8)))
+                .Single(xy => xy.First() == 1700 && xy.ElementAt(2) == 1700 && xy.ElementAt(1) != xy.ElementAt(3));
+            Assert.Equal(new double[] { 1700, 1550, 1700, 300 }, run);
+        }
+
+        [Fact]
         public void ThePumpConnectorAtThePickedPointIsTiedIntoTheHydrantMainThroughItsValves()
         {
             var r = AddIn.Host.Run(AddIn.Model("pump-combiner.json"), "PumpCombinerCreationCmd", new[] { "9.842519685,3.280839895,0" });

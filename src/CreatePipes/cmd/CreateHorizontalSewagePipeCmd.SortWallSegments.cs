@@ -323,7 +323,7 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     // The box outline of the shaft is moved to the route elevation and ordered
                     // into a closed loop. It is then offset by 50 mm to give a clearance boundary.
                     // Any segment crossing that boundary is cut back at the crossing, on the side
-                    // nearer the crossing point.
+                    // nearer the crossing point; each cut works on the segment as already cut.
                     WaterLine.SetCurvesZ(lines, C.First().line.GetEvaluate().Z);
                     lines.LineGroupSorting(null, 0.001);
                     CurveLoop cl = new CurveLoop();
@@ -333,12 +333,11 @@ namespace ObnoRex.ResidentialWaterMonomer.CreatePipes.cmd
                     List<Curve> offCrvsWindow = CurveLoop.CreateViaOffset(cl, 50.MmToFoot(), new XYZ(0.0, 0.0, 1.0)).ToList();
                     for (int i = 0; i < C.Count; i++)
                     {
-                        Line fLine = C[i].line;
-                        XYZ startPoint1 = fLine.GetEndPoint(0);
-                        XYZ endPoint2 = fLine.GetEndPoint(1);
-
                         foreach (Curve curveterm in offCrvsWindow)
                         {
+                            Line fLine = C[i].line;
+                            XYZ startPoint1 = fLine.GetEndPoint(0);
+                            XYZ endPoint2 = fLine.GetEndPoint(1);
                             XYZ intPoint = fLine.GetInterPoint(curveterm.GetLine(), false, null);
                             if (intPoint!=null)
                             {
