@@ -85,7 +85,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
             foreach (var level in pLevelsByUp)
             {
                 // The upper level must be more than 300 mm above zero and have "F2" in its name;
-                // when no level matches, floor2 stays null and the call that follows fails.
+                // when no level matches, floor2 stays null and the command tells the user and stops.
                 if (level.Elevation > JtUnitConversion.MmToFoot(300))
                 {
                     if (level.Name.Contains("F2"))
@@ -94,6 +94,11 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         break;
                     }
                 }
+            }
+            if (floor2 == null)
+            {
+                JtTaskDialog.Show(TaskDialog, "该模型没有找到F2楼层，请检查");
+                return Result.Succeeded;
             }
 
             // Both plans are looked up by the "给排水建模" view type name; B1 is the plan of the upper
