@@ -75,9 +75,14 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     i--;
                 }
             }
-            // First throws when no level below zero is left after the outdoor ("室外") levels are
-            // removed.
-            floor = pLevelsByDown.First();
+            // When no level below zero is left after the outdoor ("室外") levels are removed, the
+            // command tells the user and stops.
+            floor = pLevelsByDown.FirstOrDefault();
+            if (floor == null)
+            {
+                JtTaskDialog.Show(TaskDialog, "该模型没有找到地下楼层，请检查");
+                return Result.Succeeded;
+            }
 
             pLevelsByUp = pLevelsByUp.OrderBy(x => x.Elevation).ToList();
 
