@@ -164,6 +164,42 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.DoesNotContain(r.Added, e => (string)e["class"] == "Pipe" || (string)e["class"] == "FamilyInstance");
         }
 
+        [Fact]
+        public void TwoRisersLedOutTogetherFromARoomThatIsNotWetAreEachPassedOverAndTheRunEnds()
+        {
+            // The balcony 阳台 becomes a study holding both risers, and a pump room under the strip south
+            // of it (x 0..4000, y -3000..0) makes wall 118 an inner wall: the risers' nearest outside
+            // wall is 119, which their feet miss, so they are led out together, with no start point.
+            var model = AddIn.ModelWith("sewage-treatment.json", m =>
+            {
+                Model(m, "Room", "阳台")["name"] = "书房";
+                foreach (var p in AddIn.Element(m, 140)["curve"]["line"]) { p[0] = 3500 / F; p[1] = 2500 / F; }
+                JArray P(double x, double y) => new JArray(x / F, y / F, -3000 / F);
+                JArray Loop(params double[] c) => new JArray(Enumerable.Range(0, 4).Select(i =>
+                    new JObject { ["line"] = new JArray(P(c[2 * i], c[2 * i + 1]), P(c[(2 * i + 2) % 8], c[(2 * i + 3) % 8])) }));
+                var walls = Loop(0, 0, 0, -3000, 4000, -3000, 4000, 0);
+                for (var i = 0; i < 3; i++)
+                {
+                    var wall = (JObject)AddIn.Element(m, 118).DeepClone();
+                    wall["id"] = 150 + i;
+                    wall["curve"] = walls[i];
+                    ((JArray)m["elements"]).Add(wall);
+                }
+                var room = (JObject)AddIn.Element(m, 130).DeepClone();
+                room["id"] = 153;
+                room["name"] = "水泵房";
+                room["point"] = P(2000, -1500);
+                room["boundary"] = new JArray { Loop(100, -2900, 3900, -2900, 3900, -100, 100, -100) };
+                ((JArray)m["elements"]).Add(room);
+            });
+            var r = AddIn.Host.Run(model, "WaterSewageTreatmentCmdTest");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            Assert.Equal(new[] { "a: bug", "a: 有问题", "a: bug", "a: 有问题" }, r.Dialogs.Take(4));
+            Assert.Contains("共用时长", r.Dialogs[4]);
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "Pipe");
+        }
+
         /// <summary>
         /// Runs ArcSewageTreatmentCmd as the host does: its DoWork builds the window (WPF, not loadable
         /// here), so it stops there; then the work DoWork runs before the window, with what it hands

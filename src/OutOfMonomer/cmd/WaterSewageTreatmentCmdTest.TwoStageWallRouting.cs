@@ -553,8 +553,10 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                     // Each later pipe's wall target is moved 300 mm further along the reversed
                     // wall direction from the previous offset point, so successive pipes end at
                     // staggered points. For example, with targets at 0, the offset point is at 300
-                    // mm and the next pipe's target is at 600 mm.
-                    wallCuvePoint = startpoint2 + (300.MmToFoot() * wallCurve.Direction.Negate());
+                    // mm and the next pipe's target is at 600 mm. Until a pipe has had a start
+                    // point there is no offset point, and the target stays where it is.
+                    if (startpoint2 != null)
+                        wallCuvePoint = startpoint2 + (300.MmToFoot() * wallCurve.Direction.Negate());
                 }
             }
         }//方法出口
