@@ -119,6 +119,24 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.All(pits, pit => Assert.Equal(2, pumps.Count(p => System.Math.Abs(Mm(p["point"][0]) - Mm(pit["point"][0])) <= 900 && System.Math.Abs(Mm(p["point"][1]) - Mm(pit["point"][1])) <= 900)));
         }
         [Fact]
+        public void APitStoredWithNoConnectionPointForAProblemUpstairsGetsBothPumpsAtItsOwnPoint()
+        {
+            // pit-pump.json with the stair pit's connection point stored as the marker "Null".
+            var model = AddIn.ModelWith("pit-pump.json", m =>
+            {
+                var data = AddIn.Element(m, 49504)["storage"].First.First["Data"];
+                data.Replace(((string)data).Replace("(7.890502800, 18.061106474, 0.000000000)", "Null"));
+            });
+            var r = AddIn.Host.Run(model, "CreatePumpCmd");
+
+            Assert.Equal(new[] { "提示: 该房间上层存在问题，请检查117\n" }, r.Dialogs);
+            var pumps = r.Added.Where(e => (string)e["name"] == "潜污泵" && (string)e["class"] == "FamilyInstance").ToList();
+            // The first at the pit's point (2000, 5100), the second 600 mm from it, both inside the 1800 x 1800 mm pit.
+            Assert.Equal(2, pumps.Count);
+            Assert.Contains(pumps, p => System.Math.Abs(Mm(p["point"][0]) - 2000) < 1 && System.Math.Abs(Mm(p["point"][1]) - 5100) < 1);
+            Assert.All(pumps, p => Assert.True(System.Math.Abs(Mm(p["point"][0]) - 2000) <= 900 && System.Math.Abs(Mm(p["point"][1]) - 5100) <= 900));
+        }
+        [Fact]
         public void OnATransferLayerWithThePumpAtTheCornerTheNearerRiserRunsUpAndTheOtherJoinsItLevel()
         {
             // pit-pump.json with the stair pit stored as on a transfer layer, its connection point the stair

@@ -156,7 +156,8 @@ namespace ObnoRex.ResidentialWaterMonomer.PitAndPump
                     }
                     else if (isUpper && !isZhuanCeng)
                     {
-                        XYZ point = JtXYZ.CovertXYZ(item.connPoint);
+                        // No connection point was stored: the pumps go at the pit's own point.
+                        XYZ point = JtElement.GetPoint(sump);
                         bool b = true;
                         StringBuilder cathMessage1;
                         StringBuilder userMessage1;
