@@ -94,7 +94,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 zValueOfRiserEndPoint);
             bool isCreated = true;
             var level = YjBaseCommand.Doc.ActiveView.GenLevel;
-            // Pipes held here are joined pairwise by tee fittings after all the pipes are built.
+            // Each line's pipe is held here; they are joined pairwise by tee fittings after all the
+            // pipes are built.
             var list = new List<Pipe>(); //暂存 用于后续继续链接的
             // New pipes take the pipe type and system type of the source pipe, so they match the
             // pipe they are joined to.
@@ -134,6 +135,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         var pipe2 = Pipe.Create(YjBaseCommand.Doc, sysId, typeId, level.Id, startPoint, point2);
                         //暂存 为了链接
                         tempPipes.Add(pipe2);
+                        list.Add(pipe2);
                         // Sewage pipes are set to 100 mm diameter, matching the 50 mm nominal
                         // radius given to the cleanout below.
                         WaterPipe.UpdateMepCurveDiameter(pipe2, 100d.ToFoot());
@@ -201,6 +203,7 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         // point.
                         var pipe2 = Pipe.Create(YjBaseCommand.Doc, sysId, typeId, level.Id, startPoint, endPoint);
                         tempPipes.Add(pipe2);
+                        list.Add(pipe2);
                         WaterPipe.UpdateMepCurveDiameter(pipe2, 100d.ToFoot());
                         allElem.Add(pipe2);
                         //创建管件 使得他变坡
@@ -277,9 +280,9 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                 foreach (var pipe2 in list)
                 {
                     var oPoint = pipe2.GetCurve().GetLine().GetEndPoint(0);
-                    // A pipe counts as a branch of this one when its start point lies on this
-                    // pipe's line.
-                    if (oPoint.IsInLine(line, false))
+                    // Another pipe counts as a branch of this one when its start point lies on
+                    // this pipe's line.
+                    if (pipe2.Id != curPipe.Id && oPoint.IsInLine(line, false))
                     {
                         originPipe = pipe2;
                         break;
@@ -293,8 +296,8 @@ namespace ObnoRex.ResidentialWaterMonomer.OutOfMonomer.cmd
                         MEPCurve mEPCurveOutput = null;
                         var pcurve1 = curPipe as MEPCurve;
                         var pcurve2 = originPipe as MEPCurve;
-                        MEPCurveLinkUtils.NewTeeFitting(YjBaseCommand.Doc, ref pcurve1, pcurve2,
-                            ref mEPCurveOutput);
+                        allElem.Add(MEPCurveLinkUtils.NewTeeFitting(YjBaseCommand.Doc, ref pcurve1, pcurve2,
+                            ref mEPCurveOutput));
                         allElem.Add(mEPCurveOutput);
                         trans.Commit();
                     }
