@@ -154,6 +154,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AOneLineRouteClashingBothWaysKeepsItsLineBetweenTheTwoConnectors()
+        {
+            // The command's own SetRoute: the route's one line crosses a pipe box whichever way it runs, so the connectors
+            // from the start and to the end are added at its ends, and all three lines are kept, end to end.
+            XYZ P(double x, double y) => new XYZ(x, y, 0);
+            var args = new object[] { Line.CreateBound(P(0, 0), P(0, 5)), Line.CreateBound(P(10, 5), P(10, 10)), P(0, 0), P(10, 10),
+                new Dictionary<ElementId, List<Line>>(), new List<Line> { Line.CreateBound(P(5, 4), P(5, 6)) },
+                new List<Line> { Line.CreateBound(P(0, 5), P(10, 5)) }, false };
+            var cmd = Activator.CreateInstance(AddIn.Type("ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd.WaterBasemenFireHydrantCmd"));
+
+            cmd.GetType().GetMethod("SetRoute").Invoke(cmd, args);
+
+            var route = (List<Line>)args[6];
+            Assert.Equal(3, route.Count);
+            for (int i = 1; i < route.Count; i++)
+                Assert.True(route[i - 1].GetEndPoint(1).IsAlmostEqualTo(route[i].GetEndPoint(0)));
+        }
+
+        [Fact]
         public void AFailedInletRouteIsReportedAndTheRestOfTheBasementStays()
         {
             // South and north inlets: the two routes meet the risers on one line, so the run that

@@ -67,8 +67,14 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                         lines.Add(newLine2);
                     }
                 } 
-                // The segment whose tessellated points include startPoint becomes line1Obs. Each
-                // other segment overwrites line2Obs, so only the last non-start segment remains.
+
+                // A route of three or more segments is kept whole. Of one or two, the segment whose
+                // tessellated points include startPoint becomes line1Obs and any other line2Obs.
+                if (lines.Count > 2)
+                {
+                    return;
+                }
+
                 Line line1Obs = null;
                 Line line2Obs = null;
                 foreach (var l in lines)
