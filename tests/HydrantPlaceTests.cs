@@ -161,6 +161,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ATwoStoreyShopWhoseStairDistanceIsNotFoundGetsACabinetOnEachStorey()
+        {
+            // shop-hydrants-two-storey.json: a 9 m x 6 m shop on 1F and on 2F (4.5 m), joined by a stair room
+            // (3 m x 6 m) with no stair drawn in it, so the route to the stair is not found: each storey is laid out on its own.
+            var r = AddIn.Host.Run(AddIn.Model("shop-hydrants-two-storey.json"), "FireHydranPlaceCmd");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var cabinets = r.Added.Where(e => (string)e["category"] == "OST_FireAlarmDevices" && (string)e["class"] == "FamilyInstance");
+            Assert.Equal(new[] { PlaceF1, 109 }, cabinets.Select(e => (int)e["level"]).OrderBy(l => l));
+        }
+
+        [Fact]
         public void ACabinetAtTheDoorIsReCreatedOnAnotherWallLineAndGetsItsRiser()
         {
             // The street door moved to 11.73 m, by the south-east corner: the first cabinet, at the foot of the east wall,

@@ -941,7 +941,7 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
                     // distanceG is a field and is computed only while it is still 0, so the first
                     // door's result is reused for every later door and later call. A result of 0,
                     // which CalculateTheDistance returns whenever a point falls outside its
-                    // polygon, is recomputed next time and also passes the 27 m test below.
+                    // polygon, is recomputed next time and does not pass the 27 m test below.
                     if (this.distanceG == 0)
                     {
                         StringBuilder distanceCatchMessage;
@@ -962,8 +962,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
 
                     // 88.58267716535433 is in feet and equals 27 m (27 / 0.3048). The route length
                     // from CalculateTheDistance is compared against it in feet. The risers are
-                    // placed here only when that route is shorter than 27 m.
-                    if (this.distanceG < 88.58267716535433)
+                    // placed here only when that route was found and is shorter than 27 m.
+                    if (this.distanceG > 0 && this.distanceG < 88.58267716535433)
                     {
                         //处理墙上的消火栓信息
                         var doorWall = doorItem.Host as Wall;
@@ -1417,8 +1417,8 @@ namespace ObnoRex.ResidentialWaterMonomer.FireHydrant.cmd
             }
 
 
-            // 0 is returned whenever either point lies outside its polygon. The caller then treats
-            // it as within 27 m.
+            // 0 is returned whenever either point lies outside its polygon, or the stair room
+            // holds no stair to route to. The caller then takes it as no route.
             return distanceMeters_;
         }
 
