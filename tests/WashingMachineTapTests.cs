@@ -122,6 +122,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void ADoorBehindTheMachineAndOnBothSideWallsLeavesItWithoutATapAndIsReported()
+        {
+            // instance.json with a door (sill 0) on the north wall (106) where the tap would go and one on each side wall
+            // (west 107, east 105) in line with the machine: no wall is left for the tap.
+            var model = AddIn.ModelWith("instance.json", m =>
+            {
+                var els = (JArray)m["elements"];
+                els.Add(JObject.Parse("{'id': 500, 'class': 'Family', 'name': '单扇门', 'category': 'OST_Doors'}"));
+                els.Add(JObject.Parse("{'id': 502, 'class': 'FamilySymbol', 'name': '900', 'category': 'OST_Doors', 'family': 500, 'parameters': {'宽度': 2.953, '深度': 0.787}}"));
+                foreach (var (id, host, x, y, turn) in new[] { (501, 106, 1.969, 9.843, 0.0), (503, 107, 0.0, 8.366, 1.5708), (504, 105, 6.562, 8.366, 1.5708) })
+                    els.Add(JObject.Parse("{'id': " + id + ", 'class': 'FamilyInstance', 'category': 'OST_Doors', 'type': 502, 'level': 101, 'host': " + host + ", 'point': [" + x + ", " + y + ", 0], 'rotation': " + turn + "}"));
+            });
+            var r = AddIn.Host.Run(model, "CreateInstanceTest", Picks);
+
+            Assert.Empty(r.Added);
+            Assert.Contains(r.Dialogs, d => d.Contains("找不到合适位置放置构建"));
+        }
+
+        [Fact]
         public void AMachineFacingNoWallIsStillReportedWhenTheNextOneGoesToASideWall()
         {
             // instance.json with the balcony's south side a room separation line, a second machine (402) facing it, and a

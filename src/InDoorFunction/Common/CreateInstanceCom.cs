@@ -96,13 +96,18 @@ namespace ObnoRex.ResidentialWaterMonomer.InDoorFunction.Common
 
                     // A wall is rejected when the hit point falls on a door or window box set
                     // lower than the new fitting's offset. In that case the perpendicular walls
-                    // are tried instead.
+                    // are tried instead; with none accepted the fixture is reported and skipped.
                     bool boolCorrect = IsWallAccord(Doc, room, wall, viewPlan, placePoint, offset);
 
                     if (!boolCorrect)
                     {
                         IsSideAppro(Doc, instanceVector, referPoint, outWallsCurves, room, viewPlan, offset, out StringBuilder sideMessage, ref wall, ref placePoint);
                         userMessage.Append(sideMessage);
+                        if (sideMessage.Length > 0)
+                        {
+                            childCount--;
+                            continue;
+                        }
                     }
                     else
                     {
