@@ -453,7 +453,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                                 // its bounding-box plan diagonal. The next pipe
                                                 // resumes at the full length for an elbow and at
                                                 // half length for a tee.
-                                                var widht = GetTheeWidht(Doc, familyInstance2.Id, Doc.ActiveView);
+                                                var widht = GetTheeWidht(Doc, familyInstance2.Id, null);
                                                 using (Transaction transaction = new Transaction(Doc, "创建"))
                                                 {
                                                     transaction.Start();
@@ -481,7 +481,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                                             // fitting whose Id matches the fixture's Pipeline
                                                             // element. Only the first matching fixture is
                                                             // placed.
-                                                            XYZ xYZ9 = JtXYZ.GetExtendPoint(firstLine.GetEndPoint(1), first, GetTheeWidht(Doc, familyInstance2.Id, activeView));
+                                                            XYZ xYZ9 = JtXYZ.GetExtendPoint(firstLine.GetEndPoint(1), first, GetTheeWidht(Doc, familyInstance2.Id, null));
                                                             Doc.Create.NewFamilyInstance(xYZ9, p1.FamilySymbol, activeView);
                                                             break;
                                                         }
@@ -642,7 +642,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                     result.Pipeline = allElementIds.Last();
                     allElementIds.RemoveAt(allElementIds.Count - 1);
                     result.ElementIds = allElementIds;
-                    result.Lenght = GetTheeWidht(Doc, result.Pipeline, Doc.ActiveView);
+                    result.Lenght = GetTheeWidht(Doc, result.Pipeline, null);
                 }
             }
 

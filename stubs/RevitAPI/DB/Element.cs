@@ -87,7 +87,8 @@ namespace Autodesk.Revit.DB
         /// <summary>The element's extent in model space, or null for elements without geometry.</summary>
         protected internal virtual BoundingBoxXYZ GetBox() => null;
 
-        public BoundingBoxXYZ get_BoundingBox(View view) => GetBox();
+        /// <summary>The element's box; null in a drafting view the element is not drawn in, as Revit gives for an element not visible in the view.</summary>
+        public BoundingBoxXYZ get_BoundingBox(View view) => view is ViewDrafting && OwnerViewId != view.Id ? null : GetBox();
 
         // ---- extensible storage ----
 
