@@ -43,5 +43,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(lines, l => System.Math.Round((double)l[0][0] * F) == 1929 && System.Math.Round((double)l[0][1] * F) == 71
                 && System.Math.Round(((double)l[1][0] - (double)l[0][0]) * F) == -354);
         }
+
+        [Fact]
+        public void AFloorDrainTeedIntoTheShaftMainGetsItsSymbolAndTheShaftItsElevationMark()
+        {
+            // axonometric-shaft-tee.json: shaft marker 118 tags the 900 mm main 120, whose tee takes a floor drain's drop.
+            var r = AddIn.Host.Run(AddIn.Model("axonometric-shaft-tee.json"), "AxonometricDrawing");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var drain = r.Added.Single(e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "地漏-注释族");
+            // The main is drawn six times its length (5400 mm), the drain's symbol at the tee's far end (its box 152 mm wide).
+            Assert.Equal(5552, System.Math.Round((double)drain["point"][0] * F));
+            Assert.Contains(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "室外高程点族");
+        }
     }
 }

@@ -295,7 +295,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                             {
                                                 if (JtElementId.IsEquals(pipelineInformation.Pipeline, instance.Id))
                                                 {
-                                                    XYZ v2 = JtXYZ.GetExtendPoint(pipeLine.GetEndPoint(1), LegalPoint, GetTheeWidht(Doc, instance.Id, viewDrafting));
+                                                    XYZ v2 = JtXYZ.GetExtendPoint(pipeLine.GetEndPoint(1), LegalPoint, GetTheeWidht(Doc, instance.Id, null));
 
                                                     Doc.Create.NewFamilyInstance(v2, pipelineInformation.FamilySymbol, viewDrafting);
 
