@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
@@ -54,6 +55,21 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             var drain = r.Added.Single(e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "地漏-注释族");
             // The main is drawn six times its length (5400 mm), the drain's symbol at the tee's far end (its box 152 mm wide).
             Assert.Equal(5552, System.Math.Round((double)drain["point"][0] * F));
+            Assert.Contains(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "室外高程点族");
+        }
+
+        [Fact]
+        public void RunFromTheDraftingViewALastRunLeftActiveTheShaftStillGetsItsDrainSymbol()
+        {
+            // A run that draws a fire main leaves its drafting view (消防管道轴测图) active; the next run starts there.
+            var model = AddIn.ModelWith("axonometric-shaft-tee.json", o =>
+            {
+                ((JArray)o["elements"]).Add(JObject.FromObject(new { @class = "ViewDrafting", name = "消防管道轴测图", viewType = "DraftingView", scale = 100, id = 106 }));
+                o["activeView"] = 106;
+            });
+            var r = AddIn.Host.Run(model, "AxonometricDrawing");
+
+            Assert.Single(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "地漏-注释族");
             Assert.Contains(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "室外高程点族");
         }
     }

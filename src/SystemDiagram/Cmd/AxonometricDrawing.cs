@@ -266,7 +266,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                                     //弯头和三通 三道线 弯头 三通 管尾
                                     if (instance.Symbol.FamilyName.Contains("弯头") || instance.Symbol.FamilyName.Contains("三通"))
                                     {
-                                        double length = GetTheeWidht(Doc, instance.Id, Doc.ActiveView);
+                                        double length = GetTheeWidht(Doc, instance.Id, null);
 
                                         using (Transaction transaction = new Transaction(Doc, "创建"))
                                         {
@@ -1864,7 +1864,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                     pipelineInformation.ElementIds = igreIds;
 
-                    pipelineInformation.Lenght = GetTheeWidht(Doc, pipelineInformation.Pipeline, Doc.ActiveView);
+                    pipelineInformation.Lenght = GetTheeWidht(Doc, pipelineInformation.Pipeline, null);
                 }
             }
 
