@@ -92,5 +92,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Equal(new[] { "温馨提示: 排水计算书已生成到桌面!" }, r.Dialogs);
             Assert.Contains("|WS|2.56|立管|12|100|PVC-U|WS|1.2|立管|4.5|75|PVC-U|", AddIn.DocxText(path));
         }
+
+        [Fact]
+        public void AFireRiserWithNoHydrantCabinetIsDrawnWithoutHydrantsAndTheRestOfTheDiagramIsKept()
+        {
+            // The supply riser under the shaft's vent valve made a fire riser: its network holds no 消防柜 cabinet.
+            var model = AddIn.ModelWith("system-diagram.json", o =>
+            {
+                AddIn.Element(o, 123)["parameters"]["系统分类"] = "消防给水";
+                AddIn.Element(o, 124)["parameters"]["系统分类"] = "消防给水";
+            });
+            var r = AddIn.Host.Run(model, "SystemDiagramCmd");
+
+            Assert.Empty(r.Dialogs);
+            var texts = r.Added.Where(e => (string)e["class"] == "TextNote").Select(e => (string)e["text"]).ToList();
+            Assert.Contains("XHS", texts);
+            Assert.Contains("通气帽,余同", texts);
+            Assert.DoesNotContain(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "消火栓-注释族");
+        }
     }
 }

@@ -891,11 +891,11 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                             XYZ line2PTeaublicTea = null;
 
-                            // Both branches take the first cabinet group in enumeration order,
-                            // which throws when no family named 消防柜 was found. More than two
+                            // Both branches take the first cabinet group in enumeration order;
+                            // with no family named 消防柜 no hydrant symbol is placed. More than two
                             // cabinets on that first floor doubles the hydrant symbols on every
                             // floor.
-                            if (firefightingCabinetCoordinate.First().Value.Count > 2)
+                            if (firefightingCabinetCoordinate.Count > 0 && firefightingCabinetCoordinate.First().Value.Count > 2)
 
                             {
 
@@ -1108,7 +1108,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                             ElementTransformUtils.RotateElement(Doc, fandsTEFamilyInstance.Id, Line.CreateBound(pointP2, JtXYZ.GetExtendPoint(pointP2, XYZ.BasisZ, 1)), JtUnitConversion.AngleToRadian(rotation));
 
-                            if (firefightingCabinetCoordinate.First().Value.Count > 2)
+                            if (firefightingCabinetCoordinate.Count > 0 && firefightingCabinetCoordinate.First().Value.Count > 2)
 
                             {
 
@@ -1725,7 +1725,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                                 XYZ line2PTeaublicTea = null;
 
-                                if (firefightingCabinetCoordinate.First().Value.Count > 2)
+                                if (firefightingCabinetCoordinate.Count > 0 && firefightingCabinetCoordinate.First().Value.Count > 2)
 
                                 {
 
@@ -2271,7 +2271,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                         XYZ line2PTeaublicTea = null;
 
-                        if (firefightingCabinetCoordinate.First().Value.Count > 2)
+                        if (firefightingCabinetCoordinate.Count > 0 && firefightingCabinetCoordinate.First().Value.Count > 2)
 
                         {
 
@@ -2473,7 +2473,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
                         ElementTransformUtils.RotateElement(Doc, fandsTEFamilyInstance.Id, Line.CreateBound(JtXYZ.GetExtendPoint(q1EndIllustrationPointP, new XYZ(0, -1, 0), JtUnitConversion.MmToFoot(150)), JtXYZ.GetExtendPoint(JtXYZ.GetExtendPoint(q1EndIllustrationPointP, new XYZ(0, -1, 0), JtUnitConversion.MmToFoot(150)), XYZ.BasisZ, 1)), JtUnitConversion.AngleToRadian(rotation));
 
-                        if (firefightingCabinetCoordinate.First().Value.Count > 2)
+                        if (firefightingCabinetCoordinate.Count > 0 && firefightingCabinetCoordinate.First().Value.Count > 2)
 
                         {
 
