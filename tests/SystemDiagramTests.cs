@@ -110,5 +110,15 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains("通气帽,余同", texts);
             Assert.DoesNotContain(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "消火栓-注释族");
         }
+
+        [Fact]
+        public void TheDocumentsOwnTextTypeKeepsItsStyle()
+        {
+            // Text type 101 (3.5mm 宋体) is the model's first: the diagram's text types are made from it, it stays as it is.
+            var r = AddIn.Host.Run(AddIn.Model("system-diagram.json"), "SystemDiagramCmd");
+
+            Assert.Contains(r.Added, e => (string)e["class"] == "TextNoteType" && (string)e["name"] == "DF-古典明细表字体-1mm");
+            Assert.DoesNotContain(r.Changed, e => (int)e["id"] == 101);
+        }
     }
 }

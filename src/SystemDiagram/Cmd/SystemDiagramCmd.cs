@@ -104,8 +104,9 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
             {
                 ts.Start();
                 IList<Element> textNotes = new FilteredElementCollector(Doc).OfClass(typeof(TextNoteType)).ToElements();
-                // This takes the first text type in the document and overwrites its font, size and
-                // width factor. It throws if the document has no text types.
+                // This takes the first text type in the document and sets its font, size and width
+                // factor only inside this transaction, which is rolled back, so the user's notes of
+                // that type keep their style. It throws if the document has no text types.
                 textNoteType = textNotes[0] as TextNoteType;
                 textNoteType.get_Parameter(BuiltInParameter.TEXT_FONT).Set("宋体");
                 // Text size is stored in feet: 0.010 / 3.048 is 10 mm divided by 304.8 mm per
@@ -116,7 +117,7 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
                 {
                     item.Set(1);
                 }
-                ts.Commit();
+                ts.RollBack();
             }
             return textNoteType;
 
