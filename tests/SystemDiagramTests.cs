@@ -120,5 +120,18 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(r.Added, e => (string)e["class"] == "TextNoteType" && (string)e["name"] == "DF-古典明细表字体-1mm");
             Assert.DoesNotContain(r.Changed, e => (int)e["id"] == 101);
         }
+
+        [Fact]
+        public void AModelWhoseRoofLevelIsNamedRFStillGetsItsDiagram()
+        {
+            // No level is named 屋面, 屋顶, 机房 or 跃层 (drainage-calculation.json's roof is RF too).
+            var model = AddIn.ModelWith("system-diagram.json", o => AddIn.Element(o, 110)["name"] = "RF");
+            var r = AddIn.Host.Run(model, "SystemDiagramCmd");
+
+            Assert.Empty(r.Dialogs);
+            var texts = r.Added.Where(e => (string)e["class"] == "TextNote").Select(e => (string)e["text"]).ToList();
+            Assert.Contains("排气阀,余同", texts);
+            Assert.Contains("通气帽,余同", texts);
+        }
     }
 }

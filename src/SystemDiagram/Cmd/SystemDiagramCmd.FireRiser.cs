@@ -243,15 +243,15 @@ namespace ObnoRex.ResidentialWaterMonomer.SystemDiagram.Cmd
 
             }
 
-            // Sorted ascending so that First() is the lowest roof, machine-room or split-level
-            // level. First() throws when no level name matches.
+            // Sorted ascending so that the first is the lowest roof, machine-room or split-level
+            // level. When no level name matches, the normal layout below runs.
             otherLevels = otherLevels.OrderBy(x => x.Elevation).ToList();
 
-            Level firstLevel = otherLevels.First();
+            Level firstLevel = otherLevels.FirstOrDefault();
 
             // Elevation in feet. The switch below compares it with 54000 mm converted to feet,
             // about 177.17 ft.
-            double firstLevelhei = firstLevel.Elevation;
+            double firstLevelhei = firstLevel?.Elevation ?? 0;
 
             foreach (var level in entityLevels)
 
