@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace ObnoRex.ResidentialWaterMonomer.Tests
@@ -42,6 +43,34 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
                 && System.Math.Round(((double)l[1][0] - (double)l[0][0]) * F) == 1000);
             Assert.Contains(lines, l => System.Math.Round((double)l[0][0] * F) == 1929 && System.Math.Round((double)l[0][1] * F) == 71
                 && System.Math.Round(((double)l[1][0] - (double)l[0][0]) * F) == -354);
+        }
+
+        [Fact]
+        public void AFloorDrainTeedIntoTheShaftMainGetsItsSymbolAndTheShaftItsElevationMark()
+        {
+            // axonometric-shaft-tee.json: shaft marker 118 tags the 900 mm main 120, whose tee takes a floor drain's drop.
+            var r = AddIn.Host.Run(AddIn.Model("axonometric-shaft-tee.json"), "AxonometricDrawing");
+
+            Assert.Equal(Result.Succeeded, r.Result);
+            var drain = r.Added.Single(e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "地漏-注释族");
+            // The main is drawn six times its length (5400 mm), the drain's symbol at the tee's far end (its box 152 mm wide).
+            Assert.Equal(5552, System.Math.Round((double)drain["point"][0] * F));
+            Assert.Contains(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "室外高程点族");
+        }
+
+        [Fact]
+        public void RunFromTheDraftingViewALastRunLeftActiveTheShaftStillGetsItsDrainSymbol()
+        {
+            // A run that draws a fire main leaves its drafting view (消防管道轴测图) active; the next run starts there.
+            var model = AddIn.ModelWith("axonometric-shaft-tee.json", o =>
+            {
+                ((JArray)o["elements"]).Add(JObject.FromObject(new { @class = "ViewDrafting", name = "消防管道轴测图", viewType = "DraftingView", scale = 100, id = 106 }));
+                o["activeView"] = 106;
+            });
+            var r = AddIn.Host.Run(model, "AxonometricDrawing");
+
+            Assert.Single(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "地漏-注释族");
+            Assert.Contains(r.Added, e => (string)e["class"] == "AnnotationSymbol" && (string)e["name"] == "室外高程点族");
         }
     }
 }

@@ -63,6 +63,23 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
         }
 
         [Fact]
+        public void AnOutlineLeftOpenInAnEarlierRoomIsNotTakenAsClosed()
+        {
+            var model = AddIn.ModelWith("rooms13.json", m =>
+            {
+                foreach (var e in JArray.Parse("[{\"class\":\"Family\",\"name\":\"单扇门\",\"category\":\"OST_Doors\",\"id\":5040},"
+                    + "{\"class\":\"FamilySymbol\",\"name\":\"M0921\",\"category\":\"OST_Doors\",\"family\":5040,\"parameters\":{\"宽度\":2.952755905511811},\"id\":5041},"
+                    + "{\"class\":\"FamilyInstance\",\"name\":\"M0921\",\"category\":\"OST_Doors\",\"type\":5041,\"level\":1001,\"host\":1004,\"point\":[1.804461942,0.164041995,0],\"id\":5042}]"))
+                    ((JArray)m["elements"]).Add(e);
+            });
+            var r = AddIn.Host.Run(model, "TestClass1");
+
+            // A door flush with the first room's corner leaves the rest of its wall out, so that room's outline is open.
+            Assert.NotEqual(Result.Succeeded, r.Result);
+            Assert.Empty(Lines(r, "aa"));
+        }
+
+        [Fact]
         public void TheLivingRoomOutlineIsDrawn200mmInside()
         {
             var r = AddIn.Host.Run(AddIn.Model("rooms9.json"), "WallCorrespondenceClass");
@@ -75,6 +92,25 @@ namespace ObnoRex.ResidentialWaterMonomer.Tests
             Assert.Contains(new double[] { 2900, 300, 2900, 2900 }, outline);
             Assert.DoesNotContain(outline, l => l[0] == 100 || l[2] == 100);
             Assert.Contains(new double[] { 4100, 100, 7100, 100 }, outline);
+        }
+
+        [Fact]
+        public void TheLivingRoomOutlineIsDrawn200mmInsideOnAStoreyAbove0()
+        {
+            var model = AddIn.ModelWith("rooms9.json", m =>
+            {
+                // The storey raised to 3000 mm: its level and every point of its walls and rooms.
+                foreach (var level in m["elements"].Where(e => (string)e["class"] == "Level"))
+                    level["elevation"] = 9.842519685;
+                foreach (var p in m.Descendants().OfType<JArray>().Where(a => a.Count == 3 && a.All(v => v.Type != JTokenType.Array)).ToList())
+                    p[2] = (double)p[2] + 9.842519685;
+            });
+            var r = AddIn.Host.Run(model, "WallCorrespondenceClass");
+
+            var outline = Lines(r, "aa");
+            Assert.Equal(36, outline.Length);
+            Assert.Contains(new double[] { 300, 300, 2900, 300 }, outline);
+            Assert.Contains(new double[] { 300, 2900, 300, 300 }, outline);
         }
 
         [Fact]

@@ -518,10 +518,11 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
             {
                 List<XYZ> takeUs = new List<XYZ>();
                 List<Line> curves2 = new List<Line>();
-                // whileNums counts calls across the whole walk through ref. After 50 calls all
-                // further branches are skipped silently.
+                // whileNums counts calls across the whole walk through ref. Each call after the
+                // first enters a line at a joint not used before, so a line is entered at most once
+                // from each line it meets; the cap, lines squared, cuts no walk of the network.
                 whileNums++;
-                if (whileNums > 50)
+                if (whileNums > curves.Count * curves.Count)
                 {
                     return;
                 }
@@ -625,8 +626,6 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
             }
             else if (level == 1)
             {
-                // In level 1 the 4 to 7 band gives 10, smaller than the bands around it. Counts
-                // from 32 to 63 match no band and return 0.
                 if (num >= 1 && num < 3)
                 {
                     diameter = 25;
@@ -637,7 +636,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                 }
                 else if (num >= 4 && num < 8)
                 {
-                    diameter = 10;
+                    diameter = 50;
                 }
                 else if (num >= 8 && num < 12)
                 {
@@ -647,7 +646,7 @@ namespace ObnoRex.ResidentialWaterMonomer.AutomaticSpray.Cmd {
                 {
                     diameter = 80;
                 }
-                else if (num >= 64)
+                else if (num >= 32)
                 {
                     diameter = 100;
                 }
